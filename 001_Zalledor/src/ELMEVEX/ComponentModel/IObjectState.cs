@@ -1,0 +1,14 @@
+using System.IO;
+
+namespace ELMEVEX.ComponentModel
+{
+    /// <summary>
+    /// RestoreState returns a bool, so a caller can tell whether the stream was applied.
+    /// </summary>
+    public interface IObjectState
+    {
+        void SaveState(Stream stream);
+        bool RestoreState(Stream stream);
+        void ResetState();
+    }
+}

@@ -1,0 +1,952 @@
+using Zalledor.App.Bot;
+using Zalledor.App.Bot.Controllers;
+using Zalledor.App.Bot.Unmanaged;
+using Zalledor.App.Bot.ViewModels;
+using Zalledor.App.Resources;
+using Zalledor.App.UI;
+using Zalledor.App.Unmanaged;
+using Zalledor.App.Windows;
+using Zalledor.App.Windows.Internal;
+using Zalledor.App.Windows.Services;
+using Zalledor.Data;
+using Zalledor.Data.DB;
+using Zalledor.Data.DB.ServiceMode;
+using Zalledor.Data.DT;
+using Zalledor.Data.Unmanaged;
+using Zalledor.Globalization;
+using Zalledor.Internal;
+using Zalledor.Modules.Users.Unmanaged;
+using Zalledor.Plugins;
+using Zalledor.Runtime;
+using Zalledor.Security;
+using Zalledor.Services;
+using Zalledor.Services.Database.Initializers.Controllers;
+using Zalledor.Services.Database.Initializers.ViewModels;
+using Zalledor.Services.Database.ServiceMode.Controllers;
+using Zalledor.Services.Database.ServiceMode.ViewModels;
+using Zalledor.Services.Platforms;
+using Zalledor.Settings;
+using Zalledor.Threading;
+using Zalledor.UI;
+using Zalledor.UI.ComponentModel;
+using Zalledor.UI.Diagnostics;
+using Zalledor.UI.DV;
+using Zalledor.UI.Forms;
+using Zalledor.UI.Security.ViewModels;
+using Zalledor.Universal.Bot;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using System.Windows.Interop;
+using System.Windows.Media;
+using FenraNix.DB;
+using FenraNix.Threading;
+using FenraNix.UI;
+using FenraNix.UI.Components;
+using FenraNix.UI.DevForms;
+using FenraNix.UI.Threading;
+using FenraNix.UI.WinForms;
+using FenraNix.UI.WindowsServices;
+using ELMEVEX.App.Windows;
+using ELMEVEX.Data;
+using ELMEVEX.Drawing;
+using ELMEVEX.Forms;
+using ELMEVEX.UI.Desktop;
+
+#nullable disable
+namespace Zalledor.App
+{
+  public static class AllarenApp
+  {
+    private static System.DateTime s_systemTimeWhenAppStarted = Process.GetCurrentProcess().StartTime;
+    private static bool m_restarting = false;
+    private static bool m_forceClose = false;
+    private static Action m_restartAction;
+
+    public static IAppMainWindow MainWindow { get; private set; }
+
+    public static void Run(string[] args)
+    {
+      AllarenAppStartConfig args1 = AllarenCommandLineParser.CreateStartArguments(args);
+      if (!args1.LauncherIsAllarenStarter)
+      {
+        // In console mode the unknown-launcher error is dropped silently, because no UI is
+        // available.
+        if (!args1.ConsoleMode)
+          AllarenUIManager.ShowMessage((object) null, DataStateType.Error, Names.AllarenApp_UnknownLauncherException, (string) null);
+      }
+      else
+      {
+        // Service processes do not start in the program folder. Setting the current directory
+        // makes relative paths, such as the config lookup and "package.info", resolve next to the
+        // assembly.
+        if (args1.IsWindowsServiceMode)
+          Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof (AllarenApp).Assembly.Location));
+        AllarenApp.Run(args1);
+      }
+    }
+
+    public static void Run(string configFileName)
+    {
+      AllarenAppStartConfig config = AllarenApp.LoadConfig(configFileName);
+      if (config == null)
+        throw new Exception(Names.AllarenApp_Run_Config_not_found);
+      AllarenApp.Run(config);
+    }
+
+    public static void Run(AllarenAppStartConfig config)
+    {
+      AllarenGuard.ArgumentNotNull(config, nameof (config));
+      Action action = (Action) null;
+      try
+      {
+        // If LoadApp throws, action stays null. After the fatal handler runs, Run marks the app
+        // loaded and returns without starting anything.
+        if (!AllarenApp.LoadApp(config, out action))
+          return;
+      }
+      catch (Exception ex)
+      {
+        AllarenExceptionHandler.OnFatalAppException("AppLoad", ex, true);
+      }
+      ApplicationInfo.Initializer.SetAppLoaded();
+      if (action == null)
+        return;
+      try
+      {
+        using (IDbLink dbLink = DbManager.CreateLink())
+        {
+          // This marks the link held for the whole run as the main-thread connection. It stays
+          // open until every restarted window has closed.
+          dbLink.ConnectionContext.Bag["MainThreadConnection"] = (object) AllarenBoxes.True;
+          action();
+          // Each restart action may store a new restart action (RestartMainWindow sets
+          // m_restartAction to the new window's run loop). The loop therefore keeps running
+          // replacement main windows until one closes without a restart being requested.
+          while (AllarenApp.m_restartAction != null)
+          {
+            // The field is cleared before the call so that only a restart requested during this
+            // run is seen on the next pass.
+            Action restartAction = AllarenApp.m_restartAction;
+            AllarenApp.m_restartAction = (Action) null;
+            restartAction();
+          }
+          AllarenApp.EndAppWork(config);
+        }
+      }
+      catch (Exception ex)
+      {
+        AllarenExceptionHandler.OnFatalAppException("AppRun", ex, true);
+      }
+    }
+
+    private static void EndAppWork(AllarenAppStartConfig config)
+    {
+      // Cleanup failures are swallowed so that the stop log and the session finish below always
+      // run.
+      try
+      {
+        // This relies on the declared order of AllarenStartCommand. Only commands ordered at or
+        // before Bot sign the user out. The database, version-file and Rcp commands go straight to
+        // cleanup.
+        if (config.StartCommand <= AllarenStartCommand.Bot)
+          AllarenApp.OnUserSignOut();
+        AllarenApp.OnAppCleanup();
+      }
+      catch
+      {
+      }
+      AllarenLogger.Log(AllarenStandardLog.AllarenStopped);
+      AllarenSessionManager.FinishSession(AllarenSessionEndReason.Normal, (string) null);
+    }
+
+    private static bool LoadApp(AllarenAppStartConfig config, out Action startUpAction)
+    {
+      startUpAction = (Action) null;
+      if (AllarenAppLoader.AppLoaded)
+        throw new Exception(Names.AllarenApp_LoadApp_Allaren_has_been_already_loaded);
+      AllarenAppInfo.MainWindowCloseRequested += (s, e) => AllarenApp.CloseMainWindow();
+      ApplicationInfo.MainThread = Thread.CurrentThread;
+      // In service mode exceptions are not shown. If the UI display itself fails, the handler
+      // falls back to the console or a plain message box.
+      AllarenExceptionHandler.InitializeExceptionHandlers(true, (Action<Exception>) (e =>
+      {
+        if (ApplicationInfo.IsWindowsServiceMode)
+          return;
+        try
+        {
+          AllarenUIManager.ShowException((object) null, e);
+        }
+        catch
+        {
+          // This fallback only runs when ShowException itself threw.
+          if (config.ConsoleMode)
+            Console.WriteLine(e.ToString());
+          else
+            System.Windows.Forms.MessageBox.Show(e.Message);
+        }
+      }));
+      AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(AllarenApp.AssemblyResolve);
+      AllarenApp.InitializeCulture();
+      AllarenApp.InitializeCustomEncodings();
+      AllarenApp.InitializeAppMode(config.StartCommand);
+      ApplicationInfo.Initializer.SetProfileName(config.AllarenProfile);
+      if (config.IsWindowsServiceMode)
+        ApplicationInfo.Initializer.SetWindowsServiceMode();
+      if (config.SafeMode)
+        ApplicationInfo.Initializer.SetSafeMode();
+      if (config.TestingMode)
+        ApplicationInfo.Initializer.SetTestingMode();
+      if (config.IgnorePatchCheck)
+        ApplicationInfo.Initializer.SetStartedWithOtherAllarenVersion();
+      if (config.NoLogs)
+        ApplicationInfo.Initializer.SetNoLogs();
+      Task.Run(new Action(AllarenSessionManager.CreateSessionFile));
+      // In LoadOnlyLogicAssemblies mode the UI is still needed for the bot, because the bot runs
+      // its own window.
+      if (!config.ConsoleMode && !config.IsWindowsServiceMode && (!config.LoadOnlyLogicAssemblies || config.StartCommand == AllarenStartCommand.Bot))
+        AllarenApp.InitializeUI();
+      // The value is discarded. The property is read only so that its getter runs at this point in
+      // startup.
+      _ = ((IDTManagerPrivate) DTManager.Default).LogicalCallContextIdentifier;
+      // Without a UI message loop, this context lets posted callbacks run on this thread while it
+      // waits.
+      if (config.ConsoleMode || config.IsWindowsServiceMode)
+        SynchronizationContext.SetSynchronizationContext((SynchronizationContext) new BlockingSynchronizationContext());
+      ServicePointManager.Expect100Continue = true;
+      // The OR keeps any protocols already enabled and adds TLS 1.1 and 1.2.
+      ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+      // An empty launcher version skips the check. A version that cannot be parsed fails the same
+      // way as one that is too old.
+      if (!string.IsNullOrEmpty(config.LauncherVersion) && (!Version.TryParse(config.LauncherVersion, out Version launcherVersion) || launcherVersion < ApplicationInfo.GetAllarenStarterMinimalVersion()))
+        throw new Exception(Names.AllarenApp_LoadApp_Aplikacja_Allaren_do_poprawnego_dzialania_wymaga_najnowszej_wersji_programu_Allaren_Starter_Prosimy_zaktualizowac_program_Allaren_Starter_i_ponowne_zalogowac_sie_do_aplikacji);
+      if (!ApplicationInfo.IsWindowsServiceMode && !ApplicationInfo.AllarenAppType.In<AllarenAppType>(AllarenAppType.WinForms))
+        AllarenUserModeManager.TryActivateFromClipboard();
+      Action startUp = (Action) null;
+      ExecutionPlan executionPlan1 = AllarenAppLoader.CreateLoadPlan(config);
+      string title = (string) null;
+      if (!config.LoadOnly)
+      {
+        switch (config.StartCommand)
+        {
+          case AllarenStartCommand.Standard:
+            title = Names.AllarenApp_PrepareToRunApp_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => startUp = AllarenApp.PrepareToRunApp()), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => { }), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            break;
+          case AllarenStartCommand.ReadAdoFilesData:
+            title = Names.AllarenApp_PrepareToRunAppReader_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, (Action) (() => startUp = AllarenApp.PrepareToRunAppReader()), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, (Action) (() => { }), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            break;
+          case AllarenStartCommand.Bot:
+            title = Names.AllarenApp_PrepareToRunAppBot_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppBot, (Action) (() => startUp = AllarenApp.PrepareToRunAppBot(config)), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            break;
+          case AllarenStartCommand.UpgradeDb:
+            title = Names.AllarenApp_UpdateDb_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_UpdateDb, (Action) (() => startUp = AllarenApp.PrepareToUpgradeDb()), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            break;
+          case AllarenStartCommand.CreateDb:
+          case AllarenStartCommand.CreateEmptyDb:
+            title = Names.AllarenApp_CreateDb_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_CreateDb, (Action) (() => startUp = AllarenApp.PrepareToCreateDb()), new ExecutionStepOptions()
+            {
+              InvokeEnabled = true
+            });
+            break;
+          case AllarenStartCommand.CreateVersionFile:
+            title = Names.AllarenApp_CreateAllarenVersionFile_Title;
+            executionPlan1.Steps.Add(Names.AllarenApp_CreateAllarenVersion, new Action(AllarenApp.CreateAllarenVersionFile), (ExecutionStepOptions) null);
+            break;
+          case AllarenStartCommand.Rcp:
+            title = Names.AllarenApp_PrepareToRunAppRcp_Title;
+            break;
+        }
+      }
+      if (config.ConsoleMode || ApplicationInfo.IsWindowsServiceMode)
+      {
+        BlockingSynchronizationContext synchronizationContext = (BlockingSynchronizationContext) SynchronizationContext.Current;
+        // Steps with InvokeEnabled are marshalled to the blocking context. Wait pumps them on this
+        // thread until the background task ends.
+        Task task = Task.Run((Action) (() => executionPlan1.Execute((SynchronizationContext) synchronizationContext, CancellationToken.None)));
+        synchronizationContext.Wait((Func<bool>) (() => !task.IsCompleted));
+      }
+      else
+      {
+        using (AllarenAppLoadingScreen allarenAppLoadingScreen = new AllarenAppLoadingScreen())
+        {
+          allarenAppLoadingScreen.Action = (UIBackgroundAction) executionPlan1;
+          allarenAppLoadingScreen.Parameters = config.GetAdditionalParametersString();
+          // This captures the UI synchronization context once the loading screen's message loop is
+          // running.
+          allarenAppLoadingScreen.Shown += (s, e) => ApplicationInfo.SynchronizationContext = SynchronizationContext.Current;
+          allarenAppLoadingScreen.Title = title?.Replace("[APPNAME]", ApplicationInfo.ProductName);
+          allarenAppLoadingScreen.ShowDialog();
+        }
+      }
+      // A UserException's message is appended so that the user sees it. Other exceptions only show
+      // the generic text, and the original is kept as the inner exception.
+      if (executionPlan1.Exception != null)
+        throw new Exception(Names.AllarenApp_AppLoadException + (!(executionPlan1.Exception is UserException exception) ? "" : " \n" + exception.Message), executionPlan1.Exception);
+      startUpAction = startUp;
+      // A cancelled or faulted plan returns false, and Run then exits without marking the app
+      // loaded.
+      return executionPlan1.Status == ExecutionStatus.RanToCompletion;
+    }
+
+    private static void OnAppCleanup()
+    {
+      try
+      {
+        (string, Func<IList<IValueWithCaption>>) valueTuple = DatabaseRepository.DictionaryProvider.GetDictionaries().FirstOrDefault<(string, Func<IList<IValueWithCaption>>)>((Func<(string, Func<IList<IValueWithCaption>>), bool>) (x => x.Item1 == "Jezyki"));
+        if (valueTuple.Item2 != null)
+        {
+          IList<IValueWithCaption> captions = valueTuple.Item2();
+          string language = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) null), (string) null);
+          // If the stored language matches no dictionary value, it is reset to "pl". An empty
+          // dictionary also causes the reset, because All is true for an empty list.
+          if (captions.All<IValueWithCaption>((Func<IValueWithCaption, bool>) (x => AllarenDataHelper.TryChangeTypeDefault<string>((object) x.Value, (string) null) != language)))
+            Microsoft.Win32.Registry.SetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) "pl");
+        }
+      }
+      catch
+      {
+      }
+      try
+      {
+        string path = Path.Combine(Path.GetTempPath(), "vatmp");
+        // The return exits the method. The language check above has already run by this point.
+        if (!Directory.Exists(path))
+          return;
+        Directory.Delete(path, true);
+      }
+      catch
+      {
+      }
+    }
+
+    private static void InitializeAppMode(AllarenStartCommand startCommand)
+    {
+      // Commands not listed below keep Normal mode.
+      AllarenAppMode allarenAppMode = AllarenAppMode.Normal;
+      switch (startCommand)
+      {
+        case AllarenStartCommand.Standard:
+          allarenAppMode = AllarenAppMode.Normal;
+          break;
+        case AllarenStartCommand.ReadAdoFilesData:
+          allarenAppMode = AllarenAppMode.Reader;
+          break;
+        case AllarenStartCommand.Bot:
+          allarenAppMode = AllarenAppMode.Bot;
+          break;
+      }
+      ApplicationInfo.Initializer.SetAppMode(allarenAppMode);
+    }
+
+    private static void InitializeCulture()
+    {
+      string name = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) null), (string) null);
+      // A missing or blank registry value falls back to "pl".
+      if (string.IsNullOrWhiteSpace(name))
+        name = "pl";
+      AllarenCultureManager.ChangeGlobalCulture(name);
+    }
+
+    private static void InitializeCustomEncodings()
+    {
+      Encoding.RegisterProvider((EncodingProvider) new AllarenApp.CustomEncodings());
+    }
+
+    private static void InitializeUI()
+    {
+      MainThreadManager.SetMainThreadDispatcher();
+      UIPlatformSettings current = UIPlatformSettings.Current;
+      current.TaskFactory = new Func<Func<Task>, CancellationToken, Task>(AllarenTaskManager.RunWithNewDbContext);
+      current.DefaultMenuPage = Zalledor.ResourcesClasses.Names.Fold;
+      try
+        {
+          Application.EnableVisualStyles();
+          Application.SetCompatibleTextRenderingDefault(false);
+      }
+            catch { }
+      ELMEVEX.Forms.Navigator.DefaultFont = new Font("Tahoma", 8.25f);
+      ELMEVEX.Forms.Navigator.DefaultIcon = Zalledor.UI.Core.Resources.Icons.allaren;
+      DevFormsPlatform.Initialize();
+      // Subclassing failures inside DevExpress are not allowed to be reported as exceptions.
+      DevExpress.Utils.Drawing.Helpers.Win32SubclasserException.Allow = false;
+      DevFormsPlatform instance = DevFormsPlatform.Instance;
+      instance.DefaultLinkResolver = (ILinkResolver) new Zalledor.UI.DefaultLinkResolver();
+      instance.DefaultExceptionHandler = (IExceptionHandler) new AllarenApp.AllarenUIExceptionHandler();
+      instance.ModelDescriptorResolver = new AllarenViewModelDescriptorResolver();
+      UIFrameworkConfig.ListAttributeShowMenuDefault = true;
+      UIPlatformIcons iconsManager = (UIPlatformIcons) instance.Icons;
+      iconsManager.SetIcon("Add", (Func<object>) (() => (object) AllarenIcons.Plus));
+      iconsManager.SetIcon("AddChild", (Func<object>) (() => (object) AllarenIcons.TreeNode));
+      iconsManager.SetIcon("Remove", (Func<object>) (() => (object) AllarenIcons.Delete));
+      iconsManager.SetIcon("ArrowUp", (Func<object>) (() => (object) AllarenIcons.ArrowUp));
+      iconsManager.SetIcon("ArrowDown", (Func<object>) (() => (object) AllarenIcons.ArrowDown));
+      iconsManager.SetIcon("Functions", (Func<object>) (() => (object) AllarenIcons.Tools));
+      iconsManager.RegisterResolver(new Func<string, object>(AllarenIcons.GetIcon));
+      instance.RegisterPrintingMenu();
+      // WPF rendering is forced to software for the whole process.
+      RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
+      AllarenUIManager.Initializer.InitializePlatform((UIPlatform) instance);
+    }
+
+    private static Action PrepareToRunApp() => AllarenApp.RunAppInner(false);
+
+    private static Action PrepareToRunAppReader() => AllarenApp.RunAppInner(true);
+
+    private static Action RunAppInner(bool readerMode)
+    {
+      Task.Run(new Action(AllarenSessionManager.CreateSessionFile));
+      // The larger font is set before the main window is created, so the new window uses it.
+      if (readerMode && AllarenSettings.CzytnikWiekszaCzcionnka)
+        WinFormsPlatform.Instance.DefaultFont = new Font("Tahoma", 12f);
+      IAppMainWindow appMainWindow = AllarenApp.CreateMainWindow(readerMode);
+      Form form = (Form) appMainWindow.Target;
+      return (Action) (() =>
+      {
+        AllarenUIManager.Post((Action) (() =>
+        {
+          form.Opacity = 1.0;
+          bool skip = false;
+          if (!AllarenAppContext.DeveloperMode)
+          {
+            System.DateTime appVersion = ApplicationInfo.AllarenBuildVersion;
+            System.DateTime dbVersion = DbManager.AllarenDatabaseVersion;
+            // On a version mismatch the warning is shown, and the message-of-the-day dialog is
+            // skipped. Developer mode bypasses the check.
+            if (appVersion != dbVersion)
+            {
+              string caption = appVersion < dbVersion ? Names.AllarenApp_RunAppInner_Wersja_bazy_danych_jest_nowsza_od_wersji_programu : Names.AllarenApp_RunAppInner_Wersja_bazy_danych_jest_starsza_od_wersji_programu;
+              AllarenUIManager.Post(100, (Action) (() => AllarenUIManager.ShowMessage((object) form, DataStateType.Warning, caption, Zalledor.ResourcesClasses.Names.Warning)));
+              skip = true;
+            }
+          }
+          AllarenApp.LogStartupTime();
+          if (skip || !AllarenSettings.CzyPokazywacWiadomoscDniaPrzyStarcie())
+            return;
+          AllarenUIManager.Post(100, (Action) (() => DialogManager.ShowDialog("CPowitalnaWiadomoscDniaD", (string) null)));
+        }));
+        System.Windows.Forms.Application.Run(form);
+      });
+    }
+
+    private static Action PrepareToRunAppBot(AllarenAppStartConfig config)
+    {
+      ApplicationInfo.Initializer.SetBotConfigFileName(config.ConfigFileName);
+      Task.Run(new Action(AllarenSessionManager.CreateSessionFile));
+      MBotManager manager = new MBotManager(config.ConfigFileName);
+      manager.LogInterceptor = new BotLogFileInterceptor();
+      manager.LogInterceptor.Enabled = true;
+      manager.LogEnabled = true;
+      // In service mode there is no window. The thread blocks until the manager is disabled.
+      if (ApplicationInfo.IsWindowsServiceMode)
+        return (Action) (() =>
+        {
+          manager.Enabled = true;
+          ((BlockingSynchronizationContext) SynchronizationContext.Current).Wait((Func<bool>) (() => manager.Enabled));
+        });
+      BotViewModel viewModel = new BotViewModel(manager);
+      BotController controller = new BotController();
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel, (object) controller);
+      window.ShowInTaskbar = false;
+      window.Closing += (s, e) =>
+      {
+        // Closing only hides the bot window, unless the controller has set ForceClose. Only a
+        // forced close ends Application.Run and disposes the manager.
+        e.Cancel = !controller.ForceClose;
+        if (!e.Cancel)
+          return;
+        window.Hide();
+      };
+      return (Action) (() =>
+      {
+        window.Prepare(false, true);
+        Form form = (Form) window.Target;
+        manager.Enabled = true;
+        // Disposal order is the notify icon, then the window, then the view model, then the
+        // manager, which is the reverse of the nesting.
+        using (manager)
+        {
+          using (viewModel)
+          {
+            using (window)
+            {
+              using (NotifyIcon notifyIcon = new NotifyIcon())
+              {
+                notifyIcon.Icon = ImageHelper.CreateIcon((Image) Properties.Resources.bot_16x16);
+                notifyIcon.Click += (EventHandler) ((s, e) => NativeWindowAPI.BringToForeground(((Form) window.Target).Handle));
+                notifyIcon.Visible = true;
+                // NotifyIcon.Text rejects text longer than 63 characters on .NET Framework, so it
+                // is cut to 60.
+                notifyIcon.Text = viewModel.ToString().Truncate(60);
+                AllarenUIManager.Post((Action) (() =>
+                {
+                  form.Opacity = 1.0;
+                  AllarenApp.LogStartupTime();
+                }));
+                Form target = (Form) window.Target;
+                Application.Run(target);
+              }
+            }
+          }
+        }
+      });
+    }
+
+    private static Action PrepareToCreateDb()
+    {
+      CreateDatabaseStructureViewModel viewModel1 = new CreateDatabaseStructureViewModel();
+      CreateDatabaseStructureController controller = new CreateDatabaseStructureController();
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel1, (object) controller);
+      return (Action) (() =>
+      {
+        window.Prepare(false, true);
+        Form form = (Form) window.Target;
+        form.Activated += (EventHandler) ((s, e) =>
+        {
+          if (!AllarenUserModeManager.ServiceModeEnabled)
+            AllarenUserModeManager.TryActivateFromClipboard();
+          viewModel1.Refresh();
+        });
+        using (window)
+        {
+          form.Opacity = 1.0;
+          Form target = (Form) window.Target;
+          Application.Run(target);
+        }
+      });
+    }
+
+    private static Action PrepareToUpgradeDb()
+    {
+      // This throws before any window is created if the current user may not upgrade the database.
+      DbVersionManager.DemandUserUpgradePermission(AllarenAppContext.UserID);
+      DbServiceModeOperation operation = new DbServiceModeOperation(Names.AllarenApp_UpgradeDb, new Func<Action<string>, CancellationToken, ExecutionPlan>(DbVersionManager.CreateUpgradeExecutionPlan))
+      {
+        Settings = {
+          ForceCloseOtherApplications = true,
+          AllowRetry = true
+        }
+      };
+      DbServiceModeViewModel viewModel1 = new DbServiceModeViewModel(operation);
+      DbServiceModeVersionUpgradeController controller = new DbServiceModeVersionUpgradeController();
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel1, (object) controller);
+      return (Action) (() =>
+      {
+        window.Prepare(false, true);
+        Form form = (Form) window.Target;
+        form.Activated += (EventHandler) ((s, e) =>
+        {
+          if (!AllarenUserModeManager.ServiceModeEnabled)
+            AllarenUserModeManager.TryActivateFromClipboard();
+          viewModel1.Refresh();
+        });
+        using (window)
+        {
+          form.Opacity = 1.0;
+          Form target = (Form) window.Target;
+          Application.Run(target);
+        }
+      });
+    }
+
+    private static void CreateAllarenVersionFile()
+    {
+      StringBuilder stringBuilder = new StringBuilder();
+      stringBuilder.AppendLine("allaren_app");
+      stringBuilder.Append(ApplicationInfo.AllarenBuildVersionString);
+      // The file is written to the current directory and overwrites any existing one. It contains
+      // the marker line and then the build version with no trailing newline.
+      File.WriteAllText("package.info", stringBuilder.ToString());
+    }
+
+    private static void LogStartupTime()
+    {
+      // This is measured from the process start time, so it includes time spent before managed
+      // code ran. After a restart it also includes the time of the previous windows.
+      TimeSpan timeSpan = System.DateTime.Now - AllarenApp.s_systemTimeWhenAppStarted;
+      AllarenStatistics.SetAppLoadTicks(timeSpan.Ticks);
+      AllarenLog log = AllarenLogger.BuildLog(AllarenStandardLog.AllarenStarted).Argument(AllarenStandardLogArgument.AppStartTime, timeSpan.ToShortFriendlyString()).Create();
+      AllarenLogger.Log(log);
+      AllarenAppLoader.DbLogInterceptor?.WriteDiagnosticLine(log.ToString());
+    }
+
+    private static IAppMainWindow CreateMainWindow(bool readerMode)
+    {
+      AllarenAppWindowVM windowViewModel = new AllarenAppWindowVM(readerMode);
+      Icon icon = AllarenIconManager.GetCustomAppIcon();
+      windowViewModel.AppMenuIcon = (object) icon ?? (object) AllarenIcons.Allaren;
+      if (icon != null)
+      {
+        windowViewModel.Icon = (object) icon;
+        Navigator.DefaultIcon = icon;
+        AllarenUIManager.Platform.DefaultIcon = (object) icon;
+      }
+      // The old references are cleared before creation, so nothing sees the previous, disposed
+      // window while the new one is being built.
+      AllarenApp.MainWindow = (IAppMainWindow) null;
+      AllarenAppInfo.MainWindow = (IAppMainWindow) null;
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) windowViewModel);
+      windowViewModel.Services = window.Services;
+      window.Prepare(false, true);
+      // Both static holders are assigned only after Prepare has succeeded.
+      IAppMainWindow mainWindow = AllarenApp.MainWindow = AllarenAppInfo.MainWindow = windowViewModel;
+      Form form = (Form) window.Target;
+      // The reader window is maximized before Show, so it never appears at normal size.
+      if (readerMode)
+        form.WindowState = FormWindowState.Maximized;
+      form.Show();
+      dynamic ribbon = mainWindow.Ribbon;
+      // Turning this off keeps F10 from being taken by the ribbon menu.
+      ribbon.Manager.UseF10KeyForMenu = false;
+      if (readerMode)
+        ribbon.FullScreen = true;
+      if (readerMode && AllarenSettings.CzytnikWirtualnaKlawiatura)
+      {
+        VirtualKeyboard.ManyKeyboardsMode = true;
+        VirtualKeyboard.AutoEnabled = true;
+      }
+      MWinApp.SetMainWindowHandle(mainWindow.Handle);
+      AllarenApp.PrepareMainWindow(readerMode, mainWindow);
+      return mainWindow;
+    }
+
+    private static void PrepareMainWindow(bool readerMode, IAppMainWindow window)
+    {
+      window.Services.Add<WindowService>((WindowService) new MainWindowCountdownService());
+      window.Services.Add<WindowService>((WindowService) new MainWindowSearchService());
+      if (readerMode)
+        window.Services.Add<WindowService>((WindowService) new ReaderCodeListenerService());
+      // Every close attempt goes through OnMainAppWindowClosing, including the user's close
+      // button.
+      window.Closing += (EventHandler<CancelEventArgs>) ((sender, args) => args.Cancel = !AllarenApp.OnMainAppWindowClosing());
+    }
+
+    public static void RestartMainWindow(Action restarting, string title, bool restartServices)
+    {
+      if (AllarenApp.MainWindow == null)
+        throw new InvalidOperationException(Names.AllarenApp_RestartMainWindow_There_is_no_MainWindow);
+      // While this flag is set, OnMainAppWindowClosing lets the window close without asking the
+      // user. It is reset in finally, so it only covers the synchronous Close call.
+      AllarenApp.m_restarting = true;
+      try
+      {
+        AllarenApp.MainWindow.Close();
+        // Dispose is posted rather than called, so it runs after the current close handling has
+        // returned on this thread.
+        SynchronizationContext.Current.Post((SendOrPostCallback) (x => AllarenApp.MainWindow.Dispose()), (object) null);
+        // Nothing is rebuilt here. The work runs later, from the restart loop in Run, after the
+        // old window's message loop has ended.
+        AllarenApp.m_restartAction = (Action) (() =>
+        {
+          Action action = (Action) null;
+          // A full collection and finalizer wait run before the new window is built, so objects
+          // left by the old window are released first.
+          GC.Collect();
+          GC.WaitForFullGCComplete();
+          GC.WaitForPendingFinalizers();
+          restarting?.Invoke();
+          DvSkinManager.CurrentSkin = DvSkinManager.UserSkin;
+          ExecutionPlan executionPlan = AllarenAppLoader.CreateSwitchUserPlan(AllarenAppLoader.Config);
+          executionPlan.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => action = AllarenApp.RestartMainWindowCore()), new ExecutionStepOptions()
+          {
+            InvokeEnabled = true
+          });
+          if (AllarenAppLoader.Config.ConsoleMode)
+          {
+            executionPlan.Execute();
+          }
+          else
+          {
+            using (AllarenAppLoadingScreen allarenAppLoadingScreen = new AllarenAppLoadingScreen())
+            {
+              allarenAppLoadingScreen.Title = title;
+              AllarenUIManager.ShowProgress((object) allarenAppLoadingScreen, executionPlan, false);
+            }
+          }
+          // This stores the new window's run loop as the next restart action, which Run then
+          // executes. If the plan did not reach the RunApp step, action stays null and the loop
+          // ends.
+          AllarenApp.m_restartAction = action;
+        });
+      }
+      catch (Exception ex)
+      {
+        AllarenUIManager.ShowException((object) null, ex);
+      }
+      finally
+      {
+        AllarenApp.m_restarting = false;
+      }
+    }
+
+    private static Action RestartMainWindowCore()
+    {
+      IAppMainWindow mainWindow = AllarenApp.CreateMainWindow(ApplicationInfo.AllarenAppMode == AllarenAppMode.Reader);
+      return (Action) (() =>
+      {
+        Form form = (Form) mainWindow.Target;
+        form.Opacity = 1.0;
+        Application.Run(form);
+      });
+    }
+
+    public static void CloseMainWindow()
+    {
+      if (AllarenApp.MainWindow == null)
+        return;
+      // This skips the exit confirmation in OnMainAppWindowClosing for this one Close call. The
+      // flag is reset in finally even if Close throws.
+      AllarenApp.m_forceClose = true;
+      try
+      {
+        AllarenApp.MainWindow.Close();
+      }
+      finally
+      {
+        AllarenApp.m_forceClose = false;
+      }
+    }
+
+    private static bool OnMainAppWindowClosing()
+    {
+      // Only an explicit Yes closes the window. No and Cancel both keep it open.
+      return AllarenApp.m_restarting || AllarenApp.m_forceClose || AllarenUIManager.ShowMessageBox(Names.AllarenApp_AppExitQuestion, AllarenAppInfo.ProductName, MessageBoxButtons.YesNoCancel) == DialogResult.Yes;
+    }
+
+    internal static void SwitchCompany(int companyId)
+    {
+      AllarenApp.RestartMainWindow((Action) (() =>
+      {
+        using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
+        {
+          dataSwitcher.CentralaID = companyId;
+          dataSwitcher.SwitchInCallContext(false);
+        }
+        // Changing company also clears the stored branch, so no branch from the previous company
+        // is kept.
+        DbManager.ExecuteNonQuery("UPDATE tm_hasla SET tm_centrala={0},tm_oddzial=NULL FROM tb_pracownicy AS p WHERE p.p_idpracownika={1} AND tm_login = p.p_login", new object[2]
+        {
+          (object) companyId,
+          (object) AllarenAppContext.UserID
+        });
+      }), Names.AllarenApp_SwitchCompany, true);
+    }
+
+    internal static void SwitchCompanyOffice(int? companyOfficeId)
+    {
+      AllarenApp.RestartMainWindow((Action) (() =>
+      {
+        using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
+        {
+          dataSwitcher.OddzialID = companyOfficeId;
+          dataSwitcher.SwitchInCallContext(false);
+        }
+        // A null branch id is written as SQL NULL. Otherwise the integer's text is used.
+        string str = companyOfficeId.HasValue ? companyOfficeId.Value.ToString() : "NULL";
+
+        // Only the element at the current company's index in tm_oddzial is updated.
+        DbManager.ExecuteNonQuery($"UPDATE tm_hasla SET tm_oddzial[{AllarenAppContext.CompanyTableIndex}]={str} FROM tb_pracownicy AS p WHERE p.p_idpracownika={AllarenAppContext.UserID} AND tm_login = p.p_login");
+      }), "Przełączanie oddziału ...", true);
+    }
+
+    internal static void SwitchUser(int userId)
+    {
+      AllarenApp.RestartMainWindow((Action) (() =>
+      {
+        // The current user is signed out while the old identity is still in context, before the
+        // switch.
+        AllarenApp.OnUserSignOut();
+        using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
+        {
+          dataSwitcher.UserID = userId;
+          dataSwitcher.RealUserID = userId;
+          dataSwitcher.SwitchInCallContext(false);
+        }
+        AllarenAppContext.OnUserLogin(userId);
+        AllarenAppLoader.ChangeUserIdOnDbSession();
+      }), Names.AllarenApp_SwitchUser, true);
+    }
+
+    internal static void TakeUserPermissions(int userId)
+    {
+      AllarenApp.RestartMainWindow((Action) (() =>
+      {
+        // The real user is kept, so only the effective user and its permissions change.
+        int realUserId = AllarenAppContext.RealUserID;
+        using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
+        {
+          dataSwitcher.UserID = userId;
+          dataSwitcher.RealUserID = realUserId;
+          dataSwitcher.SwitchInCallContext(false);
+        }
+      }), Names.AllarenApp_TakeUserPermissions, true);
+    }
+
+    private static void OnUserSignOut()
+    {
+      // With no positive user id there is no session row or log to write.
+      if (AllarenAppContext.UserID <= 0)
+        return;
+      using (IDbLink link = DbManager.CreateLink())
+      {
+        link.DelayedBatchExecute("DELETE FROM tu_zalogowani WHERE zs_nazwa={0}", MConfig.GetKodStanowiska());
+        AllarenLogger.BuildLog(AllarenStandardLog.AllarenClosed).Argument(AllarenStandardLogArgument.Ip, DbManager.ClientIp.ToString()).Argument(AllarenStandardLogArgument.Version, ApplicationInfo.AllarenBuildVersionWithPatchString).Commit();
+        // Force runs the delayed delete before work tracking stops.
+        link.Force();
+        MUserWorkHelper.Stop();
+      }
+    }
+
+    public static AllarenAppStartConfig LoadConfig(string configFileName)
+    {
+      // A null or empty name returns null. Run(string) then reports the config as not found.
+      if (string.IsNullOrEmpty(configFileName))
+        return (AllarenAppStartConfig) null;
+      AllarenAppStartConfig config = (AllarenAppStartConfig) null;
+      try
+      {
+        if (File.Exists(configFileName))
+        {
+          config = ModelManager<AllarenAppStartConfig>.FromFile(configFileName);
+        }
+        else
+        {
+          // A name that is not found is retried under "..\#Connections\". If neither path exists,
+          // null is returned.
+          configFileName = "..\\#Connections\\" + configFileName;
+          if (File.Exists(configFileName))
+            config = ModelManager<AllarenAppStartConfig>.FromFile(configFileName);
+        }
+      }
+      catch (FileNotFoundException ex)
+      {
+        throw new Exception(Names.AllarenApp_LoadConfig_Invalide_config, (Exception) ex);
+      }
+      // A config that loads but has no DbName is rejected.
+      if (config != null && string.IsNullOrEmpty(config.DbName))
+        throw new Exception(Names.AllarenApp_LoadConfig_Invalide_config);
+      return config;
+    }
+
+    internal static System.Reflection.Assembly AssemblyResolve(object sender, ResolveEventArgs args)
+    {
+      // Satellite resource assemblies are not resolved here. Returning null lets the culture
+      // fallback continue.
+      if (args.Name.Contains(".resources,"))
+        return (System.Reflection.Assembly) null;
+      // The resolver order is: the temporary plugin resolver, then the plugin resolver, then the
+      // startup folder, then its "modules" subfolder. The first match wins.
+      System.Reflection.Assembly assembly1 = AllarenPluginManager.TemporaryAssemblyResolver?.Invoke(sender, args);
+      if (assembly1 != (System.Reflection.Assembly) null)
+      {
+        System.Reflection.Assembly assembly2 = assembly1;
+        return assembly2;
+      }
+      System.Reflection.Assembly assembly3 = AllarenPluginManager.AssemblyResolver?.Invoke(sender, args);
+      if (assembly3 != (System.Reflection.Assembly) null)
+      {
+        System.Reflection.Assembly assembly2 = assembly3;
+        return assembly2;
+      }
+      AssemblyName assemblyName = new AssemblyName(args.Name);
+      // The lookup uses only the simple name, so any version or public key in the request is
+      // ignored.
+      string path = Path.Combine(ApplicationInfo.Folders.ApplicationStartup, assemblyName.Name + ".dll");
+      if (File.Exists(path))
+        return System.Reflection.Assembly.LoadFile(path);
+      path = Path.Combine(ApplicationInfo.Folders.ApplicationStartup, "modules", assemblyName.Name + ".dll");
+      if (File.Exists(path))
+        return System.Reflection.Assembly.LoadFile(path);
+      return (System.Reflection.Assembly) null;
+    }
+
+    private class AllarenUIExceptionHandler : WinFormsDefaultExceptionHandler
+    {
+      protected override bool AllowObjectBrowser => AllarenAppContext.ServiceMode;
+
+      protected override bool AllowCustomExceptionProperties => true;
+
+      protected override IUICommandResult CreateShowExceptionHelpCommand(
+        UIAppContext appContext,
+        object context,
+        Exception exception,
+        out string showHelpTitle)
+      {
+        if (exception is Zalledor.Security.PermissionException exception1)
+        {
+          List<PermissionKey> permissionKeys = exception1.Rule.GetAllKeys().Where<PermissionKey>((Func<PermissionKey, bool>) (x => x.IsValid)).ToList<PermissionKey>();
+          IList<IRecordInfo> records = exception1.Rule.GetAllRecords();
+          // The permission request is offered only when the rule names at least one valid key or
+          // record. Otherwise the logs or the default help are used.
+          if (permissionKeys.Count > 0 || records.Count > 0)
+          {
+            showHelpTitle = Zalledor.App.Resources.Names.PermissionsRequest;
+            return (IUICommandResult) new UIAction((Func<IUICommandResult>) (() => UICommand.ShowWindow((object) new PermissionRequestViewModel()
+            {
+              Keys = (IList<PermissionKey>) permissionKeys,
+              Records = records
+            })));
+          }
+        }
+        AllarenLogScope logScope = AllarenExceptionHandler.GetLogScope(exception);
+        // Collected logs are shown only when the exception's log scope holds at least one entry.
+        if (logScope != null && logScope.Logs.Count > 0)
+        {
+          showHelpTitle = Zalledor.UI.Core.Resources.Names.Logs;
+          return (IUICommandResult) new UIAction((Func<IUICommandResult>) (() => UICommand.ShowWindow((object) new LocalLogsViewModel(logScope.Logs))));
+        }
+        return base.CreateShowExceptionHelpCommand(appContext, context, exception, out showHelpTitle);
+      }
+    }
+
+    private class CustomEncodings : EncodingProvider
+    {
+      /// <summary>
+      /// Code page numbers are never handled here.
+      /// </summary>
+      public override Encoding GetEncoding(int codepage) => (Encoding) null;
+
+      public override Encoding GetEncoding(string name)
+      {
+        // Maps names such as "cp1250" (six characters, "cp12" prefix) to "windows-1250" by keeping
+        // the last two digits. Any other name returns null, so the next provider is asked.
+        return name.StartsWith("cp12") && name.Length == 6 ? Encoding.GetEncoding("windows-12" + name.Substring(4)) : (Encoding) null;
+      }
+    }
+  }
+}

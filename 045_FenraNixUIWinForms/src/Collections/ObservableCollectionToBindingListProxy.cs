@@ -1,0 +1,237 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using FenraNix.UI.Components;
+using FenraNix.Utils;
+using FenraNix.UI.WinForms.Utils;
+using System.Collections.Specialized;
+
+namespace FenraNix.UI.WinForms.Collections
+{
+    /// <summary>
+    /// Adapts an IList that raises collection change notifications to IBindingList, so Windows
+    /// Forms binding can edit it and follow its changes.
+    /// </summary>
+    public class ObservableCollectionToBindingListProxy : IBindingList, ICancelAddNew, ITypedList
+    {
+        private readonly IList m_container;
+        private ListChangedEventHandler m_listChanged;
+
+        /// <summary>
+        /// The container is subscribed only while at least one handler is attached, so an unbound
+        /// proxy holds no handler on the container.
+        /// </summary>
+        public event ListChangedEventHandler ListChanged
+        {
+            add
+            {
+                var isEmpty = m_listChanged == null;
+                m_listChanged += value;
+
+                // Checking emptiness before combining makes only the first handler subscribe, so
+                // duplicate subscriptions never occur.
+                if (m_listChanged != null && isEmpty)
+                {
+                    if (m_container is INotifyCollectionChanged)
+                        ((INotifyCollectionChanged)m_container).CollectionChanged += Container_CollectionChanged;
+                }
+            }
+
+            remove
+            {
+                var isEmpty = m_listChanged == null;
+                m_listChanged -= value;
+
+                // Likewise only removal of the last handler unsubscribes; removing a handler that
+                // was never added changes nothing.
+                if (m_listChanged == null && !isEmpty)
+                {
+                    if (m_container is INotifyCollectionChanged)
+                        ((INotifyCollectionChanged)m_container).CollectionChanged -= Container_CollectionChanged;
+                }
+            }
+        }
+
+        #region Properties
+
+        public IList Real => m_container;
+
+        public int Count => m_container.Count;
+        public bool IsReadOnly => m_container.IsReadOnly;
+        /// <summary>
+        /// New items need an instantiable type: value types always, reference types only when
+        /// concrete with a parameterless constructor, matching AddNew.
+        /// </summary>
+        public bool AllowNew
+        {
+            get
+            {
+                if (IsReadOnly)
+                    return false;
+
+                var itemType = CollectionHelper.GetItemType(m_container);
+                return itemType.IsValueType || !itemType.IsAbstract && !itemType.IsInterface && TypeUtils.HasDefaultConstructor(itemType);
+            }
+        }
+        public bool AllowEdit => !IsReadOnly;
+        public bool AllowRemove => !IsReadOnly;
+
+        public object this[int index]
+        {
+            get => m_container[index];
+            set => m_container[index] = value;
+        }
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Both constructors cast to IList, so the container must also implement IList or
+        /// construction throws.
+        /// </summary>
+        public ObservableCollectionToBindingListProxy(ICustomItemTypeDescriptorProvider container)
+        {
+            Guard.ArgumentNotNull(container, nameof(container));
+            m_container = (IList)container;
+        }
+        public ObservableCollectionToBindingListProxy(INotifyCollectionChanged container)
+        {
+            Guard.ArgumentNotNull(container, nameof(container));
+            m_container = (IList)container;
+        }
+
+        #endregion
+
+        #region IList
+
+        public int IndexOf(object value) => m_container.IndexOf(value);
+        public bool Contains(object value) => m_container.Contains(value);
+        public void CopyTo(Array array, int index) => m_container.CopyTo(array, index);
+
+        public int Add(object value) => m_container.Add(value);
+        public void Insert(int index, object value) => m_container.Insert(index, value);
+        public void Remove(object value) => m_container.Remove(value);
+        public void RemoveAt(int index) => m_container.RemoveAt(index);
+        public void Clear() => m_container.Clear();
+        #endregion
+
+        #region IEnumerable<>
+
+        public IEnumerator GetEnumerator()
+        {
+            return m_container.GetEnumerator();
+        }
+
+        #endregion
+
+        #region Events
+
+        /// <summary>
+        /// Translates collection actions to list change types; unknown actions become a Reset so
+        /// bound controls re-read everything.
+        /// </summary>
+        private void Container_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            ListChangedEventArgs l;
+            switch (e.Action)
+            {
+                case NotifyCollectionChangedAction.Add:
+                    l = new ListChangedEventArgs(ListChangedType.ItemAdded, e.NewStartingIndex);
+                    break;
+                case NotifyCollectionChangedAction.Remove:
+                    l = new ListChangedEventArgs(ListChangedType.ItemDeleted, e.OldStartingIndex);
+                    break;
+                // A replace is reported as a change at the new index, so a multi-item replace
+                // marks only its first item.
+                case NotifyCollectionChangedAction.Replace:
+                    l = new ListChangedEventArgs(ListChangedType.ItemChanged, e.NewStartingIndex);
+                    break;
+                case NotifyCollectionChangedAction.Move:
+                    // ListChangedEventArgs takes the new index first, then the old.
+                    l = new ListChangedEventArgs(ListChangedType.ItemMoved, e.NewStartingIndex, e.OldStartingIndex);
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                default:
+                    l = new ListChangedEventArgs(ListChangedType.Reset, -1);
+                    break;
+            }
+
+            // Invoked without a null check; this relies on the handler being subscribed only while
+            // listeners exist.
+            m_listChanged(this, l);
+        }
+
+        #endregion
+
+        #region ITypedList
+
+        string ITypedList.GetListName(PropertyDescriptor[] listAccessors)
+        {
+            return m_container.ToString();
+        }
+
+        PropertyDescriptorCollection ITypedList.GetItemProperties(PropertyDescriptor[] listAccessors)
+        {
+            // Item properties come from the container's descriptors so columns match its item
+            // type.
+            return CollectionDescriptorHelper.GetItemProperties(m_container, true);
+        }
+
+        #endregion
+
+        #region ICancelAddNew
+
+        /// <summary>
+        /// Creates and adds an item immediately; a later cancel removes it again by index.
+        /// </summary>
+        public object AddNew()
+        {
+            var o = Activator.CreateInstance(CollectionHelper.GetItemType(m_container));
+            m_container.Add(o);
+            return o;
+        }
+
+        void ICancelAddNew.CancelNew(int itemIndex)
+        {
+            // Out of range indices are ignored, since the item may already be gone.
+            if (itemIndex >= 0 && itemIndex < m_container.Count)
+                RemoveAt(itemIndex);
+        }
+        /// <summary>
+        /// Nothing to do, as the item was committed when added.
+        /// </summary>
+        void ICancelAddNew.EndNew(int itemIndex)
+        { }
+
+        #endregion
+
+        #region Not supported
+
+        // Control.CanUseFormattingEnabled()
+        bool IList.IsFixedSize => m_container.IsFixedSize;
+        bool ICollection.IsSynchronized => m_container.IsSynchronized;
+        object ICollection.SyncRoot => m_container.SyncRoot;
+
+        // DataSourceUpdater target must implement the INotifyPropertyChanged or IBindingList interface if UpdateBehavior is set to OnPropertyChanged
+        bool IBindingList.SupportsChangeNotification => true;
+        void IBindingList.AddIndex(PropertyDescriptor property) => throw new NotSupportedException();
+        void IBindingList.RemoveIndex(PropertyDescriptor property) => throw new NotSupportedException();
+
+        // Control.CanUseFormattingEnabled()
+        bool IBindingList.SupportsSorting => false;
+        bool IBindingList.IsSorted => false;
+        void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction) => throw new NotSupportedException();
+        void IBindingList.RemoveSort() => throw new NotSupportedException();
+        ListSortDirection IBindingList.SortDirection => throw new NotSupportedException();
+        PropertyDescriptor IBindingList.SortProperty => throw new NotSupportedException();
+
+        // Control.CanUseFormattingEnabled()
+        bool IBindingList.SupportsSearching => false;
+        int IBindingList.Find(PropertyDescriptor property, object key) => throw new NotSupportedException();
+
+        #endregion
+    }
+}

@@ -1,0 +1,36 @@
+using System.Windows.Forms;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Common;
+using FenraNix.UI.WinForms.Utils;
+
+namespace FenraNix.UI.WinForms.Controls.Common
+{
+    /// <summary>
+    /// Represents an invisible control that is used when creating <see cref="IVisualControlLayout.Placeholder"/>.
+    /// </summary>
+    /// <seealso cref="IPlaceholderControl"/>
+    public class PlaceholderControl : Control, IPlaceholderControl
+    {
+        /// <summary>
+        /// Contains control visual properties.
+        /// </summary>
+        public IControlVisualController VisualController { get; }
+
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PlaceholderControl"/> class.
+        /// </summary>
+        public PlaceholderControl()
+        {
+            VisualController = new WinFormsControlInfo(this);
+
+            Margin = Padding.Empty;
+        }
+
+        object IPlaceholderControl.Tag
+        {
+            get { return Tag; }
+            set { Tag = value; }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FenraNix.UI.WinForms.Controls.Lists
+{
+    public class GridTreeHelper
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace FenraNix.Drawing.Filters.Morphology
+{
+    public enum HitAndMissMode : byte
+    {
+        HitAndMiss,
+        Thinning,
+        Thickening
+    }
+}

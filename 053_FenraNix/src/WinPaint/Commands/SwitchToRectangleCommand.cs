@@ -1,0 +1,35 @@
+using System.Drawing;
+using FenraNix.WinPaint.DrawObjects;
+using FenraNix.WinPaint.Resources;
+
+namespace FenraNix.WinPaint.Commands
+{
+    /// <summary>
+    /// Selects the rectangle figure as the drawing tool.
+    /// </summary>
+    public class SwitchToRectangleCommand : PaintCommand
+    {
+        // Properties
+
+        public override string Text => Names.SwitchToRectangle;
+        public override Image Icon => Icons.rectangle_16x16;
+
+        // Methods
+
+        public override bool CanExecute(PaintControl control)
+        {
+            return control.Document != null && !control.Document.IsReadOnly;
+        }
+
+        public override void Execute(PaintControl control)
+        {
+            if (!CanExecute(control))
+                return;
+
+            // Switch to draw mode
+            control.DrawSettings.DrawObject = new RectangleFigure();
+            // The tool is set before the mode changes, so Draw mode starts with the new figure.
+            control.Mode = PaintMode.Draw;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+using VPhone.ViewModels;
+
+
+namespace VPhone.Views
+{
+    public partial class ConferencePhoneCallListItemView : UserControl
+    {
+        public ConferencePhoneCallListItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}
