@@ -41,7 +41,7 @@ trap 'kill $S3PID $DAVPID 2>/dev/null' EXIT
 dotnet build Apps.sln -c Release -nologo -v q -clp:ErrorsOnly || exit 1
 
 fail=0 passed=0 failed=0
-for proj in tests/*/*.csproj; do
+for proj in $(dotnet sln Apps.sln list | tr '\\' / | grep '^tests/.*\.csproj$'); do
   log=$(mktemp)
   xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
   [ "${PIPESTATUS[0]}" -eq 0 ] || fail=1

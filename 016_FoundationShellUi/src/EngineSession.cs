@@ -186,7 +186,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
                 }
                 catch (Exception seedEx)
                 {
-                    Foundation.Shell.Logger.GetCommonLogger()
+                    Foundation.Logger.GetCommonLogger()
                         .LogDebug($"[EngineSession] ListMounts seed failed: {seedEx.Message}");
                 }
 
@@ -217,7 +217,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
             }
             catch (Exception subEx)
             {
-                Foundation.Shell.Logger.GetCommonLogger()
+                Foundation.Logger.GetCommonLogger()
                     .LogWarning($"[EngineSession] Mounts subscription failed (queue status disabled): {subEx.Message}");
             }
 
@@ -231,7 +231,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
         }
         catch (Exception ex)
         {
-            Foundation.Shell.Logger.GetCommonLogger()
+            Foundation.Logger.GetCommonLogger()
                 .LogError($"[EngineSession] Initialize failed: {ex.Message}");
             await OnDispatcherAsync(() =>
             {
@@ -278,7 +278,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
         }
         catch (Exception ex)
         {
-            Foundation.Shell.Logger.GetCommonLogger()
+            Foundation.Logger.GetCommonLogger()
                 .LogWarning($"[EngineSession] GetMountQueueAsync({mountId}) failed: {ex.Message}");
             return Array.Empty<MountQueueEntry>();
         }
@@ -303,12 +303,12 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
         catch (OperationCanceledException) { /* normal shutdown */ }
         catch (Exception ex)
         {
-            Foundation.Shell.Logger.GetCommonLogger()
+            Foundation.Logger.GetCommonLogger()
                 .LogWarning($"[EngineSession] Volume subscription ended: {ex.Message}");
             try { await Application.Current?.Dispatcher?.InvokeAsync(() => Status = $"Volume subscription ended: {ex.Message}"); }
             catch (Exception dispEx)
             {
-                Foundation.Shell.Logger.GetCommonLogger()
+                Foundation.Logger.GetCommonLogger()
                     .LogDebug($"[EngineSession] Dispatcher unreachable while reporting subscription end: {dispEx.Message}");
             }
         }
@@ -383,7 +383,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
         catch (OperationCanceledException) { /* normal shutdown */ }
         catch (Exception ex)
         {
-            Foundation.Shell.Logger.GetCommonLogger()
+            Foundation.Logger.GetCommonLogger()
                 .LogWarning($"[EngineSession] Mount subscription ended: {ex.Message}");
         }
     }
@@ -635,14 +635,14 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
         catch (TransportException tex)
         {
             // Engine refused or didn't carry a compatible protocol → not usable.
-            Foundation.Shell.Logger.GetCommonLogger()
+            Foundation.Logger.GetCommonLogger()
                 .LogDebug($"[EngineSession] Engine connect handshake failed: {tex.Message}");
             // A failed client is disposed so it doesn't hold a pipe handle across the retries in
             // the polling loop.
             try { await client.DisposeAsync(); }
             catch (Exception ex)
             {
-                Foundation.Shell.Logger.GetCommonLogger()
+                Foundation.Logger.GetCommonLogger()
                     .LogDebug($"[EngineSession] Disposing failed-connect client: {ex.Message}");
             }
             return null;
@@ -683,7 +683,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
 
     public async ValueTask DisposeAsync()
     {
-        var log = Foundation.Shell.Logger.GetCommonLogger();
+        var log = Foundation.Logger.GetCommonLogger();
         // Readers are cancelled first. Subscriptions are then disposed, then the readers are
         // awaited, then the transport is disposed. Disposing the transport earlier could fault a
         // reader that is still reading.

@@ -241,7 +241,7 @@ public partial class FileViewerWindow : Window
                 "No text on this page. Use right-click → OCR… in Commander to recognise scanned PDFs.");
             return;
         }
-        try { Clipboard.SetText(text); } catch (Exception ex) { Foundation.Logging.Logger.GetCommonLogger().LogWarning("[FileViewerWindow] PDF copy-text clipboard set failed: " + ex.GetType().Name + ": " + ex.Message); }
+        try { Clipboard.SetText(text); } catch (Exception ex) { Foundation.Logger.GetCommonLogger().LogWarning("[FileViewerWindow] PDF copy-text clipboard set failed: " + ex.GetType().Name + ": " + ex.Message); }
     }
 
     private void OnPdfSavePageAsPngClick(object sender, RoutedEventArgs e)
@@ -289,7 +289,7 @@ public partial class FileViewerWindow : Window
         }
         catch (Exception ex)
         {
-            Foundation.Logging.Logger.GetCommonLogger().LogWarning("[FileViewerWindow] PDF save-page-as-png failed: " + ex.GetType().Name + ": " + ex.Message);
+            Foundation.Logger.GetCommonLogger().LogWarning("[FileViewerWindow] PDF save-page-as-png failed: " + ex.GetType().Name + ": " + ex.Message);
             System.Windows.MessageBox.Show(this,
                 "Could not save the PNG:\n\n" + ex.Message,
                 "Save failed", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);

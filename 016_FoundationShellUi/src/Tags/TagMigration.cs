@@ -41,7 +41,7 @@ public static class TagMigration
         // migrate.
         if (store == null)
         {
-            try { Foundation.Logging.Logger.GetCommonLogger()?.LogWarning("[TagMigration] No store wired; skipping migration."); } catch { }
+            try { Foundation.Logger.GetCommonLogger()?.LogWarning("[TagMigration] No store wired; skipping migration."); } catch { }
             return;
         }
 
@@ -68,11 +68,11 @@ public static class TagMigration
             catch (Exception ex)
             {
                 failed++;
-                try { Foundation.Logging.Logger.GetCommonLogger()?.LogWarning($"[TagMigration] Write failed for {path}: {ex.Message}"); } catch { }
+                try { Foundation.Logger.GetCommonLogger()?.LogWarning($"[TagMigration] Write failed for {path}: {ex.Message}"); } catch { }
             }
         }
 
-        try { Foundation.Logging.Logger.GetCommonLogger()?.LogSystem($"[TagMigration] Migrated {migrated}, skipped {skippedMissing} (missing), {failed} failed."); } catch { }
+        try { Foundation.Logger.GetCommonLogger()?.LogSystem($"[TagMigration] Migrated {migrated}, skipped {skippedMissing} (missing), {failed} failed."); } catch { }
         // Marked complete even when some writes failed; those tags are lost with the cleared
         // dictionary.
         MarkMigrated();
