@@ -5,7 +5,7 @@ using Zalledor.App.Commands;
 using Zalledor.App.UI;
 using Zalledor.Searching;
 using FenraNix.UI;
-using ELMEVEX.Utils;
+using FenraNix.Utils;
 
 namespace Zalledor.App.Searching
 {

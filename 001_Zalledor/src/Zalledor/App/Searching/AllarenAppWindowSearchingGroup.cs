@@ -4,7 +4,7 @@ using System.Linq;
 using Zalledor.Searching;
 using FenraNix.UI;
 using ELMEVEX.App.Windows;
-using ELMEVEX.Utils;
+using FenraNix.Utils;
 
 namespace Zalledor.App.Searching
 {

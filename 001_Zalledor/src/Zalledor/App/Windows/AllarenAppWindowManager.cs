@@ -6,7 +6,7 @@ using Zalledor.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FenraNix.App.Windows;
+using ELMEVEX.App.Windows;
 using FenraNix.ComponentModel.Composition;
 
 namespace Zalledor.App.Windows

@@ -6,7 +6,7 @@ using System;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupAbonamenty : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupAbonamenty : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Abonamenty; } }
         public string Caption { get { return Names.Subscriptions; } }

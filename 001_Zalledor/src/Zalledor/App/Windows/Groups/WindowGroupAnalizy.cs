@@ -1,7 +1,7 @@
 using System;
 using Zalledor.App.Attributes;
 using Zalledor.UI;
-using FenraNix.App.Windows;
+using ELMEVEX.App.Windows;
 using Zalledor.ResourcesClasses;
 
 namespace Zalledor.App.Windows.Groups

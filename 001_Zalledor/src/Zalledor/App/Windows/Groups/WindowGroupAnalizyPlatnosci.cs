@@ -2,7 +2,7 @@ using Zalledor.App.Attributes;
 using Zalledor.App.Core.Resources;
 using Zalledor.UI;
 using System;
-using FenraNix.App.Windows;
+using ELMEVEX.App.Windows;
 
 namespace Zalledor.App.Windows.Groups
 {

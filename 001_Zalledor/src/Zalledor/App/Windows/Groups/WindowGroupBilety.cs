@@ -6,7 +6,7 @@ using Zalledor.ResourcesClasses;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupBilety : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupBilety : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Bilety; } }
         public string Caption { get { return Names.Tickets; } }

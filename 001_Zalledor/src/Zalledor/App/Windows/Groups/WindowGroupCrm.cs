@@ -6,7 +6,7 @@ using System;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupCrm : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupCrm : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Crm; } }
         public string Caption { get { return Names.CRM; } }

@@ -2,7 +2,7 @@ using Zalledor.App.Attributes;
 using System;
 using Zalledor.ResourcesClasses;
 using Zalledor.UI;
-using FenraNix.App.Windows;
+using ELMEVEX.App.Windows;
 
 namespace Zalledor.App.Windows.Groups
 {

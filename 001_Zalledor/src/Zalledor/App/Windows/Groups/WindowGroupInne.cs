@@ -6,7 +6,7 @@ using System;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupInne : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupInne : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Inne; } }
         public string Caption { get { return Names.Others; } }

@@ -6,7 +6,7 @@ using System;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupKasa : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupKasa : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Kasa; } }
         public string Caption { get { return Names.Cashbox; } }

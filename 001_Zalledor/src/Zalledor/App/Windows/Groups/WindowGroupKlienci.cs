@@ -6,7 +6,7 @@ using System;
 namespace Zalledor.App.Windows.Groups
 {
     [AllarenAppWindowGroupExport]
-    internal class WindowGroupKlienci : FenraNix.App.Windows.IAppWindowGroup
+    internal class WindowGroupKlienci : ELMEVEX.App.Windows.IAppWindowGroup
     {
         public Guid Id { get { return AllarenAppWindowGroupIds.Klienci; } }
         public string Caption { get { return Names.Clients; } }
