@@ -32,7 +32,7 @@ psql -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname='$PGDATABASE'" | 
 export TEST_S3_ENDPOINT=${TEST_S3_ENDPOINT:-http://127.0.0.1:4568} TEST_S3_ACCESS_KEY=S3RVER TEST_S3_SECRET_KEY=S3RVER
 export TEST_WEBDAV_URL=${TEST_WEBDAV_URL:-http://127.0.0.1:1900/} TEST_WEBDAV_USER=tester TEST_WEBDAV_PASSWORD=secret
 S3DIR=$(mktemp -d) DAVDIR=$(mktemp -d)
-node scripts/servers/node_modules/s3rver/bin/s3rver.js -a 127.0.0.1 -p 4568 -d "$S3DIR" --silent >/tmp/s3rver.log 2>&1 &
+node --openssl-legacy-provider scripts/servers/node_modules/s3rver/bin/s3rver.js -a 127.0.0.1 -p 4568 -d "$S3DIR" --silent >/tmp/s3rver.log 2>&1 &
 S3PID=$!
 node scripts/servers/webdav.js 1900 "$DAVDIR" tester secret >/tmp/webdav.log 2>&1 &
 DAVPID=$!
