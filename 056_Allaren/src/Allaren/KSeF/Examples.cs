@@ -87,16 +87,16 @@ namespace Allaren.KSeF
         }
 
         /// <summary>
-        /// Each PublicKey read asks the provider for the current Test configuration, so after this
-        /// object is installed there, the value comes from whatever is then registered.
+        /// PublicKey comes from the Test configuration registered when this object was created.
         /// </summary>
         public class ConfiguratioDataCustom2 : KSeFConfigurationDataBase
         {
+            private readonly IKSeFConfigurationData defaultData = KSeFProvider.GetConfigurationData(KSeFInterfaceEnvironmentType.Test);
+
             public override string PublicKey
             {
                 get
                 {
-                    var defaultData = KSeFProvider.GetConfigurationData(KSeFInterfaceEnvironmentType.Test);
                     return defaultData.PublicKey;
                 }
             }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Allaren.KSeF.Authorization;
-using Allaren.KSeF.Library.Implementation.KSeFServicesImplementation;
+using Allaren.KSeF.Library.Implementation;
 using Allaren.KSeF.SendingInvoices;
 using Allaren.KseF.Library.GetInvoice;
 using Allaren.KseF.Library.QueryInvoice;

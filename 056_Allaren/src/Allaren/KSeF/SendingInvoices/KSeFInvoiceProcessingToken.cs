@@ -1,7 +1,7 @@
 using System;
 using Allaren.KSeF.Authorization;
 using Allaren.KSeF.Library;
-using Allaren.KSeF.Library.Implementation.KSeFServicesImplementation;
+using static Allaren.KSeF.Library.Implementation.KSeFServicesImplementation;
 
 namespace Allaren.KSeF.SendingInvoices
 {

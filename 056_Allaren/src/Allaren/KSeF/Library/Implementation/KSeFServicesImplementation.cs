@@ -11,18 +11,17 @@ using Allaren.KSeF.AuthorizationChallenge;
 using Allaren.KSeF.Commons;
 using Allaren.KSeF.InitToken;
 using Allaren.KSeF.InovoiceSend;
-using Allaren.KSeF.InvoiceFormCode;
 using Allaren.KSeF.InvoiceStatus;
 using Allaren.KSeF.QueryInvoiceSync;
 using Allaren.KSeF.SendingInvoices;
 using Allaren.KSeF.SessionActiveStatus;
 using Allaren.KSeF.SessionCommonStatus;
-using Allaren.KSeF.SessionOpen;
 using Allaren.KSeF.SessionTerminate;
 using Allaren.KseF.Library.GetInvoice;
 using Allaren.KseF.Library.QueryInvoice;
 using Allaren.KseF.Library.Session;
 using Allaren.KseF.Models;
+using Exception = System.Exception;
 
 namespace Allaren.KSeF.Library.Implementation
 {
@@ -410,17 +409,17 @@ namespace Allaren.KSeF.Library.Implementation
             }
             else if (api.ResponseStatus == ResponseStatus.BAD_REQUEST)
             {
-                throw new KSeFException(KSeFExceptionKind.DocumentProcessingRejected);
+                throw new KSeFException(KSeFExceptionKind.DocumentProcessingRejected, api.StatusResponse);
             }
             else if (api.ResponseStatus == ResponseStatus.UNAUTHORIZED)
             {
-                throw new KSeFException(KSeFExceptionKind.AuthorizationError);
+                throw new KSeFException(KSeFExceptionKind.AuthorizationError, api.StatusResponse);
             }
             else if (api.ResponseStatus == ResponseStatus.NOT_FOUND)
             {
                 // A 404 is reported as empty content, not as a communication error, so callers can
                 // tell an unknown reference number apart from network failures.
-                throw new KSeFException(KSeFExceptionKind.ContentIsEmpty);
+                throw new KSeFException(KSeFExceptionKind.ContentIsEmpty, api.StatusResponse);
             }
             else
             {
