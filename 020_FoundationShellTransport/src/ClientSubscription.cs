@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using System.Threading.Channels;
-using Foundation.Shell.Contracts;
 
 namespace Foundation.Shell.Transport;
 

@@ -13,9 +13,15 @@ public static class EngineDiscovery
     public const string DefaultPipeName = "Foundation.Shell.Engine.v1";
 
     /// <summary>Directory under LocalAppData where session token is stored.</summary>
+    /// <remarks>
+    /// DoNotVerify: where the folder does not exist yet (a fresh Linux account has no
+    /// ~/.local/share) the plain lookup returns "" and the token would land relative to the
+    /// current directory, different for engine and client.
+    /// </remarks>
     public static string TokenDirectory =>
         Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData,
+                Environment.SpecialFolderOption.DoNotVerify),
             "Foundation.Shell");
 
     public static string TokenFilePath => Path.Combine(TokenDirectory, "engine-session.tok");

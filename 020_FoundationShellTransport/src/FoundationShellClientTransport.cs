@@ -1,4 +1,3 @@
-using Foundation.Shell.Contracts;
 
 namespace Foundation.Shell.Transport;
 

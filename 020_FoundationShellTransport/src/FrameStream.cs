@@ -1,6 +1,5 @@
 using System.Buffers.Binary;
 using System.Text.Json;
-using Foundation.Shell.Contracts;
 
 namespace Foundation.Shell.Transport;
 

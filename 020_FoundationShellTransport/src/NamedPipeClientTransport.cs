@@ -270,7 +270,7 @@ public sealed class NamedPipeClientTransport : IClientTransport
                 // events that arrive right after the response already find it in the table.
                 var sub = new ClientSubscription(subId,
                     sendUnsubscribe: _client.SendUnsubscribeAsync,
-                    onCompleted: id => _client._subscriptions.TryRemove(id, out _));
+                    detachFromTransport: id => _client._subscriptions.TryRemove(id, out _));
                 // Indexer assignment overwrites any existing subscription with the same id.
                 _client._subscriptions[subId] = sub;
 

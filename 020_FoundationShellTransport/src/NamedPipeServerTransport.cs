@@ -248,11 +248,12 @@ public sealed class NamedPipeServerTransport : IServerTransport, IAsyncDisposabl
                 SessionId: sessionId,
                 ProtocolVersion: ServerProtocolVersion,
                 EngineVersion: _engineVersion,
+                // Advertised to the client; the transport itself enforces none of them.
                 Limits: new SessionLimits(
-                    MaxMessageBytes: 32,
-                    MaxGrantBytes: 64,
-                    MaxEventQueueDepth: 256,
-                    HeartbeatSeconds: 30));
+                    MaxConcurrentOperations: 32,
+                    MaxSubscriptions: 64,
+                    MaxFileHandleCount: 256,
+                    DefaultRequestTimeoutSeconds: 30));
 
             // The acceptance frame is written before the session is created, so a write failure
             // leaves session null and the warning is logged with the handshake-incomplete label.
@@ -445,13 +446,13 @@ public sealed class NamedPipeServerTransport : IServerTransport, IAsyncDisposabl
         // The context exposes the already-registered token so the handler can observe
         // shutdown and external events have somewhere to land.
         var context = new SubscriptionContext(
-            SessionId: session.SessionId,
-            ClientName: session.ClientName,
-            SubscriptionId: sub.Id,
-            Op: request.Op,
-            Payload: request.Payload,
-            SubscriptionToken: sub.ClosedToken,
-            EmitEventAsync: (eventType, payload, eventCt) => session.PushEventAsync(sub.Id, eventType, payload, eventCt));
+            sessionId: session.SessionId,
+            clientName: session.ClientName,
+            subscriptionId: sub.Id,
+            op: request.Op,
+            payload: request.Payload,
+            closedToken: sub.ClosedToken,
+            push: (eventType, payload, eventCt) => session.PushEventAsync(sub.Id, eventType, payload, eventCt));
 
         SubscriptionResult result;
         try

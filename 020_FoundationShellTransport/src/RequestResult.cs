@@ -23,7 +23,7 @@ public sealed class RequestResult
 
     /// <summary>Creates a failure result.</summary>
     public static RequestResult Fail(string code, string message) =>
-        new() { Error = new Error(code, message) };
+        new() { Error = new Error(code, message, null) };
 
     /// <summary>Creates a failure result with details.</summary>
     public static RequestResult Fail(string code, string message, JsonElement details) =>

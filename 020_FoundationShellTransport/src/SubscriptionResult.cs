@@ -19,5 +19,5 @@ public sealed class SubscriptionResult
 
     /// <summary>Creates a failure result.</summary>
     public static SubscriptionResult Fail(string code, string message) =>
-        new() { Error = new Error(code, message) };
+        new() { Error = new Error(code, message, null) };
 }

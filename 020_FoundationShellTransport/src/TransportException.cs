@@ -12,5 +12,5 @@ public sealed class TransportException : Exception
 
     public TransportException(string code, string message) : base(message) => Code = code;
 
-    public TransportException(string code, string message, Exception inner) : base(message, inner) => Code = code;
+    public TransportException(string code, string message, Exception? inner) : base(message, inner) => Code = code;
 }

@@ -289,7 +289,9 @@ public sealed class PdfDocument : IDisposable
             // one past the target to land there once the earlier original is gone. Example: 1 to 3
             // inserts at 4, then deletes 1, leaving the page at 3.
             int destInsert = toIndex > fromIndex ? toIndex + 1 : toIndex;
-            int[] idx = { fromIndex };
+            // PDFium inserts the new page before it reads the source, so moving backward the source
+            // is already one further on when it is read.
+            int[] idx = { toIndex > fromIndex ? fromIndex : fromIndex + 1 };
             if (PdfiumNative.FPDF_ImportPagesByIndex(Handle, Handle, idx, 1, destInsert) == 0)
                 throw new PdfException($"FPDF_ImportPagesByIndex failed (from={fromIndex}, to={toIndex})");
 
@@ -413,7 +415,7 @@ public sealed class PdfDocument : IDisposable
         {
             var fw = writer.AsStruct();
             // Saves a full copy rather than an incremental update.
-            uint ok = PdfiumNative.FPDF_SaveAsCopy(Handle, ref fw, FPDF_NO_INCREMENTAL);
+            int ok = PdfiumNative.FPDF_SaveAsCopy(Handle, ref fw, FPDF_NO_INCREMENTAL);
             if (ok == 0) throw new PdfException("FPDF_SaveAsCopy failed");
             return writer.ToArray();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Foundation.Glance.Pdf.Native;
+using FpdfAnnot = Foundation.Glance.Pdf.Native.PdfiumNative;
 
 namespace Foundation.Glance.Pdf;
 
@@ -167,7 +168,7 @@ public sealed class PdfPage : IDisposable
 
         lock (_document.Gate)
         {
-            var bitmap = PdfiumNative.FPDFBitmap_CreateEx(widthPx, heightPx, PdfiumNative.FPDFBitmap_BGRA, IntPtr.Zero, 0);
+            var bitmap = PdfiumNative.FPDFBitmap_CreateEx(widthPx, heightPx, PdfiumNative.FPDFBITMAP_BGRA, IntPtr.Zero, 0);
             if (bitmap == IntPtr.Zero)
             {
                 throw new PdfException("FPDFBitmap_CreateEx returned NULL");

@@ -57,6 +57,18 @@ internal static class PdfiumNative
     internal const int FPDF_ANNOT_STRIKEOUT  = 12;
     internal const int FPDF_ANNOT_STAMP      = 13;
     internal const int FPDF_ANNOT_INK        = 15;
+    internal const int FPDF_ANNOT_WIDGET     = 20;
+
+    /// <summary>
+    /// Values returned by FPDF_GetLastError.
+    /// </summary>
+    internal const int FPDF_ERR_SUCCESS  = 0;
+    internal const int FPDF_ERR_UNKNOWN  = 1;
+    internal const int FPDF_ERR_FILE     = 2;
+    internal const int FPDF_ERR_FORMAT   = 3;
+    internal const int FPDF_ERR_PASSWORD = 4;
+    internal const int FPDF_ERR_SECURITY = 5;
+    internal const int FPDF_ERR_PAGE     = 6;
 
     /// <summary>
     /// Selects which annotation colour is read or written: the main colour or the interior fill

@@ -1,4 +1,3 @@
-using Foundation.Shell.Contracts.V1.Drive;
 namespace Foundation.Shell.Contracts.V1.Search;
 
 /// <summary>
