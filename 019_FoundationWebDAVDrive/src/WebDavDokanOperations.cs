@@ -149,9 +149,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
             // FindFiles, as directory operations.
             info.IsDirectory = true;
             var lease = _locks.RegisterOpenAsync(
-                resourceKey: existing.Key,
+                key: existing.Key,
                 grantedAccess: (uint)access,
-                shareMode: 0u,
+                shareAccess: 0u,
                 owner: _opts.MountId).GetAwaiter().GetResult().LeaseId;
 
             var dctx = new FileContext
@@ -196,9 +196,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
         }
 
         var leaseToken = _locks.RegisterOpenAsync(
-            resourceKey: existing.Key,
+            key: existing.Key,
             grantedAccess: (uint)access,
-            shareMode: 0u,
+            shareAccess: 0u,
             owner: _opts.MountId).GetAwaiter().GetResult().LeaseId;
 
         // The write lease is best-effort: if it cannot be acquired, the open still succeeds with a
@@ -209,9 +209,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
             try
             {
                 writeLease = _locks.AcquireWriteLeaseAsync(
-                    resourceKey: existing.Key,
-                    ownerId: _opts.MountId,
-                    leaseDurationSeconds: 300).GetAwaiter().GetResult()?.LeaseId;
+                    key: existing.Key,
+                    owner: _opts.MountId,
+                    timeoutSeconds: 300).GetAwaiter().GetResult()?.LeaseId;
             }
             catch (Exception ex)
             {
@@ -307,9 +307,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
         try
         {
             leaseToken = _locks.AcquireWriteLeaseAsync(
-                resourceKey: key,
-                ownerId: _opts.MountId,
-                leaseDurationSeconds: 300).GetAwaiter().GetResult();
+                key: key,
+                owner: _opts.MountId,
+                timeoutSeconds: 300).GetAwaiter().GetResult();
         }
         catch (Exception ex)
         {
@@ -317,9 +317,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
         }
 
         var openLease = _locks.RegisterOpenAsync(
-            resourceKey: key,
+            key: key,
             grantedAccess: (uint)access,
-            shareMode: 0u,
+            shareAccess: 0u,
             owner: _opts.MountId).GetAwaiter().GetResult().LeaseId;
 
         var ctx = new FileContext
@@ -401,9 +401,9 @@ public sealed class WebDavDokanOperations : IDokanOperations
         _meta.ClearNegativeAsync(key).GetAwaiter().GetResult();
 
         var leaseToken = _locks.RegisterOpenAsync(
-            resourceKey: collectionKey,
+            key: collectionKey,
             grantedAccess: (uint)access,
-            shareMode: 0u,
+            shareAccess: 0u,
             owner: _opts.MountId).GetAwaiter().GetResult().LeaseId;
 
         var ctx = new FileContext
@@ -472,7 +472,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
                 {
                     _locks.ReleaseWriteLeaseAsync(
                         leaseId: ctx.WriteLeaseId,
-                        ownerId: _opts.MountId).GetAwaiter().GetResult();
+                        owner: _opts.MountId).GetAwaiter().GetResult();
                 }
                 catch { /* best-effort */ }
                 ctx.WriteLeaseId = null;
@@ -491,7 +491,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
                 {
                     _locks.ReleaseWriteLeaseAsync(
                         leaseId: ctx.WriteLeaseId,
-                        ownerId: _opts.MountId).GetAwaiter().GetResult();
+                        owner: _opts.MountId).GetAwaiter().GetResult();
                 }
                 catch { /* best-effort */ }
                 ctx.WriteLeaseId = null;
@@ -522,12 +522,12 @@ public sealed class WebDavDokanOperations : IDokanOperations
             if (_opts.SyncOnClose)
             {
                 _meta.EnqueueDirtyAsync(dw).GetAwaiter().GetResult();
-                _writeBack.FlushOneAsync(dw).GetAwaiter().GetResult();
+                _writeBack.FlushOneAsync(dw, CancellationToken.None).GetAwaiter().GetResult();
                 ctx.Dirty = false;
             }
             else
             {
-                _writeBack.EnqueueAsync(dw).GetAwaiter().GetResult();
+                _writeBack.EnqueueAsync(dw, CancellationToken.None).GetAwaiter().GetResult();
             }
         }
         catch (Exception ex)
@@ -543,7 +543,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
             {
                 _locks.ReleaseWriteLeaseAsync(
                     leaseId: ctx.WriteLeaseId,
-                    ownerId: _opts.MountId).GetAwaiter().GetResult();
+                    owner: _opts.MountId).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
@@ -636,11 +636,11 @@ public sealed class WebDavDokanOperations : IDokanOperations
             {
                 var n = _chunks.ReadAsync(
                     key: ctx.Key,
-                    etag: ctx.OpenEtag,
+                    currentEtag: ctx.OpenEtag,
                     offset: offset,
                     length: want,
-                    destinationPtr: handle.AddrOfPinnedObject(),
-                    cancellationToken: CancellationToken.None).GetAwaiter().GetResult();
+                    buffer: handle.AddrOfPinnedObject(),
+                    ct: CancellationToken.None).GetAwaiter().GetResult();
                 bytesRead = n;
                 return DokanResult.Success;
             }
@@ -1156,7 +1156,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
         {
             return new InodeRecord
             {
-                Key = string.Empty,
+                Key = key,
                 IsDirectory = true,
                 IsSyntheticPrefix = true,
                 Name = string.Empty,

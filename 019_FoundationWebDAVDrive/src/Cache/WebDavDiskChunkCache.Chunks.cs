@@ -102,7 +102,7 @@ public sealed partial class WebDavDiskChunkCache
         // of pushing out cached data.
         if (currentTotal + chunkSize > _opts.MaxChunkCacheBytes)
         {
-            return WarmResult.OverBudget;
+            return WarmResult.BudgetExceeded;
         }
 
         var gate = GetGate(ck);
@@ -124,7 +124,7 @@ public sealed partial class WebDavDiskChunkCache
             currentTotal = Interlocked.Read(ref _totalBytes);
             if (currentTotal + chunkSize > _opts.MaxChunkCacheBytes)
             {
-                return WarmResult.OverBudget;
+                return WarmResult.BudgetExceeded;
             }
 
             byte[] bytes;
@@ -286,8 +286,8 @@ public sealed partial class WebDavDiskChunkCache
                 key,
                 rangeStart: chunkStart,
                 rangeEnd: end,
-                etag: string.IsNullOrEmpty(etag) ? null : etag,
-                cancellationToken: ct).ConfigureAwait(false);
+                ifMatchEtag: string.IsNullOrEmpty(etag) ? null : etag,
+                ct: ct).ConfigureAwait(false);
 
             using var stream = await resp.Content.ReadAsStreamAsync(ct).ConfigureAwait(false);
             using var ms = new MemoryStream();

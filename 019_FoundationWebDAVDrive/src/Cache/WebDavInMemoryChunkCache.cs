@@ -106,8 +106,8 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
         int length,
         CancellationToken ct = default)
     {
-        // Zero or negative lengths report CachedAlready so the warmer does nothing.
-        if (length <= 0) return WarmResult.CachedAlready;
+        // Zero or negative lengths report AlreadyCached so the warmer does nothing.
+        if (length <= 0) return WarmResult.AlreadyCached;
 
         int chunkSize = _opts.ChunkSize;
         long chunkStart = (offset / chunkSize) * chunkSize;
@@ -121,7 +121,7 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
             // Warming only checks the budget and never evicts, so background read-ahead cannot
             // push out chunks that foreground reads are using. It assumes a full chunk size, so a
             // short final chunk may still be refused near the limit.
-            if (_chunks.ContainsKey(ck)) return WarmResult.CachedAlready;
+            if (_chunks.ContainsKey(ck)) return WarmResult.AlreadyCached;
             if (_totalBytes + chunkSize > _opts.MaxChunkCacheBytes)
             {
                 return WarmResult.BudgetExceeded;
@@ -143,7 +143,7 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
             {
                 // Both checks are repeated under the gate because another warmer or reader may
                 // have filled the chunk, or used up the budget, while this call waited.
-                if (_chunks.ContainsKey(ck)) return WarmResult.CachedAlready;
+                if (_chunks.ContainsKey(ck)) return WarmResult.AlreadyCached;
                 if (_totalBytes + chunkSize > _opts.MaxChunkCacheBytes)
                 {
                     return WarmResult.BudgetExceeded;
@@ -167,8 +167,8 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
 
             if (bytes is null) return WarmResult.Failed;
             // An empty body means the offset is at or past end of file. Nothing is cached, and the
-            // result is reported as Miss.
-            if (bytes.Length == 0) return WarmResult.Miss;
+            // result is reported as Warmed.
+            if (bytes.Length == 0) return WarmResult.Warmed;
 
             await _lock.WaitAsync(ct).ConfigureAwait(false);
             try
@@ -181,7 +181,7 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
                 _lock.Release();
             }
 
-            return WarmResult.Miss;
+            return WarmResult.Warmed;
         }
         finally
         {

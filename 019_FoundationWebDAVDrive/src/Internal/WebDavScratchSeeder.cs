@@ -42,7 +42,7 @@ public static class WebDavScratchSeeder
             try
             {
                 using HttpResponseMessage resp = await client.GetAsync(
-                    key, cancellationToken: ct).ConfigureAwait(false);
+                    key, ct: ct).ConfigureAwait(false);
                 using Stream body = await resp.Content.ReadAsStreamAsync(ct).ConfigureAwait(false);
                 await body.CopyToAsync(fs, ct).ConfigureAwait(false);
                 await fs.FlushAsync(ct).ConfigureAwait(false);

@@ -145,7 +145,7 @@ public sealed class WebDavWriteBackQueue : BackgroundService
             // conditional check.
             newEtag = await _client.PutAsync(
                 rec.Key, fs, contentLength: info.Length,
-                ifMatch: null, contentType: null, cancellationToken: ct).ConfigureAwait(false);
+                ifMatchEtag: null, contentType: null, ct: ct).ConfigureAwait(false);
         }
 
         // Server may not return ETag on PUT (RFC 9110 says SHOULD, not MUST). If missing,

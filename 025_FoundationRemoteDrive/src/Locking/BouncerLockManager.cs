@@ -1,4 +1,5 @@
 using Foundation.Networking.Bouncer;
+using Foundation.Networking.Bouncer.Models;
 
 namespace Foundation.RemoteDrive.Locking;
 
@@ -6,17 +7,11 @@ namespace Foundation.RemoteDrive.Locking;
 /// Preferred <see cref="ILockManager"/> &#8212; routes every method to Bouncer&#8217;s
 /// HTTP endpoints. Bouncer is the FSM authority; this class does no
 /// local in-memory state.
-///
-/// <para>
-/// Each method currently returns a faulted task carrying a
-/// <see cref="NotImplementedException"/> that names the Bouncer endpoint
-/// it should call.
-/// </para>
 /// </summary>
 public sealed class BouncerLockManager : ILockManager
 {
     /// <summary>
-    /// Held for the endpoint calls; no method reads it yet.
+    /// Every method calls its endpoint through this client.
     /// </summary>
     private readonly IBouncerClient _bouncer;
 
@@ -34,37 +29,101 @@ public sealed class BouncerLockManager : ILockManager
     /// </summary>
     public Task InitializeAsync(CancellationToken ct = default) => Task.CompletedTask;
 
-    /// <summary>POST <c>/v1/opens</c> with <c>{ mountId, key, grantedAccess, shareAccess, owner }</c>.</summary>
-    public Task<OpenRegistration> RegisterOpenAsync(string key, uint grantedAccess, uint shareAccess, string owner, CancellationToken ct = default)
-        => Task.FromException<OpenRegistration>(new NotImplementedException(
-            "POST /v1/opens with { mountId, key, grantedAccess, shareAccess, owner }."));
+    /// <summary>
+    /// POST <c>/v1/opens</c> with <c>{ mountId, key, grantedAccess, shareAccess, owner }</c>.
+    /// A refusal comes back with <c>ConflictedWithExistingHandle = true</c> and no lease id.
+    /// </summary>
+    public async Task<OpenRegistration> RegisterOpenAsync(string key, uint grantedAccess, uint shareAccess, string owner, CancellationToken ct = default)
+    {
+        var resp = await _bouncer.RegisterOpenAsync(new OpenRequest
+        {
+            Resource = key,
+            Owner = owner,
+            GrantedAccess = grantedAccess,
+            ShareAccess = shareAccess,
+        }, ct).ConfigureAwait(false);
+
+        return new OpenRegistration
+        {
+            LeaseId = resp.OpenId,
+            Key = key,
+            GrantedAccess = grantedAccess,
+            ShareAccess = shareAccess,
+            ConflictedWithExistingHandle = !resp.Granted,
+        };
+    }
 
     /// <summary>DELETE <c>/v1/opens/{leaseId}</c>.</summary>
     public Task ReleaseOpenAsync(string leaseId, CancellationToken ct = default)
-        => Task.FromException(new NotImplementedException("DELETE /v1/opens/{leaseId}."));
+        => _bouncer.ReleaseOpenAsync(leaseId, ct);
 
-    /// <summary>POST <c>/v1/leases</c>. Bouncer enforces the conflict matrix.</summary>
-    public Task<FileLock> AcquireWriteLeaseAsync(string key, string owner, int timeoutSeconds = 300, CancellationToken ct = default)
-        => Task.FromException<FileLock>(new NotImplementedException("POST /v1/leases."));
+    /// <summary>
+    /// POST <c>/v1/leases</c>. Bouncer enforces the conflict matrix; a refusal throws
+    /// <see cref="InvalidOperationException"/>, as <see cref="InMemoryLockManager"/> does.
+    /// </summary>
+    public async Task<FileLock> AcquireWriteLeaseAsync(string key, string owner, int timeoutSeconds = 300, CancellationToken ct = default)
+    {
+        var resp = await _bouncer.AcquireLeaseAsync(new LeaseRequest
+        {
+            Resource = key,
+            Owner = owner,
+            TimeoutSeconds = timeoutSeconds,
+        }, ct).ConfigureAwait(false);
 
-    /// <summary>POST <c>/v1/leases/{leaseId}/refresh</c>.</summary>
-    public Task<FileLock> RefreshWriteLeaseAsync(string leaseId, string owner, int timeoutSeconds = 300, CancellationToken ct = default)
-        => Task.FromException<FileLock>(new NotImplementedException("POST /v1/leases/{leaseId}/refresh."));
+        if (!resp.Granted)
+            throw new InvalidOperationException(
+                $"Write lease for '{key}' is held by '{resp.ConflictingOwner}' until {resp.ExpiresUtc:O}.");
+
+        return ToFileLock(resp, key, owner);
+    }
+
+    /// <summary>POST <c>/v1/leases/{leaseId}/refresh</c>; null when Bouncer refuses.</summary>
+    public async Task<FileLock?> RefreshWriteLeaseAsync(string leaseId, string owner, int timeoutSeconds = 300, CancellationToken ct = default)
+    {
+        var resp = await _bouncer.RefreshLeaseAsync(leaseId, owner, timeoutSeconds, ct).ConfigureAwait(false);
+        return resp.Granted ? ToFileLock(resp, resp.Resource, owner) : null;
+    }
 
     /// <summary>DELETE <c>/v1/leases/{leaseId}</c>.</summary>
     public Task<bool> ReleaseWriteLeaseAsync(string leaseId, string owner, CancellationToken ct = default)
-        => Task.FromException<bool>(new NotImplementedException("DELETE /v1/leases/{leaseId}."));
+        => _bouncer.ReleaseLeaseAsync(leaseId, owner, ct);
 
     /// <summary>POST <c>/v1/byteranges</c>.</summary>
     public Task<bool> TryAcquireByteRangeAsync(string key, long offset, long length, bool exclusive, string owner, CancellationToken ct = default)
-        => Task.FromException<bool>(new NotImplementedException("POST /v1/byteranges."));
+        => _bouncer.TryAcquireByteRangeAsync(new ByteRangeRequest
+        {
+            Resource = key, Owner = owner, Offset = offset, Length = length, Exclusive = exclusive,
+        }, ct);
 
     /// <summary>DELETE <c>/v1/byteranges</c>.</summary>
     public Task ReleaseByteRangeAsync(string key, long offset, long length, string owner, CancellationToken ct = default)
-        => Task.FromException(new NotImplementedException("DELETE /v1/byteranges."));
+        => _bouncer.ReleaseByteRangeAsync(new ByteRangeRequest
+        {
+            Resource = key, Owner = owner, Offset = offset, Length = length,
+        }, ct);
 
     /// <summary>GET <c>/v1/byteranges?key=...</c>.</summary>
-    public Task<IReadOnlyList<ByteRangeLock>> GetByteRangesAsync(string key, CancellationToken ct = default)
-        => Task.FromException<IReadOnlyList<ByteRangeLock>>(new NotImplementedException(
-            "GET /v1/byteranges?key=..."));
+    public async Task<IReadOnlyList<ByteRangeLock>> GetByteRangesAsync(string key, CancellationToken ct = default)
+    {
+        var records = await _bouncer.ListByteRangesAsync(key, ct).ConfigureAwait(false);
+        return records.Select(r => new ByteRangeLock
+        {
+            Key = key,
+            Offset = r.Offset,
+            Length = r.Length,
+            Exclusive = r.Exclusive,
+            Owner = r.Owner,
+            ExpiresUtc = r.ExpiresUtc,
+        }).ToArray();
+    }
+
+    private static FileLock ToFileLock(LeaseResponse resp, string key, string owner) => new()
+    {
+        LeaseId = resp.LeaseId,
+        Key = key,
+        Scope = resp.Scope,
+        Owner = owner,
+        ExpiresUtc = resp.ExpiresUtc,
+        FenceToken = resp.FenceToken,
+    };
 }
