@@ -318,7 +318,7 @@ public class BlazorFormsApp : ComponentBase, IDisposable
             return true;
         }
 
-        await AppContext.ShowMessageAsync(null, UIMessage.Create(UIMessageType.Info, Strings.PressBackAgainToExit));
+        await AppContext.ShowMessageAsync(null, UIMessage.Create(UIMessageType.Information, Strings.PressBackAgainToExit));
         return false;
     }
 

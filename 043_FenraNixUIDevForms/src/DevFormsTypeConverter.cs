@@ -29,8 +29,8 @@ namespace FenraNix.UI.DevForms
         public static VertAlignment ToVertAlignment(UIAlignment? value) => value == null ? VertAlignment.Default : (VertAlignment)(value.Value + 1);
         public static VertAlignment ToVertAlignment(UIAlignment value) => (VertAlignment)(value + 1);
 
-        public static UIAlignment ToTextAlignment(HorzAlignment value) => value == HorzAlignment.Default ? UIAlignment.Near : (UIAlignment)(value - 1);
-        public static UIAlignment ToTextAlignment(VertAlignment value) => value == VertAlignment.Default ? UIAlignment.Near : (UIAlignment)(value - 1);
+        public static UIAlignment ToTextAlignment(HorzAlignment value) => value == HorzAlignment.Default ? UIAlignment.Start : (UIAlignment)(value - 1);
+        public static UIAlignment ToTextAlignment(VertAlignment value) => value == VertAlignment.Default ? UIAlignment.Start : (UIAlignment)(value - 1);
 
         public static DateTimeRangeValue ToInterval(this DevExpress.XtraScheduler.TimeInterval value) => new DateTimeRangeValue(value.Start, value.End);
         public static DevExpress.XtraScheduler.TimeInterval ToInterval(this DateTimeRangeValue value) => new DevExpress.XtraScheduler.TimeInterval(value.Start, value.End);

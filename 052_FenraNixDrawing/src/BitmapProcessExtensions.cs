@@ -16,7 +16,7 @@ namespace FenraNix.Drawing
         /// Visits pixels in row-major order; the callback may read and write both bitmaps through
         /// the cursor.
         /// </summary>
-        public static void MomentProcess<T>(Bitmap<T> bitmapA, Bitmap<T> bitmapB, Action<DoubleBitmapProcessMoment<T>> processAction) where T : unmanaged
+        public static void MomentProcess<T>(this Bitmap<T> bitmapA, Bitmap<T> bitmapB, Action<DoubleBitmapProcessMoment<T>> processAction) where T : unmanaged
         {
             MomentProcessCheckArguments(bitmapA, bitmapB, processAction);
 
@@ -35,7 +35,7 @@ namespace FenraNix.Drawing
         /// Each worker thread gets its own cursor through the thread-local initializer, so cursors
         /// are never shared across threads; pixel order is not defined.
         /// </summary>
-        public static void MomentProcessParallel<T>(Bitmap<T> bitmapA, Bitmap<T> bitmapB, Action<DoubleBitmapProcessMoment<T>> processAction) where T : unmanaged
+        public static void MomentProcessParallel<T>(this Bitmap<T> bitmapA, Bitmap<T> bitmapB, Action<DoubleBitmapProcessMoment<T>> processAction) where T : unmanaged
         {
             MomentProcessCheckArguments(bitmapA, bitmapB, processAction);
 

@@ -146,7 +146,7 @@ class DesignPropertyReportSource : DesignPropertySource
         [UILayout(197, RowSizeMode = SizeMode.Expand)]
         [UILabel(false)]
         [UIControlSetting("ShowBorder", false)]
-        [UIString(UIStringType.Multiline, CodeSyntax = "sql")]
+        [UIString(UIStringType.MultiLine, CodeSyntax = "sql")]
         public override string Query
         {
             get => base.Query;

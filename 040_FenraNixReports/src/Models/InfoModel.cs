@@ -124,7 +124,7 @@ namespace FenraNix.Reports.Models
         }
         [UIGroup("GroupGeneral")]
         [UILayout(Row = 1, Column = 0, Order = 2, ColumnSpan = 2)]
-        [UIString(UIStringType.Multiline, MaximumLength = 2048)]
+        [UIString(UIStringType.MultiLine, MaximumLength = 2048)]
         public virtual string Description
         {
             get => _description;

@@ -23,7 +23,7 @@ namespace FenraNix.Reports.Models
 		[UIGroup("GroupSettingsSql")]
 		[UILayout(26, RowSizeMode = SizeMode.AutoFill)]
 		[UILabel(false)]
-		[UIString(UIStringType.Multiline, MaximumLength = 131072, CodeSyntax = "sql")]
+		[UIString(UIStringType.MultiLine, MaximumLength = 131072, CodeSyntax = "sql")]
 		public string QueryBase
 		{
 			get => _queryBase;
@@ -66,7 +66,7 @@ namespace FenraNix.Reports.Models
 		[UIGroup("GroupSettingsStyle")]
 		[UILayout(65, RowSizeMode = SizeMode.AutoFill)]
 		[UILabel(false)]
-		[UIString(UIStringType.Multiline, MaximumLength = 1024, CodeSyntax = "csharp")]
+		[UIString(UIStringType.MultiLine, MaximumLength = 1024, CodeSyntax = "csharp")]
 		public string RowStyle
 		{
 			get => _rowStyle;

@@ -22,7 +22,7 @@ namespace FenraNix.Reports.Models
 		[UIGroup("GroupSettingsSql")]
 		[UILayout(29, Order = 0, Row = 1, Column = 0, RowSizeMode = SizeMode.AutoFill)]
 		[UILabel(false)]
-		[UIString(UIStringType.Multiline, MaximumLength = 131072, CodeSyntax = "sql")]
+		[UIString(UIStringType.MultiLine, MaximumLength = 131072, CodeSyntax = "sql")]
 		[Required]
 		public string ConstructValue
 		{
@@ -34,7 +34,7 @@ namespace FenraNix.Reports.Models
 		[UIGroup("GroupSettingsStyle")]
 		[UILayout(40, Row = 0, RowSizeMode = SizeMode.AutoFill)]
 		[UILabel(false)]
-		[UIString(UIStringType.Multiline, MaximumLength = 1024, CodeSyntax = "csharp")]
+		[UIString(UIStringType.MultiLine, MaximumLength = 1024, CodeSyntax = "csharp")]
 		public string RowStyle
 		{
 			get => _rowStyle;

@@ -36,7 +36,7 @@ namespace FenraNix.Reports.Models
 
         private string _foreignKey;
         [UILayout(column: 0, row: 0)]
-        [UIString(UIStringType.Multiline)]
+        [UIString(UIStringType.MultiLine)]
         [System.ComponentModel.DataAnnotations.Required]
         [UIGroup("GroupSettingsValue")]
         public virtual string ForeignKey

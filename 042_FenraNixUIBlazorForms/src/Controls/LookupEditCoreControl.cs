@@ -125,7 +125,7 @@ namespace FenraNix.UI.BlazorForms.Controls
                     if (Text != _text || string.IsNullOrEmpty(Text))
                         OnSearchRequested();
                     return true;
-                case UIKey.Down:
+                case UIKey.ArrowDown:
                     OnSearchRequested();
                     return true;
                 case UIKey.Delete:

@@ -131,18 +131,18 @@ namespace FenraNix.UI.WinForms.Controls
                     Control.Dock = DockStyle.Fill;
                 else if (value.HorizontalExpands)
                 {
-                    if (value.VerticalAlignment == UILayoutAlignment.Near)
+                    if (value.VerticalAlignment == UILayoutAlignment.Start)
                         Control.Dock = DockStyle.Top;
-                    else if (value.VerticalAlignment == UILayoutAlignment.Far)
+                    else if (value.VerticalAlignment == UILayoutAlignment.End)
                         Control.Dock = DockStyle.Bottom;
                     else
                         Control.Dock = DockStyle.Fill;
                 }
                 else if (value.VerticalExpands)
                 {
-                    if (value.HorizontalAlignment == UILayoutAlignment.Near)
+                    if (value.HorizontalAlignment == UILayoutAlignment.Start)
                         Control.Dock = DockStyle.Left;
-                    else if (value.HorizontalAlignment == UILayoutAlignment.Far)
+                    else if (value.HorizontalAlignment == UILayoutAlignment.End)
                         Control.Dock = DockStyle.Right;
                     else
                         Control.Dock = DockStyle.Fill;

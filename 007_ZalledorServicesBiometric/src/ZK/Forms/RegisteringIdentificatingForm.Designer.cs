@@ -27,7 +27,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms {
         /// </summary>
         private void InitializeComponent() {
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-            this.registeringCtrl1 = new global::Zalledor.Services.Biometric.RegisteringIdentificatingCtrl();
+            this.registeringCtrl1 = new global::Zalledor.Services.Biometric.ZK.Forms.RegisteringIdentificatingCtrl();
             this.flowLayoutPanel1 = new System.Windows.Forms.FlowLayoutPanel();
             this.connectBttn = new System.Windows.Forms.Button();
             this.registerBttn = new System.Windows.Forms.Button();

@@ -70,6 +70,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms {
                 if (width != 0 && height != 0) {
                     m_device.RAWCtrl.PrintImageAt(hdc, 0, 0, width, height);
                 }
+                e.Graphics.ReleaseHdc();
 
             }
             else

@@ -14,7 +14,7 @@ namespace ImportPlugin.UI.ViewModels
     {
         #region Properties
 
-        [UIListColumn(10, Alignment = UIAlignment.Right), DisplayName("Wiersz pliku")]
+        [UIListColumn(10, Alignment = UIAlignment.End), DisplayName("Wiersz pliku")]
         public int? FileRowId
         {
             get => _fileRowId;
@@ -23,7 +23,7 @@ namespace ImportPlugin.UI.ViewModels
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private int? _fileRowId = null;
 
-        [UIListColumn(14, Alignment = UIAlignment.Right), DisplayName("Status")]
+        [UIListColumn(14, Alignment = UIAlignment.End), DisplayName("Status")]
         public DataStateType Status { get; set; }
 
         public UIColor StatusColor => GetColor();

@@ -89,7 +89,7 @@ namespace Zalledor.App.Commands.Diagnostics
                 }
             }
 
-            [UICommand(UICommandSection.ToolBar)]
+            [UICommand(UICommandSection.Toolbar)]
             public void ClearLogs() => Logs.Clear();
 
             internal void Log(DTLogger logger, DTFunctionCallContext context, string newValue)

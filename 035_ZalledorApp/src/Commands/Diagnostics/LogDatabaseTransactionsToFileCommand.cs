@@ -51,7 +51,7 @@ namespace Zalledor.App.Commands.Diagnostics
                 set => FileLoger.Directory = value;
             }
 
-            [UICommand(UICommandSection.ToolBar)]
+            [UICommand(UICommandSection.Toolbar)]
             public void Start()
             {
                 FileLoger.Enabled = true;
@@ -61,7 +61,7 @@ namespace Zalledor.App.Commands.Diagnostics
             }
             public bool CanStart() => !FileLoger.Enabled;
 
-            [UICommand(UICommandSection.ToolBar)]
+            [UICommand(UICommandSection.Toolbar)]
             public void Stop()
             {
                 FileLoger.Enabled = false;

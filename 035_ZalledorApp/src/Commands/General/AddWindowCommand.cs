@@ -61,7 +61,7 @@ namespace Zalledor.App.Commands.General
         /// <summary>
         /// Non-modal picker; Add is bound to Enter and enabled only by CanAdd.
         /// </summary>
-        [UIWindow(UIWindowType.Nonmodal)]
+        [UIWindow(UIWindowType.NonModal)]
         [UIController]
         [UIDisplay(typeof(Zalledor.UI.Core.Resources.Names))]
         private class ViewModel : BindableObject

@@ -61,13 +61,13 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                 if (rowStyle.Alignment != null)
                     switch (rowStyle.Alignment)
                     {
-                        case UIAlignment.Left:
+                        case UIAlignment.Start:
                             cellStyle.Alignment = DataGridViewContentAlignment.MiddleLeft;
                             break;
                         case UIAlignment.Center:
                             cellStyle.Alignment = DataGridViewContentAlignment.MiddleCenter;
                             break;
-                        case UIAlignment.Right:
+                        case UIAlignment.End:
                             cellStyle.Alignment = DataGridViewContentAlignment.MiddleRight;
                             break;
                     }

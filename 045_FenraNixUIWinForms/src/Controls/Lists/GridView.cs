@@ -489,11 +489,11 @@ namespace FenraNix.UI.WinForms.Controls.Lists
             {
                 switch (horizontal)
                 {
-                    case UIAlignment.Center: return vertical == UIAlignment.Center ? DataGridViewContentAlignment.MiddleCenter : vertical == UIAlignment.Far ? DataGridViewContentAlignment.BottomCenter : DataGridViewContentAlignment.TopCenter;
-                    case UIAlignment.Far: return vertical == UIAlignment.Center ? DataGridViewContentAlignment.MiddleRight : vertical == UIAlignment.Far ? DataGridViewContentAlignment.BottomRight : DataGridViewContentAlignment.TopRight;
+                    case UIAlignment.Center: return vertical == UIAlignment.Center ? DataGridViewContentAlignment.MiddleCenter : vertical == UIAlignment.End ? DataGridViewContentAlignment.BottomCenter : DataGridViewContentAlignment.TopCenter;
+                    case UIAlignment.End: return vertical == UIAlignment.Center ? DataGridViewContentAlignment.MiddleRight : vertical == UIAlignment.End ? DataGridViewContentAlignment.BottomRight : DataGridViewContentAlignment.TopRight;
                     // Unknown horizontal values are treated as Near (left). An unknown vertical
                     // value gives the middle row.
-                    default: return vertical == UIAlignment.Near ? DataGridViewContentAlignment.TopLeft : vertical == UIAlignment.Far ? DataGridViewContentAlignment.BottomLeft : DataGridViewContentAlignment.MiddleLeft;
+                    default: return vertical == UIAlignment.Start ? DataGridViewContentAlignment.TopLeft : vertical == UIAlignment.End ? DataGridViewContentAlignment.BottomLeft : DataGridViewContentAlignment.MiddleLeft;
                 }
             }
             private static UIAlignment GetHorizontalAlignment(DataGridViewContentAlignment alignment)
@@ -508,10 +508,10 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                     case DataGridViewContentAlignment.TopRight:
                     case DataGridViewContentAlignment.MiddleRight:
                     case DataGridViewContentAlignment.BottomRight:
-                        return UIAlignment.Far;
+                        return UIAlignment.End;
 
                     default:
-                        return UIAlignment.Near;
+                        return UIAlignment.Start;
                 }
             }
             private static UIAlignment GetVerticalAlignment(DataGridViewContentAlignment alignment)
@@ -521,12 +521,12 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                     case DataGridViewContentAlignment.TopLeft:
                     case DataGridViewContentAlignment.TopCenter:
                     case DataGridViewContentAlignment.TopRight:
-                        return UIAlignment.Near;
+                        return UIAlignment.Start;
 
                     case DataGridViewContentAlignment.BottomLeft:
                     case DataGridViewContentAlignment.BottomCenter:
                     case DataGridViewContentAlignment.BottomRight:
-                        return UIAlignment.Far;
+                        return UIAlignment.End;
 
                     default:
                         return UIAlignment.Center;

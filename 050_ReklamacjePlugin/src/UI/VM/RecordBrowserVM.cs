@@ -160,7 +160,7 @@ namespace ReklamacjePlugin.UI.VM
         /// <summary>
         /// Dodatkowe przyciski na dole AbstractRecordBrowserView (dodatkowo będą te "podstawowe" Ok i anuluj)
         /// </summary>
-        [UILayout(3), UIButtons(UIButtonsViewType.LinkIconCaptionBar, "Link", "Icon", "Caption", Alignment = UIAlignment.Right, ButtonWidth = 120, ButtonHeight = 30)]
+        [UILayout(3), UIButtons(UIButtonsViewType.LinkIconCaptionBar, "Link", "Icon", "Caption", Alignment = UIAlignment.End, ButtonWidth = 120, ButtonHeight = 30)]
         public List<ButtonModelBase> ButtonsBottom { get; }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace FenraNix.Drawing.Filters.Histogram
         /// </summary>
         byte[] GetLut(Bitmap<Rgb> bitmap, int color)
         {
-            Func<double, byte> Round = (double x) => (byte)Math.Max(0, Math.Min((int)x, 255));
+            Func<double, byte> Round = (double x) => (byte)Math.Max(0, Math.Min((int)Math.Round(x), 255));
 
             byte minPx = byte.MaxValue;
             // maxPx starts at 1, so a channel whose values are all 0 still reports a max of 1.

@@ -41,7 +41,7 @@ namespace FenraNix.Drawing.Filters.Smoothing
                     var y1 = Math.Max(0, y - k);
                     var y2 = Math.Min(bitmap.Height - 1, y + k);
 
-                    using (var view = read.CreateViewUnsafe(x1, y1, x2 - x1, y2 - y1))
+                    using (var view = read.CreateViewUnsafe(x1, y1, x2 - x1 + 1, y2 - y1 + 1))
                     {
                         view.Process((ref Rgb pxi) =>
                         {

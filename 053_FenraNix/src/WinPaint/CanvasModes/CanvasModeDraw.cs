@@ -283,7 +283,7 @@ namespace FenraNix.WinPaint.CanvasModes
                 else if (drawObject is DrawObjectFigure figure)
                     this.WorkLayer = new PaintWorkLayerDrawingFigure(settings, figure, Control.AffectedRegion, start, end);
                 else if (drawObject is DrawObjectText text)
-                    this.WorkLayer = new PaintWorkLayerDrawingText(settings, text, Control.AffectedRegion, start, end);
+                    this.WorkLayer = new PaintWorkLayerDrawingText(settings, text, Control.AffectedRegion, start, end, null);
                 else
                     throw new NotSupportedException();
             }

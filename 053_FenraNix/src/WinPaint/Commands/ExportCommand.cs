@@ -33,7 +33,7 @@ namespace FenraNix.WinPaint.Commands
                 return;
 
             string file = null;
-            if (FileManager.SelectNewFile(ref file, BitmapHelper.ImageFilterSave))
+            if (FileManager.SelectNewFile(ref file, BitmapHelper.ImageFilterSave, Text))
             {
                 // Get format
                 var extension = Path.GetExtension(file)?.TrimStart('.').ToLower();

@@ -34,7 +34,7 @@ namespace FenraNix.WinPaint.Commands
             try
             {
                 string file = null;
-                if (FileManager.SelectFile(ref file, BitmapHelper.ImageFilterOpen))
+                if (FileManager.SelectFile(ref file, BitmapHelper.ImageFilterOpen, Text))
                 {
                     // Open file
                     var image = (Bitmap)Image.FromFile(file);

@@ -161,7 +161,7 @@ namespace FenraNix.WinPaint.Commands
                 // Only concrete classes with a public parameterless constructor can be wrapped,
                 // because EffectCommand requires new(); types in the Paint effects namespace are
                 // left out.
-                if (type.IsClass && typeof(FenraNix.Drawing.Filters.IFilter<Drawing.Rgb>).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !type.Namespace.StartsWith("FenraNix.Drawing.Effects.Paint"))
+                if (type.IsClass && typeof(FenraNix.Drawing.Filters.IFilter<Drawing.Rgb>).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null && !type.Namespace.StartsWith("FenraNix.Drawing.Filters.Paint"))
                 {
                     // Each filter gets its own closed generic type, so every filter is stored
                     // under a distinct key and none replaces another.

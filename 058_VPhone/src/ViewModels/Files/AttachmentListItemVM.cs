@@ -31,7 +31,7 @@ namespace VPhone.ViewModels.Files
         public string FileFullName { get; }
 
         [DisplayName("Rozmiar")]
-        [UIListColumn(107, Size = 120, Alignment = UIAlignment.Right)]
+        [UIListColumn(107, Size = 120, Alignment = UIAlignment.End)]
         public string Size { get; }
 
         public AttachmentListItemVM(bool isSelected, string fileFullName, string size)
