@@ -10,7 +10,6 @@ using Foundation.RemoteDrive.FileHandles;
 using Foundation.RemoteDrive.Internal;
 using Foundation.RemoteDrive.Locking;
 using Foundation.S3.Drive.Cache;
-using Foundation.S3.Drive.S3Bucket;
 using Foundation.S3.Drive.SoftDelete;
 using Foundation.S3.Drive.WriteBack;
 using Microsoft.Extensions.Logging;
@@ -485,12 +484,12 @@ public sealed class S3DokanOperations : IDokanOperations
             if (_opts.SyncOnClose)
             {
                 _meta.EnqueueDirtyAsync(dirty).GetAwaiter().GetResult();
-                _writeBack.FlushOneAsync(dirty).GetAwaiter().GetResult();
+                _writeBack.FlushOneAsync(dirty, CancellationToken.None).GetAwaiter().GetResult();
                 ctx.Dirty = false;
             }
             else
             {
-                _writeBack.EnqueueAsync(dirty).GetAwaiter().GetResult();
+                _writeBack.EnqueueAsync(dirty, CancellationToken.None).GetAwaiter().GetResult();
             }
         }
         catch (Exception ex)

@@ -7,6 +7,8 @@ using Foundation.S3.Drive.SoftDelete;
 
 namespace Foundation.S3.Drive
 {
+    // S3DriveBackendKind.cs holds the same enum (same members and values, with docs); that copy is built.
+#if S3DRIVE_DUPLICATE_BACKEND_KIND
     /// <summary>
     /// Picks which host service <see cref="S3DriveServiceExtensions.AddS3Drive"/> registers.
     /// </summary>
@@ -19,6 +21,7 @@ namespace Foundation.S3.Drive
         Dokan,
         CloudFiles
     }
+#endif
 
     /// <summary>
     /// Static helpers around <see cref="S3DriveBackendKind"/>.

@@ -4,7 +4,9 @@ using Foundation.RemoteDrive.Cache;
 using Foundation.RemoteDrive.Locking;
 using Foundation.Networking.Bouncer;
 using Foundation.S3.Drive.Cache;
+#if WINDOWS
 using Foundation.S3.Drive.CloudFiles;
+#endif
 using Foundation.S3.Drive.SoftDelete;
 using Foundation.S3.Drive.WriteBack;
 using Microsoft.Extensions.DependencyInjection;
@@ -123,10 +125,14 @@ namespace Foundation.S3.Drive
                     services.AddSingleton<S3DokanOperations>();
                     services.AddHostedService<S3DokanHost>();
                     break;
+                // The Cloud Files backend is built for the Windows target only; elsewhere CloudFiles
+                // takes the default branch below.
+#if WINDOWS
                 case S3DriveBackendKind.CloudFiles:
                     services.AddSingleton<S3CloudFilesProvider>();
                     services.AddHostedService<S3CloudFilesHost>();
                     break;
+#endif
                 default:
                     // Cannot normally be reached, because Validate sends every non-CloudFiles
                     // value down the Dokan branch. It still guards enum values outside the

@@ -127,7 +127,7 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 		}
 		// Bail before paying for a fetch if we're already over cap.
 		if (Interlocked.Read(in _totalBytes) + chunkSize > _opts.MaxChunkCacheBytes)
-			return WarmResult.Backpressure;
+			return WarmResult.BudgetExceeded;
 		// The gate key includes the etag, so callers with different etags for the same offset are
 		// not serialized against each other.
 		var ck = new ChunkKey(key, currentEtag, chunkStart);
@@ -146,7 +146,7 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 			// Checked again because another warm may have added bytes while this one waited on the
 			// gate.
 			if (Interlocked.Read(in _totalBytes) + chunkSize > _opts.MaxChunkCacheBytes)
-				return WarmResult.Backpressure;
+				return WarmResult.BudgetExceeded;
 			byte[]? bytes;
 			try
 			{
@@ -155,12 +155,12 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 			catch (Exception ex)
 			{
 				_log?.LogDebug(ex, "WarmAsync fetch failed for {Key}@{Offset}", key, chunkStart);
-				return WarmResult.Error;
+				return WarmResult.Failed;
 			}
-			if (bytes is null) return WarmResult.Error;
+			if (bytes is null) return WarmResult.Failed;
 			// An empty fetch means the offset lies at or past the end of the object; nothing is
 			// written and the warm still counts as done.
-			if (bytes.Length == 0) return WarmResult.Ok;
+			if (bytes.Length == 0) return WarmResult.Warmed;
 			var blobPath = BlobPathFor(key, chunkStart);
 			Directory.CreateDirectory(Path.GetDirectoryName(blobPath)!);
 			await File.WriteAllBytesAsync(blobPath, bytes, ct).ConfigureAwait(false);
@@ -174,10 +174,10 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				LastAccessUtc = DateTime.UtcNow,
 			};
 			await _catalog!.UpsertAsync(row, ct).ConfigureAwait(false);
-			// Warming never evicts; the cap is enforced up front by returning Backpressure
+			// Warming never evicts; the cap is enforced up front by returning BudgetExceeded
 			// instead.
 			Interlocked.Add(ref _totalBytes, bytes.Length);
-			return WarmResult.Ok;
+			return WarmResult.Warmed;
 		}
 		finally
 		{

@@ -146,7 +146,7 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
             // trigger eviction against; the warmer just refuses to
             // grow the cache over the line.
             if (_totalBytes + chunkSize > _opts.MaxChunkCacheBytes)
-                return WarmResult.CapReached;
+                return WarmResult.BudgetExceeded;
         }
         finally
         {
@@ -170,7 +170,7 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
                 if (_chunks.ContainsKey(ck)) return WarmResult.AlreadyCached;
                 // The cap is checked again because other writers may have grown the cache while
                 // this call waited on the gate.
-                if (_totalBytes + chunkSize > _opts.MaxChunkCacheBytes) return WarmResult.CapReached;
+                if (_totalBytes + chunkSize > _opts.MaxChunkCacheBytes) return WarmResult.BudgetExceeded;
             }
             finally
             {
@@ -187,10 +187,10 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
                 _log?.LogDebug(ex, "WarmAsync fetch failed for {Key}@{Offset}", key, chunkStart);
                 // The error is swallowed so that a background warm failure never surfaces as an
                 // exception to the crawler.
-                return WarmResult.FetchFailed;
+                return WarmResult.Failed;
             }
 
-            if (bytes is null) return WarmResult.FetchFailed;
+            if (bytes is null) return WarmResult.Failed;
             // An empty array is FetchChunkAsync's past-EOF sentinel, and it is not stored.
             if (bytes.Length == 0) return WarmResult.Warmed; // 416 — past EOF, nothing to warm
 

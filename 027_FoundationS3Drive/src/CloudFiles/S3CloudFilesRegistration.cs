@@ -335,7 +335,7 @@ internal static class S3CloudFilesRegistration
                 {
                     // Resetting attributes lets File.Delete remove read-only files. A failure here
                     // is ignored and the delete is still tried.
-                    try { File.SetAttributes(entry, FileAttributes.Normal); }
+                    try { File.SetAttributes(entry, System.IO.FileAttributes.Normal); }
                     catch { /* best effort; deletion may still succeed */ }
                     File.Delete(entry);
                 }

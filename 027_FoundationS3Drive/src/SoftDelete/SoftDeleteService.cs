@@ -166,7 +166,7 @@ public sealed class SoftDeleteService
                     delimiter: null,
                     maxKeys: 1000,
                     continuationToken: cont,
-                    ct: ct)
+                    cancellationToken: ct)
                 .ConfigureAwait(false);
 
             foreach (var obj in page.Contents)

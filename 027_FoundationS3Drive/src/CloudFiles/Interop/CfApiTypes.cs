@@ -143,6 +143,8 @@ internal unsafe struct CF_CALLBACK_PARAMETERS
     public CLOSE_COMPLETION_PARAMS      CloseCompletion;
 }
 
+// Types.cs holds the copy of this struct that is built (its callers use Types.cs field names); not in the build.
+#if CFAPI_DUPLICATE_STRUCTS
 [StructLayout(LayoutKind.Sequential)]
 internal struct FETCH_DATA_PARAMS
 {
@@ -167,6 +169,7 @@ internal struct FETCH_PLACEHOLDERS_PARAMS
     public IntPtr    FileIdentity;
     public uint      FileIdentityLength;
 }
+#endif
 
 [StructLayout(LayoutKind.Sequential)]
 internal struct CANCEL_PARAMS
@@ -176,6 +179,8 @@ internal struct CANCEL_PARAMS
     public long      Length;
 }
 
+// Types.cs holds the copy of this struct that is built (its callers use Types.cs field names); not in the build.
+#if CFAPI_DUPLICATE_STRUCTS
 [StructLayout(LayoutKind.Sequential)]
 internal struct NOTIFY_DEHYDRATE_PARAMS { public uint Flags; public IntPtr Unused; }
 
@@ -197,6 +202,7 @@ internal struct OPEN_COMPLETION_PARAMS
     public uint      CompletionStatus;
     public long      TransferKey;
 }
+#endif
 
 [Flags]
 internal enum CF_CALLBACK_CLOSE_COMPLETION_FLAGS : uint { NONE = 0, DELETED = 0x1 }
@@ -268,6 +274,8 @@ internal unsafe struct CF_OPERATION_PARAMETERS
     public ACK_OP                  Ack;
 }
 
+// Types.cs holds the copy of this struct that is built (its callers use Types.cs field names); not in the build.
+#if CFAPI_DUPLICATE_STRUCTS
 [StructLayout(LayoutKind.Sequential)]
 internal unsafe struct TRANSFER_DATA_OP
 {
@@ -299,6 +307,7 @@ internal unsafe struct TRANSFER_PLACEHOLDERS_OP
     public uint      PlaceholderCount;
     public uint      EntriesProcessed;
 }
+#endif
 
 [StructLayout(LayoutKind.Sequential)]
 internal struct ACK_OP
