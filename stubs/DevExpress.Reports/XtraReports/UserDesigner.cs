@@ -36,6 +36,7 @@ namespace DevExpress.XtraReports.UserDesigner
         internal DesignDockPanelType PanelType { get; }
         internal bool Shown { get; set; } = true;
         public int Index { get; set; }
+        public DevExpress.XtraBars.Docking.DockVisibility Visibility { get; set; }
     }
 
     public class FieldListDockPanel : DesignDockPanel { internal FieldListDockPanel() : base(DesignDockPanelType.FieldList) { } }

@@ -35,6 +35,7 @@ using FenraNix.UI.WinForms.Drawing;
 using FenraNix.UI.WinForms.Utils;
 using FenraNix.UI.WinForms.Windows;
 using FenraNix.Utils;
+using GridView = DevExpress.XtraGrid.Views.Grid.GridView;
 
 namespace FenraNix.UI.DevForms.Controls.Lists
 {

@@ -1,0 +1,180 @@
+// Plain stand-in for DevExpress v19.2 WinForms (not served here): dock panels and documents
+// (DevExpress.XtraBars.Docking, DevExpress.XtraBars.Docking2010.Views[.Tabbed]). A dock panel is a
+// WinForms Panel docked to a side of its form; closing can be cancelled by ClosingPanel.
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraBars.Docking2010;
+
+namespace DevExpress.XtraBars.Docking
+{
+    public enum DockingStyle { Float, Top, Bottom, Left, Right, Fill }
+
+    public enum DockVisibility { Visible, Hidden, AutoHide }
+
+    public class DockPanelOptions
+    {
+        public bool ShowCloseButton { get; set; } = true;
+        public bool AllowFloating { get; set; } = true;
+        public bool AllowDockAsTabbedDocument { get; set; } = true;
+        public bool AllowDockFill { get; set; } = true;
+        public bool AllowDockLeft { get; set; } = true;
+        public bool AllowDockRight { get; set; } = true;
+        public bool AllowDockTop { get; set; } = true;
+        public bool AllowDockBottom { get; set; } = true;
+    }
+
+    public class DockPanelCancelEventArgs : CancelEventArgs
+    {
+        public DockPanelCancelEventArgs(DockPanel panel) { Panel = panel; }
+        public DockPanel Panel { get; }
+    }
+    public delegate void DockPanelCancelEventHandler(object sender, DockPanelCancelEventArgs e);
+
+    /// <summary>The client area of a dock panel.</summary>
+    public class ControlContainer : Panel { }
+
+    /// <summary>A panel docked to a side of its form.</summary>
+    public class DockPanel : Panel
+    {
+        private DockingStyle _dock = DockingStyle.Left;
+
+        public DockPanel() { CustomHeaderButtons = new BaseButtonCollection(this); }
+
+        public event DockPanelCancelEventHandler ClosingPanel;
+        public DockPanelOptions Options { get; } = new DockPanelOptions();
+        public DockManager DockManager { get; internal set; }
+        public BaseButtonCollection CustomHeaderButtons { get; }
+
+        public new DockingStyle Dock
+        {
+            get => _dock;
+            set
+            {
+                _dock = value;
+                base.Dock = value == DockingStyle.Top ? DockStyle.Top : value == DockingStyle.Bottom ? DockStyle.Bottom
+                    : value == DockingStyle.Right ? DockStyle.Right : value == DockingStyle.Fill ? DockStyle.Fill
+                    : value == DockingStyle.Float ? DockStyle.None : DockStyle.Left;
+            }
+        }
+
+        /// <summary>Closes the panel unless a ClosingPanel handler cancels.</summary>
+        public void Close()
+        {
+            var e = new DockPanelCancelEventArgs(this);
+            ClosingPanel?.Invoke(this, e);
+            if (e.Cancel) return;
+            DockManager?.OnPanelClosed(this);
+            Parent?.Controls.Remove(this);
+            Dispose();
+        }
+    }
+
+    /// <summary>Creates dock panels on its form and tracks the active one.</summary>
+    public class DockManager : Component
+    {
+        private DockPanel _activePanel;
+        public DockManager() { }
+        public DockManager(ContainerControl form) { Form = form; }
+        public ContainerControl Form { get; set; }
+        public event EventHandler ActivePanelChanged;
+
+        public DockPanel ActivePanel
+        {
+            get => _activePanel;
+            set
+            {
+                if (_activePanel == value) return;
+                _activePanel = value;
+                value?.BringToFront();
+                value?.Focus();
+                ActivePanelChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public DockPanel AddPanel(DockingStyle dock)
+        {
+            var panel = new DockPanel { DockManager = this };
+            panel.Dock = dock;
+            Form?.Controls.Add(panel);
+            return panel;
+        }
+
+        internal void OnPanelClosed(DockPanel panel)
+        {
+            if (_activePanel == panel) ActivePanel = null;
+        }
+    }
+}
+
+namespace DevExpress.XtraBars.Docking2010.Views
+{
+    public class DocumentProperties
+    {
+        public DefaultBoolean AllowClose { get; set; }
+        public DefaultBoolean AllowFloat { get; set; }
+    }
+
+    public class DocumentEventArgs : EventArgs
+    {
+        public DocumentEventArgs(BaseDocument document) { Document = document; }
+        public BaseDocument Document { get; }
+    }
+    public delegate void DocumentEventHandler(object sender, DocumentEventArgs e);
+
+    public class DocumentCancelEventArgs : CancelEventArgs
+    {
+        public DocumentCancelEventArgs(BaseDocument document) { Document = document; }
+        public BaseDocument Document { get; }
+    }
+    public delegate void DocumentCancelEventHandler(object sender, DocumentCancelEventArgs e);
+
+    /// <summary>A document of a documents view: a caption over a control.</summary>
+    public class BaseDocument : Component
+    {
+        public string Caption { get; set; }
+        public Control Control { get; set; }
+        public DocumentProperties Properties { get; } = new DocumentProperties();
+        public bool IsFloating { get; set; }
+        public bool IsDisposing { get; private set; }
+        public object Container { get; set; }
+        public DocumentManager Manager { get; set; }
+        protected override void Dispose(bool disposing)
+        {
+            IsDisposing = true;
+            base.Dispose(disposing);
+        }
+    }
+
+    public class BaseView : Component
+    {
+        public BaseDocument ActiveDocument { get; set; }
+    }
+
+    /// <summary>Owner of a documents view.</summary>
+    public class DocumentManager : Component
+    {
+        public BaseView View { get; set; } = new BaseView();
+    }
+}
+
+namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
+{
+    /// <summary>A document of a tabbed view; IsSelected follows the selected tab.</summary>
+    public class Document : BaseDocument
+    {
+        private bool _isSelected;
+        public event DocumentEventHandler IsSelectedChanged;
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set
+            {
+                if (_isSelected == value) return;
+                _isSelected = value;
+                IsSelectedChanged?.Invoke(this, new DocumentEventArgs(this));
+            }
+        }
+    }
+}

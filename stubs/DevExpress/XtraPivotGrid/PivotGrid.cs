@@ -1,0 +1,197 @@
+// Plain stand-in for DevExpress v19.2 WinForms (not served here): DevExpress.XtraPivotGrid.
+// The pivot grid keeps its fields and their areas and shows the data source rows, with the
+// fields' columns, in a WinForms DataGridView (no pivoting of its own). ExportToXlsx writes those
+// rows as a one-sheet workbook.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.Utils.Menu;
+
+namespace DevExpress.XtraPivotGrid
+{
+    public enum PivotArea { RowArea, ColumnArea, FilterArea, DataArea }
+    [Flags] public enum PivotGridResetOptions { None = 0, OptionsView = 1, OptionsData = 2, All = 0xff }
+
+    public class PivotGridFieldOptions
+    {
+        public bool ShowSummaryTypeName { get; set; }
+        public bool AllowRunTimeSummaryChange { get; set; }
+    }
+
+    public class PivotGridField
+    {
+        private PivotArea _area;
+        public PivotGridField() { }
+        public PivotGridField(string fieldName, PivotArea area) { FieldName = fieldName; _area = area; }
+        internal PivotGridControl Owner { get; set; }
+        public string Name { get; set; }
+        public string FieldName { get; set; }
+        public string Caption { get; set; }
+        public FormatInfo CellFormat { get; } = new FormatInfo();
+        public PivotGridFieldOptions Options { get; } = new PivotGridFieldOptions();
+        public PivotArea Area
+        {
+            get => _area;
+            set
+            {
+                if (_area == value) return;
+                var e = new PivotAreaChangingEventArgs(this, value);
+                Owner?.RaiseFieldAreaChanging(e);
+                if (!e.Allow) return;
+                _area = value;
+                Owner?.RefreshGrid();
+            }
+        }
+    }
+
+    public class PivotGridFieldCollection : CollectionBase
+    {
+        private readonly PivotGridControl _owner;
+        internal PivotGridFieldCollection(PivotGridControl owner) { _owner = owner; }
+        public PivotGridField this[int index] => (PivotGridField)List[index];
+        public int Add(PivotGridField field) => List.Add(field);
+        protected override void OnInsertComplete(int index, object value) { ((PivotGridField)value).Owner = _owner; _owner.RefreshGrid(); }
+        protected override void OnRemoveComplete(int index, object value) => _owner.RefreshGrid();
+        protected override void OnClearComplete() => _owner.RefreshGrid();
+    }
+
+    public class PivotAreaChangingEventArgs : EventArgs
+    {
+        public PivotAreaChangingEventArgs(PivotGridField field, PivotArea newArea) { Field = field; NewArea = newArea; }
+        public PivotGridField Field { get; }
+        public PivotArea NewArea { get; }
+        public bool Allow { get; set; } = true;
+    }
+    public delegate void PivotAreaChangingEventHandler(object sender, PivotAreaChangingEventArgs e);
+
+    public class PopupMenuShowingEventArgs : EventArgs
+    {
+        public PopupMenuShowingEventArgs(DXPopupMenu menu) { Menu = menu; }
+        public DXPopupMenu Menu { get; }
+        public bool Allow { get; set; } = true;
+    }
+    public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
+
+    public class PivotGridOptionsMenu
+    {
+        public bool EnableFieldValueMenu { get; set; } = true;
+        public bool EnableFormatRulesMenu { get; set; }
+        public bool EnableHeaderAreaMenu { get; set; } = true;
+        public bool EnableHeaderMenu { get; set; } = true;
+    }
+
+    public class PivotGridOptionsLayoutColumns
+    {
+        public bool AddNewColumns { get; set; } = true;
+        public bool RemoveOldColumns { get; set; } = true;
+        public bool StoreAllOptions { get; set; }
+        public bool StoreLayout { get; set; } = true;
+        public bool StoreAppearance { get; set; }
+    }
+
+    public class PivotGridOptionsLayout
+    {
+        public PivotGridResetOptions ResetOptions { get; set; }
+        public bool StoreAllOptions { get; set; }
+        public bool StoreAppearance { get; set; }
+        public bool StoreDataSettings { get; set; } = true;
+        public bool StoreFormatRules { get; set; }
+        public bool StoreVisualOptions { get; set; } = true;
+        public PivotGridOptionsLayoutColumns Columns { get; } = new PivotGridOptionsLayoutColumns();
+    }
+
+    /// <summary>A pivot grid over a WinForms DataGridView of the data source rows.</summary>
+    public class PivotGridControl : Control
+    {
+        private readonly DataGridView _grid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, AutoGenerateColumns = false };
+        private object _dataSource;
+
+        public PivotGridControl()
+        {
+            Fields = new PivotGridFieldCollection(this);
+            Controls.Add(_grid);
+            _grid.MouseClick += (s, e) =>
+            {
+                if (e.Button != MouseButtons.Right) return;
+                var menu = new DXPopupMenu();
+                var args = new PopupMenuShowingEventArgs(menu);
+                PopupMenuShowing?.Invoke(this, args);
+                if (args.Allow && menu.Items.Count > 0) menu.ShowPopup(this, e.Location);
+            };
+        }
+
+        public event PivotAreaChangingEventHandler FieldAreaChanging;
+        public event PopupMenuShowingEventHandler PopupMenuShowing;
+
+        public PivotGridFieldCollection Fields { get; }
+        public PivotGridOptionsMenu OptionsMenu { get; } = new PivotGridOptionsMenu();
+        public PivotGridOptionsLayout OptionsLayout { get; } = new PivotGridOptionsLayout();
+
+        public object DataSource
+        {
+            get => _dataSource;
+            set { _dataSource = value; RefreshGrid(); }
+        }
+
+        internal void RaiseFieldAreaChanging(PivotAreaChangingEventArgs e) => FieldAreaChanging?.Invoke(this, e);
+
+        private IList<object> Rows => (_dataSource == null ? null : ListBindingHelper.GetList(_dataSource) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+
+        private IEnumerable<PivotGridField> ShownFields => Fields.Cast<PivotGridField>().OrderBy(f => f.Area == PivotArea.FilterArea ? 1 : 0);
+
+        internal void RefreshGrid()
+        {
+            _grid.Columns.Clear();
+            _grid.Rows.Clear();
+            var fields = ShownFields.ToList();
+            foreach (var f in fields) _grid.Columns.Add(f.Name ?? f.FieldName, f.Caption ?? f.FieldName);
+            if (fields.Count == 0) return;
+            foreach (var row in Rows) _grid.Rows.Add(fields.Select(f => (object)Text(row, f)).ToArray());
+        }
+
+        private static string Text(object row, PivotGridField f)
+        {
+            var value = TypeDescriptor.GetProperties(row).Find(f.FieldName ?? "", true)?.GetValue(row);
+            return f.CellFormat.FormatType != FormatType.None ? f.CellFormat.GetDisplayText(value) : Convert.ToString(value, CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>Writes the shown rows (field captions first) as an .xlsx workbook of one sheet.</summary>
+        public void ExportToXlsx(string filePath, object options)
+        {
+            var fields = ShownFields.ToList();
+            var lines = new List<IList<string>> { fields.Select(f => f.Caption ?? f.FieldName).ToList() };
+            lines.AddRange(Rows.Select(r => (IList<string>)fields.Select(f => Text(r, f)).ToList()));
+            using (var file = File.Create(filePath))
+            using (var zip = new ZipArchive(file, ZipArchiveMode.Create))
+            {
+                void Entry(string name, string xml)
+                {
+                    using (var w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false))) w.Write(xml);
+                }
+                Entry("[Content_Types].xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\"><Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/><Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/><Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
+                Entry("_rels/.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
+                Entry("xl/workbook.xml", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+                Entry("xl/_rels/workbook.xml.rels", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\"><Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
+                var sheet = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?><worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>");
+                foreach (var line in lines)
+                {
+                    sheet.Append("<row>");
+                    foreach (var cell in line)
+                        sheet.Append("<c t=\"inlineStr\"><is><t>").Append(SecurityElement.Escape(cell ?? "")).Append("</t></is></c>");
+                    sheet.Append("</row>");
+                }
+                sheet.Append("</sheetData></worksheet>");
+                Entry("xl/worksheets/sheet1.xml", sheet.ToString());
+            }
+        }
+    }
+}
