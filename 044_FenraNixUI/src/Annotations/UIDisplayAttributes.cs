@@ -1,4 +1,5 @@
 using System;
+using FenraNix.UI.Components;
 
 namespace FenraNix.UI.Annotations
 {
@@ -118,6 +119,11 @@ namespace FenraNix.UI.Annotations
     [AttributeUsage(AttributeTargets.Property, AllowMultiple = true)]
     public abstract class UIValidationAttribute : Attribute
     {
+        /// <summary>
+        /// The state a failed check gives the member.
+        /// </summary>
+        public DataStateType InvalidState { get; set; } = DataStateType.Error;
+
         public abstract bool IsValid(object value);
     }
 }

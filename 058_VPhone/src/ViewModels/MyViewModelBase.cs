@@ -10,7 +10,7 @@ using VPhone.Framework.ComponentModel;
 
 namespace VPhone.ViewModels
 {
-    public class MyViewModelBase : TreeRelationModel
+    public class MyViewModelBase : FenraNix.UI.Components.TreeRelationModelBase
     {
         protected void CallOnUIThread(Action action)
         {

@@ -1,6 +1,6 @@
 using VPhone.Framework;
 
-using VPT = VPhone.Framework.ComponentModel.TreeRelationModel;
+using VPT = FenraNix.UI.Components.TreeRelationModelBase;
 
 namespace VPhone.ViewModels
 {

@@ -14,7 +14,7 @@ namespace VPhone.ViewModels
         protected UIViewModelBase() : base() { }
     }
 
-    public abstract class UIViewModel : VPhone.Framework.ComponentModel.TreeRelationModel
+    public abstract class UIViewModel : FenraNix.UI.Components.TreeRelationModelBase
     {
         internal void CallPropertyChanged()
         {

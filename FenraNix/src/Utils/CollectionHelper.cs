@@ -13,10 +13,23 @@ namespace FenraNix.Utils
         /// Yields the root, then each next item from <paramref name="recursiveSelector"/> until it
         /// gives null. A null root yields nothing.
         /// </summary>
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         public static IEnumerable<TSource> Recursive<TSource>(this TSource root, Func<TSource, TSource> recursiveSelector)
             where TSource : class
         {
             for (var current = root; current != null; current = recursiveSelector(current))
+                yield return current;
+        }
+        /// <summary>
+        /// As above, for a selector whose result type is wider than the root's: the walk goes on
+        /// while the items are of the root's type and stops at the first that is not (or null).
+        /// Where both overloads fit, the one above is chosen.
+        /// </summary>
+        public static IEnumerable<TItem> Recursive<TSource, TItem>(this TSource root, Func<TSource, TItem> recursiveSelector)
+            where TSource : class, TItem
+            where TItem : class
+        {
+            for (TItem current = root; current != null; current = current is TSource source ? recursiveSelector(source) : null)
                 yield return current;
         }
         /// <summary>
@@ -237,3 +250,22 @@ namespace FenraNix.Utils
         }
     }
 }
+#if !NET9_0_OR_GREATER
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// The compiler's overload priority marker, which net48 lacks.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
+    internal sealed class OverloadResolutionPriorityAttribute : Attribute
+    {
+        public int Priority { get; }
+
+        public OverloadResolutionPriorityAttribute(int priority)
+        {
+            Priority = priority;
+        }
+    }
+}
+#endif

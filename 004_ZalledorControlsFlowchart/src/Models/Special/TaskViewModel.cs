@@ -14,7 +14,7 @@ namespace Zalledor.Controls.Flowchart.Models.Special
     /// editors from row 0 to row 3.
     /// </summary>
     [UIDisplay(typeof(Names))]
-    public class TaskViewModel : ELMEVEX.ComponentModel.TreeRelationModel
+    public class TaskViewModel : FenraNix.UI.Components.TreeRelationModelBase
     {
         /// <summary>
         /// Holds a clone of the source model; the caller must read it back to keep the edits.

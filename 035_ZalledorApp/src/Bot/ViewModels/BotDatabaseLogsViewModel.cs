@@ -10,7 +10,7 @@ using ELMEVEX.Controls;
 
 namespace Zalledor.App.Bot.ViewModels
 {
-    public class BotDatabaseLogsViewModel : TreeRelationModel
+    public class BotDatabaseLogsViewModel : FenraNix.UI.Components.TreeRelationModelBase
     {
         private class EditorAttribute : UIEditorAttribute
         {

@@ -10,7 +10,7 @@ using ELMEVEX.ComponentModel;
 
 namespace Zalledor.App.Bot.ViewModels
 {
-    public class BotLogsViewModel : TreeRelationModel, IDisposable
+    public class BotLogsViewModel : FenraNix.UI.Components.TreeRelationModelBase, IDisposable
     {
         private bool _logsEnabledFirstCalled;
 

@@ -38,7 +38,7 @@ namespace Zalledor.App.Commands.Diagnostics
         [UIWindow(UIWindowType.Dialog)]
         [UIWindowLayout(MinWidth = 400, MinHeight = 120)]
         [UIController]
-        private class LogSettings : ELMEVEX.ComponentModel.TreeRelationModel
+        private class LogSettings : FenraNix.UI.Components.TreeRelationModelBase
         {
             protected override int Version => 0;
 

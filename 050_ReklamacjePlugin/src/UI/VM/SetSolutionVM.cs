@@ -14,7 +14,7 @@ namespace ReklamacjePlugin.UI.VM
     /// Model ustawiania rozwiązaania dla pozycji reklamacji
     /// </summary>
     [UIController(typeof(SetSolutionController))]
-    public class SetSolutionVM: TreeRelationModel
+    public class SetSolutionVM: FenraNix.UI.Components.TreeRelationModelBase
     {
         /// <summary>
         /// Element slownika rozwiązań

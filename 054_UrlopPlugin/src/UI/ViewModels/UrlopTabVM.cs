@@ -15,7 +15,7 @@ namespace UrlopPlugin.UI.ViewModels
     /// </summary>
     [UIWindow(UIWindowType.Tab)]
     [UIController(typeof(UrlopTabController))]
-    public class UrlopTabVM : TreeRelationModel
+    public class UrlopTabVM : FenraNix.UI.Components.TreeRelationModelBase
     {
         private static string _title = "Urlop";
         public eProcedureType ProcedureType { get; set; }

@@ -18,7 +18,7 @@ namespace VPhone.ViewModels.Chat
     /// </summary>
     [UIController(typeof(AppController))]
     [UIWindowLayout(MinWidth = 450, Width = 800, MinHeight = 400, Height = 400)]
-    public class ChatConversationVM : TreeRelationModel
+    public class ChatConversationVM : FenraNix.UI.Components.TreeRelationModelBase
     {
         readonly Boolean _isChannel;
         protected override Int32 Version => 0;
@@ -169,7 +169,7 @@ namespace VPhone.ViewModels.Chat
         }
 
 
-        public class ChatIdentitySelectListItemVM : TreeRelationModel
+        public class ChatIdentitySelectListItemVM : FenraNix.UI.Components.TreeRelationModelBase
         {
             public IChatIdentity Identity { get; }
             public String Id => Identity.FullId;

@@ -7,7 +7,7 @@ using FenraNix.UI.Annotations;
 
 namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
 {
-    public class StepRowModel : TreeRelationModel
+    public class StepRowModel : FenraNix.UI.Components.TreeRelationModelBase
     {
         public StepModel Model { get; set; }
 

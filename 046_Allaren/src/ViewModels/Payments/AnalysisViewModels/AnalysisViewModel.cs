@@ -19,7 +19,7 @@ namespace Allaren.ViewModels.Payments.AnalysisViewModels
     {
         public AnalysisViewModel(Dictionary<string, List<AnalysisModel>> dict, CalculatorBase<TEntity> calculator)
         {
-            MenuItems = new List<TreeRelationModel>();
+            MenuItems = new List<FenraNix.UI.Components.TreeRelationModelBase>();
 
             if (dict != null)
             {
@@ -40,7 +40,7 @@ namespace Allaren.ViewModels.Payments.AnalysisViewModels
         }
 
         [UIList(ViewType = UIListViewType.Tree, ShowFind = true, ShowMenu = false, Editable = false, ReadOnly = true)]
-        public IList<TreeRelationModel> MenuItems { get; }
+        public IList<FenraNix.UI.Components.TreeRelationModelBase> MenuItems { get; }
 
         public override string ToString()
         {

@@ -16,7 +16,7 @@ namespace ELMEVEX.App.Windows.Toolboxes
   /// current state.
   /// </summary>
   [UIController]
-  class NavMenuToolbarSettings : TreeRelationModel
+  class NavMenuToolbarSettings : FenraNix.UI.Components.TreeRelationModelBase
   {
     private ChildCollection<NavMenuToolbarSettingsEntry> _items;
 

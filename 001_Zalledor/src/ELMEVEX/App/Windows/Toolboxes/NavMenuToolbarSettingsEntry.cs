@@ -11,7 +11,7 @@ namespace ELMEVEX.App.Windows.Toolboxes
   /// One row in the settings list; only Visible can change, and it is what the toolbar saves as
   /// hidden or shown.
   /// </summary>
-  class NavMenuToolbarSettingsEntry : TreeRelationObject
+  class NavMenuToolbarSettingsEntry : FenraNix.UI.Components.TreeRelationObjectBase
   {
     private bool _visible;
 

@@ -61,7 +61,7 @@ public class AllarenLicenseRegistrationController : AllarenController<AllarenLic
         // instead of keeping the one Refresh restored.
         model.SelectedProduct = model.Products.FirstOrDefault(x => x.ProductId == licenses.FirstOrDefault()?.License?.Data?.ProductId);
 
-        AllarenUIManager.ShowMessage (null, DataStateType.Info, Models.AllarenLicenseRegistrationVM_RestartAllaren);
+        AllarenUIManager.ShowMessage (null, DataStateType.Information, Models.AllarenLicenseRegistrationVM_RestartAllaren);
     }
     [UICommand]
     public void SaveLicenseRequest(AllarenLicenseRegistrationVM model)

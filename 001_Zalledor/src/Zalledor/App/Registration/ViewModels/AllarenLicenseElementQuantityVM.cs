@@ -12,7 +12,7 @@ using FenraNix.UI.Components.Styles;
 namespace Zalledor.App.Registration.ViewModels;
 
 [UIDisplay(typeof(Models))]
-public class AllarenLicenseElementQuantityVM : TreeRelationModel, IGridRowObjectStyleProvider
+public class AllarenLicenseElementQuantityVM : FenraNix.UI.Components.TreeRelationModelBase, IGridRowObjectStyleProvider
 {
     private int? _quantityUsed;
 

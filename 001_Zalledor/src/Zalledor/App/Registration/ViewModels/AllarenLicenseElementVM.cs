@@ -11,7 +11,7 @@ using FenraNix.UI.Components.Styles;
 namespace Zalledor.App.Registration.ViewModels;
 
 [UIDisplay(typeof(Models))]
-public class AllarenLicenseElementVM : TreeRelationModel, IGridRowObjectStyleProvider
+public class AllarenLicenseElementVM : FenraNix.UI.Components.TreeRelationModelBase, IGridRowObjectStyleProvider
 {
     public AllarenLicenseDataElementModel Model { get; }
     public string ElementId => Model.ElementId;

@@ -20,7 +20,7 @@ namespace Zalledor.App.Registration.ViewModels;
 /// recomputed.
 /// </summary>
 [UIDisplay(typeof(Models))]
-public class AllarenLicenseProductVM: TreeRelationModel, IGridRowObjectStyleProvider
+public class AllarenLicenseProductVM: FenraNix.UI.Components.TreeRelationModelBase, IGridRowObjectStyleProvider
 {
     [Browsable(false)]
     public virtual AllarenLicenseModel Model { get; }

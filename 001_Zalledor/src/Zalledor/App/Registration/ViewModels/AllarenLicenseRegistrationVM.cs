@@ -23,7 +23,7 @@ namespace Zalledor.App.Registration.ViewModels;
 [UIController(typeof(AllarenLicenseRegistrationController))]
 [UIWindowLayout(MinHeight = 700, Height = 700, MinWidth = 1000, Width = 1000)]
 [UIDisplay(typeof(Models))]
-public class AllarenLicenseRegistrationVM: TreeRelationModel
+public class AllarenLicenseRegistrationVM: FenraNix.UI.Components.TreeRelationModelBase
 {
     [UIList(ViewType = UIListViewType.Details, SelectMode = UIListSelectMode.Single, ShowMenu = false, ShowFind = true, Editable = false, ReadOnly = true, FocusedRowProperty = nameof(SelectedProduct))]
     [UILayout(Row = 0, Column = 0, ColumnSizeMode = SizeMode.AbsoluteMax, ColumnSize = 300)]

@@ -15,7 +15,7 @@ namespace Zalledor.Forms.Flowchart.Models.Special
 {
     [UIDisplay(typeof(Names))]
     [UIWindowLayout(MinWidth = 300, MinHeight = 130)]
-    public class AttachmentCloseViewModel : TreeRelationModel
+    public class AttachmentCloseViewModel : FenraNix.UI.Components.TreeRelationModelBase
     {
         #region ================================  PROPERTIES  ============================================================
 
