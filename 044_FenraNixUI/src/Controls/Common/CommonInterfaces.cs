@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Common
+{
+    public interface IBadgeControl
+    {
+    }
+    public interface IButtonControl
+    {
+    }
+    public interface ICheckButton
+    {
+        event EventHandler CheckedChanged;
+    }
+    public interface ICheckButtonControl
+    {
+    }
+    public interface IControlFocusController
+    {
+    }
+    public interface IControlWithBackgroundImage
+    {
+    }
+    public interface IControlWithLink
+    {
+    }
+    public interface IControlWithStyle
+    {
+    }
+    public interface IImageViewControl
+    {
+    }
+    public interface ILabelControl
+    {
+        UIColor Color { get; set; }
+        UIFont Font { get; set; }
+    }
+    public interface IPlaceholderControl
+    {
+        object Tag { get; set; }
+    }
+    public interface ISearchBarControl
+    {
+    }
+    public interface ISearchBarControlWithProgress
+    {
+    }
+    public interface ISeparatorControl
+    {
+    }
+    public interface IStaticControl
+    {
+    }
+    public interface ITextControl
+    {
+    }
+    public interface IVisualControlLayout
+    {
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+
+namespace FenraNix.UI.Controls
+{
+    /// <summary>
+    /// Platform operations on controls of any kind: identity, parents and children, focus and
+    /// layout. The platforms override what their controls support.
+    /// </summary>
+    public abstract class ControlManager
+    {
+        /// <summary>
+        /// The visual controller of the control: its own when it is an IControl, else one the
+        /// platform makes for it.
+        /// </summary>
+        public IControlVisualController GetControlInfo(object control)
+        {
+            return control is IControl c ? c.VisualController : CreateControlInfo(control);
+        }
+        protected abstract IControlVisualController CreateControlInfo(object control);
+
+        public virtual object GetAsPlatformControl(object control) => control is IControl c ? c.VisualController.Control : control;
+        public virtual bool EndEditOnActiveControl(object control) => true;
+
+        public virtual string GetId(object control) => null;
+        public virtual object FindById(object control, string id) => null;
+
+        public virtual IViewFocusState GetFocusState(object container) => null;
+        public virtual void RestoreFocusState(object container, IViewFocusState focusState)
+        {
+        }
+
+        public virtual object GetParent(object control) => null;
+        public IList GetChildren(object control) => GetChildrenDefault(control);
+        protected virtual IList GetChildrenDefault(object control) => Array.Empty<object>();
+        public virtual object GetChildLayoutInfoDefault(object container, object child) => null;
+        public virtual void InsertChildDefault(object container, object child, object childLayoutInfo)
+        {
+            throw new NotSupportedException();
+        }
+        public virtual bool RemoveChildDefault(object container, object child) => false;
+        public virtual bool TryInsert(object container, object child, int newIndex) => false;
+        public virtual bool TryChangeChildIndex(object container, object child, int newIndex) => false;
+
+        public virtual bool SuspendLayout(object control)
+        {
+            if (!(control is IControlWithLayoutSuspend c))
+                return false;
+
+            c.SuspendLayout();
+            return true;
+        }
+        public virtual bool ResumeLayout(object control, bool performLayout)
+        {
+            if (!(control is IControlWithLayoutSuspend c))
+                return false;
+
+            c.ResumeLayout(performLayout);
+            return true;
+        }
+    }
+}

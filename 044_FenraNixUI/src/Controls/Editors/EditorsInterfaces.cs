@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Editors
+{
+    public interface IBufferedEditControl
+    {
+        void CompleteChanges();
+    }
+    public interface ICheckEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IColorEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IComboBoxEditControl : IEditControl, IControlWithReadOnly
+    {
+        object DataSource { get; set; }
+        string DisplayMember { get; set; }
+        string ValueMember { get; set; }
+        bool AllowNull { get; set; }
+    }
+    public interface IControlWithBackground
+    {
+    }
+    public interface IControlWithColor
+    {
+    }
+    public interface IControlWithDataStateColor
+    {
+    }
+    public interface IControlWithFont
+    {
+    }
+    public interface IDateEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IDateTimeEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IDateTimeRangeEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IDirectoryEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IFileEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface IImageEditControl
+    {
+    }
+    public interface ILookupEditControl
+    {
+    }
+    public interface ILookupEditCoreControl : IEditControl, IControlWithReadOnly
+    {
+        event EventHandler TextChanged;
+    }
+    public interface INumericEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface ISwitchEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface ITextAreaEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface ITextEditControl : IEditControl, IControlWithReadOnly
+    {
+        UIKeyboard Keyboard { get; set; }
+    }
+    public interface ITimeSpanEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface ITokenEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+    public interface ITrackBarEditControl : IEditControl, IControlWithReadOnly
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Features
+{
+    public interface IToolTipManager
+    {
+    }
+}

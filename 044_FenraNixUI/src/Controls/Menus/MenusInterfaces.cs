@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Menus
+{
+    public interface IContextMenu
+    {
+    }
+    public interface IContextMenuButton : IButton
+    {
+        string ShortcutKeyDisplayString { get; set; }
+        void Add(IContextMenuButton child);
+    }
+    public interface IContextMenuController
+    {
+    }
+    public interface IControlWithMenu
+    {
+    }
+    public interface IControlWithPadding
+    {
+    }
+    public interface IToolboxMenuControl : FenraNix.UI.Controls.Layouts.ILayoutControl
+    {
+    }
+}

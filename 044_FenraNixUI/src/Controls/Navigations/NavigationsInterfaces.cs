@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Navigations
+{
+    public interface ICrumbBarControl
+    {
+    }
+    public interface ICrumbBarItem
+    {
+    }
+    public interface INavBarControl
+    {
+        IList<INavBarGroup> Groups { get; set; }
+        INavBarGroup CreateGroup();
+        INavBarItem CreateItem();
+    }
+    public interface INavBarGroup
+    {
+    }
+    public interface INavBarItem
+    {
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Menus;
+
+namespace FenraNix.UI.Controls.Ribbons
+{
+    public interface IBackstageViewButtonItem
+    {
+    }
+    public interface IBackstageViewControl
+    {
+        IList<IBackstageViewItemBase> Items { get; set; }
+        object Tag { get; set; }
+    }
+    public interface IBackstageViewItem
+    {
+    }
+    public interface IBackstageViewItemBase
+    {
+    }
+    public interface IBackstageViewItemSeparator
+    {
+    }
+    public interface IBackstageViewTabItem
+    {
+    }
+    public interface IControlWithSections
+    {
+    }
+    public interface IRecentView
+    {
+    }
+    public interface IRecentViewButtonItem
+    {
+    }
+    public interface IRecentViewControl
+    {
+        IRecentViewPanel MainPanel { get; set; }
+        IRecentViewPanel DefaultContentPanel { get; set; }
+        string Title { get; set; }
+        object Tag { get; set; }
+    }
+    public interface IRecentViewItem
+    {
+    }
+    public interface IRecentViewItemBase
+    {
+    }
+    public interface IRecentViewItemSeparator
+    {
+    }
+    public interface IRecentViewLabelItem
+    {
+    }
+    public interface IRecentViewPanel
+    {
+    }
+    public interface IRecentViewTabItem
+    {
+    }
+    public interface IRibbonCheckButtonItem
+    {
+    }
+    public interface IRibbonControl
+    {
+        IList<IRibbonPage> Pages { get; set; }
+        IList<IRibbonItem> Items { get; set; }
+        IList<IRibbonItemLink> QuickToolbarItemLinks { get; set; }
+        IList<IRibbonItemLink> PageHeaderItemLinks { get; set; }
+        IList<IRibbonItemLink> StatusItemLinks { get; set; }
+        IRibbonPage SelectedPage { get; set; }
+    }
+    public interface IRibbonControlWithBackstageView
+    {
+    }
+    public interface IRibbonControlWithMenuButton
+    {
+    }
+    public interface IRibbonItem
+    {
+    }
+    public interface IRibbonItemLink
+    {
+    }
+    public interface IRibbonPage
+    {
+    }
+    public interface IRibbonPageGroup
+    {
+    }
+}

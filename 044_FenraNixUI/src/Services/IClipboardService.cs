@@ -1,0 +1,7 @@
+namespace FenraNix.UI.Services
+{
+    public interface IClipboardService
+    {
+        void SetText(string text);
+    }
+}

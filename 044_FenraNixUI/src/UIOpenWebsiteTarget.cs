@@ -1,0 +1,9 @@
+namespace FenraNix.UI
+{
+    public enum UIOpenWebsiteTarget
+    {
+        Default,
+        NewTab,
+        SameTab
+    }
+}
