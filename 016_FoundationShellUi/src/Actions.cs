@@ -9,7 +9,6 @@ public enum ZoomMode { Fit, Actual, FitWidth, Custom }
 public enum ExplorerViewMode { Details, Thumbnails }
 public enum FinderViewMode { Icon, List, Columns, Gallery }
 public enum FinderSidebarSpecialKind { Recents, Network, Trash }
-public enum DiffLineKind { Context, Add, Remove, HunkHeader, Notice }
 /// <summary>
 /// Values are set explicitly, so the numbers stay fixed if members are added or reordered; Critical
 /// sits far above the rest.

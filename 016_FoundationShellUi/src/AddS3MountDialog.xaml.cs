@@ -86,7 +86,7 @@ public partial class AddS3MountDialog : Window
             Bucket: BucketBox.Text.Trim(),
             RootPrefix: (RootPrefixBox.Text ?? string.Empty).Trim(),
             AccessKey: AccessKeyBox.Text.Trim(),
-            SecretAccessKey: SecretKeyBox.Password);
+            SecretKey: SecretKeyBox.Password);
 
         DialogResult = true;
         Close();

@@ -222,7 +222,7 @@ public partial class App : Application
         catch (Exception ex)
         {
             Logger.GetCommonLogger().LogWarning("[App] Theme load failed; falling back to Auto: " + ex.Message);
-            ThemeManager.Apply(ThemeMode.Auto);
+            ThemeManager.Apply(Foundation.Shell.Ui.ThemeMode.Auto);
         }
 
         // Apply the saved UI language override (or follow the OS culture when null) before

@@ -408,7 +408,7 @@ public partial class ConsoleWindow : Window
             out var targets))
             return;
 
-        await FocusedVm.DeleteAsync(targets, recursive: true, moveToTrash: !permanent);
+        await FocusedVm.DeleteAsync(targets, recursive: true, moveToRecycleBin: !permanent);
 
         // Refresh the OTHER pane in case the user is mid-way through a
         // cross-pane move/copy and the destination's free-space should

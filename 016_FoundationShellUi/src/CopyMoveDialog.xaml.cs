@@ -43,7 +43,7 @@ public partial class CopyMoveDialog : Window
         Policy = PolicySkip.IsChecked == true
             ? ConflictPolicy.Skip
             : PolicySkipIfOlder.IsChecked == true
-                ? ConflictPolicy.SkipIfDestinationIsNewer
+                ? ConflictPolicy.SkipIfOlder
                 : PolicyAutoRename.IsChecked == true
                     ? ConflictPolicy.AutoRename
                     : PolicyFail.IsChecked == true

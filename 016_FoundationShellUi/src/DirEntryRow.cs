@@ -164,8 +164,8 @@ public sealed class DirEntryRow : INotifyPropertyChanged
         ModifiedUtc = e.ModifiedUtc,
         Icon = DetermineIcon(e.Name, e.IsDirectory),
         KindBucket = DetermineKind(e.Name, e.IsDirectory),
-        IsLocked = (e.Attributes & FileAttributes.ReadOnly) != 0,
-        IsHidden = (e.Attributes & FileAttributes.Hidden) != 0,
+        IsLocked = (e.Attributes & Foundation.Shell.Contracts.V1.Common.FileAttributes.ReadOnly) != 0,
+        IsHidden = (e.Attributes & Foundation.Shell.Contracts.V1.Common.FileAttributes.Hidden) != 0,
         Depth = 0,
         HasChildren = e.IsDirectory && e.Name != ".."
     };
@@ -183,7 +183,7 @@ public sealed class DirEntryRow : INotifyPropertyChanged
             FileSystemInfo info = isDirectory ? new DirectoryInfo(path) : new FileInfo(path);
             // Only reparse points count as links; every other path gives (false, null) without
             // reading LinkTarget.
-            if ((info.Attributes & FileAttributes.ReparsePoint) == 0) return (false, null);
+            if ((info.Attributes & System.IO.FileAttributes.ReparsePoint) == 0) return (false, null);
             // LinkTarget may be null for reparse points that are not symbolic links, so (true,
             // null) is possible.
             var target = info.LinkTarget;
@@ -212,7 +212,7 @@ public sealed class DirEntryRow : INotifyPropertyChanged
 
         long sizeBytes = 0;
         DateTime modifiedUtc = DateTime.MinValue;
-        FileAttributes attrs = FileAttributes.None;
+        System.IO.FileAttributes attrs = System.IO.FileAttributes.None;
         // Any failure keeps size 0, MinValue time and no attributes, yet the row is still returned
         // because existence was already confirmed.
         try
@@ -253,8 +253,8 @@ public sealed class DirEntryRow : INotifyPropertyChanged
             KindBucket = DetermineKind(name, isDir),
             Cloud = "",
             CloudTooltip = null,
-            IsLocked = (attrs & FileAttributes.ReadOnly) != 0,
-            IsHidden = (attrs & FileAttributes.Hidden) != 0,
+            IsLocked = (attrs & System.IO.FileAttributes.ReadOnly) != 0,
+            IsHidden = (attrs & System.IO.FileAttributes.Hidden) != 0,
             Depth = depth,
             HasChildren = isDir && name != ".."
         };

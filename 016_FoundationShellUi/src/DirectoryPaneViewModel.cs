@@ -1146,7 +1146,7 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
         }
         // Copy and move continue past per-item errors, so the terminal event can report
         // PartialSuccess with its failed and skipped counts.
-        var options = new FileTransferOptions(onConflict, ContinueOnError: true, PreservePaths: true);
+        var options = new FileTransferOptions(onConflict, PreserveAttributes: true, PreserveTimestamps: true, FollowSymlinks: false);
         try
         {
             // The same request and response contract is used for both copy and move. Only the

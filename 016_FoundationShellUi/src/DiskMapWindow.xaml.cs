@@ -628,7 +628,7 @@ public static class DragDropHelper
 
         // Name clashes at the destination keep both files and never overwrite.
         var policy = Foundation.Shell.Contracts.V1.Operations
-            .ConflictPolicy.KeepBoth;
+            .ConflictPolicy.AutoRename;
         if (shouldMove)
             await vm.MoveAsync(sources, destinationDir, policy);
         else

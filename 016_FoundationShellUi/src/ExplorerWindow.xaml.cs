@@ -1477,13 +1477,13 @@ public partial class ExplorerWindow : Window
         if (string.IsNullOrEmpty(dest)) return;
         if (intent == PasteIntent.Move)
         {
-            await ActiveTab.MoveAsync(paths, dest, ConflictPolicy.Rename);
+            await ActiveTab.MoveAsync(paths, dest, ConflictPolicy.AutoRename);
             // Clear since the source paths no longer exist.
             ClipboardOps.ClearIfCut();
         }
         else
         {
-            await ActiveTab.CopyAsync(paths, dest, ConflictPolicy.Rename);
+            await ActiveTab.CopyAsync(paths, dest, ConflictPolicy.AutoRename);
         }
     }
 
@@ -2531,7 +2531,7 @@ public partial class ExplorerWindow : Window
                 Entries.SelectedItems.OfType<DirEntryRow>().ToList(),
                 permanent, _settings, this, out var paths)) return;
         // Deletes are always recursive. The Recycle Bin is used unless the delete is permanent.
-        await ActiveTab.DeleteAsync(paths, recursive: true, toRecycleBin: !permanent);
+        await ActiveTab.DeleteAsync(paths, recursive: true, moveToRecycleBin: !permanent);
     }
 
     // ---------------------------------------------------------------

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
-using Foundation.Shell.Ui.Analytics;
 using Foundation.Shell.Ui.Tags;
 
 namespace Foundation.Shell.Ui;
@@ -144,12 +143,12 @@ public partial class FinderWindow : Window
         PreviewKeyDown += OnWindowPreviewKeyDown;
         // Apply rounded-corner chrome after the HWND exists, then once
         // more on Loaded to catch the re-create when the window is shown.
-        SourceInitialized += (_, _) => WindowChrome.SetRoundedCorners(this, on: true);
+        SourceInitialized += (_, _) => WindowChrome.SetRoundedCorners(this, rounded: true);
         Loaded += (_, _) =>
         {
-            WindowChrome.SetRoundedCorners(this, on: true);
+            WindowChrome.SetRoundedCorners(this, rounded: true);
             Dispatcher.BeginInvoke(
-                new Action(() => WindowChrome.SetRoundedCorners(this, on: true)),
+                new Action(() => WindowChrome.SetRoundedCorners(this, rounded: true)),
                 System.Windows.Threading.DispatcherPriority.Loaded);
         };
     }
@@ -408,7 +407,7 @@ public partial class FinderWindow : Window
         if (!FileOpsService.ConfirmAndPrepareDelete(selected, permanent, _settings, this, out var paths))
             return;
         // Shift+Delete passes permanent=true, so the items go through the non-trash path.
-        try { await ActiveTab.DeleteAsync(paths, recursive: true, sendToTrash: !permanent); }
+        try { await ActiveTab.DeleteAsync(paths, recursive: true, moveToRecycleBin: !permanent); }
         catch { /* best-effort */ }
     }
 
@@ -922,10 +921,10 @@ public partial class FinderWindow : Window
         return vol?.Free ?? string.Empty;
     }
 
-    private Foundation.Shell.Ui.Shell.VolumeRow? MatchVolume(string path)
+    private VolumeRow? MatchVolume(string path)
     {
         if (string.IsNullOrEmpty(path) || _viewModel?.Volumes == null) return null;
-        Foundation.Shell.Ui.Shell.VolumeRow? best = null;
+        VolumeRow? best = null;
         int longest = -1;
         foreach (var v in _viewModel.Volumes)
         {
@@ -1024,10 +1023,10 @@ public partial class FinderWindow : Window
 
     private void OnLocationCtxStorageClick(object sender, RoutedEventArgs e)
     {
-        var volumes = new List<Foundation.Shell.Ui.Shell.VolumeRow>();
+        var volumes = new List<VolumeRow>();
         foreach (var v in _viewModel.Volumes)
         {
-            if (v is Foundation.Shell.Ui.Shell.VolumeRow vr) volumes.Add(vr);
+            if (v is VolumeRow vr) volumes.Add(vr);
         }
         AnalyticsLauncher.OpenStorageWindow(this, volumes);
     }
@@ -1055,10 +1054,10 @@ public partial class FinderWindow : Window
 
     private void OnCtxAnalyzeStorageClick(object sender, RoutedEventArgs e)
     {
-        var volumes = new List<Foundation.Shell.Ui.Shell.VolumeRow>();
+        var volumes = new List<VolumeRow>();
         foreach (var v in _viewModel.Volumes)
         {
-            if (v is Foundation.Shell.Ui.Shell.VolumeRow vr) volumes.Add(vr);
+            if (v is VolumeRow vr) volumes.Add(vr);
         }
         AnalyticsLauncher.OpenStorageWindow(this, volumes);
     }
@@ -2393,7 +2392,7 @@ public partial class FinderWindow : Window
         if (_viewModel?.Volumes == null) return;
         foreach (var item in _viewModel.Volumes)
         {
-            if (item is not Foundation.Shell.Ui.Shell.VolumeRow row) continue;
+            if (item is not VolumeRow row) continue;
             if (string.IsNullOrEmpty(row.Path)) continue;
             Locations.Add(new FinderSidebarLocation { Volume = row });
         }
@@ -2659,9 +2658,9 @@ public partial class FinderWindow : Window
         try
         {
             if (copy)
-                await target.CopyAsync(paths, target.CurrentPath!, Foundation.Shell.Contracts.V1.Operations.ConflictPolicy.KeepBoth);
+                await target.CopyAsync(paths, target.CurrentPath!, Foundation.Shell.Contracts.V1.Operations.ConflictPolicy.AutoRename);
             else
-                await target.MoveAsync(paths, target.CurrentPath!, Foundation.Shell.Contracts.V1.Operations.ConflictPolicy.KeepBoth);
+                await target.MoveAsync(paths, target.CurrentPath!, Foundation.Shell.Contracts.V1.Operations.ConflictPolicy.AutoRename);
         }
         catch { /* best-effort */ }
         e.Handled = true;

@@ -123,7 +123,7 @@ public partial class QuickLookWindow : Window
             // for the fit-page DPI calculation.
             double w = BodyHost.ActualWidth  > 0 ? BodyHost.ActualWidth  : 800;
             double h = BodyHost.ActualHeight > 0 ? BodyHost.ActualHeight : 500;
-            int dpi = renderer.ComputePdfRenderDpi(0, ZoomMode.FitPage,
+            int dpi = renderer.ComputePdfRenderDpi(0, Foundation.Glance.Core.ZoomMode.FitPage,
                                                    96, w, h);
 
             var bmp = renderer.RenderPdfPage(0, dpi);

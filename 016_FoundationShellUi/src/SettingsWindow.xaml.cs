@@ -226,7 +226,7 @@ public partial class SettingsWindow : Window
 
     private void OnAddClick(object sender, RoutedEventArgs e)
     {
-        var dlg = new HandlerEditDialog(extension: "", command: "") { Owner = this };
+        var dlg = new HandlerEditDialog(initialExtension: "", initialCommand: "") { Owner = this };
         if (dlg.ShowDialog() != true) return;
         if (string.IsNullOrWhiteSpace(dlg.Extension)) return;
 

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Foundation.Shell.Contracts.Settings;
 using Foundation.Shell.Ui.Localization;
 using WpfMessageBox = System.Windows.MessageBox;
 using WpfMessageBoxButton = System.Windows.MessageBoxButton;

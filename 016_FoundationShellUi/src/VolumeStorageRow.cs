@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Foundation.Shell.Contracts.Settings;
 using Foundation.Shell.Ui.Storage;
 
 namespace Foundation.Shell.Ui;
@@ -278,7 +277,7 @@ internal sealed class VolumeStorageRow : Border
         {
             var analysis = await StorageAnalyzer.AnalyzeAsync(_volume.Path, progress, _cts.Token,
                                                               partialProgress,
-                                                              partialReportInterval: TimeSpan.FromSeconds(1));
+                                                              snapshotInterval: TimeSpan.FromSeconds(1));
             _lastAnalysis = analysis;
             // inProgress false folds the remaining pending bytes into Other, so the finished bar
             // has no placeholder.

@@ -247,7 +247,7 @@ VALUES($path, $name, $folder, $content, $size, $modified, $ext, $embedded);";
         if (filter is not null && !filter.IsPassthrough)
         {
             var sb = new System.Text.StringBuilder();
-            if (filter.Kind is not SearchKind.Any)
+            if (filter.Kind is not SearchKind.All)
             {
                 // Other is the complement of every known bucket, so it reuses the union list with
                 // NOT IN instead of a list of its own.

@@ -163,7 +163,7 @@ namespace Foundation.Shell.Ui.Search
                 double viewportH = BodyHost.ActualHeight > 0 ? BodyHost.ActualHeight : 460;
                 // Page index 0 at FitPage zoom against 96 DPI gives a render DPI sized to the
                 // current viewport.
-                int dpi = renderer.ComputePdfRenderDpi(0, ZoomMode.FitPage, 96, viewportW, viewportH);
+                int dpi = renderer.ComputePdfRenderDpi(0, Foundation.Glance.Core.ZoomMode.FitPage, 96, viewportW, viewportH);
                 var bitmap = renderer.RenderPdfPage(0, dpi);
                 if (bitmap == null) return false;
 

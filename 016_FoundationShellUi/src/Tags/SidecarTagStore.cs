@@ -4,7 +4,6 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Text.Json;
-using Foundation.Shell.Contracts.Media;
 
 /// <summary>
 /// Cross-platform tag store. Stores tags in a hidden JSON sidecar

@@ -3,7 +3,6 @@ namespace Foundation.Shell.Ui.Tags;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Foundation.Shell.Contracts.Media;
 
 /// <summary>
 /// One-shot legacy migration: tags used to live inside UiSettings.FinderFileTags
