@@ -422,7 +422,7 @@ namespace Zalledor.Services.Printing.AllarenDocuments
 
         private void FillBarCode(XRBarCode barCode, VpdStyle style, string kind, string text, bool forceHorizontal)
         {
-            var bcType = VpdBarCodeHelper.FromKind(kind, forceHorizontal);
+            (string Type, bool Vertical, int Width, int Height, bool HasText) bcType = VpdBarCodeHelper.FromKind(kind, forceHorizontal);
             // A vertical bar code is rotated, so its width and height are swapped before being
             // applied.
             if (bcType.Vertical)
