@@ -1,8 +1,6 @@
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
-using FenraNix.UI.Controllers;
 using FenraNix.Utils;
-using FenraNix.Utils.Extensions;
 using System.ComponentModel;
 using Allaren.Sketchbook.UI.ViewModels;
 

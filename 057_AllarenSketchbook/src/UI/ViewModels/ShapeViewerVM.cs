@@ -14,7 +14,6 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.Utils;
 using FenraNix.UI.Threading;
-using FenraNix.UI.ViewModels;
 
 
 namespace Allaren.Sketchbook.UI.ViewModels

@@ -10,7 +10,6 @@ using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.Utils;
 using FenraNix.UI.Threading;
-using FenraNix.UI.ViewModels;
 using Allaren.Sketchbook.ResourceClasses;
 
 namespace Allaren.Sketchbook.UI.ViewModels
