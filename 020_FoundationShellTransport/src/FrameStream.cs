@@ -50,15 +50,16 @@ public sealed class FrameStream : IDisposable
                 $"Serialized payload {bytes.Length} exceeds maximum {MaxFrameSize}");
 
         // Serialization happens outside the lock; only header, body and flush are held together so
-        // frames from different threads never interleave.
+        // frames from different threads never interleave. Once the lock is held the frame is written
+        // whole: a cancel between header and body would leave the stream torn.
         await _writeLock.WaitAsync(ct).ConfigureAwait(false);
         try
         {
             var header = new byte[4];
             BinaryPrimitives.WriteUInt32BigEndian(header, (uint)bytes.Length);
-            await _stream.WriteAsync(header, ct).ConfigureAwait(false);
-            await _stream.WriteAsync(bytes, ct).ConfigureAwait(false);
-            await _stream.FlushAsync(ct).ConfigureAwait(false);
+            await _stream.WriteAsync(header, CancellationToken.None).ConfigureAwait(false);
+            await _stream.WriteAsync(bytes, CancellationToken.None).ConfigureAwait(false);
+            await _stream.FlushAsync(CancellationToken.None).ConfigureAwait(false);
         }
         finally { _writeLock.Release(); }
     }

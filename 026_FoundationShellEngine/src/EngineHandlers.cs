@@ -1,7 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
-using Foundation.Shell.Contracts.V1.Changes;
 using Foundation.Shell.Contracts.V1.Common;
 using Foundation.Shell.Contracts.V1.Directories;
 using Foundation.Shell.Contracts.V1.Volumes;
@@ -67,7 +66,7 @@ public static class EngineHandlers
 
     /// <summary>
     /// Read a chunk from a previously-opened file. Up to 16 MiB per read;
-    /// <c>IsEndOfFile</c> is set when the read reaches EOF.
+    /// <c>HitEof</c> is set when the read reaches EOF.
     /// </summary>
     public static RequestHandler ReadFile(FileService files) => files.ReadHandler();
 

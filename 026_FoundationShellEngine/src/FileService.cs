@@ -176,11 +176,11 @@ public sealed class FileService : IAsyncDisposable
         // Reading at or past the end returns an empty chunk flagged EOF, so a client loop ends
         // cleanly.
         if (req.Offset >= fileLength)
-            return RequestResult.Ok(new ReadFileResponse(Array.Empty<byte>(), IsEndOfFile: true));
+            return RequestResult.Ok(new ReadFileResponse(Array.Empty<byte>(), HitEof: true));
 
         // A zero-length read before the end returns empty but not EOF.
         if (req.Length == 0)
-            return RequestResult.Ok(new ReadFileResponse(Array.Empty<byte>(), IsEndOfFile: false));
+            return RequestResult.Ok(new ReadFileResponse(Array.Empty<byte>(), HitEof: false));
 
         var buf = new byte[req.Length];
         int totalRead = 0;
@@ -250,13 +250,13 @@ public sealed class FileService : IAsyncDisposable
             Path: fi.FullName,
             Name: fi.Name,
             IsDirectory: false,
-            Size: fi.Length,
-            Created: fi.CreationTimeUtc,
-            LastWritten: fi.LastWriteTimeUtc,
-            LastAccessed: fi.LastAccessTimeUtc,
+            SizeBytes: fi.Length,
+            CreatedUtc: fi.CreationTimeUtc,
+            ModifiedUtc: fi.LastWriteTimeUtc,
+            AccessedUtc: fi.LastAccessTimeUtc,
             Attributes: MapAttributes(fi.Attributes),
             Volume: VolumeIdFromPath(fi.FullName),
-            Cloud: null);
+            CloudState: null);
     }
 
     private static Foundation.Shell.Contracts.V1.Common.FileAttributes MapAttributes(IOFileAttributes a)

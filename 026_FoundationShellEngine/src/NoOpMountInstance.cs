@@ -1,4 +1,3 @@
-using Foundation.Shell.Contracts.V1.Changes;
 using Foundation.Shell.Contracts.V1.Common;
 using Foundation.Shell.Contracts.V1.Mounts;
 

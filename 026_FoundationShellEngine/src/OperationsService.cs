@@ -147,8 +147,8 @@ public sealed class OperationsService
             try
             {
                 await ctx.PushEventAsync("operations.progress",
-                        new OperationProgressEvent(handle, bytesDone, TotalBytes: -1,
-                            ItemsDone: i + 1, TotalItems: total, CurrentItem: target),
+                        new OperationProgressEvent(handle, bytesDone, BytesTotal: -1,
+                            ItemsDone: i + 1, ItemsTotal: total, CurrentItemPath: target, EstimatedSecondsRemaining: null),
                         ct)
                     .ConfigureAwait(false);
             }
@@ -575,7 +575,7 @@ public sealed class OperationsService
         long bytesDone, long bytesTotal, int itemsDone, int itemsTotal, string currentItem,
         CancellationToken ct)
         => ctx.PushEventAsync("operations.progress",
-            new OperationProgressEvent(handle, bytesDone, bytesTotal, itemsDone, itemsTotal, currentItem), ct);
+            new OperationProgressEvent(handle, bytesDone, bytesTotal, itemsDone, itemsTotal, currentItem, null), ct);
 
     private static async Task PushCompletedAsync(
         SubscriptionContext ctx, OperationHandle handle, CancellationToken ct,

@@ -3,7 +3,6 @@ using Foundation.Logging;
 using Foundation.RemoteDrive;
 using Foundation.S3.Drive;
 using Foundation.Shell.Contracts.V1.Common;
-using Foundation.Shell.Contracts.V1.Drive;
 using Foundation.Shell.Contracts.V1.Wire;
 using Foundation.Shell.Transport;
 using Microsoft.Extensions.Logging;
@@ -57,7 +56,7 @@ internal class Program
         // Printed only after the instance lock is held; the losing instance prints its own banner
         // and exits above.
         Console.WriteLine("Foundation.Shell.Engine v0.1.0");
-        Console.WriteLine("  pipe:  " + EngineDiscovery.PipeName);
+        Console.WriteLine("  pipe:  " + EngineDiscovery.DefaultPipeName);
         Console.WriteLine("  token: " + EngineDiscovery.TokenFilePath);
 
         // Logger config: a single instance shared with all libraries via
@@ -131,8 +130,8 @@ internal class Program
         // saved mounts are restored.
         await DokanDriverReadiness.WaitForServiceRunningAsync(
             timeout: TimeSpan.FromSeconds(10),
-            logger: loggerFactory.CreateLogger("DokanDriverReadiness"),
-            cancellationToken: cts.Token).ConfigureAwait(false);
+            log: loggerFactory.CreateLogger("DokanDriverReadiness"),
+            ct: cts.Token).ConfigureAwait(false);
 
         // Restores saved mounts only after the driver wait, and before the pipe accepts requests
         // that could see a half-loaded registry.
@@ -140,9 +139,9 @@ internal class Program
 
         // Transport
         await using var server = new NamedPipeServerTransport(
-            EngineDiscovery.PipeName,
+            EngineDiscovery.DefaultPipeName,
             authValidator: t => t == token,
-            serverIdentification: "0.1.0",
+            engineVersion: "0.1.0",
             logger: loggerFactory.CreateLogger<NamedPipeServerTransport>());
 
         server.RegisterRequestHandler("wire.ping", EngineHandlers.Ping());
@@ -178,7 +177,7 @@ internal class Program
 
         // Handlers are all registered first, so no early request meets an unknown method.
         await server.StartAsync(cts.Token);
-        mainLog.LogInformation("Engine ready on pipe {PipeName}", EngineDiscovery.PipeName);
+        mainLog.LogInformation("Engine ready on pipe {PipeName}", EngineDiscovery.DefaultPipeName);
         Console.WriteLine("Engine ready. Press Ctrl-C to stop.");
 
         try

@@ -53,8 +53,8 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
 
     public event Action? StateChanged;
 
-    public int WriteBackQueueDepth => _writeBackQueue?.GetCountsSnapshot().Pending ?? 0;
-    public int InFlightUploads => _writeBackQueue?.GetCountsSnapshot().InFlight ?? 0;
+    public int WriteBackQueueDepth => _writeBackQueue?.GetCountsSnapshot().pending ?? 0;
+    public int InFlightUploads => _writeBackQueue?.GetCountsSnapshot().inFlight ?? 0;
     public long CacheBytesUsed => 0;
 
     private void SetError(string message)
@@ -98,8 +98,8 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
                 ReadOnly = _config.ReadOnly,
                 MaxChunkCacheBytes = _config.CacheBudgetBytes > 0 ? _config.CacheBudgetBytes : 10L * 1024 * 1024 * 1024,
                 VolumeLabel = _config.FriendlyName ?? "S3 Drive",
-                ChunkCache = ChunkCacheKind.Sqlite,
-                LockManager = LockManagerKind.Sqlite,
+                ChunkCache = ChunkCacheKind.Disk,
+                LockManager = LockManagerKind.Local,
                 S3 = new S3ClientOptions
                 {
                     Endpoint = _config.Endpoint,
@@ -138,7 +138,7 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
                 // "pending".
                 _wbStarted = rec => { if (rec?.Key is not null) _inFlightKeys[rec.Key] = 0; RaiseStateChanged(); };
                 _wbCompleted = rec => { if (rec?.Key is not null) _inFlightKeys.TryRemove(rec.Key, out _); RaiseStateChanged(); };
-                _wbFailed = (rec, _) => { if (rec?.Key is not null) _inFlightKeys.TryRemove(rec.Key, out _); RaiseStateChanged(); };
+                _wbFailed = (rec, ex) => { if (rec?.Key is not null) _inFlightKeys.TryRemove(rec.Key, out _); RaiseStateChanged(); };
                 _writeBackQueue.EntryEnqueued += _wbEnqueued;
                 _writeBackQueue.EntryStarted += _wbStarted;
                 _writeBackQueue.EntryCompleted += _wbCompleted;
@@ -267,7 +267,7 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
             var key = _keyMapper.ToRemoteKey(relWin);
             var isDirty = dirty.Contains(key);
             // Cloud/pin state isn't surfaced for S3 mounts.
-            result[fp] = new CloudFileState(IsCloudOnly: false, IsDirty: isDirty, IsPinned: false, Thumbnail: null, Status: null);
+            result[fp] = new CloudFileState(IsCached: false, IsDirty: isDirty, IsUploading: false, Tier: null, LastError: null);
         }
         return result;
     }
@@ -302,10 +302,10 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
             var fileName = slash >= 0 ? r.Key.Substring(slash + 1) : r.Key;
 
             list.Add(new MountQueueEntry(
-                FullPath: r.Key,
-                FileName: fileName,
+                Key: r.Key,
+                Name: fileName,
                 SizeBytes: SafeFileSize(r.ScratchPath),
-                Kind: kind,
+                Status: kind,
                 EnqueuedUtc: r.EnqueuedUtc,
                 Attempts: r.Attempts,
                 LastError: r.LastError));

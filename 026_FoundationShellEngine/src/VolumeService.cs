@@ -131,16 +131,16 @@ public sealed class VolumeService : IAsyncDisposable
 
         var display = BuildDisplayName(d, label);
 
-        return new VolumeDescriptor(id, kind, display, name, mount, total, free, isOptical, Capabilities: null);
+        return new VolumeDescriptor(id, kind, display, name, mount, total, free, isOptical, FoundationMountId: null);
     }
 
     private static VolumeKind MapKind(DriveType t) => t switch
     {
-        DriveType.Fixed      => VolumeKind.WindowsFixed,
-        DriveType.Removable  => VolumeKind.Removable,
-        DriveType.CDRom      => VolumeKind.Optical,
-        DriveType.Network    => VolumeKind.NetworkDrive,
-        DriveType.Ram        => VolumeKind.RamDisk,
+        DriveType.Fixed      => VolumeKind.LocalFixed,
+        DriveType.Removable  => VolumeKind.LocalRemovable,
+        DriveType.CDRom      => VolumeKind.LocalOptical,
+        DriveType.Network    => VolumeKind.NetworkShare,
+        DriveType.Ram        => VolumeKind.Ramdisk,
         _                    => VolumeKind.Unknown,
     };
 

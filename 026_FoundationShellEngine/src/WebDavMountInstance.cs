@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Foundation.Logging;
 using Foundation.RemoteDrive.Cache;
-using Foundation.RemoteDrive.Contracts;
 using Foundation.RemoteDrive.Internal;
 using Foundation.Shell.Contracts.V1.Common;
 using Foundation.Shell.Contracts.V1.Mounts;
@@ -146,9 +145,9 @@ public sealed class WebDavMountInstance : IMountInstance, IAsyncDisposable
                 MaxChunkCacheBytes = _config.CacheBudgetBytes > 0 ? _config.CacheBudgetBytes : 10L << 30,
                 VolumeLabel = _config.FriendlyName ?? "WebDAV Drive",
 
-                // Disk chunk cache, no lock manager.
+                // Disk chunk cache, in-process lock manager.
                 ChunkCache = ChunkCacheKind.Disk,
-                LockManager = LockManagerKind.None,
+                LockManager = LockManagerKind.Local,
             };
 
             var services = new ServiceCollection();
@@ -181,7 +180,7 @@ public sealed class WebDavMountInstance : IMountInstance, IAsyncDisposable
                 // failure; GetQueueSnapshotAsync reads this set to report "uploading".
                 _wbStarted = rec => { if (rec?.Key is { } k) _inFlightKeys[k] = 0; RaiseStateChanged(); };
                 _wbCompleted = rec => { if (rec?.Key is { } k) _inFlightKeys.TryRemove(k, out _); RaiseStateChanged(); };
-                _wbFailed = (rec, _) => { if (rec?.Key is { } k) _inFlightKeys.TryRemove(k, out _); RaiseStateChanged(); };
+                _wbFailed = (rec, ex) => { if (rec?.Key is { } k) _inFlightKeys.TryRemove(k, out _); RaiseStateChanged(); };
                 _writeBackQueue.EntryEnqueued += _wbEnqueued;
                 _writeBackQueue.EntryStarted += _wbStarted;
                 _writeBackQueue.EntryCompleted += _wbCompleted;
@@ -320,9 +319,11 @@ public sealed class WebDavMountInstance : IMountInstance, IAsyncDisposable
             var remoteKey = _keyMapper.ToRemoteKey(relative);
             var isPending = dirtyKeys.Contains(remoteKey);
             result[path] = new CloudFileState(
-                IsDehydrated: false, // WebDAV has no dehydrated concept
-                IsPendingUpload: isPending,
-                IsUploadFailed: false);
+                IsCached: false, // WebDAV has no dehydrated concept
+                IsDirty: isPending,
+                IsUploading: false,
+                Tier: null,
+                LastError: null);
         }
         return result;
     }
@@ -357,10 +358,10 @@ public sealed class WebDavMountInstance : IMountInstance, IAsyncDisposable
             var fileName = slashIdx < 0 ? rec.Key : rec.Key.Substring(slashIdx + 1);
 
             entries.Add(new MountQueueEntry(
-                RemotePath: rec.Key,
-                FileName: fileName,
+                Key: rec.Key,
+                Name: fileName,
                 SizeBytes: SafeFileSize(rec.ScratchPath),
-                State: state,
+                Status: state,
                 EnqueuedUtc: rec.EnqueuedUtc,
                 Attempts: rec.Attempts,
                 LastError: rec.LastError));

@@ -64,7 +64,7 @@ namespace Foundation.S3.Drive
                         return;
                     }
                 }
-                catch (InvalidOperationException ex)
+                catch (Exception ex) when (ex is InvalidOperationException or PlatformNotSupportedException)
                 {
                     // Service not queryable. Bail out so the mount call
                     // surfaces the error instead of us spinning on a

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Foundation.Logging;
 using Foundation.Shell.Contracts.V1.Common;
 using Foundation.Shell.Contracts.V1.Directories;
-using Foundation.Shell.Engine.Paths;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using FileAttributes = Foundation.Shell.Contracts.V1.Common.FileAttributes;
