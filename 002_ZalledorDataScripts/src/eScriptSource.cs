@@ -5,6 +5,7 @@ namespace Zalledor.Data.Scripts {
 	public enum eScriptSource {
 		NONE=0,
 		DATABASE=1,
-		PLUGINS=2
+		PLUGINS=2,
+		BigSimulation=4
 	}
 }

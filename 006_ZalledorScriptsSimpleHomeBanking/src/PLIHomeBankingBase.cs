@@ -215,20 +215,22 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
 
             // The whole file is written before any transfer is marked, so a failed write leaves
             // every transfer unmarked.
-            File.WriteAllLines(exportHlp.OutFileFileName, lines);
+            exportHlp.WriteLines(lines);
 
             foreach (var t in exportHlp.Transfers)
             {
                 t.Status = eOutStatus.eOS_Exported_To_File;
                 // Marking stops at the first failure, leaving later transfers unmarked although
                 // they are already in the file.
-                exportHlp.Initializer.MarkAsExportedInDatabase(t, t.IDPlatnosci, null);
+                if (exportHlp.AllowMarkingPayments)
+                    exportHlp.Initializer.MarkAsExportedInDatabase(t, t.IDPlatnosci, null);
             }
 
         }
     }
 
 
+    [HomeBankingExport]
     [Guid("7331A16E-4721-41CE-8250-3293C1BBF78B")]
     class PLI15HomeBanking : PLIHomeBankingBase
     {
@@ -241,6 +243,7 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
         }
     }
 
+    [HomeBankingExport]
     [Guid("7331A16E-4721-41CE-8250-3293C1BBF78C")]
     class PLI16HomeBanking : PLIHomeBankingBase
     {

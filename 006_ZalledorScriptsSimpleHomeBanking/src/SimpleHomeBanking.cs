@@ -11,6 +11,7 @@ using System.IO;
 
 namespace Zalledor.Scripts.SimpleHomeBankingPlugin
 {
+    [HomeBankingExport]
     [Guid("B04B5A05-95BD-40F0-AC91-857BC063B597")]
     public class SimpleHomeBanking : IHomeBanking
     {
@@ -103,14 +104,15 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
 
             // Lines are written before any transfer is marked, so a failed write leaves nothing
             // marked as exported.
-            File.WriteAllLines(exportHlp.OutFileFileName, lines);
+            exportHlp.WriteLines(lines);
 
             foreach (var t in exportHlp.Transfers)
             {
                 t.Status = Data.Scripts.Interfaces.HomeBanking.Singles.eOutStatus.eOS_Exported_To_File;
                 // Marks each transfer in the database; an exception here leaves later transfers
                 // unmarked though they are already in the file.
-                exportHlp.Initializer.MarkAsExportedInDatabase(t, t.IDPlatnosci, null);
+                if (exportHlp.AllowMarkingPayments)
+                    exportHlp.Initializer.MarkAsExportedInDatabase(t, t.IDPlatnosci, null);
             }
 
         }

@@ -138,7 +138,7 @@ namespace FenraNix.UI
                 return Task.FromResult(handle);
 
             var container = new WindowContainer(this, options ?? new UIWindowOptions()) { ViewModel = viewModel };
-            container.Content = Platform.CreateWindow(viewModel, container.Options);
+            container.Content = Platform.CreateWindowInternal(viewModel, container);
             WindowManager.RegisterWindow(container);
             return Task.FromResult<IWindowHandle>(container);
         }

@@ -116,5 +116,8 @@ namespace FenraNix.UI
         public bool Topmost { get; set; }
         public bool Backdrop { get; set; }
         public bool ShowWithoutActivation { get; set; }
+        public bool ShowInTaskbar { get; set; } = true;
+        public bool ShowMaximized { get; set; }
+        public bool ShowTransparent { get; set; }
     }
 }

@@ -30,6 +30,8 @@ namespace FenraNix.UI
 
         public bool Equals(UIFont other) => Name == other.Name && FontSize.Equals(other.FontSize) && Weight == other.Weight && IsItalic == other.IsItalic;
         public override bool Equals(object obj) => obj is UIFont other && Equals(other);
+        public static bool operator ==(UIFont left, UIFont right) => left.Equals(right);
+        public static bool operator !=(UIFont left, UIFont right) => !left.Equals(right);
         public override int GetHashCode() => ((Name?.GetHashCode() ?? 0) * 397) ^ FontSize.GetHashCode() ^ ((int)Weight << 2) ^ (IsItalic?.GetHashCode() ?? 0);
 
         public override string ToString()

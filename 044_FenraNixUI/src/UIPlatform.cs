@@ -5,7 +5,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
+using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design;
+using FenraNix.UI.Design.Controls;
 using FenraNix.UI.Design.Views;
 using FenraNix.UI.Runtime;
 using FenraNix.UI.Styles;
@@ -21,6 +23,7 @@ namespace FenraNix.UI
     public abstract class UIPlatform
     {
         private readonly Dictionary<Type, object> _services = new Dictionary<Type, object>();
+        private readonly List<ControlSettingsResolver> _controlSettingsResolvers = new List<ControlSettingsResolver>();
         private readonly List<Func<object, IEnumerable<UIMenuItem>>> _customControlMenuResolvers = new List<Func<object, IEnumerable<UIMenuItem>>>();
         private ControlFactory _controlFactory;
         private ControlManager _controlManager;
@@ -42,6 +45,7 @@ namespace FenraNix.UI
         public virtual string SystemName => Environment.OSVersion.Platform.ToString();
 
         public ILinkResolver DefaultLinkResolver { get; set; }
+        public EnumIconCache EnumIconCache { get; } = new EnumIconCache();
         public object DefaultIcon { get; set; }
 
         public ControlFactory ControlFactory => _controlFactory ?? (_controlFactory = CreateControlFactory());
@@ -134,6 +138,21 @@ namespace FenraNix.UI
         }
 
         #endregion
+        #region Control settings
+
+        /// <summary>
+        /// Replaces the resolver of the same kind (list, tree) the model resolver uses.
+        /// </summary>
+        public void RegisterControlSettingsResolver(ControlSettingsResolver resolver)
+        {
+            _controlSettingsResolvers.Add(resolver);
+        }
+        internal T GetControlSettingsResolver<T>() where T : ControlSettingsResolver
+        {
+            return _controlSettingsResolvers.OfType<T>().LastOrDefault();
+        }
+
+        #endregion
         #region Images
 
         protected virtual string GetResourceImageUrl(UIResourceImage image)
@@ -165,7 +184,20 @@ namespace FenraNix.UI
         /// </summary>
         protected internal virtual IWindow CreateWindow(object viewModel, UIWindowOptions options)
         {
-            return viewModel as IWindow ?? throw new NotSupportedException("No window can be created for " + viewModel?.GetType().Name + ".");
+            if (viewModel is IWindow window)
+                return window;
+            if (viewModel == null)
+                throw new ArgumentNullException(nameof(viewModel));
+
+            var manager = new DynamicViewManager(null, this, new UIViewModelResolverSettings { IsWindow = true, WindowOptions = options });
+            manager.Source = viewModel;
+            return manager.Root.Content as IWindow ?? throw new NotSupportedException("No window can be created for " + viewModel.GetType().Name + ".");
+        }
+        internal IWindow CreateWindowInternal(object viewModel, WindowContainer container)
+        {
+            var window = CreateWindow(viewModel, container.Options);
+            container.Manager = DynamicViewManager.FindByWindow(window);
+            return window;
         }
 
         #endregion

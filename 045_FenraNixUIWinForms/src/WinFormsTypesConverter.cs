@@ -145,7 +145,7 @@ namespace FenraNix.UI.WinForms
                 : UIAlignment.End;
         }
 
-        public static UIAlignment ToUIAlignment(HorizontalAlignment alignment)
+        public static UIAlignment ToUIAlignment(this HorizontalAlignment alignment)
         {
             switch (alignment)
             {
@@ -155,7 +155,7 @@ namespace FenraNix.UI.WinForms
                 default: throw new ArgumentOutOfRangeException(nameof(alignment), alignment, null);
             }
         }
-        public static HorizontalAlignment ToHorizontalAlignment(UIAlignment alignment)
+        public static HorizontalAlignment ToHorizontalAlignment(this UIAlignment alignment)
         {
             switch (alignment)
             {
@@ -199,12 +199,12 @@ namespace FenraNix.UI.WinForms
         }
 
         // Content
-        public static object GetContentFormControlCollection(Control.ControlCollection collection)
+        public static object GetContentFormControlCollection(this Control.ControlCollection collection)
         {
             // The first child control is treated as the content; an empty collection gives null.
             return collection.Count > 0 ? collection[0] : null;
         }
-        public static void SetContentFormControlCollection(Control.ControlCollection collection, object content)
+        public static void SetContentFormControlCollection(this Control.ControlCollection collection, object content)
         {
             // The collection is cleared unless it already holds exactly this content, so setting
             // the same content again does not remove and re-add it.
@@ -220,7 +220,7 @@ namespace FenraNix.UI.WinForms
                 collection.Add(c);
         }
 
-        public static Image ToImage(object image)
+        public static Image ToImage(this object image)
         {
             // With no size given, images default to 16 pixels and an empty colour.
             return ToImage(image, 16, System.Drawing.Color.Empty);

@@ -2,17 +2,19 @@ using Zalledor.Data.Scripts.Interfaces.HomeBanking.Singles;
 using System;
 
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using Zalledor.Data.Scripts.Interfaces.HomeBanking.Helpers;
 
 
 namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
 {
     /// <summary>
-    /// Collects the transfers to export; the plugin's PerformExport writes them to OutFileFileName
-    /// and then flags each one as exported.
+    /// Collects the transfers to export; the plugin's PerformExport writes them to OutputStream
+    /// when one is given, else to OutFileFileName, and then flags each one as exported.
     /// </summary>
-    internal class HBExportHelperImpl : HBExportHelper, IHBExportHelperViaFile
+    internal class HBExportHelperImpl : HBExportHelper, IHBExportHelperViaFile, IHBExportHelperViaStream
     {
         public HBExportHelperImpl()
         {
@@ -82,6 +84,23 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
         }
 
         public string OutFileFileName { get; set; }
+
+        public Stream OutputStream { get; set; }
+
+        internal void WriteLines(IEnumerable<string> lines)
+        {
+            if (OutputStream == null)
+            {
+                File.WriteAllLines(OutFileFileName, lines);
+                return;
+            }
+
+            using (var writer = new StreamWriter(OutputStream, new UTF8Encoding(false), 1024, true))
+            {
+                foreach (var line in lines)
+                    writer.WriteLine(line);
+            }
+        }
     }
 
     internal class HBSingleOutTransferImpl : HBSingleOutTransfer
@@ -116,6 +135,8 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
 
         public string DestFirmaAddress { get; set; }
 
+        public string DestFirmaCity { get; set; }
+
         public string DestFirmaCountry { get; set; }
 
         public string DestFirmaName { get; set; }
@@ -125,6 +146,8 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
         public int IDKlienta { get; set; }
 
         public bool IsForeignTransfer { get; set; }
+
+        public bool IsSplitPayment { get; set; }
 
         public string Key { get; set; }
 
@@ -136,7 +159,11 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
 
         public string SourceBankAccountIBAN { get; set; }
 
+        public string SourceBankSWIFT { get; set; }
+
         public string SourceFirmaAddress { get; set; }
+
+        public string SourceFirmaCity { get; set; }
 
         public string SourceFirmaName { get; set; }
 
@@ -155,5 +182,7 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
         }
 
         public decimal Value { get; set; }
+
+        public decimal ValueInDefaultCurrency { get; set; }
     }
 }

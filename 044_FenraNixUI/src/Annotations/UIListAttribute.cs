@@ -53,6 +53,7 @@ namespace FenraNix.UI.Annotations
         public UIAlignment Alignment { get; set; }
         public int GroupIndex { get; set; } = -1;
         public string ForeignViewName { get; set; }
+        public string Format { get; set; }
 
         public UIListColumnAttribute()
         {

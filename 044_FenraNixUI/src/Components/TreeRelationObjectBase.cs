@@ -74,6 +74,13 @@ namespace FenraNix.UI.Components
             OnPropertyChanged(propertyName, oldValue, value);
             return true;
         }
+        /// <summary>
+        /// <see cref="SetValue{T}(string, ref T, T)"/> for the calling property.
+        /// </summary>
+        protected bool SetValue<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+        {
+            return SetValue(propertyName, ref field, value);
+        }
         protected virtual void OnPropertyChanged<T>(string propertyName, T oldValue, T newValue)
         {
             CallPropertyChanged(propertyName);

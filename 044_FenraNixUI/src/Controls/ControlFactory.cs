@@ -37,6 +37,33 @@ namespace FenraNix.UI.Controls
         public virtual IContextMenuButton CreateContextMenuButton() => null;
         public virtual IContextMenu CreateContextMenu() => null;
         public virtual object CreateControl(Type propertyType, object dataSource, string propertyName) => null;
+        /// <summary>
+        /// The editor of the data source's property, bound to it.
+        /// </summary>
+        public object CreateControl(object dataSource, string propertyName)
+            => CreateControl(dataSource.GetType().GetProperty(propertyName).PropertyType, dataSource, propertyName);
+        /// <summary>
+        /// The editor for values of the type: a check box for bool, a numeric editor for numbers,
+        /// a date-time editor, a time span editor, a combo box for enums, a colour editor, else a
+        /// text editor.
+        /// </summary>
+        public virtual object CreateEditorControl(Type propertyType)
+        {
+            var type = Nullable.GetUnderlyingType(propertyType) ?? propertyType;
+            if (type == typeof(bool))
+                return CreateCheckEditControl();
+            if (type == typeof(DateTime))
+                return CreateDateTimeEditControl();
+            if (type == typeof(TimeSpan))
+                return CreateTimeSpanEditControl();
+            if (type == typeof(UIColor))
+                return CreateColorEditControl();
+            if (type.IsEnum)
+                return CreateComboBoxEditControl();
+            if (type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(decimal) || type == typeof(double) || type == typeof(float))
+                return CreateNumericControl();
+            return CreateTextEditControl();
+        }
         public virtual ICrumbBarControl CreateCrumbBarControl() => null;
         public virtual IDateEditControl CreateDateEditControl() => null;
         public virtual IDateTimeEditControl CreateDateTimeEditControl() => null;

@@ -12,6 +12,18 @@ namespace FenraNix.UI.Controls
     }
     public interface IControlLayoutController
     {
+        Thickness Margin { get; set; }
+        Thickness Padding { get; set; }
+        ControlLayoutAlignment Alignment { get; set; }
+        /// <summary>
+        /// NaN sizes to the content.
+        /// </summary>
+        double Width { get; set; }
+        double Height { get; set; }
+        double MinWidth { get; set; }
+        double MinHeight { get; set; }
+        double MaxWidth { get; set; }
+        double MaxHeight { get; set; }
     }
     public interface IControlTarget
     {
@@ -24,6 +36,7 @@ namespace FenraNix.UI.Controls
     }
     public interface IControlWithBorder
     {
+        bool ShowBorder { get; set; }
     }
     public interface IControlWithCleanupBindings
     {
@@ -34,6 +47,8 @@ namespace FenraNix.UI.Controls
     }
     public interface IControlWithFocusRestore
     {
+        IViewFocusState GetFocusState();
+        void RestoreFocusState(IViewFocusState focusState);
     }
     public interface IControlWithLayoutState
     {
@@ -49,6 +64,7 @@ namespace FenraNix.UI.Controls
     }
     public interface IControlWithSectionController
     {
+        FenraNix.UI.Runtime.ISectionController SectionController { get; set; }
     }
     public interface IViewFocusState
     {

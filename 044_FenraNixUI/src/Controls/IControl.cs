@@ -10,6 +10,17 @@ namespace FenraNix.UI.Controls
     {
         object Control { get; }
         UIPlatform Platform { get; }
+        object Parent { get; }
+        bool IsVisible { get; set; }
+        bool IsEnabled { get; set; }
+        /// <summary>
+        /// Visible with all its parents.
+        /// </summary>
+        bool IsContentVisible { get; }
+        bool IsActive { get; }
+        ControlVisibilityState State { get; }
+
+        event EventHandler VisibleChanged;
     }
 
     public interface IControl
@@ -23,6 +34,10 @@ namespace FenraNix.UI.Controls
 
     public interface IContainerControl : IVisualControl
     {
+        System.Collections.IList GetChildren();
+        object GetChildLayoutInfo(object child);
+        void InsertChild(object child, object childLayoutInfo);
+        bool RemoveChild(object child);
     }
 
     public interface IContentControl : IVisualControl

@@ -1,30 +1,429 @@
+using System;
+using System.Linq;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Editors;
+using FenraNix.UI.Controls.Layouts;
+using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Controls.Panels;
+using FenraNix.UI.Design.Models;
+using FenraNix.UI.Design.Controls;
+using FenraNix.UI.Design.Descriptors;
+using FenraNix.UI.Design.Models.Controls;
+using FenraNix.UI.Design.ViewModels;
+using FenraNix.UI.Design.Views;
+using FenraNix.UI.Windows;
+
 namespace FenraNix.UI.Design
 {
     /// <summary>
-    /// Turns visual models into controls through the platform's control factory. The view
-    /// engine fills it in.
+    /// Turns visual models into controls through the platform's control factory: each Visit*
+    /// makes the control of one kind of model, and the platform resolvers override them.
     /// </summary>
     public class UIViewResolver
     {
+        protected UIViewBuilder Builder { get; private set; }
+        protected UIWindowModel WindowModel { get; private set; }
+        protected ControlManager ControlManager => Builder.Platform.ControlManager;
+        protected ControlFactory Factory => Builder.Platform.ControlFactory;
+
+        protected virtual Thickness DefaultContainerFullPadding => new Thickness(8);
+        protected virtual Thickness DefaultPopupPadding => new Thickness(8);
+        protected virtual Thickness DefaultContainerPadding => new Thickness(4);
+        protected virtual Thickness DefaultLabelMargin => new Thickness(0, 0, 0, 2);
+        protected virtual Thickness DefaultTextMargin => new Thickness(0, 2, 0, 2);
+        protected virtual Thickness DefaultDescriptionMargin => new Thickness(0, 2, 0, 4);
+        protected virtual Thickness DefaultControlMargin => new Thickness(0, 0, 0, 4);
+
+        /// <summary>
+        /// Builds the view of the window model: a window of its type holding the content when the
+        /// settings ask for a window, the content alone otherwise.
+        /// </summary>
+        public object Resolve(UIViewBuilder builder, UIWindowModel windowModel)
+        {
+            var (oldBuilder, oldModel) = (Builder, WindowModel);
+            Builder = builder;
+            WindowModel = windowModel;
+            try
+            {
+                if (!builder.Settings.IsWindow)
+                {
+                    var content = Accept(windowModel.Content);
+                    builder.RegisterRootControl(content);
+                    return content;
+                }
+
+                var window = CreateWindow(windowModel.WindowType);
+                builder.RegisterRootControl(window);
+                var windowContent = Accept(windowModel.Content);
+                SetWindowLayout(window, windowModel.Content, windowContent);
+                return window;
+            }
+            finally
+            {
+                builder.Finish();
+                (Builder, WindowModel) = (oldBuilder, oldModel);
+            }
+        }
+
+        protected virtual IWindow CreateWindow(UIWindowType type)
+        {
+            switch (type)
+            {
+                case UIWindowType.Window:
+                case UIWindowType.WindowWithControlBox:
+                case UIWindowType.Designer:
+                case UIWindowType.Tab:
+                    return Factory.CreateFormWindow() ?? Factory.CreateDialogWindow();
+                case UIWindowType.PopupWindow:
+                    return Factory.CreatePopupScreen() ?? Factory.CreateDialogWindow();
+                default:
+                    return Factory.CreateDialogWindow();
+            }
+        }
+
+        public object Accept(UIVisualModel model)
+        {
+            object control;
+            switch (model)
+            {
+                case UIGridLayoutModel grid: control = VisitGridLayoutModel(grid); break;
+                case UIStackLayoutModel stack: control = VisitStackLayoutModel(stack); break;
+                case UIWrapLayoutModel wrap: control = VisitWrapLayoutModel(wrap); break;
+                case UIGroupViewModel group: control = VisitGroupViewModel(group); break;
+                case UIMultiPageModel pages: control = VisitTabbedPageModel(pages); break;
+                case UIContentPageModel page: control = Accept(page.Content); break;
+                case UIButtonModel button: control = VisitButtonModel(button); break;
+                case UIDataControlModel data: control = VisitDataControlModel(data); break;
+                case UICollectionMasterDetailViewModel masterDetail: control = VisitCollectionMasterDetailViewModel(masterDetail); break;
+                case UICollectionWithFiltersViewModel withFilters: control = VisitCollectionWithFiltersViewModel(withFilters); break;
+                default: throw new NotSupportedException("No control for " + model?.GetType().Name + ".");
+            }
+
+            if (control != null && model.Id != null)
+                SetControlId(control, model.Id);
+            return control;
+        }
+
+        #region Visits
+
+        protected virtual object VisitGridLayoutModel(UIGridLayoutModel model)
+        {
+            var control = Factory.CreateGridLayoutControl();
+            RegisterControl(control);
+            foreach (var cell in model.Children)
+                AddChild(control, Accept(cell.Content), cell.Content, cell);
+            return control;
+        }
+        protected virtual object VisitStackLayoutModel(UIStackLayoutModel model)
+        {
+            var control = Factory.CreateStackLayoutControl();
+            RegisterControl(control);
+            foreach (var child in model.Children)
+                AddChild(control, Accept(child), child, null);
+            return control;
+        }
+        protected virtual object VisitWrapLayoutModel(UIWrapLayoutModel model)
+        {
+            var control = Factory.CreateWrapLayoutControl();
+            RegisterControl(control);
+            foreach (var child in model.Children)
+                AddChild(control, Accept(child), child, null);
+            return control;
+        }
+        protected virtual object VisitGroupViewModel(UIGroupViewModel model)
+        {
+            object control = model.ShowBorder ? Factory.CreateGroupPanelControl() : Factory.CreateGroupPanelControlWithoutBorder();
+            RegisterControl(control);
+            if (control is IControlWithCaption caption)
+                caption.Caption = model.Caption;
+
+            var content = Accept(model.Content);
+            SetContainerLayout(control, content);
+            SetContent(control, content, model.Content);
+            return control;
+        }
+        protected virtual object VisitTabbedPageModel(UIMultiPageModel model)
+        {
+            var control = Factory.CreateTabbedControl();
+            RegisterControl(control);
+            foreach (var pageModel in model.Pages)
+            {
+                var page = control.CreatePage();
+                RegisterControl(page);
+                if (page is IControlWithCaption caption)
+                    caption.Caption = pageModel.Caption;
+
+                var content = Accept(pageModel.Content);
+                SetContainerLayout(page, content);
+                SetContent(page, content, pageModel);
+                control.Pages.Add(page);
+            }
+            return control;
+        }
+        protected virtual object VisitButtonModel(UIButtonModel model)
+        {
+            var control = Factory.CreateButtonControl();
+            RegisterControl(control);
+            if (control is IControlWithCaption caption)
+                caption.Caption = model.Command.Caption;
+            if (control is IControlWithIcon icon && model.Command.Command is IUIMenuItem item)
+                icon.Icon = item.Icon;
+            Builder.AddCommandBinding(control, model.Command);
+            return control;
+        }
+        protected virtual object VisitDataControlModel(UIDataControlModel model)
+        {
+            var property = model.Property;
+            switch (property.Kind)
+            {
+                case UIControlKind.List:
+                    return CreateListControl(model, property.Control as ListControlSettings ?? new ListControlSettings())?.Control;
+                case UIControlKind.Tree:
+                    return CreateTreeControl(model, property.Control as TreeControlSettings ?? new TreeControlSettings())?.Control;
+                case UIControlKind.Instance:
+                    {
+                        // A nested view model shows in its own section.
+                        var placeholder = Factory.CreatePlaceholderControl();
+                        RegisterControl(placeholder);
+                        Builder.AddPartial(property.Name, placeholder);
+                        return WithLabel(model, placeholder);
+                    }
+            }
+
+            var editor = CreateEditor(property);
+            if (editor == null)
+                return null;
+
+            RegisterControl(editor);
+            Builder.AddPropertyBinding(editor, property);
+            return WithLabel(model, editor);
+        }
+
+        /// <summary>
+        /// The editor of a member by its kind and annotations.
+        /// </summary>
+        protected virtual object CreateEditor(UIProperty property)
+        {
+            switch (property.Kind)
+            {
+                case UIControlKind.Custom:
+                    return Activator.CreateInstance(property.GetAttribute<UIEditorAttribute>().ControlType);
+                case UIControlKind.String:
+                    {
+                        var type = property.GetAttribute<UIStringAttribute>()?.Type ?? UIStringType.Default;
+                        return type == UIStringType.MultiLine || type == UIStringType.Memo || type == UIStringType.Code
+                            ? Factory.CreateTextAreaEditControl()
+                            : (object)Factory.CreateTextEditControl();
+                    }
+                case UIControlKind.Numeric:
+                    return Factory.CreateNumericControl();
+                case UIControlKind.Boolean:
+                    return Factory.CreateCheckEditControl();
+                case UIControlKind.DateTime:
+                    {
+                        var type = property.GetAttribute<UIDateTimeAttribute>()?.Type ?? UIDateTimeType.DateTime;
+                        return type == UIDateTimeType.Date || type == UIDateTimeType.ShortDate || type == UIDateTimeType.DateOnly
+                            ? Factory.CreateDateEditControl()
+                            : (object)Factory.CreateDateTimeEditControl();
+                    }
+                case UIControlKind.TimeSpan:
+                    return Factory.CreateTimeSpanEditControl();
+                case UIControlKind.Dictionary:
+                    {
+                        var control = Factory.CreateComboBoxEditControl();
+                        var dictionary = property.GetAttribute<UIDictionaryAttribute>();
+                        if (control != null && dictionary != null)
+                        {
+                            control.ValueMember = dictionary.ValueMember;
+                            control.DisplayMember = dictionary.DisplayMember;
+                            control.AllowNull = dictionary.AllowNull;
+                        }
+                        else if (control != null)
+                        {
+                            var type = Nullable.GetUnderlyingType(property.Type) ?? property.Type;
+                            control.DataSource = type.IsEnum ? Enum.GetValues(type) : null;
+                            control.AllowNull = type != property.Type;
+                        }
+                        return control;
+                    }
+                case UIControlKind.Lookup:
+                    return Factory.CreateLookupEditCoreControl();
+                case UIControlKind.File:
+                    return Factory.CreateFileEditControl();
+                case UIControlKind.Static:
+                    return Factory.CreateStaticControl();
+                case UIControlKind.Image:
+                    return Factory.CreateImageViewControl();
+                case UIControlKind.Progress:
+                    return Factory.CreateProgressBarControl();
+                case UIControlKind.Web:
+                    return Factory.CreateWebView();
+                case UIControlKind.CrumbBar:
+                    return Factory.CreateCrumbBarControl();
+                default:
+                    return Factory.CreateTextControl();
+            }
+        }
+        private object WithLabel(UIDataControlModel model, object control)
+        {
+            if (!model.Property.ShowLabel)
+                return control;
+
+            var label = Factory.CreateLabelControl();
+            if (!(label is IControlWithCaption caption))
+                return control;
+
+            RegisterControl(label);
+            caption.Caption = model.Property.DisplayName;
+            var stack = Factory.CreateStackLayoutControl();
+            RegisterControl(stack);
+            AddChild(stack, label, null, null);
+            AddChild(stack, control, model, null);
+            return stack;
+        }
+
+        protected virtual UIViewControl CreateListControl(UIDataControlModel model, ListControlSettings settings)
+        {
+            var control = Factory.CreateGridControl();
+            RegisterControl(control);
+            Builder.AddPropertyBinding(control, model.Property);
+            return Builder.View.FindControl(control);
+        }
+        protected virtual UIViewControl CreateTreeControl(UIDataControlModel model, TreeControlSettings settings)
+        {
+            var control = Factory.CreateTreeListControl();
+            RegisterControl(control);
+            if (control != null)
+            {
+                control.ParentFieldName = settings.ParentMember;
+            }
+            Builder.AddPropertyBinding(control, model.Property);
+            return Builder.View.FindControl(control);
+        }
+        /// <summary>
+        /// The details of the list's focused item: the view of the member that holds it.
+        /// </summary>
+        protected virtual object CreateListControlDetails(UIDataControlModel model, ListControlSettings settings, IListBaseControl list)
+        {
+            var placeholder = Factory.CreatePlaceholderControl();
+            RegisterControl(placeholder);
+            if (settings.FocusedItemMember != null)
+                Builder.AddPartial(settings.FocusedItemMember, placeholder);
+            return placeholder;
+        }
+
+        protected virtual object VisitCollectionMasterDetailViewModel(UICollectionMasterDetailViewModel model)
+        {
+            var content = Accept(model.Content);
+            var list = ControlManager.FindByType<IListBaseControl>(content);
+            if (list == null)
+                return content;
+
+            var details = CreateListControlDetails(model.CollectionMemberModel, model.CollectionSettings, list);
+            return CreateSplit(content, model.Content, details);
+        }
+        protected virtual object VisitCollectionWithFiltersViewModel(UICollectionWithFiltersViewModel model)
+        {
+            var filters = Factory.CreatePlaceholderControl();
+            RegisterControl(filters);
+            Builder.AddPartial(model.FilterViewProperty, filters);
+            var content = Accept(model.Content);
+            var split = CreateSplit(filters, null, content);
+            return split;
+        }
+        private object CreateSplit(object first, UIVisualModel firstModel, object second)
+        {
+            var split = Factory.CreateSplitLayoutControl();
+            RegisterControl(split);
+            SetContainerLayout(split.Panel1, first);
+            split.Panel1.Content = first;
+            SetContainerLayout(split.Panel2, second);
+            split.Panel2.Content = second;
+            return split;
+        }
+
+        #endregion
+        #region Registration and layout
+
+        protected void RegisterControl(object control)
+        {
+            if (control != null)
+                Builder.RegisterControl(control);
+        }
+        protected UIViewControl RegisterRootControl(object control)
+        {
+            RegisterControl(control);
+            return Builder.View.FindControl(control);
+        }
+        protected void RegisterControlLayoutState(UIViewControl control, UIProperty property, string name)
+        {
+            control.LayoutStateName = property == null ? name : property.Name + "." + name;
+        }
+
+        protected virtual void AddChild(object container, object child, UIVisualModel childModel, object layoutInfo)
+        {
+            if (container == null || child == null)
+                return;
+
+            ControlManager.InsertChild(container, child, layoutInfo);
+            SetChildLayout(container, child, childModel);
+        }
+        private void SetContent(object container, object content, UIVisualModel contentModel)
+        {
+            if (container is IContentControl contentControl)
+                contentControl.Content = content;
+            else
+                ControlManager.InsertChild(container, content, null);
+            SetChildLayout(container, content, contentModel);
+        }
+
+        /// <summary>
+        /// Puts the content into the window with its caption and icon.
+        /// </summary>
+        protected virtual void SetWindowLayout(IWindow window, UIVisualModel windowModel, object content)
+        {
+            if (window == null)
+                return;
+
+            window.Caption = WindowModel.Caption;
+            window.Icon = GetDefaultWindowIcon();
+            SetContainerLayout(window, content);
+            window.Content = content;
+        }
+        protected virtual void SetContainerLayout(object container, object content)
+        {
+        }
+        protected virtual void SetChildLayout(object container, object content, UIVisualModel contentModel)
+        {
+        }
+        protected virtual void SetControlId(object control, string id)
+        {
+        }
+        protected virtual Thickness GetContainerPadding(object container, object content) => container is IWindow ? DefaultContainerFullPadding : DefaultContainerPadding;
+        protected virtual Thickness GetContentMargin(object content, UIVisualModel contentModel) => contentModel is UIDataControlModel ? DefaultControlMargin : Thickness.Empty;
+        protected virtual object GetDefaultWindowIcon() => Builder.Platform.DefaultIcon;
+        protected virtual IControlVisualController GetControlVisual(object control) => (control as IControl)?.VisualController;
+        internal IControlVisualController GetControlVisualInternal(object control) => GetControlVisual(control);
+
+        #endregion
     }
 
     /// <summary>
-    /// Finds the view model of a model. The view engine fills it in.
+    /// Finds the view of a source (a view model or a UIModelContext) and builds it.
     /// </summary>
     public class UIViewModelResolver
     {
-    }
-
-    /// <summary>
-    /// Reads a model's UI description for the platform. The view engine fills it in.
-    /// </summary>
-    public class UIModelResolver
-    {
-        public UIPlatform Platform { get; }
-
-        public UIModelResolver(UIPlatform platform)
+        public virtual UIView Resolve(UIPlatform platform, object source, UIViewModelResolverSettings settings)
         {
-            Platform = platform;
+            var viewModel = source is UIModelContext context ? context.ViewModel : source;
+            var controller = (source as UIModelContext)?.Controller;
+
+            var windowModel = platform.ModelResolver.Resolve(viewModel, controller);
+            var view = new UIView(windowModel);
+            var builder = platform.CreateViewBuilderInternal(view, settings);
+            platform.ViewResolver.Resolve(builder, windowModel);
+            return view;
         }
     }
 }

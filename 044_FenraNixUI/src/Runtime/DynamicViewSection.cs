@@ -1,17 +1,492 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using FenraNix.UI.Components;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Editors;
+using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Design.Descriptors;
+using FenraNix.UI.Design.Views;
+using FenraNix.UI.Windows;
+using FenraNix.Utils;
+
 namespace FenraNix.UI.Runtime
 {
     /// <summary>
-    /// A view with its controller inside a window, made by the platform
-    /// (UIPlatform.CreateDynamicViewSection). The view engine fills it in.
+    /// What controls of a view ask of the section that shows them.
     /// </summary>
-    public class DynamicViewSection
+    public interface ISectionController
     {
+        UIAppContext AppContext { get; }
+        Task ExecuteLinkAsync(object link, object caller = null);
+        void RegisterToolTip(object control);
+        void RequestRefresh();
+        Task ShowExceptionAsync(Exception exception);
+    }
+
+    public interface IDynamicViewManager
+    {
+        object Source { get; set; }
+        bool ReadOnly { get; set; }
+        DynamicViewSection Root { get; }
     }
 
     /// <summary>
-    /// Runs the dynamic view sections of one window. The view engine fills it in.
+    /// Shows the view of a source (a view model or UIModelContext) in a container, or as a
+    /// window of its own (container null), through its root section.
     /// </summary>
-    public class DynamicViewManager
+    public class DynamicViewManager : IDynamicViewManager, IDisposable
     {
+        private static readonly ConditionalWeakTable<object, DynamicViewManager> s_windows = new ConditionalWeakTable<object, DynamicViewManager>();
+        private DynamicViewSection _root;
+
+        public UIPlatform Platform { get; }
+        public ControlManager ControlManager => Platform.ControlManager;
+        public object Container { get; }
+        public UIViewModelResolverSettings Settings { get; }
+        public DynamicViewSection Root => _root ?? (_root = CreateSection(null, Container));
+        public bool ReadOnly { get => Root.ReadOnly; set => Root.ReadOnly = value; }
+
+        /// <summary>
+        /// The section whose view holds the control with the id, and that control; null when no
+        /// view has it.
+        /// </summary>
+        public (DynamicViewSection section, object control)? GetSectionWithControl(string id)
+        {
+            foreach (var section in Root.Recursive(x => x.Sections))
+                foreach (var control in section.View?.Controls ?? new List<UIViewControl>())
+                    if (ControlManager.GetId(control.Control) == id)
+                        return (section, control.Control);
+            return null;
+        }
+        /// <summary>
+        /// Cancels the section's window: closes it as its close button would.
+        /// </summary>
+        public Task ExecuteCancelCoreAsync(DynamicViewSection section)
+        {
+            var window = section.Window;
+            if (window != null)
+                UIAppContext.Current?.CloseWindow(window);
+            return Task.CompletedTask;
+        }
+        public object Source
+        {
+            get => _root?.Source;
+            set
+            {
+                Root.SetSource(value);
+                if (Root.Content is IWindow window && !s_windows.TryGetValue(window, out _))
+                    s_windows.Add(window, this);
+            }
+        }
+
+        public DynamicViewManager(object container)
+            : this(container, UIPlatform.Current, new UIViewModelResolverSettings())
+        {
+        }
+        public DynamicViewManager(object container, UIPlatform platform, UIViewModelResolverSettings settings)
+        {
+            Container = container;
+            Platform = platform;
+            Settings = settings;
+        }
+
+        internal static DynamicViewManager FindByWindow(object window) => window != null && s_windows.TryGetValue(window, out var manager) ? manager : null;
+
+        internal DynamicViewSection CreateSection(DynamicViewSection parent, object container)
+        {
+            var section = Platform.CreateDynamicViewSection();
+            section.Initialize(this, parent, container);
+            return section;
+        }
+
+        public void Dispose()
+        {
+            _root?.Clear();
+        }
+    }
+
+    /// <summary>
+    /// A view with its view model and controllers inside a container: binds editors to members,
+    /// buttons and keys to commands, shows partial views of members in sub-sections, and keeps
+    /// command states, UIAccess visibility and data-state colours current.
+    /// </summary>
+    public class DynamicViewSection : ISectionController
+    {
+        private readonly List<Action> _unbind = new List<Action>();
+        private bool _initialized;
+        private bool _updating;
+
+        public DynamicViewManager Manager { get; private set; }
+        /// <summary>
+        /// The app context the section was created in.
+        /// </summary>
+        public UIAppContext AppContext { get; } = UIAppContext.Current;
+        public DynamicViewSection Parent { get; private set; }
+        public DynamicViewSection Root => Parent?.Root ?? this;
+        public List<DynamicViewSection> Sections { get; } = new List<DynamicViewSection>();
+        public object Container { get; private set; }
+        public UIView View { get; private set; }
+        public object Content => View?.Content;
+        public object Source { get; private set; }
+        public object ViewModel => View?.Model.Logic.Instance;
+        public IWindow Window => Root.Content as IWindow ?? Root.Container as IWindow;
+        public bool ReadOnly { get; set; }
+        public bool IsViewInitializing { get; private set; }
+        public bool IsTopViewInitializing => IsViewInitializing && Parent == null;
+        public bool IsDataPreparing { get; private set; }
+        public bool IsPendingFocusRestore { get; protected set; }
+        public DateTime ViewReplaceStart { get; private set; }
+
+        internal void Initialize(DynamicViewManager manager, DynamicViewSection parent, object container)
+        {
+            Manager = manager;
+            Parent = parent;
+            Container = container;
+        }
+
+        #region View
+
+        public void SetSource(object source)
+        {
+            if (View != null && ReferenceEquals(Source, source))
+                return;
+
+            if (!_initialized)
+            {
+                _initialized = true;
+                OnInitializing();
+            }
+
+            Source = source;
+            ViewReplaceStart = DateTime.Now;
+            IsViewInitializing = true;
+            try
+            {
+                OnCurrentViewChanging();
+                if (View != null)
+                {
+                    OnCurrentViewPrepareRemoving();
+                    OnCurrentViewRemoving();
+                    Clear();
+                }
+
+                if (source != null)
+                {
+                    var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings();
+                    View = Manager.Platform.ViewModelResolver.Resolve(Manager.Platform, source, settings);
+                    IsDataPreparing = true;
+                    try
+                    {
+                        Bind();
+                    }
+                    finally
+                    {
+                        IsDataPreparing = false;
+                    }
+
+                    if (Container != null && Content != null)
+                    {
+                        if (Container is IContentControl contentControl)
+                            contentControl.Content = Content;
+                        else
+                            Manager.ControlManager.InsertChild(Container, Content, null);
+                    }
+                }
+
+                OnCurrentViewChanged();
+            }
+            finally
+            {
+                IsViewInitializing = false;
+            }
+        }
+
+        /// <summary>
+        /// Drops the view: unbinds it, clears the sub-sections and takes the content out of the
+        /// container.
+        /// </summary>
+        internal void Clear()
+        {
+            foreach (var unbind in _unbind)
+                unbind();
+            _unbind.Clear();
+            foreach (var section in Sections)
+                section.Clear();
+            Sections.Clear();
+
+            if (View != null && Container != null && Content != null)
+            {
+                if (Container is IContentControl contentControl)
+                    contentControl.Content = null;
+                else
+                    Manager.ControlManager.RemoveChild(Container, Content);
+            }
+            View = null;
+        }
+
+        protected virtual void OnInitializing()
+        {
+        }
+        protected virtual void OnCurrentViewChanging()
+        {
+        }
+        protected virtual void OnCurrentViewPrepareRemoving()
+        {
+        }
+        protected virtual void OnCurrentViewRemoving()
+        {
+        }
+        protected virtual void OnCurrentViewChanged()
+        {
+            if (View != null)
+                Refresh();
+        }
+
+        #endregion
+        #region Binding
+
+        private void Bind()
+        {
+            var model = ViewModel;
+            foreach (var binding in View.PropertyBindings)
+                BindProperty(binding.Key, binding.Value);
+
+            foreach (var binding in View.CommandBindings)
+            {
+                var command = binding.Value;
+                if (binding.Key is IButton button)
+                {
+                    EventHandler click = (s, e) => _ = ExecuteCommandAsync(command);
+                    button.Click += click;
+                    _unbind.Add(() => button.Click -= click);
+                }
+            }
+
+            foreach (var partial in View.Partials)
+            {
+                var section = Manager.CreateSection(this, partial.Value);
+                Sections.Add(section);
+                section.SetSource(View.Model.Logic.FindProperty(partial.Key)?.GetValue(model) ?? GetMemberValue(model, partial.Key));
+            }
+
+            if (model is INotifyPropertyChanged notify)
+            {
+                PropertyChangedEventHandler changed = (s, e) => OnModelPropertyChanged(e.PropertyName);
+                notify.PropertyChanged += changed;
+                _unbind.Add(() => notify.PropertyChanged -= changed);
+            }
+        }
+        private static object GetMemberValue(object model, string name) => model.GetType().GetProperty(name)?.GetValue(model, null);
+
+        private void BindProperty(object control, UIProperty property)
+        {
+            var model = ViewModel;
+            if (control is IListBaseControl list)
+            {
+                list.DataSource = property.GetValue(model);
+                return;
+            }
+            if (!(control is IEditControl editor))
+                return;
+
+            editor.Value = property.GetValue(model);
+            EventHandler changed = (s, e) =>
+            {
+                if (_updating || !IsWritable(property))
+                    return;
+
+                property.SetValue(model, editor.Value);
+                Refresh();
+            };
+            editor.ValueChanged += changed;
+            _unbind.Add(() => editor.ValueChanged -= changed);
+        }
+
+        private void OnModelPropertyChanged(string propertyName)
+        {
+            if (View == null)
+                return;
+
+            var model = ViewModel;
+            _updating = true;
+            try
+            {
+                foreach (var binding in View.PropertyBindings.Where(x => string.IsNullOrEmpty(propertyName) || x.Value.Name == propertyName))
+                {
+                    if (binding.Key is IListBaseControl list)
+                        list.DataSource = binding.Value.GetValue(model);
+                    else if (binding.Key is IEditControl editor && !Equals(editor.Value, binding.Value.GetValue(model)))
+                        editor.Value = binding.Value.GetValue(model);
+                }
+            }
+            finally
+            {
+                _updating = false;
+            }
+
+            for (var i = 0; i < View.Partials.Count; i++)
+            {
+                var partial = View.Partials[i];
+                if ((string.IsNullOrEmpty(propertyName) || partial.Key == propertyName) && i < Sections.Count)
+                    Sections[i].SetSource(GetMemberValue(model, partial.Key));
+            }
+            Refresh();
+        }
+
+        private bool IsWritable(UIProperty property) => !ReadOnly && !(Parent?.ReadOnly ?? false) && property.IsWritable(ViewModel);
+
+        #endregion
+        #region Refresh
+
+        public void RequestRefresh() => Refresh();
+
+        /// <summary>
+        /// Command states, UIAccess visibility and editability, and data-state colours.
+        /// </summary>
+        public void Refresh()
+        {
+            if (View == null)
+                return;
+
+            foreach (var binding in View.CommandBindings)
+            {
+                (binding.Value.Command as IUIMenuItemWithRefresh)?.Refresh();
+                var status = binding.Value.Command?.Status ?? UICommandStatus.Unavailable;
+                var visual = GetVisual(binding.Key);
+                if (visual != null)
+                {
+                    visual.IsEnabled = status.IsAvailable;
+                    visual.IsVisible = status.IsVisible;
+                }
+            }
+
+            foreach (var binding in View.PropertyBindings)
+                if (binding.Key is IControlWithReadOnly readOnly)
+                    readOnly.ReadOnly = !IsWritable(binding.Value);
+
+            RefreshVariantVisible();
+            RefreshDataState();
+        }
+
+        protected virtual void RefreshVariantVisible()
+        {
+            RefreshVariantVisibleCore(null);
+        }
+        /// <summary>
+        /// Shows and hides the controls of members with UIAccess; beforeChange runs for each
+        /// control before it changes.
+        /// </summary>
+        protected void RefreshVariantVisibleCore(Action<object> beforeChange)
+        {
+            foreach (var binding in View.PropertyBindings.Where(x => x.Value.Access != null))
+            {
+                var visual = GetVisual(binding.Key);
+                var visible = binding.Value.IsVisible(ViewModel);
+                if (visual == null || visual.IsVisible == visible)
+                    continue;
+
+                beforeChange?.Invoke(binding.Key);
+                visual.IsVisible = visible;
+            }
+        }
+
+        private void RefreshDataState()
+        {
+            var builder = new DataStateBuilder();
+            (ViewModel as TreeRelationObjectBase)?.Validate(builder);
+            foreach (var binding in View.PropertyBindings)
+            {
+                var state = builder.Entries.TryGetValue(binding.Value.Name, out var entry) ? entry.Type : DataStateType.None;
+                SetStyleForDataState(binding.Key, state);
+            }
+        }
+        /// <summary>
+        /// Colours the control for the state of its member; false when the platform does not.
+        /// </summary>
+        protected virtual bool SetStyleForDataState(object control, DataStateType stateType) => false;
+
+        protected object GetParentControl(object control) => Manager.ControlManager.GetParent(control);
+        private IControlVisualController GetVisual(object control) => Manager.Platform.ViewResolver.GetControlVisualInternal(control);
+
+        #endregion
+        #region Commands
+
+        protected internal virtual void OnBeforeCommandExecute()
+        {
+        }
+
+        /// <summary>
+        /// Runs the command when its status allows, then carries out its result in the window.
+        /// </summary>
+        public async Task ExecuteCommandAsync(UIElementCommand command)
+        {
+            OnBeforeCommandExecute();
+            (command.Command as IUIMenuItemWithRefresh)?.Refresh();
+            if (command.Command == null || !command.Command.Status.IsAvailable)
+                return;
+
+            try
+            {
+                IUICommandResult result = null;
+                if (command.Command is IUIAsyncCommandWithResult withResult)
+                    result = await withResult.ExecuteAsync(null);
+                else if (command.Command is IUIAsyncCommand asyncCommand)
+                    await asyncCommand.ExecuteAsync();
+                else
+                    command.Command.Execute();
+
+                if (result != null)
+                    await ExecuteLinkAsync(result);
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception e)
+            {
+                await ShowExceptionAsync(e);
+            }
+            Refresh();
+        }
+
+        /// <summary>
+        /// Runs the command whose key is pressed; the key is a UIKey or a platform key with the
+        /// same value.
+        /// </summary>
+        public bool BeginExecuteShortcut(object key)
+        {
+            var uiKey = (UIKey)Convert.ToInt32(key);
+            var command = View?.Model.Logic.MenuElements.FirstOrDefault(x => x.Key != UIKey.None && x.Key == uiKey && x.ContextMemberName == null);
+            if (command == null)
+                return false;
+
+            _ = ExecuteCommandAsync(command);
+            return true;
+        }
+
+        public Task ExecuteLinkAsync(object link, object caller = null)
+        {
+            var result = link as IUICommandResult ?? (link is string url ? UICommand.Link(url) : null);
+            var context = UIAppContext.Current;
+            if (result == null || context == null)
+                return Task.CompletedTask;
+
+            return context.ExecuteAsync((object)Window ?? ViewModel, result);
+        }
+        public void RegisterToolTip(object control)
+        {
+        }
+        public Task ShowExceptionAsync(Exception exception)
+        {
+            var context = UIAppContext.Current;
+            if (context == null)
+                return Task.FromException(exception);
+            return context.ShowExceptionAsync((object)Window ?? ViewModel, exception);
+        }
+
+        #endregion
     }
 }

@@ -37,7 +37,16 @@ namespace FenraNix.UI.WinForms.Controls
         /// </summary>
         static WinFormsControlInfo()
         {
-            StateGetter = (Func<object, object, bool>)MethodUtils.BuildDelegate(typeof(Control).GetMethod("GetState", BindingFlags.Instance | BindingFlags.NonPublic));
+            var getState = typeof(Control).GetMethod("GetState", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (getState != null)
+                StateGetter = (Func<object, object, bool>)MethodUtils.BuildDelegate(getState);
+            else
+            {
+                // Mono's Control has no GetState; it keeps the control's own flags in fields.
+                var visible = typeof(Control).GetField("is_visible", BindingFlags.Instance | BindingFlags.NonPublic);
+                var enabled = typeof(Control).GetField("is_enabled", BindingFlags.Instance | BindingFlags.NonPublic);
+                StateGetter = (c, flag) => (bool)((int)flag == 0x2 ? visible : enabled).GetValue(c);
+            }
         }
         public WinFormsControlInfo(Control control)
         {

@@ -201,6 +201,9 @@ namespace FenraNix.UI.WinForms.Controls
             else
             {
                 c.Controls.Add(ch);
+                // A grid places the child in the cell the view engine gives.
+                if (c is Layouts.GridLayoutControl grid && childLayoutInfo is FenraNix.UI.Design.Views.UIGridLayoutCell cell)
+                    grid.SetCell(ch, cell.Row, cell.Column, cell.RowSpan, cell.ColumnSpan);
             }
         }
         public override bool RemoveChildDefault(object container, object child)

@@ -14,7 +14,6 @@ using FenraNix.UI.Controls.Layouts;
 using FenraNix.UI.Controls.Ribbons;
 using FenraNix.UI.Design.Views;
 using FenraNix.UI.Runtime;
-using FenraNix.UI.Runtime.Data;
 using FenraNix.UI.WinForms.Controls;
 using FenraNix.UI.WinForms.Utils;
 using FenraNix.UI.WinForms.Windows;

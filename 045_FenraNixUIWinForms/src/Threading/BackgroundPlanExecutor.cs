@@ -97,7 +97,7 @@ namespace FenraNix.UI.WinForms.Threading
     {
       lock (this)
       {
-        if (m_status == BackgroundPlanExecutorStatus.Unknown)
+        if (m_status == BackgroundPlanExecutorStatus.None)
           throw new InvalidOperationException("Plan has never been executed.");
 
         if (m_dispatcher != null)

@@ -36,7 +36,19 @@ namespace FenraNix.UI.WinForms.Utils
 
     public static Control GetFocusedControl()
     {
-      var hWnd = GetFocus();
+      IntPtr hWnd;
+      try
+      {
+        hWnd = GetFocus();
+      }
+      catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+      {
+        // No user32 (Mono): the focused control of the active form.
+        Control c = Form.ActiveForm;
+        while (c is ContainerControl cc && cc.ActiveControl != null)
+          c = cc.ActiveControl;
+        return c;
+      }
       return hWnd != IntPtr.Zero ? Control.FromHandle(hWnd) : null;
     }
     public static Control GetFocusedControl(Control control)

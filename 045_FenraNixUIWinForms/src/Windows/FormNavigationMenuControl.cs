@@ -12,6 +12,7 @@ using FenraNix.UI.WinForms.Controls.Panels;
 using FenraNix.UI.WinForms.Resources;
 using FenraNix.UI.WinForms.Utils;
 using FenraNix.Utils;
+using IButtonControl = FenraNix.UI.Controls.Common.IButtonControl;
 
 namespace FenraNix.UI.WinForms.Windows
 {

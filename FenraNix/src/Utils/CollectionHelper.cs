@@ -36,7 +36,7 @@ namespace FenraNix.Utils
         /// Yields the root and then its items depth-first, each item before its own items. Null
         /// item lists are skipped.
         /// </summary>
-        public static IEnumerable<TSource> Recursive<TSource>(TSource root, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector)
+        public static IEnumerable<TSource> Recursive<TSource>(this TSource root, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector)
         {
             if (root == null)
                 yield break;

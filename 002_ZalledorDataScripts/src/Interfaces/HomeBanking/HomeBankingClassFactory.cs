@@ -25,7 +25,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
       /// <summary>
       /// Convenience overload that always marks exported payments.
       /// </summary>
-      public static void PerformExportToStream(Scripts.IHomeBanking hb, Stream stream, params int[] paymentIds)
+      public static void PerformExportToStream(IHomeBanking hb, Stream stream, params int[] paymentIds)
       {
          ExportOptions options = new ExportOptions() { MarkPaymentsAsExported = true };
          PerformExportToStream(hb, stream, options, paymentIds);
@@ -36,7 +36,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
       /// implement the via-stream interface, which the support check enforces. Throws
       /// AggregateException after the export if any payment recorded an error.
       /// </summary>
-      public static void PerformExportToStream(Scripts.IHomeBanking hb, Stream stream, ExportOptions options, params int[] paymentIds)
+      public static void PerformExportToStream(IHomeBanking hb, Stream stream, ExportOptions options, params int[] paymentIds)
       {
 
          if (!hb.SuportsExportTransfersViaStream())
@@ -92,7 +92,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
 
       public static IHomeBanking ClassFactory(Uri uri)
       {
-         var export = ExportsClassFactory().FirstOrDefault(x => x.Location == uri);
+         var export = ExportsClassFactory().FirstOrDefault(x => x?.Location == uri);
          return RegisterVolatile(export?.CreateInstance(), uri);
       }
 
@@ -109,7 +109,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
          var exports = ExportsClassFactory();
          foreach (var item in exports)
          {
-            yield return RegisterVolatile(item.CreateInstance(), item.Location);
+            yield return RegisterVolatile(item?.CreateInstance(), item?.Location);
          }
 
       }
@@ -148,21 +148,21 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
 
       }
 
-      public static bool IsExport(this Scripts.IHomeBanking h)
+      public static bool IsExport(this IHomeBanking h)
       {
          if (h == null)
             return false;
          return h.SupportsExportTransfers();
       }
 
-      public static bool IsImport(this Scripts.IHomeBanking h)
+      public static bool IsImport(this IHomeBanking h)
       {
          if (h == null)
             return false;
          return h.SupportsAccountHistory() || h.SupportsAccountBalance() || h.SupportsCheckStatus();
       }
 
-      public static bool SuportsExportTransfersOnLine(this Scripts.IHomeBanking hb)
+      public static bool SuportsExportTransfersOnLine(this IHomeBanking hb)
       {
          if (!hb.SupportsExportTransfers())
             return false;
@@ -170,7 +170,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
          return !hb.SuportsExportTransfersViaFile();
       }
 
-      public static bool SuportsExportTransfersViaFile(this Scripts.IHomeBanking hb)
+      public static bool SuportsExportTransfersViaFile(this IHomeBanking hb)
       {
          if (!hb.SupportsExportTransfers())
             return false;
@@ -186,7 +186,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
          }
       }
 
-      public static bool SuportsExportTransfersViaStream(this Scripts.IHomeBanking hb)
+      public static bool SuportsExportTransfersViaStream(this IHomeBanking hb)
       {
          if (!hb.SupportsExportTransfers())
             return false;
@@ -206,7 +206,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
       /// Support is probed by calling with a null argument. Not-supported and not-implemented
       /// exceptions mean no support; any other exception, or a normal return, counts as supported.
       /// </summary>
-      public static bool SupportsAccountBalance(this Scripts.IHomeBanking hb)
+      public static bool SupportsAccountBalance(this IHomeBanking hb)
       {
          if (hb == null)
             return false;
@@ -233,7 +233,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
       /// <summary>
       /// Uses the same null-argument probe as the balance check.
       /// </summary>
-      public static bool SupportsAccountHistory(this Scripts.IHomeBanking hb)
+      public static bool SupportsAccountHistory(this IHomeBanking hb)
       {
          if (hb == null)
             return false;
@@ -260,7 +260,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
       /// <summary>
       /// Supported only when a status helper is returned without throwing.
       /// </summary>
-      public static bool SupportsCheckStatus(this Scripts.IHomeBanking hb)
+      public static bool SupportsCheckStatus(this IHomeBanking hb)
       {
          if (hb == null)
             return false;
@@ -278,12 +278,12 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
          return false;
       }
 
-      public static bool SupportsClientCertificate(this Scripts.IHomeBanking hb)
+      public static bool SupportsClientCertificate(this IHomeBanking hb)
       {
          return hb?.GetAvailableClientCertificates() != null;
       }
 
-      public static bool SupportsExportTransfers(this Scripts.IHomeBanking hb)
+      public static bool SupportsExportTransfers(this IHomeBanking hb)
       {
          if (hb == null)
             return false;
@@ -300,7 +300,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
          return false;
       }
 
-      public static bool SupportsServerCertificate(this Scripts.IHomeBanking hb)
+      public static bool SupportsServerCertificate(this IHomeBanking hb)
       {
          return hb?.GetAvailableServerCertificates() != null;
       }

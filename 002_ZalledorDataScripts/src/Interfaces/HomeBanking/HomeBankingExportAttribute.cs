@@ -8,7 +8,7 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking
    public class HomeBankingExportAttribute : ExportAttribute
    {
       public HomeBankingExportAttribute(string contractName = null)
-          : base(contractName, typeof(Scripts.IHomeBanking))
+          : base(contractName, typeof(IHomeBanking))
       {
       }
    }

@@ -9,7 +9,7 @@ namespace FenraNix.UI.Controls.Common
     public interface IBadgeControl
     {
     }
-    public interface IButtonControl
+    public interface IButtonControl : IVisualControl, IControlWithCaption, IControlWithIcon, IButton
     {
     }
     public interface ICheckButton
@@ -52,11 +52,12 @@ namespace FenraNix.UI.Controls.Common
     public interface ISeparatorControl
     {
     }
-    public interface IStaticControl
+    public interface IStaticControl : IControlWithBorder
     {
     }
     public interface ITextControl
     {
+        UIColor Color { get; set; }
     }
     public interface IVisualControlLayout
     {

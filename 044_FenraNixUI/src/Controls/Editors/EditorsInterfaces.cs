@@ -37,8 +37,10 @@ namespace FenraNix.UI.Controls.Editors
     }
     public interface IDateEditControl : IEditControl, IControlWithReadOnly
     {
+        DateTime Minimum { get; set; }
+        DateTime Maximum { get; set; }
     }
-    public interface IDateTimeEditControl : IEditControl, IControlWithReadOnly
+    public interface IDateTimeEditControl : IDateEditControl
     {
     }
     public interface IDateTimeRangeEditControl : IEditControl, IControlWithReadOnly

@@ -8,6 +8,7 @@ namespace FenraNix.UI.Controls.Layouts
 {
     public interface IAbsoluteLayoutControl : ILayoutControl
     {
+        IList<object> Children { get; }
     }
     public interface IControlWithPaintSuspend
     {
@@ -28,6 +29,10 @@ namespace FenraNix.UI.Controls.Layouts
     {
         IContentControl Panel1 { get; set; }
         IContentControl Panel2 { get; set; }
+        bool AllowCollapse { get; set; }
+        bool IsCollapsed { get; set; }
+        bool SplitterVisible { get; set; }
+        double SplitterPosition { get; set; }
     }
     public interface IStackLayoutControl : ILayoutControl
     {

@@ -10,6 +10,10 @@ namespace FenraNix.UI.Controls.Menus
         /// Items of different subgroups are set apart by a separator.
         /// </summary>
         public string Subgroup { get; set; }
+        /// <summary>
+        /// Primary items come first where only some items fit.
+        /// </summary>
+        public bool IsPrimary { get; set; }
     }
 
     /// <summary>
@@ -78,6 +82,23 @@ namespace FenraNix.UI.Controls.Menus
     /// </summary>
     public class MenuController
     {
+        private MenuSource _mergedMenu;
+
         public IList<MenuSourceItem> Items { get; } = new List<MenuSourceItem>();
+
+        /// <summary>
+        /// The window's menu by sections; setting it raises MenuChanged.
+        /// </summary>
+        public MenuSource MergedMenu
+        {
+            get => _mergedMenu;
+            set
+            {
+                _mergedMenu = value;
+                MenuChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler MenuChanged;
     }
 }

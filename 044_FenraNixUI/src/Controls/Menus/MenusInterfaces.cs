@@ -8,9 +8,12 @@ namespace FenraNix.UI.Controls.Menus
 {
     public interface IContextMenu
     {
+        void Add(IContextMenuButton item);
     }
-    public interface IContextMenuButton : IButton
+    public interface IContextMenuButton : IButton, IControlWithCaption, IControlWithIcon
     {
+        UIColor Color { get; set; }
+        bool IsEnabled { get; set; }
         string ShortcutKeyDisplayString { get; set; }
         void Add(IContextMenuButton child);
     }

@@ -9,12 +9,12 @@ namespace FenraNix.UI.Controls.Navigations
     public interface ICrumbBarControl
     {
     }
-    public interface ICrumbBarItem
+    public interface ICrumbBarItem : IControlWithCaption, IButton
     {
     }
     public interface INavBarControl
     {
-        IList<INavBarGroup> Groups { get; set; }
+        IList<INavBarGroup> Groups { get; }
         INavBarGroup CreateGroup();
         INavBarItem CreateItem();
     }

@@ -49,6 +49,7 @@ namespace FenraNix.UI.Controls.Panels
     {
         IList<ITabbedPage> Pages { get; }
         ITabbedPage? ActivePage { get; set; }
+        ITabbedPage CreatePage();
     }
     public interface ITabbedPage
     {

@@ -80,6 +80,10 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IRibbonItem
     {
+        /// <summary>
+        /// The native control that shows the item, when there is one.
+        /// </summary>
+        object Control { get; }
     }
     public interface IRibbonItemLink
     {

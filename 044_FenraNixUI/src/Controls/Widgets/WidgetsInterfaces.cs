@@ -11,6 +11,7 @@ namespace FenraNix.UI.Controls.Widgets
     }
     public interface IProgressBarControl
     {
+        double Value { get; set; }
     }
     public interface ISpinnerControl
     {

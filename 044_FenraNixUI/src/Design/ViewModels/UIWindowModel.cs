@@ -1,9 +1,19 @@
+using FenraNix.UI.Annotations;
+using FenraNix.UI.Design.Models;
+using FenraNix.UI.Design.Views;
+
 namespace FenraNix.UI.Design.ViewModels
 {
     /// <summary>
-    /// The visual model of a window. The view engine fills it in.
+    /// The visual model of a window: its content, size and type, and the model whose members and
+    /// commands it shows (Logic).
     /// </summary>
     public class UIWindowModel
     {
+        public UIModel Logic { get; set; }
+        public UIVisualModel Content { get; set; }
+        public string Caption { get; set; }
+        public UIWindowType WindowType { get; set; }
+        public UIWindowLayoutAttribute Layout { get; set; }
     }
 }

@@ -6,7 +6,7 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
     /// <summary>
     /// Panel whose children are read and replaced as a single content value.
     /// </summary>
-    public class ContentControl : Panel, IContentControl
+    public class ContentControl : Panel, IContentControl, IControlWithLayoutSuspend
     {
         public FenraNix.UI.Controls.IControlVisualController VisualController { get; }
 

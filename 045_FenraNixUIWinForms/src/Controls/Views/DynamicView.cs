@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Views;
 using FenraNix.UI.Runtime;
 using FenraNix.UI.WinForms.Runtime;

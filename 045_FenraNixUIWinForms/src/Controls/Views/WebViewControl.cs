@@ -97,7 +97,7 @@ namespace FenraNix.UI.WinForms.Controls.Views
 
                                 // Lets the section pick up state that the invoked method may have
                                 // changed.
-                                _owner.SectionController?.RefreshRequestedFromBackground();
+                                _owner.SectionController?.RequestRefresh();
 
                                 var js = WebViewControlHelper.MethodCallToJs("ScriptObject.__setResult", callbackId, result);
                                 await _owner.CoreWebView2.ExecuteScriptAsync(js);
@@ -421,7 +421,7 @@ window.ScriptObject =
                         // Blocks on the question result, and the dialog is accepted only when the
                         // answer is true. Any other result, including no controller, leaves the
                         // confirmation declined.
-                        if (SectionController?.ExecuteLinkAsync(UICommand.Question(e.Message)).Result == true)
+                        if ((SectionController?.ExecuteLinkAsync(UICommand.Question(e.Message)) as Task<object>)?.Result as bool? == true)
                             e.Accept();
                         return;
                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zalledor.Data.Scripts.Interfaces.BigSimulation.CTX;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Input;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.InputOutput;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn.CTX;

@@ -8,6 +8,8 @@ namespace Zalledor.Data.Scripts.Interfaces.HomeBanking.Singles
         /// </summary>
         Error = -1,
         Processed = 1,
-        AddedToOther = 2
+        AddedToOther = 2,
+        eOS_Reday_To_ExportToFile = 3,
+        eOS_Exported_To_File = 4
     }
 }

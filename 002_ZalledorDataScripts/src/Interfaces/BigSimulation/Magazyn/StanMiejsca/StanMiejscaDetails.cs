@@ -5,7 +5,6 @@ using Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn.CTX;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn.DB;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Output;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Priv;
-using Zalledor.Data.Scripts.Interfaces.BigSimulation.Utils;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Allaren;
 
 namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn.StanMiejsca

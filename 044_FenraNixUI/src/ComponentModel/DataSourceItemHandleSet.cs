@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace FenraNix.UI.ComponentModel;
+
+/// <summary>
+/// Items of a data source kept by their index, in the order they were added (a list's
+/// selection).
+/// </summary>
+public class DataSourceItemHandleSet
+{
+    private readonly List<DataSourceItemHandle> _handles = new List<DataSourceItemHandle>();
+    private readonly List<object> _items = new List<object>();
+
+    public int Count => _handles.Count;
+    /// <summary>
+    /// The items in the order they were added; the same list instance for the set's lifetime.
+    /// </summary>
+    public IList Items => _items;
+
+    public bool ContainsKey(int index) => _handles.Any(x => x.Index == index);
+    public void Add(int index, object item)
+    {
+        if (!ContainsKey(index))
+        {
+            _handles.Add(new DataSourceItemHandle(index, item));
+            _items.Add(item);
+        }
+    }
+    public bool Remove(int index)
+    {
+        var i = _handles.FindIndex(x => x.Index == index);
+        if (i < 0)
+            return false;
+
+        _handles.RemoveAt(i);
+        _items.RemoveAt(i);
+        return true;
+    }
+    public void ClearAndAddRange(IEnumerable<DataSourceItemHandle> handles)
+    {
+        _handles.Clear();
+        _items.Clear();
+        foreach (var handle in handles)
+            Add(handle.Index, handle.Item);
+    }
+}

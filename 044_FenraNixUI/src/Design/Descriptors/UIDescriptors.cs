@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Design.Models;
+using FenraNix.UI.Design.Models.Controls;
+
+namespace FenraNix.UI.Design.Descriptors
+{
+    /// <summary>
+    /// A member of a view model with its attributes, as the model resolver reads it.
+    /// </summary>
+    public class UIModelPropertyDescriptor
+    {
+        public IPropertyDescriptor Property { get; }
+        public int Index { get; }
+        public string Name => Property.Name;
+        public Type Type => Property.Type;
+        public IList<Attribute> Attributes => Property.Attributes;
+        public bool CanWrite => Property.Setter != null;
+
+        public UIModelPropertyDescriptor(IPropertyDescriptor property, int index)
+        {
+            Property = property;
+            Index = index;
+        }
+
+        public T GetAttribute<T>() where T : Attribute => Attributes.OfType<T>().FirstOrDefault();
+    }
+
+    /// <summary>
+    /// A member shown in the view: its editor kind, its place (group and layout), its control
+    /// settings and the commands attached to it.
+    /// </summary>
+    public class UIProperty
+    {
+        public UIModelPropertyDescriptor Descriptor { get; }
+        public string Name => Descriptor.Name;
+        public Type Type => Descriptor.Type;
+        public string DisplayName { get; set; }
+        public UIControlKind Kind { get; set; }
+        /// <summary>
+        /// Settings of list and tree controls (UIListControlSettings, UITreeControlSettings).
+        /// </summary>
+        public object Control { get; set; }
+        public List<UIElementCommand> Commands { get; } = new List<UIElementCommand>();
+        /// <summary>
+        /// The UIGroup path ("Tabs/General"); null in the root of the view.
+        /// </summary>
+        public string Group { get; set; }
+        public bool IsTabGroup { get; set; }
+        public UILayoutAttribute Layout { get; set; }
+        public int Order { get; set; }
+        public bool ShowLabel { get; set; } = true;
+        public bool ReadOnly { get; set; }
+        public UIAccessAttribute Access { get; set; }
+
+        public UIProperty(UIModelPropertyDescriptor descriptor)
+        {
+            Descriptor = descriptor;
+        }
+
+        public T GetAttribute<T>() where T : Attribute => Descriptor.GetAttribute<T>();
+        public object GetValue(object model) => Descriptor.Property.Getter(model);
+        public void SetValue(object model, object value) => Descriptor.Property.Setter(model, value);
+
+        /// <summary>
+        /// UIAccess: shown when the named member is true or, with a value, equals it; and when
+        /// CanReadProperty names a true member.
+        /// </summary>
+        public bool IsVisible(object model)
+        {
+            if (Access == null)
+                return true;
+            if (Access.Property != null && !Equals(GetMember(model, Access.Property), Access.Value ?? true))
+                return false;
+            return Access.CanReadProperty == null || Equals(GetMember(model, Access.CanReadProperty), true);
+        }
+        /// <summary>
+        /// Writable unless read-only, or UIAccess.CanWriteProperty names a member that is not true.
+        /// </summary>
+        public bool IsWritable(object model)
+        {
+            if (ReadOnly)
+                return false;
+            return Access?.CanWriteProperty == null || Equals(GetMember(model, Access.CanWriteProperty), true);
+        }
+        private static object GetMember(object model, string name)
+        {
+            return model.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(model, null);
+        }
+    }
+
+    /// <summary>
+    /// A command of the view: where it shows and the command that runs.
+    /// </summary>
+    public class UIElementCommand
+    {
+        public UIModelController Controller { get; }
+        public string Name { get; set; }
+        public string Caption { get; set; }
+        public IUICommand Command { get; set; }
+        /// <summary>
+        /// The member the command works on (a list or tree); null for commands of the view.
+        /// </summary>
+        public string ContextMemberName { get; set; }
+        public string ContextPropertyName => ContextMemberName;
+        public IUICommand Item => Command;
+        public UICommandSection Section { get; set; }
+        public UICommandBehavior Behavior { get; set; }
+        public UIKey Key { get; set; }
+        public int Order { get; set; }
+        /// <summary>
+        /// False for a command hidden by Browsable(false) or UIBrowsable(false): it runs from its
+        /// key or its list but shows no button.
+        /// </summary>
+        public bool IsVisible { get; set; } = true;
+
+        public UIElementCommand(UIModelController controller)
+        {
+            Controller = controller;
+        }
+    }
+
+    /// <summary>
+    /// Runs a view-model or controller method; its status comes from the status method.
+    /// </summary>
+    public class UIMethodCommand : IUIAsyncCommandWithResult, IUIMenuItem, IUICommandInternal, IUIMenuItemWithRefresh
+    {
+        private readonly object _model;
+        private readonly object _target;
+        private readonly MethodInfo _method;
+        private readonly MethodInfo _statusMethod;
+        private IUICommandStatus _status;
+
+        public object Icon { get; set; }
+        public string Caption { get; set; }
+        public UIColor Color => UIColor.Default;
+        public UICommandBehavior Behavior { get; set; }
+        public bool? IsForWindow => null;
+        public IUICommandStatus Status => _status ?? (_status = GetStatus());
+
+        public UIMethodCommand(object model, object target, MethodInfo method, MethodInfo statusMethod)
+        {
+            _model = model;
+            _target = target;
+            _method = method;
+            _statusMethod = statusMethod;
+        }
+
+        public void Refresh() => _status = GetStatus();
+
+        private IUICommandStatus GetStatus()
+        {
+            if (_statusMethod == null)
+                return UICommandStatus.Available;
+
+            var result = Invoke(_statusMethod);
+            return result as IUICommandStatus ?? UICommandStatus.Create(result is bool b && b);
+        }
+        private object Invoke(MethodInfo method)
+        {
+            // A controller method gets the view model when it takes an argument.
+            var arguments = method.GetParameters().Length > 0 ? new[] { _model } : Array.Empty<object>();
+            try
+            {
+                return method.Invoke(_target, arguments);
+            }
+            catch (TargetInvocationException e) when (e.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+        }
+
+        public void Execute() => ExecuteAsync(null).GetAwaiter().GetResult();
+        public Task ExecuteAsync() => ExecuteAsync(null);
+        public async Task<IUICommandResult> ExecuteAsync(object arguments)
+        {
+            var result = Invoke(_method);
+            switch (result)
+            {
+                case Task<IUICommandResult> resultTask:
+                    return await resultTask;
+                case Task task:
+                    await task;
+                    return null;
+                default:
+                    return result as IUICommandResult;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Settings of a list control, from UIList on the member.
+    /// </summary>
+    public class UIListControlSettings
+    {
+        public UIListViewType ViewType { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool ShowMenu { get; set; }
+        public bool ShowFind { get; set; }
+        public bool AllowSorting { get; set; }
+        public UIListSelectMode SelectMode { get; set; }
+        public string FocusedItemMember { get; set; }
+        public string SelectedItemsMember { get; set; }
+        public string FiltersViewProperty { get; set; }
+        public UIElementCommand EnterCommand { get; set; }
+        public UIElementCommand InsertCommand { get; set; }
+        public UIElementCommand DeleteCommand { get; set; }
+        public bool RefreshWhenFocusedItemChanges { get; set; }
+    }
+
+    /// <summary>
+    /// Settings of a tree control, from UITree (and UIList) on the member.
+    /// </summary>
+    public class UITreeControlSettings : UIListControlSettings
+    {
+        public string ChildNodesMember { get; set; }
+        public string ParentMember { get; set; }
+        public UIElementCommand InsertChildCommand { get; set; }
+    }
+}

@@ -1,0 +1,468 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Design.Controls;
+using FenraNix.UI.Design.Descriptors;
+using FenraNix.UI.Design.Models;
+using FenraNix.UI.Design.Models.Controls;
+using FenraNix.UI.Design.ViewModels;
+using FenraNix.UI.Design.Views;
+
+namespace FenraNix.UI.Design.Models
+{
+    /// <summary>
+    /// Reads a view model's UI annotations: its members become UIProperty entries (editor kind,
+    /// group, layout, list and tree settings), its and its controllers' methods become commands,
+    /// and both are laid out into the visual model of a window.
+    /// </summary>
+    public class UIModelResolver
+    {
+        private static readonly UICommandSection[] s_memberSections = { UICommandSection.ListMenu, UICommandSection.Collection, UICommandSection.ContextMenu, UICommandSection.SelectedItem, UICommandSection.RecordInstance };
+
+        public UIPlatform Platform { get; }
+        /// <summary>
+        /// The model being resolved.
+        /// </summary>
+        public UIModel Model { get; private set; }
+
+        public UIModelResolver(UIPlatform platform)
+        {
+            Platform = platform;
+        }
+
+        /// <summary>
+        /// Resolves the view model with its controllers (given, or made from UIController and
+        /// UIFeatureController); the view model itself serves as the last controller.
+        /// </summary>
+        public UIWindowModel Resolve(object viewModel, params object[] controllers)
+        {
+            var type = viewModel.GetType();
+            var model = Model = new UIModel(viewModel)
+            {
+                Caption = UIMemberDisplayDescriptorProvider.GetDescriptor(type).DisplayName,
+                WindowType = type.GetCustomAttribute<UIWindowAttribute>(true)?.Type ?? UIWindowType.Window,
+                Layout = type.GetCustomAttribute<UIWindowLayoutAttribute>(true)
+            };
+
+            var instances = controllers.Where(x => x != null).ToList();
+            if (instances.Count == 0)
+            {
+                var controllerType = type.GetCustomAttribute<UIControllerAttribute>(true)?.ControllerType;
+                if (controllerType != null)
+                    instances.Add(Activator.CreateInstance(controllerType));
+            }
+            instances.AddRange(type.GetCustomAttributes<UIFeatureControllerAttribute>(true).Select(x => Activator.CreateInstance(x.ControllerType)));
+            foreach (var instance in instances)
+                model.Controllers.Add(new UIModelController(model, instance));
+            model.Controllers.Add(new UIModelController(model, viewModel));
+
+            foreach (var controller in model.Controllers)
+                FillCommands(controller);
+
+            var descriptors = TypeDescriptorProvider.Default.CreateFromObject(viewModel).Properties;
+            for (var i = 0; i < descriptors.Count; i++)
+            {
+                var descriptor = new UIModelPropertyDescriptor(descriptors[i], i);
+                if (IsBrowsable(descriptor) && !typeof(IUICommand).IsAssignableFrom(descriptor.Type))
+                    model.Properties.Add(CreateProperty(descriptor));
+            }
+            foreach (var command in model.MenuElements.Where(x => x.ContextMemberName != null))
+                model.FindProperty(command.ContextMemberName)?.Commands.Add(command);
+
+            return new UIWindowModel
+            {
+                Logic = model,
+                Caption = model.Caption,
+                WindowType = model.WindowType,
+                Layout = model.Layout,
+                Content = CreateContent(model)
+            };
+        }
+
+        public UIProperty GetProperty(UIModelPropertyDescriptor descriptor) => Model.FindProperty(descriptor.Name);
+
+        #region Commands
+
+        /// <summary>
+        /// The view model gives its UICommand methods and UICommand members holding an IUICommand;
+        /// a controller gives every public method of its own that is no status, icon or name method
+        /// of another. A method named Can + command name is its status method unless StatusMethod
+        /// names one.
+        /// </summary>
+        protected virtual void FillCommands(UIModelController controller)
+        {
+            var isModel = controller.Instance == Model.Instance;
+            var type = controller.Type;
+            var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Where(x => !x.IsSpecialName && !x.IsGenericMethodDefinition && x.DeclaringType != typeof(object))
+                .ToList();
+
+            var helpers = new HashSet<string>(methods.Select(x => x.GetCustomAttribute<UICommandAttribute>(true))
+                .Where(x => x != null)
+                .SelectMany(x => new[] { x.StatusMethod, x.IconMethod, x.DisplayNameMethod })
+                .Where(x => x != null));
+
+            foreach (var method in methods)
+            {
+                var attribute = method.GetCustomAttribute<UICommandAttribute>(true);
+                if (attribute == null && (isModel || helpers.Contains(method.Name) || method.DeclaringType == typeof(object) || IsConventionStatusMethod(methods, method)))
+                    continue;
+                if (method.GetParameters().Length > (isModel ? 0 : 1) || method.GetParameters().Any(x => !x.ParameterType.IsInstanceOfType(Model.Instance)))
+                    continue;
+
+                var statusName = attribute?.StatusMethod ?? "Can" + method.Name;
+                var status = methods.FirstOrDefault(x => x.Name == statusName);
+                var command = CreateCommand(controller, method.Name, method, attribute);
+                command.Command = new UIMethodCommand(Model.Instance, controller.Instance, method, status)
+                {
+                    Caption = command.Caption,
+                    Behavior = command.Behavior,
+                    Icon = UIMemberDisplayDescriptorProvider.GetDescriptor(method).GetImage()
+                };
+                Model.MenuElements.Add(command);
+            }
+
+            if (!isModel)
+                return;
+
+            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(x => typeof(IUICommand).IsAssignableFrom(x.PropertyType)))
+            {
+                var attribute = property.GetCustomAttribute<UICommandAttribute>(true);
+                if (attribute == null || property.GetIndexParameters().Length > 0)
+                    continue;
+
+                var command = CreateCommand(controller, property.Name, property, attribute);
+                command.Command = (IUICommand)property.GetValue(Model.Instance, null);
+                if (command.Command != null)
+                    Model.MenuElements.Add(command);
+            }
+        }
+        private static bool IsConventionStatusMethod(List<MethodInfo> methods, MethodInfo method)
+        {
+            return method.Name.StartsWith("Can", StringComparison.Ordinal) && methods.Any(x => x.Name == method.Name.Substring(3));
+        }
+        private static UIElementCommand CreateCommand(UIModelController controller, string name, MemberInfo member, UICommandAttribute attribute)
+        {
+            return new UIElementCommand(controller)
+            {
+                Name = name,
+                Caption = UIMemberDisplayDescriptorProvider.GetDescriptor(member).DisplayName,
+                ContextMemberName = attribute?.Property,
+                Section = attribute?.Section ?? UICommandSection.None,
+                Behavior = attribute?.Behavior ?? UICommandBehavior.Default,
+                Key = attribute == null ? UIKey.None : attribute.Shortcut != UIKey.None ? attribute.Shortcut : attribute.Key,
+                Order = attribute?.Order ?? 0,
+                IsVisible = member.GetCustomAttribute<BrowsableAttribute>(true)?.Browsable != false && member.GetCustomAttribute<UIBrowsableAttribute>(true)?.Browsable != false
+            };
+        }
+
+        #endregion
+        #region Properties
+
+        protected virtual bool IsBrowsable(UIModelPropertyDescriptor descriptor)
+        {
+            return descriptor.GetAttribute<BrowsableAttribute>()?.Browsable != false && descriptor.GetAttribute<UIBrowsableAttribute>()?.Browsable != false;
+        }
+
+        protected virtual UIProperty CreateProperty(UIModelPropertyDescriptor descriptor)
+        {
+            var group = descriptor.GetAttribute<UIGroupAttribute>();
+            var layout = descriptor.GetAttribute<UILayoutAttribute>();
+            var property = new UIProperty(descriptor)
+            {
+                DisplayName = UIMemberDisplayDescriptorProvider.GetDescriptor(descriptor.Property).DisplayName,
+                Group = group?.Name?.Trim('/'),
+                IsTabGroup = group?.IsTab == true,
+                Layout = layout,
+                Order = descriptor.GetAttribute<UIOrderAttribute>()?.Order ?? (layout == null ? 0 : layout.Order >= 0 ? layout.Order : layout.DeclarationOrder),
+                Access = descriptor.GetAttribute<UIAccessAttribute>(),
+                ReadOnly = !descriptor.CanWrite || descriptor.GetAttribute<ReadOnlyAttribute>()?.IsReadOnly == true,
+                Kind = GetControlKind(descriptor)
+            };
+            Model.Properties.Add(property);
+            try
+            {
+                switch (property.Kind)
+                {
+                    case UIControlKind.List:
+                        FillPropertyControlAsList(property, descriptor);
+                        break;
+                    case UIControlKind.Tree:
+                        FillPropertyControlAsTree(property, descriptor);
+                        break;
+                }
+            }
+            finally
+            {
+                Model.Properties.Remove(property);
+            }
+
+            var label = descriptor.GetAttribute<UILabelAttribute>();
+            property.ShowLabel = label?.Show ?? !(property.Kind == UIControlKind.List || property.Kind == UIControlKind.Tree || property.Kind == UIControlKind.Instance || property.Kind == UIControlKind.Boolean);
+            return property;
+        }
+
+        /// <summary>
+        /// The editor of a member: its annotation first, then its type.
+        /// </summary>
+        protected internal virtual UIControlKind GetControlKind(UIModelPropertyDescriptor descriptor)
+        {
+            if (descriptor.GetAttribute<UIEditorAttribute>() != null)
+                return UIControlKind.Custom;
+            if (descriptor.GetAttribute<UITreeAttribute>() != null)
+                return UIControlKind.Tree;
+            if (descriptor.GetAttribute<UIListAttribute>() != null)
+                return UIControlKind.List;
+            if (descriptor.GetAttribute<UIDictionaryAttribute>() != null)
+                return UIControlKind.Dictionary;
+            if (descriptor.GetAttribute<UIStaticAttribute>() != null)
+                return UIControlKind.Static;
+            if (descriptor.GetAttribute<UITextAttribute>() != null)
+                return UIControlKind.Text;
+            if (descriptor.GetAttribute<UIFileAttribute>() != null)
+                return UIControlKind.File;
+            if (descriptor.GetAttribute<UIProgressAttribute>() != null)
+                return UIControlKind.Progress;
+            if (descriptor.GetAttribute<UIWebSourceAttribute>() != null)
+                return UIControlKind.Web;
+            if (descriptor.GetAttribute<UICrumbBarAttribute>() != null)
+                return UIControlKind.CrumbBar;
+            if (descriptor.GetAttribute<UIButtonsAttribute>() != null)
+                return UIControlKind.Buttons;
+            if (descriptor.GetAttribute<UITabsAttribute>() != null)
+                return UIControlKind.Tabs;
+            if (descriptor.GetAttribute<UIStringAttribute>() != null)
+                return UIControlKind.String;
+            if (descriptor.GetAttribute<UINumericAttribute>() != null)
+                return UIControlKind.Numeric;
+            if (descriptor.GetAttribute<UIDateTimeAttribute>() != null)
+                return UIControlKind.DateTime;
+
+            var type = Nullable.GetUnderlyingType(descriptor.Type) ?? descriptor.Type;
+            if (type == typeof(string))
+                return UIControlKind.String;
+            if (type == typeof(bool))
+                return UIControlKind.Boolean;
+            if (type.IsEnum)
+                return UIControlKind.Dictionary;
+            if (type == typeof(DateTime) || type == typeof(DateTimeOffset))
+                return UIControlKind.DateTime;
+            if (type == typeof(TimeSpan))
+                return UIControlKind.TimeSpan;
+            if (type.IsPrimitive || type == typeof(decimal))
+                return UIControlKind.Numeric;
+            if (UIPlatformUtils.IsImageType?.Invoke(type) == true)
+                return UIControlKind.Image;
+            if (typeof(IEnumerable).IsAssignableFrom(type))
+                return UIControlKind.List;
+            if (type.IsClass && type != typeof(object))
+                return UIControlKind.Instance;
+            return UIControlKind.Text;
+        }
+
+        protected virtual void FillPropertyControlAsList(UIProperty property, UIModelPropertyDescriptor descriptor)
+        {
+            var resolver = Platform?.GetControlSettingsResolver<ListControlSettingsResolver>() ?? new ListControlSettingsResolver();
+            property.Control = resolver.ResolveInternal(this, descriptor, descriptor.GetAttribute<UIListAttribute>());
+        }
+        protected virtual void FillPropertyControlAsTree(UIProperty property, UIModelPropertyDescriptor descriptor)
+        {
+            var resolver = Platform?.GetControlSettingsResolver<TreeControlSettingsResolver>() ?? new TreeControlSettingsResolver();
+            property.Control = resolver.ResolveInternal(this, descriptor, descriptor.GetAttribute<UITreeAttribute>());
+        }
+
+        #endregion
+        #region Layout
+
+        private sealed class GroupNode
+        {
+            public string Name;
+            public UIProperty Header;
+            public bool IsTabs;
+            public readonly List<object> Items = new List<object>();
+        }
+
+        /// <summary>
+        /// Groups: a UIGroup path ("Tabs/General") nests named groups; a member whose name other
+        /// members use as their group is that group's header (its value the caption), placed
+        /// where its own UIGroup and UILayout say. A UIGroup with isTab makes the group it names
+        /// show its child groups as tabs. Commands of the view end the content as buttons.
+        /// </summary>
+        protected virtual UIVisualModel CreateContent(UIModel model)
+        {
+            var root = new GroupNode();
+            var nodes = new Dictionary<string, GroupNode>();
+            var headers = new HashSet<string>(model.Properties.Where(x => x.Group != null && x.Group.IndexOf('/') < 0).Select(x => x.Group));
+
+            GroupNode GetNode(string path)
+            {
+                if (string.IsNullOrEmpty(path))
+                    return root;
+                if (nodes.TryGetValue(path, out var node))
+                    return node;
+
+                var index = path.LastIndexOf('/');
+                var name = path.Substring(index + 1);
+                node = nodes[path] = new GroupNode { Name = name };
+                var header = index < 0 ? model.FindProperty(name) : null;
+                if (header != null && header.Group != path)
+                    node.Header = header;
+                else
+                    GetNode(index < 0 ? null : path.Substring(0, index)).Items.Add(node);
+                return node;
+            }
+
+            var order = model.Type.GetCustomAttribute<UIGroupOrderAttribute>(true)?.Groups ?? Array.Empty<string>();
+            foreach (var path in order)
+                GetNode(path.Trim('/'));
+
+            foreach (var property in model.Properties)
+            {
+                var parent = GetNode(property.Group);
+                if (property.IsTabGroup)
+                    parent.IsTabs = true;
+
+                if (headers.Contains(property.Name) && property.Group != property.Name)
+                {
+                    parent.Items.Add(GetNode(property.Name));
+                }
+                else
+                    parent.Items.Add(property);
+            }
+
+            var content = CreateGroupContent(model, root);
+            var buttons = model.MenuElements.Where(x => x.IsVisible && x.ContextMemberName == null && !s_memberSections.Contains(x.Section)).OrderBy(x => x.Order).ToList();
+            if (buttons.Count == 0)
+                return content;
+
+            var wrap = new UIWrapLayoutModel { Direction = UIWrapDirection.Right, AutoSize = true };
+            wrap.Children.AddRange(buttons.Select(x => new UIButtonModel { Command = x }));
+            var stack = new UIStackLayoutModel();
+            stack.Children.Add(content);
+            stack.Children.Add(wrap);
+            return stack;
+        }
+
+        private UIVisualModel CreateGroupContent(UIModel model, GroupNode node)
+        {
+            var items = node.Items.Distinct().Select((x, i) => (Item: x, Index: i)).OrderBy(x => GetOrder(x.Item)).ThenBy(x => x.Index).Select(x => x.Item).ToList();
+            if (node.IsTabs)
+            {
+                var pages = new UIMultiPageModel();
+                foreach (var item in items)
+                    pages.Pages.Add(new UIContentPageModel { Caption = GetCaption(model, item), Content = item is GroupNode g ? CreateGroupContent(model, g) : CreateItem(model, item) });
+                return pages;
+            }
+
+            var layouts = items.Select(GetLayout).ToList();
+            if (layouts.Any(x => x != null && (x.Row >= 0 || x.Column >= 0)))
+                return CreateGrid(model, items, layouts);
+
+            if (items.Count == 1)
+                return CreateItem(model, items[0]);
+
+            var stack = new UIStackLayoutModel();
+            stack.Children.AddRange(items.Select(x => CreateItem(model, x)));
+            return stack;
+        }
+
+        /// <summary>
+        /// Rows and columns as UILayout places the items; items without a place take the next
+        /// rows. Rows are Auto and columns Star unless a size mode says otherwise.
+        /// </summary>
+        private UIGridLayoutModel CreateGrid(UIModel model, List<object> items, List<UILayoutAttribute> layouts)
+        {
+            var grid = new UIGridLayoutModel();
+            var cells = new List<(UIGridLayoutCell Cell, UILayoutAttribute Layout)>();
+            var nextRow = layouts.Where(x => x != null && x.Row >= 0).Select(x => x.Row + Math.Max(1, x.RowSpan)).DefaultIfEmpty(0).Max();
+            for (var i = 0; i < items.Count; i++)
+            {
+                var layout = layouts[i];
+                var cell = new UIGridLayoutCell
+                {
+                    Row = layout != null && layout.Row >= 0 ? layout.Row : layout != null && layout.Column >= 0 ? 0 : nextRow++,
+                    Column = layout != null && layout.Column >= 0 ? layout.Column : 0,
+                    RowSpan = Math.Max(1, layout?.RowSpan ?? 1),
+                    ColumnSpan = Math.Max(1, layout?.ColumnSpan ?? 1),
+                    Content = CreateItem(model, items[i])
+                };
+                grid.Children.Add(cell);
+                cells.Add((cell, layout));
+            }
+
+            var rows = cells.Max(x => x.Cell.Row + x.Cell.RowSpan);
+            var columns = cells.Max(x => x.Cell.Column + x.Cell.ColumnSpan);
+            for (var r = 0; r < rows; r++)
+            {
+                var layout = cells.Where(x => x.Cell.Row == r && x.Layout != null && x.Layout.RowSizeMode != SizeMode.Default).Select(x => x.Layout).FirstOrDefault();
+                grid.RowDefinitions.Add(GetLength(layout?.RowSizeMode ?? SizeMode.Default, layout?.RowSize ?? 0, GridUnitType.Auto));
+            }
+            for (var c = 0; c < columns; c++)
+            {
+                var layout = cells.Where(x => x.Cell.Column == c && x.Layout != null && x.Layout.ColumnSizeMode != SizeMode.Default).Select(x => x.Layout).FirstOrDefault();
+                grid.ColumnDefinitions.Add(GetLength(layout?.ColumnSizeMode ?? SizeMode.Default, layout?.ColumnSize ?? 0, GridUnitType.Star));
+            }
+            grid.AutoSize = grid.RowDefinitions.All(x => x.UnitType != GridUnitType.Star);
+            return grid;
+        }
+        private static UIGridLength GetLength(SizeMode mode, float size, GridUnitType defaultType)
+        {
+            switch (mode)
+            {
+                case SizeMode.Absolute:
+                case SizeMode.AbsoluteMax:
+                case SizeMode.Absolute100:
+                    return new UIGridLength { UnitType = GridUnitType.Pixel, Value = mode == SizeMode.Absolute100 && size <= 0 ? 100 : size };
+                case SizeMode.Fill:
+                case SizeMode.AutoFill:
+                case SizeMode.FillParent:
+                case SizeMode.Stretch:
+                case SizeMode.Expand:
+                    return new UIGridLength { UnitType = GridUnitType.Star, Value = size > 0 ? size : 1 };
+                case SizeMode.Auto:
+                case SizeMode.AutoSize:
+                case SizeMode.Fit:
+                    return new UIGridLength { UnitType = GridUnitType.Auto };
+                default:
+                    return new UIGridLength { UnitType = defaultType, Value = defaultType == GridUnitType.Star ? 1 : 0 };
+            }
+        }
+
+        private UIVisualModel CreateItem(UIModel model, object item)
+        {
+            if (item is GroupNode node)
+            {
+                var content = CreateGroupContent(model, node);
+                return node.IsTabs ? content : new UIGroupViewModel { Caption = GetCaption(model, node), Content = content, Id = node.Name };
+            }
+
+            var property = (UIProperty)item;
+            var control = new UIDataControlModel { Property = property, Id = property.Name };
+            if (property.Control is ListControlSettings settings)
+            {
+                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail)
+                    return new UICollectionMasterDetailViewModel { Content = control, CollectionMemberModel = control, CollectionSettings = settings };
+                if (settings.FiltersViewProperty != null)
+                    return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };
+            }
+            return control;
+        }
+        private static string GetCaption(UIModel model, object item)
+        {
+            if (item is UIProperty property)
+                return property.DisplayName;
+
+            var node = (GroupNode)item;
+            return node.Header?.GetValue(model.Instance) as string ?? node.Header?.DisplayName ?? node.Name;
+        }
+        private static UILayoutAttribute GetLayout(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Layout;
+        private static int GetOrder(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Order ?? 0;
+
+        #endregion
+    }
+}

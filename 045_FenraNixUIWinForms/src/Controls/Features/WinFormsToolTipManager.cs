@@ -1,0 +1,21 @@
+using System.Windows.Forms;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Features;
+
+namespace FenraNix.UI.WinForms.Controls.Features
+{
+    /// <summary>
+    /// Shows the tooltips of the controls of a view through one WinForms ToolTip.
+    /// </summary>
+    public class WinFormsToolTipManager : IToolTipManager
+    {
+        private readonly ToolTip _toolTip = new ToolTip();
+
+        public void SetToolTip(object control, string text)
+        {
+            var c = control as Control ?? (control as IControl)?.VisualController.Control as Control;
+            if (c != null)
+                _toolTip.SetToolTip(c, text);
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using FenraNix.UI.Components;
+
+namespace Zalledor.UI.ViewModels
+{
+    /// <summary>
+    /// Base of the program's view models: property changes and disposal.
+    /// </summary>
+    public abstract class AllarenViewModelBase : BindableObjectBase, IDisposable
+    {
+        /// <summary>
+        /// Stores the value and raises the change; false when the value was the same.
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, ref T field, T value)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            CallPropertyChanged(propertyName);
+            return true;
+        }
+        /// <summary>
+        /// Stores the value through the setter (a value kept in a model) and raises the change;
+        /// false when the value was the same.
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, Func<T> getter, Action<T> setter, T value)
+        {
+            if (EqualityComparer<T>.Default.Equals(getter(), value))
+                return false;
+
+            setter(value);
+            CallPropertyChanged(propertyName);
+            return true;
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using FenraNix.ComponentModel.Composition;
+
+namespace Zalledor
+{
+    /// <summary>
+    /// The program's registry of MEF exports (its own and its plug-ins'). The host sets Manager
+    /// when it composes its catalog; until then the registry is empty.
+    /// </summary>
+    public static class ApplicationComponentManager
+    {
+        private static ExportComponentManager s_manager;
+
+        public static ExportComponentManager Manager
+        {
+            get => s_manager ?? (s_manager = new ExportComponentManager(new AggregateCatalog()));
+            set => s_manager = value;
+        }
+
+        public static IEnumerable<ExportComponent<T>> GetExports<T>(string contractName = null) => Manager.GetExports<T>(contractName);
+        public static T GetDefaultExportInstance<T>() => Manager.GetDefaultExportInstance<T>();
+
+        /// <summary>
+        /// The export the program registers under its own contract name, or null.
+        /// </summary>
+        public static ExportComponent<T> GetAllarenExport<T>(string contractName) => GetExports<T>(contractName).FirstOrDefault();
+    }
+}

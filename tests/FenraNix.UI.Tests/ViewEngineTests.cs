@@ -1,0 +1,272 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using FenraNix.UI;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Common;
+using FenraNix.UI.Controls.Editors;
+using FenraNix.UI.Design.Controls;
+using FenraNix.UI.Design.Models;
+using FenraNix.UI.Design.Models.Controls;
+using FenraNix.UI.Design.Views;
+using FenraNix.UI.Windows;
+using Xunit;
+
+namespace FenraNix.UI.Tests;
+
+public class ViewEngineTests
+{
+    #region Fake platform
+
+    private class Visual : IControlVisualController
+    {
+        public Visual(object control) => Control = control;
+        public object Control { get; }
+        public UIPlatform Platform => null;
+        public object Parent => null;
+        public bool IsVisible { get; set; } = true;
+        public bool IsEnabled { get; set; } = true;
+        public bool IsContentVisible => IsVisible;
+        public bool IsActive => false;
+        public ControlVisibilityState State => default;
+        public event EventHandler VisibleChanged { add { } remove { } }
+    }
+    private class Fake : IControl
+    {
+        public Fake() => VisualController = new Visual(this);
+        public IControlVisualController VisualController { get; }
+    }
+    private class Editor : Fake, ITextEditControl, ITextAreaEditControl, IDateEditControl, IDateTimeEditControl, INumericEditControl, ICheckEditControl
+    {
+        private object _value;
+        public string Kind { get; set; }
+        public DateTime Minimum { get; set; }
+        public DateTime Maximum { get; set; }
+        public object Value { get => _value; set { _value = value; ValueChanged?.Invoke(this, EventArgs.Empty); } }
+        public event EventHandler ValueChanged;
+        public bool ReadOnly { get; set; }
+        public UIKeyboard Keyboard { get; set; }
+    }
+    private class Button : Fake, IButtonControl, IButton, IControlWithCaption
+    {
+        public string Caption { get; set; }
+        public object Icon { get; set; }
+        public event EventHandler Click;
+        public void PerformClick() => Click?.Invoke(this, EventArgs.Empty);
+    }
+    private class Window : Fake, IWindow
+    {
+        public object Content { get; set; }
+        public object Container { get; set; }
+        public string Caption { get; set; }
+        public object Icon { get; set; }
+        public event EventHandler Opened, Activated, Deactivated, CloseButtonClicked, Closed;
+        public void Close() => Closed?.Invoke(this, EventArgs.Empty);
+        public bool TryBringToFront() => true;
+    }
+    private class Factory : ControlFactory
+    {
+        public readonly List<object> Created = new List<object>();
+        private T Add<T>(T control) { Created.Add(control); return control; }
+        public override ITextEditControl CreateTextEditControl() => Add(new Editor { Kind = "Text" });
+        public override ITextAreaEditControl CreateTextAreaEditControl() => Add(new Editor { Kind = "TextArea" });
+        public override IDateEditControl CreateDateEditControl() => Add(new Editor { Kind = "Date" });
+        public override IDateTimeEditControl CreateDateTimeEditControl() => Add(new Editor { Kind = "DateTime" });
+        public override INumericEditControl CreateNumericControl() => Add(new Editor { Kind = "Numeric" });
+        public override ICheckEditControl CreateCheckEditControl() => Add(new Editor { Kind = "Check" });
+        public override IButtonControl CreateButtonControl() => Add(new Button());
+        public override IWindow CreateDialogWindow() => Add(new Window());
+    }
+    private class Manager : ControlManager
+    {
+        protected override IControlVisualController CreateControlInfo(object control) => null;
+    }
+    private class Platform : UIPlatform
+    {
+        public override UIPlatformKind Kind => UIPlatformKind.WinForms;
+        public override string Name => "Fake";
+        public Factory Factory => (Factory)ControlFactory;
+        protected override UIAppContext GetCurrentAppContext(bool forPost) => null;
+        protected override ControlFactory CreateControlFactory() => new Factory();
+        protected override ControlManager CreateControlManager() => new Manager();
+        public IWindow Show(object viewModel) => CreateWindow(viewModel, new UIWindowOptions());
+    }
+
+    #endregion
+    #region View models
+
+    public class OrderController
+    {
+        public int Saved;
+        public void Save(Order order) => Saved++;
+        public bool CanSave(Order order) => !string.IsNullOrEmpty(order.Name);
+        [UICommand(UICommandSection.InPanel, StatusMethod = nameof(IsClosable))]
+        public void Archive(Order order) { }
+        public IUICommandStatus IsClosable(Order order) => UICommandStatus.UnavailableHidden;
+        [UICommand(nameof(Order.Lines), UICommandSection.ListMenu)]
+        public void AddLine(Order order) { }
+        public void Unrelated(string text) { }
+    }
+
+    [UIController(typeof(OrderController)), UIWindow(UIWindowType.Dialog)]
+    public class Order : INotifyPropertyChanged
+    {
+        private string _name;
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        [UILayout(0, 0)] public string Name { get => _name; set { _name = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Name))); } }
+        [UILayout(0, 1), UIString(UIStringType.MultiLine)] public string Notes { get; set; }
+        [UILayout(1, 0, ColumnSpan = 2, RowSizeMode = SizeMode.Fill)]
+        [UIList(EnterCommand = nameof(Open), FocusedItemProperty = nameof(Line))]
+        public List<string> Lines { get; } = new List<string>();
+        [Browsable(false)] public string Line { get; set; }
+        public DateTime Created { get; set; }
+        [UIDateTime(UIDateTimeType.Date)] public DateTime Due { get; set; }
+        public int Count { get; set; }
+        public bool Paid { get; set; }
+        public DayOfWeek Day { get; set; }
+        [UIBrowsable(false)] public int Hidden { get; set; }
+
+        [UICommand(UICommandBehavior.Single, UIKey.Enter), Browsable(false)] public void Open() { }
+        public void NotACommand() { }
+    }
+
+    public class Bot
+    {
+        [UIGroup("Tabs", true), UILayout(0)] public string GeneralGroup => "General";
+        [UIGroup("Tabs", true), UILayout(1)] public string LogsGroup => "Logs";
+        [UIGroup("GeneralGroup"), UILayout(0, 0)] public string State { get; set; }
+        [UIGroup("GeneralGroup"), UILayout(0, 1)] public string Service { get; set; }
+        [UIGroup("LogsGroup")] public string Log { get; set; }
+        [UIGroup("Other/Inner")] public string Deep { get; set; }
+    }
+
+    public class Variant
+    {
+        public bool ShowA { get; set; }
+        public bool CanEdit { get; set; }
+        [UIAccess(nameof(ShowA), true)] public string A { get; set; }
+        [UIAccess(nameof(ShowA), false)] public string B { get; set; }
+        [UIAccess(CanWriteProperty = nameof(CanEdit))] public string C { get; set; }
+        public string D { get; }
+    }
+
+    #endregion
+
+    private static (Platform Platform, Design.ViewModels.UIWindowModel Window) Resolve(object viewModel, object controller = null)
+    {
+        var platform = new Platform();
+        return (platform, platform.ModelResolver.Resolve(viewModel, controller));
+    }
+
+    [Fact]
+    public void Layout_PlacesMembersOnGridAndGroupsIntoTabs()
+    {
+        var (_, window) = Resolve(new Order());
+        var grid = Assert.IsType<UIGridLayoutModel>(((UIStackLayoutModel)window.Content).Children[0]);
+        var cells = grid.Children.ToDictionary(x => ((UIDataControlModel)x.Content).Property.Name);
+        Assert.Equal((0, 1), (cells["Notes"].Row, cells["Notes"].Column));
+        Assert.Equal((1, 0, 2), (cells["Lines"].Row, cells["Lines"].Column, cells["Lines"].ColumnSpan));
+        // Members without a place take the rows after the placed ones, in declaration order.
+        Assert.Equal(new[] { 2, 3, 4, 5, 6 }, new[] { "Created", "Due", "Count", "Paid", "Day" }.Select(x => cells[x].Row));
+        Assert.Equal(GridUnitType.Star, grid.RowDefinitions[1].UnitType);
+        Assert.Equal(GridUnitType.Auto, grid.RowDefinitions[0].UnitType);
+        Assert.Equal(2, grid.ColumnDefinitions.Count);
+        Assert.DoesNotContain("Hidden", cells.Keys);
+        Assert.DoesNotContain("Line", cells.Keys);
+
+        var (_, bot) = Resolve(new Bot());
+        var root = (UIStackLayoutModel)bot.Content;
+        var tabs = Assert.IsType<UIMultiPageModel>(root.Children[0]);
+        Assert.Equal(new[] { "General", "Logs" }, tabs.Pages.Select(x => x.Caption));
+        var general = Assert.IsType<UIGridLayoutModel>(tabs.Pages[0].Content);
+        Assert.Equal(new[] { "State", "Service" }, general.Children.Select(x => ((UIDataControlModel)x.Content).Property.Name));
+        var other = Assert.IsType<UIGroupViewModel>(root.Children[1]);
+        Assert.Equal("Inner", Assert.IsType<UIGroupViewModel>(other.Content).Caption);
+    }
+
+    [Fact]
+    public void Editors_FollowTypeAndAnnotations()
+    {
+        var (platform, window) = Resolve(new Order());
+        var kinds = window.Logic.Properties.ToDictionary(x => x.Name, x => x.Kind);
+        Assert.Equal(UIControlKind.String, kinds["Name"]);
+        Assert.Equal(UIControlKind.List, kinds["Lines"]);
+        Assert.Equal(UIControlKind.DateTime, kinds["Due"]);
+        Assert.Equal(UIControlKind.Numeric, kinds["Count"]);
+        Assert.Equal(UIControlKind.Boolean, kinds["Paid"]);
+        Assert.Equal(UIControlKind.Dictionary, kinds["Day"]);
+
+        platform.Show(new Order());
+        var editors = platform.Factory.Created.OfType<Editor>().Select(x => x.Kind).ToList();
+        Assert.Equal(new[] { "Text", "TextArea", "DateTime", "Date", "Numeric", "Check" }, editors);
+    }
+
+    [Fact]
+    public void Commands_ComeFromControllerMethodsAndAnnotatedModelMethods()
+    {
+        var (_, window) = Resolve(new Order());
+        var model = window.Logic;
+        Assert.Equal(new[] { "Save", "Archive", "AddLine", "Open" }, model.MenuElements.Select(x => x.Name).OrderBy(x => x == "Open").ToArray());
+        Assert.Equal(UIKey.Enter, model.FindCommand("Open").Key);
+        Assert.False(model.FindCommand("Open").IsVisible);
+        Assert.Same(model.FindCommand("AddLine"), Assert.Single(model.FindProperty("Lines").Commands));
+
+        var list = (ListControlSettings)model.FindProperty("Lines").Control;
+        Assert.Same(model.FindCommand("Open"), list.EnterCommand);
+        Assert.Equal("Line", list.FocusedItemMember);
+
+        // Only the controller's own window commands that are visible end as buttons.
+        var buttons = ((UIWrapLayoutModel)((UIStackLayoutModel)window.Content).Children[1]).Children.Cast<UIButtonModel>();
+        Assert.Equal(new[] { "Save", "Archive" }, buttons.Select(x => x.Command.Name));
+    }
+
+    [Fact]
+    public void Access_ShowsVariantsAndGuardsWrites()
+    {
+        var (_, window) = Resolve(new Variant());
+        var p = window.Logic.Properties.ToDictionary(x => x.Name);
+        var model = new Variant { ShowA = true };
+        Assert.True(p["A"].IsVisible(model));
+        Assert.False(p["B"].IsVisible(model));
+        model.ShowA = false;
+        Assert.False(p["A"].IsVisible(model));
+        Assert.True(p["B"].IsVisible(model));
+
+        Assert.False(p["C"].IsWritable(model));
+        model.CanEdit = true;
+        Assert.True(p["C"].IsWritable(model));
+        Assert.False(p["D"].IsWritable(model));
+    }
+
+    [Fact]
+    public void Window_BindsEditorsAndCommandsToModelAndController()
+    {
+        var platform = new Platform();
+        var order = new Order();
+        var controller = new OrderController();
+        var window = (Window)platform.Show(new UIModelContext(order, controller));
+        Assert.Equal(nameof(Order), window.Caption);
+
+        var save = platform.Factory.Created.OfType<Button>().Single(x => x.Caption == "Save");
+        var archive = platform.Factory.Created.OfType<Button>().Single(x => x.Caption == "Archive");
+        Assert.False(save.VisualController.IsEnabled);
+        Assert.False(archive.VisualController.IsVisible);
+
+        var name = platform.Factory.Created.OfType<Editor>().First(x => x.Kind == "Text");
+        name.Value = "Order 1";
+        Assert.Equal("Order 1", order.Name);
+        Assert.True(save.VisualController.IsEnabled);
+
+        save.PerformClick();
+        Assert.Equal(1, controller.Saved);
+
+        order.Name = "Order 2";
+        Assert.Equal("Order 2", name.Value);
+        order.Name = "";
+        save.PerformClick();
+        Assert.Equal(1, controller.Saved);
+    }
+}

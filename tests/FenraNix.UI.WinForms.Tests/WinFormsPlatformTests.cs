@@ -1,0 +1,154 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FenraNix.UI;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Windows;
+using FenraNix.UI.WinForms;
+using FenraNix.UI.WinForms.Controls.Common;
+using FenraNix.UI.WinForms.Controls.Editors;
+using FenraNix.UI.WinForms.Controls.Lists;
+using Xunit;
+
+namespace FenraNix.UI.WinForms.Tests
+{
+    public class Item
+    {
+        public string Text { get; set; }
+    }
+
+    public class OrderController
+    {
+        public int Saved;
+        public void Save(Order order) => Saved++;
+    }
+
+    [UIController(typeof(OrderController)), UIWindow(UIWindowType.Dialog)]
+    public class Order
+    {
+        [UILayout(0, 0)] public string Name { get; set; } = "First";
+        [UILayout(0, 1), UIDateTime(UIDateTimeType.Date)] public DateTime Due { get; set; } = DateTime.Today;
+        [UILayout(1, 0)] public decimal Amount { get; set; } = 2;
+        [UILayout(1, 1)] public bool Paid { get; set; }
+        [UILayout(2, 0, ColumnSpan = 2)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" } };
+    }
+
+    /// <summary>
+    /// Runs the tests on one STA thread, where the platform and its app context live.
+    /// </summary>
+    public sealed class StaThread : IDisposable
+    {
+        private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+        private readonly Thread _thread;
+
+        public StaThread()
+        {
+            _thread = new Thread(() =>
+            {
+                foreach (var action in _work.GetConsumingEnumerable())
+                    action();
+            });
+            _thread.SetApartmentState(ApartmentState.STA);
+            _thread.IsBackground = true;
+            _thread.Start();
+            Run(() => WinFormsPlatform.Initialize());
+        }
+
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception ex) { error = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                throw new Exception("Failed on the UI thread", error);
+        }
+
+        public void Dispose() => _work.CompleteAdding();
+    }
+
+    public class WinFormsPlatformTests : IClassFixture<StaThread>
+    {
+        private readonly StaThread _ui;
+
+        public WinFormsPlatformTests(StaThread ui)
+        {
+            _ui = ui;
+        }
+
+        private static Form Show(object viewModel)
+        {
+            var handle = (WindowContainer)UIManager.PrepareWindowAsync(viewModel).Result;
+            var form = (Form)((IControl)handle.Window).VisualController.Control;
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        private static IEnumerable<Control> All(Control root)
+            => root.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        [Fact]
+        public void ShownWindow_HoldsTheControlsItsAnnotationsAskFor()
+        {
+            _ui.Run(() =>
+            {
+                var form = Show(new Order());
+                try
+                {
+                    Assert.True(form.Visible);
+                    var controls = All(form).ToList();
+                    Assert.Equal("First", Assert.Single(controls.OfType<TextEditControl>()).Text);
+                    Assert.Single(controls.OfType<DateTimeEditControl>());
+                    Assert.Equal(2m, Assert.Single(controls.OfType<NumericEditControl>()).Value);
+                    Assert.Single(controls.OfType<CheckEditControl>());
+                    Assert.NotNull(Assert.Single(controls.OfType<GridControl>()).DataSource);
+                    Assert.Contains(controls.OfType<ButtonControl>(), x => x.Caption == "Save");
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void ClickingACommandButton_RunsItsControllerMethod()
+        {
+            _ui.Run(() =>
+            {
+                var order = new Order();
+                var controller = new OrderController();
+                var form = Show(new UIModelContext(order, controller));
+                try
+                {
+                    var save = All(form).OfType<ButtonControl>().Single(x => x.Caption == "Save");
+                    save.PerformClick();
+                    // The command runs asynchronously; the UI thread processes its posted work.
+                    for (var i = 0; i < 100 && controller.Saved == 0; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    Assert.Equal(1, controller.Saved);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+    }
+}
