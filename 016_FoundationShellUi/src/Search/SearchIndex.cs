@@ -180,7 +180,7 @@ VALUES($path, $name, $folder, $content, $size, $modified, $ext, $embedded);";
         using var cmd = _db.CreateCommand();
         cmd.CommandText = "DELETE FROM docs WHERE path LIKE $p";
         // Trailing wildcard — FTS5's LIKE-over-UNINDEXED-column treats this as a starts-with match.
-        cmd.Parameters.AddWithValue("$p", folderPrefix.TrimEnd('\\', '/') + "%");
+        cmd.Parameters.AddWithValue("$p", folderPrefix.TrimEnd('\\', '/') + Path.DirectorySeparatorChar + "%");
         cmd.ExecuteNonQuery();
     }
 
@@ -232,7 +232,7 @@ VALUES($path, $name, $folder, $content, $size, $modified, $ext, $embedded);";
                 var p = $"$root{i}";
                 // Each root gets its own numbered parameter, so any number of roots can be OR-ed
                 // together without splicing path text into the SQL.
-                cmd.Parameters.AddWithValue(p, roots[i].TrimEnd('\\', '/') + "%");
+                cmd.Parameters.AddWithValue(p, roots[i].TrimEnd('\\', '/') + Path.DirectorySeparatorChar + "%");
                 clauses.Add("path LIKE " + p);
             }
             where = " AND (" + string.Join(" OR ", clauses) + ")";
