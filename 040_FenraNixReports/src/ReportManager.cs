@@ -132,7 +132,7 @@ namespace FenraNix.Reports
                     var c = new ReportViewCustomColumnModel
                     {
                         ConstructValue = ci.Name,
-                        ColumnType = ci.Type.GetFullGenericNameOrAlias()
+                        ColumnType = (Nullable.GetUnderlyingType(ci.Type) ?? ci.Type).GetFullGenericNameOrAlias()
                     };
                     InitProp(list, ci, c);
                 }

@@ -13,7 +13,6 @@ using FenraNix.UI.BlazorForms.Resources;
 using FenraNix.UI.BlazorForms.Runtime;
 using FenraNix.UI.BlazorForms.Utils;
 using FenraNix.UI.BlazorForms.Windows;
-using FenraNix.UI.Extensions;
 using FenraNix.UI.Windows;
 using FenraNix.Utils;
 

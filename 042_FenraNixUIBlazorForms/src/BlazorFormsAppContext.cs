@@ -10,7 +10,6 @@ using FenraNix.UI.Controls.Menus;
 using FenraNix.UI.BlazorForms.Controls.BasicControls;
 using FenraNix.UI.BlazorForms.Services;
 using FenraNix.UI.BlazorForms.Windows;
-using FenraNix.UI.Messages;
 using FenraNix.UI.Services;
 using FenraNix.UI.Windows;
 
@@ -82,7 +81,8 @@ namespace FenraNix.UI.BlazorForms
         }
         protected override Task ShowContextMenuAsyncCore(object control, IList<MenuSourceItem> menuItems, string title)
         {
-            return UIManager.ShowWindowAsync(new PopupMenuScreen(menuItems, title), new UIWindowOptions { Backdrop = true });
+            // not yet in the build (see the csproj): PopupMenuScreen
+            throw new NotSupportedException("Context menus are not yet available on this platform.");
         }
 
         protected override async Task<bool> RequestFileSaveAsyncCore(UIFileSaveRequest request)

@@ -8,7 +8,6 @@ using FenraNix.UI.BlazorForms.Services;
 using FenraNix.UI.BlazorForms.Windows;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Design;
-using FenraNix.UI.Messages;
 using FenraNix.UI.Runtime;
 using FenraNix.UI.Services;
 using FenraNix.UI.Styles;

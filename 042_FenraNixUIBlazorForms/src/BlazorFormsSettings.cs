@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using FenraNix.ComponentModel;
 
 namespace FenraNix.UI.BlazorForms;
 

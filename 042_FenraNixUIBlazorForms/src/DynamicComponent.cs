@@ -81,6 +81,8 @@ public class DynamicComponent : WebControlComponent, IDynamicViewControl, IContr
 
     public bool IsVisible { get; set; }
     public bool IsEnabled { get; set; }
+    public bool IsContentVisible => IsVisible;
+    public bool IsActive => true;
 
     #endregion
 }

@@ -4,7 +4,7 @@ namespace FenraNix.UI.DevForms
 {
     static class DevFormsTypeConverter
     {
-        public static bool? ToNullableBoolean(DefaultBoolean value)
+        public static bool? ToNullableBoolean(this DefaultBoolean value)
         {
             switch (value)
             {

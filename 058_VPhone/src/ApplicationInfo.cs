@@ -10,6 +10,7 @@ using VPhone.Logic.Chat;
 using VPhone.Logic.Media;
 using VPhone.Logic.Voip;
 using VPhone.Views;
+using Zalledor.Security.Cryptography;
 
 namespace VPhone
 {
@@ -189,7 +190,7 @@ namespace VPhone
         /// </summary>
 		public static bool RecordAutoStart { get; set; }
 
-        public static (int? Id, string MimeType, string Meta, int MaxSize) ChatAttachmentsSettings { get; set; }
+        public static (int? sequenceNumber, string chatAttachmentDomain, string chatAttachmentDirectory, int MaxFileSize) ChatAttachmentsSettings { get; set; }
 
         public static bool GetChatObjectAutoPublicMessage { get; set; }
 

@@ -7,6 +7,9 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Common;
 using FenraNix.UI.Controls.Editors;
+using FenraNix.UI.Controls.Layouts;
+using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Design.Controls;
 using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design.Models.Controls;
@@ -66,8 +69,48 @@ public class ViewEngineTests
         public void Close() => Closed?.Invoke(this, EventArgs.Empty);
         public bool TryBringToFront() => true;
     }
+    private class Label : Fake, ILabelControl
+    {
+        public string Text { get; set; }
+        public UIColor Color { get; set; }
+        public UIFont Font { get; set; }
+    }
+    private class Stack : Fake, IStackLayoutControl
+    {
+        public readonly List<object> Children = new List<object>();
+        public System.Collections.IList GetChildren() => Children;
+        public object GetChildLayoutInfo(object child) => null;
+        public void InsertChild(object child, object childLayoutInfo) => Children.Add(child);
+        public bool RemoveChild(object child) => Children.Remove(child);
+        public void SuspendLayout() { }
+        public void ResumeLayout(bool performLayout) { }
+    }
+    private class GridColumn : IGridControlColumn
+    {
+        public IColumnDescriptor ColumnDescriptor { get; set; }
+        public string Caption { get; set; }
+        public bool Visible { get; set; }
+        public int VisibleIndex { get; set; }
+        public int GroupIndex { get; set; }
+        public bool AutoSize { get; set; }
+        public int Width { get; set; }
+    }
+    private class Grid : Fake, IGridControl
+    {
+        public IList<IGridControlColumn> Columns { get; } = new List<IGridControlColumn>();
+        public IGridControlColumn CreateColumn(IColumnDescriptor descriptor) => new GridColumn { ColumnDescriptor = descriptor };
+        public object DataSource { get; set; }
+        public object FocusedItem { get; set; }
+        public bool AllowEditItems { get; set; }
+        public bool AllowEditCollection { get; set; }
+        public bool AllowNewItem { get; set; }
+        public bool ColumnHeadersVisible { get; set; }
+        public event EventHandler DataSourceChanged { add { } remove { } }
+        public void RefreshItems() { }
+    }
     private class Factory : ControlFactory
     {
+        public bool WithLabels;
         public readonly List<object> Created = new List<object>();
         private T Add<T>(T control) { Created.Add(control); return control; }
         public override ITextEditControl CreateTextEditControl() => Add(new Editor { Kind = "Text" });
@@ -78,6 +121,9 @@ public class ViewEngineTests
         public override ICheckEditControl CreateCheckEditControl() => Add(new Editor { Kind = "Check" });
         public override IButtonControl CreateButtonControl() => Add(new Button());
         public override IWindow CreateDialogWindow() => Add(new Window());
+        public override IGridControl CreateGridControl() => Add(new Grid());
+        public override ILabelControl CreateLabelControl() => WithLabels ? Add(new Label()) : null;
+        public override IStackLayoutControl CreateStackLayoutControl() => WithLabels ? Add(new Stack()) : null;
     }
     private class Manager : ControlManager
     {
@@ -141,6 +187,19 @@ public class ViewEngineTests
         [UIGroup("GeneralGroup"), UILayout(0, 1)] public string Service { get; set; }
         [UIGroup("LogsGroup")] public string Log { get; set; }
         [UIGroup("Other/Inner")] public string Deep { get; set; }
+    }
+
+    public class Line
+    {
+        [UIListColumn(1, Size = 80)] public decimal Amount { get; set; }
+        [UIListColumn(0), DisplayName("Product")] public string Name { get; set; }
+        public string Note { get; set; }
+    }
+    public class Invoice
+    {
+        public List<Line> Lines { get; } = new List<Line> { new Line { Name = "Chai", Amount = 3 } };
+        public string[] Tags { get; } = { "new" };
+        public int Count { get; set; } = 2;
     }
 
     public class Variant
@@ -268,5 +327,39 @@ public class ViewEngineTests
         order.Name = "";
         save.PerformClick();
         Assert.Equal(1, controller.Saved);
+    }
+
+    [Fact]
+    public void List_GetsColumnsFromUIListColumnOrTheItemItself()
+    {
+        var platform = new Platform();
+        var invoice = new Invoice();
+        platform.Show(invoice);
+        var grids = platform.Factory.Created.OfType<Grid>().ToList();
+        // Only the annotated members, in UIListColumn order, read from the row by their descriptor.
+        var lines = grids.Single(x => x.DataSource == invoice.Lines).Columns;
+        Assert.Equal(new[] { "Product", "Amount" }, lines.Select(x => x.Caption));
+        Assert.Equal(new[] { 0, 1 }, lines.Select(x => x.VisibleIndex));
+        Assert.Equal(80, lines[1].Width);
+        Assert.Equal(3m, lines[1].ColumnDescriptor.GetValue(null, invoice.Lines[0]));
+        // Items of a simple type are their own column.
+        var tag = Assert.Single(grids.Single(x => x.DataSource == invoice.Tags).Columns);
+        Assert.Equal("new", tag.ColumnDescriptor.GetValue(null, "new"));
+    }
+
+    [Fact]
+    public void Editors_GetLabelsAndNumbersAsDecimals()
+    {
+        var platform = new Platform();
+        platform.Factory.WithLabels = true;
+        var invoice = new Invoice();
+        platform.Show(invoice);
+        var label = Assert.Single(platform.Factory.Created.OfType<Label>());
+        Assert.Equal("Count", label.Text);
+        var stack = platform.Factory.Created.OfType<Stack>().Single(x => x.Children.Contains(label));
+        var count = (Editor)stack.Children[1];
+        Assert.Equal(2m, count.Value);
+        count.Value = 5m;
+        Assert.Equal(5, invoice.Count);
     }
 }

@@ -38,6 +38,12 @@ namespace FenraNix.UI.WinForms.Tests
         [UILayout(2, 0, ColumnSpan = 2)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" } };
     }
 
+    public class Stock
+    {
+        [UILayout(0, 0)] public int Count { get; set; } = 7;
+        [UILayout(1, 0)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -143,6 +149,34 @@ namespace FenraNix.UI.WinForms.Tests
                         Thread.Sleep(20);
                     }
                     Assert.Equal(1, controller.Saved);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void ShownWindow_LabelsEditorsAndShowsListRowsByColumn()
+        {
+            _ui.Run(() =>
+            {
+                var stock = new Stock();
+                var form = Show(stock);
+                try
+                {
+                    var controls = All(form).ToList();
+                    Assert.Contains(controls.OfType<SimpleLink>(), x => x.Text == "Count");
+                    var count = Assert.Single(controls.OfType<NumericEditControl>());
+                    Assert.Equal(7m, count.Value);
+                    count.Value = 9;
+                    Assert.Equal(9, stock.Count);
+
+                    var grid = Assert.Single(controls.OfType<GridControl>()).View;
+                    Assert.Equal("Text", Assert.Single(grid.Columns.Cast<DataGridViewColumn>()).HeaderText);
+                    Assert.Equal(2, grid.RowCount);
+                    Assert.Equal("Two", grid.Rows[1].Cells[0].Value);
                 }
                 finally
                 {

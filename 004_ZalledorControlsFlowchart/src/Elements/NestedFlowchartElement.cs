@@ -1,5 +1,4 @@
 using Zalledor.Controls.Flowchart.Controllers;
-using Zalledor.Core.Models;
 using Zalledor.Forms.Flowchart.Resources;
 using Zalledor.Internal.Enums;
 using Zalledor.UI.Forms;

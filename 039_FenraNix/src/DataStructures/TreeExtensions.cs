@@ -40,7 +40,7 @@ namespace FenraNix.DataStructures
                 node = existingNode ?? node.Childs.Add(item);
             }
         }
-        public static IList<Tree<T>> FromList<T, TK>(ICollection<T> list, Func<T, TK> id, Func<T, TK> parentId)
+        public static IList<Tree<T>> FromList<T, TK>(this ICollection<T> list, Func<T, TK> id, Func<T, TK> parentId)
         {
             Guard.ArgumentNotNull(list, nameof(list));
 

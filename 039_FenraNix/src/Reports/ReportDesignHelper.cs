@@ -191,7 +191,7 @@ namespace FenraNix.Reports
 
                 // Column
                 var columnBuilder = ReportViewColumn.CreateBuilder(property.Name.ToLower(), property.DisplayName, propertyType, property.Name.ToLower());
-                columnBuilder.Attributes = property.Attributes;
+                columnBuilder.Attributes = property.Column.Attributes;
 
                 // Dictionary
                 var dictionaryName = (string)null;
@@ -220,14 +220,14 @@ namespace FenraNix.Reports
                     }
                 }
 
-                var column = property.Attributes.FirstOrDefault(x => x is UIListColumnAttribute);
+                var column = property.Column.Attributes.FirstOrDefault(x => x is UIListColumnAttribute);
                 // A list-column foreign view takes precedence; otherwise a report column's view
                 // name is used.
-                var foreignKeyViewName = ((UIListColumnAttribute)column)?.ForeignViewName ?? ((UIReportColumnAttribute)property.Attributes.FirstOrDefault(x => x is UIReportColumnAttribute))?.ViewName;
+                var foreignKeyViewName = ((UIListColumnAttribute)column)?.ForeignViewName ?? ((UIReportColumnAttribute)property.Column.Attributes.FirstOrDefault(x => x is UIReportColumnAttribute))?.ViewName;
                 var isForeignKey = !String.IsNullOrEmpty(foreignKeyViewName);
                 columnBuilder.Metadata.IsForeignKey = isForeignKey;
                 columnBuilder.Metadata.IsRequiredForRootView = true;
-                columnBuilder.Metadata.RecordModelProperty = property.Descriptor;
+                columnBuilder.Metadata.RecordModelProperty = property.Column;
                 columnBuilder.Metadata.IsIconOnly = column is UIListColumnAttribute @default ? @default.ColumnType == UIListColumnType.IconOnly : false;
                 columnBuilder.Metadata.DictionaryName = dictionaryName;
                 // Alignment is set only when the attribute marks it as explicit; otherwise it
@@ -248,7 +248,7 @@ namespace FenraNix.Reports
                 {
                     // The first property marked with KeyAttribute becomes the key; later ones are
                     // ignored.
-                    if (property.Attributes.Any(x => x is System.ComponentModel.DataAnnotations.KeyAttribute))
+                    if (property.Column.Attributes.Any(x => x is System.ComponentModel.DataAnnotations.KeyAttribute))
                         viewBuilder.Key = viewColumn;
                 }
             }
@@ -264,7 +264,7 @@ namespace FenraNix.Reports
         {
             var viewBuilder = ReportViewDefinition.CreateBuilder();
             viewBuilder.Name = viewName;
-            viewBuilder.BuildStructure.AddSource(baseViewName, "t");
+            viewBuilder.BuildStructure.AddSource(baseViewName, "t", null);
             viewBuilder.BaseQuery = "SELECT {SELECT} FROM (" + query + ") AS t {JOIN} WHERE {WHERE} ORDER BY {ORDERBY}";
 
             // Set Report key column
@@ -295,7 +295,7 @@ namespace FenraNix.Reports
             var dictionaryDesignerProvider = dictionaryProvider == null ? baseUnit.DictionaryProvider : new MergeReportDictionaryProvider(dictionaryProvider, baseUnit.DictionaryProvider);
             var imageDesignerProvider = imageProvider == null ? (IImageProvider)baseUnit.ImageProvider : new MergeReportImageProvider(imageProvider, baseUnit.ImageProvider);
 
-            return new ReportUnit(baseUnit, hidden, rootView, values, viewProvider, dictionaryDesignerProvider, imageDesignerProvider);
+            return new ReportUnit(baseUnit, hidden, baseUnit.SourceProvider, values, viewProvider, dictionaryDesignerProvider, imageDesignerProvider);
         }
     }
 }

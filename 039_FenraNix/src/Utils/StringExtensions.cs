@@ -1014,7 +1014,7 @@ namespace FenraNix.Utils
         /// arguments, it returns the pattern unformatted instead of throwing. For example, "{0} of
         /// {1}" with one argument gives back "{0} of {1}".
         /// </summary>
-        public static string ErrorSafeFormat(string format, params object[] args)
+        public static string ErrorSafeFormat(this string format, params object[] args)
         {
             try
             {
@@ -1057,7 +1057,7 @@ namespace FenraNix.Utils
         /// and are copied as they stand. If there is no macro at all, the template itself is
         /// returned.
         /// </summary>
-        public static string ResolveMacro(string template, char macroBeginChar, char macroEndChar, Func<string, string> macroResolver)
+        public static string ResolveMacro(this string template, char macroBeginChar, char macroEndChar, Func<string, string> macroResolver)
         {
             var start = IndexOfWithSelfEscape(template, macroBeginChar, 0);
             if (start == -1) // No macro

@@ -200,6 +200,14 @@ namespace FenraNix.Reports.Design
 
             return method;
         }
+        public static CodeMemberMethod DeclareMethodFromDelegateType(string name, MemberAttributes attributes, Type delegateType, params CodeStatement[] statements)
+        {
+            return DeclareMethodFromDelegateType(name, attributes, delegateType, (IEnumerable<CodeStatement>)statements);
+        }
+        public static CodeMemberMethod DeclareMethod(string name, MemberAttributes attributes, Type returnType, params CodeStatement[] statements)
+        {
+            return DeclareMethod(name, attributes, returnType, (IEnumerable<CodeStatement>)statements);
+        }
         public static CodeMemberMethod DeclareMethod(string name, MemberAttributes attributes, Type returnType, IEnumerable<CodeStatement> statements)
         {
             var result = new CodeMemberMethod

@@ -2,7 +2,6 @@ using System.CodeDom;
 using FenraNix.DB;
 using FenraNix.Reports.Data;
 using FenraNix.Reports.Design;
-using FenraNix.Reports.Parameters;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.Design

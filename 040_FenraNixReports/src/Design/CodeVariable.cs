@@ -17,6 +17,10 @@ namespace FenraNix.Reports.Design
             Guard.ArgumentNotNullOrEmpty(name, nameof(name));
             Name = name;
         }
+        public CodeExpression Target()
+        {
+            return CodeDomHelper.Target(this);
+        }
         /// <summary>
         /// Builds a property or field access chain rooted at this variable, for example v.Member(x
         /// =&gt; x.A.B) gives name.A.B.

@@ -578,7 +578,7 @@ namespace FenraNix.Reports.Design
 
                     var primitive = column.Primitives[i];
                     // Only column-destined primitives that the script text mentions become locals.
-                    if (primitive.Destination.Has(ReportViewPrimitiveDestination.Column) && column.ScriptValue.Contains(primitive.Name))
+                    if (primitive.Destination.HasFlag(ReportViewColumnPrimitiveDestination.Value) && column.ScriptValue.Contains(primitive.Name))
                         builder.AppendTabFormatLine(1, "var {0} = context.GetValue<{1}>({2});", primitive.Name, primitive.PrimitiveType, pIndex);
                 }
 
@@ -624,7 +624,7 @@ namespace FenraNix.Reports.Design
                 var pIndex = i + pOffset;
 
                 var primitive = column.Primitives[i];
-                if (primitive.Destination.Has(ReportViewPrimitiveDestination.Column))
+                if (primitive.Destination.HasFlag(ReportViewColumnPrimitiveDestination.Value))
                     builder.AppendTabFormatLine(1, "var {0} = context.GetValue<{1}>({2});", primitive.Name, primitive.PrimitiveType, pIndex);
             }
 

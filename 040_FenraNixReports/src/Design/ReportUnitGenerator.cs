@@ -267,7 +267,7 @@ namespace FenraNix.Reports.Design
 
             // The column's own expression becomes the first element, ahead of the primitives added
             // below, which is what the index offset in the generated scripts relies on.
-            if (column.ValueType == ReportViewColumnValueSourceType.Expression)
+            if (column.ValueType == ReportViewCustomColumnValueType.Query)
                 propertyBuilder.AddElement(column.Name, column.DisplayName, ReportViewColumnValueSourceType.Expression, type, column.ConstructValue, ReportViewColumnPrimitiveDestination.All);
             else if (((ListCollection<ReportViewPrimitiveModel>)column.Primitives).Count == 0)
                 propertyBuilder.AddElement(column.Name, column.DisplayName, ReportViewColumnValueSourceType.Expression, type, "null", ReportViewColumnPrimitiveDestination.All);
@@ -336,7 +336,7 @@ namespace FenraNix.Reports.Design
                     // expression, so each primitive's runtime index is shifted by one. Example:
                     // with an Expression column and primitives [a, b], a reads index 1 and b reads
                     // index 2; otherwise they read 0 and 1.
-                    var indentation = column.ValueType == ReportViewColumnValueSourceType.Expression ? 1 : 0;
+                    var indentation = column.ValueType == ReportViewCustomColumnValueType.Query ? 1 : 0;
                     var index = i + indentation;
                     var primitive = ((ListCollection<ReportViewPrimitiveModel>)column.Primitives)[i];
 
@@ -417,7 +417,7 @@ namespace FenraNix.Reports.Design
             {
                 // Same offset as in GetValueMethod: element 0 is the column expression for
                 // Expression-valued columns, so primitive i is read at i + 1.
-                var indentation = column.ValueType == ReportViewColumnValueSourceType.Expression ? 1 : 0;
+                var indentation = column.ValueType == ReportViewCustomColumnValueType.Query ? 1 : 0;
                 var index = i + indentation;
                 var primitive = ((ListCollection<ReportViewPrimitiveModel>)column.Primitives)[i];
 

@@ -106,7 +106,7 @@ namespace FenraNix.Reports.Models
         [UILayout(Row = 0, Column = 0, Order = 1)]
         [Required]
         [UIString(MaximumLength = 128)]
-        [UIListColumn(Order = 1, SizeMode = UI.Annotations.UIListColumnSizeMode.Fill)]
+        [UIListColumn(Order = 1, SizeMode = global::FenraNix.UI.Annotations.UIListColumnSizeMode.Fill)]
         public virtual string DisplayName
         {
             get => _displayName;

@@ -58,7 +58,7 @@ namespace FenraNix.Reports.Models
             get => _isRequiredForRootView;
             // The change notification carries the name IsRequiredForRootList, not
             // IsRequiredForRootView.
-            set => SetValue(nameof(IsRequiredForRootList), ref _isRequiredForRootView, value);
+            set => SetValue("IsRequiredForRootList", ref _isRequiredForRootView, value);
         }
 
         #endregion

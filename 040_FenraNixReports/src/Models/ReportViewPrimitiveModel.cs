@@ -6,6 +6,7 @@ using FenraNix.Reports.Data;
 using FenraNix.UI.Annotations;
 using FenraNix.Reports.Design.Resources;
 using FenraNix.UI;
+using FenraNix.UI.Components;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.Models

@@ -4,6 +4,7 @@ using FenraNix.ComponentModel.DataAnnotations;
 using FenraNix.UI.Annotations;
 using FenraNix.UI;
 using FenraNix.UI.Components;
+using FenraNix.Utils;
 
 namespace FenraNix.Reports.Models
 {

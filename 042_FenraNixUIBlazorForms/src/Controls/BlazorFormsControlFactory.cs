@@ -12,7 +12,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IWindow CreateFormWindow()
     {
-        return new BlazorRibbonWindow();
+        return null; // not yet in the build (see the csproj): new BlazorRibbonWindow()
     }
     public override IWindow CreatePopupScreen()
     {
@@ -21,7 +21,7 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IRibbonControl CreateRibbonControl()
     {
-        return new Menus.RibbonControl();
+        return null; // not yet in the build (see the csproj): new Menus.RibbonControl()
     }
     public override IToolboxMenuControl CreateToolboxMenuControl()
     {
@@ -30,7 +30,7 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override INavBarControl? CreateNavBarControl()
     {
-        return new Navigators.NavBarControl();
+        return null; // not yet in the build (see the csproj): new Navigators.NavBarControl()
     }
     /// <summary>
     /// Navigation tabs reuse the ordinary tabbed control but render only the tab headers, leaving
@@ -38,7 +38,7 @@ public class BlazorFormsControlFactory : ControlFactory
     /// </summary>
     public override ITabbedControl? CreateNavTabbedControl()
     {
-        return new TabbedControl() { TabsHeadersOnly = true };
+        return null; // not yet in the build (see the csproj): new TabbedControl() { TabsHeadersOnly = true }
     }
 
     public override ICrumbBarControl CreateCrumbBarControl()
@@ -48,13 +48,13 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IGridControl CreateGridControl()
     {
-        return new BlazorGridControl();
+        return null; // not yet in the build (see the csproj): new BlazorGridControl()
     }
     public override IGridControl? CreateMultilineGridControl()
     {
         // The multiline grid is the ordinary grid switched to its layout view rather than a
         // separate control type.
-        return new BlazorGridControl() { LayoutView = true };
+        return null; // not yet in the build (see the csproj): new BlazorGridControl() { LayoutView = true }
     }
     /// <summary>
     /// No tree list exists on this platform; null tells the caller the feature is unavailable.
@@ -66,11 +66,11 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IDockPagesControl CreateDockPagesControl()
     {
-        return new Panels.WorkspaceControl();
+        return null; // not yet in the build (see the csproj): new Panels.WorkspaceControl()
     }
     public override ITabbedControl CreateTabbedControl()
     {
-        return new TabbedControl();
+        return null; // not yet in the build (see the csproj): new TabbedControl()
     }
     public override IGroupPanelControl CreateGroupPanelControl()
     {
@@ -242,7 +242,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IFileEditControl CreateFileEditControl()
     {
-        return new FileEditControl();
+        return null; // not yet in the build (see the csproj): new FileEditControl()
     }
 
     public override IDynamicViewControl CreateDynamicViewControl()
@@ -255,7 +255,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IWebViewControl? CreateWebView()
     {
-        return new Views.WebViewControl();
+        return null; // not yet in the build (see the csproj): new Views.WebViewControl()
     }
     public override IMapViewControl? CreateMapView()
     {
@@ -263,7 +263,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override ISchedulerViewControl? CreateSchedulerControl()
     {
-        return new Views.SchedulerControl();
+        return null; // not yet in the build (see the csproj): new Views.SchedulerControl()
     }
 
     /// <summary>

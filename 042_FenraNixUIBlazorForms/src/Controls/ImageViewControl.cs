@@ -22,6 +22,19 @@ public class ImageViewControl : WebControl, IImageViewControl
 
     public event EventHandler? LinkClicked;
 
+    protected override void Render(DynamicRenderTreeBuilder builder)
+    {
+        var image = BlazorFormsTypeConverter.RefreshImageMarkup(ref _imageInfo, Image);
+        builder.OpenElement("div");
+        RenderAttributes(builder);
+        if (IsLink)
+            builder.AddAttribute("onclick", (Action)OnClick);
+        else
+            builder.Skip();
+        BlazorRenderHelper.RenderImage(builder, image);
+        builder.CloseElement();
+    }
+
     /// <summary>
     /// Raises LinkClicked unconditionally; the IsLink flag is not checked here.
     /// </summary>

@@ -3,10 +3,8 @@ using System.Linq;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.BlazorForms.Controls.Menus;
 using FenraNix.UI.Controls;
-using FenraNix.UI.Controls.Call;
 using FenraNix.UI.Controls.Common;
 using FenraNix.UI.Controls.Menus;
-using FenraNix.UI.Events;
 using FenraNix.Utils;
 
 namespace FenraNix.UI.BlazorForms.Controls
@@ -74,7 +72,7 @@ namespace FenraNix.UI.BlazorForms.Controls
             if (_synchManager.MoreItems.Count > 0)
             {
                 var button = CreateButton();
-                button.IconOnly = true;
+                ((ButtonControl)button).IconOnly = true;
                 button.Icon = UIPlatformIcons.Functions;
                 button.RegisterShowContextMenu(_synchManager.MoreItems);
                 Children.Add(button);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using FenraNix.UI.BlazorForms.Utils;
 using FenraNix.UI.Controls;
-using FenraNix.UI.Events;
 using FenraNix.UI.Runtime;
 using FenraNix.UI.Utils;
 

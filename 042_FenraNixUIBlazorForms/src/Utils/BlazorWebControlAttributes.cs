@@ -57,6 +57,44 @@ namespace FenraNix.UI.BlazorForms.Utils
 
             _customs.Add((name, value, 0));
         }
+        public void Add(string name, string value)
+        {
+            // class and style merge into their own values instead of becoming custom attributes.
+            if (string.Equals(name, "class", StringComparison.OrdinalIgnoreCase))
+                Class = ClassAttributeValue.Combine(Class, value);
+            else if (string.Equals(name, "style", StringComparison.OrdinalIgnoreCase))
+                Style = StyleAttributeValue.Combine(Style, value);
+            else
+                AddCustom(name, value);
+        }
+
+        /// <summary>
+        /// Classes and styles are joined, custom attributes of the second win; either may be null.
+        /// </summary>
+        public static BlazorWebControlAttributes Combine(BlazorWebControlAttributes first, BlazorWebControlAttributes second)
+        {
+            if (first == null)
+                return second;
+            if (second == null)
+                return first;
+
+            var result = new BlazorWebControlAttributes(first)
+            {
+                Class = ClassAttributeValue.Combine(first.Class, second.Class),
+                Style = StyleAttributeValue.Combine(first.Style, second.Style),
+            };
+            if (second._customs != null)
+                foreach (var (name, value, skip) in second._customs)
+                {
+                    if (name == null)
+                        result.Skip(skip);
+                    else
+                        result.AddCustom(name, value);
+                }
+            result.CustomRenderer = first.CustomRenderer + second.CustomRenderer;
+            return result;
+        }
+
         public void Skip(int count = 1)
         {
             _customs ??= new List<(string, object, int)>();

@@ -48,12 +48,18 @@ namespace FenraNix.UI.Annotations
     {
         public Type ControlType { get; }
         public string PropertyName { get; }
+        /// <summary>
+        /// A control made already, used instead of a new one of ControlType.
+        /// </summary>
+        public object Instance { get; private set; }
 
         public UIEditorAttribute(Type controlType, string propertyName = null)
         {
             ControlType = controlType;
             PropertyName = propertyName;
         }
+
+        public static UIEditorAttribute FromInstance(object instance) => new UIEditorAttribute(instance.GetType()) { Instance = instance };
     }
 
     [AttributeUsage(AttributeTargets.Property)]

@@ -50,7 +50,12 @@ namespace FenraNix.UI.Annotations
         public bool AutoSize { get; set; }
         public bool Hidden { get; set; }
         public UIListColumnType ColumnType { get; set; }
-        public UIAlignment Alignment { get; set; }
+        private UIAlignment _alignment;
+        public UIAlignment Alignment { get => _alignment; set { _alignment = value; HasAlignment = true; } }
+        /// <summary>
+        /// True when Alignment was set.
+        /// </summary>
+        public bool HasAlignment { get; private set; }
         public int GroupIndex { get; set; } = -1;
         public string ForeignViewName { get; set; }
         public string Format { get; set; }
@@ -78,6 +83,10 @@ namespace FenraNix.UI.Annotations
     public class UIReportColumnAttribute : Attribute
     {
         public string Name { get; }
+        /// <summary>
+        /// The name is the report view of the column's records.
+        /// </summary>
+        public string ViewName => Name;
 
         public UIReportColumnAttribute(string name)
         {

@@ -81,6 +81,20 @@ namespace FenraNix.UI.Components
         {
             return SetValue(propertyName, ref field, value);
         }
+        /// <summary>
+        /// Stores the value through the setter (a value kept in a model) and raises the change
+        /// unless it equals the current one.
+        /// </summary>
+        protected bool SetValue<T>(string propertyName, Func<T> getter, Action<T> setter, T value)
+        {
+            var oldValue = getter();
+            if (EqualityComparer<T>.Default.Equals(oldValue, value))
+                return false;
+
+            setter(value);
+            OnPropertyChanged(propertyName, oldValue, value);
+            return true;
+        }
         protected virtual void OnPropertyChanged<T>(string propertyName, T oldValue, T newValue)
         {
             CallPropertyChanged(propertyName);

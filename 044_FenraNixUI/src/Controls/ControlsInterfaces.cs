@@ -72,6 +72,6 @@ namespace FenraNix.UI.Controls
     }
     public interface IWrappedControl
     {
-        object Content { get; set; }
+        object Content { get; }
     }
 }

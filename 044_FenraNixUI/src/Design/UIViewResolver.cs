@@ -271,11 +271,11 @@ namespace FenraNix.UI.Design
                 return control;
 
             var label = Factory.CreateLabelControl();
-            if (!(label is IControlWithCaption caption))
+            if (label == null)
                 return control;
 
             RegisterControl(label);
-            caption.Caption = model.Property.DisplayName;
+            label.Text = model.Property.DisplayName;
             var stack = Factory.CreateStackLayoutControl();
             RegisterControl(stack);
             AddChild(stack, label, null, null);
@@ -287,6 +287,8 @@ namespace FenraNix.UI.Design
         {
             var control = Factory.CreateGridControl();
             RegisterControl(control);
+            if (control != null)
+                AddColumns(control, settings);
             Builder.AddPropertyBinding(control, model.Property);
             return Builder.View.FindControl(control);
         }
@@ -297,9 +299,28 @@ namespace FenraNix.UI.Design
             if (control != null)
             {
                 control.ParentFieldName = settings.ParentMember;
+                foreach (var column in settings.Columns)
+                    control.Columns.Add(column);
             }
             Builder.AddPropertyBinding(control, model.Property);
             return Builder.View.FindControl(control);
+        }
+        /// <summary>
+        /// The modelled columns as columns of the grid's own kind, in their order.
+        /// </summary>
+        protected virtual void AddColumns(IGridControl control, ListControlSettings settings)
+        {
+            foreach (var column in settings.Columns)
+            {
+                var gridColumn = control.CreateColumn(new ComponentModel.PropertyColumnDescriptor(column.Descriptor));
+                gridColumn.Caption = column.Caption;
+                gridColumn.Visible = column.Visible;
+                gridColumn.GroupIndex = column.GroupIndex;
+                gridColumn.AutoSize = column.AutoSize;
+                gridColumn.Width = column.Width;
+                control.Columns.Add(gridColumn);
+                gridColumn.VisibleIndex = control.Columns.Count - 1;
+            }
         }
         /// <summary>
         /// The details of the list's focused item: the view of the member that holds it.

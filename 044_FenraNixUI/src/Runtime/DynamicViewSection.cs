@@ -21,9 +21,16 @@ namespace FenraNix.UI.Runtime
     public interface ISectionController
     {
         UIAppContext AppContext { get; }
-        Task ExecuteLinkAsync(object link, object caller = null);
+        /// <summary>
+        /// Carries out a link or command result; the result is the answer of a question (bool?).
+        /// </summary>
+        Task<object> ExecuteLinkAsync(object link, object caller = null);
         void RegisterToolTip(object control);
         void RequestRefresh();
+        /// <summary>
+        /// A refresh asked from another thread: it runs in the section's app context.
+        /// </summary>
+        void RefreshRequestedFromBackground();
         Task ShowExceptionAsync(Exception exception);
     }
 
@@ -293,13 +300,13 @@ namespace FenraNix.UI.Runtime
             if (!(control is IEditControl editor))
                 return;
 
-            editor.Value = property.GetValue(model);
+            editor.Value = ToEditorValue(property, property.GetValue(model));
             EventHandler changed = (s, e) =>
             {
                 if (_updating || !IsWritable(property))
                     return;
 
-                property.SetValue(model, editor.Value);
+                property.SetValue(model, ToModelValue(property, editor.Value));
                 Refresh();
             };
             editor.ValueChanged += changed;
@@ -319,8 +326,8 @@ namespace FenraNix.UI.Runtime
                 {
                     if (binding.Key is IListBaseControl list)
                         list.DataSource = binding.Value.GetValue(model);
-                    else if (binding.Key is IEditControl editor && !Equals(editor.Value, binding.Value.GetValue(model)))
-                        editor.Value = binding.Value.GetValue(model);
+                    else if (binding.Key is IEditControl editor && !Equals(editor.Value, ToEditorValue(binding.Value, binding.Value.GetValue(model))))
+                        editor.Value = ToEditorValue(binding.Value, binding.Value.GetValue(model));
                 }
             }
             finally
@@ -337,12 +344,33 @@ namespace FenraNix.UI.Runtime
             Refresh();
         }
 
+        /// <summary>
+        /// Numeric editors hold decimals whatever the member's number type.
+        /// </summary>
+        private static object ToEditorValue(UIProperty property, object value)
+        {
+            return property.Kind == Design.Models.Controls.UIControlKind.Numeric && value != null ? Convert.ToDecimal(value, System.Globalization.CultureInfo.InvariantCulture) : value;
+        }
+        private static object ToModelValue(UIProperty property, object value)
+        {
+            if (property.Kind != Design.Models.Controls.UIControlKind.Numeric || value == null)
+                return value;
+            return Convert.ChangeType(value, Nullable.GetUnderlyingType(property.Type) ?? property.Type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private bool IsWritable(UIProperty property) => !ReadOnly && !(Parent?.ReadOnly ?? false) && property.IsWritable(ViewModel);
 
         #endregion
         #region Refresh
 
         public void RequestRefresh() => Refresh();
+        public void RefreshRequestedFromBackground()
+        {
+            if (AppContext != null)
+                AppContext.Post(Refresh);
+            else
+                Refresh();
+        }
 
         /// <summary>
         /// Command states, UIAccess visibility and editability, and data-state colours.
@@ -467,14 +495,22 @@ namespace FenraNix.UI.Runtime
             return true;
         }
 
-        public Task ExecuteLinkAsync(object link, object caller = null)
+        public async Task<object> ExecuteLinkAsync(object link, object caller = null)
         {
             var result = link as IUICommandResult ?? (link is string url ? UICommand.Link(url) : null);
             var context = UIAppContext.Current;
             if (result == null || context == null)
-                return Task.CompletedTask;
+                return null;
 
-            return context.ExecuteAsync((object)Window ?? ViewModel, result);
+            if (result is UIQuestionResult question)
+            {
+                var answer = await context.ShowConfirmationAsync(question.Question);
+                if (answer == true && question.OnYes != null)
+                    await context.ExecuteAsync((object)Window ?? ViewModel, question.OnYes);
+                return answer;
+            }
+            await context.ExecuteAsync((object)Window ?? ViewModel, result);
+            return null;
         }
         public void RegisterToolTip(object control)
         {

@@ -10,6 +10,10 @@ namespace FenraNix.UI.Windows
         /// True when the window was confirmed (Ok), false or null otherwise.
         /// </summary>
         bool? Result { get; set; }
+        /// <summary>
+        /// True until the window closes.
+        /// </summary>
+        bool IsOpen { get; }
 
         void Close();
     }

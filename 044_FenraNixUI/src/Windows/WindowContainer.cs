@@ -16,6 +16,7 @@ namespace FenraNix.UI.Windows
         public IWindow Window => Content as IWindow;
         public DynamicViewManager Manager { get; set; }
         public bool? Result { get; set; }
+        public bool IsOpen => AppContext.WindowManager.Windows.Contains(this);
 
         public WindowContainer(UIAppContext appContext, UIWindowOptions options)
         {

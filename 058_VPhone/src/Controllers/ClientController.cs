@@ -3,12 +3,9 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Controls;
-using FenraNix.UI.Layouts.Data;
-using FenraNix.UI.Resources;
 using VPhone.Data.Allaren;
 using VPhone.Models;
 using VPhone.ResourcesClasses;
-using VPhone.ViewModels.Object.Chat;
 using VPhone.ViewModels.Object.Client;
 
 namespace VPhone.Controllers

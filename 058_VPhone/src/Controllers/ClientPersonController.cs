@@ -4,8 +4,6 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Controls;
-using FenraNix.UI.Layouts.Data;
-using FenraNix.UI.Resources;
 using FenraNix.UI.Windows;
 using VPhone.Data.Allaren;
 using VPhone.Models;

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using VPhone.Framework;
 using FenraNix.UI;
-using FenraNix.UI.Configuration;
 
 namespace VPhone.Framework
 {

@@ -1,4 +1,4 @@
-using VPhone.Framework.ComponentModel.TreeRelationObject;
+using FenraNix.UI.Components;
 using VPhone.Framework;
 using VPhone.Logic.Voip;
 using VPhone.Models;

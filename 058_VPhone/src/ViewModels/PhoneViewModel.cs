@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using VPhone.Commands;
 using VPhone.Framework;
-using VPhone.Framework.ComponentModel.TreeRelationObject;
+using FenraNix.UI.Components;
 using VPhone.Logic.Voip;
 
 namespace VPhone.ViewModels

@@ -4,8 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using VPhone.Data.Allaren;
-using VPhone.Extensions;
-using VPhone.Properties;
 using VPhone.ViewModels;
 using UserControl = System.Windows.Controls.UserControl;
 

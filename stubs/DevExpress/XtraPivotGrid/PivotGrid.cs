@@ -164,6 +164,26 @@ namespace DevExpress.XtraPivotGrid
             return f.CellFormat.FormatType != FormatType.None ? f.CellFormat.GetDisplayText(value) : Convert.ToString(value, CultureInfo.CurrentCulture);
         }
 
+        /// <summary>Writes each field's name, area and caption as XML.</summary>
+        public void SaveLayoutToStream(Stream stream)
+        {
+            new System.Xml.Linq.XElement("Fields", Fields.Cast<PivotGridField>().Select(f => new System.Xml.Linq.XElement("Field",
+                new System.Xml.Linq.XAttribute("FieldName", f.FieldName ?? ""), new System.Xml.Linq.XAttribute("Area", f.Area), new System.Xml.Linq.XAttribute("Caption", f.Caption ?? "")))).Save(stream);
+        }
+
+        /// <summary>Puts the fields named in a saved layout back into their areas.</summary>
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            foreach (var e in System.Xml.Linq.XElement.Load(stream).Elements("Field"))
+            {
+                var f = Fields.Cast<PivotGridField>().FirstOrDefault(x => x.FieldName == (string)e.Attribute("FieldName"));
+                if (f == null) continue;
+                f.Caption = (string)e.Attribute("Caption");
+                f.Area = (PivotArea)Enum.Parse(typeof(PivotArea), (string)e.Attribute("Area"));
+            }
+            RefreshGrid();
+        }
+
         /// <summary>Writes the shown rows (field captions first) as an .xlsx workbook of one sheet.</summary>
         public void ExportToXlsx(string filePath, object options)
         {

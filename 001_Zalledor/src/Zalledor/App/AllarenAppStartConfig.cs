@@ -53,7 +53,7 @@ namespace Zalledor.App
         /// </summary>
         public Boolean LoadOnlyLogicAssemblies
         {
-            get => _loadOnlyLogicAssemblies || StartCommand == AllarenStartCommand.RunAppBot;
+            get => _loadOnlyLogicAssemblies || StartCommand == AllarenStartCommand.Bot;
             set => _loadOnlyLogicAssemblies = value;
         }
         public String CustomAssemblyDirectory { get; set; }
@@ -72,15 +72,15 @@ namespace Zalledor.App
             {
                 switch (StartCommandName)
                 {
-                    case "start": return AllarenStartCommand.RunApp;
-                    case "reader": return AllarenStartCommand.RunAppReader;
-                    case "bot": return AllarenStartCommand.RunAppBot;
-                    case "upgrade": return AllarenStartCommand.UpdateDb;
-                    case "update": return AllarenStartCommand.UpdateDb;
+                    case "start": return AllarenStartCommand.Standard;
+                    case "reader": return AllarenStartCommand.ReadAdoFilesData;
+                    case "bot": return AllarenStartCommand.Bot;
+                    case "upgrade": return AllarenStartCommand.UpgradeDb;
+                    case "update": return AllarenStartCommand.UpgradeDb;
                     case "create_db": return AllarenStartCommand.CreateDb;
-                    case "create_db_mobile": return AllarenStartCommand.CreateMobileDb;
-                    case "version": return AllarenStartCommand.GetVersion;
-                    case "rcp": return AllarenStartCommand.RunRcp;
+                    case "create_db_mobile": return AllarenStartCommand.CreateEmptyDb;
+                    case "version": return AllarenStartCommand.CreateVersionFile;
+                    case "rcp": return AllarenStartCommand.Rcp;
                     default: return AllarenStartCommand.Unknown;
                 }
             }
@@ -88,14 +88,14 @@ namespace Zalledor.App
             {
                 switch (value)
                 {
-                    case AllarenStartCommand.RunApp: StartCommandName = "start"; break;
-                    case AllarenStartCommand.RunAppReader: StartCommandName = "reader"; break;
-                    case AllarenStartCommand.RunAppBot: StartCommandName = "bot"; break;
-                    case AllarenStartCommand.UpdateDb: StartCommandName = "update"; break;
+                    case AllarenStartCommand.Standard: StartCommandName = "start"; break;
+                    case AllarenStartCommand.ReadAdoFilesData: StartCommandName = "reader"; break;
+                    case AllarenStartCommand.Bot: StartCommandName = "bot"; break;
+                    case AllarenStartCommand.UpgradeDb: StartCommandName = "update"; break;
                     case AllarenStartCommand.CreateDb: StartCommandName = "create_db"; break;
-                    case AllarenStartCommand.CreateMobileDb: StartCommandName = "create_db_mobile"; break;
-                    case AllarenStartCommand.GetVersion: StartCommandName = "version"; break;
-                    case AllarenStartCommand.RunRcp: StartCommandName = "rcp"; break;
+                    case AllarenStartCommand.CreateEmptyDb: StartCommandName = "create_db_mobile"; break;
+                    case AllarenStartCommand.CreateVersionFile: StartCommandName = "version"; break;
+                    case AllarenStartCommand.Rcp: StartCommandName = "rcp"; break;
                     // Unknown and any unlisted command clear the name, which reads back as
                     // Unknown.
                     default: StartCommandName = null; break;

@@ -11,6 +11,17 @@ namespace Zalledor.App
         NormalMainWindow = 0b_0001,
         ReaderMainWindow = 0b_0010,
         AllModulesWindows = 0b_0100,
+        Menu = 0b_0000_1000,
+        Toolbar = 0b_0001_0000,
+        Status = 0b_0010_0000,
+        CommandStrip = 0b_0100_0000,
+        Debugging = 0b_1000_0000,
+        ControlPanel = 0b_0001_0000_0000,
+        AccessOption = 0b_0010_0000_0000,
+        AlternativeOption = 0b_0100_0000_0000,
+        Dashboard = 0b_1000_0000_0000,
+        Widget = 0b_0001_0000_0000_0000,
+        HasServicePermission = 0b_0010_0000_0000_0000,
     }
 
     /// <summary>
@@ -19,13 +30,16 @@ namespace Zalledor.App
     public enum AllarenStartCommand
     {
         Unknown = 0,
-        RunApp,
-        RunAppReader,
-        RunAppBot,
-        UpdateDb,
+        Standard,
+        ReadAdoFilesData,
+        Bot,
+        UpgradeDb,
         CreateDb,
-        CreateMobileDb,
-        GetVersion,
-        RunRcp,
+        CreateEmptyDb,
+        CreateVersionFile,
+        Rcp,
+        CreateReader,
+        ReadImg,
+        UpdateDatabase,
     }
 }

@@ -19,7 +19,7 @@ namespace Zalledor.Controls.Flowchart.Controllers.Special
         public override string ConvertValueToString(object data)
         {
             if (data != null)
-                return ELMEVEX.Data.ModelManager.ToString(data);
+                return FenraNix.Utils.ModelManager.ToString(data);
             return null;
         }
 
@@ -29,7 +29,7 @@ namespace Zalledor.Controls.Flowchart.Controllers.Special
         public override object ConvertStringToValue(string value)
         {
             if (value != null)
-                return ELMEVEX.Data.ModelManager<Zalledor.Data.Internal.CRM.Events.Flowchart.Models.TaskModel>.FromString(value);
+                return FenraNix.Utils.ModelManagerHelper<Zalledor.Data.Internal.CRM.Events.Flowchart.Models.TaskModel>.FromString(value);
             else
                 return new Zalledor.Data.Internal.CRM.Events.Flowchart.Models.TaskModel();
         }

@@ -3,7 +3,6 @@ using Zalledor.Data.Client;
 using Zalledor.Data.Internal.CRM.Events.Flowchart.Models;
 using Zalledor.Forms.Flowchart.Resources;
 using Zalledor.Internal.Enums;
-using Zalledor.UI.Forms.Controls;
 using Zalledor.UI.ViewModels;
 using FenraNix.UI.Annotations;
 
@@ -25,7 +24,7 @@ namespace Zalledor.Controls.Flowchart.Models.Special
 
         [UILayout(23, Row = 0)]
         [UIEditor(typeof(RecordSearchBox), nameof(RecordSearchBox.RecordID))]
-        [UIEditorSetting(nameof(RecordSearchBox.DataSource), eDataType.CRM__Events__StageType__Search)]
+        [UIControlSetting(nameof(RecordSearchBox.DataSource), eDataType.CRM__Events__StageType__Search)]
         [DisplayName("Typ etapu sprawy")]
         public int? TicketStageID
         {

@@ -3,7 +3,6 @@ using Zalledor.Data.Client;
 using Zalledor.Data.Internal.CRM.Events.Flowchart.Models;
 using Zalledor.Forms.Flowchart.Resources;
 using Zalledor.Internal.Enums;
-using Zalledor.UI.Forms.Controls;
 using Zalledor.UI.ViewModels;
 using FenraNix.UI.Annotations;
 
@@ -24,7 +23,7 @@ namespace Zalledor.Controls.Flowchart.Models.Special
 
         [UILayout(18, Row = 0)]
         [UIEditor(typeof(RecordSearchBox), nameof(RecordSearchBox.RecordID))]
-        [UIEditorSetting(nameof(RecordSearchBox.DataSource), eDataType.CRM__Events__User__Search)]
+        [UIControlSetting(nameof(RecordSearchBox.DataSource), eDataType.CRM__Events__User__Search)]
         [DisplayName("Pracownik")]
         public int? UserID
         {

@@ -13,7 +13,7 @@ namespace Zalledor.App.Commands.Diagnostics
     public class OpenLocalAllarenLiteAppCommand : AllarenAppListReportCommandBase
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.Diagnostyka;
-        public override object Image => UI.AllarenIcons.Allaren;
+        public override object Image => Zalledor.UI.AllarenIcons.Allaren;
         public override string Caption => "Local Allaren Lite";
         public override FenraNix.UI.IUICommandStatus Status => base.GetStatusForAllarenService();
 

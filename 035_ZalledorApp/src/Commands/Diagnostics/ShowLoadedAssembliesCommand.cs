@@ -40,8 +40,8 @@ namespace Zalledor.App.Commands.Diagnostics
                     Title = info.Title,
                     Product = info.Product,
                     Version = info.Version.ToString(),
-                    IsPlugin = Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly),
-                    IsInUse = !Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly && x.Status != Plugins.AllarenPluginStatus.Failed),
+                    IsPlugin = Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly),
+                    IsInUse = !Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly && x.Status != Zalledor.Plugins.AllarenPluginStatus.Failed),
                     Path = assembly.IsDynamic ? null : assembly.Location
                 };
 

@@ -13,7 +13,7 @@ namespace Zalledor.App.Commands.Diagnostics
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.Diagnostyka;
         public override string Caption => "View Model Designer";
-        public override object Image => UI.AllarenIcons.WindowEdit;
+        public override object Image => Zalledor.UI.AllarenIcons.WindowEdit;
         public override IUICommandStatus Status => base.GetStatusForAllarenService();
 
         public override void Execute()

@@ -18,7 +18,7 @@ namespace Zalledor.App.Commands.UserWork
             {
                 // Without the license feature or with the setting off, every work command is
                 // hidden rather than just disabled.
-                if (!ApplicationInfo.License.HasCzasozliczarka() || !Settings.AllarenSettings.CzyWlaczonaCzasozliczarka())
+                if (!ApplicationInfo.License.HasCzasozliczarka() || !Zalledor.Settings.AllarenSettings.CzyWlaczonaCzasozliczarka())
                     return UICommandStatus.UnavailableHidden;
 
                 return UICommandStatus.Create(IsAvailale);

@@ -170,12 +170,12 @@ namespace FenraNix.Reports.Data
         }
 
         /// <summary>
-        /// A non-Auto view with a base query uses that query as a template; otherwise a template
-        /// with the {SELECT}, {JOIN}, {WHERE} and {ORDERBY} macros is generated.
+        /// A view with a build structure and a base query uses that query as a template; otherwise
+        /// a template with the {SELECT}, {JOIN}, {WHERE} and {ORDERBY} macros is generated.
         /// </summary>
         private Query CreateQuery(ListReportDataContext context, bool ignoreSelect = false)
         {
-            if (context.RootView.Definition.BuildStructureType != ReportViewBuildStructureType.Auto &&
+            if (context.RootView.Definition.BuildStructureType != ReportViewBuildStructureType.None &&
                 !string.IsNullOrWhiteSpace(context.RootView.Definition.BaseQuery))
             {
                 return CreateQuery(context, context.RootView.Definition.BaseQuery, ignoreSelect);
@@ -371,12 +371,12 @@ namespace FenraNix.Reports.Data
 
             if (fkPrimitive.IsConstValue || fkPrimitive.IsExpression && fkPrimitive.ConstructPropertyName.Contains("foreign."))
             {
-                return "(" + fkPrimitive.GetFullName(parentAlias, childAlias) + ")";
+                return "(" + fkPrimitive.GetFullName(parentAlias, childAlias, null, null) + ")";
             }
             else
             {
-                var pkPrimitive = node.Value.Source.List.Definition.Key.Elements[0].Primitive.GetFullName(childAlias);
-                var fkEntity = fkPrimitive.GetFullName(parentAlias);
+                var pkPrimitive = node.Value.Source.List.Definition.Key.Elements[0].Primitive.GetFullName(childAlias, null, null);
+                var fkEntity = fkPrimitive.GetFullName(parentAlias, null, null);
                 return string.Format("({0})=({1})", pkPrimitive, fkEntity);
             }
         }
@@ -625,7 +625,7 @@ namespace FenraNix.Reports.Data
             /// </summary>
             public object Visit(FilterOperatorGroup value) => string.Join(" " + value.GetOperatorString() + " ", value.Operants.Select(i => !(i is FilterOperatorGroup) || ((FilterOperatorGroup)i).OperatorType == value.OperatorType ? i.Accept(this) : $"({i.Accept(this)})"));
             public object Visit(FilterOperatorIn value) => $"({value.OperandTest.Accept(this)}) in ({string.Join(",", value.Operants.Select(i => i.Accept(this)))})";
-            public object Visit(FilterOperatorUnary value) => value.OperatorType == UnaryOperatorType.Not || value.OperatorType == UnaryOperatorType.IsNotNull ? $"({value.Operand.Accept(this)}) {value.GetOperatorString()}" : $"{value.GetOperatorString()} ({value.Operand.Accept(this)})";
+            public object Visit(FilterOperatorUnary value) => value.OperatorType == UnaryOperatorType.IsNull || value.OperatorType == UnaryOperatorType.IsNotNull ? $"({value.Operand.Accept(this)}) {value.GetOperatorString()}" : $"{value.GetOperatorString()} ({value.Operand.Accept(this)})";
             public object Visit(FilterOperatorCast value)
             {
                 string castType = null;

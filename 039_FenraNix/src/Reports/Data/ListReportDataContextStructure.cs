@@ -74,7 +74,7 @@ namespace FenraNix.Reports.Data
             // in use.
             foreach (var t in rootView.BuildStructure.SimpleListRelationForestBase)
             {
-                var tree = t.Transform((source, destinationParent) =>
+                var tree = t.Transform<ReportViewBuildStructure.SimpleListRelation, ListReportDataContextStructureNode>((source, destinationParent) =>
                 {
                     var view = rootView.Unit.GetView(source.Value.View);
                     if (destinationParent == null)

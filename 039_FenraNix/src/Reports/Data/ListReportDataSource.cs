@@ -879,7 +879,7 @@ namespace FenraNix.Reports.Data
                 {
                     var p = Property.Primitives[index];
 
-                    if (p.PrimitiveType == ListReportDataContextDataSection.PrimitiveType.Property)
+                    if (p.PrimitiveType == ListReportDataContextDataSection.PropertyPrimitiveType.Property)
                         return DataSource.GetProperty(CurrentRowIndex, p.Index);
 
                     return DataSource.m_rows[CurrentRowIndex].Primitives[p.Index];

@@ -9,6 +9,7 @@ namespace FenraNix.Reports.Data
     {
         public string Key { get; }
         public string IconName { get; }
+        public string DisplayName => _displayName.ToString();
 
         public ReportDictionaryEntry(string key, string iconName, LocalizedString displayName)
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using FenraNix.Reports.Data.ListSources;
 using FenraNix.Reports.Expressions;
 using FenraNix.Utils;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FenraNix.Collections.ObjectModel;
-using FenraNix.Reports.Views;
 using FenraNix.Sql;
 using FenraNix.UI.Drawing;
 using FenraNix.Utils;

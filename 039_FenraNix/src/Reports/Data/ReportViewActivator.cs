@@ -176,7 +176,7 @@ namespace FenraNix.Reports.Data
                     // Skip the relations already done so a resumed state does not redo them.
                     foreach (var relation in state.View.BuildStructureDefinition.SourceListRelationsForestBase.Skip(state.SimpleListRelationForestBase.Count))
                     {
-                        var simpleListRelationTree = relation.Transform((source, destinationParent) =>
+                        var simpleListRelationTree = relation.Transform<ReportViewBuildStructureDefinition.SourceListRelation, ReportViewBuildStructure.SimpleListRelation>((source, destinationParent) =>
                         {
                             var definition = source.Value;
                             var parent = destinationParent?.Value.View;

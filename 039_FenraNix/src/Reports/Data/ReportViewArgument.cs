@@ -13,6 +13,7 @@ namespace FenraNix.Reports.Data
 
         public ReportViewArgumentType Type { get; }
         public string Name { get; }
+        public string DisplayName => _displayName.ToString();
         public object DefaultValue { get; }
 
 

@@ -20,5 +20,13 @@ namespace FenraNix.Reports.Data
         /// Argument value is <see cref="RecordSql"/> value the argument source view.
         /// </summary>
         Record,
+        /// <summary>
+        /// Names the designer and the settings use for the same sources.
+        /// </summary>
+        Native = Value,
+        Standard = Value,
+        Code = Value,
+        ReportDictionary = Dictionary,
+        ReportView = Record,
     }
 }

@@ -39,7 +39,7 @@ namespace FenraNix.Reports.Data
         {
             Guard.ArgumentNotNull(view, "dataList");
 
-            if (view.BuildStructureType != ReportViewBuildStructureDefinitionType.Simple)
+            if (view.BuildStructureType != ReportViewBuildStructureType.None)
                 throw new Exception("Can not create simple structure for not simple data list.");
 
             View = view;
@@ -286,7 +286,7 @@ namespace FenraNix.Reports.Data
                 {
                     Guard.ArgumentNotNull(view, "dataList");
                     // Only a simple view can stand without a nested build structure.
-                    if (view.BuildStructureType != ReportViewBuildStructureDefinitionType.Simple)
+                    if (view.BuildStructureType != ReportViewBuildStructureType.None)
                         throw new ArgumentException("Can not create complex list relation item without build structure.", nameof(view));
 
                     View = view;

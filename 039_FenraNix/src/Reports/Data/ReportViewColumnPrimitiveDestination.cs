@@ -28,6 +28,10 @@ namespace FenraNix.Reports.Data
         /// <summary>
         /// Primitive data, to sort and filter or for another destination.
         /// </summary>
-        All = Data | OrderBy | Filter
+        All = Data | OrderBy | Filter,
+        /// <summary>
+        /// The name the designer uses for <see cref="Data"/>.
+        /// </summary>
+        Value = Data
     }
 }

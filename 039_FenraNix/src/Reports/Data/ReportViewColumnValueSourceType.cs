@@ -12,6 +12,11 @@ namespace FenraNix.Reports.Data
         /// <summary>
         /// Value comes from the report view.
         /// </summary>
-        ReportView
+        ReportView,
+        /// <summary>
+        /// Names the designer and the data context use for a data source expression.
+        /// </summary>
+        Expression = DataSource,
+        Database = DataSource
     }
 }

@@ -14,17 +14,21 @@ namespace FenraNix.Reports.Data
         /// <summary>
         /// Default statement for report view.
         /// </summary>
-        [UI.Annotations.UIIcon(typeof(Resources.Icons), "view_source_16x16")]
+        [global::FenraNix.UI.Annotations.UIIcon(typeof(Resources.Icons), "view_source_16x16")]
         Source,
         /// <summary>
         /// View with variable number of columns within current page.
         /// </summary>
-        [UI.Annotations.UIIcon(typeof(Resources.Icons), "view_complex_16x16")]
+        [global::FenraNix.UI.Annotations.UIIcon(typeof(Resources.Icons), "view_complex_16x16")]
         Complex,
         /// <summary>
         /// Extension view.
         /// </summary>
-        [UI.Annotations.UIIcon(typeof(Resources.Icons), "view_extension_16x16")]
-        Extension
+        [global::FenraNix.UI.Annotations.UIIcon(typeof(Resources.Icons), "view_extension_16x16")]
+        Extension,
+        /// <summary>
+        /// View whose columns are given at run time.
+        /// </summary>
+        Dynamic
     }
 }

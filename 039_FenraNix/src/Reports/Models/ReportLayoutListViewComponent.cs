@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FenraNix.UI;
 using FenraNix.UI.Components;
-using FenraNix.UI.Components.TreeRelationObjectBase;
+using static FenraNix.UI.Components.TreeRelationObjectBase;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.Models

@@ -79,11 +79,11 @@ namespace FenraNix.Reports.Settings
         public ObservableListCollection<ListReportContextArgument> Arguments { get; }
 
         [UIGroup("Settings/Columns")]
-        [UIList(ViewType = UIListViewType.View, AddCommand = nameof(AddColumn), ReadOnly = false, Editable = false)]
+        [UIList(ViewType = UIListViewType.View, AddCommand = "AddColumn", ReadOnly = false, Editable = false)]
         public virtual IList<ListReportContextColumnSettings> SectionData { get; }
         [UIGroup("Settings/Order")]
 		[UIAccess(nameof(SectionOrderByEnabled))]
-        [UIList(ViewType = UIListViewType.View, AddCommand = nameof(AddOrderBy), ReadOnly = false, Editable = false)]
+        [UIList(ViewType = UIListViewType.View, AddCommand = "AddOrderBy", ReadOnly = false, Editable = false)]
         public IList<ListReportContextColumnOrder> SectionOrderBy { get; }
         [UIGroup("Settings/Filter")]
         [UILayout(0, 0, RowSizeMode = SizeMode.FillParent)]
@@ -105,7 +105,7 @@ namespace FenraNix.Reports.Settings
         }
         [UIBrowsable(false)]
         [UIGroup("Settings/Group")]
-        [UIList(ViewType = UIListViewType.View, AddCommand = nameof(AddGroupBy), ReadOnly = false, Editable = false)]
+        [UIList(ViewType = UIListViewType.View, AddCommand = "AddGroupBy", ReadOnly = false, Editable = false)]
         public IList<ListReportContextColumnGroup> SectionGroupBy { get; }
         [UIGroup("Settings/View")]
         [UILayout(113)]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using FenraNix.Collections.ObjectModel;
-using FenraNix.Reports.Annotations;
 using FenraNix.Reports.Expressions;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;

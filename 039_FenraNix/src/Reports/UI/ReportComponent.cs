@@ -14,7 +14,6 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.Components.States;
 using FenraNix.UI.ComponentModel;
-using FenraNix.UI.UICommands;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.UI

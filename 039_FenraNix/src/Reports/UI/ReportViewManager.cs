@@ -54,7 +54,7 @@ namespace FenraNix.Reports.UI
         public static ReportPage CreateReportPage(ReportUnit listUnit, string reportUid)
         {
             var settings = SettingsManagerProvider?.Invoke(reportUid);
-            return new ReportPage(listUnit, settings);
+            return new ReportPage(listUnit, settings, null);
         }
 
         public static void ShowReportDialog(ReportUnit listUnit, string listName, string reportUid)

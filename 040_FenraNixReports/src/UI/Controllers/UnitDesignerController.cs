@@ -8,7 +8,6 @@ using FenraNix.Reports.UI.Controllers;
 using FenraNix.Reports.UI.ViewModels;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
-using FenraNix.UI.Designers;
 using IO = System.IO;
 
 namespace FenraNix.Reports.UI.Controllers

@@ -50,7 +50,7 @@ namespace FenraNix.Reports.UI.ViewModels
         [UIListColumn(73, Order = 4, Size = 2)]
         public string Expression { get => _expression ?? (_expression = Column.Name); set => SetValue(nameof(Expression), ref _expression, value); }
         [UIListColumn(80, Order = 5, Size = 2)]
-        public string PropertyType { get => _propertyType ?? (_propertyType = Column.Type.GetFullGenericNameOrAlias()); set => SetValue(nameof(PropertyType), ref _propertyType, value); }
+        public string PropertyType { get => _propertyType ?? (_propertyType = (Nullable.GetUnderlyingType(Column.Type) ?? Column.Type).GetFullGenericNameOrAlias()); set => SetValue(nameof(PropertyType), ref _propertyType, value); }
 
 
         [Browsable(false)]

@@ -24,7 +24,7 @@ namespace FenraNix.Reports.UI.ViewModels
 
         [UILayout(198)]
         [UIListColumn(0)]
-        [UIDictionary(nameof(ContentDataSource), ValueMember = nameof(ReportColumn.Column), ParentMember = nameof(Parent), ChildNodesMember = nameof(Children))]
+        [UIDictionary(nameof(ContentDataSource), ValueMember = nameof(ReportColumnExplorerViewModel.Column), ParentMember = nameof(Parent), ChildNodesMember = nameof(ReportExplorerDirectoryViewModel.Children))]
         public ReportColumn Content
         {
             get => _content;

@@ -5,7 +5,6 @@ using FenraNix.Collections.ObjectModel;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Navigations;
 using FenraNix.UI.BlazorForms.Utils;
-using FenraNix.UI.BlazorForms.Bindings;
 using FenraNix.UI.Utils;
 
 namespace FenraNix.UI.BlazorForms.Controls.Navigators;

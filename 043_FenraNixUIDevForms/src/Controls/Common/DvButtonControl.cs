@@ -9,7 +9,6 @@ using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Common;
 using FenraNix.UI.WinForms;
 using FenraNix.UI.WinForms.Controls;
-using FenraNix.UI.WinForms.Tools;
 
 namespace FenraNix.UI.DevForms.Controls.Common
 {

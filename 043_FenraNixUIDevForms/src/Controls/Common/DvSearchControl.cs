@@ -11,7 +11,6 @@ using DevExpress.XtraEditors.ViewInfo;
 using DevExpress.XtraEditors.Controls;
 using FenraNix.UI.Controls;
 using FenraNix.UI.WinForms.Controls;
-using FenraNix.UI.Controls.Requests;
 
 namespace FenraNix.UI.DevForms.Controls.Common
 {

@@ -10,7 +10,7 @@ using FenraNix.UI.WinForms.Controls;
 
 namespace FenraNix.UI.DevForms.Controls.Editors
 {
-    public class DvDateTimeEdit : DateEdit, IDateTimeEditControl, IWrappedControl
+    public class DvDateTimeEdit : DateEdit, IDateTimeEditControl, IWrappedControl, IBufferedEditControl
     {
         #region Fields and Properties
 

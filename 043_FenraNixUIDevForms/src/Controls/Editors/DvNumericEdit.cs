@@ -13,7 +13,7 @@ using FenraNix.UI.WinForms.Controls;
 
 namespace FenraNix.UI.DevForms.Controls.Editors
 {
-    public class DvNumericEdit : SpinEdit, INumericEditControl, IControlWithFocusRestore
+    public class DvNumericEdit : SpinEdit, INumericEditControl, IControlWithFocusRestore, IWrappedControl
     {
         private int _decimalPlaces;
         private object _unit;

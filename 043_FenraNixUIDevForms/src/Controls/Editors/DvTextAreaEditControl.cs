@@ -12,7 +12,7 @@ using FenraNix.UI.WinForms.Controls;
 
 namespace FenraNix.UI.DevForms.Controls.Editors
 {
-    public class DvTextAreaEditControl : MemoEdit, ITextAreaEditControl
+    public class DvTextAreaEditControl : MemoEdit, ITextAreaEditControl, IWrappedControl
     {
         private string _lastTextSet, _lastTextSetReplaced;
         private readonly IControlVisualController m_controlInfo;

@@ -9,7 +9,7 @@ using FenraNix.UI.WinForms.Controls;
 
 namespace FenraNix.UI.DevForms.Controls.Editors
 {
-    public class DvTextEdit : TextEdit, ITextEditControl
+    public class DvTextEdit : TextEdit, ITextEditControl, IWrappedControl
     {
         public event EventHandler ValueChanged;
 

@@ -98,7 +98,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             // Each read yields a new wrapper, so wrappers from separate reads are different
             // objects even for the same element.
-            _groups = Elements.ToTransformProxyListFormCollection(
+            _groups = Elements.ToTransformProxyListFormCollection<AccordionControlElement, INavBarGroup>(
                 group => new DvElement(group),
                 group =>
                 {
@@ -340,7 +340,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                 RealGroup = realGroup;
                 // Children are proxied the same way as the top-level groups, so nested elements
                 // also appear as DvElement.
-                Items = RealGroup.Elements.ToTransformProxyListFormCollection(ae => new DvElement(ae), ae =>
+                Items = RealGroup.Elements.ToTransformProxyListFormCollection<AccordionControlElement, INavBarItem>(ae => new DvElement(ae), ae =>
                 {
                     var newItem = new DvElement(new AccordionControlElement());
                     newItem.ShallowInterfaceUpdate(ae);

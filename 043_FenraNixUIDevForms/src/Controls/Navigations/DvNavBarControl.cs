@@ -79,7 +79,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             // Proxy over Groups. Wrappers are created on each read, and foreign groups are copied
             // into a fresh NavBarGroup on write.
-            _groups = Groups.ToTransformProxyListFormCollection(
+            _groups = Groups.ToTransformProxyListFormCollection<NavBarGroup, INavBarGroup>(
                 group => new DvNavBarGroup(group),
                 group =>
                 {
@@ -279,7 +279,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
             {
                 Guard.ArgumentNotNull(realGroup, nameof(realGroup));
                 RealGroup = realGroup;
-                Items = RealGroup.ItemLinks.ToTransformProxyListFormCollection(l => new DvNavBarItem(l), l =>
+                Items = RealGroup.ItemLinks.ToTransformProxyListFormCollection<NavBarItemLink, INavBarItem>(l => new DvNavBarItem(l), l =>
                 {
                     // A foreign item is copied into a new NavBarItem and link, and later changes
                     // to the source object are not tracked.

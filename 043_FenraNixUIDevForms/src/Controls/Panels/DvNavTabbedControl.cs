@@ -12,6 +12,7 @@ using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Panels;
 using FenraNix.UI.WinForms;
 using FenraNix.UI.WinForms.Controls;
+using INavigationPageBase = DevExpress.XtraBars.Navigation.INavigationPageBase;
 
 namespace FenraNix.UI.DevForms.Controls.Panels
 {

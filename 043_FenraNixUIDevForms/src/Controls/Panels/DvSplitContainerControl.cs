@@ -20,8 +20,8 @@ namespace FenraNix.UI.DevForms.Controls.Panels
         public IControlVisualController VisualController { get; }
         ISplitPanel ISplitContainerControl.Panel1 => (DvSplitGroupPanel)base.Panel1;
         ISplitPanel ISplitContainerControl.Panel2 => (DvSplitGroupPanel)base.Panel2;
-        SplitPanelIdentity ISplitContainerControl.FixedPanel { get => FixedPanel; set => FixedPanel = value; }
-        SplitPanelIdentity ISplitContainerControl.CollapsePanel { get => CollapsePanel; set => CollapsePanel = value; }
+        SplitPanelIdentity ISplitContainerControl.FixedPanel { get => (SplitPanelIdentity)FixedPanel; set => FixedPanel = (SplitFixedPanel)value; }
+        SplitPanelIdentity ISplitContainerControl.CollapsePanel { get => (SplitPanelIdentity)CollapsePanel; set => CollapsePanel = (SplitCollapsePanel)value; }
         IContentControl ISplitLayoutControl.Panel1 => (DvSplitGroupPanel)base.Panel1;
         IContentControl ISplitLayoutControl.Panel2 => (DvSplitGroupPanel)base.Panel2;
         bool ISplitContainerControl.IsPanelCollapsed { get => Collapsed; set => Collapsed = value; }

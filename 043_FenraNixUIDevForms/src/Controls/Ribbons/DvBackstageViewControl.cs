@@ -23,7 +23,7 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
             // Native tab, button and separator items are wrapped when read; any other native item
             // type throws. Items cannot be built from the neutral side; the last delegate unwraps
             // a wrapper back to its native item.
-            _tems = ((BackstageViewControlItemCollecton)Items).ToTransformProxyListFormCollection(
+            _tems = ((BackstageViewControlItemCollecton)Items).ToTransformProxyListFormCollection<BackstageViewItemBase, IBackstageViewItemBase>(
                 item =>
                 {
                     if (item is BackstageViewTabItem)

@@ -1,7 +1,6 @@
 using DevExpress.XtraBars.Actions;
 using DevExpress.XtraBars.Ribbon;
 using FenraNix.UI.Controls.Ribbons;
-using FenraNix.UI.DevForms.Controls.Actions;
 using FenraNix.Utils;
 
 namespace FenraNix.UI.DevForms.Controls.Ribbons

@@ -113,7 +113,7 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
         /// Check items are reported as Button, because only static items are told apart here.
         /// </summary>
         public RibbonItemType ItemType => RealItem is BarStaticItem ? RibbonItemType.Static : RibbonItemType.Button;
-        public RibbonItemLayoutStyle LayoutStyle { get => RealItem.RibbonStyle; set => RealItem.RibbonStyle = value; }
+        public RibbonItemLayoutStyle LayoutStyle { get => (RibbonItemLayoutStyle)RealItem.RibbonStyle; set => RealItem.RibbonStyle = (RibbonItemStyles)value; }
         public bool IsAlignToRight
         {
             get => RealItem.Alignment == BarItemLinkAlignment.Right;

@@ -38,6 +38,27 @@ namespace FenraNix.UI.Controls.BindingWrappers
                 OnValueChanged();
             }
         }
+        /// <summary>
+        /// The earliest and latest dates both editors accept.
+        /// </summary>
+        public DateTime Minimum
+        {
+            get => _start.Minimum;
+            set
+            {
+                _start.Minimum = value;
+                _end.Minimum = value;
+            }
+        }
+        public DateTime Maximum
+        {
+            get => _start.Maximum;
+            set
+            {
+                _start.Maximum = value;
+                _end.Maximum = value;
+            }
+        }
         public bool ReadOnly
         {
             get => _readOnly;

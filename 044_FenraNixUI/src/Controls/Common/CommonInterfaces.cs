@@ -16,7 +16,7 @@ namespace FenraNix.UI.Controls.Common
     {
         event EventHandler CheckedChanged;
     }
-    public interface ICheckButtonControl
+    public interface ICheckButtonControl : IButtonControl, ICheckButton
     {
     }
     public interface IControlFocusController
@@ -36,6 +36,7 @@ namespace FenraNix.UI.Controls.Common
     }
     public interface ILabelControl
     {
+        string Text { get; set; }
         UIColor Color { get; set; }
         UIFont Font { get; set; }
     }

@@ -45,6 +45,8 @@ namespace FenraNix.UI.Controls.Editors
     }
     public interface IDateTimeRangeEditControl : IEditControl, IControlWithReadOnly
     {
+        DateTime Minimum { get; set; }
+        DateTime Maximum { get; set; }
     }
     public interface IDirectoryEditControl : IEditControl, IControlWithReadOnly
     {
@@ -58,7 +60,7 @@ namespace FenraNix.UI.Controls.Editors
     public interface ILookupEditControl
     {
     }
-    public interface ILookupEditCoreControl : IEditControl, IControlWithReadOnly
+    public interface ILookupEditCoreControl : IVisualControl, IControlWithReadOnly
     {
         event EventHandler TextChanged;
     }

@@ -27,8 +27,8 @@ namespace FenraNix.UI.Controls.Layouts
     }
     public interface ISplitLayoutControl : ILayoutControl
     {
-        IContentControl Panel1 { get; set; }
-        IContentControl Panel2 { get; set; }
+        IContentControl Panel1 { get; }
+        IContentControl Panel2 { get; }
         bool AllowCollapse { get; set; }
         bool IsCollapsed { get; set; }
         bool SplitterVisible { get; set; }

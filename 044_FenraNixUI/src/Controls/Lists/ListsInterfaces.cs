@@ -12,9 +12,22 @@ namespace FenraNix.UI.Controls.Lists
     }
     public interface IGridControl : IListBaseControl
     {
+        IList<IGridControlColumn> Columns { get; }
+
+        /// <summary>
+        /// A column of the grid's own kind over the descriptor, to be added to Columns.
+        /// </summary>
+        IGridControlColumn CreateColumn(ComponentModel.IColumnDescriptor descriptor);
     }
     public interface IGridControlColumn
     {
+        ComponentModel.IColumnDescriptor ColumnDescriptor { get; }
+        string Caption { get; set; }
+        bool Visible { get; set; }
+        int VisibleIndex { get; set; }
+        int GroupIndex { get; set; }
+        bool AutoSize { get; set; }
+        int Width { get; set; }
     }
     public interface IGridControlColumnWithLayout
     {
@@ -43,8 +56,11 @@ namespace FenraNix.UI.Controls.Lists
         void ClearSorting();
         bool IsValidRowHandle(int rowHandle);
         int GetRowHandle(object dataSourceItem);
+        int GetRowHandle(int dataSourceIndex);
         object? GetRow(int rowHandle);
+        void SaveLayoutToStream(System.IO.Stream stream);
         string? SaveLayoutToString();
+        void RestoreLayoutFromStream(System.IO.Stream stream);
         void RestoreLayoutFromString(string? layout);
     }
     public interface IInnerListControl
@@ -64,8 +80,12 @@ namespace FenraNix.UI.Controls.Lists
     }
     public interface IPivotControl
     {
+        object DataSource { get; set; }
+
+        void SaveLayoutToStream(System.IO.Stream stream);
+        void RestoreLayoutFromStream(System.IO.Stream stream);
     }
-    public interface ITreeListControl : IListBaseControl
+    public interface ITreeListControl : IListBaseControl, IControlWithCleanupBindings
     {
         IList<IListColumn> Columns { get; }
         bool ShowIndicator { get; set; }
@@ -77,13 +97,5 @@ namespace FenraNix.UI.Controls.Lists
         string ParentFieldName { get; set; }
 
         void ExpandToLevel(int level);
-        /// <summary>
-        /// The collection that holds the children of the item.
-        /// </summary>
-        object GetChildCollection(object item);
-        /// <summary>
-        /// The collection that holds the item.
-        /// </summary>
-        System.Collections.IList GetOwnerCollection(object item);
     }
 }

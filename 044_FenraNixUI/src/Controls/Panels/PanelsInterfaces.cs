@@ -12,19 +12,19 @@ namespace FenraNix.UI.Controls.Panels
     public interface IDockElement
     {
     }
-    public interface IDockElementLegacy
+    public interface IDockElementLegacy : IDockElement, IControlWithLayoutSuspend
     {
     }
     public interface IDockPagesControl
     {
     }
-    public interface IDockPanelLegacy
+    public interface IDockPanelLegacy : IControlWithLayoutSuspend
     {
     }
-    public interface IFrameControl
+    public interface IFrameControl : IControlWithLayoutSuspend
     {
     }
-    public interface IGroupPanelControl
+    public interface IGroupPanelControl : IControlWithLayoutSuspend
     {
     }
     public interface INavigationPageBase
@@ -33,16 +33,18 @@ namespace FenraNix.UI.Controls.Panels
     public interface INavigationPane
     {
     }
-    public interface ISplitContainerControl
+    public interface ISplitContainerControl : FenraNix.UI.Controls.Layouts.ISplitLayoutControl
     {
-        ISplitPanel Panel1 { get; set; }
-        ISplitPanel Panel2 { get; set; }
+        new ISplitPanel Panel1 { get; }
+        new ISplitPanel Panel2 { get; }
+        SplitPanelIdentity FixedPanel { get; set; }
+        SplitPanelIdentity CollapsePanel { get; set; }
         bool IsPanelCollapsed { get; set; }
         event EventHandler SplitterPositionChanged;
     }
     public interface ISplitPanel
     {
-        object Container { get; set; }
+        object Container { get; }
         double MinimumSize { get; set; }
     }
     public interface ITabbedControl
@@ -51,13 +53,21 @@ namespace FenraNix.UI.Controls.Panels
         ITabbedPage? ActivePage { get; set; }
         ITabbedPage CreatePage();
     }
-    public interface ITabbedPage
+    public interface ITabbedPage : IContentControl, IControlWithCaption, IControlWithIcon, IControlWithLayoutSuspend
     {
     }
 }
 
 namespace FenraNix.UI.Controls.Panels
 {
+    /// <summary>
+    /// How a dock pages control shows its pages.
+    /// </summary>
+    public enum DockViewType
+    {
+        Tabs
+    }
+
     /// <summary>
     /// Where a dock panel sits.
     /// </summary>

@@ -11,7 +11,7 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IBackstageViewControl
     {
-        IList<IBackstageViewItemBase> Items { get; set; }
+        IList<IBackstageViewItemBase> Items { get; }
         object Tag { get; set; }
     }
     public interface IBackstageViewItem
@@ -28,6 +28,7 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IControlWithSections
     {
+        IList<ControlSectionAccessor> Sections { get; }
     }
     public interface IRecentView
     {
@@ -37,8 +38,8 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IRecentViewControl
     {
-        IRecentViewPanel MainPanel { get; set; }
-        IRecentViewPanel DefaultContentPanel { get; set; }
+        IRecentViewPanel MainPanel { get; }
+        IRecentViewPanel DefaultContentPanel { get; }
         string Title { get; set; }
         object Tag { get; set; }
     }
@@ -65,14 +66,14 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IRibbonControl
     {
-        IList<IRibbonPage> Pages { get; set; }
-        IList<IRibbonItem> Items { get; set; }
-        IList<IRibbonItemLink> QuickToolbarItemLinks { get; set; }
-        IList<IRibbonItemLink> PageHeaderItemLinks { get; set; }
-        IList<IRibbonItemLink> StatusItemLinks { get; set; }
+        IList<IRibbonPage> Pages { get; }
+        IList<IRibbonItem> Items { get; }
+        IList<IRibbonItemLink> QuickToolbarItemLinks { get; }
+        IList<IRibbonItemLink> PageHeaderItemLinks { get; }
+        IList<IRibbonItemLink> StatusItemLinks { get; }
         IRibbonPage SelectedPage { get; set; }
     }
-    public interface IRibbonControlWithBackstageView
+    public interface IRibbonControlWithBackstageView : IRibbonControl
     {
     }
     public interface IRibbonControlWithMenuButton

@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 using FenraNix.UI.Annotations;
+using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Controls.Lists;
 using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design.Descriptors;
 
@@ -44,6 +50,59 @@ namespace FenraNix.UI.Design.Controls
             settings.EnterCommand = resolver.Model.FindCommand(attribute.EnterCommand);
             settings.InsertCommand = resolver.Model.FindCommand(attribute.AddCommand);
             settings.DeleteCommand = resolver.Model.FindCommand(attribute.DeleteCommand);
+            settings.Columns.AddRange(CreateColumns(FenraNix.Utils.CollectionHelper.GetItemType(descriptor.Type)));
+        }
+
+        /// <summary>
+        /// The item type's members with UIListColumn, or all its browsable members when none has
+        /// one, in UIListColumn order; an item of a simple type (text, number, enum, date) is its
+        /// own column.
+        /// </summary>
+        internal static IEnumerable<IListColumn> CreateColumns(Type itemType)
+        {
+            if (itemType == null || itemType == typeof(object))
+                return Enumerable.Empty<IListColumn>();
+
+            var type = Nullable.GetUnderlyingType(itemType) ?? itemType;
+            if (type == typeof(string) || type.IsPrimitive || type.IsEnum || type == typeof(decimal) || type == typeof(DateTime))
+            {
+                var self = new DelegatePropertyDescriptor(itemType, itemType, string.Empty, x => x, null, null);
+                return new[] { new ListColumn { Descriptor = self, Name = string.Empty, FieldName = string.Empty, Caption = string.Empty, ColumnType = itemType, Editable = false, AutoSize = true } };
+            }
+
+            var properties = TypeDescriptorProvider.Default.CreateFromType(itemType).Properties
+                .Where(x => x.Attributes.OfType<BrowsableAttribute>().FirstOrDefault()?.Browsable != false && x.Attributes.OfType<UIBrowsableAttribute>().FirstOrDefault()?.Browsable != false)
+                .Select((x, i) => (Property: x, Column: x.Attributes.OfType<UIListColumnAttribute>().FirstOrDefault(), Index: i))
+                .ToList();
+            if (properties.Any(x => x.Column != null))
+                properties = properties.Where(x => x.Column != null).ToList();
+
+            return properties
+                .OrderBy(x => x.Column == null ? x.Index : x.Column.Order >= 0 ? x.Column.Order : x.Column.DeclarationOrder)
+                .ThenBy(x => x.Index)
+                .Select(x =>
+                {
+                    var column = new ListColumn
+                    {
+                        Descriptor = x.Property,
+                        Name = x.Property.Name,
+                        FieldName = x.Property.Name,
+                        Caption = UIMemberDisplayDescriptorProvider.GetDescriptor(x.Property).DisplayName,
+                        ColumnType = x.Property.Type,
+                        Editable = x.Property.Setter != null && (x.Column == null || (x.Column.ColumnType & UIListColumnType.Read) == 0),
+                        Visible = x.Column?.Hidden != true,
+                        GroupIndex = x.Column?.GroupIndex ?? -1,
+                        AutoSize = x.Column?.AutoSize == true || x.Column?.SizeMode == UIListColumnSizeMode.Fill,
+                        DisplayFormat = x.Column?.Format,
+                        Attributes = x.Property.Attributes
+                    };
+                    if (x.Column?.Size > 0)
+                        column.Width = x.Column.Size;
+                    if (x.Column?.HasAlignment == true)
+                        column.HorizontalAlignment = x.Column.Alignment;
+                    return (IListColumn)column;
+                })
+                .ToList();
         }
     }
 

@@ -35,7 +35,7 @@ namespace FenraNix.UI.Design.Descriptors
     /// A member shown in the view: its editor kind, its place (group and layout), its control
     /// settings and the commands attached to it.
     /// </summary>
-    public class UIProperty
+    public partial class UIProperty
     {
         public UIModelPropertyDescriptor Descriptor { get; }
         public string Name => Descriptor.Name;
@@ -212,6 +212,10 @@ namespace FenraNix.UI.Design.Descriptors
         public UIElementCommand InsertCommand { get; set; }
         public UIElementCommand DeleteCommand { get; set; }
         public bool RefreshWhenFocusedItemChanges { get; set; }
+        /// <summary>
+        /// The columns of the items, from UIListColumn on the item type's members.
+        /// </summary>
+        public List<FenraNix.UI.Controls.Lists.IListColumn> Columns { get; } = new List<FenraNix.UI.Controls.Lists.IListColumn>();
     }
 
     /// <summary>

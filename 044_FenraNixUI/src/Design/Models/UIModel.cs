@@ -10,7 +10,7 @@ namespace FenraNix.UI.Design.Models
     /// A view model read by the model resolver: its members as properties, its commands (from its
     /// own methods and its controllers') and the window it asks for.
     /// </summary>
-    public class UIModel
+    public partial class UIModel
     {
         public object Instance { get; }
         public Type Type => Instance.GetType();

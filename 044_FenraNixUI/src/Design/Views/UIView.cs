@@ -12,7 +12,7 @@ namespace FenraNix.UI.Design.Views
     /// A built view: its root control (a window or a content control), the controls made for it
     /// and what binds them to the view model and its commands.
     /// </summary>
-    public class UIView
+    public partial class UIView
     {
         public UIWindowModel Model { get; }
         public object Content { get; internal set; }
@@ -90,7 +90,7 @@ namespace FenraNix.UI.Design.Views
     /// Builds one view on a platform: registers the controls the view resolver makes and what
     /// binds them.
     /// </summary>
-    public class UIViewBuilder
+    public partial class UIViewBuilder
     {
         public UIView View { get; }
         public UIPlatform Platform { get; }

@@ -656,7 +656,10 @@ namespace FenraNix.UI.WinForms.Controls.Lists
 
         public IGridControlColumn CreateColumn(IColumnDescriptor descriptor)
         {
-            return new ProxyColumn(CreateColumn(descriptor.Type, true))
+            var column = CreateColumn(descriptor.Type, true);
+            // The column reads the member the descriptor names.
+            column.DataPropertyName = descriptor.Name;
+            return new ProxyColumn(column)
             {
                 ColumnDescriptor = descriptor
             };

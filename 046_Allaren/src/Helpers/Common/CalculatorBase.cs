@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using Allaren.DB;
 using Allaren.Helpers.PaymentHelpers;
 using Allaren.ViewModels.App;
-using Allaren.ViewModels.Capitals.MaterialsViewModels;
 using Allaren.ViewModels.Common;
 using Allaren.ViewModels.Common.Controllers;
 using Allaren.ViewModels.Payments;

@@ -2,7 +2,6 @@ using Zalledor.UI;
 using System;
 using System.ComponentModel;
 using FenraNix.UI.Annotations;
-using FenraNix.UI.Overrides;
 using Allaren.DB.Entities;
 using Allaren.Helpers.Extensions;
 using Allaren.ViewModels.Common;

@@ -4,6 +4,7 @@ using System.Linq;
 using VPhone.Framework;
 using VPhone.Framework.Collections;
 using VPhone.Logic.Chat.Identities;
+using VPhone.Logic.Chat.Sources;
 using VPhone.Settings;
 
 // ReSharper disable once CheckNamespace

@@ -1,5 +1,6 @@
 using System;
 using VPhone.Framework;
+using VPhone.Logic.Chat.Sources;
 
 namespace VPhone.Logic.Chat
 {

@@ -140,7 +140,7 @@ namespace VPhone.Logic.Chat
 
 		public static bool RestoreConversation(int conversationId, int userId)
 		{
-			return s_sourceProvider.LeaveConversation(conversationId, userId);
+			return s_sourceProvider.RestoreConversation(conversationId, userId);
 		}
 
 		/// <summary>

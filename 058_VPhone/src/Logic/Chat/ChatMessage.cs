@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using VPhone.Framework;
 using VPhone.Logic.Chat.Identities;
+using VPhone.Logic.Chat.Sources;
 using VPhone.Resources;
-using VPhone.UI;
 
 namespace VPhone.Logic.Chat
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace VPhone.Logic.Chat
+namespace VPhone.Logic.Chat.Sources
 {
 	public struct ChatMessageSendInfo
 	{

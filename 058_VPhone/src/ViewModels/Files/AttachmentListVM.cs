@@ -7,7 +7,6 @@ using System.Windows;
 using VPhone.Framework;
 using VPhone.Framework.Data;
 using VPhone.Framework.IO;
-using VPhone.ResourcesClasses.MenuCommands;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 

@@ -40,6 +40,11 @@ namespace FenraNix.Collections.ObjectModel
             return new ResumeScope(this);
         }
 
+        /// <summary>
+        /// Raises a Reset (noted only while suspended), so views re-read the items.
+        /// </summary>
+        public void CallReset() => OnChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+
         protected virtual void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             OnCollectionChanged();

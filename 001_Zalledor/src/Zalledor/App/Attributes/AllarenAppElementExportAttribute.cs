@@ -99,6 +99,8 @@ namespace Zalledor.App.Attributes
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class AllarenAppListReportCommandExportAttribute : AllarenAppWindowCommandExportAttribute
     {
+        public AllarenAppListReportCommandExportAttribute()
+            : base(typeof(ReportPage)) { }
         public AllarenAppListReportCommandExportAttribute(string viewName)
             : this(typeof(CompanyReportUnitManager), viewName) { }
         /// <summary>

@@ -103,7 +103,7 @@ namespace Zalledor.App.Countdowns
             if (!AllarenUIManager.HasSynchronizationContext || timeLeft.Ticks < 0)
             {
                 if (countdown.Event == AllarenAppCountdownEvent.AutoApplicationClose)
-                    AllarenAppInfo.CloseApp(true, Core.Constants.AllarenSessionEndReason.OdlaczCzasowyNnieMaKontoAdministratora, countdown.Message);
+                    AllarenAppInfo.CloseApp(true, AllarenSessionEndReason.OdlaczCzasowyNnieMaKontoAdministratora, countdown.Message);
 
                 return;
             }
@@ -132,7 +132,7 @@ namespace Zalledor.App.Countdowns
                 SetActiveCountdown();
 
                 if (!countdown.Canceled && countdown.Event == AllarenAppCountdownEvent.AutoApplicationClose)
-                    AllarenAppInfo.CloseApp(true, Core.Constants.AllarenSessionEndReason.OdlaczCzasowyNnieMaKontoAdministratora, countdown.Message);
+                    AllarenAppInfo.CloseApp(true, AllarenSessionEndReason.OdlaczCzasowyNnieMaKontoAdministratora, countdown.Message);
             });
 
             SetActiveCountdown();

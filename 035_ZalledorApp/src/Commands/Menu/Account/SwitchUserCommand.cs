@@ -25,7 +25,7 @@ namespace Zalledor.App.Commands.Menu.Account
             // reason.
             using (var dialog = AllarenUIManager.CreateDynamicWindow(vm))
                 if (dialog.ShowDialog() != true || vm.UserId == null)
-                    AllarenAppInfo.CloseApp(true, reason: AllarenSessionEndReason.SwitchUser, logoutReason: "switch user canceled");
+                    AllarenAppInfo.CloseApp(true, endReason: AllarenSessionEndReason.SwitchUser, endReasonDetails: "switch user canceled");
 
             // Switches when a user id was obtained and it differs from either the real or the
             // effective current user.

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using Zalledor.Attributes;
 using Zalledor.App.Attributes;
 using Zalledor.App.Resources;
-using Zalledor.ApplicationInfo;
+using static Zalledor.ApplicationInfo;
 
 namespace Zalledor.App.Commands.Menu.Help
 {

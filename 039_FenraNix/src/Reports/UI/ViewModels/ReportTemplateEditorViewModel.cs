@@ -2,7 +2,6 @@ using System.Linq;
 using FenraNix.Reports.Settings;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
-using FenraNix.UI.Commands;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.UI.ViewModels

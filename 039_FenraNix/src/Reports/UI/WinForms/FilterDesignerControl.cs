@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using FenraNix.Collections.ObjectModel;
+using FenraNix.ComponentModel;
 using FenraNix.Reports.Data;
 using FenraNix.Reports.Settings;
 using FenraNix.UI;
@@ -887,7 +888,7 @@ namespace FenraNix.Reports.UI.WinForms
 
                     foreach (var column in directory.GetColumns())
                         foreach (var filter in column.Filters)
-                            if (filter.PropertyPrimitive.Primitive.SourceType == PrimitiveSourceType.Property)
+                            if (filter.PropertyPrimitive.Primitive.SourceType == ReportViewColumnValueSourceType.DataSource)
                             {
                                 var newNode = new DynamicTreeNode(true) { Text = ReportDisplayHelper.GetFilterDisplayName(filter), Tag = filter };
                                 nodeCollection.Add(newNode);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Zalledor.UI.Attributes;
-using ELMEVEX.ComponentModel;
 using FenraNix.UI.Annotations;
 using Allaren.DB;
 using Allaren.DB.Entities;

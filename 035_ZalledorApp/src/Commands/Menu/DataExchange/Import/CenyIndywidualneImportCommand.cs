@@ -12,7 +12,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.CenyIndywidualneImportCommand_Caption_Ceny_indywidualne;
 
       protected override bool Available => ApplicationInfo.License.HasMagazyn()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.ImportCennikaIndywidualnego);
 
       public override void Execute()

@@ -10,7 +10,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
    {
       public override string Caption => Names.DaneListowPrzewozowychImportCommand_Caption_Dane_listow_przewozowych;
 
-      protected override bool Available => ApplicationInfo.License.HasZleceniaTransportowe() && Settings.AllarenSettings.CzyUzywanyModul(eModules.Dispo);
+      protected override bool Available => ApplicationInfo.License.HasZleceniaTransportowe() && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Dispo);
 
       public override void Execute()
       {

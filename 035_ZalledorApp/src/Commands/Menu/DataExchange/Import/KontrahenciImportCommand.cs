@@ -12,7 +12,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.Contractors;
 
       protected override bool Available => ApplicationInfo.License.HasKlienci()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Kontrahenci)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Kontrahenci)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.SerwisImportKontaktow);
 
       protected override bool AvailableCore => ApplicationInfo.License.HasExportyZProgramuPodstowawe();

@@ -11,7 +11,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.ClientsPeople;
 
       protected override bool Available => ApplicationInfo.License.HasLudzieKlienta()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Kontrahenci);
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Kontrahenci);
 
       public override void Execute()
       {

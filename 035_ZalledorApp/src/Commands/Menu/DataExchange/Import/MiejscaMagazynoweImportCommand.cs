@@ -9,7 +9,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
    sealed class MiejscaMagazynoweImportCommand : ImportCommandBase
    {
       public override string Caption => Names.MiejscaMagazynoweImportCommand_Caption_Miejsca_magazynowe;
-      protected override bool Available => ApplicationInfo.License.HasMWS() && Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn) && UserInfo.HasPermission(eUPRAWNIENIA.ImportMiejscMagazynowych);
+      protected override bool Available => ApplicationInfo.License.HasMWS() && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn) && UserInfo.HasPermission(eUPRAWNIENIA.ImportMiejscMagazynowych);
 
       public override void Execute()
       {

@@ -11,7 +11,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.PlanKontImportCommand_Caption_Plan_kont;
 
       protected override bool Available => ApplicationInfo.License.HasKH()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.KsiegowoscHumanisty)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.KsiegowoscHumanisty)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.OgolneKHImport);
 
       public override void Execute()

@@ -11,7 +11,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.Employees;
 
       protected override bool Available => ApplicationInfo.License.HasPracownicy()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Pracownicy);
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Pracownicy);
 
       public override void Execute()
       {

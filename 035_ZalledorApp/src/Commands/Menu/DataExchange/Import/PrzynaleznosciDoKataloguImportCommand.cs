@@ -12,7 +12,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
 
       protected override bool Available => ApplicationInfo.License.HasMagazyn()
                                            && ApplicationInfo.License.HasTreeCatalog()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.LacznoscZKataloBorem);
 
       public override void Execute()

@@ -9,7 +9,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
    sealed class SrodkiTrwaleImportCommand : ImportCommandBase
    {
       public override string Caption => Names.SrodkiTrwaleImportCommand_Caption_Srodki_Trwale;
-      protected override bool Available => ApplicationInfo.License.HasSrodkiTrwale() && Settings.AllarenSettings.CzyUzywanyModul(eModules.SrodkiTrwale) && UserInfo.HasPermission(eUPRAWNIENIA.SerwisSrT);
+      protected override bool Available => ApplicationInfo.License.HasSrodkiTrwale() && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.SrodkiTrwale) && UserInfo.HasPermission(eUPRAWNIENIA.SerwisSrT);
 
       public override void Execute()
       {

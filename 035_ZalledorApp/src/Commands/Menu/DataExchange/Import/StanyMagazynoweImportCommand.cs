@@ -11,7 +11,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.StanyMagazynoweImportCommand_Caption_Stany_magazynowe;
 
       protected override bool Available => ApplicationInfo.License.HasMagazyn()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.Magazyn)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.OgolnyImportDanychMag);
 
       public override void Execute()

@@ -11,7 +11,7 @@ namespace Zalledor.App.Commands.Menu.DataExchange.Import
       public override string Caption => Names.StrukturtKonstrukcyjneImportCommand_Caption_Struktury_konstrukcyjne;
 
       protected override bool Available => ApplicationInfo.License.HasProdukcjaMRP()
-                                           && Settings.AllarenSettings.CzyUzywanyModul(eModules.PlanowanieProdukcjiMRP)
+                                           && Zalledor.Settings.AllarenSettings.CzyUzywanyModul(eModules.PlanowanieProdukcjiMRP)
                                            && UserInfo.HasPermission(eUPRAWNIENIA.ImportStrukturKonstrukcyjnych);
 
       public override void Execute()

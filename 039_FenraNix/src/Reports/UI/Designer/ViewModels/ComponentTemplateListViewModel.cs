@@ -7,10 +7,8 @@ using FenraNix.Reports.Settings;
 using FenraNix.Reports.UI.Designer.Controllers;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
-using FenraNix.UI.Commands;
 using FenraNix.UI.Components;
 using FenraNix.Utils;
-using static FenraNix.UI.Annotations.UILayoutItemSize;
 using ListAttribute = FenraNix.UI.Annotations.UIListAttribute;
 namespace FenraNix.Reports.UI.Designer.ViewModels
 {
@@ -55,7 +53,7 @@ namespace FenraNix.Reports.UI.Designer.ViewModels
 
 
 
-        [UILayout(40, RowSizeMode = Star)]
+        [UILayout(40, RowSizeMode = SizeMode.Fill)]
         [ListAttribute(ViewType = UIListViewType.Tile, ReadOnly = true, Editable = true, ShowMenu = false, ShowFind = false, SelectMode = UIListSelectMode.Single, EnterCommand = "Select", AddCommand = "Add", DeleteCommand = "Remove", FocusedItemProperty = nameof(TemplatesFocusedItem))]
         public IList<ComponentTemplateViewModel> Templates => GetOrCreateChildCollection(ref _templates);
 

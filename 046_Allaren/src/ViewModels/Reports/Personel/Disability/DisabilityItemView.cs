@@ -1,19 +1,14 @@
 using Zalledor.UI;
-using Zalledor.UI.AllarenComponents;
 using System;
 using System.ComponentModel;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using Allaren.DB.Entities;
 using Allaren.ViewModels.Common;
-using FenraNix.UI.Overrides;
 using Allaren.ViewModels.Common.Filters;
 using Allaren.ViewModels.Common.Components;
-using Allaren.ViewModels.Common.Interfaces;
-using Allaren.Helpers.PayrollHelpers;
 using Allaren.Helpers.Extensions;
 using Allaren.HrDB;
-using Allaren.HrDB.Structures;
 using Allaren.Helpers.PersonelHelpers;
 
 namespace Allaren.ViewModels.Reports.Personel.Disability

@@ -3,11 +3,8 @@ using System.Windows.Forms;
 using Zalledor.Forms.Flowchart.Resources;
 using Zalledor.Internal.Enums;
 using FenraNix.UI.Annotations;
-using ELMEVEX.ComponentModel;
 using FenraNix.Collections;
 using FenraNix.UI;
-using FenraNix.UI.Framework;
-using FenraNix.UI.Interfaces;
 using FenraNix.Utils;
 using Zalledor.Data.Internal.CRM.Events.Flowchart.Models;
 

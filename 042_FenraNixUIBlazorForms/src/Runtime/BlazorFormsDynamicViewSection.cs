@@ -1,0 +1,30 @@
+using FenraNix.UI.Runtime;
+
+namespace FenraNix.UI.BlazorForms.Runtime
+{
+    /// <summary>
+    /// A view section in the browser: gives the view's controls their section and collects the
+    /// keys of the view's commands, which the app registers in the browser.
+    /// </summary>
+    internal class BlazorFormsDynamicViewSection : DynamicViewSection
+    {
+        public ISet<UIKey> Hotkeys { get; } = new HashSet<UIKey>();
+
+        protected override void OnCurrentViewChanged()
+        {
+            Hotkeys.Clear();
+            if (View != null)
+            {
+                foreach (var control in View.Controls)
+                    if (BlazorFormsControlManager.GetAsControl(control.Control) is IControlWithSectionController c)
+                        c.SectionController = this;
+
+                foreach (var element in View.Model.Logic.MenuElements)
+                    if (element.Key != UIKey.None && element.ContextMemberName == null)
+                        Hotkeys.Add(element.Key);
+            }
+
+            base.OnCurrentViewChanged();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace FenraNix.UI.Controls.Ribbons
+{
+    public enum RibbonItemType
+    {
+        Static,
+        Button,
+        CheckButton
+    }
+
+    /// <summary>
+    /// The sizes a ribbon item may be shown in.
+    /// </summary>
+    [Flags]
+    public enum RibbonItemLayoutStyle
+    {
+        None = 0,
+        Large = 1,
+        SmallWithText = 2,
+        SmallWithoutText = 4,
+        Medium = 8
+    }
+}

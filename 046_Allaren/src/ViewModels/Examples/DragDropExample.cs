@@ -1,0 +1,9 @@
+using Allaren.ViewModels.Common;
+
+namespace Allaren.ViewModels.Examples
+{
+    public class DragDropExample : NotIncludedView
+    {
+        public override string ToString() => "Przykłady";
+    }
+}

@@ -1,0 +1,11 @@
+namespace VPhone.Framework.Extensions
+{
+    public static class FlagExtensions
+    {
+        public static bool FlagGetBit(this int flag, int bit) => (flag & (1 << bit)) != 0;
+
+        public static int FlagSetBit(this int flag, int bit, bool value) => value ? flag | (1 << bit) : flag & ~(1 << bit);
+
+        public static bool In<T>(this T value, params T[] values) => Zalledor.ObjectExtensions.In(value, values);
+    }
+}

@@ -1,0 +1,5 @@
+using Zalledor.Data.Internal.CRM.Events.Flowchart;
+
+public class MyProcessor : IElementProcessor
+{
+}
