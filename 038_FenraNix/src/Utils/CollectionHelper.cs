@@ -60,7 +60,7 @@ namespace FenraNix.Utils
         /// <summary>
         /// A null root yields nothing rather than the root on its own.
         /// </summary>
-        public static IEnumerable<TSource> Recursive<TSource>(TSource root, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector)
+        public static IEnumerable<TSource> Recursive<TSource>(this TSource root, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector)
         {
             return root != null ? Recursive(new TSource[] { root }, recursiveItemsSelector) : Enumerable.Empty<TSource>();
         }

@@ -8,7 +8,7 @@ namespace FenraNix.Utils
         /// Any exception from formatting, such as a bad placeholder, returns the raw format string
         /// instead.
         /// </summary>
-        public static string ErrorSafeFormat(string format, params object[] args)
+        public static string ErrorSafeFormat(this string format, params object[] args)
         {
             try
             {

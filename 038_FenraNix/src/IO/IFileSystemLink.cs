@@ -1,0 +1,8 @@
+namespace FenraNix.IO
+{
+    public interface IFileSystemLink
+    {
+        string Name { get; }
+        FileSystemLinkType Type { get; }
+    }
+}
