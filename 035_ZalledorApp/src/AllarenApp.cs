@@ -688,7 +688,7 @@ namespace Zalledor.App
           });
           if (AllarenAppLoader.Config.ConsoleMode)
           {
-            executionPlan.Execute();
+            executionPlan.Execute((SynchronizationContext) null, CancellationToken.None);
           }
           else
           {

@@ -67,7 +67,7 @@ namespace FenraNix.UI.DevForms
         {
             CustomSkinChangedRegister(control, c =>
             {
-                if (c.Color.IsDefault)
+                if (((ILabelControl)c).Color.IsDefault)
                     c.ForeColor = Platform.DefaultFontColor;
             });
         }
@@ -76,7 +76,7 @@ namespace FenraNix.UI.DevForms
         {
             CustomSkinChangedRegister(control, c =>
             {
-                if (c.Color.IsDefault)
+                if (((ILabelControl)c).Color.IsDefault)
                 {
                     c.ForeColor = Platform.DefaultFontColor;
                     c.BackColor = Platform.DefaultEditorBackColor;
@@ -161,6 +161,18 @@ namespace FenraNix.UI.DevForms
         internal static void Register(DvBackstageViewControl control) => CustomRegister(control, c => c.Appearance.FontSizeDelta = GlobalController.Appearance.FontSizeDelta);
         internal static void Register(DvRibbonControl control)
         {
+        }
+        internal static void Register(DvCodeEdit control)
+        {
+            CustomSkinChangedRegister(control, c =>
+            {
+                c.ForeColor = Platform.DefaultFontColor;
+                c.BackColor = Platform.DefaultEditorBackColor;
+            });
+        }
+        internal static void Register(DvRecentViewControl control)
+        {
+            CustomSkinChangedRegister(control, c => c.ForeColor = Platform.DefaultFontColor);
         }
 
         public static void Register(BaseControl control) => control.StyleController = GlobalController;

@@ -16,7 +16,7 @@ namespace FenraNix.UI.DevForms
 
             return null;
         }
-        public static DefaultBoolean ToDefaultBoolean(bool? value)
+        public static DefaultBoolean ToDefaultBoolean(this bool? value)
         {
             if (value == null)
                 return DefaultBoolean.Default;

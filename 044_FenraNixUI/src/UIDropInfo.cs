@@ -20,6 +20,10 @@ namespace FenraNix.UI
         public abstract IList<string> DataFormats { get; }
         public UIMouseKey PressedMouseKeys { get; protected set; }
         public UIKey PressedKeys { get; protected set; }
+        /// <summary>
+        /// The index in the source of the row dropped on; null off the rows.
+        /// </summary>
+        public int? DestinationIndex { get; set; }
 
         public abstract object GetData(string format);
         public abstract object GetData(Type type);

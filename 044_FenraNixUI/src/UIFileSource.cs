@@ -13,10 +13,15 @@ namespace FenraNix.UI
         private readonly Func<Stream> _contentProvider;
 
         public string FileName { get; }
+        /// <summary>
+        /// The content is the file FileName on this machine.
+        /// </summary>
+        public bool IsLocal { get; }
 
         public UIFileSource(string fileName)
             : this(fileName, () => File.OpenRead(fileName))
         {
+            IsLocal = true;
         }
         public UIFileSource(string fileName, Func<Stream> contentProvider)
         {

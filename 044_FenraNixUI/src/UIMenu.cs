@@ -46,3 +46,17 @@ namespace FenraNix.UI
         }
     }
 }
+
+namespace FenraNix.UI
+{
+    public static class UIMenuItemExtensions
+    {
+        /// <summary>
+        /// The item as a menu button whose click runs the item's action through execute.
+        /// </summary>
+        public static Controls.Menus.MenuSourceButton ToMenuSource(this UIMenuItem item, Func<UIAction, System.Threading.Tasks.Task> execute)
+        {
+            return new Controls.Menus.MenuSourceButton(item.Caption, item.Icon, () => execute(item.Action));
+        }
+    }
+}

@@ -54,6 +54,7 @@ namespace FenraNix.UI
         public UIThemeManager ThemeManager => _themeManager ?? (_themeManager = CreateThemeManager());
         public StyleManager StyleManager => _styleManager ?? (_styleManager = new StyleManager(this));
         public ComponentModel.TypeColumnDescriptorProvider TypeColumnDescriptorProvider { get; } = new ComponentModel.TypeColumnDescriptorProvider();
+        public Controls.Lists.DataSourceManager DataSourceManager { get; } = new Controls.Lists.DataSourceManager();
         public UIViewResolver ViewResolver => _viewResolver ?? (_viewResolver = CreateViewResolver());
         public UIViewModelResolver ViewModelResolver => _viewModelResolver ?? (_viewModelResolver = CreateViewModelResolver());
         public UIModelResolver ModelResolver => _modelResolver ?? (_modelResolver = CreateModelResolver());

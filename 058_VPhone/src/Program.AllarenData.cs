@@ -1,3 +1,4 @@
+using VPhone.Data.Allaren;
 using VPhone.Framework;
 using VPhone.Logic;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using VPhone.Data;
 using VPhone.Data.Allaren;
 using VPhone.Framework;
 using VPhone.Logic;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Controls;
@@ -67,6 +68,7 @@ public class ViewEngineTests
         public object Icon { get; set; }
         public event EventHandler Opened, Activated, Deactivated, CloseButtonClicked, Closed;
         public void Close() => Closed?.Invoke(this, EventArgs.Empty);
+        public void ClickClose() => CloseButtonClicked?.Invoke(this, EventArgs.Empty);
         public bool TryBringToFront() => true;
     }
     private class Label : Fake, ILabelControl
@@ -106,6 +108,7 @@ public class ViewEngineTests
         public bool AllowNewItem { get; set; }
         public bool ColumnHeadersVisible { get; set; }
         public event EventHandler DataSourceChanged { add { } remove { } }
+        public event EventHandler<UIItemEventArgs> ItemClick { add { } remove { } }
         public void RefreshItems() { }
     }
     private class Factory : ControlFactory
@@ -210,6 +213,28 @@ public class ViewEngineTests
         [UIAccess(nameof(ShowA), false)] public string B { get; set; }
         [UIAccess(CanWriteProperty = nameof(CanEdit))] public string C { get; set; }
         public string D { get; }
+    }
+
+    [UIViewEvents(OnViewCreating = nameof(Creating), OnViewCreated = nameof(Created), OnViewDestroyed = nameof(Destroyed))]
+    [UIWindowEvents(OnClosing = nameof(Closing), OnClosed = nameof(Closed))]
+    public class Editing
+    {
+        public readonly List<string> Events = new List<string>();
+        public IUICommandResult Answer;
+        public string Name { get; set; }
+        public void Creating() => Events.Add("Creating");
+        public void Created() => Events.Add("Created");
+        public void Destroyed() => Events.Add("Destroyed");
+        public IUICommandResult Closing() { Events.Add("Closing"); return Answer; }
+        public void Closed() => Events.Add("Closed");
+    }
+
+    [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
+    public class Clock
+    {
+        public int Ticks;
+        public string Time => Ticks.ToString();
+        public void OnRefresh() => Interlocked.Increment(ref Ticks);
     }
 
     #endregion
@@ -361,5 +386,40 @@ public class ViewEngineTests
         Assert.Equal(2m, count.Value);
         count.Value = 5m;
         Assert.Equal(5, invoice.Count);
+    }
+
+    [Fact]
+    public void Window_CallsTheViewAndWindowEventsTheModelNames()
+    {
+        var platform = new Platform();
+        var editing = new Editing { Answer = UICommand.Close() };
+        var window = (Window)platform.Show(editing);
+        Assert.Equal(new[] { "Creating", "Created" }, editing.Events);
+
+        // A result of OnClosing decides (here no app context carries it out): the window stays.
+        window.ClickClose();
+        Assert.Equal(new[] { "Creating", "Created", "Closing" }, editing.Events);
+        editing.Answer = null;
+        window.ClickClose();
+        Assert.Equal(new[] { "Creating", "Created", "Closing", "Closing", "Closed", "Destroyed" }, editing.Events);
+        // A closed window's view is dropped: nothing is called again.
+        window.ClickClose();
+        Assert.Equal(6, editing.Events.Count);
+    }
+
+    [Fact]
+    public void AutoRefresh_CallsOnRefreshAndRereadsTheViewUntilTheWindowCloses()
+    {
+        var platform = new Platform();
+        var clock = new Clock();
+        var window = (Window)platform.Show(clock);
+        var time = platform.Factory.Created.OfType<Editor>().Single();
+        Assert.True(SpinWait.SpinUntil(() => clock.Ticks >= 3 && (string)time.Value != "0", 5000));
+
+        window.Close();
+        Thread.Sleep(100);
+        var ticks = clock.Ticks;
+        Thread.Sleep(200);
+        Assert.Equal(ticks, clock.Ticks);
     }
 }

@@ -44,6 +44,17 @@ namespace FenraNix.UI.WinForms.Tests
         [UILayout(1, 0)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
     }
 
+    [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
+    [UIWindowEvents(OnClosed = nameof(OnClosed))]
+    public class Meter
+    {
+        public int Ticks, Closed;
+        public Thread RefreshThread;
+        [UILayout(0, 0)] public string Text => Ticks.ToString();
+        public void OnRefresh() { Ticks++; RefreshThread = Thread.CurrentThread; }
+        public void OnClosed() => Closed++;
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -182,6 +193,37 @@ namespace FenraNix.UI.WinForms.Tests
                 {
                     form.Close();
                 }
+            });
+        }
+    
+        [Fact]
+        public void AutoRefresh_RunsOnTheUIThreadAndClosingTheWindowStopsItAndCallsOnClosed()
+        {
+            _ui.Run(() =>
+            {
+                var monitor = new Meter();
+                var form = Show(monitor);
+                for (var i = 0; i < 100 && monitor.Ticks < 3; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.True(monitor.Ticks >= 3);
+                Assert.Same(Thread.CurrentThread, monitor.RefreshThread);
+                Assert.Equal(monitor.Text, Assert.Single(All(form).OfType<TextEditControl>()).Text);
+
+                // Closed as by its close button: the view closes it and drops its view.
+                form.Close();
+                Application.DoEvents();
+                Assert.False(form.Visible);
+                Assert.Equal(1, monitor.Closed);
+                var ticks = monitor.Ticks;
+                for (var i = 0; i < 10; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.Equal(ticks, monitor.Ticks);
             });
         }
     }

@@ -15,7 +15,7 @@ namespace ImportPlugin.DynamicExpressions
         public override string ReturnDescription => $"Funkcja ma zwrócić dowolną wartość skalarną. " +
                                                     $"Metoda GetRowValue umożliwia pobranie wartości z wiersza wejściowego z uwzględnieniem pól wynikowych dla wcześniejszych etapów. " +
                                                     $"Jako parametr wejściowy przyjmuje się nazwę w pliku lub kod #E{{numer etapu}}";
-        public RowValuesDE(Zalledor.DynamicExpression.DynamicExpressionContent expressionContent, Dictionary<string, object> rowValues) : base(expressionContent, rowValues)
+        public RowValuesDE(Zalledor.DynamicExpression.DynamicExpressionContent expressionContent, Dictionary<string, object> rowValues = null) : base(expressionContent, rowValues)
         {
         }
     }

@@ -1,4 +1,5 @@
 using ELMEVEX.App.Windows;
+using Zalledor.App.Windows;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

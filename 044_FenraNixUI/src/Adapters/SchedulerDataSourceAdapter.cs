@@ -25,6 +25,16 @@ namespace FenraNix.UI.Adapters
     }
 
     /// <summary>
+    /// A resource of a scheduler (a person, a room): items with its Id as ResourceId are shown
+    /// under its caption.
+    /// </summary>
+    public class SchedulerDataResource
+    {
+        public object Id { get; set; }
+        public string Caption { get; set; }
+    }
+
+    /// <summary>
     /// What a scheduler shows: the resources and the items. PrepareAsync is awaited before a time
     /// range is shown, so that a source loading by range can fill Items first.
     /// </summary>

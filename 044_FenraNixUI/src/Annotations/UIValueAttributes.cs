@@ -30,7 +30,13 @@ namespace FenraNix.UI.Annotations
     [AttributeUsage(AttributeTargets.Property)]
     public class UINumericAttribute : Attribute
     {
-        public int DecimalPlaces { get; set; }
+        private int _decimalPlaces;
+
+        /// <summary>
+        /// HasDecimalPlaces tells whether it was set.
+        /// </summary>
+        public int DecimalPlaces { get => _decimalPlaces; set { _decimalPlaces = value; HasDecimalPlaces = true; } }
+        public bool HasDecimalPlaces { get; private set; }
         public string Unit { get; set; }
         public double Minimum { get; set; }
         public double Maximum { get; set; }
@@ -40,6 +46,7 @@ namespace FenraNix.UI.Annotations
     public class UIDateTimeAttribute : Attribute
     {
         public UIDateTimeType Type { get; }
+        public UIDateTimeType DateTimeType => Type;
 
         public UIDateTimeAttribute(UIDateTimeType type)
         {
@@ -59,6 +66,20 @@ namespace FenraNix.UI.Annotations
         public string ParentMember { get; set; }
         public string ChildNodesMember { get; set; }
         public bool AllowNull { get; set; }
+        /// <summary>
+        /// The member of the component that holds the source.
+        /// </summary>
+        public string DataSourceProperty => DataSource;
+        /// <summary>
+        /// Items with parents or children are picked from a tree.
+        /// </summary>
+        public bool IsTreeMode => ParentMember != null || ChildNodesMember != null;
+
+        /// <summary>
+        /// A source fixed by the attribute itself; this one names a member (DataSourceProperty),
+        /// so it has none and the source is read from the component.
+        /// </summary>
+        public virtual object GetDataSource() => null;
 
         public UIDictionaryAttribute(string dataSource)
         {
@@ -171,7 +192,7 @@ namespace FenraNix.UI.Annotations
         }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Class)]
     public class UIAutoRefreshAttribute : Attribute
     {
         public int Interval { get; set; }

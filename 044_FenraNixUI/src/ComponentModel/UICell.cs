@@ -13,6 +13,7 @@ namespace FenraNix.UI.ComponentModel
         public UIColor Color { get; set; }
         public UIColor BackgroundColor { get; set; }
         public UIAlignment? Alignment { get; set; }
+        public UIAlignment? VerticalAlignment { get; set; }
         public object Icon { get; set; }
         public object Image { get; set; }
         public string Link { get; set; }

@@ -58,19 +58,3 @@ namespace FenraNix.UI
         }
     }
 }
-
-namespace FenraNix.UI.Controls.Lists
-{
-    /// <summary>
-    /// Wraps the data source a list control shows; DataSource is the wrapped collection.
-    /// </summary>
-    public class DataSourceAdapter
-    {
-        public object DataSource { get; }
-
-        public DataSourceAdapter(object dataSource)
-        {
-            DataSource = dataSource;
-        }
-    }
-}

@@ -10,6 +10,7 @@ namespace FenraNix.UI.Components
         Min,
         Max,
         Count,
-        Average
+        Average,
+        Custom
     }
 }

@@ -13,7 +13,11 @@ namespace FenraNix.UI.Controls
         Collapsed,
         Inactive,
         Normal,
-        Visible = Normal
+        Visible = Normal,
+        Invisible = Hidden,
+        Unselected = Collapsed,
+        Loaded = Inactive,
+        Active = Normal
     }
 
     /// <summary>
@@ -79,10 +83,15 @@ namespace FenraNix.UI.Controls.Editors
 {
     using System.Threading.Tasks;
 
+    /// <summary>
+    /// The smallest part of a time span edited; finer precisions compare lower.
+    /// </summary>
     public enum UITimeSpanPrecision
     {
+        Millisecond,
+        Second,
         Minute,
-        Second
+        Hour
     }
 
     /// <summary>
@@ -109,7 +118,10 @@ namespace FenraNix.UI.Controls.Lists
         SingleRow,
         MultiRow,
         SingleCell,
-        MultiCell
+        MultiCell,
+        MultipleRow = MultiRow,
+        MultipleCell = MultiCell,
+        MultipleCheckBox
     }
 
     public class GridColumnSortEventArgs : EventArgs

@@ -10,10 +10,18 @@ namespace FenraNix.UI.Drawing
     /// </summary>
     public enum UIIconSize
     {
+        _14 = 14,
         _16 = 16,
         Size16 = 16,
         Size24 = 24,
-        Size32 = 32
+        Size32 = 32,
+        Icon16 = 16,
+        Icon24 = 24,
+        Icon32 = 32,
+        Icon64 = 64,
+        Small = 16,
+        Medium = 24,
+        Large = 32
     }
 
     /// <summary>
@@ -34,7 +42,16 @@ namespace FenraNix.UI.Drawing
         /// <summary>The requested size, else the smallest larger one.</summary>
         SmallerOrLarger,
         /// <summary>The smallest one not smaller than requested (scaled down), else the nearest.</summary>
-        ScaleDownOrClosestUpLoad
+        ScaleDownOrClosestUpLoad,
+        Exact = Exactly,
+        OnlyExact = Exactly,
+        Strict = Exactly,
+        ExactOrLess = LargerOrSmaller,
+        EqualOrGreater = SmallerOrLarger,
+        NotLess = ScaleDownOrClosestUpLoad,
+        Popular = Nearest,
+        Default = Any,
+        Auto = Any
     }
 
     /// <summary>

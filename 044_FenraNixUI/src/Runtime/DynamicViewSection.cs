@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
+using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Editors;
@@ -183,6 +185,7 @@ namespace FenraNix.UI.Runtime
 
                 if (source != null)
                 {
+                    Call<UIViewEventsAttribute>((source as UIModelContext)?.ViewModel ?? source, x => x.OnViewCreating);
                     var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings();
                     View = Manager.Platform.ViewModelResolver.Resolve(Manager.Platform, source, settings);
                     IsDataPreparing = true;
@@ -202,6 +205,7 @@ namespace FenraNix.UI.Runtime
                         else
                             Manager.ControlManager.InsertChild(Container, Content, null);
                     }
+                    Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewCreated);
                 }
 
                 OnCurrentViewChanged();
@@ -218,6 +222,8 @@ namespace FenraNix.UI.Runtime
         /// </summary>
         internal void Clear()
         {
+            if (View != null)
+                Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewDestroyed);
             foreach (var unbind in _unbind)
                 unbind();
             _unbind.Clear();
@@ -280,12 +286,71 @@ namespace FenraNix.UI.Runtime
                 section.SetSource(View.Model.Logic.FindProperty(partial.Key)?.GetValue(model) ?? GetMemberValue(model, partial.Key));
             }
 
+            BindEvents(model);
+
             if (model is INotifyPropertyChanged notify)
             {
                 PropertyChangedEventHandler changed = (s, e) => OnModelPropertyChanged(e.PropertyName);
                 notify.PropertyChanged += changed;
                 _unbind.Add(() => notify.PropertyChanged -= changed);
             }
+        }
+        /// <summary>
+        /// A window the view made closes when its close button is clicked, unless the model's
+        /// OnClosing gives a result: that result is carried out, and a question answered no closes
+        /// it. When it has closed, OnClosed runs and the views are dropped. A model or controller
+        /// with UIAutoRefresh runs its OnRefresh and re-reads the view every Interval ms (1000 when
+        /// not set) in the section's app context, until the view is dropped.
+        /// </summary>
+        private void BindEvents(object model)
+        {
+            if (Parent == null && Content is IWindow window)
+            {
+                EventHandler clicked = async (s, e) =>
+                {
+                    var result = Call<UIWindowEventsAttribute>(model, x => x.OnClosing);
+                    if (result == null || await ExecuteLinkAsync(result) is false)
+                        window.Close();
+                };
+                EventHandler closed = (s, e) =>
+                {
+                    Call<UIWindowEventsAttribute>(model, x => x.OnClosed);
+                    Manager.Dispose();
+                };
+                window.CloseButtonClicked += clicked;
+                window.Closed += closed;
+                _unbind.Add(() => { window.CloseButtonClicked -= clicked; window.Closed -= closed; });
+            }
+
+            var view = View;
+            foreach (var controller in View.Model.Logic.Controllers)
+            {
+                var instance = controller.Instance;
+                var autoRefresh = instance.GetType().GetCustomAttribute<UIAutoRefreshAttribute>(true);
+                if (autoRefresh == null)
+                    continue;
+
+                var period = autoRefresh.Interval > 0 ? autoRefresh.Interval : 1000;
+
+                var timer = new System.Threading.Timer(_ => Post(() =>
+                {
+                    if (View != view)
+                        return;
+                    Call<UIAutoRefreshAttribute>(instance, x => x.OnRefresh);
+                    OnModelPropertyChanged(null);
+                }), null, period, period);
+                _unbind.Add(timer.Dispose);
+            }
+        }
+        /// <summary>
+        /// Runs the method that the type's attribute of T names, without arguments; null when it
+        /// names none.
+        /// </summary>
+        private static object Call<T>(object target, Func<T, string> method) where T : Attribute
+        {
+            var attribute = target.GetType().GetCustomAttribute<T>(true);
+            var name = attribute == null ? null : method(attribute);
+            return name == null ? null : target.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)?.Invoke(target, null);
         }
         private static object GetMemberValue(object model, string name) => model.GetType().GetProperty(name)?.GetValue(model, null);
 
@@ -364,12 +429,13 @@ namespace FenraNix.UI.Runtime
         #region Refresh
 
         public void RequestRefresh() => Refresh();
-        public void RefreshRequestedFromBackground()
+        public void RefreshRequestedFromBackground() => Post(Refresh);
+        private void Post(Action action)
         {
             if (AppContext != null)
-                AppContext.Post(Refresh);
+                AppContext.Post(action);
             else
-                Refresh();
+                action();
         }
 
         /// <summary>

@@ -10,5 +10,6 @@ namespace FenraNix.UI.Styles
         public static UIFont Body1Font { get; } = new UIFont(null, 14, UIFontWeight.Normal);
         public static UIColor PrimaryTextColor { get; } = UIColor.FromRgb(33, 33, 33);
         public static UIColor SecondaryTextColor { get; } = UIColor.FromRgb(117, 117, 117);
+        public static UIColor LinkColor { get; } = UIColor.FromRgb(0, 0, 255);
     }
 }

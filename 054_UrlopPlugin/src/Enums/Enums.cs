@@ -1,5 +1,3 @@
-using Zalledor.Logic.Enums;
-
 namespace UrlopPlugin.Enums
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Zalledor.Services.Data;
 using Zalledor.Data.DB.Tables;
 using Zalledor.Data.DB;
 

@@ -1,7 +1,5 @@
 using Zalledor.Data.DT;
 using Zalledor.Services;
-using Zalledor.Services.UI;
-using Zalledor.Services.UI.Native;
 using System;
 using System.ComponentModel.Composition;
 using Zalledor.UI.Native;
@@ -9,7 +7,6 @@ using UrlopPlugin.Extensions;
 using Zalledor.Data.DB.Tables;
 using Zalledor.Logic;
 using UrlopPlugin.UI.ViewModels;
-using Zalledor.Data.DB.Definitions;
 
 namespace UrlopPlugin.UI
 {

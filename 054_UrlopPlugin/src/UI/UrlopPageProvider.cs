@@ -3,11 +3,8 @@ using System.Runtime.InteropServices;
 using System.ComponentModel.Composition;
 #region Using (Zalledor)
 using Zalledor.Services;
-using Zalledor.Services.UI;
-using Zalledor.Services.UI.Native;
 using Zalledor.Data.DT;
 using Zalledor.UI;
-using Zalledor.UI.Core;
 using Zalledor.UI.DV;
 using Zalledor.UI.Native;
 #endregion

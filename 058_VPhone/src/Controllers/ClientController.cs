@@ -39,14 +39,14 @@ namespace VPhone.Controllers
                     var method = DelegateMethodDescriptor.Create(
                         $"AddPhoneNumber_{identity.Number}",
                         () => Integration.ShowClientNewPhoneNumerAllarenDialog(ViewModel.Model.ID, identity.Number),
-                        new UIGroupAttribute());
+                        new[] { new UIGroupAttribute() });
 
                     builder.Methods.Add(method);
 
                     var method2 = DelegateMethodDescriptor.Create(
                         $"AddPerson_{identity.Number}",
                         () => Integration.ShowClientPersonCreateAllarenDialog(ViewModel.Model.ID, identity.Number),
-                        new UIGroupAttribute());
+                        new[] { new UIGroupAttribute() });
 
                     builder.Methods.Add(method2);
                 }

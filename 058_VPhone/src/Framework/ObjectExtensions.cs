@@ -9,8 +9,6 @@ namespace VPhone.Framework
     /// </summary>
     public static class ObjectExtensions
     {
-        public static string EllipsisTo(this string text, int maxLength) => Zalledor.ObjectExtensions.EllipsisTo(text, maxLength);
-
         public static StringBuilder AppendMany<T>(this StringBuilder builder, string separator, IEnumerable<T> items, Func<T, string> selector) => FenraNix.Utils.StringBuilderExtensions.AppendMany(builder, separator, items, selector);
 
         /// <summary>

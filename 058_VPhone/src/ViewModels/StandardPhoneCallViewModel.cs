@@ -4,6 +4,7 @@ using VPhone.Data;
 using VPhone.Logic.Voip;
 using VPhone.Models;
 using VPhone.Views;
+using Allaren = VPhone.Data.Allaren;
 
 namespace VPhone.ViewModels
 {

@@ -29,7 +29,7 @@ namespace VPhone.Views
                 // model, so call-dependent fields redraw.
                 Program.Voip.ActiveLine.PhoneCallsChanged += (s, e) =>
                 {
-                    var model = this.DV_View.ViewContext?.Model as UIViewModel;
+                    var model = this.DV_View.ViewContext?.ViewModel as UIViewModel;
                     if (model != null)
                         model.CallPropertyChanged();
                 };
@@ -49,6 +49,8 @@ namespace VPhone.Views
             }
             else if (parameter is Logic.TypeAndID)
                 parameter = IdentityViewManager.CreateView((Logic.TypeAndID)parameter);
+
+            this.DV_View.ViewContext = new FenraNix.UI.UIModelContext(parameter, null);
         }
     }
 

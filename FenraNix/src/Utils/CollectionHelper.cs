@@ -234,6 +234,15 @@ namespace FenraNix.Utils
         {
             return new TransformProxyList<TSource, TResult>(sourceCollection, x => (TResult)(object)x, x => (TSource)(object)x, x => x as TSource);
         }
+        /// <summary>
+        /// As ToCastListFormCollection, but every item is cast without a check.
+        /// </summary>
+        public static IList<TResult> ToCastListUnsafeFormCollection<TSource, TResult>(this IList sourceCollection)
+            where TSource : class
+            where TResult : class
+        {
+            return new TransformProxyList<TSource, TResult>(sourceCollection, x => (TResult)(object)x, x => (TSource)(object)x, x => (TSource)(object)x);
+        }
         public static IList<TProxy> ToTransformProxyList<TSource, TProxy>(this IList<TSource> sourceCollection, Func<TSource, TProxy> createProxyFromSource, Func<TProxy, TSource> createSourceFromProxy, Func<TProxy, TSource> getSourceFromProxy)
             where TSource : class
             where TProxy : class

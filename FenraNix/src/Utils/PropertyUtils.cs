@@ -5,7 +5,7 @@ namespace FenraNix.Utils
     /// </summary>
     public static class PropertyUtils
     {
-        public static object GetValue(object obj, string propertyName, bool nonPublic = false)
+        public static object GetValue(this object obj, string propertyName, bool nonPublic = false)
         {
             return obj.GetPropertyValue(propertyName, nonPublic);
         }

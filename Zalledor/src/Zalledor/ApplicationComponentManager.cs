@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
@@ -26,5 +27,21 @@ namespace Zalledor
         /// The export the program registers under its own contract name, or null.
         /// </summary>
         public static ExportComponent<T> GetAllarenExport<T>(string contractName) => GetExports<T>(contractName).FirstOrDefault();
+
+        public static IEnumerable<T> GetExportInstances<T>(string contractName = null) => Manager.GetExportInstances<T>(contractName);
+
+        /// <summary>
+        /// Raised by the current Manager when exports come or go (plug-ins loaded or unloaded).
+        /// </summary>
+        public static event EventHandler<ExportCollectionChangedEventArgs> ExportCollectionChanged
+        {
+            add => Manager.ExportCollectionChanged += value;
+            remove => Manager.ExportCollectionChanged -= value;
+        }
+
+        /// <summary>
+        /// Whether the export comes from the program itself rather than from a plug-in.
+        /// </summary>
+        public static bool IsAllarenComponent(ExportComponent component) => !Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == component.Assembly);
     }
 }

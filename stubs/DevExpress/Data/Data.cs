@@ -5,7 +5,7 @@ using System.ComponentModel;
 namespace DevExpress.Data
 {
     public enum ColumnSortOrder { None, Ascending, Descending }
-    public enum SummaryItemType { Sum, Min, Max, Count, Average, Custom, None }
+    public enum SummaryItemType { None, Sum, Min, Max, Count, Average, Custom }
 
     public class SelectionChangedEventArgs : EventArgs
     {

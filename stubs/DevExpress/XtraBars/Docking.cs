@@ -9,7 +9,7 @@ using DevExpress.XtraBars.Docking2010;
 
 namespace DevExpress.XtraBars.Docking
 {
-    public enum DockingStyle { Float, Top, Bottom, Left, Right, Fill }
+    public enum DockingStyle { Float, Left, Right, Top, Bottom, Fill }
 
     public enum DockVisibility { Visible, Hidden, AutoHide }
 

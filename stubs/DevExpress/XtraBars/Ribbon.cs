@@ -62,7 +62,7 @@ namespace DevExpress.XtraBars.Ribbon
         public void Remove(RibbonPageGroup group) => List.Remove(group);
         protected override void OnInsertComplete(int index, object value) => CollectionChanged?.Invoke(this, EventArgs.Empty);
         protected override void OnRemoveComplete(int index, object value) => CollectionChanged?.Invoke(this, EventArgs.Empty);
-        public new IEnumerator<RibbonPageGroup> GetEnumerator() => List.Cast<RibbonPageGroup>().GetEnumerator();
+        public new IEnumerator<RibbonPageGroup> GetEnumerator() => InnerList.Cast<RibbonPageGroup>().GetEnumerator();
     }
 
     public class RibbonPage : Component
@@ -90,7 +90,7 @@ namespace DevExpress.XtraBars.Ribbon
         protected override void OnInsertComplete(int index, object value) => CollectionChanged?.Invoke(this, EventArgs.Empty);
         protected override void OnRemoveComplete(int index, object value) => CollectionChanged?.Invoke(this, EventArgs.Empty);
         protected override void OnClearComplete() => CollectionChanged?.Invoke(this, EventArgs.Empty);
-        public new IEnumerator<RibbonPage> GetEnumerator() => List.Cast<RibbonPage>().GetEnumerator();
+        public new IEnumerator<RibbonPage> GetEnumerator() => InnerList.Cast<RibbonPage>().GetEnumerator();
     }
 
     /// <summary>The skin gallery item: a drop-down of the registered skins.</summary>

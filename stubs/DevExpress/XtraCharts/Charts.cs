@@ -77,7 +77,7 @@ namespace DevExpress.XtraCharts
     {
         public Series this[int index] => (Series)List[index];
         public int Add(Series series) => List.Add(series);
-        public new IEnumerator<Series> GetEnumerator() => List.Cast<Series>().GetEnumerator();
+        public new IEnumerator<Series> GetEnumerator() => InnerList.Cast<Series>().GetEnumerator();
     }
 
     public class RectangleIndents { public int All { get; set; } }

@@ -109,7 +109,11 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>The control a popup container editor shows in its popup.</summary>
-    public class PopupContainerControl : XtraPanel { }
+    public class PopupContainerControl : XtraPanel
+    {
+        /// <summary>The editor whose popup shows this control, while it shows it.</summary>
+        public PopupBaseEdit OwnerEdit { get; set; }
+    }
 
     public class PanelControl : XtraPanel
     {

@@ -213,7 +213,7 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemPopupContainerEdit : RepositoryItemPopupBase
     {
-        public Control PopupControl { get; set; }
+        public PopupContainerControl PopupControl { get; set; }
         public event QueryDisplayTextEventHandler QueryDisplayText;
         public event QueryResultValueEventHandler QueryResultValue;
         internal string RaiseQueryDisplayText(object sender, object value, string text)
@@ -286,7 +286,7 @@ namespace DevExpress.XtraEditors.Repository
     {
         public RepositoryItem this[int index] => (RepositoryItem)List[index];
         public int Add(RepositoryItem item) => List.Add(item);
-        public new IEnumerator<RepositoryItem> GetEnumerator() => List.Cast<RepositoryItem>().GetEnumerator();
+        public new IEnumerator<RepositoryItem> GetEnumerator() => InnerList.Cast<RepositoryItem>().GetEnumerator();
     }
 
     /// <summary>The default column editors of a list control, one per value type.</summary>

@@ -55,6 +55,8 @@ namespace DevExpress.XtraGrid
             BackgroundColor = SystemColors.Window,
         };
 
+        protected override Size DefaultSize => new Size(400, 200);
+
         public GridControl()
         {
             Controls.Add(Grid);
@@ -177,7 +179,7 @@ namespace DevExpress.XtraGrid
         }
         protected override void OnInsertComplete(int index, object value) => _column.View?.OnSummaryChanged(_column, new CollectionChangeEventArgs(CollectionChangeAction.Add, value));
         protected override void OnRemoveComplete(int index, object value) => _column.View?.OnSummaryChanged(_column, new CollectionChangeEventArgs(CollectionChangeAction.Remove, value));
-        public new IEnumerator<GridColumnSummaryItem> GetEnumerator() => List.Cast<GridColumnSummaryItem>().GetEnumerator();
+        public new IEnumerator<GridColumnSummaryItem> GetEnumerator() => InnerList.Cast<GridColumnSummaryItem>().GetEnumerator();
     }
 
     public class GridGroupSummaryItemCollection : CollectionBase, IEnumerable<GridGroupSummaryItem>
@@ -189,7 +191,7 @@ namespace DevExpress.XtraGrid
             List.Add(item);
             return item;
         }
-        public new IEnumerator<GridGroupSummaryItem> GetEnumerator() => List.Cast<GridGroupSummaryItem>().GetEnumerator();
+        public new IEnumerator<GridGroupSummaryItem> GetEnumerator() => InnerList.Cast<GridGroupSummaryItem>().GetEnumerator();
     }
 }
 

@@ -129,7 +129,7 @@ namespace DevExpress.XtraGrid.Columns
         }
         protected override void OnRemoveComplete(int index, object value) { ((GridColumn)value).View = null; _view.OnColumnsChanged(); }
         protected override void OnClearComplete() => _view.OnColumnsChanged();
-        public new IEnumerator<GridColumn> GetEnumerator() => List.Cast<GridColumn>().GetEnumerator();
+        public new IEnumerator<GridColumn> GetEnumerator() => InnerList.Cast<GridColumn>().GetEnumerator();
     }
 }
 

@@ -262,6 +262,7 @@ namespace DevExpress.XtraTreeList
         public TreeListOptionsCustomization OptionsCustomization { get; } = new TreeListOptionsCustomization();
         public TreeListOptionsDragAndDrop OptionsDragAndDrop { get; } = new TreeListOptionsDragAndDrop();
         public TreeListOptionsFind OptionsFind { get; } = new TreeListOptionsFind();
+        public bool FindPanelVisible { get; set; }
         public TreeListAppearanceCollection Appearance { get; } = new TreeListAppearanceCollection();
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public BorderStyles BorderStyle { get => _view.BorderStyle == System.Windows.Forms.BorderStyle.None ? BorderStyles.NoBorder : BorderStyles.Default; set => _view.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
@@ -778,7 +779,7 @@ namespace DevExpress.XtraTreeList.Columns
         public TreeListColumnCollection(TreeList owner) { TreeList = owner; }
         protected TreeList TreeList { get; }
         public TreeListColumn this[int index] => (TreeListColumn)List[index];
-        public TreeListColumn this[string fieldName] => List.Cast<TreeListColumn>().FirstOrDefault(c => c.FieldName == fieldName || c.Name == fieldName);
+        public TreeListColumn this[string fieldName] => InnerList.Cast<TreeListColumn>().FirstOrDefault(c => c.FieldName == fieldName || c.Name == fieldName);
         protected virtual TreeListColumn CreateColumn() => new TreeListColumn();
         public TreeListColumn Add() { var c = CreateColumn(); Add(c); return c; }
         public int Add(TreeListColumn column) => List.Add(column);
@@ -790,7 +791,7 @@ namespace DevExpress.XtraTreeList.Columns
         protected override void OnInsertComplete(int index, object value) { ((TreeListColumn)value).TreeList = TreeList; TreeList.OnColumnsChanged(); }
         protected override void OnRemoveComplete(int index, object value) { ((TreeListColumn)value).TreeList = null; TreeList.OnColumnsChanged(); }
         protected override void OnClearComplete() => TreeList.OnColumnsChanged();
-        public new IEnumerator<TreeListColumn> GetEnumerator() => List.Cast<TreeListColumn>().GetEnumerator();
+        public new IEnumerator<TreeListColumn> GetEnumerator() => InnerList.Cast<TreeListColumn>().GetEnumerator();
     }
 }
 
@@ -810,5 +811,14 @@ namespace DevExpress.XtraEditors.Container
         public bool Valid { get; set; } = true;
         public string ErrorText { get; set; }
         protected virtual bool CanValidateEditorViaAnnotationAttributes() => true;
+    }
+}
+
+namespace DevExpress.XtraEditors.Repository
+{
+    /// <summary>A lookup editor's settings whose popup shows a tree list.</summary>
+    public class RepositoryItemTreeListLookUpEdit : RepositoryItemPopupBase
+    {
+        public DevExpress.XtraTreeList.TreeList TreeList { get; } = new DevExpress.XtraTreeList.TreeList();
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Text;
-using FenraNix.Properties;
 
 namespace Zalledor.App
 {

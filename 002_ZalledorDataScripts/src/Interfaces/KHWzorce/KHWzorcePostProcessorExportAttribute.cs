@@ -60,6 +60,7 @@ namespace Zalledor.Data.Scripts.Interfaces.KHWzorce
          switch (dataTypeFor)
          {
             case eDataType.dokument:
+            case eDataType.FA:
                return typeof(IKHWzorzecPozycjaProcessor<IDokument>);
          }
 

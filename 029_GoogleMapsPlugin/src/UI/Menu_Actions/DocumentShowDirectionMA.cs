@@ -2,7 +2,6 @@ using Zalledor.Data.DT;
 using Zalledor.Internal.Enums;
 using Zalledor.UI;
 using Zalledor.UI.Menu;
-using Zalledor.UI.Views;
 using GoogleMapsPlugin.Enum;
 using GoogleMapsPlugin.Logic;
 using GoogleMapsPlugin.UI.ViewModels;

@@ -1,7 +1,6 @@
 using Zalledor.Threading;
 using Zalledor.UI;
 using Zalledor.UI.Controllers;
-using ImportPlugin.Logic.CustomThreadActions;
 using ImportPlugin.UI.ViewModels;
 using System.ComponentModel;
 using FenraNix.UI;

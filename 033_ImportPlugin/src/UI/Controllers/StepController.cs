@@ -1,5 +1,3 @@
-using Zalledor.Core.Helpers;
-using Zalledor.Core.Utilities;
 using Zalledor.UI;
 using Zalledor.UI.Controllers;
 using ImportPlugin.Logic;

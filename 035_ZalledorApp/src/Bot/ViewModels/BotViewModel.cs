@@ -23,8 +23,8 @@ namespace Zalledor.App.Bot.ViewModels
     [UIWindowLayout(MinWidth = 650, MinHeight = 580)]
     internal class BotViewModel : AllarenViewModelWithSettings
     {
-        private IList<ELMEVEX.NamedValue<string>>? _activeServicesNames;
-        private ELMEVEX.NamedValue<string>? _activeServicesNamesFocusedRow;
+        private IList<FenraNix.UI.NamedValue<string>>? _activeServicesNames;
+        private FenraNix.UI.NamedValue<string>? _activeServicesNamesFocusedRow;
         private string? _activeServiceArguments;
         private BotLogsViewModel? _logs;
         private BotDatabaseLogsViewModel? _databaseLogs;
@@ -134,7 +134,7 @@ namespace Zalledor.App.Bot.ViewModels
         [UIGroup(nameof(ActiveServicesGroup))]
         [UILayout(0, RowSizeMode = SizeMode.AutoSize, RowSize = 2)]
         [UIList(ReadOnly = true, Editable = false, ShowMenu = false, ShowFind = false, ShowColumns = false, FocusedRowProperty = nameof(ActiveServicesNamesFocusedRow))]
-        public IList<ELMEVEX.NamedValue<string>>? ActiveServicesNames
+        public IList<FenraNix.UI.NamedValue<string>>? ActiveServicesNames
         {
             get
             {
@@ -152,7 +152,7 @@ namespace Zalledor.App.Bot.ViewModels
             }
         }
         [Browsable(false)]
-        public ELMEVEX.NamedValue<string>? ActiveServicesNamesFocusedRow
+        public FenraNix.UI.NamedValue<string>? ActiveServicesNamesFocusedRow
         {
             get => _activeServicesNamesFocusedRow;
             set

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Zalledor.App.Countdowns;
 using Zalledor.App.Searching;
 using Zalledor.App.Windows.Internal;
-using Zalledor.Services.DiagnosticReport;
 using Zalledor.UI;
 using Zalledor.UI.Win32;
 using ELMEVEX.UI.Desktop;

@@ -7,6 +7,7 @@ using FenraNix.UI.Controls.Charts;
 using FenraNix.UI.WinForms.Controls;
 using FenraNix.Utils;
 using FenraNix.UI.WinForms.Utils;
+using StreamHelper = FenraNix.UI.WinForms.Utils.StreamHelper;
 using DevExpress.XtraCharts;
 using DevExpress.XtraCharts.Designer;
 using DevExpress.XtraCharts.Native;

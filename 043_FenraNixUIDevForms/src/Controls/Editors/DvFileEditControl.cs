@@ -68,7 +68,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
 
             _clearButton = new ClearButton { IsLeft = false, Width = 21 };
             _clearButton.Click += (s, e) => OnClear();
-            _saveButton = new EditorButton { IsLeft = true, Width = 21, Kind = ButtonPredefines.Glyph, Image = WinFormsTypesConverter.GetIconImage(UIPlatformIcons.FileDownload, UIIconSize._14), ImageLocation = DevExpress.XtraEditors.ImageLocation.MiddleLeft };
+            _saveButton = new EditorButton { IsLeft = true, Width = 21, Kind = ButtonPredefines.Glyph, Image = WinFormsTypesConverter.GetIconImage(UIPlatformIcons.FileDownload, UIIconSize._14, IconSizeSerachMode.Default), ImageLocation = DevExpress.XtraEditors.ImageLocation.MiddleLeft };
             _saveButton.Click += (s, e) => OnSave();
             _pickerButton = new PickerButton { IsLeft = false, Width = 21, Caption = "..." };
             _pickerButton.Click += (s, e) => OnBrowse();
@@ -122,7 +122,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
                 var extension = Path.GetExtension(suggestedFileName);
                 var filter = string.IsNullOrEmpty(extension) ? null : "*" + extension + "|*" + extension;
 
-                if (!FileManager.SelectNewFile(ref suggestedFileName, filter))
+                if (!FileManager.SelectNewFile(ref suggestedFileName, filter, null))
                     return;
 
                 using (var fileStream = File.Create(suggestedFileName))

@@ -41,7 +41,7 @@ using FenraNix.Utils;
 
 namespace FenraNix.UI.DevForms.Controls.Lists
 {
-    internal sealed class DvGridControl : GridControl, IGridControl, IGridControlWithCleanupLayout, IGridViewLegacy, IControlWithBatchUpdate, IControlWithPrintPreview
+    internal sealed class DvGridControl : GridControl, IGridControl, IGridControlWithCleanupLayout, IGridViewLegacy, IControlWithBatchUpdate, IControlWithPrintPreview, IControlWithBorder
     {
         private bool _readOnly;
         private bool _allowEditItems;

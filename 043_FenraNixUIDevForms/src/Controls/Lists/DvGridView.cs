@@ -1675,7 +1675,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                     {
                         var result = dataSourceDragService.Drag(items);
                         if (result != null && result.AllowedEffects != UIDragDropEffects.None)
-                            GridControl.DoDragDrop(result.Data, result.AllowedEffects);
+                            GridControl.DoDragDrop(result.Data, (DragDropEffects)result.AllowedEffects);
                     }
                     catch (Exception ex)
                     {
@@ -1702,7 +1702,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 UpdateDropInfo(_info, e);
 
                 var effects = dataSourceDropService.CanDrop(_info);
-                e.Effect = effects;
+                e.Effect = (DragDropEffects)effects;
             }
         }
         private void View_DragObjectLeave(object sender, EventArgs e)
@@ -1718,7 +1718,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 if (UpdateDropInfo(_info, e))
                 {
                     var effects = dataSourceDropService.CanDrop(_info);
-                    e.Effect = effects;
+                    e.Effect = (DragDropEffects)effects;
                 }
             }
             else
@@ -1955,13 +1955,13 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             {
                 get
                 {
-                    IList<UISummaryType> items = (_view.View as GridView)?.GroupSummary.Where(x => x.FieldName == SourceColumn.FieldName).Select(x => x.SummaryType).ToList();
+                    IList<UISummaryType> items = (_view.View as GridView)?.GroupSummary.Where(x => x.FieldName == SourceColumn.FieldName).Select(x => (UISummaryType)x.SummaryType).ToList();
                     // Views that are not grids have no group summaries, so an empty list is
                     // returned.
                     return items ?? Array.Empty<UISummaryType>();
                 }
             }
-            public IList<UISummaryType> Summaries => SourceColumn.Summary.Select(x => x.SummaryType).ToList();
+            public IList<UISummaryType> Summaries => SourceColumn.Summary.Select(x => (UISummaryType)x.SummaryType).ToList();
 
             public ProxyColumn(DvGridView view, GridColumn column)
             {
@@ -1972,23 +1972,23 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
             public void AddSummary(UISummaryType summaryType)
             {
-                var item = SourceColumn.Summary.Add(summaryType);
+                var item = SourceColumn.Summary.Add((SummaryItemType)summaryType);
                 RefreshSummaryDisplayFormat(item);
             }
             public void AddGroupSummary(UISummaryType summaryType)
             {
                 if (_view.View is GridView gridView)
                 {
-                    var item = gridView.GroupSummary.Add(summaryType, SourceColumn.FieldName, SourceColumn);
+                    var item = gridView.GroupSummary.Add((SummaryItemType)summaryType, SourceColumn.FieldName, SourceColumn);
                     RefreshSummaryDisplayFormat(item);
                 }
             }
 
             public void RefreshSummaryDisplayFormat(GridSummaryItem summaryItem)
             {
-                var name = GetSummaryName(summaryItem.SummaryType);
+                var name = GetSummaryName((UISummaryType)summaryItem.SummaryType);
 
-                switch (summaryItem.SummaryType)
+                switch ((UISummaryType)summaryItem.SummaryType)
                 {
                     case UISummaryType.Count:
                         // Counts are always whole numbers. Count has no name prefix, so only the

@@ -1211,13 +1211,13 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 iconSize = UIIconSize.Icon24;
 
             if (cm.IsIconOnly && cm.CustomImageProvider != null)
-                img = cm.CustomImageProvider.GetImage(e.CellValue).ToImage((int)iconSize, UIColors.Primary.ToColor(Color.Black));
+                img = WinFormsTypesConverter.ToImage(cm.CustomImageProvider.GetImage(e.CellValue), (int)iconSize, UIColors.Primary.ToColor(Color.Black));
 
             if (img == null)
             {
                 var cellStyle = (row as IGridCellObjectStyleProvider)?.GetCellStyle(e.Column.FieldName);
                 if (cellStyle?.Icon != null)
-                    img = cellStyle.Icon.ToImage((int)iconSize, UIColors.Primary.ToColor(Color.Black));
+                    img = WinFormsTypesConverter.ToImage(cellStyle.Icon, (int)iconSize, UIColors.Primary.ToColor(Color.Black));
             }
 
             if (img != null)
@@ -1464,7 +1464,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             var newColumn = new CustomTreeListColumn();
             var newColumnProxy = new ProxyColumn(newColumn);
             // Visibility and order are set last, after the other settings are copied.
-            column.ShallowInterfaceUpdate(newColumnProxy);
+            CloneHelper.ShallowInterfaceUpdate<IListColumn>(column, newColumnProxy);
 
             newColumnProxy.VisibleIndex = column.VisibleIndex;
             newColumnProxy.Visible = column.Visible;

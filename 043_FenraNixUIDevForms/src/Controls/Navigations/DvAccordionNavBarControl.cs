@@ -105,7 +105,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                     // A group that is not a DvElement is copied into a new element, so later
                     // changes to the source object are not reflected.
                     var newGroupSurrogate = new DvElement(new AccordionControlElement());
-                    newGroupSurrogate.ShallowInterfaceUpdate(group);
+                    CloneHelper.ShallowInterfaceUpdate<INavBarGroup>(group, newGroupSurrogate);
                     return newGroupSurrogate.RealGroup;
                 }, group => (group as DvElement)?.RealGroup);
 
@@ -343,7 +343,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                 Items = RealGroup.Elements.ToTransformProxyListFormCollection<AccordionControlElement, INavBarItem>(ae => new DvElement(ae), ae =>
                 {
                     var newItem = new DvElement(new AccordionControlElement());
-                    newItem.ShallowInterfaceUpdate(ae);
+                    CloneHelper.ShallowInterfaceUpdate<INavBarItem>(ae, newItem);
                     return newItem.RealGroup;
                 }, ae => (ae as DvElement)?.RealGroup);
 

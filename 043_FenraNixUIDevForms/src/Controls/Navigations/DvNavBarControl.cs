@@ -84,7 +84,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                 group =>
                 {
                     var newGroup = new DvNavBarGroup(new NavBarGroup());
-                    newGroup.ShallowInterfaceUpdate(group);
+                    CloneHelper.ShallowInterfaceUpdate<INavBarGroup>(group, newGroup);
                     return newGroup.RealGroup;
                 }, group => (group as DvNavBarGroup)?.RealGroup);
 
@@ -284,7 +284,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                     // A foreign item is copied into a new NavBarItem and link, and later changes
                     // to the source object are not tracked.
                     var newItem = new DvNavBarItem(new NavBarItemLink(new NavBarItem()));
-                    newItem.ShallowInterfaceUpdate(l);
+                    CloneHelper.ShallowInterfaceUpdate<INavBarItem>(l, newItem);
                     return newItem.RealLink;
                 }, l => (l as DvNavBarItem)?.RealLink);
             }

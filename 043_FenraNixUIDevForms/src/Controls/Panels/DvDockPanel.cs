@@ -74,7 +74,7 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 
 		public IControlVisualController VisualController => this._controlInfo;
 
-		public DockPanelStyle Dock { get => this.DockPanel.Dock; set => this.DockPanel.Dock = value; }
+		public DockPanelStyle Dock { get => (DockPanelStyle)this.DockPanel.Dock; set => this.DockPanel.Dock = (DockingStyle)value; }
 
 		public IList<ICustomHeaderButton> CustomHeaderButtons
 		{
@@ -84,7 +84,7 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 				{
 					// Built lazily once; adding a header button that is not a DvCustomHeaderButton
 					// fails the cast, and the second conversion throws NotSupportedException.
-					this._customHeaderButtons = this.DockPanel.CustomHeaderButtons.ToTransformProxyListFormCollection<IButton, ICustomHeaderButton>(
+					this._customHeaderButtons = this.DockPanel.CustomHeaderButtons.ToTransformProxyListFormCollection<DevExpress.XtraBars.Docking2010.IButton, ICustomHeaderButton>(
 						x => (ICustomHeaderButton)x,
 						x => throw new NotSupportedException(),
 						x => (DvCustomHeaderButton)x);

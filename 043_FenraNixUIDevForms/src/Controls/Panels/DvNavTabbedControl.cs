@@ -47,7 +47,7 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 
 						var foreColor = WinFormsTypesConverter.ToColor(value);
 
-						var appearance = (this.Owner as INavigationPane)
+						var appearance = (this.Owner as DevExpress.XtraBars.Navigation.INavigationPane)
 							?.ButtonsPanel.Buttons.OfType<NavigationButton>()
 							.FirstOrDefault(x => ReferenceEquals(x.Tag, this))
 							?.Appearance;

@@ -47,8 +47,8 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
                 // Uses the large icon if it exists; the medium glyph then accepts a smaller size
                 // only when a large one was found. The layout allows only the sizes that exist,
                 // and falls back to small with text when there is no medium glyph.
-                LargeGlyph = value.GetIconImage(UIIconSize.Large, IconSizeSerachMode.ExactOrLess, Color.ToColor());
-                Glyph = value.GetIconImage(UIIconSize.Medium, LargeGlyph != null ? IconSizeSerachMode.ExactOrLess : IconSizeSerachMode.Exact, Color.ToColor());
+                LargeGlyph = WinFormsTypesConverter.GetIconImage(value, UIIconSize.Large, IconSizeSerachMode.ExactOrLess, Color.ToColor());
+                Glyph = WinFormsTypesConverter.GetIconImage(value, UIIconSize.Medium, LargeGlyph != null ? IconSizeSerachMode.ExactOrLess : IconSizeSerachMode.Exact, Color.ToColor());
                 AllowGlyphSkinning = false;
 
                 var layoutStyle = RibbonItemLayoutStyle.None;

@@ -10,6 +10,7 @@ namespace FenraNix.UI.Components.States
         public bool FindVisible { get; set; }
         public bool FooterVisible { get; set; }
         public bool GroupFooterVisible { get; set; }
+        public bool GroupByVisible { get; set; }
         public List<ListLayoutColumnModel> Columns { get; set; } = new List<ListLayoutColumnModel>();
     }
 
@@ -28,5 +29,15 @@ namespace FenraNix.UI.Components.States
         public bool AutoSize { get; set; }
         public int Width { get; set; }
         public int MinWidth { get; set; }
+        public List<ListLayoutColumnSummaryModel> Summaries { get; set; } = new List<ListLayoutColumnSummaryModel>();
+        public List<ListLayoutColumnSummaryModel> GroupSummaries { get; set; } = new List<ListLayoutColumnSummaryModel>();
+    }
+
+    /// <summary>
+    /// A summary shown under a column (in the footer, or in the group footers).
+    /// </summary>
+    public class ListLayoutColumnSummaryModel
+    {
+        public UISummaryType Type { get; set; }
     }
 }

@@ -47,7 +47,7 @@ namespace FenraNix.UI.Controls.Common
     public interface ISearchBarControl
     {
     }
-    public interface ISearchBarControlWithProgress
+    public interface ISearchBarControlWithProgress : ISearchBarControl
     {
     }
     public interface ISeparatorControl

@@ -75,6 +75,7 @@ namespace FenraNix.UI.Controls.Lists
         bool ColumnHeadersVisible { get; set; }
 
         event EventHandler DataSourceChanged;
+        event EventHandler<UIItemEventArgs> ItemClick;
 
         void RefreshItems();
     }

@@ -10,11 +10,11 @@ namespace FenraNix.UI.Controls.Lists
         /// The collection that holds the children of the item: its ChildNodesFieldName property,
         /// or the data source itself in a tree built from key and parent fields.
         /// </summary>
-        public static object GetChildCollection(this ITreeListControl control, object item)
+        public static IList GetChildCollection(this ITreeListControl control, object item)
         {
-            return string.IsNullOrEmpty(control.ChildNodesFieldName)
+            return (string.IsNullOrEmpty(control.ChildNodesFieldName)
                 ? control.DataSource
-                : item.TryGetPropertyValue(control.ChildNodesFieldName);
+                : item.TryGetPropertyValue(control.ChildNodesFieldName)) as IList;
         }
 
         /// <summary>

@@ -15,13 +15,20 @@ namespace FenraNix.UI.Controls.Navigations
     public interface INavBarControl
     {
         IList<INavBarGroup> Groups { get; }
+        INavBarItem ActiveItem { get; set; }
         INavBarGroup CreateGroup();
         INavBarItem CreateItem();
     }
     public interface INavBarGroup
     {
+        string Caption { get; set; }
+        bool Expanded { get; set; }
+        bool IsVisible { get; set; }
+        IList<INavBarItem> Items { get; }
     }
     public interface INavBarItem
     {
+        string Caption { get; set; }
+        bool IsVisible { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using FenraNix.UI.Controls.Menus;
 
 namespace FenraNix.UI.Controls.Panels
 {
-    public interface ICustomHeaderButton
+    public interface ICustomHeaderButton : IButton
     {
     }
     public interface IDockElement
@@ -47,7 +47,7 @@ namespace FenraNix.UI.Controls.Panels
         object Container { get; }
         double MinimumSize { get; set; }
     }
-    public interface ITabbedControl
+    public interface ITabbedControl : IControl
     {
         IList<ITabbedPage> Pages { get; }
         ITabbedPage? ActivePage { get; set; }

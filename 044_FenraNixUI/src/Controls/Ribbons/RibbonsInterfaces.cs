@@ -66,6 +66,10 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IRibbonControl
     {
+        IRibbonPage CreatePage();
+        IRibbonPageGroup CreatePageGroup();
+        IRibbonItem CreateItem(RibbonItemType type);
+
         IList<IRibbonPage> Pages { get; }
         IList<IRibbonItem> Items { get; }
         IList<IRibbonItemLink> QuickToolbarItemLinks { get; }
@@ -76,7 +80,7 @@ namespace FenraNix.UI.Controls.Ribbons
     public interface IRibbonControlWithBackstageView : IRibbonControl
     {
     }
-    public interface IRibbonControlWithMenuButton
+    public interface IRibbonControlWithMenuButton : IRibbonControl
     {
     }
     public interface IRibbonItem
@@ -85,14 +89,26 @@ namespace FenraNix.UI.Controls.Ribbons
         /// The native control that shows the item, when there is one.
         /// </summary>
         object Control { get; }
+        string Caption { get; set; }
+        object Icon { get; set; }
+        bool Enabled { get; set; }
+        bool Visible { get; set; }
+
+        event EventHandler Click;
     }
     public interface IRibbonItemLink
     {
     }
     public interface IRibbonPage
     {
+        string Caption { get; set; }
+        IList<IRibbonPageGroup> Groups { get; }
     }
     public interface IRibbonPageGroup
     {
+        string Caption { get; set; }
+        IList<IRibbonItemLink> ItemLinks { get; }
+
+        IRibbonItemLink InsertItemLink(int index, IRibbonItem item);
     }
 }

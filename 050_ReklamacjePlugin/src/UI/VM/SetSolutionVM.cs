@@ -5,7 +5,6 @@ using ReklamacjePlugin.UI.Controllers;
 using System.Collections.Generic;
 using System.ComponentModel;
 using FenraNix.UI.Annotations;
-using ELMEVEX.ComponentModel;
 using Allaren.Localization;
 
 namespace ReklamacjePlugin.UI.VM

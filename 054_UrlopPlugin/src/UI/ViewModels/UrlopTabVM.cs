@@ -3,7 +3,6 @@ using System.ComponentModel;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using Zalledor.Data.DT;
-using ELMEVEX.ComponentModel;
 using UrlopPlugin.Enums;
 using UrlopPlugin.UI.Constrollers;
 using UrlopPlugin.Helpers;

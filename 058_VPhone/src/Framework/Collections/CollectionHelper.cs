@@ -8,7 +8,7 @@ namespace VPhone.Framework.Collections
     /// </summary>
     public static class CollectionHelper
     {
-        public static TValue TryGetValueDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue)) => Zalledor.CollectionHelper.TryGetValueDefault(dictionary, key, defaultValue);
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items) => Zalledor.CollectionHelper.AddRange(collection, items);
 
         public static void RemoveRange<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, IEnumerable<TKey> keys) => Zalledor.CollectionHelper.RemoveRange(dictionary, keys);
 

@@ -30,7 +30,7 @@ namespace VPhone.Framework.Forms
         /// The image scaled down to fit the size, keeping its proportions; the image itself when
         /// it fits.
         /// </summary>
-        public static Image ResizeImageIfNeeded(Image image, int maxWidth, int maxHeight)
+        public static Bitmap ResizeImageIfNeeded(Bitmap image, int maxWidth, int maxHeight)
         {
             if (image.Width <= maxWidth && image.Height <= maxHeight)
                 return image;

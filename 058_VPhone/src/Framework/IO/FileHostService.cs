@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using FenraNix.IO;
+using File = System.IO.File;
 using VPhone.Framework.Data;
 using VPhone.Framework.Extensions;
 using VPhone.Framework.Forms;

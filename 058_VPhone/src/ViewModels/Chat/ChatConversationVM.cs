@@ -10,6 +10,7 @@ using VPhone.Framework.ComponentModel;
 using VPhone.Framework.Data;
 using VPhone.Logic.Chat;
 using VPhone.Logic.Chat.Identities;
+using VPhone.Logic.Chat.Sources;
 
 namespace VPhone.ViewModels.Chat
 {
@@ -79,17 +80,15 @@ namespace VPhone.ViewModels.Chat
             // If the current user is not ticked, the user is asked whether to add themselves;
             // either answer still saves.
             if (!SelectedItems.Any(x => x.Identity.Contains(userId)))
-                return UICommand.Question($"Użytkownik {userIdentity.DisplayName} nie jest dodany do konwersacji. Czy dodać?", () =>
+                return UICommand.Question($"Użytkownik {userIdentity.DisplayName} nie jest dodany do konwersacji. Czy dodać?", UICommand.Action(() =>
                     {
                         // Matches by reference, so if the user's identity object is not in the
                         // list nothing gets ticked.
                         var item = Items.FirstOrDefault(x => x.Identity == userIdentity);
                         if (item != null)
                             item.Checked = true;
-
-                        return UICommand.BackgroundAction(Save);
-                    },
-                    () => UICommand.BackgroundAction(Save));
+                    }))
+                    .Then(() => UICommand.BackgroundAction(Save));
 
             return UICommand.BackgroundAction(Save);
         }

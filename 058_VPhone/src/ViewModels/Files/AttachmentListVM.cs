@@ -9,6 +9,7 @@ using VPhone.Framework.Data;
 using VPhone.Framework.IO;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
+using UserException = FenraNix.UI.UserException;
 
 namespace VPhone.ViewModels.Files
 {
@@ -56,7 +57,7 @@ namespace VPhone.ViewModels.Files
         [DisplayName("Ok")]
         public IUICommandResult Ok()
         {
-            return UICommand.BackgroundAction("Przesyłanie załączników", () =>
+            return UIBackgroundAction.Create("Przesyłanie załączników", () =>
             {
                 // Runs on a background thread; only items marked as selected are uploaded, one
                 // after another.

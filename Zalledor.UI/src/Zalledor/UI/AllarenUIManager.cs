@@ -81,6 +81,10 @@ namespace Zalledor.UI
         {
             Wait(UIManager.ShowMessageAsync(context, new UIMessage(ToMessageType(type), message, title)));
         }
+        public static void ShowMessage(object context, UIMessageType type, string message, string title = null)
+        {
+            Wait(UIManager.ShowMessageAsync(context, new UIMessage(type, message, title)));
+        }
         public static void ShowException(object context, Exception exception)
         {
             Wait(UIManager.ShowExceptionAsync(context, exception));

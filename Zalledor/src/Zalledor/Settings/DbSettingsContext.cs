@@ -7,7 +7,7 @@ namespace Zalledor.Settings
     /// Named values stored together as one JSON object at a setting location; read on first use
     /// and written by Save (at once with AutoSave).
     /// </summary>
-    public class DbSettingsContext
+    public class DbSettingsContext : ELMEVEX.Settings.SettingsContext
     {
         private Dictionary<string, JToken> m_data;
 
@@ -27,7 +27,7 @@ namespace Zalledor.Settings
         /// <summary>
         /// The value, null when none; setting null removes it.
         /// </summary>
-        public object this[string settingName]
+        public override object this[string settingName]
         {
             get
             {
@@ -49,7 +49,7 @@ namespace Zalledor.Settings
             }
         }
 
-        public T TryGetValueDefault<T>(string settingName, T defaultValue = default(T))
+        public override T TryGetValueDefault<T>(string settingName, T defaultValue = default(T))
         {
             var token = GetToken(settingName);
             if (token == null || token.Type == JTokenType.Null)
@@ -67,7 +67,7 @@ namespace Zalledor.Settings
 
         public void Load() => m_data = SettingsManager.GetValue<Dictionary<string, JToken>>(Location) ?? new Dictionary<string, JToken>();
 
-        public void Save()
+        public override void Save()
         {
             if (m_data == null)
                 Load();

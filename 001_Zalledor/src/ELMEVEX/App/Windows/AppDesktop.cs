@@ -55,13 +55,16 @@ namespace ELMEVEX.App.Windows
         void Close();
     }
     /// <summary>
-    /// The values are fixed from 0 to 3, so stored numbers keep their meaning.
+    /// The values are fixed, so stored numbers keep their meaning.
     /// </summary>
     public enum AppWindowType
     {
         Document = 0,
         Widget = 1,
         Toolbox = 2,
-        FloatingToolbox = 3
+        FloatingToolbox = 3,
+        Group = 4,
+        Dialog = 5,
+        Static = 6
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zalledor;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Zalledor.Runtime;
 using ELMEVEX.App.Windows.Toolboxes;
 using FenraNix.ComponentModel.Composition;
 

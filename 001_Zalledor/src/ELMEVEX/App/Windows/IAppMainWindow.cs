@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using FenraNix.UI.Controls.Platform;
 using FenraNix.UI.Controls.Ribbons;
 using ELMEVEX.Settings;
 using ELMEVEX.UI.Desktop;

@@ -8,5 +8,6 @@ namespace Zalledor.App.Countdowns
         Message,
         RemoteDisconnectFromDatabase,
         AutoApplicationClose,
+        RemoteMessage,
     }
 }

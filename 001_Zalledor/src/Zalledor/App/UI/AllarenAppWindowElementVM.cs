@@ -5,13 +5,9 @@ using System.Runtime.CompilerServices;
 using Zalledor.Logic;
 using System.ComponentModel;
 using Zalledor.UI;
-using FenraNix.UI.Commands;
 using Zalledor.App.Commands;
 using FenraNix.UI.ComponentModel;
 using Zalledor.Security;
-using Zalledor.Logic.Benchmarks;
-using FenraNix.Utils.Disposables;
-using FenraNix.UI.Bindings;
 
 namespace Zalledor.App.UI
 {

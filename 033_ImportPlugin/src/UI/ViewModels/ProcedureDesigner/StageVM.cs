@@ -49,7 +49,7 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
                 if (AllarenUIManager.ShowViewDialog(expEdit) == true)
                     Model.IsActiveDynamicExpression = expEdit.GetExpressionContent();
         }
-        public IconItem IncotermsTypeScriptIcon()
+        public object IncotermsTypeScriptIcon()
         {
             return Model.IsActiveDynamicExpression?.Enable == true ? AllarenIcons.AlgorithmEdit : AllarenIcons.Algorithm;
         }

@@ -65,7 +65,7 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
         /// <summary>
         /// The edit icon shows only for an expression that exists and is enabled.
         /// </summary>
-        public IconItem IncotermsTypeScriptIcon() => Model.DynamicExpression?.Enable == true ? AllarenIcons.AlgorithmEdit : AllarenIcons.Algorithm;
+        public object IncotermsTypeScriptIcon() => Model.DynamicExpression?.Enable == true ? AllarenIcons.AlgorithmEdit : AllarenIcons.Algorithm;
 
         [UILayout(2, 0, ColumnSpan = 2)]
         [DisplayName("Zapytanie SQL (Select)")]

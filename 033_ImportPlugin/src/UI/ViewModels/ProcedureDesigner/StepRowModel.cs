@@ -2,7 +2,6 @@ using ImportPlugin.Models;
 using System;
 using System.ComponentModel;
 using System.Linq;
-using ELMEVEX.ComponentModel;
 using FenraNix.UI.Annotations;
 
 namespace ImportPlugin.UI.ViewModels.ProcedureDesigner

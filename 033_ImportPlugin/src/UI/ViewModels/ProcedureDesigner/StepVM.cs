@@ -1,4 +1,3 @@
-using Zalledor.Core.Utilities;
 using Zalledor.UI;
 using Zalledor.UI.DynamicExpression;
 using Zalledor.UI.ViewModels;
@@ -10,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Drawing;
 
@@ -59,7 +59,7 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
                     Model.IsActiveDynamicExpression = vm.GetExpressionContent();
         }
 
-        public IconItem IncotermsTypeScriptIcon() => Model.IsActiveDynamicExpression?.Enable == true ? AllarenIcons.AlgorithmEdit : AllarenIcons.Algorithm;
+        public object IncotermsTypeScriptIcon() => Model.IsActiveDynamicExpression?.Enable == true ? AllarenIcons.AlgorithmEdit : AllarenIcons.Algorithm;
 
         [UILayout(1, 0, ColumnSpan = 2)]
         [UIGroup(nameof(MainGroup))]

@@ -57,7 +57,8 @@ namespace VPhone.Logic.Chat.Sources
         public int? LastMessageId { get; set; }
         public int? LastSeenMessageId { get; set; }
         public bool WithNotifications { get; set; }
-        public bool IsActive { get; set; }
+        /// <summary>Bit 1 set: the conversation is inactive.</summary>
+        public int Flag { get; set; }
     }
 
     public class ChatConversationMemberModel

@@ -286,7 +286,7 @@ namespace VPhone.Logic.Chat.Sources
                 ObjectDataType = ObjectDataType,
                 ObjectId = ObjectId,
                 MembersArray = SplitMembers(Members),
-                IsActive = IsActive,
+                Flag = IsActive ? 0 : 1 << 1,
                 FirstMessageId = FirstMessageId,
                 LastMessageId = LastMessageId,
                 LastSeenMessageId = LastSeenMessageId,

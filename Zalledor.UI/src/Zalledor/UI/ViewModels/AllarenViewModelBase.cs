@@ -35,6 +35,11 @@ namespace Zalledor.UI.ViewModels
             return true;
         }
 
+        /// <summary>
+        /// Refreshes every binding of the view model.
+        /// </summary>
+        protected void CallAllPropertyChanged() => CallPropertyChanged(string.Empty);
+
         public void Dispose()
         {
             Dispose(true);

@@ -1,3 +1,4 @@
+using System;
 using Zalledor.Data.DB.Custom;
 using Zalledor.Data.DB.Tables;
 
@@ -88,6 +89,11 @@ namespace Zalledor.Data.DT
     public class DTZdarzenieRecord : DTRecord
     {
         public string Temat { get => Get<string>("zd_temat"); set => Set("zd_temat", value); }
+        public int? IDProcedury { get => Get<int?>("zd_idprocedury"); set => Set("zd_idprocedury", value); }
+        public int? IDEtapu { get => Get<int?>("zd_idetapu"); set => Set("zd_idetapu", value); }
+        public int? IDPracownika { get => Get<int?>("zd_idpracownika"); set => Set("zd_idpracownika", value); }
+        public DateTime? DataOd { get => Get<DateTime?>("zd_dataod"); set => Set("zd_dataod", value); }
+        public DateTime? DataDo { get => Get<DateTime?>("zd_datado"); set => Set("zd_datado", value); }
     }
 
     public class DTPlanZlecenia : DT<DTPlanZleceniaRecord>

@@ -3,7 +3,6 @@ using System.Drawing;
 using Zalledor;
 using FenraNix.UI.Drawing;
 using ELMEVEX.ComponentModel;
-using ELMEVEX.Reflection;
 
 namespace ELMEVEX.App.Windows.Toolboxes
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zalledor.UI.Desktop;
 using ELMEVEX.App.Windows;
 using ELMEVEX.UI.Desktop.Controls.Panels;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zalledor.App.Core.Resources;
-using Zalledor.App.Services;
 using Zalledor.App.Windows.Documents;
 using Zalledor.Data.DB;
 using Zalledor.Services;

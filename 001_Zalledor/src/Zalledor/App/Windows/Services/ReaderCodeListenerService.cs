@@ -14,7 +14,7 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Editors;
-using FenraNix.UI.Desktop;
+using ELMEVEX.UI.Desktop;
 using FenraNix.UI.Forms;
 
 namespace Zalledor.App.Windows.Services

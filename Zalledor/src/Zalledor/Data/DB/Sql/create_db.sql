@@ -165,3 +165,37 @@ CREATE SCHEMA IF NOT EXISTS mvv;
 CREATE TABLE IF NOT EXISTS mvv.tg_towary_mv (
     ttw_idtowaru integer PRIMARY KEY REFERENCES tg_towary (ttw_idtowaru)
 );
+
+-- Attachments of records: za_typdanych is the owner's kind (Zalledor.Logic.DTO.TypDanychRekordu).
+CREATE TABLE IF NOT EXISTS tb_zalaczniki (
+    za_id serial PRIMARY KEY,
+    za_typdanych integer NOT NULL,
+    za_idwlasciciela integer NOT NULL,
+    za_nazwa text,
+    za_zawartosc bytea
+);
+
+-- Entries of the user dictionaries (sl_idslownika: the dictionary).
+CREATE TABLE IF NOT EXISTS tb_slownikelem (
+    sl_id serial PRIMARY KEY,
+    sl_idslownika integer NOT NULL,
+    sl_nazwa text
+);
+
+-- Procedures of events (CRM) and their stages in order; an event is in one stage of its
+-- procedure, for one employee; zd_dataod / zd_datado: the term it plans (e.g. a vacation).
+CREATE TABLE IF NOT EXISTS tb_procedury (
+    pr_id serial PRIMARY KEY,
+    pr_nazwa text
+);
+CREATE TABLE IF NOT EXISTS tb_proceduryetapy (
+    pe_id serial PRIMARY KEY,
+    pe_idprocedury integer NOT NULL REFERENCES tb_procedury (pr_id),
+    pe_kolejnosc integer NOT NULL DEFAULT 0,
+    pe_nazwa text
+);
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idprocedury integer;
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idetapu integer;
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idpracownika integer;
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_dataod timestamp;
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_datado timestamp;

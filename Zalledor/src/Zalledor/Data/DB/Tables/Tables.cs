@@ -51,6 +51,10 @@ namespace Zalledor.Data.DB.Tables
         /// The FIFO moves of this item.
         /// </summary>
         IEnumerable<IRuchFifo> RuchyFifoDlaPozycjaDokumentu { get; }
+        /// <summary>
+        /// The item this item is linked with (e.g. the commercial item of a storage item).
+        /// </summary>
+        ITranselem Skojlog { get; }
     }
 
     public interface IPartia : ITableRecordDefinition
@@ -66,5 +70,10 @@ namespace Zalledor.Data.DB.Tables
     public interface IRuchFifo
     {
         IPartia PartiaWZ { get; }
+        IPartia PartiaPZ { get; }
+        /// <summary>
+        /// The move this move takes its goods from.
+        /// </summary>
+        IRuchFifo WykorzystanyRuch { get; }
     }
 }

@@ -1,0 +1,243 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Components;
+using FenraNix.UI.Components.States;
+
+namespace FenraNix.UI.Controls.Lists
+{
+    /// <summary>
+    /// Wraps the data source a list control shows; DataSource is the wrapped collection. The rows
+    /// are read once by InitializeAsync (through the source's async list/source capabilities, else
+    /// the source itself as a list); a source that prepares rows on demand is asked to prepare the
+    /// ranges the control shows. Cells are filled by the column descriptors against DataContext.
+    /// </summary>
+    public class DataSourceAdapter : IList, IDisposable
+    {
+        private IList _list;
+
+        public object DataSource { get; }
+        public ListLayoutModel Layout { get; }
+        public DataSourceAdapterContext AdapterContext { get; }
+        public DataSourceContext DataContext { get; private set; }
+
+        public bool IsInitialized { get; private set; }
+        public bool IsPreparing { get; private set; }
+
+        /// <summary>
+        /// A source that gives its rows asynchronously or loads them on demand.
+        /// </summary>
+        public bool IsAsync => DataSource is IDataSourceWithAsyncGetList || DataSource is IDataSourceWithGetSourceAsync
+                               || DataSource is IDataSourceWithPrepareAsync || DataSource is IServerModeDataSource;
+        public bool IsReadOnlyMode => DataSource is IReadOnlyDataSource;
+
+        public int RowCount => List.Count;
+
+        public event EventHandler Refreshed;
+        public event EventHandler Reset;
+
+        public DataSourceAdapter(object dataSource)
+            : this(dataSource, null)
+        { }
+        public DataSourceAdapter(object dataSource, ListLayoutModel layout)
+        {
+            DataSource = dataSource;
+            Layout = layout;
+            DataContext = new DataSourceContext(dataSource);
+            AdapterContext = new DataSourceAdapterContext(this);
+        }
+
+        private IList List => _list ?? (_list = ToList(DataSource));
+
+        private static IList ToList(object source)
+        {
+            switch (source)
+            {
+                case null: return Array.Empty<object>();
+                case IList list: return list;
+                case System.ComponentModel.IListSource listSource: return listSource.GetList();
+                case IEnumerable enumerable when !(source is string): return enumerable.Cast<object>().ToList();
+                default: return Array.Empty<object>();
+            }
+        }
+
+        public async Task InitializeAsync()
+        {
+            if (IsInitialized)
+                return;
+            switch (DataSource)
+            {
+                case IDataSourceWithAsyncGetList a: _list = ToList(await a.GetListAsync()); break;
+                case IDataSourceWithGetSourceAsync g: _list = ToList(await g.GetSourceAsync()); break;
+                case IServerModeDataSource s: _list = ToList(s.Load()); break;
+            }
+            IsInitialized = true;
+        }
+
+        /// <summary>
+        /// Asks the source to prepare count rows from index (all rows in prepare-all mode); true
+        /// when the source prepared anything.
+        /// </summary>
+        public async Task<bool> PrepareAsync(int index, int count)
+        {
+            if (!(DataSource is IDataSourceWithPrepareAsync prepare))
+                return false;
+            IsPreparing = true;
+            try
+            {
+                if (AdapterContext.IsPrepareAllMode)
+                    await prepare.PrepareAsync();
+                else
+                    await prepare.PrepareAsync(index, count);
+            }
+            finally
+            {
+                IsPreparing = false;
+            }
+            Refreshed?.Invoke(this, EventArgs.Empty);
+            return true;
+        }
+
+        /// <summary>
+        /// Drops the values the columns kept for this source, so cells are read anew.
+        /// </summary>
+        public void ClearCache()
+        {
+            DataContext = new DataSourceContext(DataSource);
+        }
+
+        public object GetItem(int index)
+        {
+            var list = List;
+            return index >= 0 && index < list.Count ? list[index] : null;
+        }
+        public DataSourceItemHandle GetRowHandle(int index)
+        {
+            return new DataSourceItemHandle(index, GetItem(index));
+        }
+        public bool Exists(DataSourceItemHandle handle)
+        {
+            return handle != null && Equals(GetItem(handle.Index), handle.Item);
+        }
+
+        public UICell GetCell(int index, IColumnDescriptor column)
+        {
+            var item = GetItem(index);
+            if (item == null || column == null)
+                return null;
+            var cell = new UICell(item, column.GetValue(DataContext, item));
+            column.FillCell(DataContext, cell);
+            return cell;
+        }
+
+        internal void OnReset()
+        {
+            _list = null;
+            IsInitialized = false;
+            ClearCache();
+            Reset?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Dispose()
+        {
+            Refreshed = null;
+            Reset = null;
+        }
+
+        // The adapter is the list a grid binds to: the source's rows, read-only through it.
+        object IList.this[int index] { get => GetItem(index); set => throw new NotSupportedException(); }
+        bool IList.IsReadOnly => true;
+        bool IList.IsFixedSize => true;
+        int ICollection.Count => RowCount;
+        object ICollection.SyncRoot => this;
+        bool ICollection.IsSynchronized => false;
+        int IList.Add(object value) => throw new NotSupportedException();
+        void IList.Clear() => throw new NotSupportedException();
+        bool IList.Contains(object value) => List.Contains(value);
+        int IList.IndexOf(object value) => List.IndexOf(value);
+        void IList.Insert(int index, object value) => throw new NotSupportedException();
+        void IList.Remove(object value) => throw new NotSupportedException();
+        void IList.RemoveAt(int index) => throw new NotSupportedException();
+        void ICollection.CopyTo(Array array, int index) => List.CopyTo(array, index);
+        IEnumerator IEnumerable.GetEnumerator() => List.GetEnumerator();
+
+        internal IList Rows => List;
+    }
+
+    /// <summary>
+    /// What the adapter does for the control beyond reading rows: finding the row handles of
+    /// items, the source's own sort, prepare-all mode and resetting the layout.
+    /// </summary>
+    public class DataSourceAdapterContext
+    {
+        private readonly DataSourceAdapter _adapter;
+
+        /// <summary>
+        /// Set before the control runs over every row (its own sort): PrepareAsync then prepares
+        /// all rows.
+        /// </summary>
+        public bool IsPrepareAllMode { get; set; }
+
+        internal DataSourceAdapterContext(DataSourceAdapter adapter)
+        {
+            _adapter = adapter;
+        }
+
+        /// <summary>
+        /// The handle of item; the hint's index is tried first. Null when the item is not there.
+        /// </summary>
+        public DataSourceItemHandle FindRowHandle(object item, DataSourceItemHandle hint)
+        {
+            var rows = _adapter.Rows;
+            if (hint != null && hint.Index >= 0 && hint.Index < rows.Count && Equals(rows[hint.Index], item))
+                return new DataSourceItemHandle(hint.Index, item);
+            var index = rows.IndexOf(item);
+            return index >= 0 ? new DataSourceItemHandle(index, item) : null;
+        }
+
+        /// <summary>
+        /// The handles of the items found; items not in the source are skipped.
+        /// </summary>
+        public IEnumerable<DataSourceItemHandle> FindRowHandles(ICollection<object> items, DataSourceItemHandle hint, bool all)
+        {
+            var rows = _adapter.Rows;
+            for (var i = 0; i < rows.Count; i++)
+            {
+                if (items.Contains(rows[i]))
+                    yield return new DataSourceItemHandle(i, rows[i]);
+            }
+        }
+
+        /// <summary>
+        /// True when the source sorts by the column itself.
+        /// </summary>
+        public bool CustomSort(IColumnDescriptor column)
+        {
+            if (!(_adapter.DataSource is IDataSourceWithSorting sorting))
+                return false;
+            sorting.Sort(column);
+            _adapter.OnReset();
+            return true;
+        }
+
+        public void ResetLayout()
+        {
+            (_adapter.DataSource as IDataSourceWithReset)?.Reset();
+            _adapter.OnReset();
+        }
+    }
+
+    /// <summary>
+    /// Binds list controls to their sources through an adapter.
+    /// </summary>
+    public class DataSourceManager
+    {
+        public void SetDataSourceAdapter(object owner, IListBaseControl control, object dataSource, ListLayoutModel layout)
+        {
+            control.DataSource = dataSource == null ? null : new DataSourceAdapter(dataSource, layout);
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FenraNix.UI;
+using FenraNix.UI.Annotations;
+using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Controls.Menus;
+using FenraNix.UI.Controls.Ribbons;
+using FenraNix.UI.DevForms;
+using FenraNix.UI.Windows;
+using Xunit;
+
+namespace FenraNix.UI.DevForms.Tests
+{
+    public class Note
+    {
+        public string Text { get; set; }
+    }
+
+    public class TaskController
+    {
+        public int Saved;
+        public void Save(TaskModel task) => Saved++;
+    }
+
+    [UIController(typeof(TaskController)), UIWindow(UIWindowType.Window)]
+    public class TaskModel
+    {
+        [UILayout(0, 0)] public string Title { get; set; } = "Write the report";
+        [UILayout(0, 1)] public decimal Hours { get; set; } = 4;
+        [UILayout(1, 0, ColumnSpan = 2)] public List<Note> Notes { get; } = new List<Note> { new Note { Text = "One" }, new Note { Text = "Two" } };
+    }
+
+    /// <summary>
+    /// Runs the tests on one STA thread, where the platform and its app context live.
+    /// </summary>
+    public sealed class StaThread : IDisposable
+    {
+        private readonly BlockingCollection<Action> _work = new BlockingCollection<Action>();
+
+        public StaThread()
+        {
+            var thread = new Thread(() =>
+            {
+                foreach (var action in _work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            Run(() => DevFormsPlatform.Initialize());
+        }
+
+        public void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                _work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception ex) { error = ex; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null)
+                throw new Exception("Failed on the UI thread", error);
+        }
+
+        public void Dispose() => _work.CompleteAdding();
+    }
+
+    public class DevFormsPlatformTests : IClassFixture<StaThread>
+    {
+        private readonly StaThread _ui;
+
+        public DevFormsPlatformTests(StaThread ui)
+        {
+            _ui = ui;
+        }
+
+        private static IEnumerable<Control> All(Control root)
+            => root.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+
+        [Fact]
+        public void ShownViewModel_IsARibbonWindowWithAGridBoundToTheListAndEditors()
+        {
+            _ui.Run(() =>
+            {
+                var model = new TaskModel();
+                var handle = (WindowContainer)UIManager.PrepareWindowAsync(model).Result;
+                var form = (Form)((IControl)handle.Window).VisualController.Control;
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    var controls = All(form).ToList();
+                    Assert.Single(controls.OfType<DevExpress.XtraBars.Ribbon.RibbonControl>());
+
+                    var grid = Assert.Single(controls.OfType<IGridControl>());
+                    Assert.Same(model.Notes, grid.DataSource);
+                    Assert.True(((Control)grid).Height > 1);
+
+                    Assert.Contains(controls.OfType<DevExpress.XtraEditors.TextEdit>(), x => x.Text == "Write the report");
+                    Assert.Contains(controls.OfType<DevExpress.XtraEditors.SimpleButton>(), x => x.Text == "Save");
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void RibbonSynchManager_PutsTheMenuButtonsOnARibbonPage()
+        {
+            _ui.Run(() =>
+            {
+                var clicked = 0;
+                Assert.Equal(0, clicked);
+                var ribbon = new FenraNix.UI.DevForms.Controls.Ribbons.DvRibbonControl();
+                var menu = new MenuSource();
+                menu.Sections.Add(new MenuSourceSection(UICommandSection.Default, new List<MenuSourceItem> { new MenuSourceButton("Save", null, () => clicked++) }));
+
+                var synch = new RibbonSynchManager(null, ribbon);
+                synch.Synchronize(menu);
+
+                var page = Assert.Single(((IRibbonControl)ribbon).Pages);
+                var group = Assert.Single(page.Groups);
+                Assert.Single(group.ItemLinks);
+                Assert.Single(((IRibbonControl)ribbon).Items, x => x.Caption == "Save");
+
+                synch.Synchronize(null);
+                Assert.Empty(((IRibbonControl)ribbon).Pages);
+            });
+        }
+
+        [Fact]
+        public void DataSourceAdapter_ReadsItemsAndFindsTheirRows()
+        {
+            var notes = new List<Note> { new Note { Text = "a" }, new Note { Text = "b" } };
+            var adapter = new DataSourceAdapter(notes);
+            adapter.InitializeAsync().Wait();
+
+            Assert.Equal(2, adapter.RowCount);
+            Assert.Same(notes[1], adapter.GetItem(1));
+            Assert.Null(adapter.GetItem(2));
+            Assert.Equal(1, adapter.AdapterContext.FindRowHandle(notes[1], null).Index);
+            Assert.Null(adapter.AdapterContext.FindRowHandle(new Note(), null));
+            Assert.Equal(new[] { 0 }, adapter.AdapterContext.FindRowHandles(new HashSet<object> { notes[0] }, null, true).Select(x => x.Index));
+            Assert.False(adapter.IsAsync);
+        }
+    }
+}
