@@ -647,10 +647,10 @@ namespace Zalledor.App
 
     private static void PrepareMainWindow(bool readerMode, IAppMainWindow window)
     {
-      window.Services.Add<WindowService>((WindowService) new MainWindowCountdownService());
-      window.Services.Add<WindowService>((WindowService) new MainWindowSearchService());
+      window.Services.Add((WindowService) new MainWindowCountdownService());
+      window.Services.Add((WindowService) new MainWindowSearchService());
       if (readerMode)
-        window.Services.Add<WindowService>((WindowService) new ReaderCodeListenerService());
+        window.Services.Add((WindowService) new ReaderCodeListenerService());
       // Every close attempt goes through OnMainAppWindowClosing, including the user's close
       // button.
       window.Closing += (EventHandler<CancelEventArgs>) ((sender, args) => args.Cancel = !AllarenApp.OnMainAppWindowClosing());

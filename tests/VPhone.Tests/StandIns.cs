@@ -1,8 +1,4 @@
-// Stand-ins for the few WPF names and Program members (window, VoIP: compiled only, not here) that
-// the linked VPhone files touch. Not tested themselves.
-using System;
-using VPhone.Models;
-
+// WPF names and Program members (window, VoIP) the linked 058 files touch
 namespace System.Windows
 {
     [Serializable]

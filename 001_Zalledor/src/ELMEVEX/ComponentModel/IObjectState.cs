@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace ELMEVEX.ComponentModel
@@ -7,6 +8,8 @@ namespace ELMEVEX.ComponentModel
     /// </summary>
     public interface IObjectState
     {
+        event EventHandler StateChanged;
+
         void SaveState(Stream stream);
         bool RestoreState(Stream stream);
         void ResetState();

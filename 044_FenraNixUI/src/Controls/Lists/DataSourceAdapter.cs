@@ -81,14 +81,16 @@ namespace FenraNix.UI.Controls.Lists
         /// Asks the source to prepare count rows from index (all rows in prepare-all mode); true
         /// when the source prepared anything.
         /// </summary>
-        public async Task<bool> PrepareAsync(int index, int count)
+        public Task<bool> PrepareAsync(int index, int count) => PrepareAsync(AdapterContext.IsPrepareAllMode, index, count);
+
+        private async Task<bool> PrepareAsync(bool all, int index, int count)
         {
             if (!(DataSource is IDataSourceWithPrepareAsync prepare))
                 return false;
             IsPreparing = true;
             try
             {
-                if (AdapterContext.IsPrepareAllMode)
+                if (all)
                     await prepare.PrepareAsync();
                 else
                     await prepare.PrepareAsync(index, count);
@@ -118,10 +120,28 @@ namespace FenraNix.UI.Controls.Lists
         {
             return new DataSourceItemHandle(index, GetItem(index));
         }
-        public bool Exists(DataSourceItemHandle handle)
+        /// <summary>
+        /// True when the row at index is still item.
+        /// </summary>
+        public bool Exists(int index, object item)
         {
-            return handle != null && Equals(GetItem(handle.Index), handle.Item);
+            return Equals(GetItem(index), item);
         }
+
+        public Task<DataSourceItemHandle> FindRowHandleAsync(object item, int hintIndex)
+        {
+            return Task.FromResult(AdapterContext.FindRowHandle(item, new DataSourceItemHandle(hintIndex, item)));
+        }
+        public Task<DataSourceItemHandle[]> FindRowHandlesAsync(ICollection<object> items, int hintIndex)
+        {
+            return Task.FromResult(AdapterContext.FindRowHandles(items, null, true).ToArray());
+        }
+
+        /// <summary>
+        /// Prepares the rows about to be read: all of them, or count rows from index.
+        /// </summary>
+        public Task PrepareToReadAsync() => PrepareAsync(true, 0, RowCount);
+        public Task PrepareToReadAsync(int index, int count) => PrepareAsync(index, count);
 
         public UICell GetCell(int index, IColumnDescriptor column)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -233,6 +234,11 @@ namespace Zalledor.UI
             object Target { get; }
             bool ShowInTaskbar { get; set; }
 
+            /// <summary>
+            /// Services started when the window is shown and stopped when it closes.
+            /// </summary>
+            IList<ELMEVEX.UI.Desktop.WindowService> Services { get; }
+
             event CancelEventHandler Closing;
 
             void Prepare(bool modal, bool mainWindow);
@@ -262,6 +268,8 @@ namespace Zalledor.UI
                 }
             }
 
+            public IList<ELMEVEX.UI.Desktop.WindowService> Services { get; } = new List<ELMEVEX.UI.Desktop.WindowService>();
+
             public event CancelEventHandler Closing;
 
             public DynamicWindow(object viewModel, object controller)
@@ -282,6 +290,8 @@ namespace Zalledor.UI
                 {
                     form.ShowInTaskbar = _options.ShowInTaskbar;
                     form.FormClosing += Form_FormClosing;
+                    form.Shown += (s, e) => { foreach (var service in Services) service.Attach(ViewModel, form); };
+                    form.FormClosed += (s, e) => { foreach (var service in Services) service.Detach(); };
                 }
             }
             public bool? ShowDialog()

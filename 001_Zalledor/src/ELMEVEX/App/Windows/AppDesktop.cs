@@ -50,6 +50,7 @@ namespace ELMEVEX.App.Windows
         IStateStore StateStore { get; }
 
         bool IsClosed { get; }
+        bool IsPanel { get; }
 
         void Activate();
         void Close();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
-using Zalledor.App.Annotations;
 using Zalledor.UI;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;

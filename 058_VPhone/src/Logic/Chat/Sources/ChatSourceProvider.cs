@@ -116,7 +116,7 @@ namespace VPhone.Logic.Chat.Sources
         {
             var members = identities.Distinct().OrderBy(x => x).ToArray();
             var id = DbManager.ExecuteScalar<int?>(
-                "SELECT id FROM chat_conversation WHERE NOT is_channel AND object_id IS NULL AND members @> {0} AND members <@ {0} ORDER BY id LIMIT 1", members);
+                "SELECT id FROM chat_conversation WHERE NOT is_channel AND object_id IS NULL AND members @> {0} AND members <@ {0} ORDER BY id LIMIT 1", (object)members);
             if (id != null)
                 return id.Value;
 
