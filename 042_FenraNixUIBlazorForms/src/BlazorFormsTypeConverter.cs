@@ -18,6 +18,25 @@ internal static class BlazorFormsTypeConverter
     {
         return HtmlUtils.AppendElementColor(color, ref classes, ref styles, prefix, stylePrefix, allowCustom);
     }
+    /// <summary>
+    /// Bold and italic become the classes fw-bold and fst-italic; a font name or size becomes a
+    /// style, when custom styles are allowed.
+    /// </summary>
+    public static bool AppendTextFont(UIFont font, ref ClassAttributeValue classes, ref StyleAttributeValue styles, bool allowCustom = true)
+    {
+        if (font.IsDefault)
+            return false;
+
+        if (font.Weight == UIFontWeight.Bold)
+            classes.Add("fw-bold");
+        if (font.IsItalic == true)
+            classes.Add("fst-italic");
+        if (allowCustom && !string.IsNullOrEmpty(font.Name))
+            styles.Add("font-family", font.Name);
+        if (allowCustom && font.FontSize > 0)
+            styles.Add("font-size", font.FontSize.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt");
+        return true;
+    }
 
     /// <summary>
     /// Rebuilds the cached image only when the icon or color differs, otherwise returns the same

@@ -52,6 +52,19 @@ namespace FenraNix.UI.DevForms
 
         internal Func<object, IEnumerable<MenuSourceItem>> CustomControlMenuProvider { get; private set; }
 
+        /// <summary>
+        /// Resolves the descriptors of the app's view models; set by the app at start.
+        /// </summary>
+        public object ModelDescriptorResolver { get; set; }
+
+        /// <summary>
+        /// Adds the print entries to the lists' menus. The suite's printing is not part of this
+        /// build, so no entry is added.
+        /// </summary>
+        public void RegisterPrintingMenu()
+        {
+        }
+
         protected override void OnInitialize()
         {
             base.OnInitialize();

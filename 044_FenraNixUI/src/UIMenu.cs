@@ -13,6 +13,7 @@ namespace FenraNix.UI
         public List<UIMenuItem> Items { get; } = new List<UIMenuItem>();
 
         public void Add(UIMenuItem item) => Items.Add(item);
+        public void AddRange(IEnumerable<UIMenuItem> items) => Items.AddRange(items);
         public void Add(object icon, string caption, Func<IUICommandResult> action) => Items.Add(new UIMenuItem(icon, caption, action));
         public void Add(object icon, string caption, Action action) => Items.Add(new UIMenuItem(icon, caption, action));
 

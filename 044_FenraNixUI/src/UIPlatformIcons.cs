@@ -11,6 +11,7 @@ namespace FenraNix.UI
     {
         private readonly Dictionary<string, Func<object>> _factories = new Dictionary<string, Func<object>>();
         private readonly Dictionary<string, object> _icons = new Dictionary<string, object>();
+        private readonly List<Func<string, object>> _resolvers = new List<Func<string, object>>();
         private bool _prepared;
 
         public static UIPlatformIcon Add => new UIPlatformIcon(nameof(Add));
@@ -46,7 +47,7 @@ namespace FenraNix.UI
                 if (_icons.TryGetValue(name, out var icon))
                     return icon;
                 if (!_factories.TryGetValue(name, out var factory))
-                    return null;
+                    return ResolveIcon(name);
 
                 return _icons[name] = factory();
             }
@@ -64,6 +65,35 @@ namespace FenraNix.UI
         }
         protected virtual void PrepareDefaultIcons()
         {
+        }
+
+        /// <summary>
+        /// Registers the icon for the name, replacing any registered before.
+        /// </summary>
+        public void SetIcon(string name, Func<object> factory)
+        {
+            _factories[name] = factory;
+            _icons.Remove(name);
+        }
+
+        /// <summary>
+        /// Adds a resolver asked for names with no registered icon; the first non-null answer wins.
+        /// </summary>
+        public void RegisterResolver(Func<string, object> resolver)
+        {
+            _resolvers.Add(resolver);
+        }
+
+        private object ResolveIcon(string name)
+        {
+            foreach (var resolver in _resolvers)
+            {
+                var icon = resolver(name);
+                if (icon != null)
+                    return icon;
+            }
+
+            return null;
         }
     }
 

@@ -25,6 +25,7 @@ namespace FenraNix.UI.DevForms.Tests
     {
         public int Saved;
         public void Save(TaskModel task) => Saved++;
+        public bool CanSave(TaskModel task) => !string.IsNullOrEmpty(task.Title);
     }
 
     [UIController(typeof(TaskController)), UIWindow(UIWindowType.Window)]
@@ -107,7 +108,43 @@ namespace FenraNix.UI.DevForms.Tests
                     Assert.True(((Control)grid).Height > 1);
 
                     Assert.Contains(controls.OfType<DevExpress.XtraEditors.TextEdit>(), x => x.Text == "Write the report");
-                    Assert.Contains(controls.OfType<DevExpress.XtraEditors.SimpleButton>(), x => x.Text == "Save");
+                    Assert.DoesNotContain(controls.OfType<DevExpress.XtraEditors.SimpleButton>(), x => x.Text == "Save");
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void TheRibbonHoldsTheViewsCommand_AndClickingItRunsTheControllerMethod()
+        {
+            _ui.Run(() =>
+            {
+                var model = new TaskModel();
+                var controller = new TaskController();
+                var handle = (WindowContainer)UIManager.PrepareWindowAsync(new UIModelContext(model, controller)).Result;
+                var form = (Form)((IControl)handle.Window).VisualController.Control;
+                form.Show();
+                Application.DoEvents();
+                try
+                {
+                    var ribbon = All(form).OfType<DevExpress.XtraBars.Ribbon.RibbonControl>().Single();
+                    DevExpress.XtraBars.BarItem Save() => ribbon.Items.Cast<DevExpress.XtraBars.BarItem>().Single(x => x.Caption == "Save");
+                    Assert.True(Save().Enabled);
+
+                    All(form).OfType<DevExpress.XtraEditors.TextEdit>().First(x => x.Text == "Write the report").Text = "";
+                    Assert.False(Save().Enabled);
+                    All(form).OfType<DevExpress.XtraEditors.TextEdit>().First(x => x.Text == "").Text = "Report";
+
+                    Save().PerformClick();
+                    for (var i = 0; i < 100 && controller.Saved == 0; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    Assert.Equal(1, controller.Saved);
                 }
                 finally
                 {

@@ -30,7 +30,7 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override INavBarControl? CreateNavBarControl()
     {
-        return null; // not yet in the build (see the csproj): new Navigators.NavBarControl()
+        return new Navigators.NavBarControl();
     }
     /// <summary>
     /// Navigation tabs reuse the ordinary tabbed control but render only the tab headers, leaving
@@ -38,7 +38,7 @@ public class BlazorFormsControlFactory : ControlFactory
     /// </summary>
     public override ITabbedControl? CreateNavTabbedControl()
     {
-        return null; // not yet in the build (see the csproj): new TabbedControl() { TabsHeadersOnly = true }
+        return new TabbedControl() { TabsHeadersOnly = true };
     }
 
     public override ICrumbBarControl CreateCrumbBarControl()
@@ -48,13 +48,13 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IGridControl CreateGridControl()
     {
-        return null; // not yet in the build (see the csproj): new BlazorGridControl()
+        return new BlazorGridControl();
     }
     public override IGridControl? CreateMultilineGridControl()
     {
         // The multiline grid is the ordinary grid switched to its layout view rather than a
         // separate control type.
-        return null; // not yet in the build (see the csproj): new BlazorGridControl() { LayoutView = true }
+        return new BlazorGridControl() { LayoutView = true };
     }
     /// <summary>
     /// No tree list exists on this platform; null tells the caller the feature is unavailable.
@@ -70,7 +70,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override ITabbedControl CreateTabbedControl()
     {
-        return null; // not yet in the build (see the csproj): new TabbedControl()
+        return new TabbedControl();
     }
     public override IGroupPanelControl CreateGroupPanelControl()
     {
@@ -255,7 +255,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IWebViewControl? CreateWebView()
     {
-        return null; // not yet in the build (see the csproj): new Views.WebViewControl()
+        return new Views.WebViewControl();
     }
     public override IMapViewControl? CreateMapView()
     {

@@ -28,7 +28,7 @@ namespace FenraNix.UI.BlazorForms.Controls
 {
     public partial class BlazorGridControl : ContainerControl, IGridControl, IResponsiveWebControl, IControlWithCleanupBindings
     {
-        private class Column : IGridControlColumnWithLayout
+        private class Column : IGridControlColumn, IGridControlColumnWithLayout
         {
             private string _caption;
             private bool _visible = true;

@@ -220,6 +220,10 @@ namespace FenraNix.UI.BlazorForms.Controls
         {
             RequestGoTo(Id, Id);
         }
+        /// <summary>
+        /// Focuses the element and scrolls it into view.
+        /// </summary>
+        protected internal void RequestGoTo(string elementId) => RequestGoTo(elementId, elementId);
         protected internal void RequestGoTo(string focusElementId, string scrollToViewElementId)
         {
             // The script runs only when at least one of the two ids is non-empty.

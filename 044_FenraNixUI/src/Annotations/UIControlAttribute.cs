@@ -60,6 +60,11 @@ namespace FenraNix.UI.Annotations
         }
 
         public static UIEditorAttribute FromInstance(object instance) => new UIEditorAttribute(instance.GetType()) { Instance = instance };
+
+        /// <summary>
+        /// Makes the member's editor; a new ControlType unless a subclass makes its own.
+        /// </summary>
+        public virtual object CreateControl() => Activator.CreateInstance(ControlType);
     }
 
     [AttributeUsage(AttributeTargets.Property)]

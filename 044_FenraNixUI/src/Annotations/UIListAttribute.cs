@@ -13,7 +13,7 @@ namespace FenraNix.UI.Annotations
         public bool ReadOnly { get; set; }
         public bool Editable { get; set; }
         public string EditableProperty { get; set; }
-        public bool ShowMenu { get; set; } = true;
+        public bool ShowMenu { get; set; } = UIFrameworkConfig.ListAttributeShowMenuDefault;
         public bool ShowFind { get; set; }
         public bool ShowColumns { get; set; }
         public bool AllowSorting { get; set; } = true;

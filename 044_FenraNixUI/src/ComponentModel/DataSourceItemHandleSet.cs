@@ -19,7 +19,17 @@ public class DataSourceItemHandleSet
     /// </summary>
     public IList Items => _items;
 
+    /// <summary>
+    /// The indexes in the set, copied, so the set can be changed while they are iterated.
+    /// </summary>
+    public int[] Indexes => _handles.Select(x => x.Index).ToArray();
+
     public bool ContainsKey(int index) => _handles.Any(x => x.Index == index);
+    /// <summary>
+    /// The item kept for index; null when the index is not in the set.
+    /// </summary>
+    public object GetItem(int index) => _handles.FirstOrDefault(x => x.Index == index)?.Item;
+    public void Add(DataSourceItemHandle handle) => Add(handle.Index, handle.Item);
     public void Add(int index, object item)
     {
         if (!ContainsKey(index))

@@ -25,6 +25,15 @@ namespace FenraNix.UI.Components
     {
         void Sort(IColumnDescriptor column);
     }
+    /// <summary>
+    /// A source that groups a column by its own buckets (the column's group interval): the value
+    /// rows are grouped by and the header text shown; null for a value it does not group.
+    /// </summary>
+    public interface IDataSourceWithCustomGrouping
+    {
+        object GetCustomGroupingValue(IColumnDescriptor column, string groupInterval, object value);
+        string GetCustomGroupingDisplay(IColumnDescriptor column, string groupInterval, object value);
+    }
     public interface IDataSourceWithDefaultLayout
     {
         object GetDefaultLayout();

@@ -121,7 +121,11 @@ namespace FenraNix.UI.Controls.Lists
         MultiCell,
         MultipleRow = MultiRow,
         MultipleCell = MultiCell,
-        MultipleCheckBox
+        MultipleCheckBox,
+        /// <summary>Cells are selected by focusing them; no selection column is shown.</summary>
+        CellSelect,
+        /// <summary>Rows are selected by focusing them; no selection column is shown.</summary>
+        RowSelect
     }
 
     public class GridColumnSortEventArgs : EventArgs

@@ -5,6 +5,7 @@ using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Editors;
 using FenraNix.UI.Controls.Layouts;
 using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Controls.Menus;
 using FenraNix.UI.Controls.Panels;
 using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design.Controls;
@@ -93,7 +94,7 @@ namespace FenraNix.UI.Design
                 case UIGroupViewModel group: control = VisitGroupViewModel(group); break;
                 case UIMultiPageModel pages: control = VisitTabbedPageModel(pages); break;
                 case UIContentPageModel page: control = Accept(page.Content); break;
-                case UIButtonModel button: control = VisitButtonModel(button); break;
+                case UIButtonModel button: control = AddToWindowMenu(button) ? null : VisitButtonModel(button); break;
                 case UIDataControlModel data: control = VisitDataControlModel(data); break;
                 case UICollectionMasterDetailViewModel masterDetail: control = VisitCollectionMasterDetailViewModel(masterDetail); break;
                 case UICollectionWithFiltersViewModel withFilters: control = VisitCollectionWithFiltersViewModel(withFilters); break;
@@ -161,6 +162,17 @@ namespace FenraNix.UI.Design
             }
             return control;
         }
+        /// <summary>
+        /// A window with a menu shows its view's commands there, all but the InPanel ones; the
+        /// runtime binds them to menu buttons.
+        /// </summary>
+        private bool AddToWindowMenu(UIButtonModel model)
+        {
+            if (!(Builder.View.Content is IControlWithMenu) || model.Command.Section == UICommandSection.InPanel)
+                return false;
+            Builder.AddCommandBinding(null, model.Command);
+            return true;
+        }
         protected virtual object VisitButtonModel(UIButtonModel model)
         {
             var control = Factory.CreateButtonControl();
@@ -208,7 +220,7 @@ namespace FenraNix.UI.Design
             switch (property.Kind)
             {
                 case UIControlKind.Custom:
-                    return Activator.CreateInstance(property.GetAttribute<UIEditorAttribute>().ControlType);
+                    return property.GetAttribute<UIEditorAttribute>().CreateControl();
                 case UIControlKind.String:
                     {
                         var type = property.GetAttribute<UIStringAttribute>()?.Type ?? UIStringType.Default;

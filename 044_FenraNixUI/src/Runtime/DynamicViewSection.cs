@@ -10,6 +10,7 @@ using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Editors;
 using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Controls.Menus;
 using FenraNix.UI.Design.Descriptors;
 using FenraNix.UI.Design.Views;
 using FenraNix.UI.Windows;
@@ -128,6 +129,7 @@ namespace FenraNix.UI.Runtime
         private readonly List<Action> _unbind = new List<Action>();
         private bool _initialized;
         private bool _updating;
+        private MenuSource _menu;
 
         public DynamicViewManager Manager { get; private set; }
         /// <summary>
@@ -277,6 +279,23 @@ namespace FenraNix.UI.Runtime
                     button.Click += click;
                     _unbind.Add(() => button.Click -= click);
                 }
+            }
+
+            // Commands the view resolver left for the window's menu (bound to no control) become
+            // its menu buttons, a menu section per command section, commands without one being
+            // the window's tools; Refresh publishes the menu.
+            _menu = null;
+            if (Parent == null && Content is IControlWithMenu)
+            {
+                _menu = new MenuSource();
+                for (var i = 0; i < View.CommandBindings.Count; i++)
+                {
+                    var command = View.CommandBindings[i].Value;
+                    if (View.CommandBindings[i].Key == null)
+                        View.CommandBindings[i] = new KeyValuePair<object, UIElementCommand>(new MenuSourceButton(command.Caption, (command.Command as IUIMenuItem)?.Icon, () => _ = ExecuteCommandAsync(command)), command);
+                }
+                foreach (var section in View.CommandBindings.Where(x => x.Key is MenuSourceButton).GroupBy(x => x.Value.Section == UICommandSection.None || x.Value.Section == UICommandSection.Default ? UICommandSection.Tools : x.Value.Section))
+                    _menu.Sections.Add(new MenuSourceSection(section.Key, section.Select(x => (MenuSourceItem)x.Key).ToList()));
             }
 
             foreach (var partial in View.Partials)
@@ -446,6 +465,7 @@ namespace FenraNix.UI.Runtime
             if (View == null)
                 return;
 
+            var menuChanged = false;
             foreach (var binding in View.CommandBindings)
             {
                 (binding.Value.Command as IUIMenuItemWithRefresh)?.Refresh();
@@ -456,7 +476,16 @@ namespace FenraNix.UI.Runtime
                     visual.IsEnabled = status.IsAvailable;
                     visual.IsVisible = status.IsVisible;
                 }
+                if (binding.Key is MenuSourceButton item && (item.IsEnabled != status.IsAvailable || item.IsVisible != status.IsVisible))
+                {
+                    item.IsEnabled = status.IsAvailable;
+                    item.IsVisible = status.IsVisible;
+                    menuChanged = true;
+                }
             }
+            // The window's menu is set again when it is new or a button's state changed.
+            if (_menu != null && Content is IControlWithMenu withMenu && (menuChanged || withMenu.MenuController.MergedMenu != _menu))
+                withMenu.MenuController.MergedMenu = _menu;
 
             foreach (var binding in View.PropertyBindings)
                 if (binding.Key is IControlWithReadOnly readOnly)

@@ -243,6 +243,23 @@ namespace FenraNix.Utils
         {
             return new TransformProxyList<TSource, TResult>(sourceCollection, x => (TResult)(object)x, x => (TSource)(object)x, x => (TSource)(object)x);
         }
+        /// <summary>
+        /// A live view of the list as another item type; an added item must be a TSource.
+        /// </summary>
+        public static IList<TResult> ToCastList<TSource, TResult>(this IList<TSource> sourceCollection)
+            where TSource : class
+            where TResult : class
+        {
+            return ToCastListFormCollection<TSource, TResult>((IList)sourceCollection);
+        }
+        /// <summary>
+        /// A live view of a non-generic list as TResult; every item is cast without a check.
+        /// </summary>
+        public static IList<TResult> ToCastListUnsafe<TResult>(this IList sourceCollection)
+            where TResult : class
+        {
+            return ToCastListUnsafeFormCollection<object, TResult>(sourceCollection);
+        }
         public static IList<TProxy> ToTransformProxyList<TSource, TProxy>(this IList<TSource> sourceCollection, Func<TSource, TProxy> createProxyFromSource, Func<TProxy, TSource> createSourceFromProxy, Func<TProxy, TSource> getSourceFromProxy)
             where TSource : class
             where TProxy : class

@@ -22,6 +22,7 @@ namespace Zalledor
 
         public static IEnumerable<ExportComponent<T>> GetExports<T>(string contractName = null) => Manager.GetExports<T>(contractName);
         public static T GetDefaultExportInstance<T>() => Manager.GetDefaultExportInstance<T>();
+        public static ExportComponent<T> GetDefaultExport<T>() => Manager.GetDefaultExport<T>();
 
         /// <summary>
         /// The export the program registers under its own contract name, or null.

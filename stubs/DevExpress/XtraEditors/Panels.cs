@@ -29,6 +29,7 @@ namespace DevExpress.XtraEditors
     {
         private BorderStyles _buttonStyle;
         private ImageLocation _imageLocation;
+        private Padding _padding;
 
         public SimpleButton()
         {
@@ -39,6 +40,21 @@ namespace DevExpress.XtraEditors
         public SimpleButtonImageOptions ImageOptions { get; } = new SimpleButtonImageOptions();
         public DefaultBoolean ShowFocusRectangle { get; set; }
         public ImageAlignToText ImageToTextAlignment { get; set; }
+
+        /// <summary>
+        /// The padding as set; the Button underneath gets only its left and right parts, as
+        /// Mono's Button draws no caption once top and bottom padding leave its text less than a
+        /// line of height (a 23 pixel button with Padding(1)).
+        /// </summary>
+        public new Padding Padding
+        {
+            get => _padding;
+            set
+            {
+                _padding = value;
+                base.Padding = new Padding(value.Left, 0, value.Right, 0);
+            }
+        }
 
         public BorderStyles ButtonStyle
         {

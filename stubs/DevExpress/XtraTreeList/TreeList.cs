@@ -376,11 +376,29 @@ namespace DevExpress.XtraTreeList
                 else AddListNodes();
             }
             if (Columns.Count == 0 && _dataSource != null) PopulateColumns();
+            SortNodes(Nodes);
             foreach (var n in Nodes.Recursive()) if (expanded.Contains(GetDataRecordByNode(n))) n.SetExpanded(true);
             var refocus = focusedRecord == null ? null : FindNode(n => Equals(GetDataRecordByNode(n), focusedRecord));
             _focusedNode = null;
             RebuildView();
             FocusedNode = refocus ?? Nodes.FirstOrDefault();
+        }
+
+        /// <summary>Stable sort of each level's sibling nodes by the columns with a SortIndex, in SortIndex order.</summary>
+        private void SortNodes(TreeListNodes nodes)
+        {
+            var sorts = Columns.Where(c => c.SortIndex >= 0).OrderBy(c => c.SortIndex).ToList();
+            if (sorts.Count == 0) return;
+            foreach (var level in new[] { nodes }.Concat(nodes.Recursive().Select(n => n.Nodes)).ToList())
+                level.SortCore((a, b) =>
+                {
+                    foreach (var c in sorts)
+                    {
+                        var r = Comparer.Default.Compare(GetRowCellValue(a, c), GetRowCellValue(b, c));
+                        if (r != 0) return c.SortOrder == SortOrder.Descending ? -r : r;
+                    }
+                    return 0;
+                });
         }
 
         private void AddVirtualChildren(TreeListNodes target, object parentRecord, int depth)
@@ -722,6 +740,12 @@ namespace DevExpress.XtraTreeList.Nodes
         public TreeListNode ParentNode => _parent;
         internal TreeListNode AddCore(object record) { var n = new TreeListNode(_treeList, _parent, record); _nodes.Add(n); return n; }
         internal void ClearCore() => _nodes.Clear();
+        internal void SortCore(Comparison<TreeListNode> comparison)
+        {
+            var sorted = _nodes.OrderBy(n => n, Comparer<TreeListNode>.Create(comparison)).ToList();
+            _nodes.Clear();
+            _nodes.AddRange(sorted);
+        }
         internal IEnumerable<TreeListNode> Recursive()
         {
             foreach (var n in _nodes)
@@ -778,16 +802,17 @@ namespace DevExpress.XtraTreeList.Columns
     {
         public TreeListColumnCollection(TreeList owner) { TreeList = owner; }
         protected TreeList TreeList { get; }
-        public TreeListColumn this[int index] => (TreeListColumn)List[index];
+        // InnerList, not List: a subclass may reimplement IList on top of these members.
+        public TreeListColumn this[int index] => (TreeListColumn)InnerList[index];
         public TreeListColumn this[string fieldName] => InnerList.Cast<TreeListColumn>().FirstOrDefault(c => c.FieldName == fieldName || c.Name == fieldName);
         protected virtual TreeListColumn CreateColumn() => new TreeListColumn();
         public TreeListColumn Add() { var c = CreateColumn(); Add(c); return c; }
-        public int Add(TreeListColumn column) => List.Add(column);
+        public int Add(TreeListColumn column) { var i = InnerList.Add(column); OnInsertComplete(i, column); return i; }
         public void AddRange(TreeListColumn[] columns) { foreach (var c in columns) Add(c); }
-        public int IndexOf(TreeListColumn column) => List.IndexOf(column);
-        public void Remove(TreeListColumn column) => List.Remove(column);
+        public int IndexOf(TreeListColumn column) => InnerList.IndexOf(column);
+        public void Remove(TreeListColumn column) { var i = IndexOf(column); if (i >= 0) RemoveAt(i); }
         public TreeListColumn ColumnByFieldName(string fieldName) => this[fieldName];
-        protected void InsertCore(int index, TreeListColumn column) => List.Insert(Math.Min(Math.Max(0, index), List.Count), column);
+        protected void InsertCore(int index, TreeListColumn column) { index = Math.Min(Math.Max(0, index), InnerList.Count); InnerList.Insert(index, column); OnInsertComplete(index, column); }
         protected override void OnInsertComplete(int index, object value) { ((TreeListColumn)value).TreeList = TreeList; TreeList.OnColumnsChanged(); }
         protected override void OnRemoveComplete(int index, object value) { ((TreeListColumn)value).TreeList = null; TreeList.OnColumnsChanged(); }
         protected override void OnClearComplete() => TreeList.OnColumnsChanged();

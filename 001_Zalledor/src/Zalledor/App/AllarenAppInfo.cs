@@ -102,7 +102,10 @@ namespace Zalledor.App
         /// Non-informational messages go to the status command when the main window has one;
         /// otherwise, and for Information, a dialog is shown unless the type is None.
         /// </summary>
-        public static void ShowMessage(DataStateType type, String messge, String title)
+        public static void ShowMessage(FenraNix.UI.UIMessageType type, String messge, String title = null)
+            => ShowMessage((DataStateType)Enum.Parse(typeof(DataStateType), type.ToString()), messge, title);
+
+        public static void ShowMessage(DataStateType type, String messge, String title = null)
         {
             if (type != DataStateType.Information)
             {

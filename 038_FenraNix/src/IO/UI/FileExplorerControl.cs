@@ -165,8 +165,9 @@ namespace FenraNix.IO.UI
             private bool ArrangeCore(ListArrangeOperation operation, object item, bool checkOnly)
             {
                 var arrangingItem = this;
-                // Only moves are allowed, never onto itself and never for read-only items.
-                if (operation != ListArrangeOperation.Move || arrangingItem == item || arrangingItem.ReadOnly)
+                // Only moves into a folder are allowed (the tree sends a drop onto a node as Copy),
+                // never onto itself and never for read-only items.
+                if (operation != ListArrangeOperation.Copy || arrangingItem == item || arrangingItem.ReadOnly)
                     return false;
 
                 var destination = item as TreeNodeModel;
@@ -273,8 +274,7 @@ namespace FenraNix.IO.UI
                 if (value != null && SelectedNode?.Link != value.Link)
                 {
                     SelectedTreeNode =
-                        m_root
-                        .Recursive(x => x.Children)
+                        CollectionHelper.Recursive(m_root, x => x.Children)
                         .FirstOrDefault(x => x.Node == value);
                 }
             }
@@ -290,8 +290,7 @@ namespace FenraNix.IO.UI
                 if (value != null && SelectedLink != value)
                 {
                     SelectedTreeNode =
-                        m_root
-                        .Recursive(x => x.Children)
+                        CollectionHelper.Recursive(m_root, x => x.Children)
                         .FirstOrDefault(x => x.Link == value);
                 }
             }

@@ -153,6 +153,20 @@ namespace FenraNix.UI.Controls.Lists
             return cell;
         }
 
+        /// <summary>
+        /// The value rows are grouped by for a column grouped with an interval (for example a
+        /// date bucket), when the source groups that column itself; otherwise null, and the cell
+        /// value is used.
+        /// </summary>
+        public object GetCustomGroupingValue(IColumnDescriptor column, string groupInterval, object value)
+            => (DataSource as IDataSourceWithCustomGrouping)?.GetCustomGroupingValue(column, groupInterval, value);
+        /// <summary>
+        /// The group header text for such a value; null when the source has none, and the cell
+        /// caption is shown.
+        /// </summary>
+        public string GetCustomGroupingDisplay(IColumnDescriptor column, string groupInterval, object value)
+            => (DataSource as IDataSourceWithCustomGrouping)?.GetCustomGroupingDisplay(column, groupInterval, value);
+
         internal void OnReset()
         {
             _list = null;

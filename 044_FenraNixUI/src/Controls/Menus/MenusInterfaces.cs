@@ -22,6 +22,7 @@ namespace FenraNix.UI.Controls.Menus
     }
     public interface IControlWithMenu
     {
+        MenuController MenuController { get; }
     }
     public interface IControlWithPadding
     {

@@ -8,7 +8,7 @@ namespace Zalledor.Security
     /// A permission the current user must have. Rules joined with | are all required; a program
     /// (eUPRAWNIENIA) or employee (ePracownikUprawnienie) permission converts to its rule.
     /// </summary>
-    public class PermissionRule
+    public partial class PermissionRule
     {
         private readonly Func<bool> m_has;
 

@@ -38,7 +38,7 @@ namespace Zalledor.App.Searching
 				// offered.
 				if (cmd.GroupId == AllarenAppCommandGroupIds.Status ||
 				    cmd.GroupId == AllarenAppCommandGroupIds.NaglowekZakladek ||
-				    cmd.Status?.Available == false)
+				    cmd.Status?.IsAvailable == false)
 					continue;
 
 				// Walks from the command's group up through parents; a missing id ends the chain.

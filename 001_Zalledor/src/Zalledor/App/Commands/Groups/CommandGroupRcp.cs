@@ -17,6 +17,6 @@ namespace Zalledor.App.Commands.Groups
 
         public float Order => 3.5F;
         public string Caption => "RCP";
-        public object Image => UI.AllarenIcons.Clock2;
+        public object Image => Zalledor.UI.AllarenIcons.Clock2;
     }
 }

@@ -17,6 +17,6 @@ namespace Zalledor.App.Commands.Groups
 
         public float Order => 1;
         public string Caption => Names.Permissions;
-        public object Image => UI.AllarenIcons.UserPermissionsGiven;
+        public object Image => Zalledor.UI.AllarenIcons.UserPermissionsGiven;
     }
 }

@@ -18,7 +18,7 @@ namespace Zalledor.App.Windows.Documents
 		[UIGroup("PageGroup", true), UICommandSection(UICommandSection.Bar)]
 		public string FunctionsGroup => Names.Functions;
 
-		[UIGroup(nameof(FunctionsGroup)), UICommand(UIKeys.F5), AllarenUIIcon(nameof(AllarenIcons.Refresh))]
+		[UIGroup(nameof(FunctionsGroup)), UICommand(UIKey.F5), AllarenUIIcon(nameof(AllarenIcons.Refresh))]
 		public void Refresh(DesignViewModel model)
 		{
 			model.Refresh();
@@ -28,7 +28,7 @@ namespace Zalledor.App.Windows.Documents
 		/// Second refresh bound to Ctrl+R with no visible section, so it acts only as a keyboard
 		/// shortcut.
 		/// </summary>
-		[UICommand(UICommandSection.None, UIKey.Control | UIKey.R, UIKeyboardKeys.R_)]
+		[UICommand(UICommandSection.None, UIKey.Control | UIKey.R)]
 		public void Refresh2(DesignViewModel model)
 		{
 			model.Refresh();

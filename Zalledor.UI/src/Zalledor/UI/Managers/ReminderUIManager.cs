@@ -1,0 +1,12 @@
+using System;
+
+namespace Zalledor.UI
+{
+    /// <summary>
+    /// The reminders screen; it is not part of this program yet.
+    /// </summary>
+    public static class ReminderUIManager
+    {
+        public static void Show(DateTime date) => NotAvailable.Show("Reminders");
+    }
+}
