@@ -29,7 +29,10 @@ namespace FenraNix.IO.Tests
 
             string[] names = null;
             Exception error = null;
-            // The platform and the control live on an STA thread.
+            // The platform and the control live on an STA thread that, as in the platform tests,
+            // stays alive until the process ends: under Mono a WinForms thread that exits after
+            // making handles can crash the test host.
+            var done = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
                 try
@@ -43,10 +46,13 @@ namespace FenraNix.IO.Tests
                     }
                 }
                 catch (Exception ex) { error = ex; }
+                done.Set();
+                Thread.Sleep(Timeout.Infinite);
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
-            thread.Join();
+            done.Wait();
 
             Assert.Null(error);
             Assert.Equal(new[] { "docs", "z.txt", "a.md", "b.txt" }, names);
