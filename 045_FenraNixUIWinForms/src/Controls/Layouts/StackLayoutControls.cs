@@ -75,46 +75,35 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
     /// <summary>
     /// Children side by side in one row, each at its preferred size.
     /// </summary>
-    public class HorizontalStackLayoutControl : FlowLayoutPanel, IStackLayoutControl
+    public class HorizontalStackLayoutControl : FlowLayoutControlBase, IStackLayoutControl
     {
-        private IList<object> _children;
-
-        public IControlVisualController VisualController { get; }
-        public IList<object> Children => _children ??= Controls.ToCastListFormCollection<Control, object>();
-
-        public HorizontalStackLayoutControl()
-        {
-            VisualController = new WinFormsControlInfo(this);
-            FlowDirection = FlowDirection.LeftToRight;
-            WrapContents = false;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-        }
-
-        public IList GetChildren() => Controls;
-        public object GetChildLayoutInfo(object child) => WinFormsControlManager.Default.GetChildLayoutInfoDefault(this, child);
-        public void InsertChild(object child, object childLayoutInfo) => WinFormsControlManager.Default.InsertChildDefault(this, child, childLayoutInfo);
-        public bool RemoveChild(object child) => Children.Remove(child);
-
-        void IControlWithLayoutSuspend.SuspendLayout() => base.SuspendLayout();
-        void IControlWithLayoutSuspend.ResumeLayout(bool performLayout) => base.ResumeLayout(performLayout);
+        public HorizontalStackLayoutControl() : base(wrapContents: false) { }
     }
 
     /// <summary>
     /// Children in rows that wrap; Direction Left flows them from the right edge.
     /// </summary>
-    public class WrapLayoutControl : FlowLayoutPanel, IWrapLayoutControl
+    public class WrapLayoutControl : FlowLayoutControlBase, IWrapLayoutControl
+    {
+        public WrapLayoutControl() : base(wrapContents: true) { }
+    }
+
+    /// <summary>
+    /// A left-to-right flow panel holding its children for the platform; the row and the
+    /// wrapping layouts differ only in whether the flow wraps.
+    /// </summary>
+    public abstract class FlowLayoutControlBase : FlowLayoutPanel, IControlWithLayoutSuspend
     {
         private IList<object> _children;
 
         public IControlVisualController VisualController { get; }
         public IList<object> Children => _children ??= Controls.ToCastListFormCollection<Control, object>();
 
-        public WrapLayoutControl()
+        protected FlowLayoutControlBase(bool wrapContents)
         {
             VisualController = new WinFormsControlInfo(this);
             FlowDirection = FlowDirection.LeftToRight;
-            WrapContents = true;
+            WrapContents = wrapContents;
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
         }
