@@ -13,18 +13,15 @@ using Zalledor.Data.DB;
 using Zalledor.Data.DB.ServiceMode;
 using Zalledor.Data.DT;
 using Zalledor.Data.Unmanaged;
-using Zalledor.Globalization;
 using Zalledor.Internal;
 using Zalledor.Modules.Users.Unmanaged;
 using Zalledor.Plugins;
-using Zalledor.Runtime;
 using Zalledor.Security;
 using Zalledor.Services;
 using Zalledor.Services.Database.Initializers.Controllers;
 using Zalledor.Services.Database.Initializers.ViewModels;
 using Zalledor.Services.Database.ServiceMode.Controllers;
 using Zalledor.Services.Database.ServiceMode.ViewModels;
-using Zalledor.Services.Platforms;
 using Zalledor.Settings;
 using Zalledor.Threading;
 using Zalledor.UI;
@@ -33,7 +30,6 @@ using Zalledor.UI.Diagnostics;
 using Zalledor.UI.DV;
 using Zalledor.UI.Forms;
 using Zalledor.UI.Security.ViewModels;
-using Zalledor.Universal.Bot;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -57,7 +53,6 @@ using FenraNix.UI.Components;
 using FenraNix.UI.DevForms;
 using FenraNix.UI.Threading;
 using FenraNix.UI.WinForms;
-using FenraNix.UI.WindowsServices;
 using ELMEVEX.App.Windows;
 using ELMEVEX.Data;
 using ELMEVEX.Drawing;
@@ -419,8 +414,9 @@ namespace Zalledor.App
       iconsManager.SetIcon("Functions", (Func<object>) (() => (object) AllarenIcons.Tools));
       iconsManager.RegisterResolver(new Func<string, object>(AllarenIcons.GetIcon));
       instance.RegisterPrintingMenu();
-      // WPF rendering is forced to software for the whole process.
-      RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
+      // WPF rendering is forced to software for the whole process; a runtime without WPF (Mono)
+      // has nothing to force, so the call is made apart from this method and may fail alone.
+      try { new Action(() => RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly)(); } catch (FileNotFoundException) { }
       AllarenUIManager.Initializer.InitializePlatform((UIPlatform) instance);
     }
 

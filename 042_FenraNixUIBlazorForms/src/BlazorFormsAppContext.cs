@@ -81,8 +81,7 @@ namespace FenraNix.UI.BlazorForms
         }
         protected override Task ShowContextMenuAsyncCore(object control, IList<MenuSourceItem> menuItems, string title)
         {
-            // not yet in the build (see the csproj): PopupMenuScreen
-            throw new NotSupportedException("Context menus are not yet available on this platform.");
+            return UIManager.ShowWindowAsync(new PopupMenuScreen(menuItems, title), new UIWindowOptions { Backdrop = true });
         }
 
         protected override async Task<bool> RequestFileSaveAsyncCore(UIFileSaveRequest request)

@@ -57,4 +57,167 @@ window.FenraNix = window.FenraNix || {};
             resize();
         }
     };
+
+    // Files chosen in file inputs by id. They are kept apart from the input element, since the
+    // editor's input is rendered anew (and so loses its properties) while its file is read.
+    var files = {}, nextFileId = 0;
+    // A file of the input, as FileListEntryImpl reads it.
+    function fileEntry(file) {
+        var id = ++nextFileId;
+        files[id] = file;
+        return { id: id, lastModified: new Date(file.lastModified).toISOString(), name: file.name, size: file.size, type: file.type, relativePath: file.webkitRelativePath || null };
+    }
+    F.InputFile = {
+        // Reports the chosen files to the editor's NotifyChange; init runs again after each
+        // render, so only the editor reference is renewed then. A new choice drops the files of
+        // the input's previous one.
+        init: function (element, ref) {
+            if (!element) return;
+            element.fnxInputFile = ref;
+            if (element.fnxFileIds) return;
+            element.fnxFileIds = [];
+            element.addEventListener('change', function () {
+                element.fnxFileIds.forEach(function (id) { delete files[id]; });
+                var entries = Array.prototype.map.call(element.files, function (file) { return fileEntry(file); });
+                element.fnxFileIds = entries.map(function (x) { return x.id; });
+                if (element.fnxInputFile) element.fnxInputFile.invokeMethodAsync('NotifyChange', entries);
+            });
+        },
+        // The bytes [position, position + count) of the file.
+        readFileData: function (element, fileId, position, count) {
+            return files[fileId].slice(position, position + count).arrayBuffer()
+                .then(function (buffer) { return new Uint8Array(buffer); });
+        },
+        // The image scaled down to fit maxWidth x maxHeight, in the format (a MIME type), as a new
+        // file.
+        toImageFile: function (element, fileId, format, maxWidth, maxHeight) {
+            var file = files[fileId];
+            return createImageBitmap(file).then(function (image) {
+                var scale = Math.min(1, maxWidth / image.width, maxHeight / image.height);
+                var canvas = document.createElement('canvas');
+                canvas.width = Math.round(image.width * scale);
+                canvas.height = Math.round(image.height * scale);
+                canvas.getContext('2d').drawImage(image, 0, 0, canvas.width, canvas.height);
+                return new Promise(function (resolve) { canvas.toBlob(resolve, format); });
+            }).then(function (blob) {
+                return fileEntry(new File([blob], file.name, { type: blob.type, lastModified: file.lastModified }));
+            });
+        }
+    };
+
+    // Workspace: a tab header (page-id) dragged onto a container (group-id) docks the page inside
+    // it or at the edge it is dropped near, shown by the backstage box; dropped onto another tab
+    // header it takes that page's place. A splitter resizes its two neighbours. Focus inside a
+    // page's content activates the page.
+    var WS_GROUP = 'elmevex-ws-it', WS_SPLITTER = 'elmevex-ws-sp';
+    function wsCall(root, name, args) {
+        var ref = root.fnxWorkspace;
+        if (ref) ref.invokeMethodAsync.apply(ref, [name].concat(args));
+    }
+    // 0 inside, 1 left, 2 top, 3 right, 4 bottom: the outer quarter of a side docks at that side.
+    function wsDockIndex(rect, x, y) {
+        var px = (x - rect.left) / rect.width, py = (y - rect.top) / rect.height;
+        if (px < 0.25) return 1;
+        if (px > 0.75) return 3;
+        if (py < 0.25) return 2;
+        if (py > 0.75) return 4;
+        return 0;
+    }
+    function wsDropTarget(root, x, y) {
+        var hit = document.elementFromPoint(x, y);
+        if (!hit || !root.contains(hit)) return null;
+        var header = hit.closest('[page-id]');
+        if (header && root.contains(header)) return { header: header };
+        var container = hit.closest('.' + WS_GROUP + '[group-id]');
+        if (!container || !root.contains(container) || !container.querySelector(':scope > .elmevex-pc')) return null;
+        var rect = container.getBoundingClientRect();
+        return { container: container, rect: rect, dock: wsDockIndex(rect, x, y) };
+    }
+    function wsShowBackstage(root, target) {
+        var box = root.querySelector(':scope > .elmevex-ws-bs');
+        if (!box) return;
+        if (!target || !target.container) { box.style.display = 'none'; return; }
+        var r = target.rect, o = root.getBoundingClientRect();
+        var left = r.left - o.left, top = r.top - o.top, width = r.width, height = r.height;
+        if (target.dock === 1) width /= 2;
+        if (target.dock === 3) { left += width / 2; width /= 2; }
+        if (target.dock === 2) height /= 2;
+        if (target.dock === 4) { top += height / 2; height /= 2; }
+        box.style.left = left + 'px'; box.style.top = top + 'px';
+        box.style.width = width + 'px'; box.style.height = height + 'px';
+        box.style.display = 'block';
+    }
+    function wsStartPageDrag(root, header, e) {
+        var pageId = parseInt(header.getAttribute('page-id'), 10), startX = e.clientX, startY = e.clientY, dragging = false, target = null;
+        function move(ev) {
+            if (!dragging && Math.abs(ev.clientX - startX) + Math.abs(ev.clientY - startY) < 6) return;
+            dragging = true;
+            target = wsDropTarget(root, ev.clientX, ev.clientY);
+            wsShowBackstage(root, target);
+        }
+        function up() {
+            document.removeEventListener('pointermove', move);
+            document.removeEventListener('pointerup', up);
+            wsShowBackstage(root, null);
+            if (!dragging || !target) return;
+            if (target.header) {
+                var destinationId = parseInt(target.header.getAttribute('page-id'), 10);
+                if (destinationId !== pageId) wsCall(root, 'OnPageReordered', [pageId, destinationId]);
+            } else {
+                wsCall(root, 'OnPageMoved', [pageId, parseInt(target.container.getAttribute('group-id'), 10), target.dock]);
+            }
+        }
+        document.addEventListener('pointermove', move);
+        document.addEventListener('pointerup', up);
+    }
+    function wsStartResize(root, splitter, e) {
+        var a = splitter.previousElementSibling, b = splitter.nextElementSibling;
+        if (!a || !b) return;
+        var vertical = splitter.parentElement.classList.contains('elmevex-ws-gr-v');
+        var size = function (el) { var r = el.getBoundingClientRect(); return vertical ? r.height : r.width; };
+        var share = (parseFloat(a.style.flexGrow) || 0) + (parseFloat(b.style.flexGrow) || 0);
+        var startA = size(a), total = startA + size(b), start = vertical ? e.clientY : e.clientX, aSize = null;
+        e.preventDefault();
+        function move(ev) {
+            var pixels = Math.min(total, Math.max(0, startA + (vertical ? ev.clientY : ev.clientX) - start));
+            aSize = share * pixels / total;
+            a.style.flexGrow = aSize;
+            b.style.flexGrow = share - aSize;
+        }
+        function up() {
+            document.removeEventListener('pointermove', move);
+            document.removeEventListener('pointerup', up);
+            if (aSize !== null) wsCall(root, 'OnGroupResize', [splitter.getAttribute('splitter-id'), aSize, share - aSize]);
+        }
+        document.addEventListener('pointermove', move);
+        document.addEventListener('pointerup', up);
+    }
+    F.Workspace = {
+        // Runs after every render: the listeners are added once, the script object is renewed.
+        init: function (element, ref) {
+            if (!element) return;
+            element.fnxWorkspace = ref;
+            if (element.fnxWorkspaceInit) return;
+            element.fnxWorkspaceInit = true;
+            element.addEventListener('pointerdown', function (e) {
+                if (e.button !== 0) return;
+                var splitter = e.target.closest('.' + WS_SPLITTER);
+                if (splitter && element.contains(splitter)) { wsStartResize(element, splitter, e); return; }
+                var header = e.target.closest('[page-id]');
+                if (header && element.contains(header)) wsStartPageDrag(element, header, e);
+            });
+            // The header's link would start the browser's own drag of the link instead.
+            element.addEventListener('dragstart', function (e) {
+                if (e.target.closest && e.target.closest('[page-id]')) e.preventDefault();
+            });
+            element.addEventListener('focusin', function (e) {
+                var content = e.target.closest('.elmevex-pc-c');
+                if (!content || !element.contains(content)) return;
+                var tabs = content.parentElement;
+                var index = Array.prototype.indexOf.call(tabs.querySelectorAll(':scope > .elmevex-pc-c'), content);
+                var header = tabs.querySelectorAll('[page-id]')[index];
+                if (header) wsCall(element, 'OnPageFocused', [parseInt(header.getAttribute('page-id'), 10)]);
+            });
+        }
+    };
 })(window.FenraNix);

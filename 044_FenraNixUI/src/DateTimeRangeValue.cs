@@ -33,5 +33,7 @@ namespace FenraNix.UI
         }
 
         public override string ToString() => Name;
+
+        public static explicit operator T(NamedValue<T> value) => value.Value;
     }
 }

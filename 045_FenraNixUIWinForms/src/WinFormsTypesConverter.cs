@@ -169,6 +169,9 @@ namespace FenraNix.UI.WinForms
         // DataSource
         public static object ToWinFormsDataSource(object sourceValue)
         {
+            // The grid binds the source a platform adapter wraps, so its change notifications reach it.
+            if (sourceValue is FenraNix.UI.Controls.Lists.DataSourceAdapter adapter)
+                sourceValue = adapter.DataSource;
             // A value that is already a proxy is returned unchanged, so it is never wrapped twice.
             if (sourceValue is ObservableCollectionToBindingListProxy)
                 return sourceValue;

@@ -4,6 +4,7 @@ using FenraNix.UI.BlazorForms.Controls;
 using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Runtime;
 using Xunit;
 
 namespace FenraNix.UI.BlazorForms.Tests;
@@ -41,6 +42,25 @@ public class GridControlTests
         // Items 0..count-1, in groups of 30 ("g0", "g1", ...), in source order.
         grid.DataSource = new DataSourceAdapter(Enumerable.Range(0, count).Select(i => new Item(i, "g" + i / 30)).ToList());
         return grid;
+    }
+
+    public class Order
+    {
+        [UILayout(0, 0)] public string Customer { get; set; } = "Northwind";
+        [UILayout(1, 0)] public List<string> Lines { get; } = new() { "Chai", "Chang", "Aniseed Syrup" };
+    }
+
+    [Fact]
+    public void ListOfTheViewModel_ReachesTheGridAsRows()
+    {
+        if (!BlazorFormsPlatform.IsInitialized)
+            ServerSideBlazorFormsPlatform.Initialize(_ => Task.CompletedTask);
+        BlazorFormsPlatform.Instance.InitializeAppContext();
+        // The view engine binds the list to the grid the platform made for it.
+        var order = new Order();
+        var manager = new DynamicViewManager(null) { Source = order };
+        var grid = manager.Root.View.Controls.Select(x => x.Control).OfType<BlazorGridControl>().Single();
+        Assert.Equal(order.Lines, Rows(grid).Select(x => Get(x, "RowData")));
     }
 
     [Fact]

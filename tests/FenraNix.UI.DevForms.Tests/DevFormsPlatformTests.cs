@@ -104,7 +104,9 @@ namespace FenraNix.UI.DevForms.Tests
                     Assert.Single(controls.OfType<DevExpress.XtraBars.Ribbon.RibbonControl>());
 
                     var grid = Assert.Single(controls.OfType<IGridControl>());
-                    Assert.Same(model.Notes, grid.DataSource);
+                    // The grid reads the list through the platform's adapter, which finds its rows.
+                    Assert.Same(model.Notes, Assert.IsType<DataSourceAdapter>(grid.DataSource).DataSource);
+                    Assert.Same(model.Notes[0], grid.FocusedItem);
                     Assert.True(((Control)grid).Height > 1);
 
                     Assert.Contains(controls.OfType<DevExpress.XtraEditors.TextEdit>(), x => x.Text == "Write the report");

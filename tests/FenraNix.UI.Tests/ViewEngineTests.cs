@@ -171,11 +171,11 @@ public class ViewEngineTests
         [UIList(EnterCommand = nameof(Open), FocusedItemProperty = nameof(Line))]
         public List<string> Lines { get; } = new List<string>();
         [Browsable(false)] public string Line { get; set; }
-        public DateTime Created { get; set; }
+        [UILabel] public DateTime Created { get; set; }
         [UIDateTime(UIDateTimeType.Date)] public DateTime Due { get; set; }
-        public int Count { get; set; }
-        public bool Paid { get; set; }
-        public DayOfWeek Day { get; set; }
+        [UILabel] public int Count { get; set; }
+        [UILabel] public bool Paid { get; set; }
+        [UILabel] public DayOfWeek Day { get; set; }
         [UIBrowsable(false)] public int Hidden { get; set; }
 
         [UICommand(UICommandBehavior.Single, UIKey.Enter), Browsable(false)] public void Open() { }
@@ -212,7 +212,7 @@ public class ViewEngineTests
         [UIAccess(nameof(ShowA), true)] public string A { get; set; }
         [UIAccess(nameof(ShowA), false)] public string B { get; set; }
         [UIAccess(CanWriteProperty = nameof(CanEdit))] public string C { get; set; }
-        public string D { get; }
+        [UILabel] public string D { get; }
     }
 
     [UIViewEvents(OnViewCreating = nameof(Creating), OnViewCreated = nameof(Created), OnViewDestroyed = nameof(Destroyed))]
@@ -323,6 +323,8 @@ public class ViewEngineTests
         model.CanEdit = true;
         Assert.True(p["C"].IsWritable(model));
         Assert.False(p["D"].IsWritable(model));
+        // A model that annotates members for the view shows those alone: its flags stay out.
+        Assert.DoesNotContain("ShowA", p.Keys);
     }
 
     [Fact]
@@ -361,14 +363,15 @@ public class ViewEngineTests
         var invoice = new Invoice();
         platform.Show(invoice);
         var grids = platform.Factory.Created.OfType<Grid>().ToList();
-        // Only the annotated members, in UIListColumn order, read from the row by their descriptor.
-        var lines = grids.Single(x => x.DataSource == invoice.Lines).Columns;
+        // Grids get the lists through the platform's adapter. Only the annotated members, in
+        // UIListColumn order, read from the row by their descriptor.
+        var lines = grids.Single(x => ((DataSourceAdapter)x.DataSource).DataSource == invoice.Lines).Columns;
         Assert.Equal(new[] { "Product", "Amount" }, lines.Select(x => x.Caption));
         Assert.Equal(new[] { 0, 1 }, lines.Select(x => x.VisibleIndex));
         Assert.Equal(80, lines[1].Width);
         Assert.Equal(3m, lines[1].ColumnDescriptor.GetValue(null, invoice.Lines[0]));
         // Items of a simple type are their own column.
-        var tag = Assert.Single(grids.Single(x => x.DataSource == invoice.Tags).Columns);
+        var tag = Assert.Single(grids.Single(x => ((DataSourceAdapter)x.DataSource).DataSource == invoice.Tags).Columns);
         Assert.Equal("new", tag.ColumnDescriptor.GetValue(null, "new"));
     }
 

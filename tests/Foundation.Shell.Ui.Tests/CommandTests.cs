@@ -35,4 +35,25 @@ public sealed class CommandTests
         await Sandbox.Until(() => File.Exists(_dir + "/clip.done"));
         Assert.Equal("Command has no program set.", CustomCommandRunner.Run(new CustomCommand { Program = " " }, ctx));
     }
+
+    [Fact]
+    public void Convert_offers_the_recipes_whose_tool_is_on_PATH_and_prefills_the_expanded_one()
+    {
+        // ToolDetection caches per tool for the process: only this test probes ffmpeg and magick.
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", Sandbox.Tree(("bin/ffmpeg", "")) + "/bin"); // ImageMagick not installed
+        try
+        {
+            var bar = new CommandBar();
+            ListPickerWindow.Answer = 2;
+            RecipeMenu.PickAndPrefill(new System.Windows.Window(), new DirEntryRow { Name = "Clip.MP4", Path = "/w/Clip.MP4" },
+                () => new CommandContext { Directory = "/w", Selection = new[] { "/w/Clip.MP4" } }, bar);
+            Assert.Equal(new[] { "Extract frames (fps=1)…", "Re-encode H.264 (crf 23)…", "Make GIF (10fps, 480w)…", "Trim clip (00:00:00 → 00:00:10)…", "Extract audio (MP3)…" },
+                ListPickerWindow.Offered);
+            Assert.Equal("ffmpeg -i \"/w/Clip.MP4\" -vf \"fps=10,scale=480:-1:flags=lanczos\" \"/w/Clip.gif\"", bar.Text);
+
+            Assert.False(RecipeMenu.HasAny(new DirEntryRow { Name = "photo.png" })); // its recipes need magick: the Convert entry is hidden
+        }
+        finally { Environment.SetEnvironmentVariable("PATH", path); }
+    }
 }

@@ -3,11 +3,8 @@ using Zalledor.App.Providers;
 using Zalledor.App.Windows;
 using Zalledor.App.Windows.Documents;
 using Zalledor.Data.DB.Custom;
-using Zalledor.Data.DB.Integration;
 using Zalledor.UI.Reports;
-using Zalledor.AllarenApp;
 using FenraNix.ComponentModel.Composition;
-using FenraNix.Logging;
 using FenraNix.Utils;
 using System;
 using System.Collections.Generic;
@@ -17,8 +14,6 @@ using ELMEVEX.App;
 using ELMEVEX.App.Windows;
 using ELMEVEX.App.Windows.Toolboxes;
 using Zalledor.Settings;
-using Zalledor.Settings.Gui;
-using Zalledor.App.Components;
 
 namespace Zalledor.App.Providers
 {

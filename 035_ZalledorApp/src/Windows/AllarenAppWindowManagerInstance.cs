@@ -26,15 +26,15 @@ namespace Zalledor.App.Windows
 			var window = new AllarenAppWindowVM(windowId)
 			{
 				Caption = windowDefinition.Definition.Caption,
-				AppMenuIcon = AllarenIconManager.GetCustomAppIcon() ?? AllarenIcons.Allaren
+				AppMenuIcon = (object)AllarenIconManager.GetCustomAppIcon() ?? AllarenIcons.Allaren
 			};
 			// Blocks on the prepare task so the underlying form exists before its start position
 			// and ribbon are set.
 			var handle = UIManager.PrepareWindowAsync(window, UIWindowOptions.Modeless).Result;
 
-			window.Target.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+			window.Form.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
 			// F10 is left free instead of opening the ribbon menu.
-			window.Ribbon.Manager.UseF10KeyForMenu = false;
+			if (window.Ribbon is DevExpress.XtraBars.Ribbon.RibbonControl ribbon) ribbon.Manager.UseF10KeyForMenu = false;
 
 			UIManager.ShowWindowAsync(handle);
 

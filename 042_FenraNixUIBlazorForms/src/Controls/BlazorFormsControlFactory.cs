@@ -12,7 +12,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IWindow CreateFormWindow()
     {
-        return null; // not yet in the build (see the csproj): new BlazorRibbonWindow()
+        return new BlazorRibbonWindow();
     }
     public override IWindow CreatePopupScreen()
     {
@@ -21,7 +21,7 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IRibbonControl CreateRibbonControl()
     {
-        return null; // not yet in the build (see the csproj): new Menus.RibbonControl()
+        return new Menus.RibbonControl();
     }
     public override IToolboxMenuControl CreateToolboxMenuControl()
     {
@@ -66,7 +66,7 @@ public class BlazorFormsControlFactory : ControlFactory
 
     public override IDockPagesControl CreateDockPagesControl()
     {
-        return null; // not yet in the build (see the csproj): new Panels.WorkspaceControl()
+        return new Panels.WorkspaceControl();
     }
     public override ITabbedControl CreateTabbedControl()
     {
@@ -242,7 +242,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override IFileEditControl CreateFileEditControl()
     {
-        return null; // not yet in the build (see the csproj): new FileEditControl()
+        return new FileEditControl();
     }
 
     public override IDynamicViewControl CreateDynamicViewControl()

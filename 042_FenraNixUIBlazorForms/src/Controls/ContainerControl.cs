@@ -64,6 +64,15 @@ namespace FenraNix.UI.BlazorForms.Controls
                     StateHasChanged();
             }
         }
+        /// <summary>
+        /// Suspends the layout until the result is disposed; it then resumes it (rendering a
+        /// change made meanwhile when performLayout).
+        /// </summary>
+        protected IDisposable BeginLayoutUpdate(bool performLayout = false)
+        {
+            SuspendLayout();
+            return new LayoutUpdate(this, performLayout);
+        }
         private void OnLayoutChanged()
         {
             if (_layoutSuspendCount > 0)
@@ -73,6 +82,24 @@ namespace FenraNix.UI.BlazorForms.Controls
         }
 
         #endregion
+
+        private sealed class LayoutUpdate : IDisposable
+        {
+            private ContainerControl _owner;
+            private readonly bool _performLayout;
+
+            public LayoutUpdate(ContainerControl owner, bool performLayout)
+            {
+                _owner = owner;
+                _performLayout = performLayout;
+            }
+
+            public void Dispose()
+            {
+                _owner?.ResumeLayout(_performLayout);
+                _owner = null;
+            }
+        }
 
         private sealed class ChildCollection : ListCollection<object>
         {

@@ -22,7 +22,6 @@ namespace FenraNix.UI.BlazorForms.Controls
     /// </summary>
     public class FileEditControl : InputControl, IFileEditControl, IDisposable
     {
-        private UIFileSource? _value;
         private bool _isLoading;
         private bool _isReadOnly;
         private string? _loadingText;
@@ -40,19 +39,12 @@ namespace FenraNix.UI.BlazorForms.Controls
         private int MaxBufferSize => 20 * 1024;
         private IJSRuntime JsRuntime => Component.JsRuntime;
 
-        public UIFileSource? Value
+        public new UIFileSource? Value
         {
-            get => _value;
-            set
-            {
-                // Compared by reference, so assigning a new UIFileSource with the same content
-                // still raises a change.
-                if (!ReferenceEquals(_value, value))
-                {
-                    _value = value;
-                    OnValueChanged();
-                }
-            }
+            // Held as the editor's value, compared by reference, so assigning a new UIFileSource
+            // with the same content still raises a change.
+            get => (UIFileSource?)base.Value;
+            set => base.Value = value;
         }
         protected override bool ReadonlyAsDisabled => true;
 

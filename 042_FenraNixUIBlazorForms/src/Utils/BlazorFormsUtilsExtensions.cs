@@ -13,6 +13,29 @@ namespace FenraNix.UI.BlazorForms
             return -1;
         }
 
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+                collection.Add(item);
+        }
+
+        /// <summary>
+        /// The roots and every item under them, depth-first.
+        /// </summary>
+        public static IEnumerable<T> Recursive<T>(this IEnumerable<T> roots, Func<T, IEnumerable<T>> itemsSelector)
+            => roots.SelectMany(x => CollectionHelper.Recursive(x, itemsSelector));
+
+        /// <summary>
+        /// The first item of the type, or the given value when there is none.
+        /// </summary>
+        public static T FirstOfTypeOrDefault<T>(this IEnumerable source, T defaultValue)
+        {
+            foreach (var item in source)
+                if (item is T result)
+                    return result;
+            return defaultValue;
+        }
+
         /// <summary>
         /// Awaits the task and gives its result, or null when it has none.
         /// </summary>

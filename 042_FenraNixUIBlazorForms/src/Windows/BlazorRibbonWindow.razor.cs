@@ -12,7 +12,7 @@ namespace FenraNix.UI.BlazorForms.Windows
     /// Main window made of an optional navigation pane, a header, a ribbon, the content and a
     /// ribbon status bar.
     /// </summary>
-    internal class BlazorRibbonWindow : BlazorWindow, IControlWithSections
+    internal class BlazorRibbonWindow : BlazorWindow, IControlWithSections, IControlWithMenu
     {
         #region Static
 

@@ -36,6 +36,12 @@ namespace FenraNix.UI.Controls
         }
 
         public virtual object GetParent(object control) => null;
+        /// <summary>
+        /// Makes the control take all of its container (a workspace in its window or page).
+        /// </summary>
+        public virtual void SetFill(object control)
+        {
+        }
         public IList GetChildren(object control) => control is IContainerControl c ? c.GetChildren() : GetChildrenDefault(control);
         protected virtual IList GetChildrenDefault(object control) => Array.Empty<object>();
         public virtual object GetChildLayoutInfoDefault(object container, object child) => null;

@@ -52,6 +52,10 @@ namespace FenraNix.UI.Controls
     }
     public interface IControlWithLayoutState
     {
+        /// <summary>
+        /// The control's layout, saved with its owner's state.
+        /// </summary>
+        object Layout { get; }
     }
     public interface IControlWithLayoutSuspend
     {

@@ -73,6 +73,7 @@ namespace FenraNix.UI.Design
             {
                 case UIWindowType.Window:
                 case UIWindowType.WindowWithControlBox:
+                case UIWindowType.NonModal:
                 case UIWindowType.Designer:
                 case UIWindowType.Tab:
                     return Factory.CreateFormWindow() ?? Factory.CreateDialogWindow();
@@ -193,8 +194,27 @@ namespace FenraNix.UI.Design
                     return CreateListControl(model, property.Control as ListControlSettings ?? new ListControlSettings())?.Control;
                 case UIControlKind.Tree:
                     return CreateTreeControl(model, property.Control as TreeControlSettings ?? new TreeControlSettings())?.Control;
+                case UIControlKind.MultiWorkspace:
+                case UIControlKind.Workspace:
+                    {
+                        // The member's items (workspaces, or the windows of one) show as pages;
+                        // the runtime keeps the pages in step with the list.
+                        var tabs = Factory.CreateTabbedControl();
+                        if (tabs == null)
+                            return null;
+                        RegisterControl(tabs);
+                        Builder.AddPropertyBinding(tabs, property);
+                        return tabs;
+                    }
                 case UIControlKind.Instance:
                     {
+                        // A member marked UIControl holds a control, shown as it is.
+                        if (property.GetAttribute<UIControlAttribute>() != null)
+                        {
+                            var instance = property.GetValue(WindowModel.Logic.Instance);
+                            RegisterControl(instance);
+                            return WithLabel(model, instance);
+                        }
                         // A nested view model shows in its own section.
                         var placeholder = Factory.CreatePlaceholderControl();
                         RegisterControl(placeholder);

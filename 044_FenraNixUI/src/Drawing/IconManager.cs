@@ -12,6 +12,7 @@ namespace FenraNix.UI.Drawing
     {
         _14 = 14,
         _16 = 16,
+        Default16 = 16,
         Size16 = 16,
         Size24 = 24,
         Size32 = 32,
@@ -47,6 +48,7 @@ namespace FenraNix.UI.Drawing
         OnlyExact = Exactly,
         Strict = Exactly,
         ExactOrLess = LargerOrSmaller,
+        RoundDown = LargerOrSmaller,
         EqualOrGreater = SmallerOrLarger,
         NotLess = ScaleDownOrClosestUpLoad,
         Popular = Nearest,

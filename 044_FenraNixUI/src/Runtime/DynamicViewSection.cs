@@ -190,6 +190,7 @@ namespace FenraNix.UI.Runtime
                     Call<UIViewEventsAttribute>((source as UIModelContext)?.ViewModel ?? source, x => x.OnViewCreating);
                     var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings();
                     View = Manager.Platform.ViewModelResolver.Resolve(Manager.Platform, source, settings);
+                    SetMember(ViewModel, ViewModel.GetType().GetCustomAttribute<UIViewAttribute>(true)?.ViewInstanceProperty, Content);
                     IsDataPreparing = true;
                     try
                     {
@@ -225,7 +226,10 @@ namespace FenraNix.UI.Runtime
         internal void Clear()
         {
             if (View != null)
+            {
                 Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewDestroyed);
+                SetMember(ViewModel, ViewModel.GetType().GetCustomAttribute<UIViewAttribute>(true)?.ViewInstanceProperty, null);
+            }
             foreach (var unbind in _unbind)
                 unbind();
             _unbind.Clear();
@@ -296,6 +300,15 @@ namespace FenraNix.UI.Runtime
                 }
                 foreach (var section in View.CommandBindings.Where(x => x.Key is MenuSourceButton).GroupBy(x => x.Value.Section == UICommandSection.None || x.Value.Section == UICommandSection.Default ? UICommandSection.Tools : x.Value.Section))
                     _menu.Sections.Add(new MenuSourceSection(section.Key, section.Select(x => (MenuSourceItem)x.Key).ToList()));
+
+                // Controllers hear of the menu that shows their commands (UIControllerEvents).
+                var controllers = View.Model.Logic.Controllers.Select(x => x.Instance).ToList();
+                foreach (var controller in controllers)
+                {
+                    Call<UIControllerEventsAttribute>(controller, x => x.OnMenuAttaching);
+                    Call<UIControllerEventsAttribute>(controller, x => x.OnMenuAttached);
+                }
+                _unbind.Add(() => controllers.ForEach(x => Call<UIControllerEventsAttribute>(x, y => y.OnMenuDetached)));
             }
 
             foreach (var partial in View.Partials)
@@ -372,13 +385,33 @@ namespace FenraNix.UI.Runtime
             return name == null ? null : target.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)?.Invoke(target, null);
         }
         private static object GetMemberValue(object model, string name) => model.GetType().GetProperty(name)?.GetValue(model, null);
+        /// <summary>
+        /// Gives the model's member (UIView's ViewInstanceProperty, UIControlInstance) the view or
+        /// control made for it; a null name sets nothing.
+        /// </summary>
+        private static void SetMember(object model, string name, object value)
+        {
+            if (name != null)
+                model.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(model, value, null);
+        }
 
         private void BindProperty(object control, UIProperty property)
         {
             var model = ViewModel;
+            var instanceMember = property.GetAttribute<UIControlInstanceAttribute>()?.PropertyName;
+            if (instanceMember != null)
+            {
+                SetMember(model, instanceMember, control);
+                _unbind.Add(() => SetMember(model, instanceMember, null));
+            }
+            if (control is Controls.Panels.ITabbedControl tabs && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace))
+            {
+                BindWorkspace(tabs, property);
+                return;
+            }
             if (control is IListBaseControl list)
             {
-                list.DataSource = property.GetValue(model);
+                SetListSource(list, property.GetValue(model));
                 return;
             }
             if (!(control is IEditControl editor))
@@ -397,6 +430,87 @@ namespace FenraNix.UI.Runtime
             _unbind.Add(() => editor.ValueChanged -= changed);
         }
 
+        /// <summary>
+        /// The items of a workspace member show as pages in the list's order, captioned by their
+        /// Caption: a workspace as its own view, a window as its Content (a control as it is, else
+        /// the view of it). The pages follow the list's changes, and the item the attribute's
+        /// active member holds has the active page.
+        /// </summary>
+        private void BindWorkspace(Controls.Panels.ITabbedControl tabs, UIProperty property)
+        {
+            var model = ViewModel;
+            var isWindows = property.Kind == Design.Models.Controls.UIControlKind.Workspace;
+            var activeMember = isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
+            var pages = new Dictionary<object, (Controls.Panels.ITabbedPage page, DynamicViewSection section)>();
+
+            void SelectActive()
+            {
+                var active = GetMemberValue(model, activeMember);
+                if (active != null && pages.TryGetValue(active, out var entry))
+                    tabs.ActivePage = entry.page;
+            }
+            void Sync()
+            {
+                var items = (property.GetValue(model) as System.Collections.IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
+                foreach (var item in pages.Keys.Except(items).ToList())
+                {
+                    var entry = pages[item];
+                    pages.Remove(item);
+                    if (entry.section != null)
+                    {
+                        entry.section.Clear();
+                        Sections.Remove(entry.section);
+                    }
+                    tabs.Pages.Remove(entry.page);
+                }
+                foreach (var item in items.Where(x => !pages.ContainsKey(x)))
+                {
+                    var page = tabs.CreatePage();
+                    page.Caption = GetMemberValue(item, "Caption") as string;
+                    tabs.Pages.Add(page);
+                    var content = isWindows ? GetMemberValue(item, "Content") : item;
+                    DynamicViewSection section = null;
+                    if (content is IControl || content is IComponent)
+                        page.Content = content;
+                    else if (content != null)
+                    {
+                        section = Manager.CreateSection(this, page);
+                        Sections.Add(section);
+                        section.SetSource(content);
+                    }
+                    pages.Add(item, (page, section));
+                }
+                SelectActive();
+            }
+
+            Manager.ControlManager.SetFill(tabs);
+            Sync();
+            if (property.GetValue(model) is System.Collections.Specialized.INotifyCollectionChanged collection)
+            {
+                System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(Sync);
+                collection.CollectionChanged += changed;
+                _unbind.Add(() => collection.CollectionChanged -= changed);
+            }
+            if (model is INotifyPropertyChanged notify)
+            {
+                PropertyChangedEventHandler activeChanged = (s, e) => { if (e.PropertyName == activeMember) Post(SelectActive); };
+                notify.PropertyChanged += activeChanged;
+                _unbind.Add(() => notify.PropertyChanged -= activeChanged);
+            }
+        }
+
+        /// <summary>
+        /// Grids read their rows through an adapter the platform's data source manager makes; a
+        /// source the grid already shows is not wrapped again.
+        /// </summary>
+        private void SetListSource(IListBaseControl list, object value)
+        {
+            if (!(list is IGridControl))
+                list.DataSource = value;
+            else if (!ReferenceEquals((list.DataSource as DataSourceAdapter)?.DataSource ?? list.DataSource, value))
+                Manager.Platform.DataSourceManager.SetDataSourceAdapter(this, list, value, null);
+        }
+
         private void OnModelPropertyChanged(string propertyName)
         {
             if (View == null)
@@ -409,7 +523,7 @@ namespace FenraNix.UI.Runtime
                 foreach (var binding in View.PropertyBindings.Where(x => string.IsNullOrEmpty(propertyName) || x.Value.Name == propertyName))
                 {
                     if (binding.Key is IListBaseControl list)
-                        list.DataSource = binding.Value.GetValue(model);
+                        SetListSource(list, binding.Value.GetValue(model));
                     else if (binding.Key is IEditControl editor && !Equals(editor.Value, ToEditorValue(binding.Value, binding.Value.GetValue(model))))
                         editor.Value = ToEditorValue(binding.Value, binding.Value.GetValue(model));
                 }

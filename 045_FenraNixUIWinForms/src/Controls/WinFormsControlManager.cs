@@ -175,6 +175,25 @@ namespace FenraNix.UI.WinForms.Controls
 
             return c.Controls;
         }
+        /// <summary>
+        /// The control fills its parent, and so do the auto-sized layouts around it, which would
+        /// otherwise shrink to it.
+        /// </summary>
+        public override void SetFill(object control)
+        {
+            var c = GetAsControl(control);
+            void Fill()
+            {
+                for (var p = c.Parent; p != null && p.AutoSize; p = p.Parent)
+                {
+                    p.AutoSize = false;
+                    p.Dock = DockStyle.Fill;
+                }
+            }
+            c.Dock = DockStyle.Fill;
+            c.ParentChanged += (s, e) => Fill();
+            Fill();
+        }
         public override object GetChildLayoutInfoDefault(object container, object child)
         {
             var c = GetAsControl(container);

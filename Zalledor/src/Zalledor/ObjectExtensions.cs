@@ -12,6 +12,39 @@ namespace Zalledor
     {
         public static bool In<T>(this T value, params T[] values) => values.Contains(value);
 
+        /// <summary>
+        /// The value, or otherwise when the predicate holds for it.
+        /// </summary>
+        public static T WhenNot<T>(this T value, Func<T, bool> predicate, T otherwise) => predicate(value) ? otherwise : value;
+        /// <summary>
+        /// The selector's result for the value, or the default for null.
+        /// </summary>
+        public static TResult WhenNotNull<T, TResult>(this T value, Func<T, TResult> selector) where T : class => value == null ? default(TResult) : selector(value);
+
+        /// <summary>
+        /// e.g. "2026-12-15 08:30:00".
+        /// </summary>
+        public static string ToAllarenDateTimeString(this DateTime value) => value.ToString("yyyy-MM-dd HH:mm:ss");
+
+        /// <summary>
+        /// A name in PascalCase as words: "ReaderCodeListener" gives "Reader code listener".
+        /// </summary>
+        public static string GetDisplayNameFromName(this string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return name;
+
+            var sb = new StringBuilder(name.Length + 8).Append(name[0]);
+            for (var i = 1; i < name.Length; i++)
+            {
+                if (char.IsUpper(name[i]) && !char.IsUpper(name[i - 1]))
+                    sb.Append(' ').Append(char.ToLower(name[i]));
+                else
+                    sb.Append(name[i]);
+            }
+            return sb.ToString();
+        }
+
         public static T TryParseDefault<T>(this string value, T defaultValue = default(T)) => AllarenDataHelper.TryParseDefault(value, defaultValue);
 
         /// <summary>
@@ -113,6 +146,18 @@ namespace Zalledor
         {
             var owner = Form.ActiveForm;
             return owner != null ? dialog.ShowDialog(owner) : dialog.ShowDialog();
+        }
+
+        /// <summary>
+        /// Brings the form back from minimized and to the front.
+        /// </summary>
+        public static void SafeRestore(this Form form)
+        {
+            if (form.IsDisposed)
+                return;
+            if (form.WindowState == FormWindowState.Minimized)
+                form.WindowState = FormWindowState.Normal;
+            form.Activate();
         }
 
         /// <summary>

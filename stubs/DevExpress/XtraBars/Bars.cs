@@ -29,6 +29,7 @@ namespace DevExpress.XtraBars
         protected Keys ModifierKeys => Control.ModifierKeys;
         protected virtual bool ProcessCommandKey(Keys key) => false;
         internal bool ProcessCommandKeyCore(Keys key) => ProcessCommandKey(key);
+        public bool UseF10KeyForMenu { get; set; } = true;
     }
 
     /// <summary>A command shown through its links in pages, groups, toolbars and status bars.</summary>

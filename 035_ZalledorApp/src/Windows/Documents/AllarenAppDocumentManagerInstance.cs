@@ -1,6 +1,5 @@
 using Zalledor.App.Windows.Documents.Unmanaged;
 using Zalledor.App.Windows.ModuleWindows;
-using Zalledor.Modules.Core.DAL.IP_EzmServices.Request;
 using Zalledor.Settings;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -59,7 +59,7 @@ namespace Zalledor.App.Windows.Internal
 
             L_Message.Text = countdown.Message;
             Text = countdown.CountdownString;
-            B_Exit.Visible = countdown.Event != Native.CloseCountdownEvent.None;
+            B_Exit.Visible = countdown.Event.In(Countdowns.AllarenAppCountdownEvent.RemoteDisconnectFromDatabase, Countdowns.AllarenAppCountdownEvent.AutoApplicationClose);
         }
 
         #endregion

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Zalledor.App.Attributes;
 using Zalledor.App.Resources;
 using Zalledor.UI.Forms.CommonDialogs;
-using Zalledor.UI.Resources;
 using ELMEVEX.App.Windows;
 
 namespace Zalledor.App.Windows.Toolboxes

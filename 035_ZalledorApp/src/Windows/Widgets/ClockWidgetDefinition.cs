@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Zalledor.App.Attributes;
-using Zalledor.UI.Resources;
 
 namespace Zalledor.App.Windows.Widgets
 {

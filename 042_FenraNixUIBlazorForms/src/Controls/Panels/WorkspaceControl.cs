@@ -115,11 +115,11 @@ namespace FenraNix.UI.BlazorForms.Controls.Panels
             {
                 base.ResolvePageHeaderAttributes(page, attributes);
 
-                attributes.Add("page-id", ((Page)page).LocalPageId.ToString());
+                attributes.Add("page-id", ((WorkspaceControl.Page)page).LocalPageId.ToString());
             }
 
-            public override ITabbedPage CreatePage() => new Page(this, ++Workspace._nextLocalId);
-            protected override void OnPageClick(ITabbedPage page) => Workspace.ActivePage = (Page)page;
+            public override ITabbedPage CreatePage() => new WorkspaceControl.Page(this, ++Workspace._nextLocalId);
+            protected override void OnPageClick(ITabbedPage page) => Workspace.ActivePage = (WorkspaceControl.Page)page;
         }
         private sealed class Page : TabbedControl.Page, IDockElement
         {
@@ -235,6 +235,57 @@ namespace FenraNix.UI.BlazorForms.Controls.Panels
             }
 
             builder.CloseElement();
+        }
+        /// <summary>
+        /// A container renders as its tabbed control, rebuilt with the workspace since page moves
+        /// resume the containers' layout without rendering them. A group lays its elements out in
+        /// a row (a column when vertical), each sized by its share of the group, with a splitter
+        /// between each two neighbours named by their local ids ("12-15") for the script's resize
+        /// reports.
+        /// </summary>
+        private void RenderElement(DynamicRenderTreeBuilder builder, IDockGroupElement element)
+        {
+            if (element is PageContainer container)
+            {
+                builder.AddWebControl(container, true);
+                return;
+            }
+
+            var group = (DockGroup)element;
+            builder.OpenElementWithKey("div", group);
+            builder.AddAttribute("class", CssClasses.WorkspaceGroup + " " + (group.IsVertical ? CssClasses.WorkspaceGroupVertical : CssClasses.WorkspaceGroupHorizontal));
+
+            IDockGroupElement previous = null;
+            foreach (var child in builder.Iterate(group.Elements))
+            {
+                if (previous != null)
+                {
+                    var splitterId = previous.LocalId + "-" + child.LocalId;
+                    builder.OpenElementWithKey("div", splitterId);
+                    builder.AddAttribute("class", CssClasses.WorkspaceSplitter + " " + (group.IsVertical ? CssClasses.WorkspaceSplitterVertical : CssClasses.WorkspaceSplitterHorizontal));
+                    builder.AddAttribute("splitter-id", splitterId);
+                    builder.CloseElement();
+                }
+                else
+                    builder.Skip(3);
+
+                builder.OpenElementWithKey("div", child);
+                builder.AddAttribute("class", CssClasses.WorkspaceElement);
+                builder.AddAttribute("group-id", child.LocalId.ToString(CultureInfo.InvariantCulture));
+                builder.AddAttribute("style", "flex: " + child.Size.ToString(CultureInfo.InvariantCulture) + " 1 0px;");
+                using (builder.BeginRegion())
+                    RenderElement(builder, child);
+                builder.CloseElement();
+
+                previous = child;
+            }
+
+            builder.CloseElement();
+        }
+        protected override void ResolveAttributes(BlazorWebControlAttributes attributes)
+        {
+            base.ResolveAttributes(attributes);
+            attributes.Class = ClassAttributeValue.Combine(attributes.Class, CssClasses.Workspace);
         }
         protected override void RenderAttributes(DynamicRenderTreeBuilder builder)
         {

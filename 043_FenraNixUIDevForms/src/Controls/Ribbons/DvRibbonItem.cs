@@ -114,10 +114,10 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
         /// </summary>
         public RibbonItemType ItemType => RealItem is BarStaticItem ? RibbonItemType.Static : RibbonItemType.Button;
         public RibbonItemLayoutStyle LayoutStyle { get => (RibbonItemLayoutStyle)RealItem.RibbonStyle; set => RealItem.RibbonStyle = (RibbonItemStyles)value; }
-        public bool IsAlignToRight
+        public RibbonItemLinkAlignment Alignment
         {
-            get => RealItem.Alignment == BarItemLinkAlignment.Right;
-            set => RealItem.Alignment = value ? BarItemLinkAlignment.Right : BarItemLinkAlignment.Left;
+            get => (RibbonItemLinkAlignment)RealItem.Alignment;
+            set => RealItem.Alignment = (BarItemLinkAlignment)value;
         }
 
 

@@ -17,7 +17,8 @@ namespace FenraNix.UI.Components.States
     public class DockLayoutModel
     {
         public bool? IsVertical { get; set; }
-        public double Size { get; set; }
+        public bool IsFixed { get; set; }
+        public double? Size { get; set; }
         public string ActivePage { get; set; }
         public List<string> Pages { get; set; } = new List<string>();
         public List<DockLayoutModel> Children { get; set; } = new List<DockLayoutModel>();

@@ -22,13 +22,17 @@ namespace FenraNix.UI.Controls.Navigations
     public interface INavBarGroup
     {
         string Caption { get; set; }
+        object Icon { get; set; }
         bool Expanded { get; set; }
         bool IsVisible { get; set; }
         IList<INavBarItem> Items { get; }
     }
     public interface INavBarItem
     {
+        event EventHandler Click;
+
         string Caption { get; set; }
+        object Icon { get; set; }
         bool IsVisible { get; set; }
     }
 }

@@ -9,8 +9,9 @@ namespace FenraNix.UI.Controls.Panels
     public interface ICustomHeaderButton : IButton
     {
     }
-    public interface IDockElement
+    public interface IDockElement : IControl
     {
+        string Id { get; }
     }
     public interface IDockElementLegacy : IDockElement, IControlWithLayoutSuspend
     {

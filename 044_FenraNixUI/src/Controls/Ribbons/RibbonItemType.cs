@@ -21,4 +21,14 @@ namespace FenraNix.UI.Controls.Ribbons
         SmallWithoutText = 4,
         Medium = 8
     }
+
+    /// <summary>
+    /// The side of a bar an item link is shown on.
+    /// </summary>
+    public enum RibbonItemLinkAlignment
+    {
+        Default,
+        Left,
+        Right
+    }
 }

@@ -69,6 +69,7 @@ namespace FenraNix.UI.Controls.Ribbons
             item.Caption = button.Caption;
             item.Icon = button.Icon;
             item.Enabled = button.IsEnabled;
+            item.Visible = button.IsVisible;
             item.Click += (s, e) => button.OnClick(s);
             _ribbon.Items.Add(item);
             _items.Add(item);

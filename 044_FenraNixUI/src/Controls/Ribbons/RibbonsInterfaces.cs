@@ -79,6 +79,8 @@ namespace FenraNix.UI.Controls.Ribbons
     }
     public interface IRibbonControlWithBackstageView : IRibbonControl
     {
+        void ShowApplicationButtonContent(object content);
+        void HideApplicationButtonContent();
     }
     public interface IRibbonControlWithMenuButton : IRibbonControl
     {
@@ -93,11 +95,14 @@ namespace FenraNix.UI.Controls.Ribbons
         object Icon { get; set; }
         bool Enabled { get; set; }
         bool Visible { get; set; }
+        RibbonItemType ItemType { get; }
+        RibbonItemLinkAlignment Alignment { get; set; }
 
         event EventHandler Click;
     }
     public interface IRibbonItemLink
     {
+        IRibbonItem Item { get; }
     }
     public interface IRibbonPage
     {

@@ -130,10 +130,8 @@ namespace FenraNix.UI.Design.Descriptors
     /// </summary>
     public class UIMethodCommand : IUIAsyncCommandWithResult, IUIMenuItem, IUICommandInternal, IUIMenuItemWithRefresh
     {
-        private readonly object _model;
-        private readonly object _target;
-        private readonly MethodInfo _method;
-        private readonly MethodInfo _statusMethod;
+        private readonly Func<object> _invoke;
+        private readonly Func<object> _invokeStatus;
         private IUICommandStatus _status;
 
         public object Icon { get; set; }
@@ -144,30 +142,40 @@ namespace FenraNix.UI.Design.Descriptors
         public IUICommandStatus Status => _status ?? (_status = GetStatus());
 
         public UIMethodCommand(object model, object target, MethodInfo method, MethodInfo statusMethod)
+            : this(() => Invoke(model, target, method), statusMethod == null ? null : (Func<object>)(() => Invoke(model, target, statusMethod)))
         {
-            _model = model;
-            _target = target;
-            _method = method;
-            _statusMethod = statusMethod;
+        }
+        /// <summary>
+        /// A command of a controller's own type descriptor: the method and its status method are
+        /// called without arguments.
+        /// </summary>
+        public UIMethodCommand(object target, IMethodDescriptor method, IMethodDescriptor statusMethod)
+            : this(() => method.Invoke(target, Array.Empty<object>()), statusMethod == null ? null : (Func<object>)(() => statusMethod.Invoke(target, Array.Empty<object>())))
+        {
+        }
+        private UIMethodCommand(Func<object> invoke, Func<object> invokeStatus)
+        {
+            _invoke = invoke;
+            _invokeStatus = invokeStatus;
         }
 
         public void Refresh() => _status = GetStatus();
 
         private IUICommandStatus GetStatus()
         {
-            if (_statusMethod == null)
+            if (_invokeStatus == null)
                 return UICommandStatus.Available;
 
-            var result = Invoke(_statusMethod);
+            var result = _invokeStatus();
             return result as IUICommandStatus ?? UICommandStatus.Create(result is bool b && b);
         }
-        private object Invoke(MethodInfo method)
+        private static object Invoke(object model, object target, MethodInfo method)
         {
             // A controller method gets the view model when it takes an argument.
-            var arguments = method.GetParameters().Length > 0 ? new[] { _model } : Array.Empty<object>();
+            var arguments = method.GetParameters().Length > 0 ? new[] { model } : Array.Empty<object>();
             try
             {
-                return method.Invoke(_target, arguments);
+                return method.Invoke(target, arguments);
             }
             catch (TargetInvocationException e) when (e.InnerException != null)
             {
@@ -180,7 +188,7 @@ namespace FenraNix.UI.Design.Descriptors
         public Task ExecuteAsync() => ExecuteAsync(null);
         public async Task<IUICommandResult> ExecuteAsync(object arguments)
         {
-            var result = Invoke(_method);
+            var result = _invoke();
             switch (result)
             {
                 case Task<IUICommandResult> resultTask:

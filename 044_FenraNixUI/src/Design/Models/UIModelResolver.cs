@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Components;
 using FenraNix.UI.Design.Controls;
 using FenraNix.UI.Design.Descriptors;
 using FenraNix.UI.Design.Models;
@@ -56,7 +57,12 @@ namespace FenraNix.UI.Design.Models
                 if (controllerType != null)
                     instances.Add(Activator.CreateInstance(controllerType));
             }
-            instances.AddRange(type.GetCustomAttributes<UIFeatureControllerAttribute>(true).Select(x => Activator.CreateInstance(x.ControllerType)));
+            // A feature controller serves the view model it belongs to: it is made with the view
+            // model when its constructor takes one.
+            instances.AddRange(type.GetCustomAttributes<UIFeatureControllerAttribute>(true).Select(x =>
+                x.ControllerType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { type }, null) is ConstructorInfo ctor
+                    ? ctor.Invoke(new[] { viewModel })
+                    : Activator.CreateInstance(x.ControllerType)));
             foreach (var instance in instances)
                 model.Controllers.Add(new UIModelController(model, instance));
             model.Controllers.Add(new UIModelController(model, viewModel));
@@ -64,11 +70,14 @@ namespace FenraNix.UI.Design.Models
             foreach (var controller in model.Controllers)
                 FillCommands(controller);
 
-            var descriptors = TypeDescriptorProvider.Default.CreateFromObject(viewModel).Properties;
-            for (var i = 0; i < descriptors.Count; i++)
+            var descriptors = TypeDescriptorProvider.Default.CreateFromObject(viewModel).Properties
+                .Select((x, i) => new UIModelPropertyDescriptor(x, i)).ToList();
+            // A view model that annotates members for the view shows those alone; its other
+            // members are its logic's (owners, providers, the window's handles).
+            var annotatedOnly = descriptors.Any(IsAnnotated);
+            foreach (var descriptor in descriptors)
             {
-                var descriptor = new UIModelPropertyDescriptor(descriptors[i], i);
-                if (IsBrowsable(descriptor) && !typeof(IUICommand).IsAssignableFrom(descriptor.Type))
+                if (IsBrowsable(descriptor) && !typeof(IUICommand).IsAssignableFrom(descriptor.Type) && (!annotatedOnly || IsAnnotated(descriptor)))
                     model.Properties.Add(CreateProperty(descriptor));
             }
             foreach (var command in model.MenuElements.Where(x => x.ContextMemberName != null))
@@ -106,6 +115,11 @@ namespace FenraNix.UI.Design.Models
                 .Where(x => x != null)
                 .SelectMany(x => new[] { x.StatusMethod, x.IconMethod, x.DisplayNameMethod })
                 .Where(x => x != null));
+            // Methods the type's annotations name (OnRefresh, OnMenuAttached...) are its event
+            // handlers, no commands.
+            foreach (var attribute in type.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace))
+                foreach (var name in attribute.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => x.GetValue(attribute, null) as string).Where(x => x != null))
+                    helpers.Add(name);
 
             foreach (var method in methods)
             {
@@ -127,6 +141,9 @@ namespace FenraNix.UI.Design.Models
                 Model.MenuElements.Add(command);
             }
 
+            if (controller.Instance is ICustomTypeDescriptorProvider provider && !isModel)
+                FillDescriptorCommands(controller, provider.GetTypeDescriptor());
+
             if (!isModel)
                 return;
 
@@ -140,6 +157,39 @@ namespace FenraNix.UI.Design.Models
                 command.Command = (IUICommand)property.GetValue(Model.Instance, null);
                 if (command.Command != null)
                     Model.MenuElements.Add(command);
+            }
+        }
+        /// <summary>
+        /// A controller that describes itself gives the UICommand methods of its descriptor, with
+        /// the status, icon and caption methods they name.
+        /// </summary>
+        private void FillDescriptorCommands(UIModelController controller, ITypeDescriptor descriptor)
+        {
+            IMethodDescriptor Find(string name) => name == null ? null : descriptor.Methods.FirstOrDefault(x => x.Name == name);
+
+            foreach (var method in descriptor.Methods)
+            {
+                var attribute = method.Attributes.OfType<UICommandAttribute>().FirstOrDefault();
+                if (attribute == null)
+                    continue;
+
+                var caption = Find(attribute.DisplayNameMethod)?.Invoke(controller.Instance, Array.Empty<object>()) as string;
+                Model.MenuElements.Add(new UIElementCommand(controller)
+                {
+                    Name = method.Name,
+                    Caption = caption ?? method.Name,
+                    ContextMemberName = attribute.Property,
+                    Section = attribute.Section,
+                    Behavior = attribute.Behavior,
+                    Key = attribute.Shortcut != UIKey.None ? attribute.Shortcut : attribute.Key,
+                    Order = attribute.Order,
+                    Command = new UIMethodCommand(controller.Instance, method, Find(attribute.StatusMethod))
+                    {
+                        Caption = caption ?? method.Name,
+                        Behavior = attribute.Behavior,
+                        Icon = Find(attribute.IconMethod)?.Invoke(controller.Instance, Array.Empty<object>())
+                    }
+                });
             }
         }
         private static bool IsConventionStatusMethod(List<MethodInfo> methods, MethodInfo method)
@@ -164,9 +214,16 @@ namespace FenraNix.UI.Design.Models
         #endregion
         #region Properties
 
+        private static bool IsAnnotated(UIModelPropertyDescriptor descriptor) => descriptor.Attributes.Any(x => x.GetType().Namespace == typeof(UIGroupAttribute).Namespace);
+
+        /// <summary>
+        /// Members hidden by Browsable(false) or UIBrowsable(false), and members the view engine
+        /// injects (UIInject), are not shown.
+        /// </summary>
         protected virtual bool IsBrowsable(UIModelPropertyDescriptor descriptor)
         {
-            return descriptor.GetAttribute<BrowsableAttribute>()?.Browsable != false && descriptor.GetAttribute<UIBrowsableAttribute>()?.Browsable != false;
+            return descriptor.GetAttribute<BrowsableAttribute>()?.Browsable != false && descriptor.GetAttribute<UIBrowsableAttribute>()?.Browsable != false
+                && descriptor.GetAttribute<UIInjectAttribute>() == null;
         }
 
         protected virtual UIProperty CreateProperty(UIModelPropertyDescriptor descriptor)
@@ -203,7 +260,7 @@ namespace FenraNix.UI.Design.Models
             }
 
             var label = descriptor.GetAttribute<UILabelAttribute>();
-            property.ShowLabel = label?.Show ?? !(property.Kind == UIControlKind.List || property.Kind == UIControlKind.Tree || property.Kind == UIControlKind.Instance || property.Kind == UIControlKind.Boolean);
+            property.ShowLabel = label?.Show ?? !(property.Kind == UIControlKind.List || property.Kind == UIControlKind.Tree || property.Kind == UIControlKind.Instance || property.Kind == UIControlKind.Boolean || property.Kind == UIControlKind.MultiWorkspace || property.Kind == UIControlKind.Workspace);
             return property;
         }
 
@@ -214,6 +271,10 @@ namespace FenraNix.UI.Design.Models
         {
             if (descriptor.GetAttribute<UIEditorAttribute>() != null)
                 return UIControlKind.Custom;
+            if (descriptor.GetAttribute<UIMultiWorkspaceAttribute>() != null)
+                return UIControlKind.MultiWorkspace;
+            if (descriptor.GetAttribute<UIWorkspaceAttribute>() != null)
+                return UIControlKind.Workspace;
             if (descriptor.GetAttribute<UITreeAttribute>() != null)
                 return UIControlKind.Tree;
             if (descriptor.GetAttribute<UIListAttribute>() != null)
@@ -254,7 +315,7 @@ namespace FenraNix.UI.Design.Models
                 return UIControlKind.DateTime;
             if (type == typeof(TimeSpan))
                 return UIControlKind.TimeSpan;
-            if (type.IsPrimitive || type == typeof(decimal))
+            if ((type.IsPrimitive && type != typeof(IntPtr) && type != typeof(UIntPtr)) || type == typeof(decimal))
                 return UIControlKind.Numeric;
             if (UIPlatformUtils.IsImageType?.Invoke(type) == true)
                 return UIControlKind.Image;

@@ -80,11 +80,18 @@ namespace Zalledor.UI
 
         public static void ShowMessage(object context, DataStateType type, string message, string title = null)
         {
-            Wait(UIManager.ShowMessageAsync(context, new UIMessage(ToMessageType(type), message, title)));
+            ShowMessage(context, ToMessageType(type), message, title);
         }
+        /// <summary>
+        /// Before the platform is up on this thread (a start refused early), the message shows in a
+        /// plain message box.
+        /// </summary>
         public static void ShowMessage(object context, UIMessageType type, string message, string title = null)
         {
-            Wait(UIManager.ShowMessageAsync(context, new UIMessage(type, message, title)));
+            if (UIAppContext.Current == null)
+                MessageBox.Show(message, title ?? string.Empty);
+            else
+                Wait(UIManager.ShowMessageAsync(context, new UIMessage(type, message, title)));
         }
         public static void ShowException(object context, Exception exception)
         {
@@ -290,7 +297,7 @@ namespace Zalledor.UI
                 {
                     form.ShowInTaskbar = _options.ShowInTaskbar;
                     form.FormClosing += Form_FormClosing;
-                    form.Shown += (s, e) => { foreach (var service in Services) service.Attach(ViewModel, form); };
+                    form.Shown += (s, e) => { foreach (var service in Services) service.Attach(ViewModel, form, _controller); };
                     form.FormClosed += (s, e) => { foreach (var service in Services) service.Detach(); };
                 }
             }

@@ -21,6 +21,11 @@ namespace Zalledor.Security
         }
 
         public static PermissionRule Create(Func<bool> has, string description) => new PermissionRule(has, description);
+        /// <summary>
+        /// The right to open a record. Records carry no permissions of their own in this
+        /// database, so every record is open to the user.
+        /// </summary>
+        public static PermissionRule Create(Data.DT.RecordTID tid) => new PermissionRule(() => true, tid.ToString());
 
         public bool Has() => m_has();
 

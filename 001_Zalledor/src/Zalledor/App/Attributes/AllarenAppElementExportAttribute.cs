@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Zalledor.UI.Reports;
-using Zalledor.UI.Reports.UnitManagers;
 using Zalledor.UI.Views.Native;
 using FenraNix.Reports.UI;
 

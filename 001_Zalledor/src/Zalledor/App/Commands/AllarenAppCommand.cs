@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Zalledor.App.Windows;
 using Zalledor.Internal.Enums;
-using Zalledor.Logic.Core.Components.Permissions;
 using Zalledor.Security;
 using Zalledor.UI;
 using Zalledor.UI.Views;
@@ -16,7 +15,7 @@ namespace Zalledor.App.Commands
     /// The fixed Guid gives the type a stable identity across builds.
     /// </summary>
     [Guid("CFBE7DF2-B654-4B55-8C8B-B9BA54B897B6")]
-    public abstract class AllarenAppCommand : IMessageHandler
+    public abstract class AllarenAppCommand : IAllarenAppCommand, IMessageHandler
     {
         private object _owner;
 

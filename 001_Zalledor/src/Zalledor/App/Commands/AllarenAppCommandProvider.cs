@@ -21,7 +21,7 @@ namespace Zalledor.App.Commands
 
         #region Constructor
 
-        public AllarenAppCommandProvider(string[] commandContractNames, string[] commandGroupContractNames)
+        public AllarenAppCommandProvider(string[] commandContractNames, string[] commandGroupContractNames = null)
         {
             // A null array becomes a single null contract name, so exports are queried with the
             // default contract.

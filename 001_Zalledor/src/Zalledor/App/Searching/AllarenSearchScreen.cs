@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Zalledor.App.Commands;
 using Zalledor.App.UI;
 using Zalledor.Searching;
-using Zalledor.Services.Searching;
 using Zalledor.UI;
 using Zalledor.UI.Searching;
 using FenraNix.UI;

@@ -5,7 +5,6 @@ using System.Linq;
 using Zalledor.App.Commands;
 using Zalledor.App.UI.Models;
 using Zalledor.Data;
-using Zalledor.Hooks;
 using Zalledor.Settings;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;

@@ -33,7 +33,7 @@ namespace Zalledor.App.UI
         {
             // Only MDI windows get a contract-based command provider; other window types return
             // null.
-            if (WindowModel.Identity.Definition.WindowType != WindowType.MDI)
+            if (WindowModel.Identity.Definition.WindowType != AppWindowType.Document)
                 return null;
 
             var contractType = GetContractType(WindowModel.Content);
@@ -59,7 +59,7 @@ namespace Zalledor.App.UI
             var contractType = content switch
             {
                 NativeViewContainer => typeof(NativeViewContainer),
-                DynamicView dynamicView => dynamicView.ViewContext?.Model.GetType(),
+                DynamicView dynamicView => dynamicView.ViewContext?.ViewModel.GetType(),
                 _ => content.GetType()
             };
             // Report page controls share the contract of ReportPage, so their commands resolve

@@ -42,7 +42,7 @@ namespace Zalledor.App.Windows
         /// Throws when the index is outside 0..MaximumDesktopCount-1. A module window id derives a
         /// separate, repeatable id from the slot id.
         /// </summary>
-        public static Guid GetDesktopId(Int32 desktopIndex, Guid? moduleWindowId = null)
+        public static Guid GetDesktopId(Int32 desktopIndex = 0, Guid? moduleWindowId = null)
         {
             AllarenGuard.ArgumentIndexInRange(desktopIndex, nameof(desktopIndex), MaximumDesktopCount);
 

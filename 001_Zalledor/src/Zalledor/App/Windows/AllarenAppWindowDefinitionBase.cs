@@ -6,6 +6,7 @@ using ELMEVEX.App.Windows;
 using Zalledor.UI;
 using Zalledor.UI.Forms;
 using Zalledor.UI.Views.Native;
+using Zalledor.Collections;
 
 namespace Zalledor.App.Windows
 {
@@ -83,7 +84,7 @@ namespace Zalledor.App.Windows
                 if (nativeView != null)
                     AllarenActivityLogger.LogNativePageShown(nativeView.ViewContext, Caption);
                 else if (result is FenraNix.UI.WinForms.Controls.Views.DynamicView dynamicView)
-                    AllarenActivityLogger.LogViewModelPageShown(dynamicView.ViewContext?.Model, Caption);
+                    AllarenActivityLogger.LogViewModelPageShown(dynamicView.ViewContext?.ViewModel, Caption);
                 else
                     AllarenActivityLogger.LogCustomPageShown(c, Caption);
             }

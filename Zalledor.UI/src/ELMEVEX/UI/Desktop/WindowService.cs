@@ -9,14 +9,19 @@ namespace ELMEVEX.UI.Desktop
     {
         public object Model { get; private set; }
         public object Target { get; private set; }
+        /// <summary>
+        /// The controller the window was opened with, if any.
+        /// </summary>
+        public object ExplicitController { get; private set; }
 
         protected abstract void Start();
         protected abstract void Stop();
 
-        internal void Attach(object model, object target)
+        internal void Attach(object model, object target, object explicitController)
         {
             Model = model;
             Target = target;
+            ExplicitController = explicitController;
             Start();
         }
         internal void Detach()
@@ -24,6 +29,7 @@ namespace ELMEVEX.UI.Desktop
             Stop();
             Model = null;
             Target = null;
+            ExplicitController = null;
         }
     }
 }

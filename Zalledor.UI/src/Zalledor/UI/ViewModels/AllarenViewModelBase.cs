@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using FenraNix.UI.Components;
 
 namespace Zalledor.UI.ViewModels
@@ -21,6 +22,7 @@ namespace Zalledor.UI.ViewModels
             CallPropertyChanged(propertyName);
             return true;
         }
+        protected bool SetValue<T>(ref T field, T value, [CallerMemberName] string propertyName = null) => SetValue(propertyName, ref field, value);
         /// <summary>
         /// Stores the value through the setter (a value kept in a model) and raises the change;
         /// false when the value was the same.
@@ -34,6 +36,11 @@ namespace Zalledor.UI.ViewModels
             CallPropertyChanged(propertyName);
             return true;
         }
+
+        /// <summary>
+        /// The child view model, created on first use.
+        /// </summary>
+        protected T GetOrCreateChild<T>(ref T field) where T : class, new() => field ?? (field = new T());
 
         /// <summary>
         /// Refreshes every binding of the view model.

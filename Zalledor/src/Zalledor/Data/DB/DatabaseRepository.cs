@@ -15,6 +15,8 @@ namespace Zalledor.Data.DB
 
     public static class DatabaseRepository
     {
+        public static DictionaryProvider DictionaryProvider { get; } = new DictionaryProvider();
+
         public static Company GetCompany(int id) => DbManager.Execute<Company>(
             "SELECT fm_index AS \"Id\", fm_nazwa AS \"Name\", fm_nazwaskr AS \"ShortName\" FROM tb_firma WHERE fm_index = {0}", id).FirstOrDefault();
 

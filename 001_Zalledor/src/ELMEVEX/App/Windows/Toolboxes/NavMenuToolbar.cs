@@ -124,7 +124,7 @@ namespace ELMEVEX.App.Windows.Toolboxes
 
     internal IEnumerable<AppWindowIdentity> GetWindows()
     {
-      var windows = Window.Desktop.WindowsProvider.GetIdentities();
+      IEnumerable<AppWindowIdentity> windows = Window.Desktop.WindowsProvider.GetIdentities();
       if (WindowIdentitySelector != null)
         windows = windows.Where(WindowIdentitySelector);
 

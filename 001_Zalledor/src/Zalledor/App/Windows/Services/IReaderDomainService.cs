@@ -19,4 +19,10 @@ namespace Zalledor.App.Windows.Services
         float Order { get; }
         Action Resolve(string code);
     }
+    /// <summary>
+    /// An interpreter asked before the others, whichever interpreter was used last.
+    /// </summary>
+    public interface IReaderCodeInterpreterWithIgnoringLastUsed : IReaderCodeInterpreter
+    {
+    }
 }

@@ -9,13 +9,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FenraNix.ComponentModel.Composition;
-using FenraNix.Reflection;
+using ELMEVEX.Reflection;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Editors;
 using ELMEVEX.UI.Desktop;
-using FenraNix.UI.Forms;
+using ELMEVEX.App.Windows;
 
 namespace Zalledor.App.Windows.Services
 {

@@ -1,0 +1,181 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using FenraNix.DB.Postgres;
+using Npgsql;
+using Xunit;
+using Zalledor.Data.DB;
+
+namespace Zalledor.App.Tests
+{
+    /// <summary>
+    /// The app as its launcher starts it: Zalledor.App.exe under Mono with the launcher's
+    /// arguments, on the display the tests run on (xdotool finds and clicks its windows), against
+    /// databases of its own on the test PostgreSQL.
+    /// </summary>
+    public sealed class AppStartTests : IDisposable
+    {
+        private static readonly string s_host = Environment.GetEnvironmentVariable("PGHOST") ?? "localhost";
+        private static readonly string s_port = Environment.GetEnvironmentVariable("PGPORT") ?? "5432";
+        private readonly string m_db = "app_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        private Process m_app;
+
+        private static string AppFolder
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "Apps.sln")))
+                    dir = dir.Parent;
+                return new[] { "Release", "Debug" }.Select(x => Path.Combine(dir.FullName, "035_ZalledorApp", "bin", x, "net48"))
+                    .Where(x => File.Exists(Path.Combine(x, "Zalledor.App.exe")))
+                    .OrderByDescending(x => File.GetLastWriteTimeUtc(Path.Combine(x, "Zalledor.App.exe"))).First();
+            }
+        }
+        private string ConnectionString => new NpgsqlConnectionStringBuilder(PgSqlLinkProvider.CreateConnectionString()) { Database = m_db, Pooling = false }.ConnectionString;
+
+        private void Start(params string[] args)
+        {
+            var info = new ProcessStartInfo("mono", "Zalledor.App.exe " + string.Join(" ", args.Select(x => "\"" + x + "\"")))
+            {
+                WorkingDirectory = AppFolder,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            m_app = Process.Start(info);
+            m_app.OutputDataReceived += (s, e) => { };
+            m_app.ErrorDataReceived += (s, e) => { };
+            m_app.BeginOutputReadLine();
+            m_app.BeginErrorReadLine();
+        }
+        private string[] StartArgs(string command, string login, string password) =>
+            new[] { "allaren_launcher", "1.0", "0", command, "", "main", s_host + ":" + s_port, m_db, Environment.GetEnvironmentVariable("PGUSER") ?? "postgres", Environment.GetEnvironmentVariable("PGPASSWORD") ?? "postgres", login, password, "-pass_not_enc" };
+
+        private static bool WaitFor(Func<bool> condition, int seconds = 90)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(500))
+                if (condition())
+                    return true;
+            return false;
+        }
+        private static string[] XDoTool(string arguments)
+        {
+            using (var p = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                var output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            }
+        }
+        private static string[] Windows(string name) => XDoTool("search --onlyvisible --name \"^" + name + "$\"");
+        private string SessionFile(string name)
+        {
+            var sessions = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Allaren", "Sessions");
+            var folder = Directory.Exists(sessions) ? Directory.GetDirectories(sessions, "*_" + m_app.Id).FirstOrDefault() : null;
+            return folder == null ? null : Path.Combine(folder, name);
+        }
+        private object Scalar(string sql)
+        {
+            using (var connection = new NpgsqlConnection(ConnectionString))
+            using (var command = new NpgsqlCommand(sql, connection))
+            {
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+        private void CreateDatabase(bool structure)
+        {
+            if (structure)
+            {
+                DbVersionManager.CreateDatabaseStructure(ConnectionString, true);
+                DbManager.NotifyManager.Dispose();
+                NpgsqlConnection.ClearAllPools();
+            }
+            else
+            {
+                using (var link = new PgSqlLinkProvider(new NpgsqlConnectionStringBuilder(ConnectionString) { Database = "postgres" }.ConnectionString).CreateLink())
+                    link.ExecuteNonQuery("CREATE DATABASE \"" + m_db + "\"");
+            }
+        }
+
+        public void Dispose()
+        {
+            if (m_app != null && !m_app.HasExited)
+                m_app.Kill();
+            m_app?.WaitForExit(10000);
+            NpgsqlConnection.ClearAllPools();
+            using (var link = new PgSqlLinkProvider(new NpgsqlConnectionStringBuilder(ConnectionString) { Database = "postgres" }.ConnectionString).CreateLink())
+                link.ExecuteNonQuery("DROP DATABASE IF EXISTS \"" + m_db + "\" WITH (FORCE)");
+        }
+
+        [Fact]
+        public void CreateDb_CreatesTheDatabaseWithItsAdministrator()
+        {
+            CreateDatabase(false);
+            Start(StartArgs("create_db", "", ""));
+            Assert.True(WaitFor(() => Windows("CreateDatabaseStructureViewModel").Length == 1), "the create_db window did not open");
+
+            // The window's Create command, the first button of its ribbon.
+            XDoTool("mousemove --window " + Windows("CreateDatabaseStructureViewModel")[0] + " 32 37 click 1");
+
+            Assert.True(WaitFor(() => Convert.ToInt32(Scalar("SELECT count(*) FROM information_schema.tables WHERE table_name = 'tb_pracownicy'")) == 1
+                && Convert.ToInt32(Scalar("SELECT count(*) FROM tb_pracownicy WHERE p_login = 'admin'")) == 1), "the structure and the administrator were not created");
+        }
+
+        [Fact]
+        public void Start_LogsInAndShowsTheMainWindowWithItsDesktop()
+        {
+            CreateDatabase(true);
+            Start(StartArgs("start", "admin", "admin"));
+
+            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the main window did not open");
+            // The station's session is the administrator's.
+            Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
+            // The first desktop opens with its navigation window, which lists the app's windows.
+            Assert.True(WaitFor(() => Windows("Menu").Length >= 1 && Windows("Clock").Length >= 1, 30), "the desktop's navigation window is missing");
+        }
+
+        [Fact]
+        public void Start_WithAWrongPassword_IsRefusedWithTheAppsMessage()
+        {
+            CreateDatabase(true);
+            Start(StartArgs("start", "admin", "wrong"));
+
+            Assert.True(WaitFor(() => SessionFile("exceptions.txt") is string file && File.Exists(file)
+                && File.ReadAllText(file).Contains(Resources.Names.AllarenAppContextManager_LoginUser_Nieprawidlowy_login_lub_hasło)), "the login was not refused");
+            Assert.Empty(Windows("AllarenAppWindowVM"));
+            Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
+        }
+
+        [Fact]
+        public void Start_FromAnUnknownLauncher_IsRefusedBeforeTheAppStarts()
+        {
+            CreateDatabase(true);
+            var args = StartArgs("start", "admin", "admin");
+            args[0] = "other_launcher";
+            Start(args);
+
+            // The refusal waits on its message; the app itself never started a session.
+            Thread.Sleep(10000);
+            Assert.False(m_app.HasExited);
+            Assert.Null(SessionFile("session.txt"));
+            Assert.Empty(Windows("AllarenAppWindowVM"));
+            Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
+        }
+
+        [Fact]
+        public void Version_WritesThePackageFile()
+        {
+            var file = Path.Combine(AppFolder, "package.info");
+            File.Delete(file);
+            Start("allaren_launcher", "1.0", "0", "version");
+
+            Assert.True(m_app.WaitForExit(60000), "the app did not end");
+            Assert.Equal("allaren_app", File.ReadAllLines(file)[0]);
+        }
+    }
+}
