@@ -16,6 +16,7 @@ namespace FenraNix.UI
         public void AddRange(IEnumerable<UIMenuItem> items) => Items.AddRange(items);
         public void Add(object icon, string caption, Func<IUICommandResult> action) => Items.Add(new UIMenuItem(icon, caption, action));
         public void Add(object icon, string caption, Action action) => Items.Add(new UIMenuItem(icon, caption, action));
+        public void Add(string caption, Action action) => Add(null, caption, action);
 
         public IEnumerator<UIMenuItem> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using FenraNix.UI;
 using UrlopPlugin.Helpers;
 using UrlopPlugin.Enums;
+using UrlopPlugin.Extensions;
 
 namespace UrlopPlugin.UI.Ribbon
 {

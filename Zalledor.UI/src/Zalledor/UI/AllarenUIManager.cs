@@ -200,6 +200,7 @@ namespace Zalledor.UI
         /// type through <see cref="DialogManager"/>.
         /// </summary>
         public static void ShowRecord(RecordInfo record) => DialogManager.ShowRecordDialog(record.DataType, record.ID);
+        public static void ShowRecordDialog(Zalledor.Data.DT.RecordTID tid) => DialogManager.ShowRecordDialog((Zalledor.Internal.Enums.eDataType)tid.DataType, tid.ID);
 
         #endregion
 
