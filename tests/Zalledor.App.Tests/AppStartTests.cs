@@ -168,6 +168,31 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
+        public void Reader_LogsInAndShowsTheReaderWindow()
+        {
+            CreateDatabase(true);
+            Start(StartArgs("reader", "admin", "admin"));
+
+            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the reader window did not open");
+            Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
+        }
+
+        [Fact]
+        public void UpgradeDb_RunsTheUpgradePlanAndStampsTheVersion()
+        {
+            CreateDatabase(true);
+            const string old = "\"2000-01-01T00:00:00\"";
+            Scalar("UPDATE settings SET value = '" + old + "' WHERE name = 'AllarenDatabaseVersion'");
+            Start(StartArgs("upgrade", "admin", "admin"));
+            Assert.True(WaitFor(() => Windows("DbServiceModeViewModel").Length == 1), "the upgrade window did not open");
+
+            // The window's Execute command, the first button of its ribbon.
+            XDoTool("mousemove --window " + Windows("DbServiceModeViewModel")[0] + " 37 37 click 1");
+
+            Assert.True(WaitFor(() => (string)Scalar("SELECT value FROM settings WHERE name = 'AllarenDatabaseVersion'") != old), "the version was not stamped");
+        }
+
+        [Fact]
         public void Version_WritesThePackageFile()
         {
             var file = Path.Combine(AppFolder, "package.info");

@@ -414,6 +414,21 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
             ShowApplicationButtonContent();
         }
 
+        /// <summary>
+        /// The ribbon's window takes the whole screen, without its frame (the reader station).
+        /// </summary>
+        public bool FullScreen
+        {
+            get => FindForm() is Form form && form.FormBorderStyle == FormBorderStyle.None && form.WindowState == FormWindowState.Maximized;
+            set
+            {
+                if (!(FindForm() is Form form))
+                    return;
+                form.FormBorderStyle = value ? FormBorderStyle.None : FormBorderStyle.Sizable;
+                form.WindowState = value ? FormWindowState.Maximized : FormWindowState.Normal;
+            }
+        }
+
         public void HideApplicationButtonContent()
         {
             HideApplicationButtonContentControl();
