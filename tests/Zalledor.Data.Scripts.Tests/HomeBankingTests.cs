@@ -7,6 +7,7 @@ using FenraNix.ComponentModel.Composition;
 using FenraNix.DB.Postgres;
 using Npgsql;
 using Xunit;
+using Zalledor.Plugins;
 using Zalledor.Data.DB;
 using Zalledor.Data.Scripts.Interfaces.HomeBanking;
 using Zalledor.Data.Scripts.Interfaces.HomeBanking.Helpers;
@@ -86,11 +87,18 @@ namespace Zalledor.Data.Scripts.Tests
     public class HomeBankingTests : IClassFixture<PaymentsDatabase>
     {
         private readonly PaymentsDatabase m_db;
+        // The formats come as the app gets them: its plug-in manager loads modules/.
+        private static readonly Lazy<AggregateCatalog> s_plugins = new Lazy<AggregateCatalog>(() =>
+        {
+            var catalog = new AggregateCatalog();
+            AllarenPluginManager.LoadPlugins(catalog);
+            return catalog;
+        });
 
         public HomeBankingTests(PaymentsDatabase db)
         {
             m_db = db;
-            ApplicationComponentManager.Manager = new ExportComponentManager(new AssemblyCatalog(typeof(SimpleHomeBanking).Assembly));
+            ApplicationComponentManager.Manager = new ExportComponentManager(s_plugins.Value);
             ApplicationComponentManager.Manager.Register(new ExportComponent<IOutTransferInitializer>(null, typeof(IOutTransferInitializer), typeof(PaymentsInitializer), new Uri("test://payments"), () => new PaymentsInitializer(), null));
         }
 
@@ -108,6 +116,8 @@ namespace Zalledor.Data.Scripts.Tests
         [Fact]
         public void Factory_FindsTheThreeFormats_AndExportsPaymentsToAStreamInEach()
         {
+            Assert.Equal(new[] { "Plugins.KHWzorzecPozycjaProcessor.dll", "Zalledor.Scripts.SimpleHomeBankingPlugin.dll" },
+                AllarenPluginManager.Plugins.Where(x => x.Status == AllarenPluginStatus.Loaded).Select(x => Path.GetFileName(x.StartupAssembly.FileName)).OrderBy(x => x));
             var formats = HomeBankingClassFactory.ClassFactory().Where(x => x != null).ToDictionary(x => x.FormatName);
             Assert.Equal(new[] { "Elixir PLI (15 pól)", "Elixir PLI (16 pól)", "Simple Home Banking" }, formats.Keys.OrderBy(x => x));
 

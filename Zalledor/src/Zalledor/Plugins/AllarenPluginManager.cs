@@ -33,8 +33,9 @@ namespace Zalledor.Plugins
     }
 
     /// <summary>
-    /// Loads the plugin assemblies (a public IPlugin class) from the program folder and its
-    /// "modules" folder and adds them to the MEF catalog; in safe mode none is loaded.
+    /// Loads the plugin assemblies (a public IPlugin class) from the program folder, and every
+    /// assembly of its "modules" folder, and adds them to the MEF catalog; in safe mode none is
+    /// loaded.
     /// </summary>
     public static class AllarenPluginManager
     {
@@ -71,7 +72,9 @@ namespace Zalledor.Plugins
                     continue;
                 }
                 var entryTypes = GetTypes(assembly).Where(x => x.IsPublic && x.IsClass && !x.IsAbstract && typeof(IPlugin).IsAssignableFrom(x)).ToList();
-                if (entryTypes.Count == 0)
+                // In "modules" an assembly is a plugin by being there: script plugins (home banking
+                // formats, posting-template processors) have no entry class, only their exports.
+                if (entryTypes.Count == 0 && !string.Equals(Path.GetDirectoryName(file), modules, StringComparison.OrdinalIgnoreCase))
                     continue;
 
                 var plugin = new AllarenPlugin(file);
