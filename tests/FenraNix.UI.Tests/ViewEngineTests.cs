@@ -10,6 +10,7 @@ using FenraNix.UI.Controls.Common;
 using FenraNix.UI.Controls.Editors;
 using FenraNix.UI.Controls.Layouts;
 using FenraNix.UI.Controls.Lists;
+using FenraNix.UI.Controls.Panels;
 using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Design.Controls;
 using FenraNix.UI.Design.Models;
@@ -97,6 +98,20 @@ public class ViewEngineTests
         public bool AutoSize { get; set; }
         public int Width { get; set; }
     }
+    private class Page : Fake, ITabbedPage
+    {
+        public object Content { get; set; }
+        public string Caption { get; set; }
+        public object Icon { get; set; }
+        public void SuspendLayout() { }
+        public void ResumeLayout(bool performLayout) { }
+    }
+    private class Tabs : Fake, ITabbedControl
+    {
+        public IList<ITabbedPage> Pages { get; } = new List<ITabbedPage>();
+        public ITabbedPage ActivePage { get; set; }
+        public ITabbedPage CreatePage() => new Page();
+    }
     private class Grid : Fake, IGridControl
     {
         public IList<IGridControlColumn> Columns { get; } = new List<IGridControlColumn>();
@@ -125,6 +140,7 @@ public class ViewEngineTests
         public override IButtonControl CreateButtonControl() => Add(new Button());
         public override IWindow CreateDialogWindow() => Add(new Window());
         public override IGridControl CreateGridControl() => Add(new Grid());
+        public override ITabbedControl CreateTabbedControl() => Add(new Tabs());
         public override ILabelControl CreateLabelControl() => WithLabels ? Add(new Label()) : null;
         public override IStackLayoutControl CreateStackLayoutControl() => WithLabels ? Add(new Stack()) : null;
     }
@@ -205,6 +221,34 @@ public class ViewEngineTests
         public int Count { get; set; } = 2;
     }
 
+    public class Notifying : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+        protected void Changed(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+    }
+    public class Win
+    {
+        public string Caption { get; set; }
+        public object Content { get; set; }
+    }
+    public class Desk : Notifying
+    {
+        private Win _active;
+        public Shell Owner { get; set; }
+        public string Caption { get; set; }
+        [UIWorkspace(nameof(Active), "Id", nameof(Active), "IsPanel")]
+        public System.Collections.ObjectModel.ObservableCollection<Win> Windows { get; } = new System.Collections.ObjectModel.ObservableCollection<Win>();
+        public Win Active { get => _active; set { _active = value; Changed(nameof(Active)); } }
+    }
+    [UIWindow(UIWindowType.Dialog)]
+    public class Shell : Notifying
+    {
+        public Shell() => Desks = new List<Desk> { new Desk { Owner = this, Caption = "One" }, new Desk { Owner = this, Caption = "Two" } };
+        [UIMultiWorkspace(nameof(ActiveDesk), "Id")]
+        public List<Desk> Desks { get; }
+        public Desk ActiveDesk { get; set; }
+    }
+
     public class Variant
     {
         public bool ShowA { get; set; }
@@ -269,6 +313,30 @@ public class ViewEngineTests
         Assert.Equal(new[] { "State", "Service" }, general.Children.Select(x => ((UIDataControlModel)x.Content).Property.Name));
         var other = Assert.IsType<UIGroupViewModel>(root.Children[1]);
         Assert.Equal("Inner", Assert.IsType<UIGroupViewModel>(other.Content).Caption);
+    }
+
+    [Fact]
+    public void Workspaces_ShowTheirItemsAsPages_AndFollowTheListAndTheActiveItem()
+    {
+        var platform = new Platform();
+        var shell = new Shell { };
+        shell.ActiveDesk = shell.Desks[1];
+        var window = (Window)platform.Show(shell);
+
+        // The shell's own members (a desk's owner) stay out: only the annotated workspaces show.
+        var desks = Assert.IsType<Tabs>(window.Content);
+        Assert.Equal(new[] { "One", "Two" }, desks.Pages.Select(x => x.Caption));
+        Assert.Same(desks.Pages[1], desks.ActivePage);
+
+        var windows = Assert.IsType<Tabs>(desks.Pages[0].Content);
+        var control = new Editor();
+        var win = new Win { Caption = "Clock", Content = control };
+        shell.Desks[0].Windows.Add(win);
+        Assert.Same(control, Assert.Single(windows.Pages).Content);
+        shell.Desks[0].Active = win;
+        Assert.Same(windows.Pages[0], windows.ActivePage);
+        shell.Desks[0].Windows.Remove(win);
+        Assert.Empty(windows.Pages);
     }
 
     [Fact]
