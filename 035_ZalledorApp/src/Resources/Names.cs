@@ -153,7 +153,9 @@ namespace Zalledor.App.Resources
         public static string StartWorkOnNewTaskCommand_Caption_Praca_na_nowym_zdarzeniu => "Praca na nowym zdarzeniu";
         public static string StopWorkCommand_Caption_Zakonczenie_pracy => "Zakonczenie pracy";
         public static string StrukturtKonstrukcyjneImportCommand_Caption_Struktury_konstrukcyjne => "Struktury konstrukcyjne";
+        public static string SwitchCompanyCommand => "Switch company";
         public static string SwitchCompanyOffice => "Switch company office";
+        public static string SwitchUserCommand => "Switch user";
         public static string SwitchUserCommand_SwitchUser => "Switch user";
         public static string SynchApiLoginsToAllarenServiceCommand_Caption => "Synch api logins to allaren service";
         public static string SynchApiLoginsToAllarenServiceCommand_DoneF => "Dodano: {0}, usunięto: {1}";

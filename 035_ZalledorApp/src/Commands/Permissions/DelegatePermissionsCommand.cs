@@ -14,7 +14,7 @@ namespace Zalledor.App.Commands.Permissions
         /// <summary>
         /// Starts as "none" until the first Refresh decides from the real user's delegation state.
         /// </summary>
-        private IconItem _icon = AllarenIcons.UserPermissionsNone;
+        private object _icon = AllarenIcons.UserPermissionsNone;
 
 
         #region Properties

@@ -31,7 +31,7 @@ namespace Zalledor.App.Commands.StatusBar
             // change notifications.
             if (start == DateTime.MinValue)
             {
-                if (!m_status.Available)
+                if (!m_status.IsAvailable)
                     return;
                 m_caption = null;
                 m_status = UICommandStatus.UnavailableHidden;
@@ -52,7 +52,7 @@ namespace Zalledor.App.Commands.StatusBar
             var id = MUserWorkHelper.GetCurrentWorkID();
             // Only positive identifiers refer to an existing work record.
             if (id > 0)
-                AllarenUIManager.ShowRecord(new RecordInfo(Enums.eDataType._PracaCzasozliczarki, id));
+                AllarenUIManager.ShowRecord(new RecordInfo(Internal.Enums.eDataType._PracaCzasozliczarki, id));
         }
     }
 }

@@ -20,6 +20,7 @@ namespace Zalledor.Internal.Enums
         CRM__Events__StageType__Search,
         CRM__Events__User__Search,
         MBasicObject,
-        MSchematWymiany
+        MSchematWymiany,
+        Zdarzenie
     }
 }

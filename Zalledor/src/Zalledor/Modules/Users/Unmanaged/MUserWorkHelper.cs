@@ -1,3 +1,6 @@
+using System;
+using Zalledor.Data.DB;
+
 namespace Zalledor.Modules.Users.Unmanaged
 {
     /// <summary>
@@ -9,5 +12,18 @@ namespace Zalledor.Modules.Users.Unmanaged
         public static void Stop()
         {
         }
+
+        /// <summary>
+        /// The start of the user's open work; <see cref="DateTime.MinValue"/> when none is open.
+        /// </summary>
+        public static DateTime GetCurrentWorkStartDateTime() => DateTime.MinValue;
+        /// <summary>
+        /// The id of the user's open work record; 0 when none is open.
+        /// </summary>
+        public static int GetCurrentWorkID() => 0;
+        /// <summary>
+        /// The record the open work is done for; null when no work is open.
+        /// </summary>
+        public static RecordInfo GetCurrentWorkFor() => null;
     }
 }
