@@ -1,11 +1,14 @@
 using DevExpress.LookAndFeel;
 using DevExpress.Skins;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using XtraSkin = DevExpress.Skins.Skin;
 
 namespace FenraNix.UI.DevForms
 {
-    static class DvSkinReader
+    public static class DvSkinReader
     {
         private static SkinContainer SkinContainer => SkinManager.Default.Skins[CurrentSkinName] ?? SkinManager.Default.Skins[0];
         private static XtraSkin CommonSkin => SkinContainer.GetSkin(SkinProductId.Common);
@@ -23,5 +26,11 @@ namespace FenraNix.UI.DevForms
 
         public static Color HighlightColor => CommonSkin.Colors.GetColor(CommonColors.Highlight);
         #endregion
+
+        /// <summary>
+        /// The colours above, each with its name.
+        /// </summary>
+        public static IEnumerable<(string Name, Color Value)> GetDvColors() =>
+            typeof(DvSkinReader).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(x => x.PropertyType == typeof(Color)).Select(x => (x.Name, (Color)x.GetValue(null, null)));
     }
 }

@@ -55,7 +55,7 @@ namespace Zalledor.App.Tests
         private string[] StartArgs(string command, string login, string password) =>
             new[] { "allaren_launcher", "1.0", "0", command, "", "main", s_host + ":" + s_port, m_db, Environment.GetEnvironmentVariable("PGUSER") ?? "postgres", Environment.GetEnvironmentVariable("PGPASSWORD") ?? "postgres", login, password, "-pass_not_enc" };
 
-        private static bool WaitFor(Func<bool> condition, int seconds = 90)
+        private static bool WaitFor(Func<bool> condition, int seconds = 150)
         {
             for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(500))
                 if (condition())

@@ -1,5 +1,4 @@
 using Zalledor.App.Attributes;
-using Zalledor.Logic.Modules.Core.Sections;
 using System;
 using System.Collections.Generic;
 using FenraNix.UI;

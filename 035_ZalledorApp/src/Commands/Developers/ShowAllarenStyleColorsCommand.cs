@@ -25,8 +25,8 @@ namespace Zalledor.App.Commands.Developers
             foreach (var skinProp in typeof(DvSkinInfo).GetProperties(BindingFlags.Instance | BindingFlags.Public))
                 if (skinProp.PropertyType == typeof(Color))
                 {
-                    // Passes a null target, so the getter does not read any instance state.
-                    var color = (Color)skinProp.GetValue(null, null);
+                    // The colours of the skin the program draws with.
+                    var color = (Color)skinProp.GetValue(DvSkinManager.CurrentSkin, null);
 
                     list.Add(new StyleColorModel
                     {

@@ -4,6 +4,7 @@ using System.Linq;
 using DevExpress.LookAndFeel;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
+using FenraNix.UI.DevForms;
 using Zalledor.App.Resources;
 using Zalledor.App.Commands.Standard;
 using Zalledor.UI.DV;

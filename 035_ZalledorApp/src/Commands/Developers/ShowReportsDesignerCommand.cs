@@ -4,7 +4,6 @@ using Zalledor.App.Attributes;
 using Zalledor.ResourcesClasses;
 using Zalledor.UI;
 using Zalledor.UI.Reports;
-using Zalledor.UI.Reports.UnitManagers;
 
 namespace Zalledor.App.Commands.Developers
 {

@@ -8,6 +8,7 @@ namespace FenraNix.UI.Controls.Views
 {
     public interface IDynamicViewControl
     {
+        object Source { get; set; }
     }
     public interface IMapViewControl
     {

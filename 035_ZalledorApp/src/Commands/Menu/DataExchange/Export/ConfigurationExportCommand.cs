@@ -1,4 +1,3 @@
-using Zalledor.Attributes;
 using Zalledor.App.Attributes;
 using Zalledor.Data.Configuration;
 using Zalledor.Internal.Enums;

@@ -3,7 +3,6 @@ using Zalledor.Internal.Enums;
 using Zalledor.ResourcesClasses;
 using Zalledor.Settings;
 using Zalledor.UI;
-using Zalledor.UI.Routing;
 
 namespace Zalledor.App.Commands.Menu.DataExchange.Export
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using Zalledor.App.Attributes;
-using Zalledor.Attributes;
 using Zalledor.Core;
 using Zalledor.Data.DB;
 using Zalledor.UI;

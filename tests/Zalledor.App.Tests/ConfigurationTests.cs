@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using FenraNix.DB.Postgres;
+using Npgsql;
+using Xunit;
+using Zalledor.Data.Configuration;
+using Zalledor.Data.DB;
+using Zalledor.Settings;
+
+namespace Zalledor.App.Tests
+{
+    /// <summary>
+    /// The configuration export and import of the Data exchange menu, against a database of its
+    /// own made by the create_db path.
+    /// </summary>
+    public sealed class ConfigurationTests : IDisposable
+    {
+        private readonly string m_db = "app_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        private readonly string m_connectionString;
+
+        public ConfigurationTests()
+        {
+            m_connectionString = new NpgsqlConnectionStringBuilder(PgSqlLinkProvider.CreateConnectionString()) { Database = m_db }.ConnectionString;
+            DbVersionManager.CreateDatabaseStructure(m_connectionString, true);
+        }
+
+        public void Dispose()
+        {
+            DbManager.NotifyManager.Dispose();
+            NpgsqlConnection.ClearAllPools();
+            using (var link = new PgSqlLinkProvider(new NpgsqlConnectionStringBuilder(m_connectionString) { Database = "postgres", Pooling = false }.ConnectionString).CreateLink())
+                link.ExecuteNonQuery("DROP DATABASE IF EXISTS \"" + m_db + "\" WITH (FORCE)");
+        }
+
+        private object StoredValue(string name, string column)
+        {
+            using (var connection = new NpgsqlConnection(m_connectionString))
+            using (var command = new NpgsqlCommand("SELECT " + column + " FROM settings WHERE name = @name", connection))
+            {
+                command.Parameters.AddWithValue("name", name);
+                connection.Open();
+                return command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void ExportedFile_ImportedBack_RestoresTheSharedSettingsOnly_AsTheyWereStored()
+        {
+            var global = new SettingLocation(string.Empty, "General", "ConfigTest_Global", SettingOwnerType.Global, null);
+            var program = new SettingLocation(string.Empty, "Other", "ConfigTest_Program", SettingOwnerType.Program, null);
+            var user = new SettingLocation(string.Empty, "Other", "ConfigTest_User", SettingOwnerType.User, null);
+            SettingsManager.SetValue(global, "abc");
+            SettingsManager.SetValue(program, new[] { 1, 2, 3 }, SettingCompression.GZip);
+            SettingsManager.SetValue(user, "mine");
+
+            var export = AllarenConfigurationManager.CreateExportContext();
+            Assert.DoesNotContain(export.Items, x => x.Location.Name == "ConfigTest_User");
+            var stream = new MemoryStream();
+            AllarenConfigurationManager.Export(export, stream);
+
+            SettingsManager.SetValue(global, null);
+            SettingsManager.SetValue(program, null);
+            Assert.Null(StoredValue("ConfigTest_Global", "value"));
+
+            stream.Position = 0;
+            var import = AllarenConfigurationManager.CreateImportContext(stream);
+            Assert.Equal(export.Items.Count, AllarenConfigurationManager.Import(import));
+
+            Assert.Equal("\"abc\"", StoredValue("ConfigTest_Global", "value"));
+            Assert.Equal(true, StoredValue("ConfigTest_Program", "compressed"));
+            Assert.Equal(new[] { 1, 2, 3 }, SettingsManager.GetValue<int[]>(program));
+        }
+    }
+}
