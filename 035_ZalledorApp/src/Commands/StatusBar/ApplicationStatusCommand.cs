@@ -2,7 +2,6 @@ using Zalledor.App.Attributes;
 using Zalledor.Data.DB;
 using Zalledor.License;
 using Zalledor.Security;
-using Zalledor.ServerConfiguration;
 using Zalledor.Settings;
 using Zalledor.UI;
 using System;

@@ -167,7 +167,7 @@ namespace Zalledor.App.Commands.StatusBar
                     break;
 
                 case DiagnosticType.DatabaseConnections:
-                    m_lastValue = new[]
+                    m_lastValue = new long[]
                     {
                         DbManager.LinkProvider.ActiveConnectionsCount,
                         DbManager.LinkProviderForCursors.ActiveConnectionsCount,
@@ -339,7 +339,7 @@ namespace Zalledor.App.Commands.StatusBar
         class QueryDetails
         {
             [UILayout(343)]
-            [UIStatic(TextProperty = nameof(DurationText), HorizontalAlignment = TextAlignment.Right)]
+            [UIStatic(TextProperty = nameof(DurationText), HorizontalAlignment = UIAlignment.End)]
             public TimeSpan Duration { get; }
             public string DurationText => AllarenStatistics.GetTimeString(Duration.Ticks);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Zalledor.App.Attributes;
-using Zalledor.Runtime;
 using Zalledor.UI;
 using FenraNix.UI;
 

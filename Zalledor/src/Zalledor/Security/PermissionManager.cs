@@ -13,6 +13,12 @@ namespace Zalledor.Security
 
         public static bool IsAccessLoggingSkipped => s_skipAccessLogging;
 
+        /// <summary>
+        /// A background recalculation of record permissions is running. This build has no record
+        /// permission systems, so none runs.
+        /// </summary>
+        public static bool IsRecordsUpdateTaskRunning => false;
+
         public static T ExecuteWithSkipAccessLogging<T>(Func<T> func)
         {
             var previous = s_skipAccessLogging;

@@ -1,5 +1,4 @@
 using System;
-using Zalledor.Attributes;
 using Zalledor.App.Attributes;
 using Zalledor.App.Resources;
 using Zalledor.UI.Diagnostics;

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using Zalledor.Attributes;
 using Zalledor.App.Attributes;
 using Zalledor.App.Resources;
 using static Zalledor.ApplicationInfo;

@@ -19,7 +19,7 @@ namespace Zalledor.App.Commands.Menu.Help
 
         public override IUICommandResult ExecuteWithResult()
         {
-            return ShowWindow(new RegisterDatabaseViewModel());
+            return UICommand.ShowWindow(new RegisterDatabaseViewModel());
         }
     }
 }

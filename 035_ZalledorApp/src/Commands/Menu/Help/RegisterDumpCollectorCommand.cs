@@ -1,7 +1,6 @@
 using System;
 using Zalledor.App.Attributes;
 using Zalledor.App.Resources;
-using Zalledor.Runtime;
 
 namespace Zalledor.App.Commands.Menu.Help
 {

@@ -8,7 +8,7 @@ namespace Zalledor.UI.ViewModels
     /// <summary>
     /// Base of the program's view models: property changes and disposal.
     /// </summary>
-    public abstract class AllarenViewModelBase : BindableObjectBase, IDisposable
+    public abstract class AllarenViewModelBase : TreeRelationObjectBase, IDisposable
     {
         /// <summary>
         /// Stores the value and raises the change; false when the value was the same.

@@ -78,7 +78,7 @@ namespace Zalledor.App.Commands.Standard
             browser.Navigating += (s, e) =>
             {
                 e.Cancel = true;
-                UIManager.ExecuteAsync(this, UICommand.Link(e.Url));
+                UIManager.ExecuteAsync(this, UICommand.Link(e.Url.ToString()));
             };
 
             return browser;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Zalledor.Text.Properties;
 using Zalledor.App.Core.Resources;
 using Zalledor.App.Registration.Controllers;
 using Zalledor.App.Registration.ViewModels;
@@ -16,7 +15,6 @@ using System.Text;
 using System.Windows.Forms;
 using FenraNix.Text;
 using FenraNix.Utils;
-using Zalledor.Common.Properties;
 
 namespace Zalledor.App.Registration.Controllers;
 

@@ -21,9 +21,9 @@ public class AllarenLicenseRegistrationDialog : ILegacyModeDialog
     {
         var licensElement = new RecordInfo(prms.MainParam);
 
-        var ctl = ControllerService.GetController<ICPliki>();
+        var ctl = ControllerService.GetController<ICZalaczniki>();
         // File content is Base64 text; it is decoded to bytes and then read as UTF-8 XML.
-        var pliki = ctl.ZawartoscPlikuObiektu(licensElement.ID);
+        var pliki = ctl.Zawartosc(licensElement.ID);
         var sb = Base64Encoder.Decode(pliki, Base64CharacterSet.Standard);
         var asd = Encoding.UTF8.GetString(sb);
 

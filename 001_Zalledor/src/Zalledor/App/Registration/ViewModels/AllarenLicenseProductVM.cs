@@ -10,7 +10,6 @@ using FenraNix.UI.Annotations;
 using FenraNix.UI.Components.Styles;
 using FenraNix.UI;
 using Zalledor.UI;
-using FenraNix.ComponentModel.TreeRelationObject;
 using FenraNix.Utils;
 
 namespace Zalledor.App.Registration.ViewModels;

@@ -9,7 +9,7 @@ using Zalledor.UI.Dialogs;
 using Zalledor.UI.ViewModels;
 using JetBrains.Annotations;
 using FenraNix.ComponentModel;
-using FenraNix.ComponentModel.TreeRelationObject;
+using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Components.Styles;
 using FenraNix.Utils;

@@ -4,7 +4,6 @@ using Zalledor.Licensing;
 using Zalledor.UI.ViewModels;
 
 using Zalledor.App.Core.Resources;
-using FenraNix.ComponentModel.TreeRelationObject;
 using FenraNix.UI.Annotations;
 using FenraNix.Utils;
 

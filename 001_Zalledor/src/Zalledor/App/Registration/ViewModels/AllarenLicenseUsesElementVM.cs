@@ -7,7 +7,6 @@ using Zalledor.App.Core.Resources;
 using JetBrains.Annotations;
 using FenraNix.UI.Annotations;
 using FenraNix.ComponentModel;
-using FenraNix.ComponentModel.TreeRelationObject;
 using FenraNix.UI.Components;
 using FenraNix.Utils;
 using System.ComponentModel;
