@@ -126,6 +126,7 @@ namespace Zalledor.App.Resources
         public static string RunGcCommand_Caption_Uruchom_Garbage_Collector => "Uruchom Garbage Collector";
         public static string RunVacuumFullCommand_Caption_Wykonaj_Vacuum_Full_na_bazie_danych => "Wykonaj Vacuum Full na bazie danych";
         public static string SaveDesktopStateAsDefaultCommand_Caption_Zapisz_uklad_jako_domyslny => "Zapisz uklad jako domyslny";
+        public static string SaveDesktopStateAsDefaultCommand_ExecuteWithResult_Uklad_zawiera_okna_uzytkownika => "Uklad zawiera okna uzytkownika i nie moze byc zapisany jako domyslny";
         public static string SaveListReportStateToDbCommand_Caption_Zapisz_uklad_listy_jako => "Zapisz uklad listy jako";
         public static string SendApplicationChangeRequestCommand_Caption_Wyslij_sugestie_zmian_do_ZENDELOR => "Wyslij sugestie zmian do ZENDELOR";
         public static string ShowAllarenStyleColorsCommand_Caption_Pokaz_kolory_stylu_Allaren => "Pokaz kolory stylu Allaren";

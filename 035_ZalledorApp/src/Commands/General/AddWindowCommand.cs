@@ -53,7 +53,7 @@ namespace Zalledor.App.Commands.General
 
             // The tab view is unlocked even when nothing is added, so the desktop stays unlocked
             // after a cancel.
-            if (desktop.ViewType == DocumentManagerViewType.Tabs) desktop.ViewLocked = false;
+            if (desktop.ViewType == DocumentManagerViewType.Tabbed) desktop.ViewLocked = false;
             if (selectedWindow != null) desktop.AddWindow(selectedWindow, true);
         }
 

@@ -5,6 +5,7 @@ using Zalledor.Services.Web.API;
 using Zalledor.UI;
 using ELMEVEX.Threading;
 using FenraNix.UI;
+using FenraNix.UI.Drawing;
 
 namespace Zalledor.App.Commands.QuickAccess
 {

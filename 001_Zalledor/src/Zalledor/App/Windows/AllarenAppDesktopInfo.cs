@@ -57,11 +57,15 @@ namespace Zalledor.App.Windows
         /// </summary>
         public static IStateReader GetDesktopDefaultStateReader(Guid desktopId)
         {
-            var fn = Path.Combine(ApplicationInfo.Folders.LayoutsDirectory, $"desktop_{desktopId:N}.json");
+            var fn = GetDesktopDefaultStateFileName(desktopId);
             if (!File.Exists(fn))
                 return null;
 
             return new LocalStateStore(fn);
         }
+        /// <summary>
+        /// The file of the desktop's default layout.
+        /// </summary>
+        public static string GetDesktopDefaultStateFileName(Guid desktopId) => Path.Combine(ApplicationInfo.Folders.LayoutsDirectory, $"desktop_{desktopId:N}.json");
     }
 }

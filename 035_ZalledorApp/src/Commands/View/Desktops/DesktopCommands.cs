@@ -9,6 +9,7 @@ using ELMEVEX.IO;
 using ELMEVEX.UI.Desktop.Controls.Panels;
 using Zalledor.UI;
 using Zalledor.App.Resources;
+using Zalledor.App.Windows;
 
 namespace Zalledor.App.Commands.View.Desktops
 {
@@ -62,9 +63,9 @@ namespace Zalledor.App.Commands.View.Desktops
         public override float Order => 0;
 
         /// <summary>
-        /// Absolute status: usable only when the active desktop is in maximized view.
+        /// Absolute status: usable only when the active desktop is a widget desktop.
         /// </summary>
-        public override IUICommandStatus Status => UICommandStatus.CreateAbsolute(this.MainWindow?.ActiveDesktop?.ViewType == DocumentManagerViewType.Maximized);
+        public override IUICommandStatus Status => UICommandStatus.CreateAbsolute(this.MainWindow?.ActiveDesktop?.ViewType == DocumentManagerViewType.Widget);
 
         #endregion
 
@@ -176,6 +177,27 @@ namespace Zalledor.App.Commands.View.Desktops
         public override IUICommandStatus Status => this.GetStatusForAllarenDevelopers();
 
         #endregion
+
+
+        #region Methods
+
+        /// <summary>
+        /// Writes the layout as the desktop's default (the file Restore default reads), when every
+        /// window on it can be shared with all users.
+        /// </summary>
+        public override IUICommandResult ExecuteWithResult()
+        {
+            var desktop = this.MainWindow.ActiveDesktop;
+            if (!this.CanSaveForAllUsers(desktop))
+                return UICommand.Message(UIMessageType.Warning, Names.SaveDesktopStateAsDefaultCommand_ExecuteWithResult_Uklad_zawiera_okna_uzytkownika);
+
+            var fileName = AllarenAppDesktopInfo.GetDesktopDefaultStateFileName(desktop.Id);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(fileName));
+            new LocalStateStore(fileName).Write(((IObjectState)desktop).SaveState);
+            return null;
+        }
+
+        #endregion
     }
 
     [AllarenAppCommandExport]
@@ -191,6 +213,20 @@ namespace Zalledor.App.Commands.View.Desktops
 
         public override float Order => 1;
 
+
+        #endregion
+
+
+        #region Methods
+
+        /// <summary>
+        /// Writes the layout to the desktop's own state store, which Restore last reads.
+        /// </summary>
+        public override void Execute()
+        {
+            var desktop = this.MainWindow.ActiveDesktop;
+            desktop.StateStore.Write(((IObjectState)desktop).SaveState);
+        }
 
         #endregion
     }

@@ -1,6 +1,7 @@
 using System;
+using Zalledor.UI;
 
-namespace Zalledor.UI
+namespace Zalledor.Services.Messaging
 {
     /// <summary>
     /// The reminders screen; it is not part of this program yet.

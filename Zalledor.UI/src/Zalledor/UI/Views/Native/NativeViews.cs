@@ -21,6 +21,7 @@ namespace Zalledor.UI.Views.Native
     {
         public NativeCommandInfoCollection CommandInfoCollection { get; set; }
         public object ViewContext { get; set; }
+        public Zalledor.UI.Menu.IMenuContext MenuContext { get; set; }
 
         /// <summary>
         /// Tells the native view its page became active or inactive; there is no native view to tell.
