@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Zalledor
 {
@@ -25,5 +27,16 @@ namespace Zalledor
             s_values[key] = (now + lifetime, value);
             return value;
         }
+
+        /// <summary>
+        /// What is held now: owner type, name, expiry (UTC) and value of each entry.
+        /// </summary>
+        public static IReadOnlyList<(Type owner, string name, DateTime expires, object value)> Entries =>
+            s_values.Select(x => (x.Key.Item1, x.Key.Item2, x.Value.expires, x.Value.value)).ToList();
+
+        /// <summary>
+        /// Drops every entry, so each value is computed anew on its next read.
+        /// </summary>
+        public static void Clear() => s_values.Clear();
     }
 }

@@ -32,6 +32,12 @@ namespace Zalledor
         public static IEnumerable<T> GetExportInstances<T>(string contractName = null) => Manager.GetExportInstances<T>(contractName);
 
         /// <summary>
+        /// Adds an export made at run time to the current Manager (and takes it away again).
+        /// </summary>
+        public static void Register(ExportComponent component) => Manager.Register(component);
+        public static bool Unregister(ExportComponent component) => Manager.Unregister(component);
+
+        /// <summary>
         /// Raised by the current Manager when exports come or go (plug-ins loaded or unloaded).
         /// </summary>
         public static event EventHandler<ExportCollectionChangedEventArgs> ExportCollectionChanged

@@ -1,7 +1,6 @@
 using Zalledor.App.Attributes;
 using Zalledor.App.Commands;
 using Zalledor.Collections;
-using Zalledor.ComponentModel;
 using Zalledor.Data.DB;
 using Zalledor.Data.DT;
 using Zalledor.Internal.Enums;

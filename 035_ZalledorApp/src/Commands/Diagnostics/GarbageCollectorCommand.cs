@@ -1,7 +1,6 @@
 using Zalledor.App.Attributes;
 using System;
 using FenraNix.ComponentModel;
-using FenraNix.Reflection;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 

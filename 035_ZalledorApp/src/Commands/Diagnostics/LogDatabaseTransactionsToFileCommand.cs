@@ -1,5 +1,4 @@
 using Zalledor.App.Attributes;
-using Zalledor.ComponentModel;
 using Zalledor.Data.DB;
 using Zalledor.UI;
 using System;

@@ -24,7 +24,7 @@ namespace Zalledor.App.Commands.Diagnostics
             // The menu order follows the yield order below, so the local address always comes
             // first.
             foreach (var address in GetAddresses())
-                result.Add(address, () => ShowView(address));
+                result.Add(null, address, () => ShowView(address));
 
             return result;
         }

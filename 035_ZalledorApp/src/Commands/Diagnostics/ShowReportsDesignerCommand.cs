@@ -1,6 +1,5 @@
 using Zalledor.App.Attributes;
 using Zalledor.UI.Reports;
-using Zalledor.UI.Reports.UnitManagers;
 using System;
 using FenraNix.UI;
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
+using Zalledor.Internal.Enums;
 using Zalledor.Logic.Attributes;
 using Zalledor.Logic.Controllers;
 
@@ -62,6 +64,25 @@ namespace Zalledor.Logic
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
                 throw;
             }
+        }
+
+        /// <summary>
+        /// A named pipe that serves calls of the API actions (see <see cref="Call"/>); each
+        /// argument is converted to the action's parameter type.
+        /// </summary>
+        public static Pipes.NamedPipeServer CreateApiPipe(string pipeName) => new Pipes.NamedPipeServer(pipeName, CallWithJsonArguments);
+
+        /// <summary>
+        /// The API pipe of a client that acts as that employee and application type.
+        /// </summary>
+        public static Pipes.NamedPipeServer CreateApiPipe(string pipeName, int userId, TypAplikacjiMobilnej applicationType) =>
+            new Pipes.NamedPipeServer(pipeName, CallWithJsonArguments) { UserId = userId, ApplicationType = applicationType };
+
+        private static object CallWithJsonArguments(string actionUrl, JArray args)
+        {
+            var method = GetAction(actionUrl) ?? throw new ArgumentException($"Brak metody API: {actionUrl}");
+            var parameters = method.GetParameters();
+            return Call(actionUrl, parameters.Select((x, i) => i < args.Count ? args[i].ToObject(x.ParameterType) : null).ToArray());
         }
     }
 }

@@ -12,6 +12,8 @@ namespace Zalledor.UI.ViewModels
 
         public static DesignViewModel CreateViewModel(object definition) => new DesignViewModel();
 
+        public static void ShowDesignerUsingJson() => NotAvailable.Show("View Model Designer");
+
         public class SchemeVersion
         {
             public object Definition { get; set; }

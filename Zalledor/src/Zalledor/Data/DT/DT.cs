@@ -50,6 +50,7 @@ namespace Zalledor.Data.DT
     {
         public TableInfo Table { get; private set; }
         internal DTRecord RecordBase { get; private set; }
+        public DTRecord Record => RecordBase;
 
         public int ID => RecordBase.ID;
         public RecordTID TID => new RecordTID(Table.DatabaseName, (int)(Table.DataType ?? 0), ID);
@@ -58,6 +59,7 @@ namespace Zalledor.Data.DT
         {
             Table = table;
             RecordBase = record;
+            record.Owner = this;
         }
 
         public void Commit()
@@ -79,7 +81,7 @@ namespace Zalledor.Data.DT
 
     public abstract class DT<TRecord> : DT where TRecord : DTRecord
     {
-        public TRecord Record => (TRecord)RecordBase;
+        public new TRecord Record => (TRecord)RecordBase;
     }
 
     /// <summary>
@@ -90,6 +92,10 @@ namespace Zalledor.Data.DT
         internal Dictionary<string, object> Values { get; private set; }
         internal HashSet<string> ChangedFields { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         internal string IDColumnName { get; private set; }
+        /// <summary>
+        /// The record object (DT) these fields belong to.
+        /// </summary>
+        internal DT Owner { get; set; }
 
         internal void Load(Dictionary<string, object> values, string idColumnName)
         {
@@ -106,8 +112,11 @@ namespace Zalledor.Data.DT
         public void SetField(string name, object value)
         {
             name = CheckField(name);
+            var oldValue = GetField(name);
             Values[name] = value;
             ChangedFields.Add(name);
+            if (Owner != null)
+                DTFunctionCallContext.Run(new DTFunctionCallContext(DTFunctionTrigger.AfterSetField, Owner, name, oldValue));
         }
 
         protected T Get<T>(string name)

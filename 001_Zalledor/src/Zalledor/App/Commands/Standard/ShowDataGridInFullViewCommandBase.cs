@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using Zalledor.App.Attributes;
 using Zalledor.UI;
-using Zalledor.UI.Views;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Controls.Views;
 
