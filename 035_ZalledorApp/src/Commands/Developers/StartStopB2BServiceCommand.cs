@@ -4,6 +4,7 @@ using Zalledor.App.Attributes;
 using Zalledor.App.Bot;
 using Zalledor.Collections;
 using Zalledor.Services.Bot;
+using Zalledor.Settings;
 using Zalledor.UI;
 using Zalledor.UI.ViewModels;
 using FenraNix.UI;
