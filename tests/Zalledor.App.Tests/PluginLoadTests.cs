@@ -23,7 +23,7 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void TheAppLoadsEveryPluginOfItsModulesFolder()
+        public void TheAppLoadsEveryPluginAndModuleOfItsModulesFolder()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(folder.FullName, "Apps.sln")))
@@ -35,7 +35,7 @@ namespace Zalledor.App.Tests
             {
                 var loader = (Loader)domain.CreateInstanceFromAndUnwrap(typeof(Loader).Assembly.Location, typeof(Loader).FullName);
                 var plugins = loader.Load();
-                Assert.Equal(new[] { "GoogleMapsPlugin.dll", "ImportPlugin.dll", "Plugins.KHWzorzecPozycjaProcessor.dll", "ProdukcjaNaliczanieKoszykowPlugin.dll", "ReklamacjePlugin.dll",
+                Assert.Equal(new[] { "Allaren.dll", "GoogleMapsPlugin.dll", "ImportPlugin.dll", "Plugins.KHWzorzecPozycjaProcessor.dll", "ProdukcjaNaliczanieKoszykowPlugin.dll", "ReklamacjePlugin.dll",
                     "SamochodyLeasingKsiegowanieKHPlugin.dll", "UrlopPlugin.dll", "Zalledor.Scripts.SimpleHomeBankingPlugin.dll" }.Select(x => x + " Loaded "), plugins.OrderBy(x => x));
             }
             finally
