@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using FenraNix.DB.Postgres;
 using Npgsql;
@@ -72,6 +73,35 @@ namespace Zalledor.App.Tests
             }
         }
         private static string[] Windows(string name) => XDoTool("search --onlyvisible --name \"^" + name + "$\"");
+        [StructLayout(LayoutKind.Sequential)]
+        private struct XClientMessageEvent
+        {
+            public int Type;
+            public IntPtr Serial;
+            public int SendEvent;
+            public IntPtr Display, Window, MessageType;
+            public int Format;
+            public IntPtr Data0, Data1, Data2, Data3, Data4;
+            // The rest of the XEvent union, which XSendEvent copies whole.
+            public IntPtr Pad0, Pad1, Pad2, Pad3, Pad4, Pad5, Pad6, Pad7, Pad8, Pad9, Pad10, Pad11;
+        }
+        [DllImport("libX11.so.6")] private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] private static extern IntPtr XInternAtom(IntPtr display, string name, bool onlyIfExists);
+        [DllImport("libX11.so.6")] private static extern int XSendEvent(IntPtr display, IntPtr window, bool propagate, IntPtr mask, ref XClientMessageEvent e);
+        [DllImport("libX11.so.6")] private static extern int XFlush(IntPtr display);
+        [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
+
+        /// <summary>
+        /// What a window manager sends when the window's close box is pressed.
+        /// </summary>
+        private static void CloseWindow(string window)
+        {
+            var display = XOpenDisplay(IntPtr.Zero);
+            var e = new XClientMessageEvent { Type = 33, Window = (IntPtr)long.Parse(window), MessageType = XInternAtom(display, "WM_PROTOCOLS", false), Format = 32, Data0 = XInternAtom(display, "WM_DELETE_WINDOW", false) };
+            XSendEvent(display, e.Window, false, IntPtr.Zero, ref e);
+            XFlush(display);
+            XCloseDisplay(display);
+        }
         private string SessionFile(string name)
         {
             var sessions = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Allaren", "Sessions");
@@ -137,6 +167,23 @@ namespace Zalledor.App.Tests
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
             // The first desktop opens with its navigation window, which lists the app's windows.
             Assert.True(WaitFor(() => Windows("Menu").Length >= 1 && Windows("Clock").Length >= 1, 30), "the desktop's navigation window is missing");
+        }
+
+        [Fact]
+        public void Exit_SignsTheUserOut()
+        {
+            CreateDatabase(true);
+            Start(StartArgs("start", "admin", "admin"));
+            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1 && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
+
+            // The start's message of the day is a native dialog that is not here: its message is
+            // answered first.
+            Thread.Sleep(3000);
+            XDoTool("key Return");
+            CloseWindow(Windows("AllarenAppWindowVM")[0]);
+
+            Assert.True(m_app.WaitForExit(60000), "the app did not end");
+            Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
         }
 
         [Fact]
