@@ -23,6 +23,8 @@ namespace Zalledor.App.Tests
         {
             var cs = new NpgsqlConnectionStringBuilder(m_db.ConnectionString);
             var config = AllarenCommandLineParser.CreateStartArguments(new[] { "allaren_launcher", "1.0", "0", "start", "", "main", cs.Host + ":" + cs.Port, cs.Database, cs.Username, cs.Password, "admin", "admin", "-pass_not_enc" });
+            // The app's own commands: this folder holds the tests, not the app's plug-ins.
+            config.LoadOnlyLogicAssemblies = true;
             AllarenAppLoader.CreateLoadPlan(config).Execute(new SynchronizationContext(), CancellationToken.None);
 
             var commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(null).ToArray(), null).GetCommands().Select(x => x.Command.GetType().Name).ToList();

@@ -176,11 +176,14 @@ namespace Zalledor.App.Tests
             Start(StartArgs("start", "admin", "admin"));
             Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1 && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
 
+            var main = Windows("AllarenAppWindowVM")[0];
             // The start's message of the day is a native dialog that is not here: its message is
-            // answered first.
-            Thread.Sleep(3000);
-            XDoTool("key Return");
-            CloseWindow(Windows("AllarenAppWindowVM")[0]);
+            // closed first.
+            WaitFor(() => Windows("Warning").Length == 1, 30);
+            foreach (var warning in Windows("Warning"))
+                CloseWindow(warning);
+            Thread.Sleep(1000);
+            CloseWindow(main);
 
             Assert.True(m_app.WaitForExit(60000), "the app did not end");
             Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
@@ -222,6 +225,15 @@ namespace Zalledor.App.Tests
 
             Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the reader window did not open");
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
+        }
+
+        [Fact]
+        public void Bot_OpensTheBotWindowWithItsTabs()
+        {
+            CreateDatabase(true);
+            Start(StartArgs("bot", "admin", "admin"));
+
+            Assert.True(WaitFor(() => Windows("BotViewModel").Length == 1 && Windows("General").Length == 1), "the bot window did not open with its tabs");
         }
 
         [Fact]

@@ -161,6 +161,9 @@ namespace FenraNix.UI.Design
                 SetContent(page, content, pageModel);
                 control.Pages.Add(page);
             }
+            // The tabs a window's content opens with take the whole window.
+            if (WindowModel?.Content == model || (WindowModel?.Content as UIStackLayoutModel)?.Children.FirstOrDefault() == model)
+                Builder.Platform.ControlManager?.SetFill(control);
             return control;
         }
         /// <summary>
