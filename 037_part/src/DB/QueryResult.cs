@@ -40,7 +40,7 @@ namespace FenraNix.DB
         public string GetColumnName(int column) => m_columns[column];
         public object GetValue(int row, int column) => m_rows[row][column];
         public T GetValue<T>(int row, int column) => (T)SqlText.ChangeType(m_rows[row][column], typeof(T));
-        public T GetValue<T>(int row, string column) => (T)SqlText.ChangeType(m_rows[row][GetColumnIndex(column)], typeof(T));
+        public T GetValue<T>(int row, string column) => GetValue<T>(row, GetColumnIndex(column));
 
         /// <summary>
         /// Exact name first, then ignoring case.
