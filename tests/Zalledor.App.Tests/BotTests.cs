@@ -1,6 +1,4 @@
 using System;
-using FenraNix.DB.Postgres;
-using Npgsql;
 using Xunit;
 using Zalledor.App.Bot;
 using Zalledor.Data.DB;
@@ -12,25 +10,12 @@ namespace Zalledor.App.Tests
     /// The bot services the developer commands start (they start a web app beside the program),
     /// on a database of the app's own structure, which holds no licence.
     /// </summary>
-    public sealed class BotTests : IDisposable
+    public sealed class BotTests : IClassFixture<AppDatabaseFixture>
     {
-        private readonly string m_connectionString = new NpgsqlConnectionStringBuilder(PgSqlLinkProvider.CreateConnectionString())
+        public BotTests(AppDatabaseFixture db)
         {
-            Database = "app_bot_" + Guid.NewGuid().ToString("N").Substring(0, 12),
-            Pooling = false
-        }.ConnectionString;
-
-        public BotTests()
-        {
-            DbVersionManager.CreateDatabaseStructure(m_connectionString, true);
-            DbManager.NotifyManager.Dispose();
-        }
-
-        public void Dispose()
-        {
-            NpgsqlConnection.ClearAllPools();
-            using (var link = new PgSqlLinkProvider(new NpgsqlConnectionStringBuilder(m_connectionString) { Database = "postgres" }.ConnectionString).CreateLink())
-                link.ExecuteNonQuery("DROP DATABASE IF EXISTS \"" + new NpgsqlConnectionStringBuilder(m_connectionString).Database + "\" WITH (FORCE)");
+            if (DbManager.ConnectionString != db.ConnectionString)
+                DbManager.Initialize(db.ConnectionString);
         }
 
         [Fact]

@@ -1,7 +1,5 @@
-using System;
 using System.IO;
 using System.Linq;
-using FenraNix.DB.Postgres;
 using Npgsql;
 using Xunit;
 using Zalledor.Data.Configuration;
@@ -12,25 +10,17 @@ namespace Zalledor.App.Tests
 {
     /// <summary>
     /// The configuration export and import of the Data exchange menu, against a database of its
-    /// own made by the create_db path.
+    /// own made by the create_db path (the fixture's).
     /// </summary>
-    public sealed class ConfigurationTests : IDisposable
+    public sealed class ConfigurationTests : IClassFixture<AppDatabaseFixture>
     {
-        private readonly string m_db = "app_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         private readonly string m_connectionString;
 
-        public ConfigurationTests()
+        public ConfigurationTests(AppDatabaseFixture db)
         {
-            m_connectionString = new NpgsqlConnectionStringBuilder(PgSqlLinkProvider.CreateConnectionString()) { Database = m_db }.ConnectionString;
-            DbVersionManager.CreateDatabaseStructure(m_connectionString, true);
-        }
-
-        public void Dispose()
-        {
-            DbManager.NotifyManager.Dispose();
-            NpgsqlConnection.ClearAllPools();
-            using (var link = new PgSqlLinkProvider(new NpgsqlConnectionStringBuilder(m_connectionString) { Database = "postgres", Pooling = false }.ConnectionString).CreateLink())
-                link.ExecuteNonQuery("DROP DATABASE IF EXISTS \"" + m_db + "\" WITH (FORCE)");
+            m_connectionString = db.ConnectionString;
+            if (DbManager.ConnectionString != db.ConnectionString)
+                DbManager.Initialize(db.ConnectionString);
         }
 
         private object StoredValue(string name, string column)
