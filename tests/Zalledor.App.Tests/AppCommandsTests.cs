@@ -1,44 +1,30 @@
 using System.Linq;
-using System.Threading;
-using Npgsql;
 using Xunit;
-using Zalledor.App.Attributes;
-using Zalledor.App.Commands;
 using Zalledor.App.Commands.Diagnostics;
 
 namespace Zalledor.App.Tests
 {
-    /// <summary>
-    /// The app loaded in this process by its own load plan (compose, connect, log in), its
-    /// commands taken from the command provider the main window uses.
-    /// </summary>
-    public class AppCommandsTests : IClassFixture<AppDatabaseFixture>
+    [Collection("App")]
+    public class AppCommandsTests
     {
-        private readonly AppDatabaseFixture m_db;
+        private readonly StartedApp m_app;
 
-        public AppCommandsTests(AppDatabaseFixture db) => m_db = db;
+        public AppCommandsTests(StartedApp app) => m_app = app;
 
         [Fact]
-        public void TheLoadedAppOffersEachMenuGroupsCommands_AndRunsThem()
+        public void TheStartedAppOffersEachMenuGroupsCommands_AndRunsThem()
         {
-            var cs = new NpgsqlConnectionStringBuilder(m_db.ConnectionString);
-            var config = AllarenCommandLineParser.CreateStartArguments(new[] { "allaren_launcher", "1.0", "0", "start", "", "main", cs.Host + ":" + cs.Port, cs.Database, cs.Username, cs.Password, "admin", "admin", "-pass_not_enc" });
-            // The app's own commands: this folder holds the tests, not the app's plug-ins.
-            config.LoadOnlyLogicAssemblies = true;
-            AllarenAppLoader.CreateLoadPlan(config).Execute(new SynchronizationContext(), CancellationToken.None);
-
-            var commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(null).ToArray(), null).GetCommands().Select(x => x.Command.GetType().Name).ToList();
+            var commands = m_app.Commands.Select(x => x.GetType().Name).ToList();
             foreach (var name in new[] { "SwitchUserCommand", "AddWindowCommand", "ApplicationStatusCommand", "AboutCommand", "DelegatePermissionsCommand", "SendSmsCommand", "StartWorkCommand",
                 "ConfigurationExportCommand", "CheckDatabaseIntegrityCommand", "ShowSettingsCommand", "RunVacuumFullCommand" })
                 Assert.Contains(name, commands);
 
             // A diagnostics switch as the ribbon runs it: the process's detailed logging flips.
-            var detailed = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(null).ToArray(), null).GetCommands()
-                .Select(x => x.Command).OfType<TurnOnOffDetailedDiagnosticLogsCommand>().Single();
+            var detailed = m_app.Command<TurnOnOffDetailedDiagnosticLogsCommand>();
             var before = AllarenLogger.DetailedDiagnosticEnabled;
-            detailed.Execute();
+            m_app.Run(detailed.Execute);
             Assert.NotEqual(before, AllarenLogger.DetailedDiagnosticEnabled);
-            detailed.Execute();
+            m_app.Run(detailed.Execute);
         }
     }
 }

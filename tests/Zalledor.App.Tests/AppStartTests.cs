@@ -22,6 +22,9 @@ namespace Zalledor.App.Tests
         private static readonly string s_port = Environment.GetEnvironmentVariable("PGPORT") ?? "5432";
         private readonly string m_db = "app_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         private Process m_app;
+        // Windows already on the display (the app the command tests start in this process leaves
+        // its X windows behind) are not the started app's.
+        private readonly string[] m_foreign = XDoTool("search --onlyvisible --name \".*\"");
 
         private static string AppFolder
         {
@@ -72,7 +75,7 @@ namespace Zalledor.App.Tests
                 return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
-        private static string[] Windows(string name) => XDoTool("search --onlyvisible --name \"^" + name + "$\"");
+        private string[] Windows(string name) => XDoTool("search --onlyvisible --name \"^" + name + "$\"").Except(m_foreign).ToArray();
         [StructLayout(LayoutKind.Sequential)]
         private struct XClientMessageEvent
         {

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Npgsql;
+using Xunit;
+using Zalledor.App.Commands;
+
+namespace Zalledor.App.Tests
+{
+    [CollectionDefinition("App")]
+    public class AppCollection : ICollectionFixture<StartedApp>
+    {
+    }
+
+    /// <summary>
+    /// The app started in this process as its launcher starts it (in safe mode: the test folder
+    /// holds no plug-ins), on a thread of its own, logged in as admin on a database of its own; the
+    /// tests run its commands on that thread, the way its ribbon does, and answer the dialogs they
+    /// open.
+    /// </summary>
+    public sealed class StartedApp : IDisposable
+    {
+        private readonly Thread m_thread;
+        private readonly List<Form> m_seen = new List<Form>();
+
+        public AppDatabaseFixture Database { get; } = new AppDatabaseFixture();
+        public Form MainForm => (Form)AllarenApp.MainWindow?.Target;
+
+        public StartedApp()
+        {
+            var cs = new NpgsqlConnectionStringBuilder(Database.ConnectionString);
+            var args = new[] { "allaren_launcher", "1.0", "0", "start", "", "main", cs.Host + ":" + cs.Port, cs.Database, cs.Username, cs.Password, "admin", "admin", "-pass_not_enc", "-safemode" };
+            m_thread = new Thread(() => AllarenApp.Run(args)) { IsBackground = true };
+            m_thread.SetApartmentState(ApartmentState.STA);
+            m_thread.Start();
+            // Loaded: the loading screen has closed and the main window's loop runs.
+            WaitFor(() => ApplicationInfo.AppLoaded && MainForm?.IsHandleCreated == true, "the main window");
+            // The start's own message (the message of the day is a native dialog: not available).
+            Dialog().Close();
+        }
+
+        public static void WaitFor(Func<bool> condition, string what, int seconds = 120)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !condition(); Thread.Sleep(100))
+                if (DateTime.Now > end)
+                    throw new TimeoutException("Waited in vain for " + what);
+        }
+
+        public T Invoke<T>(Func<T> function) => (T)MainForm.Invoke(function);
+        public void Invoke(Action action) => MainForm.Invoke(action);
+
+        /// <summary>
+        /// The main window's commands, from the provider its ribbon takes them from.
+        /// </summary>
+        public IList<AllarenAppCommand> Commands =>
+            Invoke(() => ((AllarenAppCommandProvider)AllarenApp.MainWindow.GetType().GetProperty("CommandProvider").GetValue(AllarenApp.MainWindow)).GetCommands().Select(x => x.Command).ToList());
+
+        public T Command<T>() => Commands.OfType<T>().Single();
+
+        /// <summary>
+        /// Runs the action on the app's thread without waiting for it: it may open a modal window.
+        /// </summary>
+        public IAsyncResult Begin(Action action) => MainForm.BeginInvoke(action);
+
+        /// <summary>
+        /// Runs the action on the app's thread and waits until it ends.
+        /// </summary>
+        public void Run(Action action)
+        {
+            var result = Begin(action);
+            WaitFor(() => result.IsCompleted, "the action to end");
+            MainForm.EndInvoke(result);
+        }
+
+        /// <summary>
+        /// The next window opened on the app's thread that no earlier call returned.
+        /// </summary>
+        public OpenWindow Dialog(int seconds = 60)
+        {
+            Form form = null;
+            WaitFor(() => (form = Invoke(() => Application.OpenForms.Cast<Form>().FirstOrDefault(x => x != MainForm && x.Visible && !m_seen.Contains(x)))) != null, "a window", seconds);
+            m_seen.Add(form);
+            return new OpenWindow(this, form);
+        }
+
+        public sealed class OpenWindow
+        {
+            private readonly StartedApp m_app;
+
+            public Form Form { get; }
+            public string Title { get; }
+            /// <summary>
+            /// The texts of the window's controls, the window's own text first; a message box's
+            /// text (Mono draws it, no control holds it) last.
+            /// </summary>
+            public IList<string> Texts { get; }
+
+            internal OpenWindow(StartedApp app, Form form)
+            {
+                m_app = app;
+                Form = form;
+                Title = app.Invoke(() => form.Text);
+                Texts = app.Invoke(() => All(form).Select(x => x.Text)
+                    .Concat(new[] { form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string })
+                    .Where(x => !string.IsNullOrEmpty(x)).ToList());
+            }
+
+            private static IEnumerable<Control> All(Control root) => new[] { root }.Concat(root.Controls.Cast<Control>().SelectMany(All));
+
+            public T Find<T>(Func<T, bool> match = null) where T : Control =>
+                m_app.Invoke(() => All(Form).OfType<T>().FirstOrDefault(x => match == null || match(x)));
+
+            /// <summary>
+            /// Closes the window with the answer given (a modal window returns it to its caller).
+            /// </summary>
+            public void Close(DialogResult result = DialogResult.Cancel) => m_app.Invoke(() =>
+            {
+                Form.DialogResult = result;
+                Form.Close();
+            });
+        }
+
+        public void Dispose()
+        {
+            if (MainForm != null)
+                Begin(new Action(AllarenApp.CloseMainWindow));
+            m_thread.Join(TimeSpan.FromSeconds(60));
+            Database.Dispose();
+        }
+    }
+}
