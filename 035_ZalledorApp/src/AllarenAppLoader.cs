@@ -63,6 +63,7 @@ namespace Zalledor.App
         {
             var catalog = new AggregateCatalog();
             catalog.Catalogs.Add(new AssemblyCatalog(typeof(AllarenAppLoader).Assembly));
+            catalog.Catalogs.Add(new AssemblyCatalog(typeof(ApplicationComponentManager).Assembly));
             if (!config.LoadOnlyLogicAssemblies || config.StartCommand == AllarenStartCommand.Bot)
                 AllarenPluginManager.LoadPlugins(catalog);
             ApplicationComponentManager.Manager = new ExportComponentManager(catalog);

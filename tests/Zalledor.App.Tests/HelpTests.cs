@@ -1,28 +1,77 @@
+using System;
+using System.ComponentModel;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Windows.Forms;
+using FenraNix.UI;
+using Microsoft.Win32;
 using Xunit;
-using Zalledor.UI.Diagnostics;
+using Zalledor.App.Commands;
+using Zalledor.App.Commands.Menu.Help;
+using Zalledor.App.Windows.Internal;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The Help menu's jobs that leave a result outside the UI.
+    /// The Help menu's commands in the started app.
     /// </summary>
+    [Collection("App")]
     public class HelpTests
     {
+        private readonly StartedApp m_app;
+
+        public HelpTests(StartedApp app) => m_app = app;
+
         [Fact]
-        public void DumpSessionData_PacksTheCurrentSessionIntoAZipFile()
+        public void Help_ShowsAboutAndTheUnregisteredDatabase_RunsNoMissingTool_KeepsServiceModeLocked_AndDumpsTheSession()
         {
-            AllarenSessionManager.CreateSessionFile();
+            // About: the screen in the application button's area says the program is not registered.
+            m_app.Run(m_app.Command<AboutCommand>().Execute);
+            var about = m_app.Invoke(() => m_app.MainForm.Controls.OfType<AboutScreen>().Single());
+            Assert.Contains("Program nie jest zarejestrowany.", m_app.Invoke(() => about.Controls[0].Controls.Cast<Control>().Select(x => x.Text).ToList()));
+            m_app.Invoke(() => about.Visible = false);
+            Assert.Null(m_app.Invoke(() => about.Parent));
+
+            // The database is not registered: its registration is offered and shows so.
+            var register = m_app.Command<RegisterDatabaseCommand>();
+            Assert.True(register.Status.IsAvailable);
+            Run(register);
+            var registration = m_app.Dialog();
+            registration.Close();
+            Assert.Contains("NotRegistered", registration.Texts);
+
+            // The remote help and presentation programs are not installed beside the app.
+            Assert.IsType<Win32Exception>(Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<RunRemoteHelpCommand>().Execute)).GetBaseException());
+            Assert.IsType<Win32Exception>(Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<RunPresentationCommand>().Execute)).GetBaseException());
+
+            // A service code without the vendor's signature leaves service mode off.
+            m_app.Begin(m_app.Command<ActivateServiceModeCommand>().Execute);
+            var code = m_app.Dialog();
+            m_app.Invoke(() => code.Find<TextBox>().Text = "<ServiceModeCode><ValidUntil>2099-01-01</ValidUntil></ServiceModeCode>");
+            code.Close(DialogResult.OK);
+            m_app.Run(() => { });
+            Assert.False(AllarenAppContext.ServiceMode);
+
+            // The dump collector: crash dumps of this process go to the sessions' folder.
+            m_app.Run(m_app.Command<RegisterDumpCollectorCommand>().Execute);
+            var key = @"SOFTWARE\Microsoft\Windows\Windows Error Reporting\LocalDumps\" + Path.GetFileName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+            Assert.Equal(Path.GetDirectoryName(ApplicationInfo.Folders.SessionDirectory), Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + key, "DumpFolder", null));
+            Registry.LocalMachine.DeleteSubKeyTree(key);
+
+            // The session list saves the current session as a zip file.
             var file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
             try
             {
-                var sessions = new SessionListViewModel();
-
-                Assert.True(sessions.SelectedSession.IsCurrent);
-                sessions.SelectedSession.CreateDumpFile(file);
-
+                Run(m_app.Command<DumpSessionDataCommand>());
+                var sessions = m_app.Dialog();
+                Assert.Contains(Path.GetFileName(ApplicationInfo.Folders.SessionDirectory), sessions.Texts);
+                var dump = m_app.Invoke(() => sessions.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == "Zapisz dane sesji")).Items.Cast<ToolStripItem>().First(i => i.Text == "Zapisz dane sesji"));
+                m_app.Begin(dump.PerformClick);
+                CommunicationTests.ChooseFile(m_app.Dialog(), file);
+                StartedApp.WaitFor(() => File.Exists(file), "the dump");
+                sessions.Close();
+                m_app.Run(() => { });
                 using (var zip = ZipFile.OpenRead(file))
                     Assert.Contains(zip.Entries, x => x.FullName == "session.txt");
             }
@@ -31,5 +80,8 @@ namespace Zalledor.App.Tests
                 File.Delete(file);
             }
         }
+
+        // The command's window as the ribbon opens it: the result the command gives is executed.
+        private void Run(AllarenAppCommand command) => m_app.Begin(new Action(() => UIManager.ExecuteAsync(null, command.ExecuteWithResult())));
     }
 }

@@ -1,20 +1,27 @@
 using System;
-using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
-using Zalledor.App.Registration.ViewModels;
+using Zalledor.App.Commands.Menu.Help;
+using Zalledor.App.Core.Resources;
 using Zalledor.Licensing;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The licence registration screens: a licence shows as registered only with the vendor's
-    /// signature.
+    /// The licence registration screen of Help › Register: a licence without the vendor's
+    /// signature is refused and nothing is stored.
     /// </summary>
+    [Collection("App")]
     public class RegistrationTests
     {
+        private readonly StartedApp m_app;
+
+        public RegistrationTests(StartedApp app) => m_app = app;
+
         [Fact]
-        public void LicenseScreen_ShowsALicenseWithoutTheVendorsSignatureAsNotRegistered()
+        public void Register_RefusesALicenceFileWithoutTheVendorsSignature_AndStoresNothing()
         {
             var license = new AllarenLicense
             {
@@ -27,13 +34,30 @@ namespace Zalledor.App.Tests
                     Elements = { new AllarenLicenseDataElementModel { ElementId = "CRM", Name = "CRM", Enable = true, Active = true } }
                 }
             };
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".vlic");
+            File.WriteAllText(file, AllarenLicenseHelper.LicenseToXml(license));
+            try
+            {
+                m_app.Begin(m_app.Command<RegisterProgramCommand>().Execute);
+                var screen = m_app.Dialog();
+                Assert.Contains("Unregistered", screen.Texts);
 
-            var screen = new AllarenLicenseRegistrationVM(AllarenLicenseHelper.LicenseToXml(license));
+                var fromFile = m_app.Invoke(() => screen.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == Models.AllarenLicenseRegistrationController_FromFile))
+                    .Items.Cast<ToolStripItem>().First(i => i.Text == Models.AllarenLicenseRegistrationController_FromFile));
+                m_app.Begin(fromFile.PerformClick);
+                CommunicationTests.ChooseFile(m_app.Dialog(), file);
+                var refusal = m_app.Dialog();
+                refusal.Close();
+                screen.Close();
 
-            var product = screen.Products.Single();
-            Assert.Equal(AllarenLicenseHelper.MainProductId, product.ProductId);
-            Assert.Equal(Color.Red, product.LicenseStatusColor);
-            Assert.Equal("CRM", product.Elements.Single().ElementId);
+                Assert.Contains("brak ważnego podpisu producenta", refusal.Texts.Last());
+                Assert.Empty(m_app.Invoke(() => AllarenLicenseManager.AllarenLicenses));
+                Assert.False(ApplicationInfo.License.IsValid);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

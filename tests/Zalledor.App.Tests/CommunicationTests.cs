@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using Zalledor.App.Commands.Communication;
+using Zalledor.App.Commands.Menu.Actions;
+using Zalledor.App.Commands.StatusBar;
+using Zalledor.App.Commands.UserWork;
+using FenraNix.UI;
+
+namespace Zalledor.App.Tests
+{
+    /// <summary>
+    /// The Communication, work timer and Actions commands in the started app.
+    /// </summary>
+    [Collection("App")]
+    public class CommunicationTests
+    {
+        private readonly StartedApp m_app;
+
+        public CommunicationTests(StartedApp app) => m_app = app;
+
+        private string Message(Action execute)
+        {
+            m_app.Begin(execute);
+            var dialog = m_app.Dialog();
+            dialog.Close();
+            return dialog.Texts.Last();
+        }
+
+        /// <summary>
+        /// Answers a file picker (Mono's own window) with the file.
+        /// </summary>
+        internal static void ChooseFile(StartedApp.OpenWindow picker, string file)
+        {
+            var name = picker.Find<ComboBox>(x => !x.Text.Contains("*"));
+            picker.Form.Invoke(new Action(() =>
+            {
+                name.Text = file;
+                picker.Find<Button>(x => x.Text == "Open" || x.Text == "Save").PerformClick();
+            }));
+        }
+
+        [Fact]
+        public void Communication_ChatNeedsItsClient_SmsAndBroadcastAreOldCoreDialogs_AndANewEmailIsNotSavedBeforeItsEditor()
+        {
+            // vphone/vphone.exe is not beside the app: the command's own failure.
+            Assert.Equal("Nie znaleziono programu Allaren Phone", Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<OpenChatCommand>().Execute)).GetBaseException().Message);
+            Assert.Contains("\"SMSyD\" is not available", Message(m_app.Command<SendSmsCommand>().Execute));
+            Assert.Contains("\"SendBroadcastMsgD\" is not available", Message(m_app.Command<SendMessageToOnlineUsersCommand>().Execute));
+
+            // The e-mail event is made in memory by the events controller and opened in the old core's record dialog.
+            var events = Zalledor.Data.DB.DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_zdarzenia");
+            Assert.Contains("\"Zdarzenie\" is not available", Message(m_app.Command<SendEmailCommand>().Execute));
+            Assert.Equal(events, Zalledor.Data.DB.DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_zdarzenia"));
+        }
+
+        [Fact]
+        public void WorkTimer_IsHiddenWithoutItsLicenceFeature_AndTheStatusBarShowsNoOpenWork()
+        {
+            var commands = m_app.Commands.OfType<UserWorkCommandBase>().ToList();
+            Assert.Contains(commands, x => x is StopWorkCommand);
+            Assert.All(commands, x => Assert.Same(UICommandStatus.UnavailableHidden, m_app.Invoke(() => x.Status)));
+
+            var time = m_app.Command<CurrentWorkTimeStatusCommand>();
+            m_app.Run(time.Refresh);
+            Assert.Same(UICommandStatus.UnavailableHidden, time.Status);
+        }
+
+        [Fact]
+        public void Actions_OpenTheOldCoresDialogs_PrintFromTemplateAfterTheTemplateIsChosen()
+        {
+            Assert.Contains("\"ZalogowaniUzytkownicyD\" is not available", Message(m_app.Command<ShowOnlineUserCommand>().Execute));
+            Assert.Contains("\"PluginsCheckD\" is not available", Message(m_app.Command<ShowOldPluginsCommand>().Execute));
+            Assert.Contains("\"ExecuteGlobalScript\" is not available", Message(m_app.Command<ExecuteScriptCommand>().Execute));
+
+            var template = Path.GetTempFileName();
+            try
+            {
+                m_app.Begin(m_app.Command<PrintFromTemplateFileCommand>().Execute);
+                var picker = m_app.Dialog();
+                Assert.Equal("Wybor szablonu", picker.Title);
+                ChooseFile(picker, template);
+                var message = m_app.Dialog();
+                message.Close();
+                Assert.Contains("\"WydrukZSzablonu\" is not available", message.Texts.Last());
+            }
+            finally
+            {
+                File.Delete(template);
+            }
+        }
+    }
+}
