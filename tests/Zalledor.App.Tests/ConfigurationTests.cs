@@ -3,24 +3,36 @@ using System.Linq;
 using Npgsql;
 using Xunit;
 using Zalledor.Data.Configuration;
-using Zalledor.Data.DB;
+using Zalledor.App.Commands.Menu.DataExchange.Export;
+using Zalledor.App.Commands.Menu.DataExchange.Import;
 using Zalledor.Settings;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The configuration export and import of the Data exchange menu, against a database of its
-    /// own made by the create_db path (the fixture's).
+    /// The Data exchange menu in the started app: every command is gated by the export licence,
+    /// which no database here holds; the configuration export and import the two configuration
+    /// commands open run on the app's database.
     /// </summary>
-    public sealed class ConfigurationTests : IClassFixture<AppDatabaseFixture>
+    [Collection("App")]
+    public sealed class ConfigurationTests
     {
+        private readonly StartedApp m_app;
         private readonly string m_connectionString;
 
-        public ConfigurationTests(AppDatabaseFixture db)
+        public ConfigurationTests(StartedApp app)
         {
-            m_connectionString = db.ConnectionString;
-            if (DbManager.ConnectionString != db.ConnectionString)
-                DbManager.Initialize(db.ConnectionString);
+            m_app = app;
+            m_connectionString = app.Database.ConnectionString;
+        }
+
+        [Fact]
+        public void DataExchangeCommands_AreHiddenWithoutTheLicence()
+        {
+            var commands = m_app.Commands.Where(x => x.GetType().Namespace.StartsWith("Zalledor.App.Commands.Menu.DataExchange")).ToList();
+            Assert.Contains(commands, x => x is ConfigurationExportCommand);
+            Assert.Contains(commands, x => x is ConfigurationImportCommand);
+            Assert.All(commands, x => Assert.False(m_app.Invoke(() => x.Status.IsVisible), x.GetType().Name));
         }
 
         private object StoredValue(string name, string column)

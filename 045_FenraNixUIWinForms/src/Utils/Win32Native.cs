@@ -110,11 +110,23 @@ namespace FenraNix.UI.WinForms.Utils
 
     public static int GetGuiResourcesGdiCount()
     {
-      return GetGuiResources(Process.GetCurrentProcess().Handle, 0);
+      return GetGuiResourcesCount(0);
     }
     public static int GetGuiResourcesUserCount()
     {
-      return GetGuiResources(Process.GetCurrentProcess().Handle, 1);
+      return GetGuiResourcesCount(1);
+    }
+    private static int GetGuiResourcesCount(int flags)
+    {
+      try
+      {
+        return GetGuiResources(Process.GetCurrentProcess().Handle, flags);
+      }
+      catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+      {
+        // No user32 (Mono): no count.
+        return 0;
+      }
     }
 
     public static string GetMessage(int errorCode)
