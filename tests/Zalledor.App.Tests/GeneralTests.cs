@@ -1,31 +1,66 @@
 using System.Linq;
 using Xunit;
+using Zalledor.App.Commands.General;
+using Zalledor.App.Commands.Other;
+using Zalledor.App.Commands.QuickAccess;
 using Zalledor.Data.DB.Entity.Models;
+using Zalledor.Settings;
 using Zalledor.UI.Reports;
 using Zalledor.UI.Reports.ViewModels;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The report pages the "add list report" command edits.
+    /// The general and quick access commands of the started app.
     /// </summary>
+    [Collection("App")]
     public class GeneralTests
     {
+        private readonly StartedApp m_app;
+
+        public GeneralTests(StartedApp app) => m_app = app;
+
         [Fact]
-        public void ReportPagesAddedTakeTheNextIdAndDeletedOnesLeaveTheWindows()
+        public void ReportPagesAddedInTheCommandsListTakeTheNextId_AndScreensNotHereSaySo()
         {
-            ListReportManager.Pages.Add(new ZakladkaRaportowa { ID = 41, Nazwa = "Towary" });
+            // Add list report: the report pages listed in a window of their own.
+            var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep towary" };
+            ListReportManager.Pages.Add(page);
+            m_app.Begin(m_app.Command<AddListReportCommand>().Execute);
+            var dialog = m_app.Dialog();
+            var rows = m_app.Invoke(() => ((System.Collections.IList)dialog.Find<DevExpress.XtraGrid.GridControl>().DataSource).Cast<ReportPageListViewModel.PageRow>().ToList());
+            Assert.Contains(page, rows.Select(x => x.Page));
+            dialog.Close();
+
+            // Its add takes the id after the highest one; its delete drops the page.
             var vm = new ReportPageListViewModel();
-
             vm.Add();
-            vm.FocusedPage.ViewName = "Zlrep_towar";
-            var page = ListReportManager.GetPage(42);
-            Assert.Equal("Zlrep_towar", page.NazwaWidoku);
-            Assert.NotNull(ReportPageIdentity.TryCreateFromUri(new ReportPageIdentity(page).Address, ListReportManager.GetPages()));
-
-            vm.FocusedPage = vm.Pages.First(x => x.Page.ID == 41);
+            Assert.Equal(page.ID + 1, vm.FocusedPage.Page.ID);
+            Assert.Same(vm.FocusedPage.Page, ListReportManager.GetPage(page.ID + 1));
             vm.Delete();
-            Assert.Equal(new[] { 42 }, ListReportManager.GetPages().Select(x => x.ID).Where(x => x >= 41));
+            vm.FocusedPage = vm.Pages.Single(x => x.Page == page);
+            vm.Delete();
+            Assert.Empty(ListReportManager.Pages.Where(x => x.ID >= page.ID));
+
+            // The history (also in quick access) and the reminder (shown only with its module on)
+            // are screens of the old core: their message says they are not here.
+            foreach (var command in new Commands.AllarenAppCommand[] { m_app.Command<ShowOpenDocumentsHistoryQuickCommand>(), m_app.Command<ShowReminderCommand>() })
+            {
+                m_app.Begin(command.Execute);
+                var message = m_app.Dialog();
+                Assert.Contains("is not available", message.Texts.Last());
+                message.Close();
+            }
+            var reminder = new SettingLocation(string.Empty, "General", "ModPrzypominacz", SettingOwnerType.Global, null);
+            Assert.False(m_app.Invoke(() => m_app.Command<ShowReminderCommand>().Status.IsVisible));
+            SettingsManager.SetValue(reminder, true);
+            Assert.True(m_app.Invoke(() => m_app.Command<ShowReminderCommand>().Status.IsVisible));
+            SettingsManager.SetValue(reminder, false);
+
+            // Quick access: API settings and plug-ins belong to the service mode, the work timer
+            // to its licence feature (none here).
+            foreach (var command in new Commands.AllarenAppCommand[] { m_app.Command<ApiQuickCommand>(), m_app.Command<ShowPluginsCommand>(), m_app.Command<StartWorkQuickCommand>(), m_app.Command<StopWorkQuickCommand>() })
+                Assert.False(m_app.Invoke(() => command.Status.IsVisible));
         }
     }
 }

@@ -1,9 +1,18 @@
+using System;
 using System.IO;
 using System.Linq;
-using FenraNix.DB;
-using FenraNix.DB.Postgres;
-using FenraNix.Reports.Models;
+using ELMEVEX.App.Windows;
+using FenraNix.Reports.UI;
+using FenraNix.UI;
+using Npgsql;
 using Xunit;
+using Zalledor.App.Attributes;
+using Zalledor.App.Commands;
+using Zalledor.App.Commands.Pages;
+using Zalledor.App.Commands.Pages.Export;
+using Zalledor.App.Commands.View.Lists;
+using Zalledor.App.Providers;
+using Zalledor.App.Windows.Documents;
 using Zalledor.Data.DB.Entity.Models;
 using Zalledor.Services.Printing;
 using Zalledor.Services.Reports;
@@ -14,45 +23,93 @@ using Zalledor.UI.Reports.Controls;
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The tab's export commands over a report page listing a table made here (default
-    /// PostgreSQL, PG* variables).
+    /// The commands of a report page window (its tab, list and view menus) in the started app,
+    /// over a page listing the app's settings table.
     /// </summary>
+    [Collection("App")]
     public class PagesTests
     {
-        private class TestUnitManager : CompanyReportUnitManager
-        {
-            public TestUnitManager(IDbLinkProvider provider) : base(provider) { }
+        private readonly StartedApp m_app;
 
-            protected override ReportUnitModel CreateModel()
-            {
-                var model = base.CreateModel();
-                foreach (var view in model.Views.Where(x => !x.Name.StartsWith("Zlprint_")).ToList())
-                    model.Views.Remove(view);
-                return model;
-            }
-        }
+        public PagesTests(StartedApp app) => m_app = app;
 
         [Fact]
-        public void PrintSourceOfAListHoldsItsColumnsAndEveryRow()
+        public void AReportPagesCommandsSaveAndLoadItsLayout_PrintItsRows_AndNameScreensNotHere()
         {
-            var provider = new PgSqlLinkProvider();
-            using (var link = provider.CreateLink())
-                link.ExecuteNonQuery(@"DROP SCHEMA IF EXISTS zlprint CASCADE; CREATE SCHEMA zlprint;
-                    CREATE TABLE zlprint.towar (id int PRIMARY KEY, nazwa text);
-                    INSERT INTO zlprint.towar VALUES (1, 'Alfa'), (2, 'Beta'), (3, 'Gamma')");
-            ListReportManager.CompanyUnitManager = new TestUnitManager(provider);
-            var control = new ReportPageControl(new ZakladkaRaportowa { ID = 1, Nazwa = "Towary", NazwaWidoku = "Zlprint_towar" }, null);
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep settings", NazwaWidoku = "Settings" };
+            ListReportManager.Pages.Add(page);
+            AppDesktopWindow window = null;
+            m_app.Run(() =>
+            {
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                window = desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == page.Nazwa), true);
+            });
+            var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+            // The window's commands as its controller takes them: by the page's view.
+            var commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(typeof(ReportPage), ListReportManager.GetCommandContractName(typeof(CompanyReportUnitManager), page.NazwaWidoku)).ToArray())
+                .GetCommands().Select(x => x.Command).ToList();
+            commands.ForEach(x => x.Owner = window);
+            T Command<T>() => commands.OfType<T>().Single();
 
-            var file = Path.Combine(Path.GetTempPath(), "zlprint_" + System.Guid.NewGuid().ToString("N") + ".txt");
-            using (var document = ListReportPrintingManager.CreatePrintSourceFromControl(new ListReportControlInfo(control, control)))
-                document.Export(PrintDocumentExportFormat.Txt, file);
+            // Save layout to the database, then the default layout, then the one saved.
+            m_app.Run(() => ((UIThenResult)Command<SaveListReportStateToDbCommand>().ExecuteWithResult()).Next());
+            using (var connection = new NpgsqlConnection(m_app.Database.ConnectionString))
+            {
+                connection.Open();
+                var command = new NpgsqlCommand("SELECT value FROM settings WHERE context = 'ReportPages' AND name LIKE @name", connection);
+                command.Parameters.AddWithValue("name", page.ID + "/%");
+                Assert.Contains("GridContext", (string)command.ExecuteScalar());
+            }
+            var saved = control.GridContext;
+            m_app.Run(Command<LoadDefaultListReportStateCommand>().Execute);
+            Assert.NotSame(saved, control.GridContext);
+            Assert.Null(m_app.Invoke(() => Command<LoadListReportStateFromDbCommand>().ExecuteWithResult()));
+            Assert.Equal("Settings", control.GridContext.ViewName);
+
+            // The print source of the list holds its rows (the settings just saved among them).
+            var file = Path.Combine(Path.GetTempPath(), "zlprint_" + Guid.NewGuid().ToString("N") + ".txt");
+            m_app.Run(Command<RefreshListReportCommand>().Execute);
+            m_app.Run(() =>
+            {
+                using (var document = ListReportPrintingManager.CreatePrintSourceFromControl(new ListReportControlInfo(control, control)))
+                    document.Export(PrintDocumentExportFormat.Txt, file);
+            });
             var text = File.ReadAllText(file);
             File.Delete(file);
+            Assert.Contains("ReportPages", text);
 
-            Assert.Contains("nazwa", text, System.StringComparison.OrdinalIgnoreCase);
-            foreach (var name in new[] { "Alfa", "Beta", "Gamma" })
-                Assert.Contains(name, text);
-            Assert.Equal(3, ListReportPrintingManager.CreateTemplatePrintSource(control.GridContext).Count);
+            // The list's settings window.
+            m_app.Begin(Command<ShowListReportSettingsCommand>().Execute);
+            var settings = m_app.Dialog();
+            Assert.Equal("ReportSettingsViewModel", settings.Title);
+            settings.Close();
+
+            // Print preview, charts, the spreadsheet exports and the tab's name dialog (copy,
+            // rename: nothing is copied or renamed) are screens of the old core.
+            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportCommand>(), Command<PrintOrExportListReportWithTemplateCommand>(), Command<ShowListReportChartsCommand>(), Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
+            {
+                m_app.Begin(command.Execute);
+                var message = m_app.Dialog();
+                Assert.Contains("is not available", message.Texts.Last());
+                message.Close();
+            }
+
+            Assert.Equal(page.Nazwa, window.Caption);
+            Assert.Single(desktop.Windows.Where(x => x.Identity.Definition is ReportPageWindowDefinition));
+            // The default instance can be copied, not removed.
+            Assert.True(m_app.Invoke(() => Command<CopyDocumentCommand>().Status.IsVisible));
+            Assert.False(m_app.Invoke(() => Command<RemoveDocumentCommand>().Status.IsVisible));
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(() =>
+            {
+                window.Close();
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+            });
+            // Closed (as the tab's delete closes it): it leaves the desktop.
+            Assert.True(window.IsClosed);
+            Assert.DoesNotContain(window, desktop.Windows);
         }
     }
 }

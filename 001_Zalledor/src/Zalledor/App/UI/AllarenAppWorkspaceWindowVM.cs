@@ -45,7 +45,15 @@ namespace Zalledor.App.UI
 		}
 
 		public void Activate() => Desktop.ActiveWindow = this;
-		public void Close() => AllarenUIManager.CloseWindow(this);
+		/// <summary>
+		/// A window of a desktop is a page of it, not a window of the UI manager: it closes by
+		/// leaving its desktop's windows.
+		/// </summary>
+		public void Close()
+		{
+			if (!AllarenUIManager.CloseWindow(this) && Desktop.Windows.Remove(this))
+				OnWindowClosed();
+		}
 
 		private object LoadContent()
 		{
@@ -73,7 +81,9 @@ namespace Zalledor.App.UI
 		}
 
 		[Obsolete("Internal use only. Called by FenraNix.UI.", true)]
-		public void OnClosed()
+		public void OnClosed() => OnWindowClosed();
+
+		private void OnWindowClosed()
 		{
 			// Save state
 			if (_content is IAppWindowWithState stateContent)

@@ -1,0 +1,56 @@
+using System.Linq;
+using Npgsql;
+using Xunit;
+using Zalledor.App.Commands.General;
+using Zalledor.App.Commands.View.Desktops;
+
+namespace Zalledor.App.Tests
+{
+    [Collection("App")]
+    public class ViewTests
+    {
+        private readonly StartedApp m_app;
+
+        public ViewTests(StartedApp app) => m_app = app;
+
+        [Fact]
+        public void DesktopLayoutIsSavedInTheUsersSettingsAndRestored()
+        {
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            string Windows() => m_app.Invoke(() => string.Join("|", desktop.Windows.Select(x => x.Identity.Definition.GetType().Name)));
+            Assert.Equal("NavMenuToolbarDefinition", Windows());
+
+            // Saved: the desktop's windows (the clock added, the only window offered) in the
+            // user's setting row of the database.
+            m_app.Run(m_app.Command<AddWindowCommand>().Execute);
+            Assert.Equal("NavMenuToolbarDefinition|ClockWidgetDefinition", Windows());
+            m_app.Run(m_app.Command<SaveDesktopStateCommand>().Execute);
+            using (var connection = new NpgsqlConnection(m_app.Database.ConnectionString))
+            {
+                connection.Open();
+                var command = new NpgsqlCommand("SELECT value FROM settings WHERE context = 'Desktops' AND name = @name AND owner_id = '1'", connection);
+                command.Parameters.AddWithValue("name", desktop.Id.ToString());
+                Assert.Contains("ClockWidgetDefinition", (string)command.ExecuteScalar());
+            }
+
+            // Restore default, with no default saved: the navigation menu alone; restore last:
+            // the clock again (the menu, offered by no provider without documents, stays a
+            // placeholder).
+            m_app.Run(m_app.Command<RestoreDefaultDesktopStateCommand>().Execute);
+            Assert.Equal("NavMenuToolbarDefinition", Windows());
+            m_app.Run(m_app.Command<RestoreLastDesktopStateCommand>().Execute);
+            Assert.EndsWith("|ClockWidgetDefinition", Windows());
+            m_app.Run(m_app.Command<RestoreDefaultDesktopStateCommand>().Execute);
+
+            // The auto-save switch flips; the lock (widget desktops) and save-as-default
+            // (developers) are hidden on the tabbed desktop of an admin.
+            var autoSave = m_app.Command<AutoSaveDesktopStateCommand>();
+            m_app.Run(autoSave.Execute);
+            Assert.True(desktop.AutoSaveState);
+            m_app.Run(autoSave.Execute);
+            Assert.False(desktop.AutoSaveState);
+            Assert.False(m_app.Invoke(() => m_app.Command<LockDesktopViewCommand>().Status.IsVisible));
+            Assert.False(m_app.Invoke(() => m_app.Command<SaveDesktopStateAsDefaultCommand>().Status.IsVisible));
+        }
+    }
+}
