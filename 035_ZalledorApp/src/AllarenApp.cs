@@ -671,9 +671,9 @@ namespace Zalledor.App
         {
           Action action = (Action) null;
           // A full collection and finalizer wait run before the new window is built, so objects
-          // left by the old window are released first.
+          // left by the old window are released first. (No full-GC notification is registered, so
+          // waiting for one returns at once on .NET and is not implemented on Mono: it is left out.)
           GC.Collect();
-          GC.WaitForFullGCComplete();
           GC.WaitForPendingFinalizers();
           restarting?.Invoke();
           DvSkinManager.CurrentSkin = DvSkinManager.UserSkin;

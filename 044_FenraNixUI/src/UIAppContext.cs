@@ -277,6 +277,13 @@ namespace FenraNix.UI
                 case UICloseResult _:
                     CloseWindow(context);
                     return;
+                case UIRequestOkResult _:
+                    if (FindWindowByContext(context) is IWindowHandle window)
+                    {
+                        window.Result = true;
+                        window.Close();
+                    }
+                    return;
                 case UIMenu menu:
                     await ShowContextMenuAsync(context, menu.Items.Select(x => (MenuSourceItem)new MenuSourceButton(x.Caption, x.Icon, () => ExecuteAsync(context, x.Action))).ToList());
                     return;

@@ -1,40 +1,99 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraEditors;
 using Xunit;
+using Zalledor.App.Commands;
 using Zalledor.App.Commands.Menu.Account;
-using Zalledor.Attributes;
 using Zalledor.Data.DB;
 
 namespace Zalledor.App.Tests
 {
-    public class AccountTests : IClassFixture<AppDatabaseFixture>
+    /// <summary>
+    /// The Account menu's commands in the started app: the switches restart the main window in the
+    /// context chosen and store it for the next login; the test switches back to admin in company 1.
+    /// </summary>
+    [Collection("App")]
+    public class AccountTests
     {
-        public AccountTests(AppDatabaseFixture db)
+        private readonly StartedApp m_app;
+
+        public AccountTests(StartedApp app) => m_app = app;
+
+        /// <summary>
+        /// Runs the command, lets the test answer its window, and waits for the main window that
+        /// the restart opens.
+        /// </summary>
+        internal static void Restart<T>(StartedApp app, Action<StartedApp.OpenWindow> answer) where T : AllarenAppCommand
         {
-            if (DbManager.ConnectionString != db.ConnectionString)
-                DbManager.Initialize(db.ConnectionString);
+            var old = app.MainForm;
+            app.Begin(app.Command<T>().Execute);
+            var window = app.Dialog();
+            answer(window);
+            // Accepted as the window's confirming button would (its buttons do not close it yet).
+            window.Close(DialogResult.OK);
+            // Restarted: the new main window is the only window shown (the loading screen has closed).
+            StartedApp.WaitFor(() => app.MainForm != null && app.MainForm != old && app.MainForm.IsHandleCreated
+                && app.Invoke(() => Application.OpenForms.Cast<Form>().All(x => x == app.MainForm ? x.Visible : !x.Visible)), "the restarted main window");
         }
 
-        [Fact]
-        public void SwitchCompanyOffice_OffersAllOfficesThenTheUsersBranches_AndPreselectsAnotherOne()
+        /// <summary>
+        /// Switches user through the command's login window: the login and password typed, "Zaloguj".
+        /// </summary>
+        private void SignIn(string login, string password) => Restart<SwitchUserCommand>(m_app, window => m_app.Invoke(() =>
         {
-            DbManager.ExecuteNonQuery("INSERT INTO tb_firma (fm_index, fm_idcentrali, fm_nazwaskr, fm_flagacentr) VALUES (2, 3, 'ODDZIAL', 0), (3, 3, 'CENTRALA', 1), (4, 4, 'OBCY', 0)");
-            var userId = DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login, p_uprawnieniapriv, p_firma) VALUES ('jan', 1, 1) RETURNING p_idpracownika");
-            DbManager.ExecuteNonQuery("INSERT INTO ts_seriepracownikow (fm_index, p_idpracownika) VALUES (1, {0}), (2, {0}), (3, {0})", userId);
-            AllarenAppContext.OnUserLogin(userId);
-            AllarenAppContext.CompanyOfficeID = 2;
+            window.Find<TextEdit>(x => x.Parent.Controls.Cast<Control>().Any(l => l.Text == "Login")).Text = login;
+            window.Find<TextEdit>(x => x.Parent.Controls.Cast<Control>().Any(l => l.Text == "Hasło")).Text = password;
+            window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Zaloguj").PerformClick();
+        }));
 
-            var type = typeof(SwitchCompanyOfficeCommand).GetNestedType("SwitchCompanyOfficeViewModel", BindingFlags.NonPublic);
-            var model = Activator.CreateInstance(type, true);
-            var offices = (IList<ValueWithCaption>)type.GetProperty("CompanyOfficeDataSource").GetValue(model);
+        private static object Scalar(string sql) => DbManager.ExecuteScalar<object>(sql);
 
-            // All offices (null) first, then the branches of the user's companies by name, last first;
-            // the head office and the company the user has no access to are left out.
-            Assert.Equal(new object[] { null, 2, 1 }, offices.Select(x => x.Value));
-            Assert.Equal("ODDZIAL", offices[1].Caption);
-            Assert.Null(type.GetProperty("SwitchToCompanyOfficeId").GetValue(model));
+        [Fact]
+        public void AccountCommands_SwitchOfficeCompanyAndUserThroughRestarts_AndShowTheirWindows()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_firma (fm_index, fm_idcentrali, fm_idindextab, fm_nazwaskr, fm_flagacentr) VALUES (11, 11, 2, 'CENTRALA2', 1), (12, 1, 1, 'ODDZIAL', 0) ON CONFLICT DO NOTHING");
+
+            // Office: the first one other than "all offices" is offered, then "all offices" again.
+            Restart<SwitchCompanyOfficeCommand>(m_app, w => { });
+            Assert.Equal(12, AllarenAppContext.CompanyOfficeID);
+            Assert.Equal(12, Scalar("SELECT tm_oddzial[1] FROM tm_hasla WHERE tm_login = 'admin'"));
+            Restart<SwitchCompanyOfficeCommand>(m_app, w => { });
+            Assert.Null(AllarenAppContext.CompanyOfficeID);
+            Assert.Null(Scalar("SELECT tm_oddzial[1] FROM tm_hasla WHERE tm_login = 'admin'"));
+
+            // Company: the other head office, then back.
+            Restart<SwitchCompanyCommand>(m_app, w => { });
+            Assert.Equal(11, AllarenAppContext.CompanyID);
+            Assert.Equal(11, Scalar("SELECT tm_centrala FROM tm_hasla WHERE tm_login = 'admin'"));
+            Restart<SwitchCompanyCommand>(m_app, w => { });
+            Assert.Equal(1, AllarenAppContext.CompanyID);
+
+            // User: signed in as Jan, who lacks the Lite access permission, then as admin again.
+            var jan = DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login, p_imie, p_czyaktywny, p_uprawnieniapriv, p_firma) VALUES ('jan', 'Jan', true, 1, 1) RETURNING p_idpracownika");
+            DbManager.ExecuteNonQuery("INSERT INTO tm_hasla (tm_login, tm_haslo, tm_encmethod, tm_centrala) VALUES ('jan', md5('tajne'), 1, 1)");
+            SignIn("jan", "tajne");
+            Assert.Equal(jan, AllarenAppContext.UserID);
+            Assert.Equal(jan, AllarenAppContext.RealUserID);
+            Assert.False(m_app.Invoke(() => m_app.Command<AllarenLiteAccessCommand>().Status.IsAvailable));
+            SignIn("admin", "admin");
+            Assert.Equal(1, AllarenAppContext.UserID);
+
+            // Lite access: admin holds its permission; it opens its view.
+            var lite = m_app.Command<AllarenLiteAccessCommand>();
+            Assert.True(m_app.Invoke(() => lite.Status.IsAvailable));
+            m_app.Begin(lite.Execute);
+            var view = m_app.Dialog();
+            view.Close();
+            Assert.Equal("AllarenLiteAccessVM", view.Title);
+
+            // The password change is the old core's dialog: not available here.
+            m_app.Begin(m_app.Command<ChangeUserPasswordCommand>().Execute);
+            var message = m_app.Dialog();
+            message.Close();
+            Assert.Contains(message.Texts, x => x.Contains("ZmianaHaslaPracownika"));
         }
     }
 }

@@ -1,54 +1,127 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
+using Zalledor.App.Commands;
 using Zalledor.App.Commands.Diagnostics;
+using Zalledor.App.Commands.Menu.Help;
 using Zalledor.Data.DB;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The Diagnostics commands' jobs that need no window, against the PostgreSQL of the PG*
-    /// variables.
+    /// The Diagnostics group through the started app: service mode (Help) takes no code this build
+    /// can sign, so the group stays hidden; its commands, run as the ribbon runs them, still do
+    /// their jobs.
     /// </summary>
+    [Collection("App")]
     public class DiagnosticsTests
     {
+        private readonly StartedApp m_app;
+
+        public DiagnosticsTests(StartedApp app) => m_app = app;
+
+        private static object Get(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
+
+        [Fact]
+        public void ServiceModeRefusesAnUnsignedCode_HidingTheGroup_WhoseCommandsCheckTheDatabaseAndOpenTheirViews()
+        {
+            m_app.Begin(m_app.Command<ActivateServiceModeCommand>().Execute);
+            var box = m_app.Dialog();
+            m_app.Invoke(() => box.Find<TextBox>().Text = "1234");
+            box.Close(DialogResult.OK);
+            StartedApp.WaitFor(() => m_app.Invoke(() => Application.OpenForms.Count) == 1, "the code box to close");
+            Assert.False(AllarenAppContext.ServiceMode);
+            var group = m_app.Commands.Where(x => x.GroupId == AllarenAppCommandGroupIds.Diagnostyka).ToList();
+            Assert.Equal(20, group.Count);
+            Assert.All(group, x => Assert.False(x.Status.IsVisible, x.GetType().Name));
+
+            // Integrity: a key value held twice is listed with the DELETE that fixes it.
+            DbManager.ExecuteNonQuery("ALTER TABLE tb_powiat DROP CONSTRAINT tb_powiat_pkey");
+            DbManager.ExecuteNonQuery("INSERT INTO tb_powiat (pw_id, pw_nazwa) VALUES ({0}, 'a'), ({0}, 'b')", 9001);
+            try
+            {
+                m_app.Run(m_app.Command<CheckDatabaseIntegrityCommand>().Execute);
+                var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
+                var rows = ((IEnumerable)Get(Get(panel.Controls[0], "Source"), "List")).Cast<object>().ToList();
+                var row = Assert.Single(rows);
+                Assert.Equal("tb_powiat", Get(row, "TableName"));
+                Assert.Equal("9001", Get(row, "ErrorDetails"));
+                DbManager.ExecuteNonQuery((string)Get(row, "Fix"));
+                Assert.Equal(0, DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_powiat WHERE pw_id = {0}", 9001));
+                m_app.Invoke(() => panel.Visible = false);
+            }
+            finally
+            {
+                DbManager.ExecuteNonQuery("DELETE FROM tb_powiat WHERE pw_id = {0}", 9001);
+                DbManager.ExecuteNonQuery("ALTER TABLE tb_powiat ADD PRIMARY KEY (pw_id)");
+            }
+
+            // The permission check switch flips the context's skipping, and back.
+            var permissions = m_app.Command<TurnOnOffPermissionCheckCommand>();
+            m_app.Run(permissions.Execute);
+            Assert.True(m_app.Invoke(() => Zalledor.Data.LogicalContext.CTX.SkipPermissions));
+            m_app.Run(permissions.Execute);
+            Assert.False(m_app.Invoke(() => Zalledor.Data.LogicalContext.CTX.SkipPermissions));
+
+            // Viewers: the palette opens; the old core's logs analyzer is not here.
+            m_app.Begin(m_app.Command<ShowColorsPaletteCommand>().Execute);
+            var palette = m_app.Dialog();
+            Assert.Equal("Color Palette", palette.Title);
+            palette.Close();
+            m_app.Begin(m_app.Command<LogsAnalyzeFunctionsCommand>().Execute);
+            var message = m_app.Dialog();
+            Assert.Contains("The dialog \"LogsAnalyzerD\" is not available.", message.Texts.Last());
+            message.Close();
+        }
+
         [Fact]
         public void LogDatabaseTransactionsToFile_WritesEachTransactionsSqlToItsOwnFile()
         {
             var directory = Path.Combine(Path.GetTempPath(), "sqllogs_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
-            // The switch the command's Start and Stop turn (its folder is given here, not read from
-            // the settings table).
+            m_app.Begin(m_app.Command<LogDatabaseTransactionsToFileCommand>().Execute);
+            var window = m_app.Dialog();
+            // The window's Directory and Start/Stop go through the command's static logger.
             var logger = typeof(LogDatabaseTransactionsToFileCommand).GetNestedType("FileLoger", BindingFlags.NonPublic);
-            logger.GetField("_directory", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, directory);
-            var enabled = logger.GetProperty("Enabled", BindingFlags.Public | BindingFlags.Static);
-            DbManager.Initialize();
+            void Set(string name, object value) => m_app.Invoke(() => logger.GetProperty(name).SetValue(null, value));
             try
             {
-                enabled.SetValue(null, true);
-                DbManager.ExecuteScalar<int>("SELECT 1");
+                Set("Directory", directory);
+                Set("Enabled", true);
                 using (var link = DbManager.CreateLink())
                 using (var transaction = link.Begin())
                 {
                     Assert.Equal(42, link.ExecuteScalar<int>("SELECT {0}::int + 1", 41));
                     transaction.Commit();
                 }
+                // Fake: a transaction whose second query fails; its error is shown.
+                m_app.Begin(() => ((DevExpress.XtraEditors.SimpleButton)window.Find<Control>(x => x.Text == "Fake")).PerformClick());
+                var error = m_app.Dialog();
+                error.Close();
+                Assert.Contains(error.Texts, x => x.Contains("does not exist"));
             }
             finally
             {
-                enabled.SetValue(null, false);
+                Set("Enabled", false);
+                window.Close();
             }
 
-            var file = Assert.Single(Directory.GetFiles(directory, "*.sql"));
-            var lines = File.ReadAllLines(file);
+            Assert.Contains(directory, DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE name = {0}", "LogDirectory"));
+            var files = Directory.GetFiles(directory, "*.sql").OrderBy(x => x).Select(File.ReadAllLines).ToList();
             Directory.Delete(directory, true);
+            Assert.Equal(2, files.Count);
+            var lines = files[0];
             Assert.Equal(new[] { "BEGIN", ";" }, lines.Take(2));
             Assert.Equal("SELECT 41::int + 1", lines[2]);
             Assert.StartsWith("; -- Idle: ", lines[3]);
             Assert.Contains(", Rows: 1", lines[3]);
             Assert.Equal("Committed;", lines[4]);
+            Assert.Contains("/* # EXCEPTION:", files[1]);
+            Assert.Equal("RolledBack", files[1].Last(x => x.Length > 0));
         }
     }
 }

@@ -1,32 +1,52 @@
 using Xunit;
 using Zalledor.App.Commands.Permissions;
 using Zalledor.Data.DB;
+using Zalledor.UI;
 
 namespace Zalledor.App.Tests
 {
-    public class PermissionsTests : IClassFixture<AppDatabaseFixture>
+    /// <summary>
+    /// The Permissions group in the started app: taking the permissions of a user who delegated
+    /// them to admin restarts the main window as that user (admin stays the real user), and taking
+    /// them back restores admin; delegating is the old core's dialog.
+    /// </summary>
+    [Collection("App")]
+    public class PermissionsTests
     {
-        public PermissionsTests(AppDatabaseFixture db)
-        {
-            if (DbManager.ConnectionString != db.ConnectionString)
-                DbManager.Initialize(db.ConnectionString);
-        }
+        private readonly StartedApp m_app;
+
+        public PermissionsTests(StartedApp app) => m_app = app;
 
         [Fact]
-        public void TakingPermissions_IsOfferedOnlyOnceAnotherUserDelegatedToTheRealUser()
+        public void TakingDelegatedPermissions_RestartsAsTheDelegatingUser_AndBack()
         {
-            var admin = DbManager.ExecuteScalar<int>("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'");
-            var other = DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login) VALUES ('ewa') RETURNING p_idpracownika");
-            AllarenAppContext.UserID = admin;
-            AllarenAppContext.RealUserID = admin;
-            var command = new ShowDelegatedUserPermissionsCommand();
+            var take = m_app.Command<ShowDelegatedUserPermissionsCommand>();
+            m_app.Run(take.Refresh);
+            Assert.False(take.Status.IsAvailable);
 
-            command.Refresh();
-            Assert.False(command.Status.IsAvailable);
+            var ewa = DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login, p_imie, p_czyaktywny, p_uprawnieniapriv, p_firma, p_delegowaneuprawnienia) VALUES ('ewa', 'Ewa', true, 1, 1, 1) RETURNING p_idpracownika");
+            m_app.Run(take.Refresh);
+            Assert.True(take.Status.IsAvailable);
+            // The picker offers admin and the users who delegated to admin; Ewa first.
+            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => { });
+            Assert.Equal(ewa, AllarenAppContext.UserID);
+            Assert.Equal(1, AllarenAppContext.RealUserID);
 
-            DbManager.ExecuteNonQuery("UPDATE tb_pracownicy SET p_delegowaneuprawnienia = {0} WHERE p_idpracownika = {1}", admin, other);
-            command.Refresh();
-            Assert.True(command.Status.IsAvailable);
+            // While acting as Ewa the picker offers admin back.
+            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => { });
+            Assert.Equal(1, AllarenAppContext.UserID);
+
+            // The delegation icon follows the real user's own delegation.
+            DbManager.ExecuteNonQuery("UPDATE tb_pracownicy SET p_delegowaneuprawnienia = {0} WHERE p_login = 'admin'", ewa);
+            var give = m_app.Command<DelegatePermissionsCommand>();
+            m_app.Run(give.Refresh);
+            Assert.Same(AllarenIcons.UserPermissionsGiven, give.Image);
+            DbManager.ExecuteNonQuery("UPDATE tb_pracownicy SET p_delegowaneuprawnienia = NULL WHERE p_idpracownika IN (1, {0})", ewa);
+
+            m_app.Begin(give.Execute);
+            var message = m_app.Dialog();
+            message.Close();
+            Assert.Contains(message.Texts, x => x.Contains("DelegujUprawnieniaD"));
         }
     }
 }

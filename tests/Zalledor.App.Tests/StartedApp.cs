@@ -49,8 +49,20 @@ namespace Zalledor.App.Tests
                     throw new TimeoutException("Waited in vain for " + what);
         }
 
-        public T Invoke<T>(Func<T> function) => (T)MainForm.Invoke(function);
-        public void Invoke(Action action) => MainForm.Invoke(action);
+        /// <summary>
+        /// Runs the function on the app's thread and waits for its result; a call that a window
+        /// left open blocks fails after a minute instead of hanging the run.
+        /// </summary>
+        public T Invoke<T>(Func<T> function)
+        {
+            var form = MainForm;
+            if (!form.InvokeRequired)
+                return function();
+            var result = form.BeginInvoke(function);
+            WaitFor(() => result.IsCompleted, "the app's thread", 60);
+            return (T)form.EndInvoke(result);
+        }
+        public void Invoke(Action action) => Invoke<object>(() => { action(); return null; });
 
         /// <summary>
         /// The main window's commands, from the provider its ribbon takes them from.
@@ -68,12 +80,7 @@ namespace Zalledor.App.Tests
         /// <summary>
         /// Runs the action on the app's thread and waits until it ends.
         /// </summary>
-        public void Run(Action action)
-        {
-            var result = Begin(action);
-            WaitFor(() => result.IsCompleted, "the action to end");
-            MainForm.EndInvoke(result);
-        }
+        public void Run(Action action) => Invoke(action);
 
         /// <summary>
         /// The next window opened on the app's thread that no earlier call returned.

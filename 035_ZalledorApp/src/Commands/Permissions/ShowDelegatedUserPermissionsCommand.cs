@@ -89,7 +89,7 @@ namespace Zalledor.App.Commands.Permissions
 
             [Browsable(false)]
             public IList<User> UserDataSource => this._userDataSource ?? (this._userDataSource = (from x in Zalledor.Identity.UserManager.Users
-                                                                                                  where x.Id != AllarenAppContext.RealUserID || x.DelegatedPermissionsForUserID == AllarenAppContext.RealUserID
+                                                                                                  where x.Id == AllarenAppContext.RealUserID || x.DelegatedPermissionsForUserID == AllarenAppContext.RealUserID
                                                                                                   orderby x.FullName
                                                                                                   select x).ToList());
 

@@ -105,10 +105,11 @@ namespace FenraNix.UI.Design.Models
         /// </summary>
         protected virtual void FillCommands(UIModelController controller)
         {
-            var isModel = controller.Instance == Model.Instance;
             var type = controller.Type;
+            // A view model marked UIController without a type is its own controller.
+            var isModel = controller.Instance == Model.Instance && type.GetCustomAttribute<UIControllerAttribute>(true) is not { ControllerType: null };
             var methods = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .Where(x => !x.IsSpecialName && !x.IsGenericMethodDefinition && x.DeclaringType != typeof(object))
+                .Where(x => !x.IsSpecialName && !x.IsGenericMethodDefinition && x.GetBaseDefinition().DeclaringType != typeof(object))
                 .ToList();
 
             var helpers = new HashSet<string>(methods.Select(x => x.GetCustomAttribute<UICommandAttribute>(true))

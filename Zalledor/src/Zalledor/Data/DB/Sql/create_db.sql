@@ -3,7 +3,7 @@
 -- (the version upgrade runs this file too). The settings table is Zalledor.Settings' own
 -- (SettingsManager.CreateTableSql), run before this file.
 
--- Companies (head offices and their branches); fm_idindextab is the company's index into
+-- Companies (head offices, fm_flagacentr bit 1, and their branches); fm_idindextab is the company's index into
 -- tm_hasla.tm_oddzial.
 CREATE TABLE IF NOT EXISTS tb_firma (
     fm_index serial PRIMARY KEY,

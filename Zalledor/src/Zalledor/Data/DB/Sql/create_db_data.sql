@@ -1,7 +1,7 @@
 -- What the first login needs: a head office and its administrator, login "admin" with the
 -- password "admin" (stored as its MD5, tm_encmethod 1, as the login compares it).
 INSERT INTO tb_firma (fm_index, fm_idcentrali, fm_idindextab, fm_nazwa, fm_nazwaskr, fm_flagacentr)
-VALUES (1, 1, 1, 'Firma', 'FIRMA', 0)
+VALUES (1, 1, 1, 'Firma', 'FIRMA', 1)
 ON CONFLICT (fm_index) DO NOTHING;
 SELECT setval(pg_get_serial_sequence('tb_firma', 'fm_index'), (SELECT max(fm_index) FROM tb_firma));
 
