@@ -298,7 +298,9 @@ namespace Zalledor.UI
                 {
                     form.ShowInTaskbar = _options.ShowInTaskbar;
                     form.FormClosing += Form_FormClosing;
-                    form.Shown += (s, e) => { foreach (var service in Services) service.Attach(ViewModel, form, _controller); };
+                    // Posted, so that services added right after Show start too (Mono raises Shown
+                    // inside Show, .NET after it).
+                    form.Shown += (s, e) => form.BeginInvoke(new Action(() => { foreach (var service in Services) service.Attach(ViewModel, form, _controller); }));
                     form.FormClosed += (s, e) => { foreach (var service in Services) service.Detach(); };
                 }
             }

@@ -1,50 +1,22 @@
 using System;
-using System.ComponentModel;
-using System.Diagnostics;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Zalledor.UI.Win32
 {
     /// <summary>
-    /// Global keyboard events: keys pressed in any window, through a low-level keyboard hook
-    /// that stands while any handler is attached. Setting Handled on an event swallows the key.
+    /// Keyboard events of the program's windows: keys pressed in any of its windows, taken from
+    /// the message loop by a filter that stands while any handler is attached (a system-wide hook
+    /// is not available on every platform the program runs on). Setting Handled on an event
+    /// swallows the key.
     /// </summary>
     public static class HookManager
     {
-        private const int WH_KEYBOARD_LL = 13;
         private const int WM_KEYDOWN = 0x100;
+        private const int WM_CHAR = 0x102;
         private const int WM_SYSKEYDOWN = 0x104;
 
-        private delegate IntPtr HookProc(int nCode, IntPtr wParam, IntPtr lParam);
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct KBDLLHOOKSTRUCT
-        {
-            public int vkCode;
-            public int scanCode;
-            public int flags;
-            public int time;
-            public IntPtr dwExtraInfo;
-        }
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern IntPtr SetWindowsHookEx(int idHook, HookProc lpfn, IntPtr hMod, uint dwThreadId);
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool UnhookWindowsHookEx(IntPtr hhk);
-        [DllImport("user32.dll")]
-        private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
-        [DllImport("user32.dll")]
-        private static extern int ToUnicode(uint wVirtKey, uint wScanCode, byte[] lpKeyState, [Out, MarshalAs(UnmanagedType.LPWStr)] System.Text.StringBuilder pwszBuff, int cchBuff, uint wFlags);
-        [DllImport("user32.dll")]
-        private static extern bool GetKeyboardState(byte[] lpKeyState);
-        [DllImport("user32.dll")]
-        private static extern short GetKeyState(int nVirtKey);
-        [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-        private static extern IntPtr GetModuleHandle(string lpModuleName);
-
-        private static readonly HookProc s_hookProc = HookCallback;
-        private static IntPtr s_hook;
+        private static readonly KeyFilter s_filter = new KeyFilter();
+        private static bool s_filtering;
         private static KeyEventHandler s_keyDown;
         private static KeyPressEventHandler s_keyPress;
 
@@ -62,50 +34,31 @@ namespace Zalledor.UI.Win32
         private static void UpdateHook()
         {
             var needed = s_keyDown != null || s_keyPress != null;
-            if (needed && s_hook == IntPtr.Zero)
-            {
-                using (var module = Process.GetCurrentProcess().MainModule)
-                    s_hook = SetWindowsHookEx(WH_KEYBOARD_LL, s_hookProc, GetModuleHandle(module.ModuleName), 0);
-                if (s_hook == IntPtr.Zero)
-                    throw new Win32Exception(Marshal.GetLastWin32Error());
-            }
-            else if (!needed && s_hook != IntPtr.Zero)
-            {
-                UnhookWindowsHookEx(s_hook);
-                s_hook = IntPtr.Zero;
-            }
+            if (needed && !s_filtering)
+                Application.AddMessageFilter(s_filter);
+            else if (!needed && s_filtering)
+                Application.RemoveMessageFilter(s_filter);
+            s_filtering = needed;
         }
 
-        private static IntPtr HookCallback(int nCode, IntPtr wParam, IntPtr lParam)
+        private sealed class KeyFilter : IMessageFilter
         {
-            var handled = false;
-            if (nCode >= 0 && ((int)wParam == WM_KEYDOWN || (int)wParam == WM_SYSKEYDOWN))
+            public bool PreFilterMessage(ref Message m)
             {
-                var data = (KBDLLHOOKSTRUCT)Marshal.PtrToStructure(lParam, typeof(KBDLLHOOKSTRUCT));
-                var keys = (Keys)data.vkCode;
-                if ((GetKeyState((int)Keys.ControlKey) & 0x8000) != 0) keys |= Keys.Control;
-                if ((GetKeyState((int)Keys.ShiftKey) & 0x8000) != 0) keys |= Keys.Shift;
-                if ((GetKeyState((int)Keys.Menu) & 0x8000) != 0) keys |= Keys.Alt;
-
-                var keyDown = new KeyEventArgs(keys);
-                s_keyDown?.Invoke(null, keyDown);
-                handled = keyDown.Handled;
-
-                if (!handled && s_keyPress != null)
+                if (m.Msg == WM_KEYDOWN || m.Msg == WM_SYSKEYDOWN)
                 {
-                    var state = new byte[256];
-                    GetKeyboardState(state);
-                    var text = new System.Text.StringBuilder(4);
-                    if (ToUnicode((uint)data.vkCode, (uint)data.scanCode, state, text, text.Capacity, 0) == 1)
-                    {
-                        var keyPress = new KeyPressEventArgs(text[0]);
-                        s_keyPress.Invoke(null, keyPress);
-                        handled = keyPress.Handled;
-                    }
+                    var keyDown = new KeyEventArgs((Keys)(int)m.WParam | Control.ModifierKeys);
+                    s_keyDown?.Invoke(null, keyDown);
+                    return keyDown.Handled;
                 }
+                if (m.Msg == WM_CHAR)
+                {
+                    var keyPress = new KeyPressEventArgs((char)(int)m.WParam);
+                    s_keyPress?.Invoke(null, keyPress);
+                    return keyPress.Handled;
+                }
+                return false;
             }
-
-            return handled ? (IntPtr)1 : CallNextHookEx(s_hook, nCode, wParam, lParam);
         }
     }
 }
