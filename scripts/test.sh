@@ -46,7 +46,14 @@ fail=0 passed=0 failed=0
 for proj in $(dotnet sln Apps.sln list | tr '\\' / | grep '^tests/.*\.csproj$'); do
   log=$(mktemp)
   xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
-  [ "${PIPESTATUS[0]}" -eq 0 ] || fail=1
+  rc=${PIPESTATUS[0]}
+  # Mono's test host now and then crashes in its own runtime after WinForms tests (no test
+  # fails): such a run is made once more, and its result counts.
+  if [ "$rc" -ne 0 ] && grep -q 'Test host process crashed' "$log"; then
+    xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
+    rc=${PIPESTATUS[0]}
+  fi
+  [ "$rc" -eq 0 ] || fail=1
   p=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')
   f=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')
   passed=$((passed+p)) failed=$((failed+f))
