@@ -4,6 +4,9 @@ using System.Linq;
 using FenraNix.IO;
 using Xunit;
 
+// One test class at a time: Mono's runtime crashed loading assemblies on two test threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FenraNix.IO.Tests
 {
     /// <summary>
