@@ -1,33 +1,40 @@
-using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Xunit;
 using Zalledor.App.Bot;
-using Zalledor.Data.DB;
-using Zalledor.Services.Bot;
+using Zalledor.App.Bot.Unmanaged;
 
 namespace Zalledor.App.Tests
 {
     /// <summary>
-    /// The bot services the developer commands start (they start a web app beside the program),
-    /// on a database of the app's own structure, which holds no licence.
+    /// The bot's tasks from its config file, run by the manager the way the bot start builds it, in
+    /// the started app (whose database holds no licence).
     /// </summary>
-    public sealed class BotTests : IClassFixture<AppDatabaseFixture>
+    [Collection("App")]
+    public sealed class BotTests
     {
-        public BotTests(AppDatabaseFixture db)
-        {
-            if (DbManager.ConnectionString != db.ConnectionString)
-                DbManager.Initialize(db.ConnectionString);
-        }
+        private readonly StartedApp m_app;
+
+        public BotTests(StartedApp app) => m_app = app;
 
         [Fact]
-        public void AllarenLiteService_WithoutItsLicence_IsRefusedBeforeAnythingStarts()
+        public void Enabling_StartsEachTaskByItsServiceName_AndLogsWhatFails()
         {
-            var service = new AllarenLiteBotService();
-            var arguments = new BotServiceArguments { ["urls"] = "http://localhost:5000" };
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "; bot", "[Sync]", "[VL]", "urls=http://localhost:5000", "[VL]", "urls=http://localhost:5001" });
+            var log = new List<string>();
+            using (var manager = new MBotManager(file) { LogInterceptor = new BotLogFileInterceptor { Enabled = true }, LogEnabled = true })
+            {
+                manager.Log += (s, e) => log.Add(e.Message);
+                m_app.Run(() => manager.Enabled = true);
 
-            var error = Assert.Throws<Exception>(() => service.Start(arguments));
-
-            Assert.Equal("Brak licencji AllarenLite", error.Message);
-            service.Stop();
+                Assert.Equal(new[] { "Task 'Sync' did not start: Unknown service 'Sync'.", "Task 'VL' did not start: Brak licencji AllarenLite", "Task 'VL 2' did not start: Brak licencji AllarenLite" }, log);
+                Assert.Empty(manager.GetActiveServices());
+                Assert.Contains(log[1], Directory.GetFiles(ApplicationInfo.Folders.SessionBotLogsDirectory).SelectMany(File.ReadAllLines));
+                m_app.Run(() => manager.Enabled = false);
+            }
+            File.Delete(file);
         }
     }
 }

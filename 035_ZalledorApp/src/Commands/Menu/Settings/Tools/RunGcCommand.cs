@@ -18,10 +18,10 @@ namespace Zalledor.App.Commands.Menu.Settings.Tools
         public override void Execute()
         {
             // A first collection queues finalizers. Waiting for them lets a second collection
-            // reclaim the objects they released.
+            // reclaim the objects they released. (No full-GC notification is registered, so
+            // waiting for one returns at once on .NET and is not implemented on Mono: it is left out.)
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            GC.WaitForFullGCComplete();
             GC.Collect();
         }
     }

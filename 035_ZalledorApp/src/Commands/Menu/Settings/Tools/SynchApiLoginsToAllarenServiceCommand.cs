@@ -25,7 +25,7 @@ namespace Zalledor.App.Commands.Menu.Settings.Tools
             // synchronization rather than the initial zeros.
             return UICommand.Then(
                 UIBackgroundAction.Create(Caption, async () => (added, removed) = await AllarenApiLoginSynchManager.SynchronizeAsync()),
-                () => UICommand.Message(UIMessageType.Success, Names.SynchApiLoginsToAllarenServiceCommand_DoneF.SafeTranslationFormat(added, removed))
+                () => UICommand.Message(UIMessageType.Success, Names.SynchApiLoginsToAllarenServiceCommand_DoneF.ErrorSafeFormat(added, removed))
             );
         }
     }
