@@ -221,13 +221,30 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void Reader_LogsInAndShowsTheReaderWindow()
+        public void Reader_LogsInAndShowsTheReaderWindow_WhoseListenerOpensTheManualEntryOnScan()
         {
             CreateDatabase(true);
             Start(StartArgs("reader", "admin", "admin"));
 
             Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the reader window did not open");
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
+
+            // The start's message of the day (not available here) is closed first.
+            WaitFor(() => Windows("Warning").Length == 1, 30);
+            foreach (var warning in Windows("Warning"))
+                CloseWindow(warning);
+            WaitFor(() => Windows("Warning").Length == 0, 30);
+            // A code typed into the reader window and ended by Enter: an unknown one only shows its
+            // message in the status bar; "scan" opens the manual entry window.
+            var main = Windows("AllarenAppWindowVM")[0];
+            XDoTool("windowfocus --sync " + main + " type 777");
+            XDoTool("windowfocus --sync " + main + " key Return");
+            XDoTool("windowfocus --sync " + main + " type scan");
+            XDoTool("windowfocus --sync " + main + " key Return");
+            Assert.True(WaitFor(() => Windows("CodeInputWindow").Length == 1, 30), "the manual entry window did not open");
+            Assert.Empty(Windows("Warning"));
+            CloseWindow(Windows("CodeInputWindow")[0]);
+            Assert.True(WaitFor(() => Windows("CodeInputWindow").Length == 0, 30), "the manual entry window did not close");
         }
 
         [Fact]
