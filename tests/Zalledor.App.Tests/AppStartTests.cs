@@ -177,9 +177,9 @@ namespace Zalledor.App.Tests
         {
             CreateDatabase(true);
             Start(StartArgs("start", "admin", "admin"));
-            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1 && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
+            var main = "";
+            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM") is var found && found.Length == 1 && (main = found[0]) != null && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
 
-            var main = Windows("AllarenAppWindowVM")[0];
             // The start's message of the day is a native dialog that is not here: its message is
             // closed first.
             WaitFor(() => Windows("Warning").Length == 1, 30);

@@ -86,9 +86,9 @@ namespace Zalledor.App.Windows.Documents
 			var sourceLocation = page.SettingsContext.Location;
 			var destLocation = ListReportManager.GetReportPageSettingsLocation(page.PageModel.ID, newInstanceIdentity.InstanceId);
 
-			// The stored settings value is copied as-is, so the duplicate opens with the source's
-			// current layout.
-			var xml = SettingsManager.GetValue<string>(sourceLocation, null);
+			// The stored settings value (a JSON object of the page's settings) is copied as-is, so
+			// the duplicate opens with the source's current layout.
+			var xml = SettingsManager.GetValue<object>(sourceLocation, null);
 			SettingsManager.SetValue(destLocation, xml);
 		}
 	}
