@@ -7,6 +7,7 @@ using FenraNix.UI.Threading;
 using Zalledor.Data.DB;
 using Zalledor.Plugins;
 using Zalledor.Security.Cryptography;
+using Zalledor.App.Windows.Internal;
 
 namespace Zalledor.App
 {
@@ -83,6 +84,9 @@ namespace Zalledor.App
                 Password = config.DbUserPassEnc ? CryptographyHelper.Decrypt(config.DbUserPass) : config.DbUserPass,
             };
             DbManager.Initialize(builder.ConnectionString);
+            // A lost connection shows the reconnect countdown (a window: not in console mode).
+            if (!config.ConsoleMode)
+                ReconnectingScreen.RegisterOnDbManager();
         }
 
         private static void LoginUser(AllarenAppStartConfig config)

@@ -15,7 +15,8 @@ namespace Zalledor.App.Windows.Internal
     {
         #region Private fields
 
-        private static System.Windows.Threading.Dispatcher s_dispatcher;
+        // The screen thread's context (WPF's dispatcher is not implemented under Mono).
+        private static SynchronizationContext s_dispatcher;
         private static ReconnectingScreen s_instance;
 
         private readonly System.Windows.Forms.Timer m_timer;
@@ -87,15 +88,17 @@ namespace Zalledor.App.Windows.Internal
             };
 
             if (s_dispatcher != null)
-                s_dispatcher.BeginInvoke(refreshForm);
+                s_dispatcher.Post(x => refreshForm(), null);
             else
             {
                 var thread = new Thread(() =>
                 {
-                    s_instance = new ReconnectingScreen { TopMost = true, TopLevel = true };
-                    refreshForm();
-                    s_dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
-                    s_instance.ShowDialog();
+                    using (s_instance = new ReconnectingScreen { TopMost = true, TopLevel = true })
+                    {
+                        refreshForm();
+                        s_dispatcher = new WindowsFormsSynchronizationContext();
+                        s_instance.ShowDialog();
+                    }
                 });
 
                 thread.SetApartmentState(ApartmentState.STA);
@@ -110,14 +113,18 @@ namespace Zalledor.App.Windows.Internal
             {
                 try
                 {
+                    // Sent, not posted: the caller goes on once the screen is gone (under Mono two
+                    // threads drawing at once break its drawing library).
                     // ReSharper disable ConditionIsAlwaysTrueOrFalse
-                    s_dispatcher.BeginInvoke(new Action(() =>
+                    s_dispatcher.Send(x =>
                     {
                         if (s_instance != null)
                         {
                             try
                             {
-                                s_instance.Dispose();
+                                // Closed, so that its ShowDialog returns (under Mono disposing
+                                // a modal window leaves its loop running); disposed after it.
+                                s_instance.Close();
                             }
                             catch
                             {
@@ -128,7 +135,7 @@ namespace Zalledor.App.Windows.Internal
                                 s_instance = null;
                             }
                         }
-                    }));
+                    }, null);
                     // ReSharper restore ConditionIsAlwaysTrueOrFalse
                 }
                 catch

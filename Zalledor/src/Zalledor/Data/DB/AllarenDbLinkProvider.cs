@@ -81,15 +81,25 @@ namespace Zalledor.Data.DB
                 var delay = DbManager.GetReconnectDelay(attempt);
                 DbManager.OnReconnecting(new DbLinkReconnectEventArgs(attempt, delay));
                 Thread.Sleep(delay);
+                IDbLink link = null;
                 try
                 {
-                    var link = Inner.CreateLink();
+                    link = Inner.CreateLink();
                     link.Execute("SELECT 1");
                     holder.Link = link;
                     break;
                 }
                 catch (Exception ex) when (IsConnectionLost(ex) || ex is System.Net.Sockets.SocketException)
                 {
+                    // The failed link is let go, so that the next attempt opens a new connection.
+                    try
+                    {
+                        link?.Dispose();
+                    }
+                    catch
+                    {
+                        // the connection is already gone
+                    }
                 }
             }
 
