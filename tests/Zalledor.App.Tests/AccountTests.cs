@@ -29,8 +29,7 @@ namespace Zalledor.App.Tests
         internal static void Restart<T>(StartedApp app, Action<StartedApp.OpenWindow> answer) where T : AllarenAppCommand
         {
             var old = app.MainForm;
-            app.Begin(app.Command<T>().Execute);
-            var window = app.Dialog();
+            var window = app.Open(app.Command<T>().Execute);
             answer(window);
             // Accepted as the window's confirming button would (its buttons do not close it yet).
             window.Close(DialogResult.OK);
@@ -84,14 +83,12 @@ namespace Zalledor.App.Tests
             // Lite access: admin holds its permission; it opens its view.
             var lite = m_app.Command<AllarenLiteAccessCommand>();
             Assert.True(m_app.Invoke(() => lite.Status.IsAvailable));
-            m_app.Begin(lite.Execute);
-            var view = m_app.Dialog();
+            var view = m_app.Open(lite.Execute);
             view.Close();
             Assert.Equal("AllarenLiteAccessVM", view.Title);
 
             // The password change is the old core's dialog: not available here.
-            m_app.Begin(m_app.Command<ChangeUserPasswordCommand>().Execute);
-            var message = m_app.Dialog();
+            var message = m_app.Open(m_app.Command<ChangeUserPasswordCommand>().Execute);
             message.Close();
             Assert.Contains(message.Texts, x => x.Contains("ZmianaHaslaPracownika"));
         }

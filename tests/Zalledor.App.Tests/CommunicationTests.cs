@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Xunit;
 using Zalledor.App.Commands.Communication;
 using Zalledor.App.Commands.Menu.Actions;
@@ -21,38 +20,17 @@ namespace Zalledor.App.Tests
 
         public CommunicationTests(StartedApp app) => m_app = app;
 
-        private string Message(Action execute)
-        {
-            m_app.Begin(execute);
-            var dialog = m_app.Dialog();
-            dialog.Close();
-            return dialog.Texts.Last();
-        }
-
-        /// <summary>
-        /// Answers a file picker (Mono's own window) with the file.
-        /// </summary>
-        internal static void ChooseFile(StartedApp.OpenWindow picker, string file)
-        {
-            var name = picker.Find<ComboBox>(x => !x.Text.Contains("*"));
-            picker.Form.Invoke(new Action(() =>
-            {
-                name.Text = file;
-                picker.Find<Button>(x => x.Text == "Open" || x.Text == "Save").PerformClick();
-            }));
-        }
-
         [Fact]
         public void Communication_ChatNeedsItsClient_SmsAndBroadcastAreOldCoreDialogs_AndANewEmailIsNotSavedBeforeItsEditor()
         {
             // vphone/vphone.exe is not beside the app: the command's own failure.
             Assert.Equal("Nie znaleziono programu Allaren Phone", Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<OpenChatCommand>().Execute)).GetBaseException().Message);
-            Assert.Contains("\"SMSyD\" is not available", Message(m_app.Command<SendSmsCommand>().Execute));
-            Assert.Contains("\"SendBroadcastMsgD\" is not available", Message(m_app.Command<SendMessageToOnlineUsersCommand>().Execute));
+            Assert.Contains("\"SMSyD\" is not available", m_app.Message(m_app.Command<SendSmsCommand>().Execute));
+            Assert.Contains("\"SendBroadcastMsgD\" is not available", m_app.Message(m_app.Command<SendMessageToOnlineUsersCommand>().Execute));
 
             // The e-mail event is made in memory by the events controller and opened in the old core's record dialog.
             var events = Zalledor.Data.DB.DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_zdarzenia");
-            Assert.Contains("\"Zdarzenie\" is not available", Message(m_app.Command<SendEmailCommand>().Execute));
+            Assert.Contains("\"Zdarzenie\" is not available", m_app.Message(m_app.Command<SendEmailCommand>().Execute));
             Assert.Equal(events, Zalledor.Data.DB.DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_zdarzenia"));
         }
 
@@ -71,17 +49,17 @@ namespace Zalledor.App.Tests
         [Fact]
         public void Actions_OpenTheOldCoresDialogs_PrintFromTemplateAfterTheTemplateIsChosen()
         {
-            Assert.Contains("\"ZalogowaniUzytkownicyD\" is not available", Message(m_app.Command<ShowOnlineUserCommand>().Execute));
-            Assert.Contains("\"PluginsCheckD\" is not available", Message(m_app.Command<ShowOldPluginsCommand>().Execute));
-            Assert.Contains("\"ExecuteGlobalScript\" is not available", Message(m_app.Command<ExecuteScriptCommand>().Execute));
+            Assert.Contains("\"ZalogowaniUzytkownicyD\" is not available", m_app.Message(m_app.Command<ShowOnlineUserCommand>().Execute));
+            Assert.Contains("\"PluginsCheckD\" is not available", m_app.Message(m_app.Command<ShowOldPluginsCommand>().Execute));
+            Assert.Contains("\"ExecuteGlobalScript\" is not available", m_app.Message(m_app.Command<ExecuteScriptCommand>().Execute));
 
-            var template = Path.GetTempFileName();
+            var template = Path.Combine(m_app.Folder, "template.txt");
+            File.WriteAllText(template, "");
             try
             {
-                m_app.Begin(m_app.Command<PrintFromTemplateFileCommand>().Execute);
-                var picker = m_app.Dialog();
+                var picker = m_app.Open(m_app.Command<PrintFromTemplateFileCommand>().Execute);
                 Assert.Equal("Wybor szablonu", picker.Title);
-                ChooseFile(picker, template);
+                picker.ChooseFile(template);
                 var message = m_app.Dialog();
                 message.Close();
                 Assert.Contains("\"WydrukZSzablonu\" is not available", message.Texts.Last());

@@ -49,10 +49,7 @@ namespace Zalledor.App.Tests
 
             foreach (var (command, text) in new (AllarenAppCommand, string)[] { (m_app.Command<ShowDictionariesCommand>(), "The dialog \"SlownikiD\""), (m_app.Command<ViewProcedureTestCommand>(), "The screen \"View procedure mAllaren\"") })
             {
-                m_app.Begin(command.Execute);
-                var message = m_app.Dialog();
-                Assert.Contains(text + " is not available.", message.Texts.Last());
-                message.Close();
+                Assert.Contains(text + " is not available.", m_app.Message(command.Execute));
             }
         }
     }

@@ -29,8 +29,7 @@ namespace Zalledor.App.Tests
         [Fact]
         public void ServiceModeRefusesAnUnsignedCode_HidingTheGroup_WhoseCommandsCheckTheDatabaseAndOpenTheirViews()
         {
-            m_app.Begin(m_app.Command<ActivateServiceModeCommand>().Execute);
-            var box = m_app.Dialog();
+            var box = m_app.Open(m_app.Command<ActivateServiceModeCommand>().Execute);
             m_app.Invoke(() => box.Find<TextBox>().Text = "1234");
             box.Close(DialogResult.OK);
             StartedApp.WaitFor(() => m_app.Invoke(() => Application.OpenForms.Count) == 1, "the code box to close");
@@ -68,14 +67,10 @@ namespace Zalledor.App.Tests
             Assert.False(m_app.Invoke(() => Zalledor.Data.LogicalContext.CTX.SkipPermissions));
 
             // Viewers: the palette opens; the old core's logs analyzer is not here.
-            m_app.Begin(m_app.Command<ShowColorsPaletteCommand>().Execute);
-            var palette = m_app.Dialog();
+            var palette = m_app.Open(m_app.Command<ShowColorsPaletteCommand>().Execute);
             Assert.Equal("Color Palette", palette.Title);
             palette.Close();
-            m_app.Begin(m_app.Command<LogsAnalyzeFunctionsCommand>().Execute);
-            var message = m_app.Dialog();
-            Assert.Contains("The dialog \"LogsAnalyzerD\" is not available.", message.Texts.Last());
-            message.Close();
+            Assert.Contains("The dialog \"LogsAnalyzerD\" is not available.", m_app.Message(m_app.Command<LogsAnalyzeFunctionsCommand>().Execute));
         }
 
         [Fact]
@@ -83,8 +78,7 @@ namespace Zalledor.App.Tests
         {
             var directory = Path.Combine(Path.GetTempPath(), "sqllogs_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
-            m_app.Begin(m_app.Command<LogDatabaseTransactionsToFileCommand>().Execute);
-            var window = m_app.Dialog();
+            var window = m_app.Open(m_app.Command<LogDatabaseTransactionsToFileCommand>().Execute);
             // The window's Directory and Start/Stop go through the command's static logger.
             var logger = typeof(LogDatabaseTransactionsToFileCommand).GetNestedType("FileLoger", BindingFlags.NonPublic);
             void Set(string name, object value) => m_app.Invoke(() => logger.GetProperty(name).SetValue(null, value));
@@ -99,8 +93,7 @@ namespace Zalledor.App.Tests
                     transaction.Commit();
                 }
                 // Fake: a transaction whose second query fails; its error is shown.
-                m_app.Begin(() => ((DevExpress.XtraEditors.SimpleButton)window.Find<Control>(x => x.Text == "Fake")).PerformClick());
-                var error = m_app.Dialog();
+                var error = m_app.Open(() => ((DevExpress.XtraEditors.SimpleButton)window.Find<Control>(x => x.Text == "Fake")).PerformClick());
                 error.Close();
                 Assert.Contains(error.Texts, x => x.Contains("does not exist"));
             }

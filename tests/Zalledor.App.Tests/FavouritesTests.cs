@@ -87,8 +87,7 @@ namespace Zalledor.App.Tests
                 // the provider no longer lists it.
                 var remove = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(typeof(ReportPage), null).ToArray()).GetCommands().Select(x => x.Command).OfType<RemoveDocumentCommand>().Single();
                 remove.Owner = copy;
-                m_app.Begin(remove.Execute);
-                m_app.Dialog().Close(DialogResult.Yes);
+                m_app.Open(remove.Execute).Close(DialogResult.Yes);
                 StartedApp.WaitFor(() => copy.IsClosed, "the copy to close", 30);
                 Assert.Equal(0L, Scalar("SELECT count(*) FROM tb_appcustomwindows WHERE acw_destopid = @p", desktop.Id));
                 Assert.DoesNotContain(m_app.Invoke(() => desktop.WindowsProvider.GetIdentities()), x => x.CustomCaption == "Zlfav copy");

@@ -26,8 +26,7 @@ namespace Zalledor.App.Tests
             // Add list report: the report pages listed in a window of their own.
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep towary" };
             ListReportManager.Pages.Add(page);
-            m_app.Begin(m_app.Command<AddListReportCommand>().Execute);
-            var dialog = m_app.Dialog();
+            var dialog = m_app.Open(m_app.Command<AddListReportCommand>().Execute);
             var rows = m_app.Invoke(() => ((System.Collections.IList)dialog.Find<DevExpress.XtraGrid.GridControl>().DataSource).Cast<ReportPageListViewModel.PageRow>().ToList());
             Assert.Contains(page, rows.Select(x => x.Page));
             dialog.Close();
@@ -45,12 +44,7 @@ namespace Zalledor.App.Tests
             // The history (also in quick access) and the reminder (shown only with its module on)
             // are screens of the old core: their message says they are not here.
             foreach (var command in new Commands.AllarenAppCommand[] { m_app.Command<ShowOpenDocumentsHistoryQuickCommand>(), m_app.Command<ShowReminderCommand>() })
-            {
-                m_app.Begin(command.Execute);
-                var message = m_app.Dialog();
-                Assert.Contains("is not available", message.Texts.Last());
-                message.Close();
-            }
+                Assert.Contains("is not available", m_app.Message(command.Execute));
             var reminder = new SettingLocation(string.Empty, "General", "ModPrzypominacz", SettingOwnerType.Global, null);
             Assert.False(m_app.Invoke(() => m_app.Command<ShowReminderCommand>().Status.IsVisible));
             SettingsManager.SetValue(reminder, true);

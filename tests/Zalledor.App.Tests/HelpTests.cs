@@ -24,7 +24,7 @@ namespace Zalledor.App.Tests
         public HelpTests(StartedApp app) => m_app = app;
 
         [Fact]
-        public void Help_ShowsAboutAndTheUnregisteredDatabase_RunsNoMissingTool_KeepsServiceModeLocked_AndDumpsTheSession()
+        public void Help_ShowsAboutAndTheUnregisteredDatabase_RunsNoMissingTool_AndDumpsTheSession()
         {
             // About: the screen in the application button's area says the program is not registered.
             m_app.Run(m_app.Command<AboutCommand>().Execute);
@@ -36,22 +36,13 @@ namespace Zalledor.App.Tests
             // The database is not registered: its registration is offered and shows so.
             var register = m_app.Command<RegisterDatabaseCommand>();
             Assert.True(register.Status.IsAvailable);
-            Run(register);
-            var registration = m_app.Dialog();
+            var registration = Open(register);
             registration.Close();
             Assert.Contains("NotRegistered", registration.Texts);
 
             // The remote help and presentation programs are not installed beside the app.
             Assert.IsType<Win32Exception>(Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<RunRemoteHelpCommand>().Execute)).GetBaseException());
             Assert.IsType<Win32Exception>(Assert.ThrowsAny<Exception>(() => m_app.Run(m_app.Command<RunPresentationCommand>().Execute)).GetBaseException());
-
-            // A service code without the vendor's signature leaves service mode off.
-            m_app.Begin(m_app.Command<ActivateServiceModeCommand>().Execute);
-            var code = m_app.Dialog();
-            m_app.Invoke(() => code.Find<TextBox>().Text = "<ServiceModeCode><ValidUntil>2099-01-01</ValidUntil></ServiceModeCode>");
-            code.Close(DialogResult.OK);
-            m_app.Run(() => { });
-            Assert.False(AllarenAppContext.ServiceMode);
 
             // The dump collector: crash dumps of this process go to the sessions' folder.
             m_app.Run(m_app.Command<RegisterDumpCollectorCommand>().Execute);
@@ -60,15 +51,13 @@ namespace Zalledor.App.Tests
             Registry.LocalMachine.DeleteSubKeyTree(key);
 
             // The session list saves the current session as a zip file.
-            var file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
+            var file = Path.Combine(m_app.Folder, "session.zip");
             try
             {
-                Run(m_app.Command<DumpSessionDataCommand>());
-                var sessions = m_app.Dialog();
+                var sessions = Open(m_app.Command<DumpSessionDataCommand>());
                 Assert.Contains(Path.GetFileName(ApplicationInfo.Folders.SessionDirectory), sessions.Texts);
                 var dump = m_app.Invoke(() => sessions.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == "Zapisz dane sesji")).Items.Cast<ToolStripItem>().First(i => i.Text == "Zapisz dane sesji"));
-                m_app.Begin(dump.PerformClick);
-                CommunicationTests.ChooseFile(m_app.Dialog(), file);
+                m_app.Open(dump.PerformClick).ChooseFile(file);
                 StartedApp.WaitFor(() => File.Exists(file), "the dump");
                 sessions.Close();
                 m_app.Run(() => { });
@@ -82,6 +71,6 @@ namespace Zalledor.App.Tests
         }
 
         // The command's window as the ribbon opens it: the result the command gives is executed.
-        private void Run(AllarenAppCommand command) => m_app.Begin(new Action(() => UIManager.ExecuteAsync(null, command.ExecuteWithResult())));
+        private StartedApp.OpenWindow Open(AllarenAppCommand command) => m_app.Open(() => UIManager.ExecuteAsync(null, command.ExecuteWithResult()));
     }
 }

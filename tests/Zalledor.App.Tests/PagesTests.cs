@@ -80,20 +80,14 @@ namespace Zalledor.App.Tests
             Assert.Contains("ReportPages", text);
 
             // The list's settings window.
-            m_app.Begin(Command<ShowListReportSettingsCommand>().Execute);
-            var settings = m_app.Dialog();
+            var settings = m_app.Open(Command<ShowListReportSettingsCommand>().Execute);
             Assert.Equal("ReportSettingsViewModel", settings.Title);
             settings.Close();
 
             // Print preview, charts, the spreadsheet exports and the tab's name dialog (copy,
             // rename: nothing is copied or renamed) are screens of the old core.
             foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportCommand>(), Command<PrintOrExportListReportWithTemplateCommand>(), Command<ShowListReportChartsCommand>(), Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
-            {
-                m_app.Begin(command.Execute);
-                var message = m_app.Dialog();
-                Assert.Contains("is not available", message.Texts.Last());
-                message.Close();
-            }
+                Assert.Contains("is not available", m_app.Message(command.Execute));
 
             Assert.Equal(page.Nazwa, window.Caption);
             Assert.Single(desktop.Windows.Where(x => x.Identity.Definition is ReportPageWindowDefinition));

@@ -43,8 +43,7 @@ namespace Zalledor.App.Tests
             Assert.Same(AllarenIcons.UserPermissionsGiven, give.Image);
             DbManager.ExecuteNonQuery("UPDATE tb_pracownicy SET p_delegowaneuprawnienia = NULL WHERE p_idpracownika IN (1, {0})", ewa);
 
-            m_app.Begin(give.Execute);
-            var message = m_app.Dialog();
+            var message = m_app.Open(give.Execute);
             message.Close();
             Assert.Contains(message.Texts, x => x.Contains("DelegujUprawnieniaD"));
         }

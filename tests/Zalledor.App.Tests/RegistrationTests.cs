@@ -34,18 +34,16 @@ namespace Zalledor.App.Tests
                     Elements = { new AllarenLicenseDataElementModel { ElementId = "CRM", Name = "CRM", Enable = true, Active = true } }
                 }
             };
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".vlic");
+            var file = Path.Combine(m_app.Folder, "licence.vlic");
             File.WriteAllText(file, AllarenLicenseHelper.LicenseToXml(license));
             try
             {
-                m_app.Begin(m_app.Command<RegisterProgramCommand>().Execute);
-                var screen = m_app.Dialog();
+                var screen = m_app.Open(m_app.Command<RegisterProgramCommand>().Execute);
                 Assert.Contains("Unregistered", screen.Texts);
 
                 var fromFile = m_app.Invoke(() => screen.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == Models.AllarenLicenseRegistrationController_FromFile))
                     .Items.Cast<ToolStripItem>().First(i => i.Text == Models.AllarenLicenseRegistrationController_FromFile));
-                m_app.Begin(fromFile.PerformClick);
-                CommunicationTests.ChooseFile(m_app.Dialog(), file);
+                m_app.Open(fromFile.PerformClick).ChooseFile(file);
                 var refusal = m_app.Dialog();
                 refusal.Close();
                 screen.Close();

@@ -22,24 +22,6 @@ namespace Zalledor.App.Tests
 
         public SettingsTests(StartedApp app) => m_app = app;
 
-        private StartedApp.OpenWindow Open(Action execute)
-        {
-            m_app.Begin(execute);
-            return m_app.Dialog();
-        }
-
-        /// <summary>
-        /// The message the command ends with (a progress window shown before it is passed by).
-        /// </summary>
-        private string Message(Action execute)
-        {
-            var window = Open(execute);
-            while (window.Form.GetType().Name == "ProgressScreen")
-                window = m_app.Dialog();
-            window.Close();
-            return string.Join("\n", window.Texts);
-        }
-
         [Fact]
         public void SettingsCommands_ShowTheirScreens_AndHideWhatTheLicenceOrDeveloperModeLacks()
         {
@@ -47,8 +29,8 @@ namespace Zalledor.App.Tests
             foreach (var hidden in new AllarenAppCommand[] { m_app.Command<ShowExchangeRatesCommand>(), m_app.Command<ShowSettingsDesignerCommand>(), m_app.Command<ShowPermissionsDesignerCommand>() })
                 Assert.False(m_app.Invoke(() => hidden.Status.IsVisible));
 
-            Assert.EndsWith("No plugins are loaded.", Message(m_app.Command<ShowPluginManagerCommand>().Execute));
-            Assert.EndsWith("The dialog \"SlownikiD\" is not available.", Message(m_app.Command<ShowDictionariesCommand>().Execute));
+            Assert.EndsWith("No plugins are loaded.", m_app.Message(m_app.Command<ShowPluginManagerCommand>().Execute));
+            Assert.EndsWith("The dialog \"SlownikiD\" is not available.", m_app.Message(m_app.Command<ShowDictionariesCommand>().Execute));
         }
 
         [Fact]
@@ -57,7 +39,7 @@ namespace Zalledor.App.Tests
             long Node() => DbManager.ExecuteScalar<long>("SELECT relfilenode::bigint FROM pg_class WHERE relname = 'tb_predekret'");
             var before = Node();
 
-            var window = Open(m_app.Command<RunVacuumFullCommand>().Execute);
+            var window = m_app.Open(m_app.Command<RunVacuumFullCommand>().Execute);
             m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Execute").PerformClick());
             StartedApp.WaitFor(() => window.Find<TextBox>(x => x.Text == "Done.") != null, "the operation's end");
             window.Close();
@@ -69,7 +51,7 @@ namespace Zalledor.App.Tests
         public void DekretMigration_CopiesThePrePostingsOfExistingDocuments_AndListsTheRowsThatFail()
         {
             var command = m_app.Command<DekretMigrationCommand>();
-            Assert.Contains("cfi_tb_predekrety", Message(command.Execute));
+            Assert.Contains("cfi_tb_predekrety", m_app.Message(command.Execute));
 
             var document = DbManager.ExecuteScalar<int>("INSERT INTO tg_transakcje (tr_datawystaw) VALUES ('2023-07-15') RETURNING tr_idtrans");
             DbManager.ExecuteNonQuery("CREATE SCHEMA cfi; CREATE TABLE cfi.tb_predekrety (LIKE tb_predekret); ALTER TABLE cfi.tb_predekrety DROP COLUMN dz_miesiac");
@@ -78,7 +60,7 @@ namespace Zalledor.App.Tests
                 // The second row has no product (the cast of its id fails); the third no document.
                 DbManager.ExecuteNonQuery("INSERT INTO cfi.tb_predekrety (dz_id, dz_document_id, dz_koszt, dz_ttw_idtowaru, dz_zlecenie_typ) VALUES (10, {0}, 5, 0, 0), (11, {0}, 6, NULL, 1), (12, {0} + 1, 7, 0, 0)", document);
 
-                Assert.Contains("ID: 11, ", Message(command.Execute));
+                Assert.Contains("ID: 11, ", m_app.Message(command.Execute));
 
                 var copied = DbManager.ExecuteScalar<string>("SELECT string_agg(dz_document_id || ' ' || dz_koszt || ' ' || coalesce(dz_ttw_idtowaru, -1) || ' ' || dz_zlecenie_typ || ' ' || dz_miesiac, ';') FROM tb_predekret");
                 Assert.Equal(document + " 5.00 -1 32 202307", copied);

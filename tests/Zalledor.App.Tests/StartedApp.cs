@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -27,6 +28,10 @@ namespace Zalledor.App.Tests
         private readonly List<Form> m_seen = new List<Form>();
 
         public AppDatabaseFixture Database { get; } = new AppDatabaseFixture();
+        /// <summary>
+        /// A folder of the tests' own for the files they choose in file dialogs.
+        /// </summary>
+        public string Folder { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app_test_" + Guid.NewGuid().ToString("N"))).FullName;
         public Form MainForm => (Form)AllarenApp.MainWindow?.Target;
 
         public StartedApp()
@@ -40,6 +45,9 @@ namespace Zalledor.App.Tests
             WaitFor(() => ApplicationInfo.AppLoaded && MainForm?.IsHandleCreated == true, "the main window");
             // The start's own message (the message of the day is a native dialog: not available).
             Dialog().Close();
+            // Mono's file dialog opens in the folder it last showed, remembered across runs (the
+            // shared temp folder otherwise, whose listing Mono now and then fails to draw).
+            Invoke(() => typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig")?.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", Folder }));
         }
 
         public static void WaitFor(Func<bool> condition, string what, int seconds = 120)
@@ -83,6 +91,28 @@ namespace Zalledor.App.Tests
         public void Run(Action action) => Invoke(action);
 
         /// <summary>
+        /// Runs the action that opens a modal window (as <see cref="Begin"/>) and returns the window.
+        /// </summary>
+        public OpenWindow Open(Action action, int seconds = 60)
+        {
+            Begin(action);
+            return Dialog(seconds);
+        }
+
+        /// <summary>
+        /// Runs the action and closes the message it ends with (a progress window shown before it
+        /// is passed by); returns the message's text.
+        /// </summary>
+        public string Message(Action action)
+        {
+            var window = Open(action);
+            while (window.Form.GetType().Name == "ProgressScreen")
+                window = Dialog();
+            window.Close();
+            return window.Texts.Last();
+        }
+
+        /// <summary>
         /// The next window opened on the app's thread that no earlier call returned.
         /// </summary>
         public OpenWindow Dialog(int seconds = 60)
@@ -121,6 +151,19 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(() => All(Form).OfType<T>().FirstOrDefault(x => match == null || match(x)));
 
             /// <summary>
+            /// Answers a file picker (Mono's own window) with the file.
+            /// </summary>
+            public void ChooseFile(string file)
+            {
+                var name = Find<ComboBox>(x => !x.Text.Contains("*"));
+                m_app.Invoke(() =>
+                {
+                    name.Text = file;
+                    Find<Button>(x => x.Text == "Open" || x.Text == "Save").PerformClick();
+                });
+            }
+
+            /// <summary>
             /// Closes the window with the answer given (a modal window returns it to its caller).
             /// </summary>
             public void Close(DialogResult result = DialogResult.Cancel) => m_app.Invoke(() =>
@@ -136,6 +179,7 @@ namespace Zalledor.App.Tests
                 Begin(new Action(AllarenApp.CloseMainWindow));
             m_thread.Join(TimeSpan.FromSeconds(60));
             Database.Dispose();
+            Directory.Delete(Folder, true);
         }
     }
 }

@@ -32,8 +32,7 @@ namespace Zalledor.App.Tests
 
             // The login sync runs in the background; its failure is shown, then the counts (none).
             var sync = m_app.Command<SynchApiLoginsToAllarenServiceCommand>();
-            m_app.Begin(new Action(() => UIManager.ExecuteAsync(null, sync.ExecuteWithResult())));
-            var window = m_app.Dialog();
+            var window = m_app.Open(() => UIManager.ExecuteAsync(null, sync.ExecuteWithResult()));
             while (!window.Texts.Any(x => x.Contains("The login service is not available.")))
                 window = m_app.Dialog();
             window.Close();
@@ -42,10 +41,7 @@ namespace Zalledor.App.Tests
             Assert.Contains("Dodano: 0, usunięto: 0", done.Texts.Last());
 
             // Closing a period needs a permission the admin has; its old-core dialog is not here.
-            m_app.Begin(m_app.Command<ClosePeriodCommand>().Execute);
-            var message = m_app.Dialog();
-            message.Close();
-            Assert.Contains("The dialog \"ZamykanieOkresuMagD\" is not available.", message.Texts.Last());
+            Assert.Contains("The dialog \"ZamykanieOkresuMagD\" is not available.", m_app.Message(m_app.Command<ClosePeriodCommand>().Execute));
         }
     }
 }
