@@ -97,7 +97,9 @@ public class WindowStackTests
         toasts.ShowMessage(saved);
         toasts.ShowMessage(failed);
         Assert.Equal(new[] { saved, failed }, messages);
-        await Task.Delay(3500);
+        // Each leaves 3 s after it came; the timers may run late on a busy machine.
+        for (var i = 0; i < 100 && messages.Count > 0; i++)
+            await Task.Delay(100);
         Assert.Empty(messages);
     }
 }
