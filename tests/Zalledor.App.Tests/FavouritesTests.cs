@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using ELMEVEX.App.Windows;
 using ELMEVEX.App.Windows.Toolboxes;
-using Npgsql;
 using Xunit;
 using Zalledor.App.Attributes;
 using Zalledor.App.Commands;
@@ -12,6 +11,7 @@ using Zalledor.App.Commands.View.Lists;
 using Zalledor.App.Providers;
 using Zalledor.App.Windows;
 using Zalledor.App.Windows.Documents;
+using Zalledor.Data.DB;
 using Zalledor.Data.DB.Entity.Models;
 using Zalledor.UI.Reports;
 using Zalledor.UI.Reports.Controls;
@@ -31,16 +31,7 @@ namespace Zalledor.App.Tests
 
         public FavouritesTests(StartedApp app) => m_app = app;
 
-        private object Scalar(string sql, object value)
-        {
-            using (var connection = new NpgsqlConnection(m_app.Database.ConnectionString))
-            {
-                connection.Open();
-                var command = new NpgsqlCommand(sql, connection);
-                command.Parameters.AddWithValue("p", value.ToString());
-                return command.ExecuteScalar();
-            }
-        }
+        private static object Scalar(string sql, object value) => DbManager.ExecuteScalar<object>(sql, value.ToString());
 
         [Fact]
         public void ACopiedTabIsStored_ListedInTheNavigationMenu_OpenedFromIt_AndRemoved()
@@ -64,8 +55,8 @@ namespace Zalledor.App.Tests
                     ((AllarenAppWindowDefinitionBase)window.Identity.Definition).CopyContentState(window, identity);
                     copy = desktop.AddWindow(identity, true);
                 });
-                Assert.Equal("Zlfav copy", Scalar("SELECT acw_caption FROM tb_appcustomwindows WHERE acw_ownerid = 1 AND acw_destopid = @p", desktop.Id));
-                Assert.Equal("2/1", Scalar("SELECT count(*) || '/' || count(DISTINCT value) FROM settings WHERE context = 'ReportPages' AND name LIKE @p", page.ID + "/%"));
+                Assert.Equal("Zlfav copy", Scalar("SELECT acw_caption FROM tb_appcustomwindows WHERE acw_ownerid = 1 AND acw_destopid = {0}", desktop.Id));
+                Assert.Equal("2/1", Scalar("SELECT count(*) || '/' || count(DISTINCT value) FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%"));
 
                 // Listed: the provider offers it with the two navigation menus (documents now
                 // exist), and the desktop's menu shows it; its item opens (activates) the tab.
@@ -89,14 +80,14 @@ namespace Zalledor.App.Tests
                 remove.Owner = copy;
                 m_app.Open(remove.Execute).Close(DialogResult.Yes);
                 StartedApp.WaitFor(() => copy.IsClosed, "the copy to close", 30);
-                Assert.Equal(0L, Scalar("SELECT count(*) FROM tb_appcustomwindows WHERE acw_destopid = @p", desktop.Id));
+                Assert.Equal(0L, Scalar("SELECT count(*) FROM tb_appcustomwindows WHERE acw_destopid = {0}", desktop.Id));
                 Assert.DoesNotContain(m_app.Invoke(() => desktop.WindowsProvider.GetIdentities()), x => x.CustomCaption == "Zlfav copy");
             }
             finally
             {
                 // Left as found: no favourite, no page, the provider rebuilt (it caches its list).
-                Scalar("DELETE FROM tb_appcustomwindows WHERE acw_destopid = @p", desktop.Id);
-                Scalar("DELETE FROM settings WHERE context = 'ReportPages' AND name LIKE @p", page.ID + "/%");
+                DbManager.ExecuteNonQuery("DELETE FROM tb_appcustomwindows WHERE acw_destopid = {0}", desktop.Id.ToString());
+                DbManager.ExecuteNonQuery("DELETE FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%");
                 ListReportManager.Pages.Remove(page);
                 m_app.Run(() =>
                 {

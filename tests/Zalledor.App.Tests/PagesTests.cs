@@ -4,7 +4,6 @@ using System.Linq;
 using ELMEVEX.App.Windows;
 using FenraNix.Reports.UI;
 using FenraNix.UI;
-using Npgsql;
 using Xunit;
 using Zalledor.App.Attributes;
 using Zalledor.App.Commands;
@@ -13,6 +12,7 @@ using Zalledor.App.Commands.Pages.Export;
 using Zalledor.App.Commands.View.Lists;
 using Zalledor.App.Providers;
 using Zalledor.App.Windows.Documents;
+using Zalledor.Data.DB;
 using Zalledor.Data.DB.Entity.Models;
 using Zalledor.Services.Printing;
 using Zalledor.Services.Reports;
@@ -54,13 +54,7 @@ namespace Zalledor.App.Tests
 
             // Save layout to the database, then the default layout, then the one saved.
             m_app.Run(() => ((UIThenResult)Command<SaveListReportStateToDbCommand>().ExecuteWithResult()).Next());
-            using (var connection = new NpgsqlConnection(m_app.Database.ConnectionString))
-            {
-                connection.Open();
-                var command = new NpgsqlCommand("SELECT value FROM settings WHERE context = 'ReportPages' AND name LIKE @name", connection);
-                command.Parameters.AddWithValue("name", page.ID + "/%");
-                Assert.Contains("GridContext", (string)command.ExecuteScalar());
-            }
+            Assert.Contains("GridContext", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%"));
             var saved = control.GridContext;
             m_app.Run(Command<LoadDefaultListReportStateCommand>().Execute);
             Assert.NotSame(saved, control.GridContext);

@@ -1,8 +1,8 @@
 using System.Linq;
-using Npgsql;
 using Xunit;
 using Zalledor.App.Commands.General;
 using Zalledor.App.Commands.View.Desktops;
+using Zalledor.Data.DB;
 
 namespace Zalledor.App.Tests
 {
@@ -25,13 +25,7 @@ namespace Zalledor.App.Tests
             m_app.Run(m_app.Command<AddWindowCommand>().Execute);
             Assert.Equal("NavMenuToolbarDefinition|ClockWidgetDefinition", Windows());
             m_app.Run(m_app.Command<SaveDesktopStateCommand>().Execute);
-            using (var connection = new NpgsqlConnection(m_app.Database.ConnectionString))
-            {
-                connection.Open();
-                var command = new NpgsqlCommand("SELECT value FROM settings WHERE context = 'Desktops' AND name = @name AND owner_id = '1'", connection);
-                command.Parameters.AddWithValue("name", desktop.Id.ToString());
-                Assert.Contains("ClockWidgetDefinition", (string)command.ExecuteScalar());
-            }
+            Assert.Contains("ClockWidgetDefinition", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE context = 'Desktops' AND name = {0} AND owner_id = '1'", desktop.Id.ToString()));
 
             // Restore default, with no default saved: the navigation menu alone; restore last:
             // the clock again (the menu, offered by no provider without documents, stays a
