@@ -95,6 +95,17 @@ namespace Zalledor.App.Tests
         [DllImport("libX11.so.6")] private static extern int XCloseDisplay(IntPtr display);
 
         /// <summary>
+        /// The start's message of the day is a native dialog that is not here: its message is
+        /// closed first.
+        /// </summary>
+        private void CloseStartMessage()
+        {
+            WaitFor(() => Windows("Warning").Length == 1, 30);
+            foreach (var warning in Windows("Warning"))
+                CloseWindow(warning);
+            WaitFor(() => Windows("Warning").Length == 0, 30);
+        }
+        /// <summary>
         /// What a window manager sends when the window's close box is pressed.
         /// </summary>
         private static void CloseWindow(string window)
@@ -180,11 +191,7 @@ namespace Zalledor.App.Tests
             var main = "";
             Assert.True(WaitFor(() => Windows("AllarenAppWindowVM") is var found && found.Length == 1 && (main = found[0]) != null && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
 
-            // The start's message of the day is a native dialog that is not here: its message is
-            // closed first.
-            WaitFor(() => Windows("Warning").Length == 1, 30);
-            foreach (var warning in Windows("Warning"))
-                CloseWindow(warning);
+            CloseStartMessage();
             Thread.Sleep(1000);
             CloseWindow(main);
 
@@ -229,11 +236,7 @@ namespace Zalledor.App.Tests
             Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the reader window did not open");
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
 
-            // The start's message of the day (not available here) is closed first.
-            WaitFor(() => Windows("Warning").Length == 1, 30);
-            foreach (var warning in Windows("Warning"))
-                CloseWindow(warning);
-            WaitFor(() => Windows("Warning").Length == 0, 30);
+            CloseStartMessage();
             // A code typed into the reader window and ended by Enter: an unknown one only shows its
             // message in the status bar; "scan" opens the manual entry window.
             var main = Windows("AllarenAppWindowVM")[0];
