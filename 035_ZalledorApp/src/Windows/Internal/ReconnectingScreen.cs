@@ -18,6 +18,7 @@ namespace Zalledor.App.Windows.Internal
         // The screen thread's context (WPF's dispatcher is not implemented under Mono).
         private static SynchronizationContext s_dispatcher;
         private static ReconnectingScreen s_instance;
+        private static Thread s_thread;
 
         private readonly System.Windows.Forms.Timer m_timer;
         private TimeSpan m_timeToReconnect;
@@ -104,6 +105,7 @@ namespace Zalledor.App.Windows.Internal
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.IsBackground = true;
                 thread.Start();
+                s_thread = thread;
             }
         }
 
@@ -136,6 +138,10 @@ namespace Zalledor.App.Windows.Internal
                             }
                         }
                     }, null);
+                    // The screen's thread has ended (its form disposed) before the caller goes on:
+                    // under Mono two threads ending and resuming their windows at once break its
+                    // shared window list.
+                    s_thread.Join();
                     // ReSharper restore ConditionIsAlwaysTrueOrFalse
                 }
                 catch
