@@ -25,7 +25,9 @@ if ! pg_isready -q -h "$PGHOST" -p "$PGPORT"; then
   pg_ctlcluster $cluster start || exit 1
   for _ in $(seq 30); do pg_isready -q -h "$PGHOST" -p "$PGPORT" && break; sleep 1; done
 fi
-su postgres -c "psql -q -c \"ALTER USER postgres PASSWORD '$PGPASSWORD'\"" >/dev/null
+# The password is set through the local socket (peer), on the postgres database: over TCP it asks
+# for the password that is not set yet on a new machine.
+su postgres -c "unset PGHOST PGDATABASE; psql -d postgres -q -c \"ALTER USER postgres PASSWORD '$PGPASSWORD'\"" >/dev/null || exit 1
 psql -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname='$PGDATABASE'" | grep -q 1 \
   || psql -d postgres -qc "CREATE DATABASE $PGDATABASE" || exit 1
 
