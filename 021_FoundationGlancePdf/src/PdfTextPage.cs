@@ -135,7 +135,7 @@ public sealed class PdfTextPage : IDisposable
             int got;
             lock (_document.Gate)
             {
-                got = PdfiumNative.FPDFText_GetRect(Handle, i, out l, out b, out r, out t);
+                got = PdfiumNative.FPDFText_GetRect(Handle, i, out l, out t, out r, out b);
             }
             // Rects that fail to read are skipped, so fewer than rectCount tuples may be yielded.
             if (got == 0) { continue; }

@@ -30,6 +30,7 @@ public class GlancePdfTests
                 // "Region" sits in the top-left cell, x 50..150, y 660..690.
                 Assert.InRange(rect.left, 50, 150);
                 Assert.InRange(rect.bottom, 660, 690);
+                Assert.True(rect.top > rect.bottom);
                 page.AddHighlight(rect.left, rect.bottom, rect.right, rect.top).Dispose();
             }
             page.AddTextNote(400, 700, "check the totals").Dispose();
