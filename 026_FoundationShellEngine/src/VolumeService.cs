@@ -163,7 +163,7 @@ public sealed class VolumeService : IAsyncDisposable
 
         string? fmt = null;
         try { fmt = d.DriveFormat; } catch { }
-        return new UnixMount(name.TrimEnd('/'), fmt, null);
+        return new UnixMount(name.Length > 1 ? name.TrimEnd('/') : name, fmt, null);
     }
 
     private static string BuildDisplayName(DriveInfo d, string? label)

@@ -32,7 +32,7 @@ public sealed class EngineHandlerTests(EngineFixture fx)
 
         var list = await c.Ask<ListVolumesRequest, ListVolumesResponse>("volumes.list", new ListVolumesRequest());
         var root = Assert.Single(list.Volumes, v => v.Id.Value == "local-root");
-        Assert.IsType<UnixMount>(root.Mount);
+        Assert.Equal("/", Assert.IsType<UnixMount>(root.Mount).MountPoint);
         var got = await c.Ask<GetVolumeRequest, GetVolumeResponse>("volumes.get", new GetVolumeRequest(root.Id));
         Assert.Equal("/", got.Volume.PathPrefix);
         Assert.Equal("notFound", await Wire.Code(() =>
