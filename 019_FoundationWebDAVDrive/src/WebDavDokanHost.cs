@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DokanNet;
@@ -42,6 +43,10 @@ namespace Foundation.WebDAV.Drive
                 ? new DokanNet.Logging.NullLogger()
                 : new MsExtToDokanLoggerAdapter(_log);
 
+            // A Dokan whose constructor fails to load dokan2 is still finalized, and its finalizer
+            // calls dokan2 again on the finalizer thread, which ends the process: the library is
+            // loaded first, so a missing one throws here and no Dokan is built.
+            NativeLibrary.Load("dokan2.dll", typeof(Dokan).Assembly, null);
             _dokan = new Dokan(dokanLog);
 
             var builder = new DokanInstanceBuilder(_dokan)

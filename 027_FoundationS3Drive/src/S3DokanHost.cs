@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DokanNet;
@@ -62,6 +63,10 @@ namespace Foundation.S3.Drive
             await s_mountGate.WaitAsync(ct).ConfigureAwait(false);
             try
             {
+                // A Dokan whose constructor fails to load dokan2 is still finalized, and its
+                // finalizer calls dokan2 again on the finalizer thread, which ends the process:
+                // the library is loaded first, so a missing one throws here and no Dokan is built.
+                NativeLibrary.Load("dokan2.dll", typeof(Dokan).Assembly, null);
                 // Best-effort cleanup of a mount point left behind by a prior process.
                 TryClearStaleMountPoint(dokanLog);
                 _instance = await BuildWithRetriesAsync(dokanLog, ct).ConfigureAwait(false);

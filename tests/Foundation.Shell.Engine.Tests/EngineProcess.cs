@@ -15,13 +15,18 @@ public sealed class EngineProcess
 {
     private readonly Process _proc;
     private readonly TaskCompletionSource _ready = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private TaskCompletionSource? _gc;
 
     private EngineProcess(string root)
     {
         Root = root;
         _proc = new Process { StartInfo = StartInfo(root), EnableRaisingEvents = true };
-        _proc.OutputDataReceived += (_, e) => { if (e.Data?.StartsWith("Engine ready") == true) _ready.TrySetResult(); };
-        _proc.Exited += (_, _) => _ready.TrySetException(new Exception("engine exited early"));
+        _proc.OutputDataReceived += (_, e) =>
+        {
+            if (e.Data?.StartsWith("Engine ready") == true) _ready.TrySetResult();
+            if (e.Data == "GC done") _gc?.TrySetResult();
+        };
+        _proc.Exited += (_, _) => { _ready.TrySetException(new Exception("engine exited early")); _gc?.TrySetException(new Exception("engine exited")); };
     }
 
     public string Root { get; }
@@ -35,6 +40,7 @@ public sealed class EngineProcess
         psi.Environment["HOME"] = Directory.CreateDirectory(Path.Combine(root, "home")).FullName;
         psi.Environment["XDG_DATA_HOME"] = Path.Combine(root, "data");
         psi.Environment["FOUNDATION_SHELL_LOG_DIR"] = Path.Combine(root, "log");
+        psi.Environment["DOTNET_STARTUP_HOOKS"] = typeof(StartupHook).Assembly.Location;
         return psi;
     }
 
@@ -67,6 +73,14 @@ public sealed class EngineProcess
 
     [DllImport("libc", SetLastError = true)]
     private static extern int kill(int pid, int sig);
+
+    /// <summary>SIGUSR1: the engine's <see cref="StartupHook"/> runs a full GC with finalizers.</summary>
+    public async Task CollectGarbageAsync()
+    {
+        _gc = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        kill(_proc.Id, 10);
+        await _gc.Task.WaitAsync(TimeSpan.FromSeconds(20));
+    }
 
     /// <summary>Ctrl-C (SIGINT), then waits for the exit.</summary>
     public async Task StopAsync()

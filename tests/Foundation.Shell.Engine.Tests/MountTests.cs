@@ -1,4 +1,5 @@
 using Foundation.Shell.Contracts.V1.Mounts;
+using Foundation.Shell.Contracts.V1.Wire;
 using Foundation.Shell.Transport;
 using Xunit;
 
@@ -69,6 +70,27 @@ public sealed class MountTests(EngineFixture fx)
             Assert.StartsWith("Mount loaded from persisted catalog", entries[0].Message);
             Assert.StartsWith("No vault entry found", entries[1].Message);
             await c.Ask<RemoveMountRequest, RemoveMountResponse>("mounts.remove", new RemoveMountRequest(restored.Id, false));
+        }
+    }
+
+    [Fact]
+    public async Task Mounts_whose_driver_cannot_load_carry_its_error_and_the_engine_serves_on_after_a_full_GC()
+    {
+        var mnt = Path.Combine(fx.Root, "gc");
+        await using var c = await fx.Engine.ConnectAsync();
+        var ids = new[]
+        {
+            (await c.Ask<AddMountRequest, AddMountResponse>("mounts.add", new AddS3MountRequest(
+                "Bucket", Path.Combine(mnt, "s3"), 0, false, "other", S3, "us-east-1", "engine-tests", "", "S3RVER", "S3RVER"))).Id,
+            (await c.Ask<AddMountRequest, AddMountResponse>("mounts.add", new AddWebDavMountRequest(
+                "Files", Path.Combine(mnt, "dav"), 0, false, Dav, "", new WebDavBasicCredentials("tester", "secret")))).Id,
+        };
+        await fx.Engine.CollectGarbageAsync();
+        await c.Ask<PingRequest, PingResponse>("wire.ping", new PingRequest());
+        foreach (var id in ids)
+        {
+            Assert.Contains("dokan2", (await c.Ask<GetMountRequest, GetMountResponse>("mounts.get", new GetMountRequest(id))).State.LastError);
+            await c.Ask<RemoveMountRequest, RemoveMountResponse>("mounts.remove", new RemoveMountRequest(id, false));
         }
     }
 }
