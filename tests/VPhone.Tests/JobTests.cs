@@ -46,6 +46,27 @@ namespace VPhone.Tests
         }
 
         [Fact]
+        public void Start_ChecksThePasswordAsTheAppDoes()
+        {
+            // Started with admin's right password (kept as its MD5); kept plain it passes too, a wrong one is refused.
+            var stored = DbManager.ExecuteScalar<string>("SELECT tm_haslo FROM tm_hasla WHERE tm_login = 'admin'");
+            void Store(string password, int method) => DbManager.ExecuteNonQuery("UPDATE tm_hasla SET tm_haslo = {0}, tm_encmethod = {1} WHERE tm_login = 'admin'", password, method);
+            try
+            {
+                Store("admin", 0);
+                Program.StartDatabase();
+                Store("Admin", 0);
+                Assert.Equal("Authorize admin user exception", Assert.Throws<Framework.UserException>(() => Program.StartDatabase()).Message);
+            }
+            finally
+            {
+                Store(stored, 1);
+                Program.StartDatabase();
+                Program.Subscribe();
+            }
+        }
+
+        [Fact]
         public async Task Chat_MessageReachesTheOtherUserByNotify_AndIsRead()
         {
             var received = new TaskCompletionSource<ChatMessage>();

@@ -4,6 +4,7 @@ using FenraNix.DB.Postgres;
 using Npgsql;
 using VPhone.Framework;
 using VPhone.ResourcesClasses;
+using Zalledor.Security.Cryptography;
 using CoreDbManager = Zalledor.Data.DB.DbManager;
 
 namespace VPhone.Data
@@ -11,7 +12,7 @@ namespace VPhone.Data
     /// <summary>
     /// The program's database: the Zalledor core's DbManager, connected to the database the
     /// command line names (ApplicationInfo), with the VPhone structure (Sql/vphone.sql) in place
-    /// and the user of the login found.
+    /// and the user of the login and password found.
     /// </summary>
     public static class DbManager
     {
@@ -46,7 +47,11 @@ namespace VPhone.Data
             using (var reader = new System.IO.StreamReader(stream))
                 CoreDbManager.ExecuteNonQuery(reader.ReadToEnd());
 
-            var userId = CoreDbManager.ExecuteScalar<int?>("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = {0}", ApplicationInfo.AllarenUserLogin);
+            // The login's password is checked as the app checks it (tm_hasla: kept plain, method 0,
+            // or as its MD5, method 1); a wrong one is refused like an unknown login.
+            var userId = CoreDbManager.ExecuteScalar<int?>("SELECT p.p_idpracownika FROM tb_pracownicy p JOIN tm_hasla m ON m.tm_login = p.p_login WHERE p.p_login = {0} " +
+                "AND ((m.tm_encmethod = 0 AND upper(md5(m.tm_haslo)) = {1}) OR (m.tm_encmethod = 1 AND upper(m.tm_haslo) = {1}))",
+                ApplicationInfo.AllarenUserLogin, CryptographyHelper.ToMD5(ApplicationInfo.AllarenUserPassword).ToUpper());
             if (userId == null)
                 throw new UserException(string.Format(ExceptionNames.AuthorizeUserException, ApplicationInfo.AllarenUserLogin));
             ApplicationInfo.AllarenUserId = userId.Value;
