@@ -95,6 +95,9 @@ namespace Zalledor.App
             AllarenAppContext.Manager.LoginUser(config.AllarenUserLogin, password, true, false);
             AllarenAppContext.UserLogin = config.AllarenUserLogin;
             ChangeUserIdOnDbSession();
+            // The records the user's VPhone asks for open in the app's windows (not in console mode).
+            if (!config.ConsoleMode)
+                VPhoneRequests.Listen(AllarenAppContext.UserID);
         }
     }
 

@@ -35,6 +35,18 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
+        public void VPhoneRequests_OnTheUsersChannel_OpenTheRecordAsTheCommandsDo()
+        {
+            // Sent as VPhone sends them: the record dialogs are the old core's.
+            string Request(string message) => m_app.Message(() => Zalledor.Data.DB.DbManager.ExecuteScalar<object>("SELECT pg_notify({0}, {1})", "lc_allaren_" + AllarenAppContext.UserID, message));
+            Assert.Contains("\"Pracownicy\" is not available", Request("show ,11:" + AllarenAppContext.UserID));
+            Assert.Contains("\"KlientOsoba\" is not available", Request("add_client_person_number 600100200,35:7"));
+
+            Assert.Equal(new[] { "Klient/5", "KlientOsoba/7", "Zdarzenie/0", null },
+                new[] { "show ,1:5", "add_client_person_number 600100200,35:7", "create_event 12,1:5,35:7", "show ,218:9" }.Select(x => VPhoneRequests.GetRecord(x)?.ToString()));
+        }
+
+        [Fact]
         public void WorkTimer_IsHiddenWithoutItsLicenceFeature_AndTheStatusBarShowsNoOpenWork()
         {
             var commands = m_app.Commands.OfType<UserWorkCommandBase>().ToList();

@@ -7,7 +7,7 @@ namespace VPhone.Data.Allaren
     /// Opens records in the Allaren app of the same user: each request goes by NOTIFY on channel
     /// "lc_allaren_&lt;user id&gt;" as "&lt;command&gt; [value][,key:value...]", with the keys of
     /// VPhone's own "call" command (1 client, 11 employee, 35 client's person, 206 event, 218
-    /// object). The app opens the record if it listens on that channel.
+    /// object). The app listens on that channel for its signed-in user and opens the record.
     /// </summary>
     public static class Integration
     {
@@ -30,7 +30,7 @@ namespace VPhone.Data.Allaren
 
         public static void ShowClientPersonCreateAllarenDialog(int clientId, string number) => Send("create_client_person", number, (ClientKey, clientId));
 
-        public static void ShowClientPersonNewPhoneNumberAllarenDialog(int clientId, string number) => Send("add_client_person_number", number, (ClientKey, clientId));
+        public static void ShowClientPersonNewPhoneNumberAllarenDialog(int clientPersonId, string number) => Send("add_client_person_number", number, (ClientPersonKey, clientPersonId));
 
         /// <summary>
         /// A new event for the call (its history id), with the client and person when known.

@@ -21,6 +21,7 @@ namespace Zalledor.Internal.Enums
         CRM__Events__User__Search,
         MBasicObject,
         MSchematWymiany,
-        Zdarzenie
+        Zdarzenie,
+        KlientOsoba
     }
 }
