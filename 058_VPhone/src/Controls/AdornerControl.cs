@@ -15,6 +15,13 @@ namespace VPhone.Controls
         {
             m_child = child;
             AddVisualChild(child);
+            // Goes into the adorner layer above the element once the element is in a window.
+            if (adornedElement is FrameworkElement element)
+                element.Loaded += (s, e) =>
+                {
+                    if (VisualTreeHelper.GetParent(this) == null)
+                        AdornerLayer.GetAdornerLayer(element)?.Add(this);
+                };
         }
 
         protected override int VisualChildrenCount => 1;
