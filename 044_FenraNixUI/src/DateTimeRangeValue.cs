@@ -13,9 +13,14 @@ namespace FenraNix.UI
             End = end;
         }
 
+        public TimeSpan Duration => End - Start;
+
         public bool Equals(DateTimeRangeValue other) => Start == other.Start && End == other.End;
         public override bool Equals(object obj) => obj is DateTimeRangeValue other && Equals(other);
         public override int GetHashCode() => Start.GetHashCode() * 397 ^ End.GetHashCode();
+
+        public static bool operator ==(DateTimeRangeValue left, DateTimeRangeValue right) => left.Equals(right);
+        public static bool operator !=(DateTimeRangeValue left, DateTimeRangeValue right) => !left.Equals(right);
     }
 
     /// <summary>

@@ -98,6 +98,16 @@ namespace FenraNix.UI.Controls.Views
             handler?.Invoke(sender, new UIEventArgs(sectionController));
             return Task.CompletedTask;
         }
+        /// <summary>
+        /// Raises the event for the section controller; false when a handler cancelled it.
+        /// </summary>
+        public static Task<bool> InvokeAsync<T>(this EventHandler<T> handler, object sender, T e, object sectionController)
+            where T : UIEventArgs
+        {
+            e.SectionController = sectionController;
+            handler?.Invoke(sender, e);
+            return Task.FromResult(!e.Cancel);
+        }
     }
 }
 

@@ -40,7 +40,7 @@ namespace FenraNix.UI.Controls
     /// <summary>
     /// An event about one item of a control (a list row, a scheduler task).
     /// </summary>
-    public class UIItemEventArgs : EventArgs
+    public class UIItemEventArgs : Views.UIEventArgs
     {
         public object Item { get; }
 
@@ -58,11 +58,18 @@ namespace FenraNix.UI.Controls.Views
     /// </summary>
     public class UIEventArgs : EventArgs
     {
-        public object SectionController { get; }
+        public object SectionController { get; internal set; }
+        /// <summary>
+        /// Set by a handler that refuses what the event reports (a scheduler item moved, for example).
+        /// </summary>
+        public bool Cancel { get; set; }
 
         public UIEventArgs(object sectionController)
         {
             SectionController = sectionController;
+        }
+        protected UIEventArgs()
+        {
         }
     }
 
