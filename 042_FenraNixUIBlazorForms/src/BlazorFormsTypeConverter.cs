@@ -19,6 +19,18 @@ internal static class BlazorFormsTypeConverter
         return HtmlUtils.AppendElementColor(color, ref classes, ref styles, prefix, stylePrefix, allowCustom);
     }
     /// <summary>
+    /// The colour as the background-color style; a named colour is resolved by the style manager.
+    /// </summary>
+    public static bool AppendBackgroundColor(UIColor color, ref StyleAttributeValue styles)
+    {
+        var resolved = BlazorFormsPlatform.Instance?.StyleManager.ResolveColor(color) ?? color;
+        if (resolved.IsDefault || resolved.IsNamed)
+            return false;
+
+        styles.Add("background-color", resolved.ToHexRgb());
+        return true;
+    }
+    /// <summary>
     /// Bold and italic become the classes fw-bold and fst-italic; a font name or size becomes a
     /// style, when custom styles are allowed.
     /// </summary>

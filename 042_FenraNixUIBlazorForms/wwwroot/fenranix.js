@@ -220,4 +220,131 @@ window.FenraNix = window.FenraNix || {};
             });
         }
     };
+    // Scheduler: grid cells (td with start and end in minutes, and resource when grouped) and,
+    // in a container after each grid, the items (index, start, end, resource; margin-start and
+    // margin-end, fractions of a cell's width, for the items of the hours grid). An item goes over
+    // the cells it overlaps; the items of a day grid (all-day row, month) are stacked in lanes.
+    var SC_LANE = 22;
+    function scNum(el, name) { return parseInt(el.getAttribute(name), 10); }
+    function scResource(el) { var r = el.getAttribute('resource'); return r === null ? null : parseInt(r, 10); }
+    function scCellAt(grid, x, y) {
+        var hits = document.elementsFromPoint(x, y);
+        for (var i = 0; i < hits.length; i++)
+            if (hits[i].matches('td[start]') && grid.contains(hits[i])) return hits[i];
+        return null;
+    }
+    function scPlace(grid, container) {
+        if (!grid || !container) return;
+        grid.fnxItems = container;
+        container.fnxGrid = grid;
+        var cells = Array.prototype.slice.call(grid.querySelectorAll('td[start]'));
+        var items = Array.prototype.slice.call(container.querySelectorAll(':scope > [index]'));
+        var lanes = new Map();
+        var placed = items.map(function (item) {
+            var s = scNum(item, 'start'), e = scNum(item, 'end'), r = item.getAttribute('resource');
+            var over = cells.filter(function (c) { return c.getAttribute('resource') === r && scNum(c, 'end') > s && scNum(c, 'start') < e; });
+            var p = { item: item, s: s, e: e, cells: over, timed: item.hasAttribute('margin-start') };
+            if (over.length && !p.timed) {
+                // The first lane of the cells' row free of the item's time.
+                var row = over[0].parentElement, rowLanes = lanes.get(row) || [];
+                lanes.set(row, rowLanes);
+                p.lane = 0;
+                while (rowLanes[p.lane] && rowLanes[p.lane].some(function (o) { return o.e > s && o.s < e && o.r === r; })) p.lane++;
+                (rowLanes[p.lane] = rowLanes[p.lane] || []).push({ s: s, e: e, r: r });
+                p.top = over[0].textContent ? SC_LANE : 0;
+            }
+            return p;
+        });
+        lanes.forEach(function (rowLanes, row) {
+            var top = row.querySelector('td[start]').textContent ? SC_LANE : 0;
+            row.style.height = (top + rowLanes.length * SC_LANE + 4) + 'px';
+        });
+        var origin = container.getBoundingClientRect();
+        placed.forEach(function (p) {
+            var style = p.item.style;
+            style.display = p.cells.length ? '' : 'none';
+            if (!p.cells.length) return;
+            var first = p.cells[0].getBoundingClientRect(), last = p.cells[p.cells.length - 1].getBoundingClientRect();
+            var left, right, top, bottom;
+            if (p.timed) {
+                var fs = scNum(p.cells[0], 'start'), fe = scNum(p.cells[0], 'end');
+                var ls = scNum(p.cells[p.cells.length - 1], 'start'), le = scNum(p.cells[p.cells.length - 1], 'end');
+                top = first.top + first.height * Math.max(0, p.s - fs) / (fe - fs);
+                bottom = last.bottom - last.height * Math.max(0, le - p.e) / (le - ls);
+                left = first.left + first.width * parseFloat(p.item.getAttribute('margin-start'));
+                right = first.right - first.width * parseFloat(p.item.getAttribute('margin-end'));
+            } else {
+                top = first.top + p.top + p.lane * SC_LANE;
+                bottom = top + SC_LANE - 2;
+                left = first.left;
+                right = last.right;
+            }
+            style.position = 'absolute';
+            style.left = (left - origin.left + 1) + 'px';
+            style.top = (top - origin.top + 1) + 'px';
+            style.width = Math.max(0, right - left - 2) + 'px';
+            style.height = Math.max(0, bottom - top - 2) + 'px';
+        });
+    }
+    // A click on an item, a drag over the cells of a grid (a new item there) and a drag of an item
+    // onto a cell (the item moved by as much as that cell is from the one it was taken at) are
+    // reported to the control. An item cut at the shown range is not moved: its time is not
+    // all shown.
+    function scStartDrag(root, e) {
+        var item = e.target.closest('[index]'), container = item && item.parentElement;
+        var grid = item ? container.fnxGrid : null, from = null;
+        if (item && grid) {
+            from = scCellAt(grid, e.clientX, e.clientY);
+        } else {
+            from = e.target.closest('td[start]');
+            for (grid = from; grid && !grid.fnxItems; grid = grid.parentElement);
+        }
+        if (!grid || !root.contains(grid)) return;
+        var startX = e.clientX, startY = e.clientY, dragging = false, ref = root.fnxScheduler;
+        e.preventDefault();
+        function move(ev) {
+            if (Math.abs(ev.clientX - startX) + Math.abs(ev.clientY - startY) >= 6) dragging = true;
+        }
+        function up(ev) {
+            document.removeEventListener('pointermove', move);
+            document.removeEventListener('pointerup', up);
+            if (!ref) return;
+            var index = item ? scNum(item, 'index') : 0;
+            if (item && !dragging) { ref.invokeMethodAsync('OnItemClickedAsync', index); return; }
+            var to = dragging && from && scCellAt(grid, ev.clientX, ev.clientY);
+            if (!to) return;
+            if (!item) {
+                ref.invokeMethodAsync('OnItemCreatedAsync', scResource(from),
+                    Math.min(scNum(from, 'start'), scNum(to, 'start')), Math.max(scNum(from, 'end'), scNum(to, 'end')));
+                return;
+            }
+            // The pieces of an item cut at weeks together give its time.
+            var pieces = Array.prototype.slice.call(container.querySelectorAll(':scope > [index="' + index + '"]'));
+            var first = pieces.reduce(function (a, x) { return scNum(x, 'start') < scNum(a, 'start') ? x : a; });
+            var last = pieces.reduce(function (a, x) { return scNum(x, 'end') > scNum(a, 'end') ? x : a; });
+            var s = scNum(first, 'start'), end = scNum(last, 'end'), delta = scNum(to, 'start') - scNum(from, 'start');
+            if (!first.hasAttribute('before-start') && !last.hasAttribute('after-end'))
+                ref.invokeMethodAsync('OnItemUpdatedAsync', scResource(to), index, s + delta, end + delta);
+        }
+        document.addEventListener('pointermove', move);
+        document.addEventListener('pointerup', up);
+    }
+    F.Scheduler = {
+        // Runs again for a new script object: the listeners are added once.
+        init: function (element, ref) {
+            if (!element) return;
+            element.fnxScheduler = ref;
+            if (element.fnxSchedulerInit) return;
+            element.fnxSchedulerInit = true;
+            element.addEventListener('pointerdown', function (e) { if (e.button === 0) scStartDrag(element, e); });
+            window.addEventListener('resize', function () { if (element.fnxRebuild) element.fnxRebuild(); });
+        },
+        // Places the items of each container over its grid (the month view has one pair).
+        rebuildItems: function (grid1, items1, grid2, items2) {
+            var rebuild = function () { scPlace(grid1, items1); scPlace(grid2, items2); };
+            var root = grid1 && grid1.closest('.fnx-SchedulerControl');
+            if (root) root.fnxRebuild = rebuild;
+            rebuild();
+        }
+    };
 })(window.FenraNix);

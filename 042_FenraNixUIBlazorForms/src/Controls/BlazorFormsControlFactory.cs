@@ -263,7 +263,7 @@ public class BlazorFormsControlFactory : ControlFactory
     }
     public override ISchedulerViewControl? CreateSchedulerControl()
     {
-        return null; // not yet in the build (see the csproj): new Views.SchedulerControl()
+        return new Views.SchedulerControl();
     }
 
     /// <summary>

@@ -37,6 +37,18 @@ namespace FenraNix.UI.BlazorForms
         }
 
         /// <summary>
+        /// The value of the key, or the default value when the key is absent.
+        /// </summary>
+        public static TValue TryGetValueDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default)
+            => dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+
+        /// <summary>
+        /// The text with its first letter in upper case ("pon." becomes "Pon.").
+        /// </summary>
+        public static string ToUpperFirstLetter(this string text)
+            => string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
+
+        /// <summary>
         /// Awaits the task and gives its result, or null when it has none.
         /// </summary>
         public static async Task<object> TryGetObjectResultAsync(this Task task)
