@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using FenraNix.Reports.UI;
+using FenraNix.UI.Controls.Lists;
 using Xunit;
 using Zalledor.App.Commands;
 using Zalledor.App.Commands.Developers;
+using Zalledor.App.Commands.Diagnostics.View;
 using Zalledor.Data.DB;
+using Zalledor.UI.DV;
 
 namespace Zalledor.App.Tests
 {
@@ -40,7 +48,7 @@ namespace Zalledor.App.Tests
         {
             Assert.False(AllarenAppContext.DeveloperMode);
             var group = m_app.Commands.Where(x => x.GroupId == AllarenAppCommandGroupIds.Programisci).ToList();
-            Assert.Equal(9, group.Count);
+            Assert.Equal(12, group.Count);
             Assert.All(group, x => Assert.False(x.Status.IsVisible, x.GetType().Name));
 
             // The bot services keep their addresses and arguments as settings, then fail: no B2B web app here, no licence.
@@ -51,6 +59,41 @@ namespace Zalledor.App.Tests
             {
                 Assert.Contains(text + " is not available.", m_app.Message(command.Execute));
             }
+        }
+
+        [Fact]
+        public void SkinEditor_AppliesTheSkinChosen()
+        {
+            DvSkinManager.CurrentSkin = new DvSkinInfo();
+            var window = m_app.Open(m_app.Command<ShowDevExpressSkinEditorCommand>().Execute);
+            m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Apply").PerformClick());
+            window.Close();
+            Assert.Same(DvSkinManager.UserSkin, DvSkinManager.CurrentSkin);
+        }
+
+        [Fact]
+        public void ListExample_ListsClientsFromAQueryOverTheClientsView_AndFromData_AndTheEvents()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('A'), ('B')");
+            var window = m_app.Open(m_app.Command<ShowListExampleCommand>().Execute);
+            // The lists its grids show: the query's (hidden until switched to), the data's and the
+            // events' (no client focused: unfiltered).
+            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+            var lists = m_app.Invoke(() => All(window.Form).OfType<IListBaseControl>().Select(x => (x.DataSource as DataSourceAdapter)?.DataSource).OfType<ListReportView>().ToList());
+            window.Close();
+
+            lists.ForEach(x => x.DataSource.ForceLoad());
+            Assert.Equal(new[] { DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient"), 199 }, lists.Take(2).Select(x => x.DataSource.RowCount));
+            Assert.Equal("Zdarzenia", lists[2].Context.ViewName);
+        }
+
+        [Fact]
+        public void PrintCustomTest_BuildsItsTasks_ExportingTheOrdersListToASheet_UpToThePreview()
+        {
+            var start = DateTime.Now.AddSeconds(-1);
+            Assert.Contains("The screen \"Print preview\" is not available.", m_app.Message(m_app.Command<PrintCustomTestCommand>().Execute));
+            var sheet = new DirectoryInfo(Path.GetTempPath()).GetFiles("*.xlsx").Single(x => x.LastWriteTime >= start);
+            sheet.Delete();
         }
     }
 }

@@ -10,6 +10,7 @@ using Xunit;
 using Zalledor.App.Commands;
 using Zalledor.App.Commands.Menu.Help;
 using Zalledor.App.Windows.Internal;
+using System.Collections;
 
 namespace Zalledor.App.Tests
 {
@@ -72,5 +73,28 @@ namespace Zalledor.App.Tests
 
         // The command's window as the ribbon opens it: the result the command gives is executed.
         private StartedApp.OpenWindow Open(AllarenAppCommand command) => m_app.Open(() => UIManager.ExecuteAsync(null, command.ExecuteWithResult()));
+
+        [Fact]
+        public void VerifyInstallation_ListsTheProgramsFiles_WithWhetherEachIsTheProgramsBuild()
+        {
+            // The installation's stamp, as the "version" start writes it: this build.
+            var stamp = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "package.info");
+            File.WriteAllText(stamp, "allaren_app\n" + ApplicationInfo.AllarenBuildVersionString);
+            try
+            {
+                m_app.Run(m_app.Command<VerifyAllarenInstallationCommand>().Execute);
+                var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
+                object Get(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
+                var rows = ((IEnumerable)Get(Get(panel.Controls[0], "Source"), "List")).Cast<object>().ToDictionary(x => (string)Get(x, "FileName"));
+                m_app.Invoke(() => panel.Visible = false);
+
+                Assert.Equal(new object[] { ApplicationInfo.AllarenBuildVersionString, "Zgodna z wersją programu" }, new[] { Get(rows["package.info"], "Patch"), Get(rows["package.info"], "Status") });
+                Assert.Equal(new object[] { "1.0.0.0", "Inna wersja niż program" }, new[] { Get(rows["Zalledor.App.exe"], "Patch"), Get(rows["Zalledor.App.exe"], "Status") });
+            }
+            finally
+            {
+                File.Delete(stamp);
+            }
+        }
     }
 }

@@ -9,6 +9,7 @@ using Zalledor.App.Commands.Menu.Settings;
 using Zalledor.App.Commands.Menu.Settings.General;
 using Zalledor.App.Commands.Menu.Settings.Tools;
 using Zalledor.Data.DB;
+using FenraNix.UI;
 
 namespace Zalledor.App.Tests
 {
@@ -69,6 +70,22 @@ namespace Zalledor.App.Tests
             {
                 DbManager.ExecuteNonQuery("DROP SCHEMA cfi CASCADE; DELETE FROM tb_predekret");
             }
+        }
+
+        [Fact]
+        public void TestDatabaseSettings_MakeTheDatabaseATestOne_AndANormalOneAgain()
+        {
+            void Switch(bool value)
+            {
+                var window = m_app.Open(() => UIManager.ExecuteAsync(null, m_app.Command<ShowTestDatabaseSettingsCommand>().ExecuteWithResult()));
+                m_app.Invoke(() => window.Find<CheckBox>().CheckState = value ? CheckState.Checked : CheckState.Unchecked);
+                window.Close();
+            }
+
+            Switch(true);
+            Assert.True(DbManager.IsTestingDatabase);
+            Switch(false);
+            Assert.Equal("0", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE name = {0}", "DatabaseKind"));
         }
     }
 }

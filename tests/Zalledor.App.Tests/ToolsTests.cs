@@ -5,6 +5,10 @@ using Xunit;
 using Zalledor.App.Commands.Menu.Settings.Periodic;
 using Zalledor.App.Commands.Menu.Settings.Tools;
 using FenraNix.UI;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using Zalledor.Data.DB;
 
 namespace Zalledor.App.Tests
 {
@@ -42,6 +46,35 @@ namespace Zalledor.App.Tests
 
             // Closing a period needs a permission the admin has; its old-core dialog is not here.
             Assert.Contains("The dialog \"ZamykanieOkresuMagD\" is not available.", m_app.Message(m_app.Command<ClosePeriodCommand>().Execute));
+        }
+
+        [Fact]
+        public void RebuildPermissionsSystems_RunsInServiceMode_OverNoTable()
+        {
+            var window = m_app.Open(m_app.Command<RebuildPermissionsSystemsCommand>().Execute);
+            m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Execute").PerformClick());
+            StartedApp.WaitFor(() => window.Find<TextBox>(x => x.Text == "Done.") != null, "the operation's end");
+            window.Close();
+            Assert.False(DbManager.IsServiceMode);
+        }
+
+        [Fact]
+        public void ApiTester_CallsAnActionOfTheProgramsApi_AndShowsItsAnswerOrError()
+        {
+            var window = m_app.Open(m_app.Command<ShowApiTesterCommand>().Execute);
+            var boxes = m_app.Invoke(() => window.Form.Controls.OfType<TextBox>().ToList());
+            string Send(string url, string args) => m_app.Invoke(() =>
+            {
+                boxes[0].Text = url;
+                boxes[1].Text = args;
+                window.Find<Button>().PerformClick();
+                return boxes[2].Text;
+            });
+
+            var answer = Send("/CRM/Zdarzenia/DodajMail", "[{ \"UtworzBezZapisu\": false }]");
+            Assert.Contains("\"ID\": " + DbManager.ExecuteScalar<int>("SELECT max(zd_id) FROM tb_zdarzenia"), answer);
+            Assert.Equal("Brak metody API: /CRM/Zdarzenia/Usun", Send("/CRM/Zdarzenia/Usun", "[]"));
+            window.Close();
         }
     }
 }

@@ -168,6 +168,8 @@ namespace Zalledor.App.Resources
         public static string TurnOnOffPermissionCheckCommand_Caption_on => "on";
         public static string UrzadzeniaObiektyImportCommand_Caption_Urzadzenia_Obiekty => "Urzadzenia Obiekty";
         public static string VerifyAllarenInstallationCommand_Caption_Sprawdz_instalacje_programu => "Sprawdz instalacje programu";
+        public static string VerifyAllarenInstallationCommand_GetData_Inna_wersja_niz_program => "Inna wersja niż program";
+        public static string VerifyAllarenInstallationCommand_GetData_Zgodna_z_wersja_programu => "Zgodna z wersją programu";
         public static string WartosciDowolneImportCommand_Caption_Wartosci_dowolne => "Wartosci dowolne";
     }
 }

@@ -8,12 +8,13 @@ using FenraNix.UI.Components;
 using FenraNix.UI.Services;
 using FenraNix.Reports.Expressions;
 using FenraNix.Reports.Data;
-using Zalledor.App.Commands.Codes;
 using Zalledor.App.Attributes;
 using Zalledor.UI;
 using Zalledor.UI.Attributes;
 using Zalledor.UI.Reports;
 using Zalledor.UI.ViewModels;
+using Zalledor.Settings;
+using UIAllarenListReportAttribute = FenraNix.Reports.UI.Attributes.UIListReportAttribute;
 
 namespace Zalledor.App.Commands.Developers
 {

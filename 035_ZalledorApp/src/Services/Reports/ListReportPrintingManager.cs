@@ -55,6 +55,20 @@ namespace Zalledor.Services.Reports
             return PrintDocument.CreateAllarenDocument(document);
         }
 
+        /// <summary>
+        /// The list as it is shown (see CreatePrintSourceFromControl), to print.
+        /// </summary>
+        public static PrintSource CreatePrintSource(ListReportView list) => new PrintSource(CreatePrintSourceFromControl(new ListReportControlInfo(new ReportComponent(list.Context), list)));
+
+        /// <summary>
+        /// The list as it is shown, written as an Excel sheet.
+        /// </summary>
+        public static void ExportToXlsx(ListReportView list, string fileName)
+        {
+            using (var document = CreatePrintSourceFromControl(new ListReportControlInfo(new ReportComponent(list.Context), list)))
+                document.Export(PrintDocumentExportFormat.Xlsx, fileName);
+        }
+
         private static VpdTableCell CreateCell(string value, FontStyle fontStyle)
         {
             var cell = new VpdTableCell { ElementType = VpdElementType.String, Value = value, AllowBreakLine = true };

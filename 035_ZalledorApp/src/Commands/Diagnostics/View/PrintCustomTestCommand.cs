@@ -10,6 +10,7 @@ using Zalledor.UI;
 using Zalledor.UI.Reports;
 using FenraNix.Reports.UI;
 using FenraNix.UI;
+using PathHelper = Zalledor.AllarenPathHelper;
 
 namespace Zalledor.App.Commands.Diagnostics.View
 {

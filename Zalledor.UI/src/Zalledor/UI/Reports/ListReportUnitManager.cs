@@ -20,10 +20,14 @@ namespace Zalledor.UI.Reports
 
         /// <summary>
         /// The view of the table of the records of the type, named as the database unit names
-        /// the tables of the public schema.
+        /// its views (ReportManager.CreateUnitModelFromDatabase: "schema_table" outside the public
+        /// schema, with a capital first letter: "tb_klient" gives "Tb_klient").
         /// </summary>
         public string GetSourceViewNameFromDataType(Zalledor.Internal.Enums.eDataType dataType)
-            => TableInfoDeclaration.GetInfo(dataType).DatabaseName.ToIdentifier();
+        {
+            var name = TableInfoDeclaration.GetInfo(dataType).DatabaseName.ToIdentifier();
+            return char.ToUpperInvariant(name[0]) + name.Substring(1);
+        }
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using Zalledor.App.Attributes;
 using Zalledor.Internal.Enums;
 using Zalledor.ResourcesClasses;
 using Zalledor.Services.Web.API.Forms;
-using FenraNix.Diagnostics;
+using ELMEVEX.Diagnostics;
 using FenraNix.UI;
 
 namespace Zalledor.App.Commands.Menu.Settings.Tools

@@ -199,3 +199,13 @@ ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idetapu integer;
 ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idpracownika integer;
 ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_dataod timestamp;
 ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_datado timestamp;
+
+-- The app's lists by their names (its list example and print test open them): clients, the
+-- events and documents of a client (zd_idklienta: the event's client, tr_idnabywcy: the
+-- document's buyer) and orders.
+ALTER TABLE tb_zdarzenia ADD COLUMN IF NOT EXISTS zd_idklienta integer;
+ALTER TABLE tg_transakcje ADD COLUMN IF NOT EXISTS tr_idnabywcy integer;
+CREATE OR REPLACE VIEW "Klienci" AS SELECT k_idklienta AS "ID", k_nazwa AS "Nazwa", k_miejscowosc AS "Miejscowosc" FROM tb_klient;
+CREATE OR REPLACE VIEW "Zdarzenia" AS SELECT zd_id AS "ID", zd_temat AS "Temat", zd_idklienta AS "Klient" FROM tb_zdarzenia;
+CREATE OR REPLACE VIEW "Dokumenty" AS SELECT tr_idtrans AS "ID", tr_pelnynumer AS "Numer", tr_datawystaw AS "DataWystawienia", tr_idnabywcy AS "KlientNabywca" FROM tg_transakcje;
+CREATE OR REPLACE VIEW "Zlecenia" AS SELECT pz_id AS "ID", pz_nazwa AS "Nazwa" FROM tg_planzlecen;
