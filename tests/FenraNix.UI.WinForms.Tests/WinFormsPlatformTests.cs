@@ -130,7 +130,8 @@ namespace FenraNix.UI.WinForms.Tests
                     Assert.Equal("First", Assert.Single(controls.OfType<TextEditControl>()).Text);
                     Assert.Single(controls.OfType<DateTimeEditControl>());
                     Assert.Equal(2m, Assert.Single(controls.OfType<NumericEditControl>()).Value);
-                    Assert.Single(controls.OfType<CheckEditControl>());
+                    // A check box carries its member's caption (it has no label).
+                    Assert.Equal("Paid", Assert.Single(controls.OfType<CheckEditControl>()).Text);
                     Assert.NotNull(Assert.Single(controls.OfType<GridControl>()).DataSource);
                     Assert.Contains(controls.OfType<ButtonControl>(), x => x.Caption == "Save");
                 }

@@ -231,6 +231,9 @@ namespace FenraNix.UI.Design
                 return null;
 
             RegisterControl(editor);
+            // A check box carries its member's caption (it has no label of its own).
+            if (property.Kind == UIControlKind.Boolean && editor is IControlWithCaption caption)
+                caption.Caption = property.DisplayName;
             Builder.AddPropertyBinding(editor, property);
             return WithLabel(model, editor);
         }

@@ -7,7 +7,7 @@ using FenraNix.UI.WinForms.Controls;
 
 namespace FenraNix.UI.DevForms.Controls.Editors
 {
-    public class DvCheckEdit : CheckEdit, ICheckEditControl
+    public class DvCheckEdit : CheckEdit, ICheckEditControl, IControlWithCaption
     {
         #region Fields and Properties
 
@@ -34,6 +34,11 @@ namespace FenraNix.UI.DevForms.Controls.Editors
         {
             get => Properties.AllowGrayed;
             set => Properties.AllowGrayed = value;
+        }
+        public string Caption
+        {
+            get => Text;
+            set => Text = value;
         }
         public bool ReadOnly
         {

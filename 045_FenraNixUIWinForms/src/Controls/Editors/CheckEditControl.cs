@@ -8,7 +8,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
     /// <summary>
     /// A check box editing a bool (or bool?) value; the caption is shown beside the box.
     /// </summary>
-    public class CheckEditControl : CheckBox, ICheckEditControl
+    public class CheckEditControl : CheckBox, ICheckEditControl, IControlWithCaption
     {
         private bool _readOnly;
 
