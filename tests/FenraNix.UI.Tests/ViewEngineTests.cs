@@ -273,6 +273,17 @@ public class ViewEngineTests
         public void Closed() => Events.Add("Closed");
     }
 
+    public class Picker
+    {
+        public int Picked;
+        public string Name { get; set; }
+        public void Pick() => Picked++;
+        public string GetPickText() => "Choose";
+        public void Clear() => Name = null;
+        public bool CanClear() => Name != null;
+        public void Reset() { }
+    }
+
     [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
     public class Clock
     {
@@ -373,6 +384,20 @@ public class ViewEngineTests
         // Only the controller's own window commands that are visible end as buttons.
         var buttons = ((UIWrapLayoutModel)((UIStackLayoutModel)window.Content).Children[1]).Children.Cast<UIButtonModel>();
         Assert.Equal(new[] { "Save", "Archive" }, buttons.Select(x => x.Command.Name));
+    }
+
+    [Fact]
+    public void ModelMethods_WithTheirStatusOrCaptionMethodBeside_AreButtons()
+    {
+        var platform = new Platform();
+        var picker = new Picker();
+        platform.Show(picker);
+        // Its other methods are its logic's (Reset): no button.
+        var buttons = platform.Factory.Created.OfType<Button>().ToList();
+        Assert.Equal(new[] { "Choose", "Clear" }, buttons.Select(x => x.Caption));
+        Assert.False(buttons[1].VisualController.IsEnabled);
+        buttons[0].PerformClick();
+        Assert.Equal(1, picker.Picked);
     }
 
     [Fact]

@@ -98,10 +98,10 @@ namespace FenraNix.UI.Design.Models
         #region Commands
 
         /// <summary>
-        /// The view model gives its UICommand methods and UICommand members holding an IUICommand;
-        /// a controller gives every public method of its own that is no status, icon or name method
-        /// of another. A method named Can + command name is its status method unless StatusMethod
-        /// names one.
+        /// The view model gives its UICommand methods, the methods with a Can + name or Get + name +
+        /// Text method beside them, and UICommand members holding an IUICommand; a controller gives
+        /// every public method of its own that is no status, icon or name method of another. A
+        /// method named Can + command name is its status method unless StatusMethod names one.
         /// </summary>
         protected virtual void FillCommands(UIModelController controller)
         {
@@ -125,7 +125,10 @@ namespace FenraNix.UI.Design.Models
             foreach (var method in methods)
             {
                 var attribute = method.GetCustomAttribute<UICommandAttribute>(true);
-                if (attribute == null && (isModel || helpers.Contains(method.Name) || method.DeclaringType == typeof(object) || IsConventionStatusMethod(methods, method)))
+                // A view model's own method is a command when its status (Can + name) or caption
+                // (Get + name + Text) method stands beside it; its other methods are its logic's.
+                var text = methods.FirstOrDefault(x => x.Name == "Get" + method.Name + "Text" && x.GetParameters().Length == 0 && x.ReturnType == typeof(string));
+                if (attribute == null && ((isModel && text == null && !methods.Any(x => x.Name == "Can" + method.Name)) || helpers.Contains(method.Name) || method.DeclaringType == typeof(object) || IsConventionStatusMethod(methods, method)))
                     continue;
                 if (method.GetParameters().Length > (isModel ? 0 : 1) || method.GetParameters().Any(x => !x.ParameterType.IsInstanceOfType(Model.Instance)))
                     continue;
@@ -133,6 +136,8 @@ namespace FenraNix.UI.Design.Models
                 var statusName = attribute?.StatusMethod ?? "Can" + method.Name;
                 var status = methods.FirstOrDefault(x => x.Name == statusName);
                 var command = CreateCommand(controller, method.Name, method, attribute);
+                if (attribute == null && text?.Invoke(controller.Instance, null) is string caption)
+                    command.Caption = caption;
                 command.Command = new UIMethodCommand(Model.Instance, controller.Instance, method, status)
                 {
                     Caption = command.Caption,
