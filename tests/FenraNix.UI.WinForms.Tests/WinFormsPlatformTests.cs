@@ -28,6 +28,14 @@ namespace FenraNix.UI.WinForms.Tests
         public void Save(Order order) => Saved++;
     }
 
+    public class NotesController
+    {
+        public int Added, Saved;
+        public void AddNote(Order order) => Added++;
+        public void Save(Order order) => Saved++;
+        public IUICommandStatus CanSave(Order order) => UICommandStatus.CreateAbsolute(!string.IsNullOrEmpty(order.Name));
+    }
+
     [UIController(typeof(OrderController)), UIWindow(UIWindowType.Dialog)]
     public class Order
     {
@@ -161,6 +169,54 @@ namespace FenraNix.UI.WinForms.Tests
                         Thread.Sleep(20);
                     }
                     Assert.Equal(1, controller.Saved);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void CommandBar_ButtonsRunTheirOwnCommandOnce_AndTheFirstThatDoNotFitWaitBehindFunctions()
+        {
+            _ui.Run(() =>
+            {
+                var order = new Order();
+                var controller = new NotesController();
+                var form = Show(new UIModelContext(order, controller));
+                void Wait()
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                }
+                string Bar() => string.Join(",", All(form).OfType<ButtonControl>().Where(x => x.Parent != null).Select(x => x.Caption).OrderBy(x => x));
+                try
+                {
+                    Assert.Equal("AddNote,Save", Bar());
+                    // Save hidden and back: the bar's buttons are given other commands.
+                    var name = All(form).OfType<TextEditControl>().Single();
+                    name.Text = "";
+                    Wait();
+                    Assert.Equal("AddNote", Bar());
+                    name.Text = "Second";
+                    Wait();
+                    foreach (var button in All(form).OfType<ButtonControl>().Where(x => x.Parent != null).ToList())
+                        button.PerformClick();
+                    Wait();
+                    Assert.Equal((1, 1), (controller.Added, controller.Saved));
+
+                    // The bar lays buttons out from the last: narrowed, AddNote waits behind
+                    // Functions; widened again, it is a button.
+                    form.Width = 240;
+                    Wait();
+                    Assert.Equal("Functions,Save", Bar());
+                    form.Width = 600;
+                    Wait();
+                    Assert.Equal("AddNote,Save", Bar());
                 }
                 finally
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using FenraNix.UI.Annotations;
 
 namespace FenraNix.UI.Controls.Menus
@@ -34,6 +35,8 @@ namespace FenraNix.UI.Controls.Menus
     {
         private IList<MenuSourceItem> _items = new List<MenuSourceItem>();
         private int _maxPrimaryItemsCount = -1;
+        // The click each button was last given, taken off when the button shows another item.
+        private readonly ConditionalWeakTable<IButton, EventHandler> _clicks = new ConditionalWeakTable<IButton, EventHandler>();
 
         public Action RefreshAction { get; set; }
         public List<MenuSourceItem> TopItems { get; private set; } = new List<MenuSourceItem>();
@@ -56,12 +59,13 @@ namespace FenraNix.UI.Controls.Menus
 
         /// <summary>
         /// Works out the top and more items: at most maxTopItems (all when null) visible items
-        /// become top items, less the last skipTopItems of them. Returns whether the top items
-        /// changed (always true when forced). buttonsOnly keeps groups out of the top items;
+        /// become top items, less the first skipTopItems of them (the buttons a control that lays
+        /// them out from the last could not fit). Returns whether the top items changed (always
+        /// true when forced, as by default). buttonsOnly keeps groups out of the top items;
         /// moreWhenSingle leaves a single overflow item behind the "more" button rather than
         /// showing it as a button.
         /// </summary>
-        public bool Refresh(int? maxTopItems, int? skipTopItems = null, bool force = false, bool buttonsOnly = false, bool moreWhenSingle = false)
+        public bool Refresh(int? maxTopItems, int? skipTopItems = null, bool force = true, bool buttonsOnly = false, bool moreWhenSingle = false)
         {
             var visible = _items.Where(x => x != null && x.IsVisible).ToList();
             var maxTop = maxTopItems ?? visible.Count;
@@ -88,8 +92,8 @@ namespace FenraNix.UI.Controls.Menus
             var skip = Math.Min(skipTopItems ?? 0, top.Count);
             if (skip > 0)
             {
-                more.InsertRange(0, top.Skip(top.Count - skip));
-                top.RemoveRange(top.Count - skip, skip);
+                more.InsertRange(0, top.Take(skip));
+                top.RemoveRange(0, skip);
             }
 
             var changed = force || !top.SequenceEqual(TopItems);
@@ -115,10 +119,21 @@ namespace FenraNix.UI.Controls.Menus
             }
             if (button is IButton clickable)
             {
+                if (_clicks.TryGetValue(clickable, out var old))
+                {
+                    clickable.Click -= old;
+                    _clicks.Remove(clickable);
+                }
+                EventHandler click = null;
                 if (item is MenuSourceButton mb)
-                    clickable.Click += (s, e) => mb.OnClick(s);
+                    click = (s, e) => mb.OnClick(s);
                 else if (item is MenuSourceGroup g)
-                    clickable.Click += (s, e) => UIAppContext.Current.ShowContextMenuAsync(s, g.Items);
+                    click = (s, e) => UIAppContext.Current.ShowContextMenuAsync(s, g.Items);
+                if (click != null)
+                {
+                    clickable.Click += click;
+                    _clicks.Add(clickable, click);
+                }
             }
         }
     }
