@@ -117,13 +117,18 @@ public class ViewEngineTests
         public IList<IGridControlColumn> Columns { get; } = new List<IGridControlColumn>();
         public IGridControlColumn CreateColumn(IColumnDescriptor descriptor) => new GridColumn { ColumnDescriptor = descriptor };
         public object DataSource { get; set; }
-        public object FocusedItem { get; set; }
+        private object _focusedItem;
+        public object FocusedItem { get => _focusedItem; set { _focusedItem = value; FocusedItemChanged?.Invoke(this, EventArgs.Empty); } }
         public bool AllowEditItems { get; set; }
         public bool AllowEditCollection { get; set; }
         public bool AllowNewItem { get; set; }
         public bool ColumnHeadersVisible { get; set; }
+        public System.Collections.IList SelectedItems => null;
         public event EventHandler DataSourceChanged { add { } remove { } }
-        public event EventHandler<UIItemEventArgs> ItemClick { add { } remove { } }
+        public event EventHandler FocusedItemChanged;
+        public event EventHandler SelectedItemsChanged { add { } remove { } }
+        public event EventHandler<UIItemEventArgs> ItemClick;
+        public void Enter(object item) => ItemClick?.Invoke(this, new UIItemEventArgs(item));
         public void RefreshItems() { }
     }
     private class Factory : ControlFactory
@@ -194,7 +199,8 @@ public class ViewEngineTests
         [UILabel] public DayOfWeek Day { get; set; }
         [UIBrowsable(false)] public int Hidden { get; set; }
 
-        [UICommand(UICommandBehavior.Single, UIKey.Enter), Browsable(false)] public void Open() { }
+        public int Opened;
+        [UICommand(UICommandBehavior.Single, UIKey.Enter), Browsable(false)] public void Open() => Opened++;
         public void NotACommand() { }
     }
 
@@ -477,6 +483,19 @@ public class ViewEngineTests
         // Items of a simple type are their own column.
         var tag = Assert.Single(grids.Single(x => ((DataSourceAdapter)x.DataSource).DataSource == invoice.Tags).Columns);
         Assert.Equal("new", tag.ColumnDescriptor.GetValue(null, "new"));
+    }
+
+    [Fact]
+    public void List_FocusGoesToTheModel_AndARowEnteredIsFocusedAndRunsTheEnterCommand()
+    {
+        var platform = new Platform();
+        var order = new Order();
+        platform.Show(order);
+        var grid = platform.Factory.Created.OfType<Grid>().Single();
+        grid.FocusedItem = "Chai";
+        Assert.Equal("Chai", order.Line);
+        grid.Enter("Chang");
+        Assert.Equal(("Chang", 1), (order.Line, order.Opened));
     }
 
     [Fact]

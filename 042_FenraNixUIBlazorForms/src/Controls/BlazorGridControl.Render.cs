@@ -125,7 +125,7 @@ namespace FenraNix.UI.BlazorForms.Controls
             else
                 builder.Skip(6);
 
-            var text = content.Caption ?? (content.Value is bool b ? (b ? "✓" : string.Empty) : content.Value?.ToString());
+            var text = content.Value is bool b ? (b ? "✓" : string.Empty) : content.Caption;
             if (!string.IsNullOrEmpty(content.Link))
             {
                 builder.OpenElement("a");

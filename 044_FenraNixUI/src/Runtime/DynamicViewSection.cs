@@ -412,6 +412,8 @@ namespace FenraNix.UI.Runtime
             if (control is IListBaseControl list)
             {
                 SetListSource(list, property.GetValue(model));
+                if (property.Control is UIListControlSettings settings)
+                    BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
                 return;
             }
             if (!(control is IEditControl editor))
@@ -428,6 +430,48 @@ namespace FenraNix.UI.Runtime
             };
             editor.ValueChanged += changed;
             _unbind.Add(() => editor.ValueChanged -= changed);
+        }
+
+        /// <summary>
+        /// The list's focused and selected items go to the members its UIList names, a row entered
+        /// (Enter, double click) is focused and runs the list's enter command, and the list shows
+        /// its collection's changes.
+        /// </summary>
+        private void BindListItems(IListBaseControl list, UIListControlSettings settings, System.Collections.Specialized.INotifyCollectionChanged collection)
+        {
+            var model = ViewModel;
+            EventHandler focused = (s, e) =>
+            {
+                SetMember(model, settings.FocusedItemMember, list.FocusedItem);
+                Refresh();
+            };
+            EventHandler selected = (s, e) =>
+            {
+                SetMember(model, settings.SelectedItemsMember, ((IGridControl)list).SelectedItems?.Cast<object>().ToList());
+                Refresh();
+            };
+            EventHandler<UIItemEventArgs> entered = (s, e) =>
+            {
+                SetMember(model, settings.FocusedItemMember, e.Item);
+                if (settings.EnterCommand != null)
+                    _ = ExecuteCommandAsync(settings.EnterCommand);
+            };
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(list.RefreshItems);
+            list.FocusedItemChanged += focused;
+            list.ItemClick += entered;
+            if (collection != null)
+                collection.CollectionChanged += changed;
+            if (list is IGridControl grid)
+                grid.SelectedItemsChanged += selected;
+            _unbind.Add(() =>
+            {
+                list.FocusedItemChanged -= focused;
+                list.ItemClick -= entered;
+                if (collection != null)
+                    collection.CollectionChanged -= changed;
+                if (list is IGridControl g)
+                    g.SelectedItemsChanged -= selected;
+            });
         }
 
         /// <summary>

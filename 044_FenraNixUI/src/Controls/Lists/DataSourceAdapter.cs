@@ -150,6 +150,9 @@ namespace FenraNix.UI.Controls.Lists
                 return null;
             var cell = new UICell(item, column.GetValue(DataContext, item));
             column.FillCell(DataContext, cell);
+            // The cell shows its value unless its column gave it a caption of its own.
+            if (cell.Caption == null)
+                cell.Caption = Convert.ToString(cell.Value, System.Globalization.CultureInfo.CurrentCulture);
             return cell;
         }
 

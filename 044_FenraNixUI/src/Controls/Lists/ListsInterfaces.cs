@@ -13,6 +13,9 @@ namespace FenraNix.UI.Controls.Lists
     public interface IGridControl : IListBaseControl
     {
         IList<IGridControlColumn> Columns { get; }
+        System.Collections.IList SelectedItems { get; }
+
+        event EventHandler SelectedItemsChanged;
 
         /// <summary>
         /// A column of the grid's own kind over the descriptor, to be added to Columns.
@@ -75,6 +78,7 @@ namespace FenraNix.UI.Controls.Lists
         bool ColumnHeadersVisible { get; set; }
 
         event EventHandler DataSourceChanged;
+        event EventHandler FocusedItemChanged;
         event EventHandler<UIItemEventArgs> ItemClick;
 
         void RefreshItems();

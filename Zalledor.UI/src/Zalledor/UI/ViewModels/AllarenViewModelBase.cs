@@ -38,9 +38,14 @@ namespace Zalledor.UI.ViewModels
         }
 
         /// <summary>
-        /// The child view model, created on first use.
+        /// The child view model, created on first use as a child of this one.
         /// </summary>
-        protected T GetOrCreateChild<T>(ref T field) where T : class, new() => field ?? (field = new T());
+        protected T GetOrCreateChild<T>(ref T field) where T : class, new()
+        {
+            if (field == null)
+                SetChild((field = new T()) as TreeRelationObjectBase, true);
+            return field;
+        }
 
         /// <summary>
         /// Refreshes every binding of the view model.
