@@ -49,6 +49,10 @@ public class ViewEngineTests
         public string Kind { get; set; }
         public DateTime Minimum { get; set; }
         public DateTime Maximum { get; set; }
+        decimal INumericEditControl.Minimum { get => 0; set { } }
+        decimal INumericEditControl.Maximum { get => 0; set { } }
+        public decimal Increment { get; set; }
+        public int DecimalPlaces { get; set; }
         public object Value { get => _value; set { _value = value; ValueChanged?.Invoke(this, EventArgs.Empty); } }
         public event EventHandler ValueChanged;
         public bool ReadOnly { get; set; }

@@ -68,17 +68,30 @@ namespace FenraNix.UI.BlazorForms.Controls
             return base.RemoveChild(child);
         }
 
+        /// <summary>
+        /// Each child sits in its cell (row, column and spans), in as many equal columns as the
+        /// cells use.
+        /// </summary>
         protected override void Render(DynamicRenderTreeBuilder builder)
         {
             builder.OpenElement("div");
             RenderAttributes(builder);
-            builder.Foreach(Children, x => RenderChild(builder, GetChildControl(x)));
+            builder.Foreach(Children, x =>
+            {
+                builder.OpenElement("div");
+                var cell = GetChildLayoutInfo(x) as FenraNix.UI.Design.Views.UIGridLayoutCell;
+                builder.AddAttribute("style", cell == null ? null : $"grid-row: {cell.Row + 1} / span {cell.RowSpan}; grid-column: {cell.Column + 1} / span {cell.ColumnSpan}");
+                RenderChild(builder, GetChildControl(x));
+                builder.CloseElement();
+            });
             builder.CloseElement();
         }
         protected override void ResolveAttributes(BlazorWebControlAttributes attributes)
         {
             base.ResolveAttributes(attributes);
             attributes.Class = ClassAttributeValue.Combine(attributes.Class, "fnx-grid");
+            var columns = _layoutInfos.Values.OfType<FenraNix.UI.Design.Views.UIGridLayoutCell>().Select(x => x.Column + x.ColumnSpan).DefaultIfEmpty(1).Max();
+            attributes.Add("style", $"grid-template-columns: repeat({columns}, 1fr)");
         }
     }
 

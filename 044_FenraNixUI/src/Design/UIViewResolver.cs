@@ -255,7 +255,24 @@ namespace FenraNix.UI.Design
                             : (object)Factory.CreateTextEditControl();
                     }
                 case UIControlKind.Numeric:
-                    return Factory.CreateNumericControl();
+                    {
+                        // The range UINumeric sets, else the member's number type's; whole numbers
+                        // step by one and show no decimals.
+                        var control = Factory.CreateNumericControl();
+                        var numeric = property.GetAttribute<UINumericAttribute>();
+                        var type = Nullable.GetUnderlyingType(property.Type) ?? property.Type;
+                        var whole = type != typeof(decimal) && type != typeof(double) && type != typeof(float);
+                        if (control == null)
+                            return null;
+                        var range = numeric != null && numeric.Minimum != numeric.Maximum;
+                        control.Maximum = range ? (decimal)numeric.Maximum : whole ? Convert.ToDecimal(type.GetField("MaxValue").GetValue(null)) : decimal.MaxValue;
+                        control.Minimum = range ? (decimal)numeric.Minimum : whole ? Convert.ToDecimal(type.GetField("MinValue").GetValue(null)) : decimal.MinValue;
+                        if (numeric?.HasDecimalPlaces == true || whole)
+                            control.DecimalPlaces = numeric?.HasDecimalPlaces == true ? numeric.DecimalPlaces : 0;
+                        if (whole)
+                            control.Increment = 1;
+                        return control;
+                    }
                 case UIControlKind.Boolean:
                     return Factory.CreateCheckEditControl();
                 case UIControlKind.DateTime:

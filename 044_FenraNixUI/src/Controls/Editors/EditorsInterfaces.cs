@@ -66,6 +66,10 @@ namespace FenraNix.UI.Controls.Editors
     }
     public interface INumericEditControl : IEditControl, IControlWithReadOnly
     {
+        decimal Minimum { get; set; }
+        decimal Maximum { get; set; }
+        decimal Increment { get; set; }
+        int DecimalPlaces { get; set; }
     }
     public interface ISwitchEditControl : IEditControl, IControlWithReadOnly
     {
