@@ -22,13 +22,24 @@ public class OrderController
 /// One annotated view model: editors, a list and two commands of its controller.
 /// </summary>
 [UIController(typeof(OrderController)), UIWindow(UIWindowType.PopupWindow)]
-public class OrderViewModel
+public class OrderViewModel : FenraNix.UI.Components.BindableObjectBase
 {
+    private string _notes = "Leave at the door.";
+
     [UILayout(0, 0)] public string Customer { get; set; } = "Northwind";
     [UILayout(1, 0)] public int Quantity { get; set; } = 3;
     [UILayout(2, 0), UIDateTime(UIDateTimeType.Date)] public DateTime Due { get; set; } = new DateTime(2025, 5, 1);
     [UILayout(3, 0)] public bool Express { get; set; }
-    [UILayout(4, 0), UIString(UIStringType.MultiLine)] public string Notes { get; set; } = "Leave at the door.";
+    [UILayout(4, 0), UIString(UIStringType.MultiLine)]
+    public string Notes
+    {
+        get => _notes;
+        set
+        {
+            _notes = value;
+            CallPropertyChanged(nameof(Notes));
+        }
+    }
     [UILayout(5, 0)] public List<string> Lines { get; } = new() { "Chai", "Chang", "Aniseed Syrup" };
 
     [System.ComponentModel.Browsable(false)] public int Confirmed { get; set; }
