@@ -294,6 +294,17 @@ public class ViewEngineTests
         public void Reset() { }
     }
 
+    public class Titled : Notifying
+    {
+        private string _user = "admin";
+        public string User { get => _user; set { _user = value; Changed(nameof(User)); } }
+        public override string ToString() => "App - " + User;
+    }
+    [DisplayName("Fixed")]
+    public class Named : Titled
+    {
+    }
+
     [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
     public class Clock
     {
@@ -468,6 +479,19 @@ public class ViewEngineTests
         order.Name = "";
         save.PerformClick();
         Assert.Equal(1, controller.Saved);
+    }
+
+    [Fact]
+    public void Window_TakesItsCaptionFromTheModelsText_WhereNoneIsAnnotated_AndFollowsItsChanges()
+    {
+        var platform = new Platform();
+        var titled = new Titled();
+        var window = (Window)platform.Show(titled);
+        Assert.Equal("App - admin", window.Caption);
+        titled.User = "anna";
+        Assert.Equal("App - anna", window.Caption);
+
+        Assert.Equal("Fixed", ((Window)platform.Show(new Named())).Caption);
     }
 
     [Fact]

@@ -583,6 +583,8 @@ namespace FenraNix.UI.Runtime
                 if ((string.IsNullOrEmpty(propertyName) || partial.Key == propertyName) && i < Sections.Count)
                     Sections[i].SetSource(GetMemberValue(model, partial.Key));
             }
+            if (Parent == null && View.Model.CaptionFromModel && Window is IWindow window && window.Caption != model.ToString())
+                window.Caption = model.ToString();
             Refresh();
         }
 

@@ -43,9 +43,13 @@ namespace FenraNix.UI.Design.Models
         public UIWindowModel Resolve(object viewModel, params object[] controllers)
         {
             var type = viewModel.GetType();
+            var caption = UIMemberDisplayDescriptorProvider.GetDescriptor(type).DisplayName;
+            // Where no caption is annotated, a view model that overrides ToString gives its
+            // window's text.
+            var captionFromModel = caption == type.Name && type.GetMethod(nameof(ToString), Type.EmptyTypes)?.DeclaringType != typeof(object);
             var model = Model = new UIModel(viewModel)
             {
-                Caption = UIMemberDisplayDescriptorProvider.GetDescriptor(type).DisplayName,
+                Caption = captionFromModel ? viewModel.ToString() : caption,
                 WindowType = type.GetCustomAttribute<UIWindowAttribute>(true)?.Type ?? UIWindowType.Window,
                 Layout = type.GetCustomAttribute<UIWindowLayoutAttribute>(true)
             };
@@ -87,6 +91,7 @@ namespace FenraNix.UI.Design.Models
             {
                 Logic = model,
                 Caption = model.Caption,
+                CaptionFromModel = captionFromModel,
                 WindowType = model.WindowType,
                 Layout = model.Layout,
                 Content = CreateContent(model)

@@ -13,6 +13,10 @@ namespace FenraNix.UI.Design.ViewModels
         public UIModel Logic { get; set; }
         public UIVisualModel Content { get; set; }
         public string Caption { get; set; }
+        /// <summary>
+        /// The caption is the model's ToString(), read again when the model reports a change.
+        /// </summary>
+        public bool CaptionFromModel { get; set; }
         public UIWindowType WindowType { get; set; }
         public UIWindowLayoutAttribute Layout { get; set; }
     }
