@@ -636,14 +636,16 @@ namespace FenraNix.UI.Runtime
                     visual.IsEnabled = status.IsAvailable;
                     visual.IsVisible = status.IsVisible;
                 }
-                if (binding.Key is MenuSourceButton item && (item.IsEnabled != status.IsAvailable || item.IsVisible != status.IsVisible))
+                var caption = (binding.Value.Command as UIMethodCommand)?.Caption;
+                if (binding.Key is MenuSourceButton item && (item.IsEnabled != status.IsAvailable || item.IsVisible != status.IsVisible || caption != null && item.Caption != caption))
                 {
                     item.IsEnabled = status.IsAvailable;
                     item.IsVisible = status.IsVisible;
+                    item.Caption = caption ?? item.Caption;
                     menuChanged = true;
                 }
             }
-            // The window's menu is set again when it is new or a button's state changed.
+            // The window's menu is set again when it is new or a button's state or caption changed.
             if (_menu != null && Content is IControlWithMenu withMenu && (menuChanged || withMenu.MenuController.MergedMenu != _menu))
                 withMenu.MenuController.MergedMenu = _menu;
 

@@ -43,12 +43,12 @@ namespace DevExpress.XtraBars
         internal event EventHandler Changed;
 
         public int Id { get; set; }
-        public string Caption { get => _caption; set { _caption = value; OnChanged(); } }
+        public string Caption { get => _caption; set { if (_caption == value) return; _caption = value; OnChanged(); } }
         public Image Glyph { get; set; }
         public Image LargeGlyph { get; set; }
         public DefaultBoolean AllowGlyphSkinning { get; set; }
         public object Tag { get; set; }
-        public bool Enabled { get => _enabled; set { _enabled = value; OnChanged(); } }
+        public bool Enabled { get => _enabled; set { if (_enabled == value) return; _enabled = value; OnChanged(); } }
         public BarItemVisibility Visibility { get => _visibility; set { _visibility = value; OnChanged(); } }
         public RibbonItemStyles RibbonStyle { get; set; }
         public BarItemLinkAlignment Alignment { get; set; }

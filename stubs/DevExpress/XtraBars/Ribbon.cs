@@ -262,7 +262,7 @@ namespace DevExpress.XtraBars.Ribbon
 
         private void OnItemChanged(object sender, EventArgs e) => RefreshRibbon();
 
-        /// <summary>Rebuilds the two tool strips from the pages, groups and links.</summary>
+        /// <summary>Rebuilds the two tool strips from the pages, groups and links, and the status bar's strip.</summary>
         protected void RefreshRibbon()
         {
             if (_updateCount > 0) return;
@@ -288,6 +288,8 @@ namespace DevExpress.XtraBars.Ribbon
                     if (_items.Items.Count > 0) _items.Items.Add(new ToolStripSeparator());
                     FillStrip(_items.Items, g.ItemLinks.Cast<BarItemLink>(), false);
                 }
+            if (_statusBar != null)
+                FillStrip(_statusBar.Items, _statusBar.ItemLinks.Cast<BarItemLink>());
         }
 
         internal static void FillStrip(ToolStripItemCollection target, IEnumerable<BarItemLink> links, bool clear = true, ToolStripItemAlignment alignment = ToolStripItemAlignment.Left)

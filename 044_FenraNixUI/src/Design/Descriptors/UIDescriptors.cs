@@ -140,6 +140,10 @@ namespace FenraNix.UI.Design.Descriptors
         public UICommandBehavior Behavior { get; set; }
         public bool? IsForWindow => null;
         public IUICommandStatus Status => _status ?? (_status = GetStatus());
+        /// <summary>
+        /// Gives the caption again on each refresh, when set.
+        /// </summary>
+        public Func<string> CaptionMethod { get; set; }
 
         public UIMethodCommand(object model, object target, MethodInfo method, MethodInfo statusMethod)
             : this(() => Invoke(model, target, method), statusMethod == null ? null : (Func<object>)(() => Invoke(model, target, statusMethod)))
@@ -159,7 +163,12 @@ namespace FenraNix.UI.Design.Descriptors
             _invokeStatus = invokeStatus;
         }
 
-        public void Refresh() => _status = GetStatus();
+        public void Refresh()
+        {
+            _status = GetStatus();
+            if (CaptionMethod != null)
+                Caption = CaptionMethod();
+        }
 
         private IUICommandStatus GetStatus()
         {

@@ -172,7 +172,7 @@ namespace FenraNix.UI.Design.Models
         }
         /// <summary>
         /// A controller that describes itself gives the UICommand methods of its descriptor, with
-        /// the status, icon and caption methods they name.
+        /// the status, icon and caption methods they name (the caption read again on refresh).
         /// </summary>
         private void FillDescriptorCommands(UIModelController controller, ITypeDescriptor descriptor)
         {
@@ -197,6 +197,7 @@ namespace FenraNix.UI.Design.Models
                     Command = new UIMethodCommand(controller.Instance, method, Find(attribute.StatusMethod))
                     {
                         Caption = caption ?? method.Name,
+                        CaptionMethod = Find(attribute.DisplayNameMethod) is IMethodDescriptor display ? () => display.Invoke(controller.Instance, Array.Empty<object>()) as string ?? method.Name : null,
                         Behavior = attribute.Behavior,
                         Icon = Find(attribute.IconMethod)?.Invoke(controller.Instance, Array.Empty<object>())
                     }

@@ -24,8 +24,8 @@ namespace Zalledor.App.Attributes
 
         /// <summary>
         /// A module window id yields the id itself, then the shared AllModulesWindows name. Without
-        /// an id, the name depends on the app mode. In a mode other than Normal or Reader nothing
-        /// is yielded, so nothing matches.
+        /// an id, the name depends on the app mode (the reader's adds the status and command strip
+        /// exports). In a mode other than Normal or Reader nothing is yielded, so nothing matches.
         /// </summary>
         public static IEnumerable<string> GetContractNames(string moduleWindowId)
         {
@@ -42,6 +42,9 @@ namespace Zalledor.App.Attributes
 
                     case AllarenAppMode.Reader:
                         yield return GetContractName(AllarenAppElementUsage.ReaderMainWindow);
+                        // The reader window's status bar and command strip.
+                        yield return GetContractName(AllarenAppElementUsage.Status);
+                        yield return GetContractName(AllarenAppElementUsage.CommandStrip);
                         yield break;
                 }
         }
