@@ -85,7 +85,7 @@ namespace Zalledor.App.Tests
             Assert.True(m_app.Invoke(() => lite.Status.IsAvailable));
             var view = m_app.Open(lite.Execute);
             view.Close();
-            Assert.Equal("AllarenLiteAccessVM", view.Title);
+            Assert.Equal("Allaren Lite", view.Title);
 
             // The password change is the old core's dialog: not available here.
             var message = m_app.Open(m_app.Command<ChangeUserPasswordCommand>().Execute);

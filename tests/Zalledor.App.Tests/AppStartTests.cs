@@ -75,7 +75,11 @@ namespace Zalledor.App.Tests
                 return output.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
-        private string[] Windows(string name) => XDoTool("search --onlyvisible --name \"^" + name + "$\"").Except(m_foreign).ToArray();
+        /// <summary>
+        /// The visible windows of the name; topLevel leaves out controls (which may show a window's
+        /// title too).
+        /// </summary>
+        private string[] Windows(string name, bool topLevel = false) => XDoTool("search --onlyvisible " + (topLevel ? "--maxdepth 1 " : "") + "--name \"^" + name + "$\"").Except(m_foreign).ToArray();
         [StructLayout(LayoutKind.Sequential)]
         private struct XClientMessageEvent
         {
@@ -161,10 +165,10 @@ namespace Zalledor.App.Tests
         {
             CreateDatabase(false);
             Start(StartArgs("create_db", "", ""));
-            Assert.True(WaitFor(() => Windows("CreateDatabaseStructureViewModel").Length == 1), "the create_db window did not open");
+            Assert.True(WaitFor(() => Windows("Create database structure").Length == 1), "the create_db window did not open");
 
             // The window's Create command, the first button of its ribbon.
-            XDoTool("mousemove --window " + Windows("CreateDatabaseStructureViewModel")[0] + " 32 37 click 1");
+            XDoTool("mousemove --window " + Windows("Create database structure")[0] + " 32 37 click 1");
 
             Assert.True(WaitFor(() => Convert.ToInt32(Scalar("SELECT count(*) FROM information_schema.tables WHERE table_name = 'tb_pracownicy'")) == 1
                 && Convert.ToInt32(Scalar("SELECT count(*) FROM tb_pracownicy WHERE p_login = 'admin'")) == 1), "the structure and the administrator were not created");
@@ -176,7 +180,7 @@ namespace Zalledor.App.Tests
             CreateDatabase(true);
             Start(StartArgs("start", "admin", "admin"));
 
-            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the main window did not open");
+            Assert.True(WaitFor(() => Windows("Allaren - Firma - Administrator").Length == 1), "the main window did not open");
             // The station's session is the administrator's.
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
             // The first desktop opens with its navigation window, which lists the app's windows.
@@ -189,7 +193,7 @@ namespace Zalledor.App.Tests
             CreateDatabase(true);
             Start(StartArgs("start", "admin", "admin"));
             var main = "";
-            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM") is var found && found.Length == 1 && (main = found[0]) != null && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
+            Assert.True(WaitFor(() => Windows("Allaren - Firma - Administrator") is var found && found.Length == 1 && (main = found[0]) != null && Convert.ToInt64(Scalar("SELECT count(*) FROM tu_zalogowani")) == 1), "the app did not start");
 
             CloseStartMessage();
             Thread.Sleep(1000);
@@ -207,7 +211,7 @@ namespace Zalledor.App.Tests
 
             Assert.True(WaitFor(() => SessionFile("exceptions.txt") is string file && File.Exists(file)
                 && File.ReadAllText(file).Contains(Resources.Names.AllarenAppContextManager_LoginUser_Nieprawidlowy_login_lub_hasło)), "the login was not refused");
-            Assert.Empty(Windows("AllarenAppWindowVM"));
+            Assert.Empty(Windows("Allaren - .*"));
             Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
         }
 
@@ -223,7 +227,7 @@ namespace Zalledor.App.Tests
             Thread.Sleep(10000);
             Assert.False(m_app.HasExited);
             Assert.Null(SessionFile("session.txt"));
-            Assert.Empty(Windows("AllarenAppWindowVM"));
+            Assert.Empty(Windows("Allaren - .*"));
             Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
         }
 
@@ -233,21 +237,21 @@ namespace Zalledor.App.Tests
             CreateDatabase(true);
             Start(StartArgs("reader", "admin", "admin"));
 
-            Assert.True(WaitFor(() => Windows("AllarenAppWindowVM").Length == 1), "the reader window did not open");
+            Assert.True(WaitFor(() => Windows("Allaren Reader - Firma - Administrator").Length == 1), "the reader window did not open");
             Assert.Equal(Scalar("SELECT p_idpracownika FROM tb_pracownicy WHERE p_login = 'admin'"), Scalar("SELECT p_idpracownika FROM tu_zalogowani WHERE zs_nazwa = '" + Environment.MachineName + "'"));
 
             CloseStartMessage();
             // A code typed into the reader window and ended by Enter: an unknown one only shows its
             // message in the status bar; "scan" opens the manual entry window.
-            var main = Windows("AllarenAppWindowVM")[0];
+            var main = Windows("Allaren Reader - Firma - Administrator")[0];
             XDoTool("windowfocus --sync " + main + " type 777");
             XDoTool("windowfocus --sync " + main + " key Return");
             XDoTool("windowfocus --sync " + main + " type scan");
             XDoTool("windowfocus --sync " + main + " key Return");
-            Assert.True(WaitFor(() => Windows("CodeInputWindow").Length == 1, 30), "the manual entry window did not open");
+            Assert.True(WaitFor(() => Windows("Czytnik - .*").Length == 1, 30), "the manual entry window did not open");
             Assert.Empty(Windows("Warning"));
-            CloseWindow(Windows("CodeInputWindow")[0]);
-            Assert.True(WaitFor(() => Windows("CodeInputWindow").Length == 0, 30), "the manual entry window did not close");
+            CloseWindow(Windows("Czytnik - .*")[0]);
+            Assert.True(WaitFor(() => Windows("Czytnik - .*").Length == 0, 30), "the manual entry window did not close");
         }
 
         [Fact]
@@ -256,7 +260,7 @@ namespace Zalledor.App.Tests
             CreateDatabase(true);
             Start(StartArgs("bot", "admin", "admin"));
 
-            Assert.True(WaitFor(() => Windows("BotViewModel").Length == 1 && Windows("General").Length == 1), "the bot window did not open with its tabs");
+            Assert.True(WaitFor(() => Windows("Allaren Bot.*").Length == 1 && Windows("General").Length == 1), "the bot window did not open with its tabs");
         }
 
         [Fact]
@@ -266,10 +270,10 @@ namespace Zalledor.App.Tests
             const string old = "\"2000-01-01T00:00:00\"";
             Scalar("UPDATE settings SET value = '" + old + "' WHERE name = 'AllarenDatabaseVersion'");
             Start(StartArgs("upgrade", "admin", "admin"));
-            Assert.True(WaitFor(() => Windows("DbServiceModeViewModel").Length == 1), "the upgrade window did not open");
+            Assert.True(WaitFor(() => Windows("Aktualizacja bazy danych", true).Length == 1), "the upgrade window did not open");
 
             // The window's Execute command, the first button of its ribbon.
-            XDoTool("mousemove --window " + Windows("DbServiceModeViewModel")[0] + " 37 37 click 1");
+            XDoTool("mousemove --window " + Windows("Aktualizacja bazy danych", true)[0] + " 37 37 click 1");
 
             Assert.True(WaitFor(() => (string)Scalar("SELECT value FROM settings WHERE name = 'AllarenDatabaseVersion'") != old), "the version was not stamped");
         }

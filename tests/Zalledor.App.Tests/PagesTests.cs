@@ -75,7 +75,7 @@ namespace Zalledor.App.Tests
 
             // The list's settings window.
             var settings = m_app.Open(Command<ShowListReportSettingsCommand>().Execute);
-            Assert.Equal("ReportSettingsViewModel", settings.Title);
+            Assert.Equal("Settings", settings.Title);
             settings.Close();
 
             // Print preview, charts, the spreadsheet exports and the tab's name dialog (copy,
