@@ -157,6 +157,7 @@ namespace Zalledor.App
         // cleanup.
         if (config.StartCommand <= AllarenStartCommand.Bot)
           AllarenApp.OnUserSignOut();
+        AllarenApp.StopServices();
         AllarenApp.OnAppCleanup();
       }
       catch
@@ -427,6 +428,7 @@ namespace Zalledor.App
     private static Action RunAppInner(bool readerMode)
     {
       Task.Run(new Action(AllarenSessionManager.CreateSessionFile));
+      AllarenApp.StartServices();
       // The larger font is set before the main window is created, so the new window uses it.
       if (readerMode && AllarenSettings.CzytnikWiekszaCzcionnka)
         WinFormsPlatform.Instance.DefaultFont = new Font("Tahoma", 12f);
@@ -676,6 +678,12 @@ namespace Zalledor.App
           GC.Collect();
           GC.WaitForPendingFinalizers();
           restarting?.Invoke();
+          // The services start again in the switched context.
+          if (restartServices)
+          {
+            AllarenApp.StopServices();
+            AllarenApp.StartServices();
+          }
           DvSkinManager.CurrentSkin = DvSkinManager.UserSkin;
           ExecutionPlan executionPlan = AllarenAppLoader.CreateSwitchUserPlan(AllarenAppLoader.Config);
           executionPlan.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => action = AllarenApp.RestartMainWindowCore()), new ExecutionStepOptions()
@@ -708,6 +716,17 @@ namespace Zalledor.App
       {
         AllarenApp.m_restarting = false;
       }
+    }
+
+    /// <summary>
+    /// The app's services: the database ping, whose times the status bar shows.
+    /// </summary>
+    private static void StartServices() => new Zalledor.Services.Net.DbPingService().Start();
+
+    private static void StopServices()
+    {
+      foreach (ELMEVEX.Threading.Service service in ELMEVEX.Threading.Service.Services)
+        service.Stop();
     }
 
     private static Action RestartMainWindowCore()

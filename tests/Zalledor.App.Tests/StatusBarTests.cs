@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Windows.Forms;
+using ELMEVEX.Threading;
 using Xunit;
 using Zalledor.App.Commands.StatusBar;
 using Zalledor.Services.Net;
@@ -19,34 +22,28 @@ namespace Zalledor.App.Tests
         [Fact]
         public void StatusBar_ShowsTheLicenceAndMessages_ThePingWhileItsServiceRuns_AndRecentExceptions()
         {
-            // No licence: the status says it has expired; the app's warnings show instead for a while.
+            // The main window's status bar: the licence state (none: expired) and the ping of the
+            // service the app started.
+            var licence = Resources.Names.ApplicationStatusCommand_GetBaseCaption_Licencja_na_uzywanie_programu_wygasla;
+            StartedApp.WaitFor(() => m_app.Invoke(() => m_app.MainForm.Controls.OfType<StatusStrip>().Single().Items.Cast<ToolStripItem>().Select(x => x.Text).ToList()) is var texts
+                && texts[0] == licence && texts.Any(x => x.StartsWith("Ping: ")), "the status bar", 20);
+
+            // The app's warnings show instead of the licence state for a while.
             var status = m_app.Command<ApplicationStatusCommand>();
-            m_app.Run(status.Refresh);
-            Assert.Equal(Resources.Names.ApplicationStatusCommand_GetBaseCaption_Licencja_na_uzywanie_programu_wygasla, status.Caption);
             m_app.Run(() => AllarenAppInfo.ShowMessage(FenraNix.UI.Components.DataStateType.Warning, "Brak połączenia"));
             m_app.Run(status.Refresh);
             Assert.Equal("Brak połączenia", status.Caption);
 
-            // The ping service (nothing in the app starts it): its round trips show, a click resets them.
+            // A click on the ping resets its round trips; stopped, the ping goes.
             var ping = m_app.Command<PingCommand>();
-            var service = new DbPingService(TimeSpan.FromHours(1));
+            var service = Service.Services.OfType<DbPingService>().Single();
+            var info = service.Info;
+            m_app.Run(ping.Execute);
+            Assert.NotSame(info, service.Info);
+            service.Stop();
             m_app.Run(ping.Refresh);
             Assert.Same(UICommandStatus.UnavailableHidden, ping.Status);
             service.Start();
-            try
-            {
-                StartedApp.WaitFor(() => service.Info.Count > 0, "the first ping");
-                m_app.Run(ping.Refresh);
-                Assert.StartsWith("Ping: ", ping.Caption);
-                m_app.Run(ping.Execute);
-                Assert.Equal(0, service.Info.Count);
-            }
-            finally
-            {
-                service.Stop();
-            }
-            m_app.Run(ping.Refresh);
-            Assert.Same(UICommandStatus.UnavailableHidden, ping.Status);
 
             // Diagnostics: the app's start statistics by default.
             var diagnostics = m_app.Command<DiagnosticStatusCommand>();
