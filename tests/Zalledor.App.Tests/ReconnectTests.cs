@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Npgsql;
 using Xunit;
@@ -46,6 +49,14 @@ namespace Zalledor.App.Tests
             Assert.Equal(7, result);
             // Closed, its thread leaves its loop and disposes it.
             StartedApp.WaitFor(() => screen.IsDisposed, "the reconnect screen to go", 10);
+
+            // The link back before the screen's thread has shown it: the screen does not stay.
+            Raise("OnReconnecting", new DbLinkReconnectEventArgs(0, TimeSpan.FromSeconds(1)));
+            Raise("OnReconnected");
+            Assert.False(SpinWait.SpinUntil(() => Application.OpenForms.Cast<Form>().Any(x => x.Name == "ReconnectingScreen"), 3000));
         }
+
+        private static void Raise(string name, params object[] args) =>
+            typeof(DbManager).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
     }
 }

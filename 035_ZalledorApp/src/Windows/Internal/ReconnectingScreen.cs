@@ -19,6 +19,7 @@ namespace Zalledor.App.Windows.Internal
         private static SynchronizationContext s_dispatcher;
         private static ReconnectingScreen s_instance;
         private static Thread s_thread;
+        private static readonly object s_sync = new object();
 
         private readonly System.Windows.Forms.Timer m_timer;
         private TimeSpan m_timeToReconnect;
@@ -88,70 +89,67 @@ namespace Zalledor.App.Windows.Internal
                 }
             };
 
-            if (s_dispatcher != null)
-                s_dispatcher.Post(x => refreshForm(), null);
-            else
+            lock (s_sync)
             {
+                // The screen's thread is on its way: its screen takes the attempt once shown.
+                if (s_thread != null)
+                {
+                    s_dispatcher?.Post(x => refreshForm(), null);
+                    return;
+                }
+
                 var thread = new Thread(() =>
                 {
-                    using (s_instance = new ReconnectingScreen { TopMost = true, TopLevel = true })
+                    using (var screen = new ReconnectingScreen { TopMost = true, TopLevel = true })
                     {
-                        refreshForm();
-                        s_dispatcher = new WindowsFormsSynchronizationContext();
-                        s_instance.ShowDialog();
+                        lock (s_sync)
+                        {
+                            // The link came back before the screen was shown: it is not shown.
+                            if (s_thread != Thread.CurrentThread)
+                                return;
+                            s_instance = screen;
+                            refreshForm();
+                            s_dispatcher = new WindowsFormsSynchronizationContext();
+                        }
+                        screen.ShowDialog();
                     }
                 });
 
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.IsBackground = true;
-                thread.Start();
                 s_thread = thread;
+                thread.Start();
             }
         }
 
         private static void DbManager_Reconnected(object sender, EventArgs e)
         {
-            if (s_dispatcher != null)
+            SynchronizationContext dispatcher;
+            ReconnectingScreen screen;
+            Thread thread;
+            lock (s_sync)
             {
-                try
-                {
-                    // Sent, not posted: the caller goes on once the screen is gone (under Mono two
-                    // threads drawing at once break its drawing library).
-                    // ReSharper disable ConditionIsAlwaysTrueOrFalse
-                    s_dispatcher.Send(x =>
-                    {
-                        if (s_instance != null)
-                        {
-                            try
-                            {
-                                // Closed, so that its ShowDialog returns (under Mono disposing
-                                // a modal window leaves its loop running); disposed after it.
-                                s_instance.Close();
-                            }
-                            catch
-                            {
-                                // ignored
-                            }
-                            finally
-                            {
-                                s_instance = null;
-                            }
-                        }
-                    }, null);
-                    // The screen's thread has ended (its form disposed) before the caller goes on:
-                    // under Mono two threads ending and resuming their windows at once break its
-                    // shared window list.
-                    s_thread.Join();
-                    // ReSharper restore ConditionIsAlwaysTrueOrFalse
-                }
-                catch
-                {
-                    // ignored
-                }
-                finally
-                {
-                    s_dispatcher = null;
-                }
+                (dispatcher, screen, thread) = (s_dispatcher, s_instance, s_thread);
+                (s_dispatcher, s_instance, s_thread) = (null, null, null);
+            }
+            if (thread == null)
+                return;
+
+            try
+            {
+                // Sent, not posted: the caller goes on once the screen is gone (under Mono two
+                // threads drawing at once break its drawing library). Closed, so that its
+                // ShowDialog returns (under Mono disposing a modal window leaves its loop
+                // running); disposed after it.
+                dispatcher?.Send(x => screen.Close(), null);
+                // The screen's thread has ended (its form disposed) before the caller goes on:
+                // under Mono two threads ending and resuming their windows at once break its
+                // shared window list.
+                thread.Join();
+            }
+            catch
+            {
+                // ignored
             }
         }
 
