@@ -52,6 +52,14 @@ namespace FenraNix.UI.WinForms.Tests
         [UILayout(1, 0)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
     }
 
+    [UIWindow(UIWindowType.Form)]
+    public class Chooser
+    {
+        public bool Stay;
+        public void Choose() { if (Stay) throw new OperationCanceledException(); }
+        public bool CanChoose() => true;
+    }
+
     [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
     [UIWindowEvents(OnClosed = nameof(OnClosed))]
     public class Meter
@@ -174,6 +182,29 @@ namespace FenraNix.UI.WinForms.Tests
                 {
                     form.Close();
                 }
+            });
+        }
+
+        [Fact]
+        public void Form_ClosesWhenACommandEnds_NotWhenItIsCancelled()
+        {
+            _ui.Run(() =>
+            {
+                var chooser = new Chooser { Stay = true };
+                var form = Show(chooser);
+                var choose = All(form).OfType<ButtonControl>().Single(x => x.Caption == "Choose");
+                choose.PerformClick();
+                for (var i = 0; i < 10; i++)
+                    Application.DoEvents();
+                Assert.True(form.Visible);
+                chooser.Stay = false;
+                choose.PerformClick();
+                for (var i = 0; i < 100 && form.Visible; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.False(form.Visible);
             });
         }
 

@@ -726,6 +726,9 @@ namespace FenraNix.UI.Runtime
 
                 if (result != null)
                     await ExecuteLinkAsync(result);
+                // A form's commands confirm it: one that ends, not cancelled, closes it with OK.
+                else if (View?.Model.WindowType == UIWindowType.Form)
+                    await ExecuteLinkAsync(UICommand.RequestOk());
             }
             catch (OperationCanceledException)
             {
