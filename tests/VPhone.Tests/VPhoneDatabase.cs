@@ -43,9 +43,12 @@ namespace VPhone.Tests
 
         public static bool WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 100 && !condition(); i++)
+            // The listener thread fills the lists the condition reads: a read that meets a change is
+            // read again.
+            bool Holds() { try { return condition(); } catch (InvalidOperationException) { return false; } }
+            for (var i = 0; i < 100 && !Holds(); i++)
                 Thread.Sleep(100);
-            return condition();
+            return Holds();
         }
     }
 
