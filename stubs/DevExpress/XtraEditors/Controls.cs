@@ -60,18 +60,24 @@ namespace DevExpress.XtraEditors.Controls
         public event EventHandler Click;
         internal event EventHandler Changed;
 
-        public ButtonPredefines Kind { get => _kind; set { _kind = value; OnChanged(); } }
-        public string Caption { get => _caption; set { _caption = value; OnChanged(); } }
-        public Image Image { get => _image; set { _image = value; OnChanged(); } }
+        public ButtonPredefines Kind { get => _kind; set => Set(ref _kind, value); }
+        public string Caption { get => _caption; set => Set(ref _caption, value); }
+        public Image Image { get => _image; set => Set(ref _image, value); }
         public DevExpress.XtraEditors.ImageLocation ImageLocation { get; set; }
         public bool IsLeft { get; set; }
         public int Width { get; set; } = -1;
-        public bool Visible { get => _visible; set { _visible = value; OnChanged(); } }
-        public bool Enabled { get => _enabled; set { _enabled = value; OnChanged(); } }
+        public bool Visible { get => _visible; set => Set(ref _visible, value); }
+        public bool Enabled { get => _enabled; set => Set(ref _enabled, value); }
         public object Tag { get; set; }
 
         internal void RaiseClick(object sender) => Click?.Invoke(sender, EventArgs.Empty);
-        private void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
+        // A change is raised only for a change (an editor sets its buttons when its properties change).
+        private void Set<T>(ref T field, T value)
+        {
+            if (Equals(field, value)) return;
+            field = value;
+            Changed?.Invoke(this, EventArgs.Empty);
+        }
 
         internal string GetText()
         {
