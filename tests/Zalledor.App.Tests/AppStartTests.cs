@@ -26,7 +26,7 @@ namespace Zalledor.App.Tests
         // its X windows behind) are not the started app's.
         private readonly string[] m_foreign = XDoTool("search --onlyvisible --name \".*\"");
 
-        private static string AppFolder
+        internal static string AppFolder
         {
             get
             {

@@ -17,10 +17,10 @@ namespace Zalledor.App.Tests
     }
 
     /// <summary>
-    /// The app started in this process as its launcher starts it (in safe mode: the test folder
-    /// holds no plug-ins), on a thread of its own, logged in as admin on a database of its own; the
-    /// tests run its commands on that thread, the way its ribbon does, and answer the dialogs they
-    /// open.
+    /// The app started in this process as its launcher starts it, with its plug-ins (its build's
+    /// modules/ folder, copied to the test folder's), on a thread of its own, logged in as admin on
+    /// a database of its own; the tests run its commands on that thread, the way its ribbon does,
+    /// and answer the dialogs they open.
     /// </summary>
     public sealed class StartedApp : IDisposable
     {
@@ -37,7 +37,13 @@ namespace Zalledor.App.Tests
         public StartedApp()
         {
             var cs = new NpgsqlConnectionStringBuilder(Database.ConnectionString);
-            var args = new[] { "allaren_launcher", "1.0", "0", "start", "", "main", cs.Host + ":" + cs.Port, cs.Database, cs.Username, cs.Password, "admin", "admin", "-pass_not_enc", "-safemode" };
+            var args = new[] { "allaren_launcher", "1.0", "0", "start", "", "main", cs.Host + ":" + cs.Port, cs.Database, cs.Username, cs.Password, "admin", "admin", "-pass_not_enc" };
+            var modules = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "modules");
+            if (Directory.Exists(modules))
+                Directory.Delete(modules, true);
+            Directory.CreateDirectory(modules);
+            foreach (var file in Directory.GetFiles(Path.Combine(AppStartTests.AppFolder, "modules")))
+                File.Copy(file, Path.Combine(modules, Path.GetFileName(file)));
             m_thread = new Thread(() => AllarenApp.Run(args)) { IsBackground = true };
             m_thread.SetApartmentState(ApartmentState.STA);
             m_thread.Start();
@@ -155,7 +161,7 @@ namespace Zalledor.App.Tests
             /// </summary>
             public void ChooseFile(string file)
             {
-                var name = Find<ComboBox>(x => !x.Text.Contains("*"));
+                var name = Find<ComboBox>(x => x.DropDownStyle != ComboBoxStyle.DropDownList);
                 m_app.Invoke(() =>
                 {
                     name.Text = file;
