@@ -605,6 +605,7 @@ namespace Zalledor.App
 
     private static IAppMainWindow CreateMainWindow(bool readerMode)
     {
+      Zalledor.UI.Reports.ListReportManager.LoadPages();
       AllarenAppWindowVM windowViewModel = new AllarenAppWindowVM(readerMode);
       Icon icon = AllarenIconManager.GetCustomAppIcon();
       windowViewModel.AppMenuIcon = (object) icon ?? (object) AllarenIcons.Allaren;

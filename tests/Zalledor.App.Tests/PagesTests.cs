@@ -19,6 +19,7 @@ using Zalledor.Services.Reports;
 using Zalledor.UI.Reports;
 using Zalledor.UI.Reports.Commands;
 using Zalledor.UI.Reports.Controls;
+using Zalledor.UI.Reports.ViewModels;
 
 namespace Zalledor.App.Tests
 {
@@ -98,6 +99,31 @@ namespace Zalledor.App.Tests
             // Closed (as the tab's delete closes it): it leaves the desktop.
             Assert.True(window.IsClosed);
             Assert.DoesNotContain(window, desktop.Windows);
+        }
+
+        [Fact]
+        public void AReportPageAddedAndRenamedInItsList_OutlivesARestart_AndDeletedDoesNot()
+        {
+            // Restarted by switching to a branch office and back (as the Account tests do).
+            DbManager.ExecuteNonQuery("INSERT INTO tb_firma (fm_index, fm_idcentrali, fm_idindextab, fm_nazwaskr, fm_flagacentr) VALUES (11, 11, 2, 'CENTRALA2', 1), (12, 1, 1, 'ODDZIAL', 0) ON CONFLICT DO NOTHING");
+            bool Offered(string caption) => m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop.WindowsProvider.GetIdentities().Any(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == caption));
+
+            var list = new ReportPageListViewModel();
+            list.Add();
+            var page = list.FocusedPage.Page;
+            list.FocusedPage.Name = "Zlrep restart";
+            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => { });
+            var loaded = ListReportManager.GetPage(page.ID);
+            Assert.NotSame(page, loaded);
+            Assert.Equal(("Zlrep restart", ZakladkaRaportowaZrodloSzablonu.Lista), (loaded.Nazwa, loaded.ZrodloSzablonuTyp));
+            Assert.True(Offered("Zlrep restart"));
+
+            list = new ReportPageListViewModel();
+            list.FocusedPage = list.Pages.Single(x => x.Page == loaded);
+            list.Delete();
+            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => { });
+            Assert.Null(ListReportManager.GetPage(page.ID));
+            Assert.False(Offered("Zlrep restart"));
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using FenraNix.Reports;
 using FenraNix.Reports.Settings;
 using FenraNix.Reports.UI;
+using Zalledor.Data.DB;
 using Zalledor.Data.DB.Entity.Models;
 using Zalledor.Security;
 using Zalledor.Settings;
@@ -40,9 +41,28 @@ namespace Zalledor.UI.Reports
         }
 
         /// <summary>
-        /// The report pages of the main window.
+        /// The report pages of the main window, as tb_zakladkiraportowe holds them (see LoadPages).
         /// </summary>
         public static IList<ZakladkaRaportowa> Pages { get; } = new List<ZakladkaRaportowa>();
+
+        /// <summary>
+        /// Reads the pages from the database again (as the main window starts).
+        /// </summary>
+        public static void LoadPages()
+        {
+            Pages.Clear();
+            foreach (var page in DbManager.Execute<ZakladkaRaportowa>("SELECT zr_id AS \"ID\", zr_nazwa AS \"Nazwa\", zr_nazwawidoku AS \"NazwaWidoku\", zr_menuid AS \"MenuId\", zr_menugroupid AS \"MenuGroupId\", zr_zrodloszablonutyp AS \"ZrodloSzablonuTyp\", "
+                + "zr_zrodloschematywidokuids AS \"ZrodloSchematyWidokuIds\", zr_czydostepnawtrybieczytnika AS \"CzyDostepnaWTrybieCzytnika\", zr_uzytkownicy AS \"Uzytkownicy\" FROM tb_zakladkiraportowe ORDER BY zr_id"))
+                Pages.Add(page);
+        }
+        /// <summary>
+        /// Stores a page added or changed.
+        /// </summary>
+        public static void SavePage(ZakladkaRaportowa page) => DbManager.ExecuteNonQuery("INSERT INTO tb_zakladkiraportowe VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}) ON CONFLICT (zr_id) DO UPDATE SET zr_nazwa = EXCLUDED.zr_nazwa, zr_nazwawidoku = EXCLUDED.zr_nazwawidoku, "
+            + "zr_menuid = EXCLUDED.zr_menuid, zr_menugroupid = EXCLUDED.zr_menugroupid, zr_zrodloszablonutyp = EXCLUDED.zr_zrodloszablonutyp, zr_zrodloschematywidokuids = EXCLUDED.zr_zrodloschematywidokuids, "
+            + "zr_czydostepnawtrybieczytnika = EXCLUDED.zr_czydostepnawtrybieczytnika, zr_uzytkownicy = EXCLUDED.zr_uzytkownicy",
+            page.ID, page.Nazwa, page.NazwaWidoku, page.MenuId, page.MenuGroupId, page.ZrodloSzablonuTyp, page.ZrodloSchematyWidokuIds.ToArray(), page.CzyDostepnaWTrybieCzytnika, page.Uzytkownicy.ToArray());
+        public static void DeletePage(ZakladkaRaportowa page) => DbManager.ExecuteNonQuery("DELETE FROM tb_zakladkiraportowe WHERE zr_id = {0}", page.ID);
 
         public static IList<ZakladkaRaportowa> GetPages() => Pages.ToList();
         public static ZakladkaRaportowa GetPage(int id) => Pages.FirstOrDefault(x => x.ID == id);

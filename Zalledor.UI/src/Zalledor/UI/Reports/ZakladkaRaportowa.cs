@@ -15,7 +15,7 @@ namespace Zalledor.Data.DB.Entity.Models
 
     /// <summary>
     /// A report page (zakladka raportowa) of the main window: a list of a unit's view, or a view
-    /// scheme. The schema has no table for them yet; pages are held by ListReportManager.Pages.
+    /// scheme; a row of tb_zakladkiraportowe, held by ListReportManager.Pages.
     /// </summary>
     public class ZakladkaRaportowa
     {

@@ -65,6 +65,7 @@ namespace Zalledor.Data.DB
             new TableInfo("tm_hasla", "tm_login", null, null),
             new TableInfo("tu_zalogowani", "zs_nazwa", null, null),
             new TableInfo("tb_appcustomwindows", "acw_id", null, null),
+            new TableInfo("tb_zakladkiraportowe", "zr_id", null, null),
             new TableInfo("tb_powiat", "pw_id", null, typeof(DT.DTPowiat)),
             new TableInfo("tb_klient", "k_idklienta", eDataType.Klient, typeof(DT.DTKlient)),
             new TableInfo("tg_towary", "ttw_idtowaru", eDataType.TW, typeof(DT.DTTowary)),

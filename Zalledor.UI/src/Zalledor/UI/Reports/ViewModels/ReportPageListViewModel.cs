@@ -52,6 +52,7 @@ namespace Zalledor.UI.Reports.ViewModels
                 ZrodloSzablonuTyp = ZakladkaRaportowaZrodloSzablonu.Lista
             };
             ListReportManager.Pages.Add(page);
+            ListReportManager.SavePage(page);
             var row = new PageRow(page);
             Pages.Add(row);
             FocusedPage = row;
@@ -63,6 +64,7 @@ namespace Zalledor.UI.Reports.ViewModels
             if (row == null)
                 return;
             ListReportManager.Pages.Remove(row.Page);
+            ListReportManager.DeletePage(row.Page);
             Pages.Remove(row);
             FocusedPage = Pages.LastOrDefault();
         }
@@ -78,13 +80,21 @@ namespace Zalledor.UI.Reports.ViewModels
             public string Name
             {
                 get => Page.Nazwa;
-                set => Page.Nazwa = value;
+                set
+                {
+                    Page.Nazwa = value;
+                    ListReportManager.SavePage(Page);
+                }
             }
             [UIListColumn(1)]
             public string ViewName
             {
                 get => Page.NazwaWidoku;
-                set => Page.NazwaWidoku = value;
+                set
+                {
+                    Page.NazwaWidoku = value;
+                    ListReportManager.SavePage(Page);
+                }
             }
 
             public PageRow(ZakladkaRaportowa page)

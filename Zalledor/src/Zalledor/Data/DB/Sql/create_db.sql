@@ -209,3 +209,17 @@ CREATE OR REPLACE VIEW "Klienci" AS SELECT k_idklienta AS "ID", k_nazwa AS "Nazw
 CREATE OR REPLACE VIEW "Zdarzenia" AS SELECT zd_id AS "ID", zd_temat AS "Temat", zd_idklienta AS "Klient" FROM tb_zdarzenia;
 CREATE OR REPLACE VIEW "Dokumenty" AS SELECT tr_idtrans AS "ID", tr_pelnynumer AS "Numer", tr_datawystaw AS "DataWystawienia", tr_idnabywcy AS "KlientNabywca" FROM tg_transakcje;
 CREATE OR REPLACE VIEW "Zlecenia" AS SELECT pz_id AS "ID", pz_nazwa AS "Nazwa" FROM tg_planzlecen;
+
+-- The report pages of the main window (Zalledor.Data.DB.Entity.Models.ZakladkaRaportowa);
+-- zr_uzytkownicy: the users the page is for, empty is everybody.
+CREATE TABLE IF NOT EXISTS tb_zakladkiraportowe (
+    zr_id integer PRIMARY KEY,
+    zr_nazwa text,
+    zr_nazwawidoku text,
+    zr_menuid text,
+    zr_menugroupid uuid,
+    zr_zrodloszablonutyp integer NOT NULL DEFAULT 0,
+    zr_zrodloschematywidokuids integer[] NOT NULL DEFAULT '{}',
+    zr_czydostepnawtrybieczytnika boolean NOT NULL DEFAULT false,
+    zr_uzytkownicy integer[] NOT NULL DEFAULT '{}'
+);
