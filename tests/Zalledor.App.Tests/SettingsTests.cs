@@ -3,12 +3,15 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
+using ELMEVEX.Threading;
 using Xunit;
 using Zalledor.App.Commands;
 using Zalledor.App.Commands.Menu.Settings;
 using Zalledor.App.Commands.Menu.Settings.General;
 using Zalledor.App.Commands.Menu.Settings.Tools;
 using Zalledor.Data.DB;
+using Zalledor.Services.Net;
+using Zalledor.Services.Services;
 using FenraNix.UI;
 
 namespace Zalledor.App.Tests
@@ -32,6 +35,27 @@ namespace Zalledor.App.Tests
 
             Assert.Contains("ImportPlugin.dll: Loaded", m_app.Message(m_app.Command<ShowPluginManagerCommand>().Execute));
             Assert.EndsWith("The dialog \"SlownikiD\" is not available.", m_app.Message(m_app.Command<ShowDictionariesCommand>().Execute));
+        }
+
+        [Fact]
+        public void LocalServices_ListTheRunningServices_AndStopAndStartTheFocusedOne()
+        {
+            var window = m_app.Open(m_app.Command<ShowLocalServicesCommand>().Execute);
+            var grid = window.Find<DevExpress.XtraGrid.GridControl>();
+            var rows = m_app.Invoke(() => ((System.Collections.IList)grid.DataSource).Cast<ServiceListViewModel.ServiceRow>().ToList());
+            var ping = rows.Single(x => x.Service is DbPingService);
+            m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Grid.GridView)grid.MainView).FocusedRowHandle = rows.IndexOf(ping));
+            Control Button(string caption) => window.Find<Control>(x => x.Text == caption);
+
+            Assert.Equal("Active", ping.State);
+            Assert.False(m_app.Invoke(() => Button("Start").Enabled));
+            m_app.Invoke(() => ((DevExpress.XtraEditors.SimpleButton)Button("Stop")).PerformClick());
+            Assert.Equal("Inactive", ping.State);
+            Assert.DoesNotContain(ping.Service, Service.Services);
+            m_app.Invoke(() => ((DevExpress.XtraEditors.SimpleButton)Button("Start")).PerformClick());
+            Assert.Contains(ping.Service, Service.Services);
+            Assert.False(m_app.Invoke(() => Button("Start").Enabled));
+            window.Close();
         }
 
         [Fact]

@@ -3,10 +3,10 @@ using Zalledor.UI;
 namespace Zalledor.Services.Services
 {
     /// <summary>
-    /// The list of the local services; it is not part of this program yet.
+    /// The list of the local services.
     /// </summary>
     public static class ServicesUIManager
     {
-        public static void ShowServiceListDialog() => NotAvailable.Show("Local services");
+        public static void ShowServiceListDialog() => AllarenUIManager.ShowViewDialog<ServiceListViewModel>();
     }
 }
