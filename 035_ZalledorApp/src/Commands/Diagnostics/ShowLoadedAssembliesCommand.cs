@@ -34,11 +34,23 @@ namespace Zalledor.App.Commands.Diagnostics
             {
                 var assembly = assemblies[i];
                 var info = new ELMEVEX.Reflection.AssemblyInfo(assembly);
+                string title, product;
+                try
+                {
+                    title = info.Title;
+                    product = info.Product;
+                }
+                catch (Exception e) when (e is TypeLoadException || e is System.IO.IOException)
+                {
+                    // Its attributes name an assembly not here (WPF's on Mono): the row says so.
+                    title = e.Message;
+                    product = null;
+                }
                 var item = new AssemblyInfoModel
                 {
                     Name = info.Name,
-                    Title = info.Title,
-                    Product = info.Product,
+                    Title = title,
+                    Product = product,
                     Version = info.Version.ToString(),
                     IsPlugin = Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly),
                     IsInUse = !Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly && x.Status != Zalledor.Plugins.AllarenPluginStatus.Failed),

@@ -34,7 +34,17 @@ namespace Zalledor.Core.AZ
                 {
                     types = e.Types.Where(x => x != null).ToArray();
                 }
-                foreach (var type in types.Where(predicate))
+                Type[] found;
+                try
+                {
+                    found = types.Where(predicate).ToArray();
+                }
+                catch (Exception e) when (e is TypeLoadException || e is System.IO.IOException)
+                {
+                    // Its types name an assembly not here (WPF's on Mono): the assembly is passed over.
+                    continue;
+                }
+                foreach (var type in found)
                     yield return type;
             }
         }
