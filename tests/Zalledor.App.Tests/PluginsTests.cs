@@ -1,9 +1,20 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraGrid;
 using Xunit;
 using Zalledor.App.Commands.Diagnostics;
+using Zalledor.App.Commands.Menu.Settings;
+using Zalledor.Data.DB;
+using Zalledor.Data.DB.Tables;
+using Zalledor.Data.DT;
 using Zalledor.Data.Scripts.Interfaces.HomeBanking;
+using Zalledor.Data.Scripts.Interfaces.KHWzorce;
+using Zalledor.Services.Plugins;
+using static Zalledor.ApplicationComponentManager;
 
 namespace Zalledor.App.Tests
 {
@@ -32,6 +43,39 @@ namespace Zalledor.App.Tests
             m_app.Invoke(() => panel.Visible = false);
             Assert.Contains("PresentationFramework", (string)Get(rows["Microsoft.Web.WebView2.Wpf"], "Title"));
             Assert.True((bool)Get(rows["SamochodyLeasingKsiegowanieKHPlugin"], "IsPlugin"));
+        }
+
+        [Fact]
+        public void PluginList_OpensTheLeasedCarsSettingsOnANewDatabase_WhoseLimitsThePostingMacroUses()
+        {
+            // The list of the plug-ins loaded, with their state.
+            var list = m_app.Open(m_app.Command<ShowPluginManagerCommand>().Execute);
+            var grid = list.Find<GridControl>();
+            var rows = m_app.Invoke(() => ((IList)grid.DataSource).Cast<PluginListViewModel.PluginRow>().ToList());
+            Assert.Contains(rows, x => x.Name == "ImportPlugin.dll" && x.Status == "Loaded");
+            m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)grid.MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "SamochodyLeasingKsiegowanieKHPlugin.dll"));
+            // Its settings, opened by the list's Settings, show the defaults; OK saves them.
+            var settings = m_app.Open(((DevExpress.XtraEditors.SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
+            Assert.Contains(settings.Texts, x => x.Trim() == "150 000,00");
+            m_app.Invoke(() => settings.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "OK").PerformClick());
+            StartedApp.WaitFor(() => !m_app.Invoke(() => settings.Form.Visible), "the settings to close");
+            list.Close();
+            Assert.Equal(1, DbManager.ExecuteScalar<int>("SELECT count(*) FROM settings WHERE context = 'Models' AND name = {0}", "SamochodyLeasingKsiegowanieKHPlugin"));
+
+            // The posting macro splits a car's cost by the saved limit (150 000 of a 300 000 lease).
+            var car = new Fake { TowarID = DbManager.ExecuteScalar<int>("INSERT INTO tg_towary (_ttw_leassamos, _ttw_leassamos_prv, ttw_leassamos_typ, ttw_wartosc_leasingu, ttw_kontokh1, ttw_kontokh2) VALUES (true, true, 1, 300000, 'A', 'B') RETURNING ttw_idtowaru"), WartoscNettoWalutaDok = 1000, WartoscVatWalutaDok = 230 };
+            List<IOutZapisElem> lines = null;
+            m_app.Run(() => GetExports<IKHWzorzecPozycjaProcessor<IDokument>>().Single(x => x.ValueType.Name == "SamochodyLeasing").Instance.ProcessIt(out lines, new Fake { Items = new[] { car } }));
+            Assert.Equal(new[] { ("A", 557.50m, "FA/1 Koszt KUP"), ("B", 557.50m, "FA/1 Koszt NKUP") }, lines.Select(x => (x.KontoWn, x.WartoscPLN, x.Opis)));
+        }
+
+        private sealed class Fake : IDokument, ITranselem
+        {
+            public Fake[] Items;
+            public int TowarID { get; set; } public decimal WartoscNettoWalutaDok { get; set; } public decimal WartoscVatWalutaDok { get; set; }
+            public int ID => 1; public RecordTID TID => null; public string PelnyNumer => "FA/1"; public IEnumerable<ITranselem> TranselemyDlaDokument => Items;
+            public string Nazwa => null; public IDokument Dokument => null; public IPartia Partia => null; public ITranselem Skojlog => null;
+            public IEnumerable<ITranselem> TranselemyDlaSkojlog => null; public IEnumerable<IRuchFifo> RuchyFifoDlaPozycjaDokumentu => null;
         }
     }
 }

@@ -33,7 +33,6 @@ namespace Zalledor.App.Tests
             foreach (var hidden in new AllarenAppCommand[] { m_app.Command<ShowExchangeRatesCommand>(), m_app.Command<ShowSettingsDesignerCommand>(), m_app.Command<ShowPermissionsDesignerCommand>() })
                 Assert.False(m_app.Invoke(() => hidden.Status.IsVisible));
 
-            Assert.Contains("ImportPlugin.dll: Loaded", m_app.Message(m_app.Command<ShowPluginManagerCommand>().Execute));
             Assert.EndsWith("The dialog \"SlownikiD\" is not available.", m_app.Message(m_app.Command<ShowDictionariesCommand>().Execute));
         }
 

@@ -93,10 +93,10 @@ namespace Zalledor.Tests
             Assert.Equal("none", read.TryGetValueDefault("Missing", "none"));
 
             var cache = new SettingModelCache<List<string>>(Context, SettingOwnerType.User);
-            Assert.Null(cache.Model);
+            Assert.Empty(cache.Model);
             cache.Model = new List<string> { "a" };
             SetContext(4, 30);
-            Assert.Null(new SettingModelCache<List<string>>(Context, SettingOwnerType.User).Model);
+            Assert.Empty(new SettingModelCache<List<string>>(Context, SettingOwnerType.User).Model);
             SetContext(3, 30);
             SettingsManager.ClearCache();
             Assert.Equal(new[] { "a" }, new SettingModelCache<List<string>>(Context, SettingOwnerType.User).Model);

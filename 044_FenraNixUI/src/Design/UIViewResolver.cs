@@ -265,8 +265,10 @@ namespace FenraNix.UI.Design
                         if (control == null)
                             return null;
                         var range = numeric != null && numeric.Minimum != numeric.Maximum;
-                        control.Maximum = range ? (decimal)numeric.Maximum : whole ? Convert.ToDecimal(type.GetField("MaxValue").GetValue(null)) : decimal.MaxValue;
-                        control.Minimum = range ? (decimal)numeric.Minimum : whole ? Convert.ToDecimal(type.GetField("MinValue").GetValue(null)) : decimal.MinValue;
+                        // A bound past decimal's range (double.MaxValue: none) is decimal's own.
+                        decimal ToDecimal(double x) => x >= (double)decimal.MaxValue ? decimal.MaxValue : x <= (double)decimal.MinValue ? decimal.MinValue : (decimal)x;
+                        control.Maximum = range ? ToDecimal(numeric.Maximum) : whole ? Convert.ToDecimal(type.GetField("MaxValue").GetValue(null)) : decimal.MaxValue;
+                        control.Minimum = range ? ToDecimal(numeric.Minimum) : whole ? Convert.ToDecimal(type.GetField("MinValue").GetValue(null)) : decimal.MinValue;
                         if (numeric?.HasDecimalPlaces == true || whole)
                             control.DecimalPlaces = numeric?.HasDecimalPlaces == true ? numeric.DecimalPlaces : 0;
                         if (whole)

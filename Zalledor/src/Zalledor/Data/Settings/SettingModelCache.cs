@@ -4,10 +4,10 @@ using Zalledor.Settings;
 namespace Zalledor.Data.Settings
 {
     /// <summary>
-    /// A model stored as one setting (context "Models"), read once per owner and kept; null
-    /// while none is stored.
+    /// A model stored as one setting (context "Models"), read once per owner and kept; a new
+    /// model (its defaults) while none is stored.
     /// </summary>
-    public class SettingModelCache<T>
+    public class SettingModelCache<T> where T : class, new()
     {
         private readonly SettingLocation m_location;
         private readonly ConcurrentDictionary<string, T> m_models = new ConcurrentDictionary<string, T>();
@@ -19,7 +19,7 @@ namespace Zalledor.Data.Settings
 
         public T Model
         {
-            get => m_models.GetOrAdd(m_location.ResolveOwnerId(), _ => SettingsManager.GetValue<T>(m_location));
+            get => m_models.GetOrAdd(m_location.ResolveOwnerId(), _ => SettingsManager.GetValue<T>(m_location) ?? new T());
             set
             {
                 SettingsManager.SetValue(m_location, value);
