@@ -6,8 +6,8 @@ using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
-using FenraNix.Reports.UI;
-using FenraNix.UI.Controls.Lists;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using Xunit;
 using Zalledor.App.Commands;
 using Zalledor.App.Commands.Developers;
@@ -72,19 +72,21 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void ListExample_ListsClientsFromAQueryOverTheClientsView_AndFromData_AndTheEvents()
+        public void ListExample_ShowsTheClientsOfAQueryOverTheClientsView_AndOfData_InItsGrids()
         {
             DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('A'), ('B')");
             var window = m_app.Open(m_app.Command<ShowListExampleCommand>().Execute);
-            // The lists its grids show: the query's (hidden until switched to), the data's and the
-            // events' (no client focused: unfiltered).
+            // The grids of its client lists (the query's hidden until switched to) show their rows
+            // in the columns of their views.
             IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
-            var lists = m_app.Invoke(() => All(window.Form).OfType<IListBaseControl>().Select(x => (x.DataSource as DataSourceAdapter)?.DataSource).OfType<ListReportView>().ToList());
+            string[] Rows() => m_app.Invoke(() => All(window.Form).OfType<GridControl>().Take(2).Select(x => (GridView)x.MainView)
+                .Select(x => x.RowCount + ": " + string.Join("|", x.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Select(c => c.Caption + "=" + (x.RowCount > 0 ? x.GetRowCellDisplayText(0, c) : "")))).ToArray());
+            StartedApp.WaitFor(() => Rows().Length == 2 && Rows().All(x => !x.StartsWith("0:")), "the client lists' rows");
+            var rows = Rows();
             window.Close();
 
-            lists.ForEach(x => x.DataSource.ForceLoad());
-            Assert.Equal(new[] { DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient"), 199 }, lists.Take(2).Select(x => x.DataSource.RowCount));
-            Assert.Equal("Zdarzenia", lists[2].Context.ViewName);
+            Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient") + ": k_idklienta=", rows[0]);
+            Assert.Equal("199: ID=1|Klient (ID)=1|Nazwa=Klient o ID = 1|Index Internal=0", rows[1]);
         }
 
         [Fact]

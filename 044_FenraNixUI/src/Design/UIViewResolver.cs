@@ -191,6 +191,13 @@ namespace FenraNix.UI.Design
         protected virtual object VisitDataControlModel(UIDataControlModel model)
         {
             var property = model.Property;
+            // A member whose type names a design template is made by that template's resolver.
+            if (property.Type.GetCustomAttributes(typeof(UIDesignTemplateAttribute), true).FirstOrDefault() is UIDesignTemplateAttribute template && Activator.CreateInstance(template.TemplateType) is IUITemplateResolver resolver)
+            {
+                var control = resolver.CreateControl(Builder, property.BindingDescriptor).Control;
+                Builder.AddPropertyBinding(control, property);
+                return WithLabel(model, control);
+            }
             switch (property.Kind)
             {
                 case UIControlKind.List:

@@ -317,6 +317,13 @@ namespace FenraNix.UI.Runtime
                 Sections.Add(section);
                 section.SetSource(View.Model.Logic.FindProperty(partial.Key)?.GetValue(model) ?? GetMemberValue(model, partial.Key));
             }
+            // Template partials show the view of the value the template's member gives.
+            foreach (var partial in View.Controls.OfType<UIViewPartial>().ToList())
+            {
+                var section = Manager.CreateSection(this, partial.Control);
+                Sections.Add(section);
+                section.SetSource(partial.Source);
+            }
 
             BindEvents(model);
 

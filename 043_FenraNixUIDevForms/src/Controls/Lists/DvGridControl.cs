@@ -826,6 +826,8 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             {
                 if (value is DataSourceAdapter adapter)
                 {
+                    // Columns the source offers are made before its rows are read, which read them.
+                    m_mainView.PopulateColumns();
                     (MainView as GridView)?.ShowLoadingPanel();
                     await adapter.InitializeAsync();
 

@@ -525,8 +525,25 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 : null;
         }
 
+        /// <summary>
+        /// Columns of a source the view named none for: the columns the source offers (a report's
+        /// columns, not its folders), each told of the source before its rows are read.
+        /// </summary>
         public void PopulateColumns(bool force = false)
-        { }
+        {
+            var adapter = GridControl.DataSource as DataSourceAdapter;
+            if (!(adapter?.DataSource is ICustomItemTypeColumnsDescriptorProvider provider) || Columns.Count > 0 && !force)
+                return;
+            Columns.Clear();
+            foreach (var descriptor in provider.GetTypeColumnsDescriptor().Columns.Where(x => x.Column.CustomColumnProvider == null))
+            {
+                descriptor.Column.PrepareContext(adapter.DataContext);
+                var column = CreateColumn(descriptor.Column);
+                column.Caption = descriptor.DisplayName;
+                Columns.Add(column);
+                column.VisibleIndex = Columns.Count - 1;
+            }
+        }
         private OptionsLayoutBase GetLayoutOptions()
         {
             // Only plain grid views honour their own OptionsLayout. Other view types always save

@@ -229,12 +229,12 @@ namespace FenraNix.UI.Design.Models
         private static bool IsAnnotated(UIModelPropertyDescriptor descriptor) => descriptor.Attributes.Any(x => x.GetType().Namespace == typeof(UIGroupAttribute).Namespace);
 
         /// <summary>
-        /// Members hidden by Browsable(false) or UIBrowsable(false), and members the view engine
-        /// injects (UIInject), are not shown.
+        /// Members hidden by UIBrowsable(false), or by Browsable(false) when not annotated for the
+        /// view, and members the view engine injects (UIInject), are not shown.
         /// </summary>
         protected virtual bool IsBrowsable(UIModelPropertyDescriptor descriptor)
         {
-            return descriptor.GetAttribute<BrowsableAttribute>()?.Browsable != false && descriptor.GetAttribute<UIBrowsableAttribute>()?.Browsable != false
+            return (descriptor.GetAttribute<BrowsableAttribute>()?.Browsable != false || IsAnnotated(descriptor)) && descriptor.GetAttribute<UIBrowsableAttribute>()?.Browsable != false
                 && descriptor.GetAttribute<UIInjectAttribute>() == null;
         }
 
