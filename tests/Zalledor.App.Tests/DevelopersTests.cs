@@ -83,10 +83,13 @@ namespace Zalledor.App.Tests
                 .Select(x => x.RowCount + ": " + string.Join("|", x.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Select(c => c.Caption + "=" + (x.RowCount > 0 ? x.GetRowCellDisplayText(0, c) : "")))).ToArray());
             StartedApp.WaitFor(() => Rows().Length == 2 && Rows().All(x => !x.StartsWith("0:")), "the client lists' rows");
             var rows = Rows();
+            // Their views take their whole height in the dialog.
+            var whole = m_app.Invoke(() => All(window.Form).OfType<GridControl>().All(x => x.Parent.Parent.Height > x.Height));
             window.Close();
 
             Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient") + ": k_idklienta=", rows[0]);
             Assert.Equal("199: ID=1|Klient (ID)=1|Nazwa=Klient o ID = 1|Index Internal=0", rows[1]);
+            Assert.True(whole);
         }
 
         [Fact]

@@ -25,6 +25,18 @@ namespace FenraNix.UI.WinForms.Controls.Common
             VisualController = new WinFormsControlInfo(this);
 
             Margin = Padding.Empty;
+            AutoSize = true;
+        }
+
+        /// <summary>
+        /// The placeholder takes the size of the view shown in it, which fills its width.
+        /// </summary>
+        public override System.Drawing.Size GetPreferredSize(System.Drawing.Size proposedSize) => Controls.Count == 0 ? base.GetPreferredSize(proposedSize) : Controls[0].GetPreferredSize(proposedSize);
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+            if (Controls.Count > 0)
+                Controls[0].Bounds = ClientRectangle;
         }
 
         object IPlaceholderControl.Tag
