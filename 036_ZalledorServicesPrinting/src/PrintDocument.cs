@@ -202,6 +202,17 @@ namespace Zalledor.Services.Printing
 		}
 
 		/// <summary>
+		/// Shows the document's pages in the report preview, from which they print or export; a
+		/// file document has no report pages to show.
+		/// </summary>
+		public void ShowPreview()
+		{
+			if (IsFile)
+				throw new NotSupportedException("A file document has no report preview.");
+			AddWatermark(GetOrCreateReport()).ShowPreviewDialog();
+		}
+
+		/// <summary>
 		/// Merges other document into this document.
 		/// </summary>
 		/// <param name="other"></param>

@@ -93,10 +93,15 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void PrintCustomTest_BuildsItsTasks_ExportingTheOrdersListToASheet_UpToThePreview()
+        public void PrintCustomTest_BuildsItsTasks_ExportingTheOrdersListToASheet_AndShowsThePreview()
         {
             var start = DateTime.Now.AddSeconds(-1);
-            Assert.Contains("The screen \"Print preview\" is not available.", m_app.Message(m_app.Command<PrintCustomTestCommand>().Execute));
+            // The record, the object and the PDF file are for the old core's print screen; the
+            // list's document shows in the preview.
+            Assert.Contains("The screen \"Print templates\" is not available.", m_app.Message(m_app.Command<PrintCustomTestCommand>().Execute));
+            var preview = m_app.Dialog();
+            Assert.Equal("Preview", preview.Title);
+            preview.Close();
             var sheet = new DirectoryInfo(Path.GetTempPath()).GetFiles("*.xlsx").Single(x => x.LastWriteTime >= start);
             sheet.Delete();
         }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Windows.Forms;
 using System.Linq;
 using ELMEVEX.App.Windows;
 using FenraNix.Reports.UI;
@@ -38,19 +40,8 @@ namespace Zalledor.App.Tests
         public void AReportPagesCommandsSaveAndLoadItsLayout_PrintItsRows_AndNameScreensNotHere()
         {
             var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
-            var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep settings", NazwaWidoku = "Settings" };
-            ListReportManager.Pages.Add(page);
-            AppDesktopWindow window = null;
-            m_app.Run(() =>
-            {
-                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
-                window = desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == page.Nazwa), true);
-            });
+            var page = AddPage("Zlrep settings", "Settings", out var window, out var commands);
             var control = m_app.Invoke(() => (ReportPageControl)window.Content);
-            // The window's commands as its controller takes them: by the page's view.
-            var commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(typeof(ReportPage), ListReportManager.GetCommandContractName(typeof(CompanyReportUnitManager), page.NazwaWidoku)).ToArray())
-                .GetCommands().Select(x => x.Command).ToList();
-            commands.ForEach(x => x.Owner = window);
             T Command<T>() => commands.OfType<T>().Single();
 
             // Save layout to the database, then the default layout, then the one saved.
@@ -79,9 +70,9 @@ namespace Zalledor.App.Tests
             Assert.Equal("Settings", settings.Title);
             settings.Close();
 
-            // Print preview, charts, the spreadsheet exports and the tab's name dialog (copy,
-            // rename: nothing is copied or renamed) are screens of the old core.
-            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportCommand>(), Command<PrintOrExportListReportWithTemplateCommand>(), Command<ShowListReportChartsCommand>(), Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
+            // Charts, the spreadsheet exports, the tab's name dialog (copy, rename: nothing is
+            // copied or renamed) and the print templates are screens of the old core.
+            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportWithTemplateCommand>(), Command<ShowListReportChartsCommand>(), Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
                 Assert.Contains("is not available", m_app.Message(command.Execute));
 
             Assert.Equal(page.Nazwa, window.Caption);
@@ -124,6 +115,56 @@ namespace Zalledor.App.Tests
             AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => { });
             Assert.Null(ListReportManager.GetPage(page.ID));
             Assert.False(Offered("Zlrep restart"));
+        }
+
+        [Fact]
+        public void AClientsPage_PrintsThroughThePreviewToPdfAndText_EveryColumnInPlace()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa, k_miejscowosc) VALUES ('Zlrep A', 'Sopot'), (NULL, 'Gdynia')");
+            var page = AddPage("Zlrep clients", "Tb_klient", out var window, out var commands);
+            T Command<T>() => commands.OfType<T>().Single();
+            m_app.Run(Command<RefreshListReportCommand>().Execute);
+            string Export(Action open, string name)
+            {
+                var file = Path.Combine(m_app.Folder, name);
+                m_app.Open(open).ChooseFile(file);
+                // Written on the app's thread once the picker has closed.
+                StartedApp.WaitFor(() => File.Exists(file), file);
+                m_app.Run(() => { });
+                return file;
+            }
+
+            // The preview of the list's document, exported from it to PDF and to text: an empty
+            // name and county stay empty cells, the town stays under its column.
+            var preview = m_app.Open(Command<PrintOrExportListReportCommand>().Execute);
+            Assert.Equal("Preview", preview.Title);
+            var export = preview.Find<Button>(x => x.Text == "Export");
+            Assert.StartsWith("%PDF", File.ReadAllText(Export(() => export.PerformClick(), "clients.pdf")));
+            var lines = File.ReadAllLines(Export(() => export.PerformClick(), "clients.txt")).Select(x => x.Split('\t')).ToList();
+            preview.Close();
+            Assert.Equal("k_miejscowosc", lines[0].Last());
+            Assert.Equal(new[] { "", "0", "0", "", "Gdynia" }, lines.Single(x => x.Contains("Gdynia")).Skip(1));
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+        }
+
+        private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
+        {
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };
+            ListReportManager.Pages.Add(page);
+            window = m_app.Invoke(() =>
+            {
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == name), true);
+            });
+            // The window's commands as its controller takes them: by the page's view.
+            commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(typeof(ReportPage), ListReportManager.GetCommandContractName(typeof(CompanyReportUnitManager), view)).ToArray())
+                .GetCommands().Select(x => x.Command).ToList();
+            foreach (var command in commands)
+                command.Owner = window;
+            return page;
         }
     }
 }

@@ -113,12 +113,13 @@ namespace DevExpress.XtraPrinting.Native
     /// <summary>A text line of a page: the text boxes that share a top edge, left to right.</summary>
     internal static class PageText
     {
+        /// <summary>An empty text box keeps its place: the boxes after it stay in their columns.</summary>
         public static List<List<VisualBrick>> Lines(Page page)
         {
             var bricks = new List<VisualBrick>();
             var it = new NestedBrickIterator(page.InnerBricks);
             while (it.MoveNext())
-                if (it.CurrentBrick is VisualBrick b && !string.IsNullOrEmpty(b.Text))
+                if (it.CurrentBrick is VisualBrick b && b.Text != null)
                     bricks.Add(b);
             var lines = new List<List<VisualBrick>>();
             foreach (var b in bricks.OrderBy(b => b.Rect.Y).ThenBy(b => b.Rect.X))

@@ -180,7 +180,8 @@ namespace DevExpress.XtraReports.UI
             }
         }
 
-        /// <summary>Shows the built pages in a modal preview window.</summary>
+        /// <summary>Shows the built pages in a modal preview window, whose buttons print them on the
+        /// default printer or export them to a file picked by the user (its extension chooses the format).</summary>
         public void ShowPreviewDialog()
         {
             EnsureDocument();
@@ -189,8 +190,31 @@ namespace DevExpress.XtraReports.UI
                 var panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoScroll = true, FlowDirection = FlowDirection.TopDown, WrapContents = false, BackColor = Color.Gray };
                 foreach (var page in Pages)
                     panel.Controls.Add(new PictureBox { Image = PagePainter.ToBitmap(page, 96f), SizeMode = PictureBoxSizeMode.AutoSize, Margin = new Padding(10) });
+                var print = new Button { Text = "Print", AutoSize = true };
+                print.Click += (s, e) => Print(null);
+                var export = new Button { Text = "Export", AutoSize = true };
+                export.Click += (s, e) =>
+                {
+                    using (var dialog = new SaveFileDialog { Filter = "PDF (*.pdf)|*.pdf|Excel (*.xlsx)|*.xlsx|Text (*.txt)|*.txt|HTML (*.html)|*.html|RTF (*.rtf)|*.rtf|PNG (*.png)|*.png" })
+                        if (dialog.ShowDialog(form) == DialogResult.OK)
+                            Export(dialog.FileName);
+                };
                 form.Controls.Add(panel);
+                form.Controls.Add(new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true, Controls = { print, export } });
                 form.ShowDialog();
+            }
+        }
+
+        private void Export(string path)
+        {
+            switch (System.IO.Path.GetExtension(path).ToLowerInvariant())
+            {
+                case ".xlsx": ExportToXlsx(path); break;
+                case ".txt": ExportToText(path); break;
+                case ".html": ExportToHtml(path); break;
+                case ".rtf": ExportToRtf(path); break;
+                case ".png": ExportToImage(path); break;
+                default: ExportToPdf(path); break;
             }
         }
 
