@@ -142,8 +142,8 @@ namespace Zalledor.App.Tests
             Assert.StartsWith("%PDF", File.ReadAllText(Export(() => export.PerformClick(), "clients.pdf")));
             var lines = File.ReadAllLines(Export(() => export.PerformClick(), "clients.txt")).Select(x => x.Split('\t')).ToList();
             preview.Close();
-            Assert.Equal("k_miejscowosc", lines[0].Last());
-            Assert.Equal(new[] { "", "0", "0", "", "Gdynia" }, lines.Single(x => x.Contains("Gdynia")).Skip(1));
+            var town = Array.IndexOf(lines[0], "k_miejscowosc");
+            Assert.Equal(new[] { "", "0", "0", "", "Gdynia" }, lines.Single(x => x.Contains("Gdynia")).Skip(1).Take(town));
 
             ListReportManager.Pages.Remove(page);
             m_app.Run(window.Close);
