@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Windows.Forms;
 using System.Linq;
+using System.Xml.Linq;
+using DevExpress.XtraCharts;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using ELMEVEX.App.Windows;
 using FenraNix.Reports.UI;
 using FenraNix.UI;
@@ -70,9 +75,9 @@ namespace Zalledor.App.Tests
             Assert.Equal("Settings", settings.Title);
             settings.Close();
 
-            // Charts, the spreadsheet exports, the tab's name dialog (copy, rename: nothing is
-            // copied or renamed) and the print templates are screens of the old core.
-            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportWithTemplateCommand>(), Command<ShowListReportChartsCommand>(), Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
+            // The tab's name dialog (copy, rename: nothing is copied or renamed) and the print
+            // templates are screens of the old core.
+            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportWithTemplateCommand>() })
                 Assert.Contains("is not available", m_app.Message(command.Execute));
 
             Assert.Equal(page.Nazwa, window.Caption);
@@ -144,6 +149,23 @@ namespace Zalledor.App.Tests
             preview.Close();
             var town = Array.IndexOf(lines[0], "k_miejscowosc");
             Assert.Equal(new[] { "", "0", "0", "", "Gdynia" }, lines.Single(x => x.Contains("Gdynia")).Skip(1).Take(town));
+
+            // The list's grid, once it shows its rows, exported to a sheet (as data and as it
+            // looks): each column of the page (in the grid's order) with its cells; its charts
+            // window opens on the grid's data.
+            IEnumerable<string> Cells(List<string[]> table) => table[0].Select((x, i) => x + "=" + table.Single(r => r.Contains("Gdynia"))[i]).OrderBy(x => x);
+            var grid = m_app.Invoke(() => (GridControl)((ReportPageControl)window.Content).ListControl);
+            StartedApp.WaitFor(() => m_app.Invoke(() => ((GridView)grid.MainView).RowCount) > 1, "the grid's rows");
+            foreach (var command in new AllarenAppCommand[] { Command<ExportListReportToExcelCommand>(), Command<ExportListReportToExcelAsWysiwygCommand>() })
+                using (var zip = ZipFile.OpenRead(Export(command.Execute, command.GetType().Name + ".xlsx")))
+                {
+                    var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants().Where(x => x.Name.LocalName == "row").Select(x => x.Elements().Select(c => c.Value).ToArray()).ToList();
+                    Assert.Equal(Cells(lines), Cells(rows));
+                }
+            m_app.Open(Command<ShowListReportChartsCommand>().Execute).Close();
+            var chart = m_app.Dialog();
+            Assert.Same(m_app.Invoke(() => grid.DataSource), chart.Find<ChartControl>().DataSource);
+            chart.Close();
 
             ListReportManager.Pages.Remove(page);
             m_app.Run(window.Close);

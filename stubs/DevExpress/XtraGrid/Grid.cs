@@ -115,6 +115,17 @@ namespace DevExpress.XtraGrid
         protected virtual void OnLoaded() { }
         protected virtual void RaiseEditorKeyDown(KeyEventArgs e) { }
 
+        /// <summary>Writes the main view's rows (column captions first) as an .xlsx workbook of one sheet.</summary>
+        public void ExportToXlsx(string filePath, object options)
+        {
+            if (!(_mainView is ColumnView view)) return;
+            var columns = view.VisibleColumns.ToList();
+            var lines = new List<IList<string>> { columns.Select(c => c.GetCaption()).ToList() };
+            for (var i = 0; i < view.RowCount; i++)
+                lines.Add(columns.Select(c => view.GetRowCellDisplayText(i, c)).ToList());
+            DevExpress.Export.XlsxSheet.Write(filePath, lines);
+        }
+
         /// <summary>Prints the main view's rows as text lines through a print preview dialog.</summary>
         public void ShowPrintPreview()
         {

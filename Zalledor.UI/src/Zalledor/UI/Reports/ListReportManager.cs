@@ -164,8 +164,21 @@ namespace Zalledor.UI.Reports
                 page.SettingsContext["GridContext"] = page.GridContext;
         }
         public static void ShowReportControlSettings(ListReportControlInfo info) => AllarenUIManager.Wait(info.Component.ShowSettingsAsync());
-        public static void ShowReportControlCharts(ListReportControlInfo info) => NotAvailable.Show("List charts");
-        public static void ExportReportControl(ListReportControlInfo info, bool print) => NotAvailable.Show(print ? "List print" : "List export");
+        /// <summary>
+        /// The charts window of the list's grid, over the list's data.
+        /// </summary>
+        public static void ShowReportControlCharts(ListReportControlInfo info)
+            => FenraNix.Utils.MethodUtils.Get(info.Component.ListControl.GetType(), "ShowChart", true, true).Invoke(info.Component.ListControl, null);
+        /// <summary>
+        /// The list's grid written as a sheet (as its data, or as it looks) to the file the user picks.
+        /// </summary>
+        public static void ExportReportControl(ListReportControlInfo info, bool wysiwyg)
+        {
+            string fileName = null;
+            if (AllarenUIFileManager.SelectNewFile(ref fileName, "*.xlsx|*.xlsx"))
+                ((DevExpress.XtraGrid.GridControl)info.Component.ListControl).ExportToXlsx(fileName, new DevExpress.XtraPrinting.XlsxExportOptionsEx(DevExpress.XtraPrinting.TextExportMode.Text)
+                    { ExportType = wysiwyg ? DevExpress.Export.ExportType.WYSIWYG : DevExpress.Export.ExportType.DataAware });
+        }
 
         #endregion
 
