@@ -85,6 +85,8 @@ namespace FenraNix.Reports
             // identifier of "sales_orders" while "public.orders" stays "orders". Foreign keys use
             // the same rule, so their ForeignViewName matches the target view's Name.
             Func<DbSchemaTable, string> TableName = x => (x.Schema != "public" ? x.Schema + "_" + x.Name : x.Name).ToIdentifier();
+            // The SQL of a name quotes it where needed (as views from a query do), so a mixed-case name is found.
+            Func<string, string> Quote = UI.ViewModels.ReportFromQueryViewModel.AddQuotesIfNeeded;
 
             // Only user schemas are imported; the order by schema then name makes the view list
             // stable across runs, and it also fixes which column wins when names collide.
@@ -94,7 +96,7 @@ namespace FenraNix.Reports
                 {
                     Name = TableName(table),
                     DisplayName = table.Schema != "public" ? table.Schema + " - " + table.Name : table.Name,
-                    ConstructValue = table.Schema + "." + table.Name
+                    ConstructValue = table.Schema + "." + Quote(table.Name)
                 };
                 unit.Views.Add(list);
 
@@ -104,7 +106,7 @@ namespace FenraNix.Reports
                     var ci = table.PrimaryKey.Columns[0];
                     var c = new ReportViewPrimaryKeyModel
                     {
-                        PrimaryKey = ci.Name,
+                        PrimaryKey = Quote(ci.Name),
                         ColumnType = ci.Type.GetFullGenericNameOrAlias()
                     };
                     InitProp(list, table.PrimaryKey.Columns[0], c);
@@ -120,7 +122,7 @@ namespace FenraNix.Reports
                         var c = new ReportViewForeignKeyModel
                         {
                             ForeignViewName = TableName(fk.ForeignTable),
-                            ForeignKey = fk.Columns[0].Name
+                            ForeignKey = Quote(fk.Columns[0].Name)
                         };
                         InitProp(list, fk.Columns[0], c);
                     }
@@ -131,7 +133,7 @@ namespace FenraNix.Reports
                 {
                     var c = new ReportViewCustomColumnModel
                     {
-                        ConstructValue = ci.Name,
+                        ConstructValue = Quote(ci.Name),
                         ColumnType = (Nullable.GetUnderlyingType(ci.Type) ?? ci.Type).GetFullGenericNameOrAlias()
                     };
                     InitProp(list, ci, c);

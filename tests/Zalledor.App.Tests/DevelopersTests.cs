@@ -75,13 +75,15 @@ namespace Zalledor.App.Tests
         public void ListExample_ShowsTheClientsOfAQueryOverTheClientsView_AndOfData_InItsGrids()
         {
             DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('A'), ('B')");
+            DbManager.ExecuteNonQuery("INSERT INTO tb_zdarzenia (zd_temat, zd_idklienta) VALUES ('Event', 1)");
+            DbManager.ExecuteNonQuery("INSERT INTO tg_transakcje (tr_pelnynumer, tr_idnabywcy) VALUES ('FV 1', 1)");
             var window = m_app.Open(m_app.Command<ShowListExampleCommand>().Execute);
-            // The grids of its client lists (the query's hidden until switched to) show their rows
-            // in the columns of their views.
+            // The grids of its client lists (the query's hidden until switched to), of the events
+            // and of the documents show their rows in the columns of their views.
             IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
-            string[] Rows() => m_app.Invoke(() => All(window.Form).OfType<GridControl>().Take(2).Select(x => (GridView)x.MainView)
+            string[] Rows() => m_app.Invoke(() => All(window.Form).OfType<GridControl>().Take(4).Select(x => (GridView)x.MainView)
                 .Select(x => x.RowCount + ": " + string.Join("|", x.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Select(c => c.Caption + "=" + (x.RowCount > 0 ? x.GetRowCellDisplayText(0, c) : "")))).ToArray());
-            StartedApp.WaitFor(() => Rows().Length == 2 && Rows().All(x => !x.StartsWith("0:")), "the client lists' rows");
+            StartedApp.WaitFor(() => Rows().Length == 4 && Rows().All(x => !x.StartsWith("0:")), "the lists' rows");
             var rows = Rows();
             // Their views take their whole height in the dialog.
             var whole = m_app.Invoke(() => All(window.Form).OfType<GridControl>().All(x => x.Parent.Parent.Height > x.Height));
@@ -89,6 +91,8 @@ namespace Zalledor.App.Tests
 
             Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient") + ": k_idklienta=", rows[0]);
             Assert.Equal("199: ID=1|Klient (ID)=1|Nazwa=Klient o ID = 1|Index Internal=0", rows[1]);
+            Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_zdarzenia") + ": ID=", rows[2]);
+            Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tg_transakcje") + ": ID=", rows[3]);
             Assert.True(whole);
         }
 

@@ -387,8 +387,8 @@ namespace FenraNix.Reports.Data
                 var query = list.BaseQuery;
 
                 // Wraps the base query in parentheses unless it is a plain name with at most one
-                // dot, such as schema.table.
-                if (!query.Cast<char>().All(x => char.IsLetterOrDigit(x) || x == '.' || x == '_') || query.Count(x => x == '.') > 1)
+                // dot, such as schema.table or schema."Table".
+                if (!query.Cast<char>().All(x => char.IsLetterOrDigit(x) || x == '.' || x == '_' || x == '"') || query.Count(x => x == '.') > 1)
                     query = "(" + query + ")";
 
                 return query;

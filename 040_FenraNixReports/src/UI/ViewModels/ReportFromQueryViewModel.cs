@@ -167,7 +167,7 @@ namespace FenraNix.Reports.UI.ViewModels
             if (Columns.Count == 0)
                 stateBuilder.Add(nameof(Query), DataStateType.Error, "No columns found.");
         }
-        private static string AddQuotesIfNeeded(string name)
+        internal static string AddQuotesIfNeeded(string name)
         {
             // Quotes names that start with a digit, contain uppercase or any character other than
             // a letter, digit or underscore. A name already in quotes gets a second pair, since
