@@ -815,6 +815,9 @@ namespace Zalledor.App
         }
         AllarenAppContext.OnUserLogin(userId);
         AllarenAppLoader.ChangeUserIdOnDbSession();
+        // The requests of the user's VPhone follow the user signed in (not in console mode).
+        if (!AllarenAppLoader.Config.ConsoleMode)
+          VPhoneRequests.Listen(userId);
       }), Names.AllarenApp_SwitchUser, true);
     }
 

@@ -15,16 +15,23 @@ namespace Zalledor.App
     {
         private static readonly (int Key, eDataType Type)[] s_kinds = { (1, eDataType.Klient), (11, eDataType.Pracownicy), (35, eDataType.KlientOsoba), (206, eDataType.Zdarzenie) };
 
+        private static string s_channel;
+
+        /// <summary>
+        /// Listens for the user signed in now: called at login and again at a switch of user, whose
+        /// channel takes the place of the one before.
+        /// </summary>
         public static void Listen(int userId)
         {
-            var channel = "lc_allaren_" + userId;
-            DbManager.NotifyManager.Notification += (s, e) =>
-            {
-                var record = e.Channel == channel ? GetRecord(e.Message) : null;
-                if (record != null)
-                    AllarenUIManager.Post(() => AllarenUIManager.ShowRecord(record));
-            };
-            DbManager.NotifyManager.ListenAsync(channel);
+            if (s_channel == null)
+                DbManager.NotifyManager.Notification += (s, e) =>
+                {
+                    var record = e.Channel == s_channel ? GetRecord(e.Message) : null;
+                    if (record != null)
+                        AllarenUIManager.Post(() => AllarenUIManager.ShowRecord(record));
+                };
+            s_channel = "lc_allaren_" + userId;
+            DbManager.NotifyManager.ListenAsync(s_channel);
         }
 
         /// <summary>

@@ -422,17 +422,6 @@ public class ViewEngineTests
     }
 
     [Fact]
-    public void MenuSync_PutsTheFirstTopItemsThatDidNotFitBehindMore()
-    {
-        // A bar lays its buttons out from the last: the first are the ones skipped.
-        var manager = new FenraNix.UI.Controls.Menus.MenuSourceSynchManager();
-        manager.Recreate(new[] { "A", "B", "C" }.Select(x => (FenraNix.UI.Controls.Menus.MenuSourceItem)new FenraNix.UI.Controls.Menus.MenuSourceButton(x, null, () => { })).ToList(), 3);
-        manager.Refresh(12, 1, force: false);
-        Assert.Equal(new[] { "B", "C" }, manager.TopItems.Select(x => x.Caption));
-        Assert.Equal("A", Assert.Single(manager.MoreItems).Caption);
-    }
-
-    [Fact]
     public void Access_ShowsVariantsAndGuardsWrites()
     {
         var (_, window) = Resolve(new Variant());

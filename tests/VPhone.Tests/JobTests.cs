@@ -67,6 +67,24 @@ namespace VPhone.Tests
         }
 
         [Fact]
+        public void Start_RefusesAnInactiveUser_AsTheAppDoes()
+        {
+            // Admin's right password, but no longer active.
+            void Active(bool active) => DbManager.ExecuteNonQuery("UPDATE tb_pracownicy SET p_czyaktywny = {0} WHERE p_login = 'admin'", active);
+            try
+            {
+                Active(false);
+                Assert.Equal("Authorize admin user exception", Assert.Throws<Framework.UserException>(() => Program.StartDatabase()).Message);
+            }
+            finally
+            {
+                Active(true);
+                Program.StartDatabase();
+                Program.Subscribe();
+            }
+        }
+
+        [Fact]
         public async Task Chat_MessageReachesTheOtherUserByNotify_AndIsRead()
         {
             var received = new TaskCompletionSource<ChatMessage>();

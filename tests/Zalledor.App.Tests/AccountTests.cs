@@ -41,7 +41,7 @@ namespace Zalledor.App.Tests
         /// <summary>
         /// Switches user through the command's login window: the login and password typed, "Zaloguj".
         /// </summary>
-        private void SignIn(string login, string password) => Restart<SwitchUserCommand>(m_app, window => m_app.Invoke(() =>
+        internal static void SignIn(StartedApp app, string login, string password) => Restart<SwitchUserCommand>(app, window => app.Invoke(() =>
         {
             window.Find<TextEdit>(x => x.Parent.Controls.Cast<Control>().Any(l => l.Text == "Login")).Text = login;
             window.Find<TextEdit>(x => x.Parent.Controls.Cast<Control>().Any(l => l.Text == "Hasło")).Text = password;
@@ -73,11 +73,11 @@ namespace Zalledor.App.Tests
             // User: signed in as Jan, who lacks the Lite access permission, then as admin again.
             var jan = DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login, p_imie, p_czyaktywny, p_uprawnieniapriv, p_firma) VALUES ('jan', 'Jan', true, 1, 1) RETURNING p_idpracownika");
             DbManager.ExecuteNonQuery("INSERT INTO tm_hasla (tm_login, tm_haslo, tm_encmethod, tm_centrala) VALUES ('jan', md5('tajne'), 1, 1)");
-            SignIn("jan", "tajne");
+            SignIn(m_app, "jan", "tajne");
             Assert.Equal(jan, AllarenAppContext.UserID);
             Assert.Equal(jan, AllarenAppContext.RealUserID);
             Assert.False(m_app.Invoke(() => m_app.Command<AllarenLiteAccessCommand>().Status.IsAvailable));
-            SignIn("admin", "admin");
+            SignIn(m_app, "admin", "admin");
             Assert.Equal(1, AllarenAppContext.UserID);
 
             // Lite access: admin holds its permission; it opens its view.

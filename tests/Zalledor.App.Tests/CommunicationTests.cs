@@ -35,15 +35,25 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void VPhoneRequests_OnTheUsersChannel_OpenTheRecordAsTheCommandsDo()
+        public void VPhoneRequests_OnTheSignedInUsersChannel_OpenTheRecordAsTheCommandsDo()
         {
             // Sent as VPhone sends them: the record dialogs are the old core's.
-            string Request(string message) => m_app.Message(() => Zalledor.Data.DB.DbManager.ExecuteScalar<object>("SELECT pg_notify({0}, {1})", "lc_allaren_" + AllarenAppContext.UserID, message));
-            Assert.Contains("\"Pracownicy\" is not available", Request("show ,11:" + AllarenAppContext.UserID));
-            Assert.Contains("\"KlientOsoba\" is not available", Request("add_client_person_number 600100200,35:7"));
+            void Notify(int user, string message) => Zalledor.Data.DB.DbManager.ExecuteScalar<object>("SELECT pg_notify({0}, {1})", "lc_allaren_" + user, message);
+            Assert.Contains("\"Pracownicy\" is not available", m_app.Message(() => Notify(1, "show ,11:1")));
+            Assert.Contains("\"KlientOsoba\" is not available", m_app.Message(() => Notify(1, "add_client_person_number 600100200,35:7")));
 
-            Assert.Equal(new[] { "Klient/5", "KlientOsoba/7", "Zdarzenie/0", null },
-                new[] { "show ,1:5", "add_client_person_number 600100200,35:7", "create_event 12,1:5,35:7", "show ,218:9" }.Select(x => VPhoneRequests.GetRecord(x)?.ToString()));
+            // Switched to Marek: his channel's request opens its record, admin's (sent first) nothing.
+            var marek = Zalledor.Data.DB.DbManager.ExecuteScalar<int>("INSERT INTO tb_pracownicy (p_login, p_imie, p_czyaktywny, p_uprawnieniapriv, p_firma) VALUES ('marek', 'Marek', true, 1, 1) RETURNING p_idpracownika");
+            Zalledor.Data.DB.DbManager.ExecuteNonQuery("INSERT INTO tm_hasla (tm_login, tm_haslo, tm_encmethod, tm_centrala) VALUES ('marek', md5('tajne'), 1, 1)");
+            AccountTests.SignIn(m_app, "marek", "tajne");
+            try
+            {
+                Assert.Contains("\"Klient\" is not available", m_app.Message(() => { Notify(1, "show ,11:1"); Notify(marek, "show ,1:5"); }));
+            }
+            finally
+            {
+                AccountTests.SignIn(m_app, "admin", "admin");
+            }
         }
 
         [Fact]

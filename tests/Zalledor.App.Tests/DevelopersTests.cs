@@ -99,15 +99,16 @@ namespace Zalledor.App.Tests
         [Fact]
         public void PrintCustomTest_BuildsItsTasks_ExportingTheOrdersListToASheet_AndShowsThePreview()
         {
-            var start = DateTime.Now.AddSeconds(-1);
+            // The export's sheet is one new in the shared temp folder, named by the app (no other
+            // file than the one the app takes can be given it); it stays there, as the command leaves it.
+            var before = Directory.GetFiles(Path.GetTempPath(), "*.xlsx");
             // The record, the object and the PDF file are for the old core's print screen; the
             // list's document shows in the preview.
             Assert.Contains("The screen \"Print templates\" is not available.", m_app.Message(m_app.Command<PrintCustomTestCommand>().Execute));
             var preview = m_app.Dialog();
             Assert.Equal("Preview", preview.Title);
             preview.Close();
-            var sheet = new DirectoryInfo(Path.GetTempPath()).GetFiles("*.xlsx").Single(x => x.LastWriteTime >= start);
-            sheet.Delete();
+            Assert.NotEmpty(Directory.GetFiles(Path.GetTempPath(), "*.xlsx").Except(before));
         }
     }
 }

@@ -41,7 +41,8 @@ namespace Zalledor.App.Tests
             var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
             var rows = ((IEnumerable)Get(Get(panel.Controls[0], "Source"), "List")).Cast<object>().ToDictionary(x => (string)Get(x, "Name"));
             m_app.Invoke(() => panel.Visible = false);
-            Assert.Contains("PresentationFramework", (string)Get(rows["Microsoft.Web.WebView2.Wpf"], "Title"));
+            // Listed, though its attributes cannot be read (they name WPF's assemblies): no product.
+            Assert.Null(Get(rows["Microsoft.Web.WebView2.Wpf"], "Product"));
             Assert.True((bool)Get(rows["SamochodyLeasingKsiegowanieKHPlugin"], "IsPlugin"));
         }
 

@@ -48,9 +48,12 @@ namespace VPhone.Data
                 CoreDbManager.ExecuteNonQuery(reader.ReadToEnd());
 
             // The login's password is checked as the app checks it (tm_hasla: kept plain, method 0,
-            // or as its MD5, method 1); a wrong one is refused like an unknown login.
+            // or as its MD5, method 1), and so are the user's being active and the login right
+            // (bit 0 of the rights, or without the groups bit 19 of the blockades off); a wrong
+            // one is refused like an unknown login.
+            var loginRight = Zalledor.Data.DB.DbVersionManager.SupportsAllarenGroups ? "(p.p_uprawnieniapriv & 1) <> 0" : "(p.p_zablokowany & 524288) = 0";
             var userId = CoreDbManager.ExecuteScalar<int?>("SELECT p.p_idpracownika FROM tb_pracownicy p JOIN tm_hasla m ON m.tm_login = p.p_login WHERE p.p_login = {0} " +
-                "AND ((m.tm_encmethod = 0 AND upper(md5(m.tm_haslo)) = {1}) OR (m.tm_encmethod = 1 AND upper(m.tm_haslo) = {1}))",
+                "AND ((m.tm_encmethod = 0 AND upper(md5(m.tm_haslo)) = {1}) OR (m.tm_encmethod = 1 AND upper(m.tm_haslo) = {1})) AND p.p_czyaktywny AND " + loginRight,
                 ApplicationInfo.AllarenUserLogin, CryptographyHelper.ToMD5(ApplicationInfo.AllarenUserPassword).ToUpper());
             if (userId == null)
                 throw new UserException(string.Format(ExceptionNames.AuthorizeUserException, ApplicationInfo.AllarenUserLogin));

@@ -89,29 +89,25 @@ namespace Zalledor.App.Windows.Internal
                 }
             };
 
-            lock (s_sync)
+            if (s_dispatcher != null)
+                s_dispatcher.Post(x => refreshForm(), null);
+            // Without a dispatcher while the screen's thread is on its way, the attempt is
+            // dropped: the screen shows the attempt that started it until the next one comes.
+            else if (s_thread == null)
             {
-                // The screen's thread is on its way: its screen takes the attempt once shown.
-                if (s_thread != null)
-                {
-                    s_dispatcher?.Post(x => refreshForm(), null);
-                    return;
-                }
-
                 var thread = new Thread(() =>
                 {
-                    using (var screen = new ReconnectingScreen { TopMost = true, TopLevel = true })
+                    using (s_instance = new ReconnectingScreen { TopMost = true, TopLevel = true })
                     {
+                        refreshForm();
                         lock (s_sync)
                         {
                             // The link came back before the screen was shown: it is not shown.
                             if (s_thread != Thread.CurrentThread)
                                 return;
-                            s_instance = screen;
-                            refreshForm();
                             s_dispatcher = new WindowsFormsSynchronizationContext();
                         }
-                        screen.ShowDialog();
+                        s_instance.ShowDialog();
                     }
                 });
 
@@ -124,33 +120,58 @@ namespace Zalledor.App.Windows.Internal
 
         private static void DbManager_Reconnected(object sender, EventArgs e)
         {
-            SynchronizationContext dispatcher;
-            ReconnectingScreen screen;
+            // The screen's thread is let go: one that has not yet taken its dispatcher does not show it.
             Thread thread;
             lock (s_sync)
             {
-                (dispatcher, screen, thread) = (s_dispatcher, s_instance, s_thread);
-                (s_dispatcher, s_instance, s_thread) = (null, null, null);
+                thread = s_thread;
+                s_thread = null;
             }
-            if (thread == null)
-                return;
-
-            try
+            if (s_dispatcher != null)
             {
-                // Sent, not posted: the caller goes on once the screen is gone (under Mono two
-                // threads drawing at once break its drawing library). Closed, so that its
-                // ShowDialog returns (under Mono disposing a modal window leaves its loop
-                // running); disposed after it.
-                dispatcher?.Send(x => screen.Close(), null);
-                // The screen's thread has ended (its form disposed) before the caller goes on:
-                // under Mono two threads ending and resuming their windows at once break its
-                // shared window list.
-                thread.Join();
+                try
+                {
+                    // Sent, not posted: the caller goes on once the screen is gone (under Mono two
+                    // threads drawing at once break its drawing library).
+                    // ReSharper disable ConditionIsAlwaysTrueOrFalse
+                    s_dispatcher.Send(x =>
+                    {
+                        if (s_instance != null)
+                        {
+                            try
+                            {
+                                // Closed, so that its ShowDialog returns (under Mono disposing
+                                // a modal window leaves its loop running); disposed after it.
+                                s_instance.Close();
+                            }
+                            catch
+                            {
+                                // ignored
+                            }
+                            finally
+                            {
+                                s_instance = null;
+                            }
+                        }
+                    }, null);
+                    // The screen's thread has ended (its form disposed) before the caller goes on:
+                    // under Mono two threads ending and resuming their windows at once break its
+                    // shared window list.
+                    thread.Join();
+                    // ReSharper restore ConditionIsAlwaysTrueOrFalse
+                }
+                catch
+                {
+                    // ignored
+                }
+                finally
+                {
+                    s_dispatcher = null;
+                }
             }
-            catch
-            {
-                // ignored
-            }
+            // A screen not shown: its thread too has ended before the caller goes on.
+            else
+                thread?.Join();
         }
 
         #endregion
