@@ -51,7 +51,7 @@ public class SchedulerControlTests
         new() { Id = 2, Item = "trip", Subject = "Trip", Start = Monday.AddDays(5).AddHours(12), End = Monday.AddDays(8).AddHours(12) },
     };
 
-    private static async Task<(SchedulerControl, Page, HtmlRootComponent, Browser)> Show(List<SchedulerDataItem> items)
+    private static async Task<(SchedulerControl, Page, HtmlRootComponent, Browser)> Show(List<SchedulerDataItem> items, bool sourceFirst = false)
     {
         if (!BlazorFormsPlatform.IsInitialized)
             ServerSideBlazorFormsPlatform.Initialize(_ => Task.CompletedTask);
@@ -59,11 +59,18 @@ public class SchedulerControlTests
         scheduler.Interval = new DateTimeRangeValue(Monday, Monday.AddDays(6));
         var browser = new Browser();
         var renderer = new Page(new ServiceCollection().AddSingleton<IJSRuntime>(browser).BuildServiceProvider());
+        var source = new SchedulerDataSourceAdapter(items);
+        // As a view model's constructor does: the items are loaded before the control is shown
+        // (the same source set again below loads nothing).
+        if (sourceFirst)
+            scheduler.DataSourceAdapter = source;
+        for (var i = 0; i < 250 && (bool)typeof(SchedulerControl).GetField("_isLoading", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(scheduler)!; i++)
+            await Task.Delay(20);
         var root = await renderer.Dispatcher.InvokeAsync(async () =>
         {
             var root = renderer.BeginRenderingComponent(typeof(Host), ParameterView.FromDictionary(new Dictionary<string, object> { ["Control"] = scheduler }));
             await root.QuiescenceTask;
-            scheduler.DataSourceAdapter = new SchedulerDataSourceAdapter(items);
+            scheduler.DataSourceAdapter = source;
             return root;
         });
         await Rebuilt(browser, 1);
@@ -112,6 +119,18 @@ public class SchedulerControlTests
         }, ItemsIn(html, "View-Content-Items"));
         Assert.Equal(42, Regex.Matches(html, "<td start=").Count);
         Assert.Null(browser.Calls.Last().Args[2]);
+    }
+
+    [Fact]
+    public async Task ItemsOfASourceSetBeforeTheFirstRender_AreShownAndPlacedOverTheRenderedElements()
+    {
+        var (_, renderer, root, browser) = await Show(Items, sourceFirst: true);
+        var html = await renderer.Dispatcher.InvokeAsync(root.ToHtmlString);
+
+        Assert.Equal(new[] { $"Meeting {Minutes(Items[0].Start)}-{Minutes(Items[0].End)}" }, ItemsIn(html, "View-Content-Items"));
+        Assert.Equal(new[] { $"Trip {Minutes(Items[1].Start)}-{Minutes(Monday.AddDays(7))} after" }, ItemsIn(html, "View-AllDay-Items"));
+        // The script gets the grids and item containers rendered, not empty references.
+        Assert.All(browser.Calls.Single(x => x.Name == "FenraNix.Scheduler.rebuildItems").Args, x => Assert.NotNull(((ElementReference)x).Id));
     }
 
     [Fact]

@@ -88,7 +88,7 @@ namespace FenraNix.UI.BlazorForms.Controls
         {
             var v = DataHelper.TryChangeTypeDefault(value, (decimal?)null);
             if (v.HasValue)
-                v = Math.Round(v.Value, DecimalPlaces);
+                v = Math.Round(v.Value.ValueToRange(Minimum, Maximum), DecimalPlaces);
 
             if (!AllowNull && !v.HasValue)
                 v = Decimal.Zero >= Minimum && Decimal.Zero <= Maximum ? Decimal.Zero : Minimum;

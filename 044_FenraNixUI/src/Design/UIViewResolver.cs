@@ -264,7 +264,7 @@ namespace FenraNix.UI.Design
                 case UIControlKind.Numeric:
                     {
                         // The range UINumeric sets, else the member's number type's; whole numbers
-                        // step by one and show no decimals.
+                        // step by one and show no decimals, others the platform settings' default.
                         var control = Factory.CreateNumericControl();
                         var numeric = property.GetAttribute<UINumericAttribute>();
                         var type = Nullable.GetUnderlyingType(property.Type) ?? property.Type;
@@ -276,8 +276,7 @@ namespace FenraNix.UI.Design
                         decimal ToDecimal(double x) => x >= (double)decimal.MaxValue ? decimal.MaxValue : x <= (double)decimal.MinValue ? decimal.MinValue : (decimal)x;
                         control.Maximum = range ? ToDecimal(numeric.Maximum) : whole ? Convert.ToDecimal(type.GetField("MaxValue").GetValue(null)) : decimal.MaxValue;
                         control.Minimum = range ? ToDecimal(numeric.Minimum) : whole ? Convert.ToDecimal(type.GetField("MinValue").GetValue(null)) : decimal.MinValue;
-                        if (numeric?.HasDecimalPlaces == true || whole)
-                            control.DecimalPlaces = numeric?.HasDecimalPlaces == true ? numeric.DecimalPlaces : 0;
+                        control.DecimalPlaces = numeric?.HasDecimalPlaces == true ? numeric.DecimalPlaces : whole ? 0 : UIPlatformSettings.Current.DefaultDecimalPlaces;
                         if (whole)
                             control.Increment = 1;
                         return control;

@@ -521,6 +521,16 @@ internal partial class SchedulerControl : WebControl, ISchedulerViewControl
             _elementReference = x;
         });
     }
+    /// <summary>
+    /// Items loaded before the control's first render (a data source set in a view model's
+    /// constructor) are sent once it has rendered.
+    /// </summary>
+    protected override async Task OnAfterRenderAsync(bool firstRender)
+    {
+        await base.OnAfterRenderAsync(firstRender);
+        if (firstRender && DataSourceAdapter != null && !_isLoading)
+            await SendItemsForRenderAsync(true);
+    }
     protected override ValueTask OnComponentDisposedAsync()
     {
         _scriptObjectReference?.Dispose();
@@ -1300,6 +1310,10 @@ internal partial class SchedulerControl : WebControl, ISchedulerViewControl
     /// </summary>
     private async Task SendItemsForRenderAsync(bool fullControlRender = false)
     {
+        // Before the first render no element exists to place the items in.
+        if (!IsLoaded)
+            return;
+
         if (fullControlRender)
         {
             await RefreshAsync();
