@@ -25,11 +25,7 @@ namespace Zalledor.App.Tests
         {
             // Add list report: the report pages listed in a window of their own.
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep towary" };
-            ListReportManager.Pages.Add(page);
-            var dialog = m_app.Open(m_app.Command<AddListReportCommand>().Execute);
-            var rows = m_app.Invoke(() => ((System.Collections.IList)dialog.Find<DevExpress.XtraGrid.GridControl>().DataSource).Cast<ReportPageListViewModel.PageRow>().ToList());
-            Assert.Contains(page, rows.Select(x => x.Page));
-            dialog.Close();
+            ListReportManager.Pages.Insert(0, page);
 
             // Its add takes the id after the highest one; its delete drops the page.
             var vm = new ReportPageListViewModel();
@@ -37,8 +33,20 @@ namespace Zalledor.App.Tests
             Assert.Equal(page.ID + 1, vm.FocusedPage.Page.ID);
             Assert.Same(vm.FocusedPage.Page, ListReportManager.GetPage(page.ID + 1));
             vm.Delete();
-            vm.FocusedPage = vm.Pages.Single(x => x.Page == page);
-            vm.Delete();
+
+            // Opened, its first page is the one focused: Delete drops it from the list shown, and
+            // Add shows the page added.
+            var dialog = m_app.Open(m_app.Command<AddListReportCommand>().Execute);
+            string[] Names() => m_app.Rows(dialog.Form).Select(x => x["Name"]).ToArray();
+            void Press(string caption) => m_app.Invoke(() => dialog.Find<DevExpress.XtraEditors.SimpleButton>(x => x.Text == caption).PerformClick());
+            var names = Names();
+            Assert.Equal("Zlrep towary", names[0]);
+            Press("Delete");
+            Assert.Equal(names.Skip(1), Names());
+            Press("Add");
+            Assert.Equal(names.Skip(1).Concat(new[] { "Report page" }), Names());
+            Press("Delete");
+            dialog.Close();
             Assert.Empty(ListReportManager.Pages.Where(x => x.ID >= page.ID));
 
             // The history (also in quick access) and the reminder (shown only with its module on)

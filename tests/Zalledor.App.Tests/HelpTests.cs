@@ -84,12 +84,12 @@ namespace Zalledor.App.Tests
             {
                 m_app.Run(m_app.Command<VerifyAllarenInstallationCommand>().Execute);
                 var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
-                object Get(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
-                var rows = ((IEnumerable)Get(Get(panel.Controls[0], "Source"), "List")).Cast<object>().ToDictionary(x => (string)Get(x, "FileName"));
+                // The rows as its grid shows them.
+                var rows = m_app.Rows(panel).ToDictionary(x => x["FileName"]);
                 m_app.Invoke(() => panel.Visible = false);
 
-                Assert.Equal(new object[] { ApplicationInfo.AllarenBuildVersionString, "Zgodna z wersją programu" }, new[] { Get(rows["package.info"], "Patch"), Get(rows["package.info"], "Status") });
-                Assert.Equal(new object[] { "1.0.0.0", "Inna wersja niż program" }, new[] { Get(rows["Zalledor.App.exe"], "Patch"), Get(rows["Zalledor.App.exe"], "Status") });
+                Assert.Equal(new[] { ApplicationInfo.AllarenBuildVersionString, "Zgodna z wersją programu" }, new[] { rows["package.info"]["Patch"], rows["package.info"]["Status"] });
+                Assert.Equal(new[] { "1.0.0.0", "Inna wersja niż program" }, new[] { rows["Zalledor.App.exe"]["Patch"], rows["Zalledor.App.exe"]["Status"] });
             }
             finally
             {

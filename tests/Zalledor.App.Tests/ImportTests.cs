@@ -38,8 +38,7 @@ namespace Zalledor.App.Tests
             m_app.Invoke(() => window.Find<LookUpEdit>().EditValue = "zd");
             m_app.Open(window.Find<Button>(x => x.Text == "..." && x.Parent.GetType().Name == "DvFileEditControl").PerformClick).ChooseFile(file);
             m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Importuj").PerformClick());
-            string[] Messages() => m_app.Invoke(() => ((IList)window.Find<GridControl>().DataSource).Cast<object>()
-                .Select(x => x.GetType().GetProperty("FileRowId").GetValue(x) + " " + x.GetType().GetProperty("Message").GetValue(x)).ToArray());
+            string[] Messages() => m_app.Rows(window.Form).Select(x => x["FileRowId"] + " " + x["Message"]).ToArray();
             StartedApp.WaitFor(() => Messages().LastOrDefault() == " Zakończono import", "the import's end");
             var messages = Messages();
             window.Close();

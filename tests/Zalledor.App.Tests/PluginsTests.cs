@@ -29,8 +29,6 @@ namespace Zalledor.App.Tests
 
         public PluginsTests(StartedApp app) => m_app = app;
 
-        private static object Get(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
-
         [Fact]
         public void HomeBankingFormats_AndLoadedAssemblies_PassOverAnAssemblyWhoseTypesCannotLoad()
         {
@@ -39,11 +37,12 @@ namespace Zalledor.App.Tests
 
             m_app.Run(m_app.Command<ShowLoadedAssembliesCommand>().Execute);
             var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
-            var rows = ((IEnumerable)Get(Get(panel.Controls[0], "Source"), "List")).Cast<object>().ToDictionary(x => (string)Get(x, "Name"));
+            var rows = m_app.Rows(panel).ToDictionary(x => x["Name"]);
             m_app.Invoke(() => panel.Visible = false);
             // Listed, though its attributes cannot be read (they name WPF's assemblies): no product.
-            Assert.Null(Get(rows["Microsoft.Web.WebView2.Wpf"], "Product"));
-            Assert.True((bool)Get(rows["SamochodyLeasingKsiegowanieKHPlugin"], "IsPlugin"));
+            Assert.Equal("", rows["Microsoft.Web.WebView2.Wpf"]["Product"]);
+            // A plug-in loaded is in use.
+            Assert.Equal(("True", "True"), (rows["SamochodyLeasingKsiegowanieKHPlugin"]["IsPlugin"], rows["SamochodyLeasingKsiegowanieKHPlugin"]["IsInUse"]));
         }
 
         [Fact]

@@ -87,6 +87,16 @@ namespace Zalledor.App.Tests
         public T Command<T>() => Commands.OfType<T>().Single();
 
         /// <summary>
+        /// The rows the first grid in the control shows: each row's cell texts by column field.
+        /// </summary>
+        public List<Dictionary<string, string>> Rows(Control root) => Invoke(() =>
+        {
+            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+            var view = (DevExpress.XtraGrid.Views.Base.ColumnView)All(root).OfType<DevExpress.XtraGrid.GridControl>().First().MainView;
+            return Enumerable.Range(0, view.RowCount).Select(i => view.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().ToDictionary(c => c.FieldName, c => view.GetRowCellDisplayText(i, c))).ToList();
+        });
+
+        /// <summary>
         /// Runs the action on the app's thread without waiting for it: it may open a modal window.
         /// </summary>
         public IAsyncResult Begin(Action action) => MainForm.BeginInvoke(action);

@@ -86,7 +86,9 @@ namespace DevExpress.XtraGrid
             set
             {
                 if (Equals(_dataSource, value)) return;
+                if (_dataSource is IBindingList old) old.ListChanged -= OnDataListChanged;
                 _dataSource = value;
+                if (_dataSource is IBindingList list) list.ListChanged += OnDataListChanged;
                 _mainView?.OnDataSourceChanged();
                 DataSourceChanged?.Invoke(this, EventArgs.Empty);
             }
@@ -101,6 +103,9 @@ namespace DevExpress.XtraGrid
             Grid.ResumeLayout();
             if (--_updateCount == 0) _mainView?.RefreshData();
         }
+
+        /// <summary>The rows follow the changes an IBindingList source reports.</summary>
+        private void OnDataListChanged(object sender, ListChangedEventArgs e) => RefreshDataSource();
 
         /// <summary>Re-reads the data source rows.</summary>
         public void RefreshDataSource() => _mainView?.RefreshData();

@@ -32,7 +32,7 @@ namespace ImportPlugin.UI.ViewModels
         public Dictionary<string, string> Procedures { get; private set; }
 
         [UIList(ShowMenu = false, ShowFind = true, Editable = false, ReadOnly = true, FocusedItemProperty = nameof(MessageFocused))]
-        public IList<FileRowResultModel> Messages { get; set; } = new List<FileRowResultModel>();
+        public IList<FileRowResultModel> Messages { get; set; } = new System.Collections.ObjectModel.ObservableCollection<FileRowResultModel>();
 
         internal string GetProcedureName() =>
             String.IsNullOrEmpty(ProcedureID) ? null

@@ -53,7 +53,7 @@ namespace Zalledor.App.Commands.Diagnostics
                     Product = product,
                     Version = info.Version.ToString(),
                     IsPlugin = Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly),
-                    IsInUse = !Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly && x.Status != Zalledor.Plugins.AllarenPluginStatus.Failed),
+                    IsInUse = !Zalledor.Plugins.AllarenPluginManager.Plugins.Any(x => x.StartupAssembly.Assembly == assembly && x.Status == Zalledor.Plugins.AllarenPluginStatus.Failed),
                     Path = assembly.IsDynamic ? null : assembly.Location
                 };
 

@@ -61,7 +61,14 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
         public event EventHandler? FocusedItemChanged
         {
-            add => m_mainView.FocusedRowChanged += value;
+            add
+            {
+                m_mainView.FocusedRowChanged += value;
+                // The row focused as the rows were bound, before this listener came, is its first
+                // report.
+                if (m_mainView.FocusedItem != null)
+                    value?.Invoke(m_mainView, EventArgs.Empty);
+            }
             remove => m_mainView.FocusedRowChanged -= value;
         }
 

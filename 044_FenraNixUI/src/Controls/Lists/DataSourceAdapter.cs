@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using FenraNix.UI.ComponentModel;
@@ -15,7 +16,7 @@ namespace FenraNix.UI.Controls.Lists
     /// the source itself as a list); a source that prepares rows on demand is asked to prepare the
     /// ranges the control shows. Cells are filled by the column descriptors against DataContext.
     /// </summary>
-    public class DataSourceAdapter : IList, IDisposable
+    public class DataSourceAdapter : IBindingList, IDisposable
     {
         private IList _list;
 
@@ -200,6 +201,27 @@ namespace FenraNix.UI.Controls.Lists
         void IList.RemoveAt(int index) => throw new NotSupportedException();
         void ICollection.CopyTo(Array array, int index) => List.CopyTo(array, index);
         IEnumerator IEnumerable.GetEnumerator() => List.GetEnumerator();
+        // The changes a binding list source reports are the adapter's, so the grid follows them.
+        event ListChangedEventHandler IBindingList.ListChanged
+        {
+            add { if (DataSource is IBindingList list) list.ListChanged += value; }
+            remove { if (DataSource is IBindingList list) list.ListChanged -= value; }
+        }
+        bool IBindingList.AllowNew => false;
+        bool IBindingList.AllowEdit => false;
+        bool IBindingList.AllowRemove => false;
+        bool IBindingList.SupportsChangeNotification => DataSource is IBindingList;
+        bool IBindingList.SupportsSearching => false;
+        bool IBindingList.SupportsSorting => false;
+        bool IBindingList.IsSorted => false;
+        PropertyDescriptor IBindingList.SortProperty => null;
+        ListSortDirection IBindingList.SortDirection => ListSortDirection.Ascending;
+        object IBindingList.AddNew() => throw new NotSupportedException();
+        void IBindingList.AddIndex(PropertyDescriptor property) { }
+        void IBindingList.RemoveIndex(PropertyDescriptor property) { }
+        void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction) => throw new NotSupportedException();
+        void IBindingList.RemoveSort() => throw new NotSupportedException();
+        int IBindingList.Find(PropertyDescriptor property, object key) => throw new NotSupportedException();
 
         internal IList Rows => List;
     }

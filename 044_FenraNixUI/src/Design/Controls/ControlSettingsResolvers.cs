@@ -50,7 +50,9 @@ namespace FenraNix.UI.Design.Controls
             settings.EnterCommand = resolver.Model.FindCommand(attribute.EnterCommand);
             settings.InsertCommand = resolver.Model.FindCommand(attribute.AddCommand);
             settings.DeleteCommand = resolver.Model.FindCommand(attribute.DeleteCommand);
-            settings.Columns.AddRange(CreateColumns(FenraNix.Utils.CollectionHelper.GetItemType(descriptor.Type)));
+            // A member typed object lists the items of the collection it holds.
+            var list = descriptor.Type == typeof(object) ? descriptor.Property.Getter(resolver.Model.Instance) : null;
+            settings.Columns.AddRange(CreateColumns(FenraNix.Utils.CollectionHelper.GetItemType(list) ?? FenraNix.Utils.CollectionHelper.GetItemType(descriptor.Type)));
         }
 
         /// <summary>
