@@ -171,6 +171,22 @@ namespace Zalledor.App.Tests
             m_app.Run(window.Close);
         }
 
+        [Fact]
+        public void AnActivePagesCommandsAreOnTheMainWindowsRibbon_AndGoWhenItCloses()
+        {
+            var page = AddPage("Zlrep ribbon", "Settings", out var window, out var commands);
+            var print = m_app.Invoke(() => commands.OfType<PrintOrExportListReportCommand>().Single().Caption);
+            // The buttons a person sees on the main window's bars (none only in an overflow list).
+            IEnumerable<Control> All(Control root) => new[] { root }.Concat(root.Controls.Cast<Control>().SelectMany(All));
+            bool Shown() => m_app.Invoke(() => All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
+                .SelectMany(x => x.Items.Cast<ToolStripItem>()).Any(x => x.Text == print && x.Visible && x.Placement == ToolStripItemPlacement.Main));
+
+            StartedApp.WaitFor(Shown, "the page's commands on the ribbon", 20);
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+            StartedApp.WaitFor(() => !Shown(), "the closed page's commands to go", 20);
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);

@@ -49,6 +49,14 @@ namespace FenraNix.UI.Design
             {
                 if (!builder.Settings.IsWindow)
                 {
+                    // The view a control with a menu holds (a workspace's window) is that menu
+                    // alone, its commands; the control shows the window's content itself.
+                    if (builder.Settings.MenuHolder != null)
+                    {
+                        foreach (var command in windowModel.Logic.MenuElements.Where(UIModelResolver.IsViewButton).OrderBy(x => x.Order))
+                            AddToWindowMenu(new UIButtonModel { Command = command });
+                        return null;
+                    }
                     var content = Accept(windowModel.Content);
                     builder.RegisterRootControl(content);
                     return content;
@@ -167,12 +175,12 @@ namespace FenraNix.UI.Design
             return control;
         }
         /// <summary>
-        /// A window with a menu shows its view's commands there, all but the InPanel ones; the
-        /// runtime binds them to menu buttons.
+        /// A window with a menu (or the control with a menu the view is for) shows its view's
+        /// commands there, all but the InPanel ones; the runtime binds them to menu buttons.
         /// </summary>
         private bool AddToWindowMenu(UIButtonModel model)
         {
-            if (!(Builder.View.Content is IControlWithMenu) || model.Command.Section == UICommandSection.InPanel)
+            if (!(Builder.View.Content is IControlWithMenu || Builder.Settings.MenuHolder != null) || model.Command.Section == UICommandSection.InPanel)
                 return false;
             Builder.AddCommandBinding(null, model.Command);
             return true;

@@ -145,6 +145,14 @@ namespace FenraNix.UI.Runtime
         public object Source { get; private set; }
         public object ViewModel => View?.Model.Logic.Instance;
         public IWindow Window => Root.Content as IWindow ?? Root.Container as IWindow;
+        /// <summary>
+        /// The control with a menu whose menu a sub-section's view is (a workspace's window).
+        /// </summary>
+        internal IControlWithMenu MenuHolder { get; set; }
+        /// <summary>
+        /// What shows the view's menu: a window the view made, or the menu holder.
+        /// </summary>
+        private IControlWithMenu Menu => Parent == null ? Content as IControlWithMenu : MenuHolder;
         public bool ReadOnly { get; set; }
         public bool IsViewInitializing { get; private set; }
         public bool IsTopViewInitializing => IsViewInitializing && Parent == null;
@@ -188,7 +196,7 @@ namespace FenraNix.UI.Runtime
                 if (source != null)
                 {
                     Call<UIViewEventsAttribute>((source as UIModelContext)?.ViewModel ?? source, x => x.OnViewCreating);
-                    var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings();
+                    var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings { MenuHolder = MenuHolder };
                     View = Manager.Platform.ViewModelResolver.Resolve(Manager.Platform, source, settings);
                     SetMember(ViewModel, ViewModel.GetType().GetCustomAttribute<UIViewAttribute>(true)?.ViewInstanceProperty, Content);
                     IsDataPreparing = true;
@@ -285,11 +293,11 @@ namespace FenraNix.UI.Runtime
                 }
             }
 
-            // Commands the view resolver left for the window's menu (bound to no control) become
-            // its menu buttons, a menu section per command section, commands without one being
-            // the window's tools; Refresh publishes the menu.
+            // Commands the view resolver left for the menu (bound to no control) become its menu
+            // buttons, a menu section per command section, commands without one being the
+            // window's tools; Refresh publishes the menu.
             _menu = null;
-            if (Parent == null && Content is IControlWithMenu)
+            if (Menu != null)
             {
                 _menu = new MenuSource();
                 for (var i = 0; i < View.CommandBindings.Count; i++)
@@ -484,8 +492,9 @@ namespace FenraNix.UI.Runtime
         /// <summary>
         /// The items of a workspace member show as pages in the list's order, captioned by their
         /// Caption: a workspace as its own view, a window as its Content (a control as it is, else
-        /// the view of it). The pages follow the list's changes, and the item the attribute's
-        /// active member holds has the active page.
+        /// the view of it), in the platform's control with a menu where it has one, whose menu the
+        /// window's own view is (its commands). The pages follow the list's changes, and the item
+        /// the attribute's active member holds has the active page.
         /// </summary>
         private void BindWorkspace(Controls.Panels.ITabbedControl tabs, UIProperty property)
         {
@@ -520,14 +529,29 @@ namespace FenraNix.UI.Runtime
                     page.Caption = GetMemberValue(item, "Caption") as string;
                     tabs.Pages.Add(page);
                     var content = isWindows ? GetMemberValue(item, "Content") : item;
+                    var withMenu = isWindows ? Manager.Platform.ControlFactory.CreateContentControlWithMenu() : null;
+                    var host = withMenu ?? page;
                     DynamicViewSection section = null;
+                    if (withMenu != null)
+                    {
+                        if (withMenu is IControlWithCaption caption)
+                            caption.Caption = page.Caption;
+                        page.Content = withMenu;
+                        Manager.ControlManager.SetFill(withMenu);
+                        section = Manager.CreateSection(this, withMenu);
+                        section.MenuHolder = withMenu as IControlWithMenu;
+                        Sections.Add(section);
+                        section.SetSource(item);
+                    }
                     if (content is IControl || content is IComponent)
-                        page.Content = content;
+                        host.Content = content;
                     else if (content != null)
                     {
-                        section = Manager.CreateSection(this, page);
-                        Sections.Add(section);
-                        section.SetSource(content);
+                        var owner = section ?? this;
+                        var contentSection = Manager.CreateSection(owner, host);
+                        owner.Sections.Add(contentSection);
+                        contentSection.SetSource(content);
+                        section = section ?? contentSection;
                     }
                     pages.Add(item, (page, section));
                 }
@@ -653,7 +677,7 @@ namespace FenraNix.UI.Runtime
                 }
             }
             // The window's menu is set again when it is new or a button's state or caption changed.
-            if (_menu != null && Content is IControlWithMenu withMenu && (menuChanged || withMenu.MenuController.MergedMenu != _menu))
+            if (_menu != null && Menu is IControlWithMenu withMenu && (menuChanged || withMenu.MenuController.MergedMenu != _menu))
                 withMenu.MenuController.MergedMenu = _menu;
 
             foreach (var binding in View.PropertyBindings)

@@ -96,6 +96,8 @@ namespace FenraNix.UI.WinForms.Utils
         {
             if (sender is Control control)
                 Recreate(control);
+            // A control taken out of its parent (a closed page) is no longer seen.
+            OnVisibleChanged(sender, e);
         }
         private void OnVisibleChanged(object sender, EventArgs e)
         {

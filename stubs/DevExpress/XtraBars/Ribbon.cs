@@ -1,7 +1,9 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): the ribbon
 // (DevExpress.XtraBars.Ribbon). The ribbon holds pages, groups and item links and shows them as
-// two WinForms tool strips (page tabs, then the selected page's items); clicking a shown item
-// raises its ItemClick. Backstage and recent views are plain panels with button lists.
+// two WinForms tool strips (page tabs, then the selected page's items, wrapping to as many rows
+// as they take); clicking a shown item raises its ItemClick. A merged ribbon is hidden and its
+// pages, as they change, show on the ribbon it is merged into. Backstage and recent views are
+// plain panels with button lists.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -132,7 +134,7 @@ namespace DevExpress.XtraBars.Ribbon
     public class RibbonControl : Control, ISupportInitialize
     {
         private readonly ToolStrip _tabs = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
-        private readonly ToolStrip _items = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        private readonly ToolStrip _items = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden, LayoutStyle = ToolStripLayoutStyle.Flow };
         private RibbonPage _selectedPage;
         private int _updateCount;
         private RibbonBarManager _manager;
@@ -150,7 +152,12 @@ namespace DevExpress.XtraBars.Ribbon
             PageHeaderItemLinks.CollectionChanged += (s, e) => RefreshRibbon();
             Items.CollectionChanged += (s, e) => { foreach (BarItem i in Items) { i.Changed -= OnItemChanged; i.Changed += OnItemChanged; } };
             Height = 2 * 25;
+            AutoSize = true;
         }
+
+        /// <summary>As high as the page tabs and the rows the items wrap to at that width.</summary>
+        public override Size GetPreferredSize(Size proposedSize) =>
+            new Size(proposedSize.Width, _tabs.Height + _items.GetPreferredSize(new Size(proposedSize.Width, 0)).Height);
 
         public event EventHandler ApplicationButtonClick;
         public event EventHandler AfterApplicationButtonContentControlHidden;
@@ -210,6 +217,8 @@ namespace DevExpress.XtraBars.Ribbon
             UnMergeRibbon();
             MergedRibbon = ribbon;
             ribbon.MergeOwner = this;
+            ribbon.Visible = false;
+            if (ribbon.StatusBar != null) ribbon.StatusBar.Visible = false;
             MergedPages.AddRange(ribbon.Pages.Cast<RibbonPage>());
             RefreshRibbon();
             RaiseMerge(new RibbonMergeEventArgs(ribbon));
@@ -219,6 +228,8 @@ namespace DevExpress.XtraBars.Ribbon
         {
             if (MergedRibbon == null) return;
             MergedRibbon.MergeOwner = null;
+            MergedRibbon.Visible = true;
+            if (MergedRibbon.StatusBar != null) MergedRibbon.StatusBar.Visible = true;
             MergedRibbon = null;
             MergedPages.Clear();
             if (_selectedPage != null && !Pages.Contains(_selectedPage)) _selectedPage = null;
@@ -290,6 +301,17 @@ namespace DevExpress.XtraBars.Ribbon
                 }
             if (_statusBar != null)
                 FillStrip(_statusBar.Items, _statusBar.ItemLinks.Cast<BarItemLink>());
+            MergeOwner?.OnMergedRibbonChanged();
+        }
+
+        /// <summary>The merged ribbon changed: its pages as they are now show here, the selection staying on them.</summary>
+        private void OnMergedRibbonChanged()
+        {
+            var onMerged = _selectedPage != null && MergedPages.Contains(_selectedPage);
+            MergedPages.Clear();
+            MergedPages.AddRange(MergedRibbon.Pages.Cast<RibbonPage>());
+            if (onMerged && !MergedPages.Contains(_selectedPage)) _selectedPage = MergedPages.Cast<RibbonPage>().FirstOrDefault(p => p.Visible) ?? _selectedPage;
+            RefreshRibbon();
         }
 
         internal static void FillStrip(ToolStripItemCollection target, IEnumerable<BarItemLink> links, bool clear = true, ToolStripItemAlignment alignment = ToolStripItemAlignment.Left)

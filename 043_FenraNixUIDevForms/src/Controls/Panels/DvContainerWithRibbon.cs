@@ -17,7 +17,7 @@ namespace FenraNix.UI.DevForms.Controls.Panels
     /// Panel that hosts content under its own ribbon and status bar, and rebuilds the ribbon
     /// whenever the merged menu changes.
     /// </summary>
-    public class DvContainerWithRibbon : Panel, IContentControl, IControlWithMenu, IControlWithLayoutSuspend
+    public class DvContainerWithRibbon : Panel, IContentControl, IControlWithMenu, IControlWithLayoutSuspend, IControlWithCaption
     {
         private DvAbsoluteLayoutControl Container { get; } = new DvAbsoluteLayoutControl();
 
@@ -32,6 +32,11 @@ namespace FenraNix.UI.DevForms.Controls.Panels
         }
 
         public MenuController MenuController { get; } = new MenuController();
+
+        /// <summary>
+        /// The caption of the ribbon page that shows the menu.
+        /// </summary>
+        public string Caption { get; set; }
 
         public DvContainerWithRibbon()
         {

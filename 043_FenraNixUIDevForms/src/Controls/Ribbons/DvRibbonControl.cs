@@ -329,10 +329,10 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
                 return;
 
             // Uses the first ribbon on the containing form, or else on the form that hosts it. A
-            // host that already has a merged ribbon is left unchanged, so only one child is merged
-            // at a time.
+            // host that already has a merged ribbon still shown is left unchanged, so only one
+            // child is merged at a time; one whose page was just left gives way.
             var ribbon = form.Controls.OfType<DvRibbonControl>().FirstOrDefault() ?? form.Parent?.FindForm()?.Controls.OfType<DvRibbonControl>().FirstOrDefault();
-            if (ribbon != null && ribbon != this && ribbon.MergedRibbon == null)
+            if (ribbon != null && ribbon != this && (ribbon.MergedRibbon == null || WinFormsControlManager.CalculateVisibilityState(ribbon.MergedRibbon.Parent) != ControlVisibilityState.Visible))
                 ribbon.MergeRibbon(this);
         }
 

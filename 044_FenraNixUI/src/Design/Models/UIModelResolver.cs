@@ -27,6 +27,10 @@ namespace FenraNix.UI.Design.Models
 
         public UIPlatform Platform { get; }
         /// <summary>
+        /// A command the view shows as its button (or in its window's menu): no member's.
+        /// </summary>
+        internal static bool IsViewButton(UIElementCommand x) => x.IsVisible && x.ContextMemberName == null && !s_memberSections.Contains(x.Section);
+        /// <summary>
         /// The model being resolved.
         /// </summary>
         public UIModel Model { get; private set; }
@@ -409,7 +413,7 @@ namespace FenraNix.UI.Design.Models
             }
 
             var content = CreateGroupContent(model, root);
-            var buttons = model.MenuElements.Where(x => x.IsVisible && x.ContextMemberName == null && !s_memberSections.Contains(x.Section)).OrderBy(x => x.Order).ToList();
+            var buttons = model.MenuElements.Where(IsViewButton).OrderBy(x => x.Order).ToList();
             if (buttons.Count == 0)
                 return content;
 

@@ -84,6 +84,11 @@ namespace FenraNix.UI.Design.Views
         /// </summary>
         public bool IsWindow { get; set; }
         public UIWindowOptions WindowOptions { get; set; }
+        /// <summary>
+        /// The control with a menu the view is for when it is no window (a workspace's window):
+        /// the view is its menu, the commands.
+        /// </summary>
+        public FenraNix.UI.Controls.Menus.IControlWithMenu MenuHolder { get; set; }
     }
 
     /// <summary>
