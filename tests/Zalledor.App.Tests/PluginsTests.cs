@@ -69,6 +69,26 @@ namespace Zalledor.App.Tests
             Assert.Equal(new[] { ("A", 557.50m, "FA/1 Koszt KUP"), ("B", 557.50m, "FA/1 Koszt NKUP") }, lines.Select(x => (x.KontoWn, x.WartoscPLN, x.Opis)));
         }
 
+        [Fact]
+        public void HrModuleWindow_ItsMenuPageShowsItsButtonsWithinThePage()
+        {
+            m_app.Run(() => Zalledor.App.Windows.AllarenAppWindowManager.ShowModuleWindow("6c0b1d5e-3f2a-4b8e-9d71-2a4e5f8c9b10"));
+            var window = m_app.Dialog();
+            // The page opened by its link in the window's menu.
+            var link = window.Find<LinkLabel>(x => x.Text == "UnaHr menu");
+            m_app.Invoke(() => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+            Control page = null;
+            StartedApp.WaitFor(() => (page = window.Find<Control>(x => !(x is LinkLabel) && x.Text == "UnaHr menu" && All(x).OfType<Button>().Any())) != null, "the menu page");
+            var area = m_app.Invoke(() => page.ClientRectangle);
+            var bounds = m_app.Invoke(() => All(page).OfType<Button>().Select(x => page.RectangleToClient(x.Parent.RectangleToScreen(x.Bounds))).ToList());
+            window.Close();
+
+            Assert.Equal(16, bounds.Count);
+            Assert.All(bounds, x => Assert.True(area.Contains(x), x.ToString()));
+            Assert.Equal(16, bounds.Select(x => x.Location).Distinct().Count());
+        }
+
         private sealed class Fake : IDokument, ITranselem
         {
             public Fake[] Items;

@@ -99,7 +99,16 @@ namespace FenraNix.UI.WinForms.Design
                 return control;
             }
 
-            return base.VisitGridLayoutModel(model);
+            var grid = base.VisitGridLayoutModel(model);
+            // A grid with a row given the remaining height fills its view, its rows sized as the
+            // model gives them.
+            if (!model.AutoSize && grid is TableLayoutPanel table)
+            {
+                foreach (var row in model.RowDefinitions)
+                    table.RowStyles.Add(row.UnitType == GridUnitType.Star ? new RowStyle(SizeType.Percent, (float)row.Value) : row.UnitType == GridUnitType.Pixel ? new RowStyle(SizeType.Absolute, (float)row.Value) : new RowStyle(SizeType.AutoSize));
+                ControlManager.SetFill(grid);
+            }
+            return grid;
         }
         protected override object VisitGroupViewModel(UIGroupViewModel model)
         {
@@ -131,6 +140,9 @@ namespace FenraNix.UI.WinForms.Design
         protected override UIViewControl CreateListControl(UIDataControlModel model, ListControlSettings settings)
         {
             var viewControl = base.CreateListControl(model, settings);
+            // A list that is the whole view fills it.
+            if (WindowModel.Content == model)
+                ControlManager.SetFill(viewControl.Control);
 
             // Same binding as for trees: collection commands for this property get the list
             // control as Owner.

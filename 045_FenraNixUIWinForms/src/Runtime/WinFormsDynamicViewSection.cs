@@ -112,6 +112,14 @@ namespace FenraNix.UI.WinForms.Runtime
 
             if (!IsTopViewInitializing)
             {
+                // A sub-view replaced on its own (no view above it is being built, which would
+                // resume it) is resumed here.
+                if (!Root.IsViewInitializing)
+                {
+                    ResumeLayoutInternal();
+                    ClearResumeControls();
+                    content?.PerformLayout();
+                }
                 base.OnCurrentViewChanged();
                 return;
             }
@@ -122,14 +130,6 @@ namespace FenraNix.UI.WinForms.Runtime
             var form = content as Form;
             if (form != null)
             {
-                // Form size
-                if (iw is FormControllerBase fc && !fc.HasWindowSize)
-                {
-                    var size = GetPreferredFormSize(form);
-                    form.Size = size;
-                    fc.HasWindowSize = true;
-                }
-
                 form.Opacity = 0;
                 form.Visible = false;
                 Win32Native.SuspendWithCreate(content, null);
@@ -152,6 +152,17 @@ namespace FenraNix.UI.WinForms.Runtime
                 {
                     ResumeLayoutInternal();
                     PerformLayoutControl(content, true);
+
+                    // Form size, from the content laid out (shown, so that its controls count),
+                    // about the same centre
+                    if (iw is FormControllerBase fc && !fc.HasWindowSize)
+                    {
+                        var bounds = form.Bounds;
+                        form.Size = GetPreferredFormSize(form);
+                        if (form.StartPosition == FormStartPosition.CenterParent || form.StartPosition == FormStartPosition.CenterScreen)
+                            form.Location = new Point(bounds.X + (bounds.Width - form.Width) / 2, bounds.Y + (bounds.Height - form.Height) / 2);
+                        fc.HasWindowSize = true;
+                    }
                     SuspendLayoutInternal();
 
                     content.BeginInvoke(new Action(body3));

@@ -550,7 +550,20 @@ namespace DevExpress.XtraEditors
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemCheckEdit();
         public new RepositoryItemCheckEdit Properties => (RepositoryItemCheckEdit)PropertiesCore;
 
-        public override string Text { get => _box?.Text ?? base.Text; set { if (_box != null) _box.Text = value; else base.Text = value; } }
+        public override string Text
+        {
+            get => _box?.Text ?? base.Text;
+            set
+            {
+                if (_box == null) { base.Text = value; return; }
+                _box.Text = value;
+                // The box too: a layout suspended meanwhile may resume without docking it anew.
+                if (Properties?.AutoWidth == true) Width = _box.Width = GetPreferredSize(Size.Empty).Width;
+            }
+        }
+
+        /// <summary>The box's glyph, a gap and the caption, at the editor's height.</summary>
+        public override Size GetPreferredSize(Size proposedSize) => new Size(SystemInformation.MenuCheckSize.Width + 8 + TextRenderer.MeasureText(_box.Text, _box.Font).Width + _box.Padding.Horizontal, Height);
 
         public override object EditValue
         {

@@ -146,6 +146,8 @@ namespace DevExpress.XtraEditors.Repository
     {
         public bool AllowGrayed { get; set; }
         public bool HotTrackWhenReadOnly { get; set; } = true;
+        /// <summary>The editor is as wide as its caption.</summary>
+        public bool AutoWidth { get; set; }
     }
 
     public class RepositoryItemPictureEdit : RepositoryItem { }

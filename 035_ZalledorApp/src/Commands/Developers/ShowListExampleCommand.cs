@@ -196,6 +196,8 @@ namespace Zalledor.App.Commands.Developers
 
                 return result;
             }
+
+            public override string ToString() => Resources.Names.ShowListExampleCommand_Caption_Pokaz_przykladowy_dialog_z_listami;
         }
         private class ListExampleController
         {

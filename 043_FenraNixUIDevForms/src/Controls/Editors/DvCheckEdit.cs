@@ -54,6 +54,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
         {
             DevFormsStyleController.Register(this);
             VisualController = new WinFormsControlInfo(this);
+            Properties.AutoWidth = true;
             Text = string.Empty;
             Properties.HotTrackWhenReadOnly = false;
         }

@@ -11,7 +11,8 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
 {
     /// <summary>
     /// Children one below another in Controls order, each as wide as the control and as high as
-    /// it prefers; the control is as high as its children.
+    /// it prefers (a child set to fill keeps the height docking gives it); the control is as high
+    /// as its children.
     /// </summary>
     public class StackLayoutControl : Panel, IStackLayoutControl
     {
@@ -61,7 +62,7 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
         }
 
         private static int GetHeight(Control c, Size preferred)
-            => c.AutoSize || c is FenraNix.UI.Controls.IContainerControl ? System.Math.Max(preferred.Height, c.MinimumSize.Height) : c.Height;
+            => c.Dock != DockStyle.Fill && (c.AutoSize || c is FenraNix.UI.Controls.IContainerControl) ? System.Math.Max(preferred.Height, c.MinimumSize.Height) : c.Height;
 
         public IList GetChildren() => Controls;
         public object GetChildLayoutInfo(object child) => WinFormsControlManager.Default.GetChildLayoutInfoDefault(this, child);
@@ -106,6 +107,24 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
             WrapContents = wrapContents;
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
+        }
+
+        /// <summary>
+        /// A wrapping flow asked for its size at no width wraps within the width its ancestors
+        /// leave it: that of the nearest one not sized by its content.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            if (WrapContents && proposedSize.Width <= 1)
+            {
+                var used = Margin.Horizontal;
+                var p = Parent;
+                for (; p != null && p.AutoSize; p = p.Parent)
+                    used += p.Padding.Horizontal + p.Margin.Horizontal;
+                if (p != null && p.DisplayRectangle.Width > used)
+                    proposedSize = new Size(p.DisplayRectangle.Width - used, proposedSize.Height);
+            }
+            return base.GetPreferredSize(proposedSize);
         }
 
         public IList GetChildren() => Controls;
