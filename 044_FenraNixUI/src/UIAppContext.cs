@@ -6,8 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Controls.Menus;
+using FenraNix.UI.Runtime;
 using FenraNix.UI.Threading;
 using FenraNix.UI.Windows;
+using FenraNix.Utils;
 
 namespace FenraNix.UI
 {
@@ -277,6 +279,12 @@ namespace FenraNix.UI
                 case UICloseResult _:
                     CloseWindow(context);
                     return;
+                case UISaveLayoutStateResult _:
+                    // The context's views write their controls' layouts into their view models'
+                    // state containers.
+                    foreach (var section in GetSections(context))
+                        section.View?.SaveLayoutState();
+                    return;
                 case UIRequestOkResult _:
                     if (FindWindowByContext(context) is IWindowHandle window)
                     {
@@ -290,6 +298,23 @@ namespace FenraNix.UI
                 default:
                     throw new NotSupportedException("Command result " + result.GetType().Name + " is not supported.");
             }
+        }
+
+        /// <summary>
+        /// The views of the context: those of its window, or the view of a view model shown in an
+        /// open window with the views inside it.
+        /// </summary>
+        private IEnumerable<DynamicViewSection> GetSections(object context)
+        {
+            var manager = DynamicViewManager.FindByWindow(context) ?? (FindWindowByContext(context) as WindowContainer)?.Manager;
+            if (manager != null)
+                return manager.Root.Recursive(x => x.Sections);
+
+            return WindowManager.Windows.OfType<WindowContainer>().Where(x => x.Manager != null)
+                .SelectMany(x => x.Manager.Root.Recursive(y => y.Sections))
+                .Where(x => ReferenceEquals(x.ViewModel, context))
+                .SelectMany(x => x.Recursive(y => y.Sections))
+                .ToList();
         }
 
         /// <summary>

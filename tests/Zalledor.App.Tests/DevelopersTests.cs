@@ -75,7 +75,7 @@ namespace Zalledor.App.Tests
         public void ListExample_ShowsTheClientsOfAQueryOverTheClientsView_AndOfData_InItsGrids()
         {
             DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('A'), ('B')");
-            DbManager.ExecuteNonQuery("INSERT INTO tb_zdarzenia (zd_temat, zd_idklienta) VALUES ('Event', 1)");
+            DbManager.ExecuteNonQuery("INSERT INTO tb_zdarzenia (zd_temat, zd_idklienta) VALUES ('Event', 1), ('Zlevent', 150)");
             DbManager.ExecuteNonQuery("INSERT INTO tg_transakcje (tr_pelnynumer, tr_idnabywcy) VALUES ('FV 1', 1)");
             var window = m_app.Open(m_app.Command<ShowListExampleCommand>().Execute);
             // The grids of its client lists (the query's hidden until switched to), of the events
@@ -87,18 +87,27 @@ namespace Zalledor.App.Tests
             var rows = Rows();
             // Their views take their whole height in the dialog.
             var whole = m_app.Invoke(() => All(window.Form).OfType<GridControl>().All(x => x.Parent.Parent.Height > x.Height));
+            // Focusing the data's client 150 shows its events (and no document) only, then client 1
+            // its own.
+            void Focus(int row, string events, string documents)
+            {
+                m_app.Run(() => ((GridView)All(window.Form).OfType<GridControl>().ElementAt(1).MainView).FocusedRowHandle = row);
+                StartedApp.WaitFor(() => Rows()[2].StartsWith(events) && Rows()[3].StartsWith(documents), "the client's events and documents");
+            }
+            Focus(149, "1: ID=", "0: ");
+            Assert.Contains("|Temat=Zlevent|", Rows()[2]);
+            Focus(0, DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_zdarzenia WHERE zd_idklienta = 1") + ": ID=", DbManager.ExecuteScalar<int>("SELECT count(*) FROM tg_transakcje WHERE tr_idnabywcy = 1") + ": ID=");
             window.Close();
 
             Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient") + ": k_idklienta=", rows[0]);
             Assert.Equal("199: ID=1|Klient (ID)=1|Nazwa=Klient o ID = 1|Index Internal=0", rows[1]);
-            Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_zdarzenia") + ": ID=", rows[2]);
-            Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tg_transakcje") + ": ID=", rows[3]);
             Assert.True(whole);
         }
 
         [Fact]
         public void PrintCustomTest_BuildsItsTasks_ExportingTheOrdersListToASheet_AndShowsThePreview()
         {
+            DbManager.ExecuteNonQuery("INSERT INTO tg_planzlecen (pz_nazwa) VALUES ('Zlorder')");
             // The export's sheet is one new in the shared temp folder, named by the app (no other
             // file than the one the app takes can be given it); it stays there, as the command leaves it.
             var before = Directory.GetFiles(Path.GetTempPath(), "*.xlsx");
@@ -107,6 +116,12 @@ namespace Zalledor.App.Tests
             Assert.Contains("The screen \"Print templates\" is not available.", m_app.Message(m_app.Command<PrintCustomTestCommand>().Execute));
             var preview = m_app.Dialog();
             Assert.Equal("Preview", preview.Title);
+            // The orders list's document holds the orders' rows.
+            var text = Path.Combine(m_app.Folder, "orders.txt");
+            m_app.Open(() => preview.Find<Button>(x => x.Text == "Export").PerformClick()).ChooseFile(text);
+            StartedApp.WaitFor(() => File.Exists(text), text);
+            m_app.Run(() => { });
+            Assert.Contains("Zlorder", File.ReadAllText(text));
             preview.Close();
             Assert.NotEmpty(Directory.GetFiles(Path.GetTempPath(), "*.xlsx").Except(before));
         }

@@ -36,13 +36,16 @@ namespace Zalledor.App.Tests
 
             var window = m_app.Open(m_app.Commands.Single(x => x.Caption == "Importuj obiekty").Execute);
             m_app.Invoke(() => window.Find<LookUpEdit>().EditValue = "zd");
-            m_app.Open(window.Find<Button>(x => x.Text == "..." && x.Parent.GetType().Name == "DvFileEditControl").PerformClick).ChooseFile(file);
+            var picker = m_app.Open(window.Find<Button>(x => x.Text == "..." && x.Parent.GetType().Name == "DvFileEditControl").PerformClick);
+            picker.ChooseFile(file);
             m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Importuj").PerformClick());
             string[] Messages() => m_app.Rows(window.Form).Select(x => x["FileRowId"] + " " + x["Message"]).ToArray();
             StartedApp.WaitFor(() => Messages().LastOrDefault() == " Zakończono import", "the import's end");
             var messages = Messages();
             window.Close();
 
+            // The picker lists the sheets the field's UIFile names.
+            Assert.Contains("*.xls; *.xlsx", picker.Texts);
             Assert.Equal(new[] { " Wczytano wierszy: 3", "2 Wykonano wiersz 2", "3 Etap 1: Input string was not in a correct format.", "4 Wykonano wiersz 4" }, messages.Skip(1).Take(4));
             Assert.Equal("Import A 7;Import C 8", DbManager.ExecuteScalar<string>("SELECT string_agg(zd_temat || ' ' || zd_idprocedury, ';' ORDER BY zd_id) FROM tb_zdarzenia WHERE zd_temat LIKE 'Import %'"));
         }

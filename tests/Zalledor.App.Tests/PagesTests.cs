@@ -7,6 +7,7 @@ using System.Linq;
 using System.Xml.Linq;
 using DevExpress.XtraCharts;
 using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using ELMEVEX.App.Windows;
 using FenraNix.Reports.UI;
@@ -49,8 +50,9 @@ namespace Zalledor.App.Tests
             var control = m_app.Invoke(() => (ReportPageControl)window.Content);
             T Command<T>() => commands.OfType<T>().Single();
 
-            // Save layout to the database, then the default layout, then the one saved.
-            m_app.Run(() => ((UIThenResult)Command<SaveListReportStateToDbCommand>().ExecuteWithResult()).Next());
+            // Save layout to the database (as the page's menu runs it), then the default layout,
+            // then the one saved.
+            m_app.Invoke(() => UIManager.ExecuteAsync(control, Command<SaveListReportStateToDbCommand>().ExecuteWithResult())).GetAwaiter().GetResult();
             Assert.Contains("GridContext", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%"));
             var saved = control.GridContext;
             m_app.Run(Command<LoadDefaultListReportStateCommand>().Execute);
@@ -187,22 +189,42 @@ namespace Zalledor.App.Tests
             StartedApp.WaitFor(() => !Shown(), "the closed page's commands to go", 20);
         }
 
+        [Fact]
+        public void AReportPagesColumnWidthSavedFromItsMenu_ComesBackWhenThePageOpensAgain()
+        {
+            var page = AddPage("Zlrep layout", "Settings", out var window, out var commands);
+            GridColumn Column() => m_app.Invoke(() => ((GridView)((GridControl)((ReportPageControl)window.Content).ListControl).MainView).Columns[1]);
+            m_app.Run(() => Column().Width = 123);
+            m_app.Invoke(() => UIManager.ExecuteAsync(window.Content, commands.OfType<SaveListReportStateToDbCommand>().Single().ExecuteWithResult())).GetAwaiter().GetResult();
+            m_app.Run(window.Close);
+
+            window = OpenPage(page.Nazwa);
+            Assert.Equal(123, Column().Width);
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
-            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };
             ListReportManager.Pages.Add(page);
-            window = m_app.Invoke(() =>
-            {
-                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
-                return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == name), true);
-            });
+            window = OpenPage(name);
             // The window's commands as its controller takes them: by the page's view.
             commands = new AllarenAppCommandProvider(AllarenAppElementExportAttribute.GetContractNames(typeof(ReportPage), ListReportManager.GetCommandContractName(typeof(CompanyReportUnitManager), view)).ToArray())
                 .GetCommands().Select(x => x.Command).ToList();
             foreach (var command in commands)
                 command.Owner = window;
             return page;
+        }
+        private AppDesktopWindow OpenPage(string name)
+        {
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            return m_app.Invoke(() =>
+            {
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == name), true);
+            });
         }
     }
 }

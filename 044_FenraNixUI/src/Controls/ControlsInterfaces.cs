@@ -53,9 +53,9 @@ namespace FenraNix.UI.Controls
     public interface IControlWithLayoutState
     {
         /// <summary>
-        /// The control's layout, saved with its owner's state.
+        /// The control's layout, saved with its owner's state and given back to restore it.
         /// </summary>
-        object Layout { get; }
+        object Layout { get; set; }
     }
     public interface IControlWithLayoutSuspend
     {

@@ -321,7 +321,13 @@ namespace FenraNix.UI.Design
                 case UIControlKind.Lookup:
                     return Factory.CreateLookupEditCoreControl();
                 case UIControlKind.File:
-                    return Factory.CreateFileEditControl();
+                    {
+                        // The picker lists the extensions UIFile names.
+                        var control = Factory.CreateFileEditControl();
+                        if (control != null)
+                            control.Filter = property.GetAttribute<UIFileAttribute>()?.Extensions;
+                        return control;
+                    }
                 case UIControlKind.Static:
                     return Factory.CreateStaticControl();
                 case UIControlKind.Image:
@@ -448,9 +454,13 @@ namespace FenraNix.UI.Design
             RegisterControl(control);
             return Builder.View.FindControl(control);
         }
+        /// <summary>
+        /// Names the control's layout in the view model's state container: under the member's
+        /// name, or, for a control of no member, under the view model's type name ("Type/Name").
+        /// </summary>
         protected void RegisterControlLayoutState(UIViewControl control, UIProperty property, string name)
         {
-            control.LayoutStateName = property == null ? name : property.Name + "." + name;
+            control.LayoutStateName = property == null ? WindowModel.Logic?.Instance?.GetType().Name + "/" + name : property.Name + "." + name;
         }
 
         protected virtual void AddChild(object container, object child, UIVisualModel childModel, object layoutInfo)

@@ -208,6 +208,7 @@ namespace FenraNix.UI.Runtime
                     {
                         IsDataPreparing = false;
                     }
+                    View.RestoreLayoutState();
 
                     if (Container != null && Content != null)
                     {

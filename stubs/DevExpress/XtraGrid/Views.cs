@@ -590,6 +590,7 @@ namespace DevExpress.XtraGrid.Views.Base
             g.CurrentCellChanged += OnGridCurrentCellChanged;
             g.SelectionChanged += OnGridSelectionChanged;
             g.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
+            g.ColumnWidthChanged += OnColumnWidthChanged;
             g.ColumnDisplayIndexChanged += OnColumnDisplayIndexChanged;
             g.CellBeginEdit += OnCellBeginEdit;
             g.CellEndEdit += OnCellEndEdit;
@@ -607,6 +608,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 g.CurrentCellChanged -= OnGridCurrentCellChanged;
                 g.SelectionChanged -= OnGridSelectionChanged;
                 g.ColumnHeaderMouseClick -= OnColumnHeaderMouseClick;
+                g.ColumnWidthChanged -= OnColumnWidthChanged;
                 g.ColumnDisplayIndexChanged -= OnColumnDisplayIndexChanged;
                 g.CellBeginEdit -= OnCellBeginEdit;
                 g.CellEndEdit -= OnCellEndEdit;
@@ -711,6 +713,14 @@ namespace DevExpress.XtraGrid.Views.Base
             foreach (DataGridViewColumn col in GridControl.Grid.Columns)
                 if (col.Tag is GridColumn c) c.VisibleIndex = col.DisplayIndex;
             ColumnPositionChanged?.Invoke(this, EventArgs.Empty);
+            RaiseLayout();
+        }
+
+        /// <summary>A column the user widened or narrowed keeps its new width.</summary>
+        private void OnColumnWidthChanged(object sender, DataGridViewColumnEventArgs e)
+        {
+            if (_syncGrid > 0 || !(e.Column.Tag is GridColumn c)) return;
+            c.Width = e.Column.Width;
             RaiseLayout();
         }
 

@@ -82,12 +82,14 @@ namespace Zalledor.App.Commands.Developers
                 get => _clientsQueryListFocusedRow;
                 set
                 {
-                    // Only a real change of focus clears the dependent lists, so their next read
-                    // rebuilds them with the new client filter.
+                    // Only a real change of focus clears the dependent lists and shows them
+                    // again: their next read rebuilds them with the new client filter.
                     if (SetValue(nameof(ClientsQueryListFocusedRow), ref _clientsQueryListFocusedRow, value))
                     {
                         _eventsList = null;
                         _documentsList = null;
+                        CallPropertyChanged(nameof(EventsList));
+                        CallPropertyChanged(nameof(DocumentsList));
                     }
                 }
             }
@@ -110,6 +112,8 @@ namespace Zalledor.App.Commands.Developers
                     {
                         _eventsList = null;
                         _documentsList = null;
+                        CallPropertyChanged(nameof(EventsList));
+                        CallPropertyChanged(nameof(DocumentsList));
                     }
                 }
             }

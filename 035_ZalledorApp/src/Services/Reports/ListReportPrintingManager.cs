@@ -5,6 +5,8 @@ using System.Linq;
 using FenraNix.Reports.Data;
 using FenraNix.Reports.Settings;
 using FenraNix.Reports.UI;
+using FenraNix.UI.ComponentModel;
+using FenraNix.UI.Components;
 using Zalledor.Services.Printing;
 using Zalledor.Services.Printing.AllarenDocuments;
 using Zalledor.UI.Reports.Commands;
@@ -25,6 +27,11 @@ namespace Zalledor.Services.Reports
         /// </summary>
         public static PrintDocument CreatePrintSourceFromControl(ListReportControlInfo info)
         {
+            // A list with no column of its own takes the columns of its view, as its grid does.
+            var list = info.Component.List;
+            if (list.Context.SectionData.Count == 0)
+                foreach (var column in ((ICustomItemTypeColumnsDescriptorProvider)list).GetTypeColumnsDescriptor().Columns.Where(x => x.Column.CustomColumnProvider == null))
+                    column.Column.PrepareContext(new DataSourceContext(list));
             var data = info.Component.GetDataSource();
             data.LoadAll();
             var columns = ((ITypedList)data).GetItemProperties(null).Cast<PropertyDescriptor>()

@@ -314,6 +314,8 @@ namespace FenraNix.Reports.UI
         {
             _list = null;
             _needReload = false;
+            // The view reads the list anew.
+            PropertyChanged?.Invoke(this, new(nameof(List)));
         }
         private void ResetFilters()
         {

@@ -532,8 +532,15 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         public void PopulateColumns(bool force = false)
         {
             var adapter = GridControl.DataSource as DataSourceAdapter;
-            if (!(adapter?.DataSource is ICustomItemTypeColumnsDescriptorProvider provider) || Columns.Count > 0 && !force)
+            if (!(adapter?.DataSource is ICustomItemTypeColumnsDescriptorProvider provider))
                 return;
+            // Columns made for an earlier source tell the new one what they read.
+            if (Columns.Count > 0 && !force)
+            {
+                foreach (var column in Columns)
+                    column.ColumnDescriptor.PrepareContext(adapter.DataContext);
+                return;
+            }
             Columns.Clear();
             foreach (var descriptor in provider.GetTypeColumnsDescriptor().Columns.Where(x => x.Column.CustomColumnProvider == null))
             {

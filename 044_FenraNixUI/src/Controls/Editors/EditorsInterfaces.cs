@@ -53,6 +53,10 @@ namespace FenraNix.UI.Controls.Editors
     }
     public interface IFileEditControl : IEditControl, IControlWithReadOnly
     {
+        /// <summary>
+        /// The extensions the picker lists (".xls, .xlsx"); null lists every file.
+        /// </summary>
+        string Filter { get; set; }
     }
     public interface IImageEditControl
     {

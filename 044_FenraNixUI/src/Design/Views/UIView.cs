@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using FenraNix.UI.Annotations;
 using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Design.Descriptors;
 using FenraNix.UI.Design.ViewModels;
@@ -135,7 +136,13 @@ namespace FenraNix.UI.Design.Views
             eventInfo.AddEventHandler(instance, Delegate.CreateDelegate(eventInfo.EventHandlerType, run.Target, run.Method));
         }
         public void AddPartial(string property, object placeholder) => View.Partials.Add(new KeyValuePair<string, object>(property, placeholder));
-        public void AddPropertyBinding(object control, UIProperty property) => View.PropertyBindings.Add(new KeyValuePair<object, UIProperty>(control, property));
+        public void AddPropertyBinding(object control, UIProperty property)
+        {
+            View.PropertyBindings.Add(new KeyValuePair<object, UIProperty>(control, property));
+            // The control of a member with UILayoutState keeps its layout under the attribute's key.
+            if (property.GetAttribute<UILayoutStateAttribute>() is UILayoutStateAttribute layoutState && View.FindControl(control) is UIViewControl viewControl)
+                viewControl.LayoutStateName = layoutState.LayoutStateKey;
+        }
         public void AddCommandBinding(object control, UIElementCommand command) => View.CommandBindings.Add(new KeyValuePair<object, UIElementCommand>(control, command));
 
         public virtual void Finish()

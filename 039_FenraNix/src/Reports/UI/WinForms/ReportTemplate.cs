@@ -39,17 +39,20 @@ namespace FenraNix.Reports.UI.WinForms
 
             if (listAttribute != null)
             {
-                if (!string.IsNullOrEmpty(listAttribute.FocusedItemProperty))
+                if (!string.IsNullOrEmpty(listAttribute.FocusedItemProperty ?? listAttribute.FocusedRowProperty))
                 {
                     // CheckProperty resolves the named host property; the focused record binding
-                    // is not two-way like the view binding.
-                    var foucedItemProperty = context.ContextDescriptor.Model.CheckProperty(listAttribute.FocusedItemProperty).BindingDescriptor;
+                    // is not two-way like the view binding: the list's focus changes write the
+                    // host's member.
+                    var foucedItemProperty = context.ContextDescriptor.Model.CheckProperty(listAttribute.FocusedItemProperty ?? listAttribute.FocusedRowProperty).BindingDescriptor;
                     partial.AddBindingWithDifferentTarget(viewModel, nameof(ReportComponentForListReportView.FocusedRecord), foucedItemProperty, false);
+                    viewModel.FocusedRecordChanged += (s, e) => foucedItemProperty.Setter?.Invoke(partial.Model, viewModel.FocusedRecord);
                 }
-                if (!string.IsNullOrEmpty(listAttribute.SelectedItemsProperty))
+                if (!string.IsNullOrEmpty(listAttribute.SelectedItemsProperty ?? listAttribute.SelectedRowsProperty))
                 {
-                    var selectedItemsProperty = context.ContextDescriptor.Model.CheckProperty(listAttribute.SelectedItemsProperty).BindingDescriptor;
+                    var selectedItemsProperty = context.ContextDescriptor.Model.CheckProperty(listAttribute.SelectedItemsProperty ?? listAttribute.SelectedRowsProperty).BindingDescriptor;
                     partial.AddBindingWithDifferentTarget(viewModel, nameof(ReportComponentForListReportView.SelectedRecords), selectedItemsProperty, false);
+                    viewModel.SelectedRecordsChanged += (s, e) => selectedItemsProperty.Setter?.Invoke(partial.Model, viewModel.SelectedRecords);
                 }
 
                 if (!string.IsNullOrEmpty(listAttribute.EnterCommand))
