@@ -86,7 +86,11 @@ namespace Zalledor.App.Tests
                 var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
                 // The rows as its grid shows them.
                 var rows = m_app.Rows(panel).ToDictionary(x => x["FileName"]);
+                // Its columns share the grid's width as their sizes give (5:1:2).
+                System.Collections.Generic.IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
+                var widths = m_app.Invoke(() => All(panel).OfType<DataGridView>().First().Columns.Cast<DataGridViewColumn>().Select(x => x.Width).ToList());
                 m_app.Invoke(() => panel.Visible = false);
+                Assert.True(widths[0] > 4 * widths[1] && widths[1] > 60, string.Join(", ", widths));
 
                 Assert.Equal(new[] { ApplicationInfo.AllarenBuildVersionString, "Zgodna z wersją programu" }, new[] { rows["package.info"]["Patch"], rows["package.info"]["Status"] });
                 Assert.Equal(new[] { "1.0.0.0", "Inna wersja niż program" }, new[] { rows["Zalledor.App.exe"]["Patch"], rows["Zalledor.App.exe"]["Status"] });

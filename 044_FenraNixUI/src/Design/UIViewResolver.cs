@@ -383,10 +383,13 @@ namespace FenraNix.UI.Design
             return Builder.View.FindControl(control);
         }
         /// <summary>
-        /// The modelled columns as columns of the grid's own kind, in their order.
+        /// The modelled columns as columns of the grid's own kind, in their order, in one batch
+        /// (whose end settles the grid's column widths).
         /// </summary>
         protected virtual void AddColumns(IGridControl control, ListControlSettings settings)
         {
+            var batch = control as IControlWithBatchUpdate;
+            batch?.BeginUpdate();
             foreach (var column in settings.Columns)
             {
                 var gridColumn = control.CreateColumn(new ComponentModel.PropertyColumnDescriptor(column.Descriptor));
@@ -398,6 +401,7 @@ namespace FenraNix.UI.Design
                 control.Columns.Add(gridColumn);
                 gridColumn.VisibleIndex = control.Columns.Count - 1;
             }
+            batch?.EndUpdate();
         }
         /// <summary>
         /// The details of the list's focused item: the view of the member that holds it.

@@ -218,6 +218,10 @@ namespace DevExpress.XtraBars.Ribbon
             MergedRibbon = ribbon;
             ribbon.MergeOwner = this;
             ribbon.Visible = false;
+            // Hidden again once its parent is shown: Mono maps a hidden child with a parent shown
+            // meanwhile, so that it covered the content under it.
+            if (ribbon.IsHandleCreated)
+                ribbon.BeginInvoke(new Action(() => { if (ribbon.MergeOwner == null) return; ribbon.Visible = true; ribbon.Visible = false; }));
             if (ribbon.StatusBar != null) ribbon.StatusBar.Visible = false;
             MergedPages.AddRange(ribbon.Pages.Cast<RibbonPage>());
             RefreshRibbon();

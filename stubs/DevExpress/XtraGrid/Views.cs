@@ -639,6 +639,10 @@ namespace DevExpress.XtraGrid.Views.Base
                         HeaderText = c.GetCaption(),
                         Name = c.FieldName,
                         Width = Math.Max(c.MinWidth, c.Width),
+                        // Filling the grid (ColumnAutoWidth), the columns share it by their widths;
+                        // a fixed one keeps its own.
+                        FillWeight = Math.Max(1, c.Width),
+                        AutoSizeMode = c.OptionsColumn.FixedWidth ? DataGridViewAutoSizeColumnMode.None : DataGridViewAutoSizeColumnMode.NotSet,
                         Frozen = false,
                         ReadOnly = !OptionsBehavior.Editable || OptionsBehavior.ReadOnly || !c.OptionsColumn.AllowEdit || c.OptionsColumn.ReadOnly,
                         SortMode = DataGridViewColumnSortMode.Programmatic,

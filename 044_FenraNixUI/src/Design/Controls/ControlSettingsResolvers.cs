@@ -94,10 +94,11 @@ namespace FenraNix.UI.Design.Controls
                         Editable = x.Property.Setter != null && (x.Column == null || (x.Column.ColumnType & UIListColumnType.Read) == 0),
                         Visible = x.Column?.Hidden != true,
                         GroupIndex = x.Column?.GroupIndex ?? -1,
-                        AutoSize = x.Column?.AutoSize == true || x.Column?.SizeMode == UIListColumnSizeMode.Fill,
+                        AutoSize = x.Column?.AutoSize == true || x.Column?.SizeMode == UIListColumnSizeMode.Fill || x.Column?.SizeMode == UIListColumnSizeMode.Automatic,
                         DisplayFormat = x.Column?.Format,
                         Attributes = x.Property.Attributes
                     };
+                    // A size is the column's width; shared out among the columns sized by the list.
                     if (x.Column?.Size > 0)
                         column.Width = x.Column.Size;
                     if (x.Column?.HasAlignment == true)
