@@ -221,7 +221,7 @@ namespace DevExpress.XtraBars.Ribbon
             // Hidden again once its parent is shown: Mono maps a hidden child with a parent shown
             // meanwhile, so that it covered the content under it.
             if (ribbon.IsHandleCreated)
-                ribbon.BeginInvoke(new Action(() => { if (ribbon.MergeOwner == null) return; ribbon.Visible = true; ribbon.Visible = false; }));
+                ribbon.BeginInvoke(new Action(() => { if (ribbon.MergeOwner == null || ribbon.IsDisposed || ribbon.Disposing) return; ribbon.Visible = true; ribbon.Visible = false; }));
             if (ribbon.StatusBar != null) ribbon.StatusBar.Visible = false;
             MergedPages.AddRange(ribbon.Pages.Cast<RibbonPage>());
             RefreshRibbon();
@@ -232,8 +232,12 @@ namespace DevExpress.XtraBars.Ribbon
         {
             if (MergedRibbon == null) return;
             MergedRibbon.MergeOwner = null;
-            MergedRibbon.Visible = true;
-            if (MergedRibbon.StatusBar != null) MergedRibbon.StatusBar.Visible = true;
+            // Shown again unless it goes with its window.
+            if (!MergedRibbon.IsDisposed && !MergedRibbon.Disposing)
+            {
+                MergedRibbon.Visible = true;
+                if (MergedRibbon.StatusBar != null) MergedRibbon.StatusBar.Visible = true;
+            }
             MergedRibbon = null;
             MergedPages.Clear();
             if (_selectedPage != null && !Pages.Contains(_selectedPage)) _selectedPage = null;
