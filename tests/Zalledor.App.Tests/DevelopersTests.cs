@@ -80,18 +80,17 @@ namespace Zalledor.App.Tests
             var window = m_app.Open(m_app.Command<ShowListExampleCommand>().Execute);
             // The grids of its client lists (the query's hidden until switched to), of the events
             // and of the documents show their rows in the columns of their views.
-            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
-            string[] Rows() => m_app.Invoke(() => All(window.Form).OfType<GridControl>().Take(4).Select(x => (GridView)x.MainView)
+            string[] Rows() => m_app.Invoke(() => StartedApp.All(window.Form).OfType<GridControl>().Take(4).Select(x => (GridView)x.MainView)
                 .Select(x => x.RowCount + ": " + string.Join("|", x.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().Select(c => c.Caption + "=" + (x.RowCount > 0 ? x.GetRowCellDisplayText(0, c) : "")))).ToArray());
             StartedApp.WaitFor(() => Rows().Length == 4 && Rows().All(x => !x.StartsWith("0:")), "the lists' rows");
             var rows = Rows();
             // Their views take their whole height in the dialog.
-            var whole = m_app.Invoke(() => All(window.Form).OfType<GridControl>().All(x => x.Parent.Parent.Height > x.Height));
+            var whole = m_app.Invoke(() => StartedApp.All(window.Form).OfType<GridControl>().All(x => x.Parent.Parent.Height > x.Height));
             // Focusing the data's client 150 shows its events (and no document) only, then client 1
             // its own.
             void Focus(int row, string events, string documents)
             {
-                m_app.Run(() => ((GridView)All(window.Form).OfType<GridControl>().ElementAt(1).MainView).FocusedRowHandle = row);
+                m_app.Run(() => ((GridView)StartedApp.All(window.Form).OfType<GridControl>().ElementAt(1).MainView).FocusedRowHandle = row);
                 StartedApp.WaitFor(() => Rows()[2].StartsWith(events) && Rows()[3].StartsWith(documents), "the client's events and documents");
             }
             Focus(149, "1: ID=", "0: ");

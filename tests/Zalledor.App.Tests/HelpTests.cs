@@ -87,8 +87,7 @@ namespace Zalledor.App.Tests
                 // The rows as its grid shows them.
                 var rows = m_app.Rows(panel).ToDictionary(x => x["FileName"]);
                 // Its columns share the grid's width as their sizes give (5:1:2).
-                System.Collections.Generic.IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
-                var widths = m_app.Invoke(() => All(panel).OfType<DataGridView>().First().Columns.Cast<DataGridViewColumn>().Select(x => x.Width).ToList());
+                var widths = m_app.Invoke(() => StartedApp.All(panel).OfType<DataGridView>().First().Columns.Cast<DataGridViewColumn>().Select(x => x.Width).ToList());
                 m_app.Invoke(() => panel.Visible = false);
                 Assert.True(widths[0] > 4 * widths[1] && widths[1] > 60, string.Join(", ", widths));
 

@@ -179,8 +179,7 @@ namespace Zalledor.App.Tests
             var page = AddPage("Zlrep ribbon", "Settings", out var window, out var commands);
             var print = m_app.Invoke(() => commands.OfType<PrintOrExportListReportCommand>().Single().Caption);
             // The buttons a person sees on the main window's bars (none only in an overflow list).
-            IEnumerable<Control> All(Control root) => new[] { root }.Concat(root.Controls.Cast<Control>().SelectMany(All));
-            bool Shown() => m_app.Invoke(() => All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
+            bool Shown() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
                 .SelectMany(x => x.Items.Cast<ToolStripItem>()).Any(x => x.Text == print && x.Visible && x.Placement == ToolStripItemPlacement.Main));
 
             StartedApp.WaitFor(Shown, "the page's commands on the ribbon", 20);

@@ -77,11 +77,10 @@ namespace Zalledor.App.Tests
             // The page opened by its link in the window's menu.
             var link = window.Find<LinkLabel>(x => x.Text == "UnaHr menu");
             m_app.Invoke(() => typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
-            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
             Control page = null;
-            StartedApp.WaitFor(() => (page = window.Find<Control>(x => !(x is LinkLabel) && x.Text == "UnaHr menu" && All(x).OfType<Button>().Any())) != null, "the menu page");
+            StartedApp.WaitFor(() => (page = window.Find<Control>(x => !(x is LinkLabel) && x.Text == "UnaHr menu" && StartedApp.All(x).OfType<Button>().Any())) != null, "the menu page");
             var area = m_app.Invoke(() => page.ClientRectangle);
-            var bounds = m_app.Invoke(() => All(page).OfType<Button>().Select(x => page.RectangleToClient(x.Parent.RectangleToScreen(x.Bounds))).ToList());
+            var bounds = m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Select(x => page.RectangleToClient(x.Parent.RectangleToScreen(x.Bounds))).ToList());
             window.Close();
 
             Assert.Equal(16, bounds.Count);

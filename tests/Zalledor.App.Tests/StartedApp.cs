@@ -87,11 +87,15 @@ namespace Zalledor.App.Tests
         public T Command<T>() => Commands.OfType<T>().Single();
 
         /// <summary>
+        /// The control and all controls inside it.
+        /// </summary>
+        internal static IEnumerable<Control> All(Control root) => new[] { root }.Concat(root.Controls.Cast<Control>().SelectMany(All));
+
+        /// <summary>
         /// The rows the first grid in the control shows: each row's cell texts by column field.
         /// </summary>
         public List<Dictionary<string, string>> Rows(Control root) => Invoke(() =>
         {
-            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
             var view = (DevExpress.XtraGrid.Views.Base.ColumnView)All(root).OfType<DevExpress.XtraGrid.GridControl>().First().MainView;
             return Enumerable.Range(0, view.RowCount).Select(i => view.Columns.Cast<DevExpress.XtraGrid.Columns.GridColumn>().ToDictionary(c => c.FieldName, c => view.GetRowCellDisplayText(i, c))).ToList();
         });
@@ -160,8 +164,6 @@ namespace Zalledor.App.Tests
                     .Concat(new[] { form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string })
                     .Where(x => !string.IsNullOrEmpty(x)).ToList());
             }
-
-            private static IEnumerable<Control> All(Control root) => new[] { root }.Concat(root.Controls.Cast<Control>().SelectMany(All));
 
             public T Find<T>(Func<T, bool> match = null) where T : Control =>
                 m_app.Invoke(() => All(Form).OfType<T>().FirstOrDefault(x => match == null || match(x)));

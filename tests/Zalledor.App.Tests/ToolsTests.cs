@@ -63,9 +63,8 @@ namespace Zalledor.App.Tests
         public void RebuildPermissionsSystems_CheckBoxesShowTheirCaptionsWhole()
         {
             var window = m_app.Open(m_app.Command<RebuildPermissionsSystemsCommand>().Execute);
-            IEnumerable<Control> All(Control c) => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All));
             // Each box's room beside its caption, past its glyph.
-            var spare = m_app.Invoke(() => All(window.Form).OfType<CheckBox>().Select(x => x.Width - TextRenderer.MeasureText(x.Text, x.Font).Width).ToList());
+            var spare = m_app.Invoke(() => StartedApp.All(window.Form).OfType<CheckBox>().Select(x => x.Width - TextRenderer.MeasureText(x.Text, x.Font).Width).ToList());
             window.Close();
             Assert.Equal(2, spare.Count);
             Assert.All(spare, x => Assert.True(x > SystemInformation.MenuCheckSize.Width, x.ToString()));
