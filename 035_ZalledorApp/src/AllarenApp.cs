@@ -666,8 +666,9 @@ namespace Zalledor.App
       {
         AllarenApp.MainWindow.Close();
         // Dispose is posted rather than called, so it runs after the current close handling has
-        // returned on this thread.
-        SynchronizationContext.Current.Post((SendOrPostCallback) (x => AllarenApp.MainWindow.Dispose()), (object) null);
+        // returned on this thread. The window closed is passed with it: the post may not run until
+        // the loading screen's loop, when MainWindow is already the new window.
+        SynchronizationContext.Current.Post((SendOrPostCallback) (x => ((IAppMainWindow) x).Dispose()), (object) AllarenApp.MainWindow);
         // Nothing is rebuilt here. The work runs later, from the restart loop in Run, after the
         // old window's message loop has ended.
         AllarenApp.m_restartAction = (Action) (() =>
@@ -705,8 +706,9 @@ namespace Zalledor.App
           }
           // This stores the new window's run loop as the next restart action, which Run then
           // executes. If the plan did not reach the RunApp step, action stays null and the loop
-          // ends.
-          AllarenApp.m_restartAction = action;
+          // ends. A restart asked for from the new window while the loading screen's loop still
+          // ran (it closed that window) is kept in its place.
+          AllarenApp.m_restartAction = AllarenApp.m_restartAction ?? action;
         });
       }
       catch (Exception ex)

@@ -193,8 +193,12 @@ namespace Zalledor.App.Tests
 
         public void Dispose()
         {
+            // A run that lost its main window (a failed restart) still shows its failure's message
+            // on the app's thread, in a loop that the test host's unloading cannot end: it is closed.
             if (MainForm != null)
                 Begin(new Action(AllarenApp.CloseMainWindow));
+            else
+                Application.OpenForms.Cast<Form>().FirstOrDefault()?.BeginInvoke(new Action(Application.ExitThread));
             m_thread.Join(TimeSpan.FromSeconds(60));
             Database.Dispose();
             Directory.Delete(Folder, true);
