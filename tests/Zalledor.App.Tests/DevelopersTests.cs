@@ -48,7 +48,7 @@ namespace Zalledor.App.Tests
         {
             Assert.False(AllarenAppContext.DeveloperMode);
             var group = m_app.Commands.Where(x => x.GroupId == AllarenAppCommandGroupIds.Programisci).ToList();
-            Assert.Equal(12, group.Count);
+            Assert.Equal(14, group.Count);
             Assert.All(group, x => Assert.False(x.Status.IsVisible, x.GetType().Name));
 
             // The bot services keep their addresses and arguments as settings, then fail: no B2B web app here, no licence.
@@ -58,6 +58,19 @@ namespace Zalledor.App.Tests
             foreach (var (command, text) in new (AllarenAppCommand, string)[] { (m_app.Command<ShowDictionariesCommand>(), "The dialog \"SlownikiD\""), (m_app.Command<ViewProcedureTestCommand>(), "The screen \"View procedure mAllaren\"") })
             {
                 Assert.Contains(text + " is not available.", m_app.Message(command.Execute));
+            }
+        }
+
+        [Fact]
+        public void StyleColourLists_OfTheGroup_ShowTheColoursOfTheStyles()
+        {
+            foreach (var command in new AllarenAppCommand[] { m_app.Command<ShowAllarenStyleColorsCommand>(), m_app.Command<ShowDvStyleColorsCommand>() })
+            {
+                m_app.Run(command.Execute);
+                var panel = m_app.Invoke(() => (Panel)m_app.MainForm.Controls[0]);
+                var rows = m_app.Rows(panel);
+                m_app.Invoke(() => panel.Visible = false);
+                Assert.Contains(rows, x => x["Color"].StartsWith("RGB("));
             }
         }
 

@@ -4,12 +4,14 @@ using System.IO;
 using System.IO.Compression;
 using System.Windows.Forms;
 using System.Linq;
+using System.Reflection;
 using System.Xml.Linq;
 using DevExpress.XtraCharts;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using ELMEVEX.App.Windows;
+using ELMEVEX.App.Windows.Toolboxes;
 using FenraNix.Reports.UI;
 using FenraNix.UI;
 using Xunit;
@@ -125,6 +127,39 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
+        public void AReportPageAddedInItsList_IsInMyPagesAtOnce_OpensFromIt_AndDeletedIsGone()
+        {
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            var menu = m_app.Invoke(() => ((NavMenuToolbar)desktop.Windows.Single(x => x.Identity.Definition is NavMenuToolbarDefinition).Content).Control);
+            // The group of the desktop's menu that shows the item, and the item's link.
+            (string group, LinkLabel link) Item(string caption) => m_app.Invoke(() =>
+            {
+                foreach (var g in menu.Groups)
+                    g.Expanded = true;
+                return (menu.Groups.FirstOrDefault(g => g.Items.Any(x => x.Caption == caption))?.Caption, StartedApp.All((Control)menu).OfType<LinkLabel>().FirstOrDefault(x => x.Text == caption));
+            });
+
+            var list = new ReportPageListViewModel();
+            list.Add();
+            list.FocusedPage.ViewName = "Settings";
+            list.FocusedPage.Name = "Zlrep menu";
+            StartedApp.WaitFor(() => Item("Zlrep menu").link != null, "the page in the menu", 30);
+            Assert.Equal("Moje zakładki", Item("Zlrep menu").group.Trim());
+            // Each window once: the menu shown again holds no item of before twice.
+            var items = m_app.Invoke(() => StartedApp.All((Control)menu).OfType<LinkLabel>().Select(x => x.Text).ToList());
+            Assert.Equal(items.Distinct(), items);
+            var link = Item("Zlrep menu").link;
+            m_app.Run(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+            var window = m_app.Invoke(() => desktop.ActiveWindow);
+            Assert.Equal("Zlrep menu", window.Caption);
+            Assert.IsType<ReportPageControl>(m_app.Invoke(() => window.Content));
+
+            m_app.Run(window.Close);
+            list.Delete();
+            StartedApp.WaitFor(() => Item("Zlrep menu").link == null, "the deleted page to leave the menu", 30);
+        }
+
+        [Fact]
         public void AClientsPage_PrintsThroughThePreviewToPdfAndText_EveryColumnInPlace()
         {
             DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa, k_miejscowosc) VALUES ('Zlrep A', 'Sopot'), (NULL, 'Gdynia')");
@@ -174,18 +209,23 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void AnActivePagesCommandsAreOnTheMainWindowsRibbon_AndGoWhenItCloses()
+        public void AnActivePagesCommandsAreOnTheMainWindowsRibbon_AndGoWhenItsTabsCloseButtonClosesIt()
         {
             var page = AddPage("Zlrep ribbon", "Settings", out var window, out var commands);
             var print = m_app.Invoke(() => commands.OfType<PrintOrExportListReportCommand>().Single().Caption);
             // The buttons a person sees on the main window's bars (none only in an overflow list).
-            bool Shown() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
-                .SelectMany(x => x.Items.Cast<ToolStripItem>()).Any(x => x.Text == print && x.Visible && x.Placement == ToolStripItemPlacement.Main));
+            List<ToolStripItem> Buttons() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
+                .SelectMany(x => x.Items.Cast<ToolStripItem>()).Where(x => x.Visible && x.Placement == ToolStripItemPlacement.Main).ToList());
+            bool Shown() => Buttons().Any(x => x.Text == print);
 
             StartedApp.WaitFor(Shown, "the page's commands on the ribbon", 20);
             ListReportManager.Pages.Remove(page);
-            m_app.Run(window.Close);
+            // The close button beside the page's tab.
+            var close = m_app.Invoke(() => Buttons().Single(x => x.Text == "×" && x.Owner.Items[x.Owner.Items.IndexOf(x) - 1].Text == page.Nazwa));
+            m_app.Run(close.PerformClick);
+            StartedApp.WaitFor(() => window.IsClosed, "the page's window to close", 20);
             StartedApp.WaitFor(() => !Shown(), "the closed page's commands to go", 20);
+            Assert.DoesNotContain(Buttons(), x => x.Text == page.Nazwa);
         }
 
         [Fact]

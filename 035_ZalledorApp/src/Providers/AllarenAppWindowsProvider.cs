@@ -40,12 +40,13 @@ namespace Zalledor.App.Providers
             m_isModuleWindow = isModuleWindow;
             m_useEmptyGuidAsDefaultInstanceId = useEmptyGuidAsDefaultInstanceId;
 
-            // Any settings change, rename or favourite registration rebuilds the identity
-            // collection.
+            // Any settings change, rename, favourite registration or report page stored or deleted
+            // rebuilds the identity collection.
             AllarenSettings.GeneralSettingsChanged += OnCollectionChanged;
             AllarenAppWindowManager.InstanceRenamed += OnCollectionChanged;
             AllarenAppDocumentManager.UserInstanceRegister += OnCollectionChanged;
             AllarenAppDocumentManager.UserInstanceUnregister += OnCollectionChanged;
+            ListReportManager.PagesChanged += OnCollectionChanged;
         }
 
         #endregion

@@ -1,3 +1,5 @@
+using FenraNix.UI.BlazorForms.Controls;
+using FenraNix.UI.Components;
 using FenraNix.UI.Runtime;
 
 namespace FenraNix.UI.BlazorForms.Runtime
@@ -25,6 +27,19 @@ namespace FenraNix.UI.BlazorForms.Runtime
             }
 
             base.OnCurrentViewChanged();
+        }
+
+        /// <summary>
+        /// An editor whose member is in error or valid carries the input class of that state;
+        /// any other state clears it.
+        /// </summary>
+        protected override bool SetStyleForDataState(object control, DataStateType stateType)
+        {
+            if (!(BlazorFormsControlManager.GetAsControl(control) is EditControl editor))
+                return false;
+
+            editor.Class = stateType == DataStateType.Error ? CssClasses.InputDataStateError : stateType == DataStateType.Success ? CssClasses.InputDataStateSuccess : null;
+            return true;
         }
     }
 }

@@ -216,8 +216,9 @@ namespace FenraNix.UI.Design
                 case UIControlKind.Workspace:
                     {
                         // The member's items (workspaces, or the windows of one) show as pages;
-                        // the runtime keeps the pages in step with the list.
-                        var tabs = Factory.CreateTabbedControl();
+                        // the runtime keeps the pages in step with the list. A workspace's windows
+                        // are the platform's dock pages where it has them (tabs that close).
+                        var tabs = (property.Kind == UIControlKind.Workspace ? Factory.CreateDockPagesControl() : null) ?? (object)Factory.CreateTabbedControl();
                         if (tabs == null)
                             return null;
                         RegisterControl(tabs);

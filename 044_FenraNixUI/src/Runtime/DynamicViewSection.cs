@@ -420,9 +420,9 @@ namespace FenraNix.UI.Runtime
                 SetMember(model, instanceMember, control);
                 _unbind.Add(() => SetMember(model, instanceMember, null));
             }
-            if (control is Controls.Panels.ITabbedControl tabs && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace))
+            if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace))
             {
-                BindWorkspace(tabs, property);
+                BindWorkspace(control, property);
                 return;
             }
             if (control is IListBaseControl list)
@@ -495,20 +495,53 @@ namespace FenraNix.UI.Runtime
         /// Caption: a workspace as its own view, a window as its Content (a control as it is, else
         /// the view of it), in the platform's control with a menu where it has one, whose menu the
         /// window's own view is (its commands). The pages follow the list's changes, and the item
-        /// the attribute's active member holds has the active page.
+        /// the attribute's active member holds has the active page. Dock pages (a workspace's
+        /// windows) are made with the item's id, and a page's close button closes its item (Close).
         /// </summary>
-        private void BindWorkspace(Controls.Panels.ITabbedControl tabs, UIProperty property)
+        private void BindWorkspace(object control, UIProperty property)
         {
             var model = ViewModel;
             var isWindows = property.Kind == Design.Models.Controls.UIControlKind.Workspace;
             var activeMember = isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
-            var pages = new Dictionary<object, (Controls.Panels.ITabbedPage page, DynamicViewSection section)>();
+            var pages = new Dictionary<object, (object page, DynamicViewSection section)>();
+            var tabs = control as Controls.Panels.ITabbedControl;
+            var dock = control as Controls.Panels.IDockPagesControl;
 
             void SelectActive()
             {
                 var active = GetMemberValue(model, activeMember);
                 if (active != null && pages.TryGetValue(active, out var entry))
-                    tabs.ActivePage = entry.page;
+                {
+                    if (tabs != null)
+                        tabs.ActivePage = (Controls.Panels.ITabbedPage)entry.page;
+                    else
+                        dock.ActivePage = (Controls.Panels.IDockElement)entry.page;
+                }
+            }
+            object CreatePage(object item, string caption)
+            {
+                if (tabs != null)
+                {
+                    var tab = tabs.CreatePage();
+                    tab.Caption = caption;
+                    tabs.Pages.Add(tab);
+                    return tab;
+                }
+                var page = dock.CreatePage(GetMemberValue(item, property.GetAttribute<UIWorkspaceAttribute>().IdProperty)?.ToString());
+                page.Caption = caption;
+                if (!dock.Pages.Contains(page))
+                    dock.Pages.Add(page);
+                EventHandler clicked = (s, e) => item.GetType().GetMethod("Close", Type.EmptyTypes)?.Invoke(item, null);
+                page.CloseButtonClicked += clicked;
+                _unbind.Add(() => page.CloseButtonClicked -= clicked);
+                return page;
+            }
+            void SetContent(object page, object content)
+            {
+                if (page is Controls.Panels.IDockElement element)
+                    element.Content = content;
+                else
+                    ((IContentControl)page).Content = content;
             }
             void Sync()
             {
@@ -522,13 +555,14 @@ namespace FenraNix.UI.Runtime
                         entry.section.Clear();
                         Sections.Remove(entry.section);
                     }
-                    tabs.Pages.Remove(entry.page);
+                    if (tabs != null)
+                        tabs.Pages.Remove((Controls.Panels.ITabbedPage)entry.page);
+                    else
+                        ((Controls.Panels.IDockElement)entry.page).Close();
                 }
                 foreach (var item in items.Where(x => !pages.ContainsKey(x)))
                 {
-                    var page = tabs.CreatePage();
-                    page.Caption = GetMemberValue(item, "Caption") as string;
-                    tabs.Pages.Add(page);
+                    var page = CreatePage(item, GetMemberValue(item, "Caption") as string);
                     var content = isWindows ? GetMemberValue(item, "Content") : item;
                     var withMenu = isWindows ? Manager.Platform.ControlFactory.CreateContentControlWithMenu() : null;
                     var host = withMenu ?? page;
@@ -536,8 +570,8 @@ namespace FenraNix.UI.Runtime
                     if (withMenu != null)
                     {
                         if (withMenu is IControlWithCaption caption)
-                            caption.Caption = page.Caption;
-                        page.Content = withMenu;
+                            caption.Caption = GetMemberValue(item, "Caption") as string;
+                        SetContent(page, withMenu);
                         Manager.ControlManager.SetFill(withMenu);
                         section = Manager.CreateSection(this, withMenu);
                         section.MenuHolder = withMenu as IControlWithMenu;
@@ -545,7 +579,7 @@ namespace FenraNix.UI.Runtime
                         section.SetSource(item);
                     }
                     if (content is IControl || content is IComponent)
-                        host.Content = content;
+                        SetContent(host, content);
                     else if (content != null)
                     {
                         var owner = section ?? this;
@@ -559,7 +593,7 @@ namespace FenraNix.UI.Runtime
                 SelectActive();
             }
 
-            Manager.ControlManager.SetFill(tabs);
+            Manager.ControlManager.SetFill(control);
             Sync();
             if (property.GetValue(model) is System.Collections.Specialized.INotifyCollectionChanged collection)
             {

@@ -1,8 +1,13 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): dock panels and documents
 // (DevExpress.XtraBars.Docking, DevExpress.XtraBars.Docking2010.Views[.Tabbed]). A dock panel is a
-// WinForms Panel docked to a side of its form; closing can be cancelled by ClosingPanel.
+// WinForms Panel docked to a side of its form; closing can be cancelled by ClosingPanel. A
+// documents view shows its documents' tabs (a caption and a close button each) as a WinForms tool
+// strip at the top of its manager's container; closing a document can be cancelled by
+// DocumentClosing.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraBars.Docking2010;
@@ -133,7 +138,19 @@ namespace DevExpress.XtraBars.Docking2010.Views
     /// <summary>A document of a documents view: a caption over a control.</summary>
     public class BaseDocument : Component
     {
-        public string Caption { get; set; }
+        private string _caption;
+        internal event EventHandler CaptionChanged;
+        /// <summary>Shown on its tab; its control carries it as its text, as a tab page does.</summary>
+        public string Caption
+        {
+            get => _caption;
+            set
+            {
+                _caption = value;
+                if (Control != null) Control.Text = value;
+                CaptionChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
         public Control Control { get; set; }
         public DocumentProperties Properties { get; } = new DocumentProperties();
         public bool IsFloating { get; set; }
@@ -147,15 +164,70 @@ namespace DevExpress.XtraBars.Docking2010.Views
         }
     }
 
+    /// <summary>
+    /// The documents of a manager, each a tab on a strip: clicking its caption activates it
+    /// (DocumentActivated), its close button closes it unless DocumentClosing cancels.
+    /// </summary>
     public class BaseView : Component
     {
-        public BaseDocument ActiveDocument { get; set; }
+        private readonly ToolStrip _tabs = new ToolStrip { Dock = DockStyle.Top, GripStyle = ToolStripGripStyle.Hidden };
+        private readonly Dictionary<BaseDocument, ToolStripItem[]> _items = new Dictionary<BaseDocument, ToolStripItem[]>();
+        private BaseDocument _activeDocument;
+
+        public event DocumentEventHandler DocumentActivated;
+        public event DocumentCancelEventHandler DocumentClosing;
+        public DocumentManager Manager { get; internal set; }
+
+        public BaseDocument ActiveDocument
+        {
+            get => _activeDocument;
+            set
+            {
+                _activeDocument = value;
+                foreach (var pair in _items)
+                    pair.Value[0].Font = new Font(_tabs.Font, pair.Key == value ? FontStyle.Bold : FontStyle.Regular);
+            }
+        }
+
+        public void AddDocument(BaseDocument document)
+        {
+            var caption = new ToolStripButton(document.Caption);
+            var close = new ToolStripButton("×") { ToolTipText = "Close" };
+            caption.Click += (s, e) =>
+            {
+                ActiveDocument = document;
+                DocumentActivated?.Invoke(this, new DocumentEventArgs(document));
+            };
+            close.Click += (s, e) =>
+            {
+                var args = new DocumentCancelEventArgs(document);
+                DocumentClosing?.Invoke(this, args);
+                if (!args.Cancel)
+                    document.Dispose();
+            };
+            document.CaptionChanged += (s, e) => caption.Text = document.Caption;
+            document.Disposed += (s, e) =>
+            {
+                _items.Remove(document);
+                _tabs.Items.Remove(caption);
+                _tabs.Items.Remove(close);
+            };
+            _items.Add(document, new ToolStripItem[] { caption, close });
+            _tabs.Items.AddRange(new ToolStripItem[] { caption, close });
+            if (Manager?.ContainerControl is Control container && _tabs.Parent != container)
+                container.Controls.Add(_tabs);
+            // Docked first, so the documents fill what the strip leaves.
+            _tabs.SendToBack();
+        }
     }
 
     /// <summary>Owner of a documents view.</summary>
     public class DocumentManager : Component
     {
-        public BaseView View { get; set; } = new BaseView();
+        private BaseView _view;
+        public DocumentManager() { View = new BaseView(); }
+        public Control ContainerControl { get; set; }
+        public BaseView View { get => _view; set { _view = value; _view.Manager = this; } }
     }
 }
 

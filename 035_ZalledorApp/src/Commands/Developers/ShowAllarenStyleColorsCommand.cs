@@ -6,11 +6,13 @@ using System.Reflection;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using Zalledor.App.Resources;
+using Zalledor.App.Attributes;
 using Zalledor.App.Commands.Standard;
 using Zalledor.UI.DV;
 
 namespace Zalledor.App.Commands.Developers
 {
+    [AllarenAppCommandExport]
     class ShowAllarenStyleColorsCommand : ShowDataGridInFullViewCommandBase
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.Programisci;

@@ -6,11 +6,13 @@ using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.DevForms;
 using Zalledor.App.Resources;
+using Zalledor.App.Attributes;
 using Zalledor.App.Commands.Standard;
 using Zalledor.UI.DV;
 
 namespace Zalledor.App.Commands.Developers
 {
+    [AllarenAppCommandExport]
     class ShowDvStyleColorsCommand : ShowDataGridInFullViewCommandBase
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.Programisci;

@@ -9,15 +9,30 @@ namespace FenraNix.UI.Controls.Panels
     public interface ICustomHeaderButton : IButton
     {
     }
-    public interface IDockElement : IControl
+    /// <summary>
+    /// A page of a dock pages control. Its close button raises CloseButtonClicked: a page someone
+    /// listens to closes when its handler calls Close.
+    /// </summary>
+    public interface IDockElement : IControl, IControlWithClose
     {
         string Id { get; }
+        string Caption { get; set; }
+        object Content { get; set; }
+
+        event EventHandler CloseButtonClicked;
     }
     public interface IDockElementLegacy : IDockElement, IControlWithLayoutSuspend
     {
     }
+    /// <summary>
+    /// The pages of a workspace, each with its tab; a page made by CreatePage is among Pages once
+    /// added (the DevForms control adds it as it makes it).
+    /// </summary>
     public interface IDockPagesControl
     {
+        IList<IDockElement> Pages { get; }
+        IDockElement ActivePage { get; set; }
+        IDockElement CreatePage(string id);
     }
     public interface IDockPanelLegacy : IControlWithLayoutSuspend
     {

@@ -56,13 +56,26 @@ namespace Zalledor.UI.Reports
                 Pages.Add(page);
         }
         /// <summary>
+        /// A page was stored or deleted (the windows offered change with it).
+        /// </summary>
+        public static event Action PagesChanged;
+
+        /// <summary>
         /// Stores a page added or changed.
         /// </summary>
-        public static void SavePage(ZakladkaRaportowa page) => DbManager.ExecuteNonQuery("INSERT INTO tb_zakladkiraportowe VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}) ON CONFLICT (zr_id) DO UPDATE SET zr_nazwa = EXCLUDED.zr_nazwa, zr_nazwawidoku = EXCLUDED.zr_nazwawidoku, "
-            + "zr_menuid = EXCLUDED.zr_menuid, zr_menugroupid = EXCLUDED.zr_menugroupid, zr_zrodloszablonutyp = EXCLUDED.zr_zrodloszablonutyp, zr_zrodloschematywidokuids = EXCLUDED.zr_zrodloschematywidokuids, "
-            + "zr_czydostepnawtrybieczytnika = EXCLUDED.zr_czydostepnawtrybieczytnika, zr_uzytkownicy = EXCLUDED.zr_uzytkownicy",
-            page.ID, page.Nazwa, page.NazwaWidoku, page.MenuId, page.MenuGroupId, page.ZrodloSzablonuTyp, page.ZrodloSchematyWidokuIds.ToArray(), page.CzyDostepnaWTrybieCzytnika, page.Uzytkownicy.ToArray());
-        public static void DeletePage(ZakladkaRaportowa page) => DbManager.ExecuteNonQuery("DELETE FROM tb_zakladkiraportowe WHERE zr_id = {0}", page.ID);
+        public static void SavePage(ZakladkaRaportowa page)
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_zakladkiraportowe VALUES ({0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}) ON CONFLICT (zr_id) DO UPDATE SET zr_nazwa = EXCLUDED.zr_nazwa, zr_nazwawidoku = EXCLUDED.zr_nazwawidoku, "
+                + "zr_menuid = EXCLUDED.zr_menuid, zr_menugroupid = EXCLUDED.zr_menugroupid, zr_zrodloszablonutyp = EXCLUDED.zr_zrodloszablonutyp, zr_zrodloschematywidokuids = EXCLUDED.zr_zrodloschematywidokuids, "
+                + "zr_czydostepnawtrybieczytnika = EXCLUDED.zr_czydostepnawtrybieczytnika, zr_uzytkownicy = EXCLUDED.zr_uzytkownicy",
+                page.ID, page.Nazwa, page.NazwaWidoku, page.MenuId, page.MenuGroupId, page.ZrodloSzablonuTyp, page.ZrodloSchematyWidokuIds.ToArray(), page.CzyDostepnaWTrybieCzytnika, page.Uzytkownicy.ToArray());
+            PagesChanged?.Invoke();
+        }
+        public static void DeletePage(ZakladkaRaportowa page)
+        {
+            DbManager.ExecuteNonQuery("DELETE FROM tb_zakladkiraportowe WHERE zr_id = {0}", page.ID);
+            PagesChanged?.Invoke();
+        }
 
         public static IList<ZakladkaRaportowa> GetPages() => Pages.ToList();
         public static ZakladkaRaportowa GetPage(int id) => Pages.FirstOrDefault(x => x.ID == id);

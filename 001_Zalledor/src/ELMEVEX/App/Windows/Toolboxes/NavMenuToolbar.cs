@@ -194,7 +194,7 @@ namespace ELMEVEX.App.Windows.Toolboxes
       windows.RemoveRange(model.IgnoredWindows);
 
       // Groups whose tag is not an IAppWindowGroup are kept, so groups tagged otherwise survive a
-      // reload.
+      // reload; their items go, as the passes below place every window again.
       Method.Invoke(Control, "BeginUpdate", false);
       try
       {
@@ -202,6 +202,8 @@ namespace ELMEVEX.App.Windows.Toolboxes
         {
           if (GetTag(Control.Groups[i]) is IAppWindowGroup)
             Control.Groups.RemoveAt(i);
+          else
+            Control.Groups[i].Items.Clear();
         }
 
         foreach (var modelGroup in model.Groups)
