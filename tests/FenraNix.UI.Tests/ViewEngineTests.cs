@@ -57,6 +57,7 @@ public class ViewEngineTests
         public event EventHandler ValueChanged;
         public bool ReadOnly { get; set; }
         public UIKeyboard Keyboard { get; set; }
+        public bool IsPassword { get; set; }
     }
     private class Button : Fake, IButtonControl, IButton, IControlWithCaption
     {

@@ -112,7 +112,7 @@ namespace Zalledor.App.Tests
             list.Add();
             var page = list.FocusedPage.Page;
             list.FocusedPage.Name = "Zlrep restart";
-            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => { });
+            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
             var loaded = ListReportManager.GetPage(page.ID);
             Assert.NotSame(page, loaded);
             Assert.Equal(("Zlrep restart", ZakladkaRaportowaZrodloSzablonu.Lista), (loaded.Nazwa, loaded.ZrodloSzablonuTyp));
@@ -121,7 +121,7 @@ namespace Zalledor.App.Tests
             list = new ReportPageListViewModel();
             list.FocusedPage = list.Pages.Single(x => x.Page == loaded);
             list.Delete();
-            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => { });
+            AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
             Assert.Null(ListReportManager.GetPage(page.ID));
             Assert.False(Offered("Zlrep restart"));
         }

@@ -28,12 +28,12 @@ namespace Zalledor.App.Tests
             m_app.Run(take.Refresh);
             Assert.True(take.Status.IsAvailable);
             // The picker offers admin and the users who delegated to admin; Ewa first.
-            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => { });
+            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => AccountTests.Click(m_app, w, "Pobierz"));
             Assert.Equal(ewa, AllarenAppContext.UserID);
             Assert.Equal(1, AllarenAppContext.RealUserID);
 
             // While acting as Ewa the picker offers admin back.
-            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => { });
+            AccountTests.Restart<ShowDelegatedUserPermissionsCommand>(m_app, w => AccountTests.Click(m_app, w, "Pobierz"));
             Assert.Equal(1, AllarenAppContext.UserID);
 
             // The delegation icon follows the real user's own delegation.

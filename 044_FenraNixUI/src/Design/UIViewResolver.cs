@@ -266,9 +266,13 @@ namespace FenraNix.UI.Design
                 case UIControlKind.String:
                     {
                         var type = property.GetAttribute<UIStringAttribute>()?.Type ?? UIStringType.Default;
-                        return type == UIStringType.MultiLine || type == UIStringType.Memo || type == UIStringType.Code
-                            ? Factory.CreateTextAreaEditControl()
-                            : (object)Factory.CreateTextEditControl();
+                        if (type == UIStringType.MultiLine || type == UIStringType.Memo || type == UIStringType.Code)
+                            return Factory.CreateTextAreaEditControl();
+                        // A password's editor hides what is typed.
+                        var control = Factory.CreateTextEditControl();
+                        if (control != null)
+                            control.IsPassword = type == UIStringType.Password;
+                        return control;
                     }
                 case UIControlKind.Numeric:
                     {
@@ -310,6 +314,10 @@ namespace FenraNix.UI.Design
                             control.ValueMember = dictionary.ValueMember;
                             control.DisplayMember = dictionary.DisplayMember;
                             control.AllowNull = dictionary.AllowNull;
+                            // The items: the attribute's own, else those of the view model's
+                            // member it names.
+                            var instance = WindowModel.Logic.Instance;
+                            control.DataSource = dictionary.GetDataSource() ?? instance?.GetType().GetProperty(dictionary.DataSourceProperty)?.GetValue(instance, null);
                         }
                         else if (control != null)
                         {

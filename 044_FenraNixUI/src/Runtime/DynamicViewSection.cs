@@ -795,6 +795,10 @@ namespace FenraNix.UI.Runtime
                 // A form's commands confirm it: one that ends, not cancelled, closes it with OK.
                 else if (View?.Model.WindowType == UIWindowType.Form)
                     await ExecuteLinkAsync(UICommand.RequestOk());
+                // So do the commands of a modal window whose view model is its own controller
+                // (no dialog of lists, whose commands work within it); its Cancel closes it refused.
+                else if (IsAnsweredByCommand(command))
+                    await ExecuteLinkAsync(command.Name == "Cancel" ? UICommand.Close() : UICommand.RequestOk());
             }
             catch (OperationCanceledException)
             {
@@ -804,6 +808,14 @@ namespace FenraNix.UI.Runtime
                 await ShowExceptionAsync(e);
             }
             Refresh();
+        }
+
+        private bool IsAnsweredByCommand(UIElementCommand command)
+        {
+            var model = View?.Model;
+            return model != null && model.WindowType != UIWindowType.Dialog && command.Controller?.Instance == model.Logic.Instance
+                && model.Logic.Type.GetCustomAttribute<UIControllerAttribute>(true) is { ControllerType: null }
+                && AppContext?.FindWindowByContext(Window) is WindowContainer { Options.ModelessMode: false };
         }
 
         /// <summary>

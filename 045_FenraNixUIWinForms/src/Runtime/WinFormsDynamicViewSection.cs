@@ -174,6 +174,21 @@ namespace FenraNix.UI.WinForms.Runtime
                     ClearResumeControls();
                     Win32Native.Resume(content, true);
 
+                    // A window whose content sizes itself grows until that content shows whole,
+                    // also as its ribbon, menu or status bar take more of its client area (the
+                    // area its layout's size names).
+                    if (iw is FormControllerBase && WinFormsControlManager.GetAsControl(iw.Content) is Control { AutoSize: true } windowContent && windowContent.Parent is Control host)
+                    {
+                        void ShowContentWhole(object sender, EventArgs e)
+                        {
+                            var missing = windowContent.GetPreferredSize(Size.Empty).Height + host.Padding.Vertical - host.ClientSize.Height;
+                            if (missing > 0)
+                                form.Height += missing;
+                        }
+                        host.SizeChanged += ShowContentWhole;
+                        ShowContentWhole(host, EventArgs.Empty);
+                    }
+
                     if (currentView?.InitialWindowOptions?.ShowTransparent != true)
                         form.Opacity = 1;
 

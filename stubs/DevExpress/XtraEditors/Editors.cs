@@ -493,8 +493,10 @@ namespace DevExpress.XtraEditors
         {
             var p = Properties;
             var list = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
+            // A row shows its display member, as the popup's column does (the editor's display
+            // text events are for its own value); one of no display member, its value's text.
             foreach (var row in p.GetRows())
-                list.Items.Add(new LookUpRow(row, p.GetDisplayText(RepositoryItemLookUpEdit.GetMember(row, p.ValueMember))));
+                list.Items.Add(new LookUpRow(row, string.IsNullOrEmpty(p.DisplayMember) ? p.GetDisplayText(RepositoryItemLookUpEdit.GetMember(row, p.ValueMember)) : p.DisplayFormat.GetDisplayText(RepositoryItemLookUpEdit.GetMember(row, p.DisplayMember))));
             var current = GetSelectedDataRow();
             for (var i = 0; i < list.Items.Count; i++)
                 if (ReferenceEquals(((LookUpRow)list.Items[i]).Row, current)) list.SelectedIndex = i;

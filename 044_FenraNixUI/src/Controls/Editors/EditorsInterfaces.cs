@@ -84,6 +84,7 @@ namespace FenraNix.UI.Controls.Editors
     public interface ITextEditControl : IEditControl, IControlWithReadOnly
     {
         UIKeyboard Keyboard { get; set; }
+        bool IsPassword { get; set; }
     }
     public interface ITimeSpanEditControl : IEditControl, IControlWithReadOnly
     {
