@@ -244,6 +244,42 @@ namespace Zalledor.App.Tests
             m_app.Run(window.Close);
         }
 
+        [Fact]
+        public void ReportPages_AddHighlightsTheNewRow_WhichDeleteDeletes()
+        {
+            var dialog = m_app.Open(m_app.Command<Commands.General.AddListReportCommand>().Execute);
+            var grid = dialog.Find<DataGridView>();
+            string[] Names() => m_app.Rows(dialog.Form).Select(x => x["Name"]).ToArray();
+            void Press(string caption) => m_app.Invoke(() => dialog.Find<DevExpress.XtraEditors.SimpleButton>(x => x.Text == caption).PerformClick());
+            var names = Names();
+            Press("Add");
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.CurrentRow?.Index) == names.Length, "the new row highlighted", 10);
+            Press("Delete");
+            Assert.Equal(names, Names());
+            dialog.Close();
+        }
+
+        [Fact]
+        public void AReportPagesCellClicked_ShowsNoError()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep click')");
+            var page = AddPage("Zlrep click", "Tb_klient", out var window, out _);
+            var grid = m_app.Invoke(() => StartedApp.All((Control)((ReportPageControl)window.Content).ListControl).OfType<DataGridView>().Single());
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.CurrentCell != null), "the list's rows", 20);
+            var windows = m_app.Invoke(() => Application.OpenForms.Count);
+
+            // A real click into the cell focused as the page opened.
+            var cell = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(grid.CurrentCell.ColumnIndex, grid.CurrentCell.RowIndex, false)));
+            System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {cell.X + cell.Width / 2} {cell.Y + cell.Height / 2} click 1").WaitForExit();
+            // Its handling (the error shown when it fails) given time.
+            System.Threading.Thread.Sleep(2000);
+            m_app.Run(() => { });
+            Assert.Equal(windows, m_app.Invoke(() => Application.OpenForms.Count));
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };

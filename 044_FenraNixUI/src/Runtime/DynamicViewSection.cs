@@ -449,16 +449,19 @@ namespace FenraNix.UI.Runtime
         }
 
         /// <summary>
-        /// The list's focused and selected items go to the members its UIList names, a row entered
-        /// (Enter, double click) is focused and runs the list's enter command, and the list shows
-        /// its collection's changes.
+        /// The list's focused and selected items go to the members its UIList names, and an item
+        /// the model focuses is focused in the list; a row entered (Enter, double click) is focused
+        /// and runs the list's enter command, and the list shows its collection's changes.
         /// </summary>
         private void BindListItems(IListBaseControl list, UIListControlSettings settings, System.Collections.Specialized.INotifyCollectionChanged collection)
         {
             var model = ViewModel;
+            var fromList = false;
             EventHandler focused = (s, e) =>
             {
+                fromList = true;
                 SetMember(model, settings.FocusedItemMember, list.FocusedItem);
+                fromList = false;
                 Refresh();
             };
             EventHandler selected = (s, e) =>
@@ -473,6 +476,20 @@ namespace FenraNix.UI.Runtime
                     _ = ExecuteCommandAsync(settings.EnterCommand);
             };
             System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(list.RefreshItems);
+            // Posted, after the list has shown the item the model added with it; the item the
+            // list itself gave the model is left alone.
+            PropertyChangedEventHandler modelFocused = (s, e) =>
+            {
+                if (e.PropertyName == settings.FocusedItemMember && !fromList)
+                    Post(() =>
+                    {
+                        var item = GetMemberValue(model, settings.FocusedItemMember);
+                        if (!Equals(list.FocusedItem, item))
+                            list.FocusedItem = item;
+                    });
+            };
+            if (settings.FocusedItemMember != null && model is INotifyPropertyChanged notify)
+                notify.PropertyChanged += modelFocused;
             list.FocusedItemChanged += focused;
             list.ItemClick += entered;
             if (collection != null)
@@ -483,6 +500,8 @@ namespace FenraNix.UI.Runtime
             {
                 list.FocusedItemChanged -= focused;
                 list.ItemClick -= entered;
+                if (model is INotifyPropertyChanged n)
+                    n.PropertyChanged -= modelFocused;
                 if (collection != null)
                     collection.CollectionChanged -= changed;
                 if (list is IGridControl g)

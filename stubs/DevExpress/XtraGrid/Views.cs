@@ -674,6 +674,9 @@ namespace DevExpress.XtraGrid.Views.Base
 
         private void OnCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
+            // The focused column is the edited cell's (Mono begins a clicked cell's edit before
+            // its current cell changes).
+            _focusedColumn = ColumnOf(e.ColumnIndex);
             var args = new CancelEventArgs();
             ShowingEditor?.Invoke(this, args);
             e.Cancel = args.Cancel;
