@@ -4,8 +4,6 @@ using FenraNix.UI.BlazorForms.Controls;
 using FenraNix.UI.Components;
 using FenraNix.UI.Runtime;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
-using Microsoft.AspNetCore.Components.RenderTree;
 using Xunit;
 
 namespace FenraNix.UI.BlazorForms.Tests;
@@ -17,14 +15,6 @@ public class DataStateTests
         [UILayout(0, 0), Required] public string Name { get; set; }
     }
 
-    // The attribute of the input the editor renders (none: null).
-    private static object Attribute(TextEditControl editor, string name)
-    {
-        var builder = new RenderTreeBuilder();
-        editor.BuildRenderTree(builder);
-        return builder.GetFrames().Array.Take(builder.GetFrames().Count).SingleOrDefault(x => x.FrameType == RenderTreeFrameType.Attribute && x.AttributeName == name).AttributeValue;
-    }
-
     [Fact]
     public void InputOfAMemberFailingValidation_CarriesTheErrorClass_UntilTheMemberIsValid()
     {
@@ -34,10 +24,10 @@ public class DataStateTests
         var manager = new DynamicViewManager(null) { Source = customer };
         var editor = manager.Root.View.Controls.Select(x => x.Control).OfType<TextEditControl>().Single();
 
-        Assert.Equal("is-invalid", Attribute(editor, "class")?.ToString());
+        Assert.Equal("is-invalid", NumericEditControlTests.Attribute(editor, "class")?.ToString());
         // The browser's change event of the input, with the name typed.
-        ((Action<ChangeEventArgs>)Attribute(editor, "onchange"))(new ChangeEventArgs { Value = "Zl" });
+        ((Action<ChangeEventArgs>)NumericEditControlTests.Attribute(editor, "onchange"))(new ChangeEventArgs { Value = "Zl" });
         Assert.Equal("Zl", customer.Name);
-        Assert.True(string.IsNullOrEmpty(Attribute(editor, "class")?.ToString()));
+        Assert.True(string.IsNullOrEmpty(NumericEditControlTests.Attribute(editor, "class")?.ToString()));
     }
 }

@@ -25,11 +25,12 @@ public class NumericEditControlTests
         var manager = new DynamicViewManager(null) { Source = stock };
         return manager.Root.View.Controls.Select(x => x.Control).OfType<NumericEditControl>().ToList();
     }
-    private static object Attribute(NumericEditControl editor, string name)
+    // The attribute of the input the editor renders (none: null).
+    internal static object Attribute(WebControl editor, string name)
     {
         var builder = new RenderTreeBuilder();
         editor.BuildRenderTree(builder);
-        return builder.GetFrames().Array.Take(builder.GetFrames().Count).Single(x => x.FrameType == RenderTreeFrameType.Attribute && x.AttributeName == name).AttributeValue;
+        return builder.GetFrames().Array.Take(builder.GetFrames().Count).SingleOrDefault(x => x.FrameType == RenderTreeFrameType.Attribute && x.AttributeName == name).AttributeValue;
     }
     // The browser's change event of the input, with the text typed.
     private static void Type(NumericEditControl editor, string text) => ((Action<ChangeEventArgs>)Attribute(editor, "onchange"))(new ChangeEventArgs { Value = text });

@@ -581,7 +581,8 @@ namespace FenraNix.UI.Runtime
                 }
                 foreach (var item in items.Where(x => !pages.ContainsKey(x)))
                 {
-                    var page = CreatePage(item, GetMemberValue(item, "Caption") as string);
+                    var title = GetMemberValue(item, "Caption") as string;
+                    var page = CreatePage(item, title);
                     var content = isWindows ? GetMemberValue(item, "Content") : item;
                     var withMenu = isWindows ? Manager.Platform.ControlFactory.CreateContentControlWithMenu() : null;
                     var host = withMenu ?? page;
@@ -589,7 +590,7 @@ namespace FenraNix.UI.Runtime
                     if (withMenu != null)
                     {
                         if (withMenu is IControlWithCaption caption)
-                            caption.Caption = GetMemberValue(item, "Caption") as string;
+                            caption.Caption = title;
                         SetContent(page, withMenu);
                         Manager.ControlManager.SetFill(withMenu);
                         section = Manager.CreateSection(this, withMenu);
