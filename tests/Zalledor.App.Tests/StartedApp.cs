@@ -196,7 +196,13 @@ namespace Zalledor.App.Tests
             // A run that lost its main window (a failed restart) still shows its failure's message
             // on the app's thread, in a loop that the test host's unloading cannot end: it is closed.
             if (MainForm != null)
+            {
+                // A failed test may leave its windows open over the main window, which Mono does not
+                // close while they disable it: they are closed first, the last opened first.
+                foreach (var form in Invoke(() => Application.OpenForms.Cast<Form>().Where(x => x != MainForm && x.Visible).Reverse().ToList()))
+                    Invoke(() => form.Close());
                 Begin(new Action(AllarenApp.CloseMainWindow));
+            }
             else
                 Application.OpenForms.Cast<Form>().FirstOrDefault()?.BeginInvoke(new Action(Application.ExitThread));
             m_thread.Join(TimeSpan.FromSeconds(60));
