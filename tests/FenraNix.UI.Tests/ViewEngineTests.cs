@@ -306,6 +306,16 @@ public class ViewEngineTests
     {
     }
 
+    public class Report
+    {
+        [UIControlCommandBinding("GotFocus", nameof(OnListGotFocus))]
+        [UIList(AddCommand = nameof(OnAdd), EnterCommand = nameof(Open))]
+        public List<string> List { get; } = new List<string>();
+        [UICommand] public void OnListGotFocus() { }
+        [UICommand, EditorBrowsable(EditorBrowsableState.Never)] public void OnAdd() { }
+        [UICommand] public void Open() { }
+    }
+
     [UIAutoRefresh(Interval = 20, OnRefresh = nameof(OnRefresh))]
     public class Clock
     {
@@ -406,6 +416,19 @@ public class ViewEngineTests
         // Only the controller's own window commands that are visible end as buttons.
         var buttons = ((UIWrapLayoutModel)((UIStackLayoutModel)window.Content).Children[1]).Children.Cast<UIButtonModel>();
         Assert.Equal(new[] { "Save", "Archive" }, buttons.Select(x => x.Command.Name));
+    }
+
+    [Fact]
+    public void ModelMethods_AMembersAnnotationsNameAsItsHandlers_AreThatMembers_NoButtons()
+    {
+        var (_, window) = Resolve(new Report());
+        var model = window.Logic;
+        // The list's focus handler and its hidden add are the list's (its add still found by
+        // name); the command its Enter runs, which the view offers too, stays a button.
+        Assert.Equal(new[] { "OnListGotFocus", "OnAdd" }, model.FindProperty("List").Commands.Select(x => x.Name));
+        Assert.Same(model.FindCommand("OnAdd"), ((ListControlSettings)model.FindProperty("List").Control).InsertCommand);
+        var buttons = ((UIWrapLayoutModel)((UIStackLayoutModel)window.Content).Children[1]).Children.Cast<UIButtonModel>();
+        Assert.Equal(new[] { "Open" }, buttons.Select(x => x.Command.Name));
     }
 
     [Fact]

@@ -71,6 +71,14 @@ namespace FenraNix.UI.WinForms.Tests
         public void OnClosed() => Closed++;
     }
 
+    public class Search
+    {
+        public int Focused;
+        [UILayout(0, 0), UIControlCommandBinding("GotFocus", nameof(OnTextGotFocus))] public string Text { get; set; }
+        [UILayout(1, 0)] public string Other { get; set; }
+        [UICommand] public void OnTextGotFocus() => Focused++;
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -248,6 +256,31 @@ namespace FenraNix.UI.WinForms.Tests
                     form.Width = 600;
                     Wait();
                     Assert.Equal("AddNote,Save", Bar());
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void MembersControlEvent_RunsTheMethodItsBindingNames_WhichIsNoButton()
+        {
+            _ui.Run(() =>
+            {
+                var search = new Search();
+                var form = Show(search);
+                try
+                {
+                    Assert.DoesNotContain(All(form).OfType<ButtonControl>(), x => x.Caption == nameof(Search.OnTextGotFocus));
+                    // The focus moved from the other editor to the text's runs it once.
+                    All(form).OfType<TextEditControl>().Last().Focus();
+                    Application.DoEvents();
+                    var focused = search.Focused;
+                    Assert.True(All(form).OfType<TextEditControl>().First().Focus());
+                    Application.DoEvents();
+                    Assert.Equal(focused + 1, search.Focused);
                 }
                 finally
                 {

@@ -50,6 +50,19 @@ namespace Zalledor.App.Tests
             Assert.Equal("Import A 7;Import C 8", DbManager.ExecuteScalar<string>("SELECT string_agg(zd_temat || ' ' || zd_idprocedury, ';' ORDER BY zd_id) FROM tb_zdarzenia WHERE zd_temat LIKE 'Import %'"));
         }
 
+        [Fact]
+        public void Import_ItsMessagesFillTheRoomTheirWindowLeavesThem()
+        {
+            var window = m_app.Open(m_app.Commands.Single(x => x.Caption == "Importuj obiekty").Execute);
+            var grid = window.Find<GridControl>();
+            // As wide as the window but the margins, and as much higher as the window is made.
+            StartedApp.WaitFor(() => m_app.Invoke(() => window.Form.ClientSize.Width - grid.Width <= 12), "the messages as wide as their window", 20);
+            var height = m_app.Invoke(() => grid.Height);
+            m_app.Run(() => window.Form.Height += 100);
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.Height) == height + 100, "the messages to grow with their window", 20);
+            window.Close();
+        }
+
         // A minimal .xlsx: one sheet, numbers as numbers, other texts inline.
         private static void WriteXlsx(string path, params string[][] rows)
         {

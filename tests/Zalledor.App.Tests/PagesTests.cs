@@ -153,6 +153,8 @@ namespace Zalledor.App.Tests
             var window = m_app.Invoke(() => desktop.ActiveWindow);
             Assert.Equal("Zlrep menu", window.Caption);
             Assert.IsType<ReportPageControl>(m_app.Invoke(() => window.Content));
+            // Its list's own handlers (of the list's focus, of its add) are no buttons of it.
+            Assert.Empty(m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<Button>().Where(x => x.Text == "OnListGotFocus" || x.Text == "OnAdd").ToList()));
 
             m_app.Run(window.Close);
             list.Delete();
@@ -275,6 +277,24 @@ namespace Zalledor.App.Tests
             System.Threading.Thread.Sleep(2000);
             m_app.Run(() => { });
             Assert.Equal(windows, m_app.Invoke(() => Application.OpenForms.Count));
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+        }
+
+        [Fact]
+        public void AReportPagesListFillsItsPage()
+        {
+            var page = AddPage("Zlrep filled", "Tb_klient", out var window, out _);
+            var grid = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
+            // The page: the main window's dock page the list's view is shown in. The list is as
+            // wide as it but the margins, and as much higher as the main window is made.
+            var host = m_app.Invoke(() => { var c = grid; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+            StartedApp.WaitFor(() => m_app.Invoke(() => host.ClientSize.Width - grid.Width <= 12), "the list as wide as its page", 20);
+            var height = m_app.Invoke(() => grid.Height);
+            m_app.Run(() => m_app.MainForm.Height += 100);
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.Height) == height + 100, "the list to grow with its page", 20);
+            m_app.Run(() => m_app.MainForm.Height -= 100);
 
             ListReportManager.Pages.Remove(page);
             m_app.Run(window.Close);

@@ -420,6 +420,19 @@ namespace FenraNix.UI.Runtime
                 SetMember(model, instanceMember, control);
                 _unbind.Add(() => SetMember(model, instanceMember, null));
             }
+            // The member's command that its UIControlCommandBinding names runs on its control's
+            // event (a platform's control without the event raises none).
+            foreach (var binding in property.Descriptor.Attributes.OfType<UIControlCommandBindingAttribute>())
+            {
+                var command = property.Commands.FirstOrDefault(x => x.Name == binding.MethodName);
+                var controlEvent = control.GetType().GetEvent(binding.EventName);
+                if (command == null || controlEvent == null)
+                    continue;
+                EventHandler run = (s, e) => _ = ExecuteCommandAsync(command);
+                var handler = Delegate.CreateDelegate(controlEvent.EventHandlerType, run, typeof(EventHandler).GetMethod(nameof(EventHandler.Invoke)));
+                controlEvent.AddEventHandler(control, handler);
+                _unbind.Add(() => controlEvent.RemoveEventHandler(control, handler));
+            }
             if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace))
             {
                 BindWorkspace(control, property);

@@ -177,14 +177,15 @@ namespace FenraNix.UI.WinForms.Controls
         }
         /// <summary>
         /// The control fills its parent, and so do the auto-sized layouts around it, which would
-        /// otherwise shrink to it.
+        /// otherwise shrink to it; up to one in a grid's auto-sized row, which that row sizes by
+        /// its content (a view shown in such a cell keeps the height it asks for).
         /// </summary>
         public override void SetFill(object control)
         {
             var c = GetAsControl(control);
             void Fill()
             {
-                for (var p = c.Parent; p != null && p.AutoSize; p = p.Parent)
+                for (var p = c.Parent; p != null && p.AutoSize && !IsInAutoSizedRow(p); p = p.Parent)
                 {
                     p.AutoSize = false;
                     p.Dock = DockStyle.Fill;
@@ -194,6 +195,12 @@ namespace FenraNix.UI.WinForms.Controls
             c.ParentChanged += (s, e) => Fill();
             Fill();
         }
+        /// <summary>
+        /// Rows without a style (those added for a child without a cell among them) size by
+        /// their content.
+        /// </summary>
+        private static bool IsInAutoSizedRow(Control c)
+            => c.Parent is TableLayoutPanel table && table.GetRow(c) is var row && (row < 0 || row >= table.RowStyles.Count || table.RowStyles[row].SizeType == SizeType.AutoSize);
         public override object GetChildLayoutInfoDefault(object container, object child)
         {
             var c = GetAsControl(container);

@@ -110,6 +110,15 @@ namespace FenraNix.UI.WinForms.Design
             }
             return grid;
         }
+        protected override object VisitStackLayoutModel(UIStackLayoutModel model)
+        {
+            var stack = (Control)base.VisitStackLayoutModel(model);
+            // A stack of the view's stacks holding one that fills (a list, a stack around one)
+            // fills its own parent in turn.
+            if (IsInStacks(WindowModel.Content, model) && stack.Controls.Cast<Control>().Any(x => x.Dock == DockStyle.Fill))
+                ControlManager.SetFill(stack);
+            return stack;
+        }
         protected override object VisitGroupViewModel(UIGroupViewModel model)
         {
             return base.VisitGroupViewModel(model);
@@ -140,8 +149,9 @@ namespace FenraNix.UI.WinForms.Design
         protected override UIViewControl CreateListControl(UIDataControlModel model, ListControlSettings settings)
         {
             var viewControl = base.CreateListControl(model, settings);
-            // A list that is the whole view fills it.
-            if (WindowModel.Content == model)
+            // A list that is the whole view fills it; one in the view's stacks fills the room the
+            // others leave it.
+            if (IsInStacks(WindowModel.Content, model))
                 ControlManager.SetFill(viewControl.Control);
 
             // Same binding as for trees: collection commands for this property get the list
@@ -156,6 +166,8 @@ namespace FenraNix.UI.WinForms.Design
 
             return viewControl;
         }
+        private static bool IsInStacks(UIVisualModel content, UIVisualModel model)
+            => content == model || content is UIStackLayoutModel stack && stack.Children.Any(x => IsInStacks(x, model));
         protected override object VisitCollectionMasterDetailViewModel(UICollectionMasterDetailViewModel model)
         {
             var control = Accept(model.Content);

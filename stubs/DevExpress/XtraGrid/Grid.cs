@@ -61,6 +61,8 @@ namespace DevExpress.XtraGrid
         {
             Controls.Add(Grid);
             Grid.KeyDown += (s, e) => RaiseEditorKeyDown(e);
+            // The grid takes the focus as one control: its rows' getting it is its own.
+            Grid.GotFocus += (s, e) => OnGotFocus(e);
         }
 
         public event EventHandler DataSourceChanged;

@@ -130,6 +130,16 @@ namespace FenraNix.UI.Design.Models
             foreach (var attribute in type.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace))
                 foreach (var name in attribute.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => x.GetValue(attribute, null) as string).Where(x => x != null))
                     helpers.Add(name);
+            // A view model's own method that a member's annotations name as that member's handler
+            // alone (its control's event handler, a list's add hidden from the model's users) is
+            // the member's, no button of the view; one the view offers too (Ok, Add column) stays.
+            var members = new Dictionary<string, string>();
+            foreach (var property in isModel ? type.GetProperties(BindingFlags.Public | BindingFlags.Instance) : Array.Empty<PropertyInfo>())
+                foreach (var attribute in property.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace))
+                    foreach (var name in attribute.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => x.GetValue(attribute, null) as string))
+                        if (methods.FirstOrDefault(x => x.Name == name) is MethodInfo handler && !members.ContainsKey(name)
+                            && (attribute is UIControlCommandBindingAttribute || handler.GetCustomAttribute<EditorBrowsableAttribute>(true)?.State == EditorBrowsableState.Never))
+                            members.Add(name, property.Name);
 
             foreach (var method in methods)
             {
@@ -145,6 +155,8 @@ namespace FenraNix.UI.Design.Models
                 var statusName = attribute?.StatusMethod ?? "Can" + method.Name;
                 var status = methods.FirstOrDefault(x => x.Name == statusName);
                 var command = CreateCommand(controller, method.Name, method, attribute);
+                if (command.ContextMemberName == null && members.TryGetValue(method.Name, out var member))
+                    command.ContextMemberName = member;
                 if (attribute == null && text?.Invoke(controller.Instance, null) is string caption)
                     command.Caption = caption;
                 command.Command = new UIMethodCommand(Model.Instance, controller.Instance, method, status)

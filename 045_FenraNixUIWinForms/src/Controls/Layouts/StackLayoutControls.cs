@@ -11,8 +11,8 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
 {
     /// <summary>
     /// Children one below another in Controls order, each as wide as the control and as high as
-    /// it prefers (a child set to fill keeps the height docking gives it); the control is as high
-    /// as its children.
+    /// it prefers (children set to fill share the height the others leave); the control is as
+    /// high as its children.
     /// </summary>
     public class StackLayoutControl : Panel, IStackLayoutControl
     {
@@ -50,12 +50,15 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
 
             var rect = DisplayRectangle;
             var y = rect.Top;
+            var shown = Controls.Cast<Control>().Where(x => x.Visible).ToList();
+            var fills = shown.Count(x => x.Dock == DockStyle.Fill);
+            var room = rect.Height - shown.Sum(x => x.Margin.Vertical + (x.Dock == DockStyle.Fill ? 0 : GetHeight(x, x.GetPreferredSize(new Size(rect.Width - x.Margin.Horizontal, 0)))));
             foreach (Control c in Controls)
             {
                 if (!c.Visible)
                     continue;
                 var width = rect.Width - c.Margin.Horizontal;
-                var height = GetHeight(c, c.GetPreferredSize(new Size(width, 0)));
+                var height = c.Dock == DockStyle.Fill ? System.Math.Max(0, room / fills) : GetHeight(c, c.GetPreferredSize(new Size(width, 0)));
                 c.SetBounds(rect.Left + c.Margin.Left, y + c.Margin.Top, width, height);
                 y += height + c.Margin.Vertical;
             }
