@@ -125,21 +125,22 @@ namespace FenraNix.UI.Design.Models
                 .Where(x => x != null)
                 .SelectMany(x => new[] { x.StatusMethod, x.IconMethod, x.DisplayNameMethod })
                 .Where(x => x != null));
+            // The annotations on a type or member, each with the names its text properties hold.
+            IEnumerable<(object Attribute, string Name)> Named(MemberInfo member) => member.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace)
+                .SelectMany(a => a.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => (a, x.GetValue(a, null) as string)));
             // Methods the type's annotations name (OnRefresh, OnMenuAttached...) are its event
             // handlers, no commands.
-            foreach (var attribute in type.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace))
-                foreach (var name in attribute.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => x.GetValue(attribute, null) as string).Where(x => x != null))
-                    helpers.Add(name);
+            foreach (var (_, name) in Named(type).Where(x => x.Name != null))
+                helpers.Add(name);
             // A view model's own method that a member's annotations name as that member's handler
             // alone (its control's event handler, a list's add hidden from the model's users) is
             // the member's, no button of the view; one the view offers too (Ok, Add column) stays.
             var members = new Dictionary<string, string>();
             foreach (var property in isModel ? type.GetProperties(BindingFlags.Public | BindingFlags.Instance) : Array.Empty<PropertyInfo>())
-                foreach (var attribute in property.GetCustomAttributes(true).Where(x => x.GetType().Namespace == typeof(UICommandAttribute).Namespace))
-                    foreach (var name in attribute.GetType().GetProperties().Where(x => x.PropertyType == typeof(string)).Select(x => x.GetValue(attribute, null) as string))
-                        if (methods.FirstOrDefault(x => x.Name == name) is MethodInfo handler && !members.ContainsKey(name)
-                            && (attribute is UIControlCommandBindingAttribute || handler.GetCustomAttribute<EditorBrowsableAttribute>(true)?.State == EditorBrowsableState.Never))
-                            members.Add(name, property.Name);
+                foreach (var (attribute, name) in Named(property))
+                    if (methods.FirstOrDefault(x => x.Name == name) is MethodInfo handler && !members.ContainsKey(name)
+                        && (attribute is UIControlCommandBindingAttribute || handler.GetCustomAttribute<EditorBrowsableAttribute>(true)?.State == EditorBrowsableState.Never))
+                        members.Add(name, property.Name);
 
             foreach (var method in methods)
             {

@@ -51,14 +51,16 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
             var rect = DisplayRectangle;
             var y = rect.Top;
             var shown = Controls.Cast<Control>().Where(x => x.Visible).ToList();
+            // Each child that does not fill is measured once; those that fill share the rest.
+            var heights = shown.ToDictionary(x => x, x => x.Dock == DockStyle.Fill ? 0 : GetHeight(x, x.GetPreferredSize(new Size(rect.Width - x.Margin.Horizontal, 0))));
             var fills = shown.Count(x => x.Dock == DockStyle.Fill);
-            var room = rect.Height - shown.Sum(x => x.Margin.Vertical + (x.Dock == DockStyle.Fill ? 0 : GetHeight(x, x.GetPreferredSize(new Size(rect.Width - x.Margin.Horizontal, 0)))));
+            var room = rect.Height - shown.Sum(x => x.Margin.Vertical + heights[x]);
             foreach (Control c in Controls)
             {
                 if (!c.Visible)
                     continue;
                 var width = rect.Width - c.Margin.Horizontal;
-                var height = c.Dock == DockStyle.Fill ? System.Math.Max(0, room / fills) : GetHeight(c, c.GetPreferredSize(new Size(width, 0)));
+                var height = c.Dock == DockStyle.Fill ? System.Math.Max(0, room / fills) : heights[c];
                 c.SetBounds(rect.Left + c.Margin.Left, y + c.Margin.Top, width, height);
                 y += height + c.Margin.Vertical;
             }
