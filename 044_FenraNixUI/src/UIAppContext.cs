@@ -170,7 +170,10 @@ namespace FenraNix.UI
             if (handle == null)
                 return false;
 
-            handle.Close();
+            // The model's OnClosing may keep the window (a result it gives is carried out only
+            // from the close button).
+            if (!((handle as WindowContainer)?.Manager?.Root.OnClosing() is false))
+                handle.Close();
             return true;
         }
 

@@ -127,12 +127,16 @@ namespace Zalledor.App.Tests
             Assert.Null(AllarenAppContext.CompanyOfficeID);
             Assert.Null(Scalar("SELECT tm_oddzial[1] FROM tm_hasla WHERE tm_login = 'admin'"));
 
-            // Company: the other head office, then back.
+            // Company: the other head office, where an office is stored at its own index; then
+            // back, with no office of the other.
             Restart<SwitchCompanyCommand>(m_app, w => Click(m_app, w, "Zmień"));
             Assert.Equal(11, AllarenAppContext.CompanyID);
             Assert.Equal(11, Scalar("SELECT tm_centrala FROM tm_hasla WHERE tm_login = 'admin'"));
+            Restart<SwitchCompanyOfficeCommand>(m_app, w => { Pick(w, "ODDZIAL"); Click(m_app, w, "Zmień"); });
+            Assert.Equal(12, Scalar("SELECT tm_oddzial[2] FROM tm_hasla WHERE tm_login = 'admin'"));
             Restart<SwitchCompanyCommand>(m_app, w => Click(m_app, w, "Zmień"));
             Assert.Equal(1, AllarenAppContext.CompanyID);
+            Assert.Null(AllarenAppContext.CompanyOfficeID);
 
             // User: the password box hides its text; a wrong password is said and keeps the window;
             // signed in as Jan, who lacks the Lite access permission, then as admin again.

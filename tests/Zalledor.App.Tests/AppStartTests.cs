@@ -187,8 +187,12 @@ namespace Zalledor.App.Tests
             Assert.True(WaitFor(() => Windows("Menu").Length >= 1 && Windows("Clock").Length >= 1, 30), "the desktop's navigation window is missing");
         }
 
+        /// <summary>
+        /// The close button asks first: No (Tab from Yes) keeps the app; Yes ends it, with the
+        /// window's settings saved and the user signed out.
+        /// </summary>
         [Fact]
-        public void Exit_SignsTheUserOut()
+        public void Exit_AsksFirst_SignsTheUserOut()
         {
             CreateDatabase(true);
             Start(StartArgs("start", "admin", "admin"));
@@ -197,10 +201,18 @@ namespace Zalledor.App.Tests
 
             CloseStartMessage();
             Thread.Sleep(1000);
-            CloseWindow(main);
-
+            void CloseAndAnswer(string keys)
+            {
+                CloseWindow(main);
+                Assert.True(WaitFor(() => Windows("Allaren", true).Length == 1, 30), "the exit question did not show");
+                XDoTool("windowfocus --sync " + Windows("Allaren", true)[0] + " key " + keys);
+            }
+            CloseAndAnswer("Tab Return");
+            Assert.False(m_app.WaitForExit(3000), "No ended the app");
+            CloseAndAnswer("Return");
             Assert.True(m_app.WaitForExit(60000), "the app did not end");
             Assert.Equal(0L, Scalar("SELECT count(*) FROM tu_zalogowani"));
+            Assert.Equal(1L, Scalar("SELECT count(*) FROM settings WHERE name = 'AllarenAppMainWindow'"));
         }
 
         [Fact]

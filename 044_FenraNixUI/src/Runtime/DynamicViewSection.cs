@@ -345,10 +345,11 @@ namespace FenraNix.UI.Runtime
         }
         /// <summary>
         /// A window the view made closes when its close button is clicked, unless the model's
-        /// OnClosing gives a result: that result is carried out, and a question answered no closes
-        /// it. When it has closed, OnClosed runs and the views are dropped. A model or controller
-        /// with UIAutoRefresh runs its OnRefresh and re-reads the view every Interval ms (1000 when
-        /// not set) in the section's app context, until the view is dropped.
+        /// OnClosing keeps it (see OnClosing) or gives a result: that result is carried out, and a
+        /// question answered no closes it. When it has closed, OnClosed runs and the views are
+        /// dropped. A model or controller with UIAutoRefresh runs its OnRefresh and re-reads the
+        /// view every Interval ms (1000 when not set) in the section's app context, until the view
+        /// is dropped.
         /// </summary>
         private void BindEvents(object model)
         {
@@ -356,7 +357,9 @@ namespace FenraNix.UI.Runtime
             {
                 EventHandler clicked = async (s, e) =>
                 {
-                    var result = Call<UIWindowEventsAttribute>(model, x => x.OnClosing);
+                    var result = OnClosing();
+                    if (result is false)
+                        return;
                     if (result == null || await ExecuteLinkAsync(result) is false)
                         window.Close();
                 };
@@ -388,6 +391,21 @@ namespace FenraNix.UI.Runtime
                     OnModelPropertyChanged(null);
                 }), null, period, period);
                 _unbind.Add(timer.Dispose);
+            }
+        }
+        /// <summary>
+        /// Runs the model's OnClosing (UIWindowEvents) and gives its result; false when it keeps
+        /// its window by throwing OperationCanceledException.
+        /// </summary>
+        internal object OnClosing()
+        {
+            try
+            {
+                return Call<UIWindowEventsAttribute>(ViewModel, x => x.OnClosing);
+            }
+            catch (TargetInvocationException e) when (e.InnerException is OperationCanceledException)
+            {
+                return false;
             }
         }
         /// <summary>

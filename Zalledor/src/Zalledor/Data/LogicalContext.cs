@@ -40,6 +40,23 @@ namespace Zalledor.Data
             }
 
             /// <summary>
+            /// Another company brings its own table index, and no office of the one before.
+            /// </summary>
+            int IContextDataSwitcher.CentralaID
+            {
+                get => CentralaID;
+                set
+                {
+                    if (value != CentralaID)
+                    {
+                        FMIndexTab = DB.DbManager.ExecuteScalar<int?>("SELECT fm_idindextab FROM tb_firma WHERE fm_index = {0}", value) ?? 0;
+                        OddzialID = null;
+                    }
+                    CentralaID = value;
+                }
+            }
+
+            /// <summary>
             /// The context is one for the whole program here, so every switch reaches all threads.
             /// </summary>
             public void SwitchInCallContext(bool inherit = true)

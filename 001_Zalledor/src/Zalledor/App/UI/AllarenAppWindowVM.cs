@@ -34,6 +34,7 @@ namespace Zalledor.App.UI
     [UIFeatureController(typeof(AllarenAppWindowController))]
     [UIView(ViewInstanceProperty = "WindowInstance")]
     [UIState("SettingsContext", false)]
+    [UIWindowEvents(OnClosing = nameof(OnClosing), OnClosed = nameof(OnClosed))]
     class AllarenAppWindowVM : AllarenAppWindowElementVM, ELMEVEX.App.Windows.IAppMainWindow, IViewModelWithPages
     {
         public event EventHandler<CancelEventArgs>              Closing;
