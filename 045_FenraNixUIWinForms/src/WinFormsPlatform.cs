@@ -183,8 +183,10 @@ namespace FenraNix.UI.WinForms
         {
             var context = new ApplicationContext();
             // The message loop exits when the task finishes, whether it completes, faults or is
-            // cancelled. Exceptions from it are not observed here.
-            action().ContinueWith(x => context.ExitThread());
+            // cancelled; the exit is posted to the loop's own thread (Mono's loop does not end from
+            // another). Exceptions from it are not observed here.
+            var ui = UIAppContext.Current;
+            action().ContinueWith(x => ui.Post(context.ExitThread));
             Application.Run(context);
         }
         protected virtual void OnDefaultFontChanged()

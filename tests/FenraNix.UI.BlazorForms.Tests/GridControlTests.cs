@@ -5,6 +5,9 @@ using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls.Lists;
 using FenraNix.UI.Runtime;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.RenderTree;
+using Microsoft.AspNetCore.Components.Web;
 using Xunit;
 
 namespace FenraNix.UI.BlazorForms.Tests;
@@ -101,5 +104,24 @@ public class GridControlTests
         // Page 2 starts inside g1, whose header is repeated at its top.
         typeof(BlazorGridControl).GetMethod("OnGoToPage", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(grid, new object[] { 1 });
         Assert.Equal("g1", Get(Rows(grid)[0], "GroupText"));
+    }
+
+    [Fact]
+    public void ClickedRow_RendersAsTheFocusedOne()
+    {
+        // The rows the grid renders (those with a click handler): their class and click handler.
+        List<(object Class, object Click)> Render(BlazorGridControl grid)
+        {
+            var builder = new RenderTreeBuilder();
+            grid.BuildRenderTree(builder);
+            var frames = builder.GetFrames().Array.Take(builder.GetFrames().Count).ToList();
+            return frames.Select((x, i) => frames.Skip(i + 1).TakeWhile(f => f.FrameType == RenderTreeFrameType.Attribute).ToList())
+                .Where((a, i) => frames[i].ElementName == "tr" && a.Any(f => f.AttributeName == "onclick"))
+                .Select(a => (a.FirstOrDefault(f => f.AttributeName == "class").AttributeValue, a.First(f => f.AttributeName == "onclick").AttributeValue)).ToList();
+        }
+
+        var grid = Grid(3, out _, out _);
+        ((Action<MouseEventArgs>)Render(grid)[1].Click)(new MouseEventArgs());
+        Assert.Equal(new object[] { null, "table-active", null }, Render(grid).Select(x => x.Class));
     }
 }

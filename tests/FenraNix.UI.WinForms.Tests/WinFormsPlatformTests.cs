@@ -347,5 +347,25 @@ namespace FenraNix.UI.WinForms.Tests
                 Assert.Equal(ticks, monitor.Ticks);
             });
         }
+
+        [Fact]
+        public void Run_ReturnsOnceTheTaskOfItsActionHasFinished()
+        {
+            _ui.Run(() =>
+            {
+                // Ends a loop that Run leaves running, so that the test fails instead of hanging.
+                var stuck = new System.Windows.Forms.Timer { Interval = 5000, Enabled = true };
+                stuck.Tick += (s, e) => { stuck.Stop(); Application.ExitThread(); };
+                WinFormsPlatform.Run(() =>
+                {
+                    // Shown modally, as the examples' windows are, and closed once it shows.
+                    var chooser = new Chooser();
+                    UIManager.Post(() => UIManager.CloseWindow(chooser));
+                    return UIManager.ShowWindowAsync(chooser);
+                });
+                Assert.True(stuck.Enabled);
+                stuck.Dispose();
+            });
+        }
     }
 }

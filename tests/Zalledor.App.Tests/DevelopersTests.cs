@@ -109,6 +109,18 @@ namespace Zalledor.App.Tests
             Focus(149, "1: ID=", "0: ");
             Assert.Contains("|Temat=Zlevent|", Rows()[2]);
             Focus(0, DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_zdarzenia WHERE zd_idklienta = 1") + ": ID=", DbManager.ExecuteScalar<int>("SELECT count(*) FROM tg_transakcje WHERE tr_idnabywcy = 1") + ": ID=");
+            // Its link names the list shown, right above it (the hidden list takes no room); a
+            // click on it shows the query's list instead.
+            var link = window.Find<LinkLabel>();
+            var grids = m_app.Invoke(() => StartedApp.All(window.Form).OfType<GridControl>().ToList());
+            Assert.Equal("Lista z danych", m_app.Invoke(() => link.Text));
+            Assert.Equal(m_app.Invoke(() => link.Bottom), m_app.Invoke(() => grids[1].Parent.Top));
+            m_app.Run(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0], MouseButtons.Left) }));
+            StartedApp.WaitFor(() => m_app.Invoke(() => link.Text == "Lista z zapytania" && grids[0].Visible && !grids[1].Visible), "the query's list", 10);
+            // Its menu is the window's bottom strip, below its content; its button answers.
+            var first = window.Find<Button>(x => x.Text == "ShowEventsFirstColumn");
+            Assert.True(m_app.Invoke(() => first.Parent.Parent.Bottom == window.Form.ClientSize.Height && window.Form.Controls[0].Bottom <= first.Parent.Parent.Top));
+            Assert.StartsWith("Events first column and row value is '", m_app.Message(first.PerformClick));
             window.Close();
 
             Assert.StartsWith(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient") + ": k_idklienta=", rows[0]);

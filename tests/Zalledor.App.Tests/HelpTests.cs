@@ -57,6 +57,9 @@ namespace Zalledor.App.Tests
             {
                 var sessions = Open(m_app.Command<DumpSessionDataCommand>());
                 Assert.Contains(Path.GetFileName(ApplicationInfo.Folders.SessionDirectory), sessions.Texts);
+                // Its details show whole beside the list, which shows no column headers.
+                var name = sessions.Find<Control>(x => x.GetType().Name == "DvTextEdit");
+                Assert.True(m_app.Invoke(() => TextRenderer.MeasureText(name.Text, name.Font).Width < name.Width && !sessions.Find<DataGridView>().ColumnHeadersVisible));
                 var dump = m_app.Invoke(() => sessions.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == "Zapisz dane sesji")).Items.Cast<ToolStripItem>().First(i => i.Text == "Zapisz dane sesji"));
                 m_app.Open(dump.PerformClick).ChooseFile(file);
                 StartedApp.WaitFor(() => File.Exists(file), "the dump");

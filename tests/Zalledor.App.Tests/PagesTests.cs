@@ -247,7 +247,7 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void ReportPages_AddHighlightsTheNewRow_WhichDeleteDeletes()
+        public void ReportPages_AddHighlightsTheNewRow_AndDeleteDeletesTheRowHighlighted_AlsoByItsHeader()
         {
             var dialog = m_app.Open(m_app.Command<Commands.General.AddListReportCommand>().Execute);
             var grid = dialog.Find<DataGridView>();
@@ -256,6 +256,16 @@ namespace Zalledor.App.Tests
             var names = Names();
             Press("Add");
             StartedApp.WaitFor(() => m_app.Invoke(() => grid.CurrentRow?.Index) == names.Length, "the new row highlighted", 10);
+            var first = ListReportManager.Pages.Last();
+            Press("Add");
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.CurrentRow?.Index) == names.Length + 1, "the second new row highlighted", 10);
+
+            // A real click on the first new row's header (the grey cell at its left).
+            var row = m_app.Invoke(() => grid.RectangleToScreen(grid.GetRowDisplayRectangle(names.Length, false)));
+            System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {row.X + grid.RowHeadersWidth / 2} {row.Y + row.Height / 2} click 1").WaitForExit();
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.Rows[names.Length].Selected), "the clicked row highlighted", 10);
+            Press("Delete");
+            Assert.DoesNotContain(first, ListReportManager.Pages);
             Press("Delete");
             Assert.Equal(names, Names());
             dialog.Close();

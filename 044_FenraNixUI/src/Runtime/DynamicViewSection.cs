@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Components;
 using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Common;
 using FenraNix.UI.Controls.Editors;
 using FenraNix.UI.Controls.Lists;
 using FenraNix.UI.Controls.Menus;
@@ -418,6 +419,8 @@ namespace FenraNix.UI.Runtime
             var name = attribute == null ? null : method(attribute);
             return name == null ? null : target.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)?.Invoke(target, null);
         }
+        private static string GetStaticText(object model, UIProperty property) =>
+            Convert.ToString(property.GetAttribute<UIStaticAttribute>().TextProperty is string name ? GetMemberValue(model, name) : property.GetValue(model));
         private static object GetMemberValue(object model, string name) => model.GetType().GetProperty(name)?.GetValue(model, null);
         /// <summary>
         /// Gives the model's member (UIView's ViewInstanceProperty, UIControlInstance) the view or
@@ -462,6 +465,19 @@ namespace FenraNix.UI.Runtime
                 if (property.Control is UIListControlSettings settings)
                     BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
                 return;
+            }
+            // A static shows the text of the member its UIStatic names (else its own value); a
+            // click on it runs the command LinkCommandName names.
+            if (control is ILabelControl label && property.GetAttribute<UIStaticAttribute>() is UIStaticAttribute staticAttribute)
+            {
+                label.Text = GetStaticText(model, property);
+                if (control is IControlWithLink link && staticAttribute.LinkCommandName != null && View.Model.Logic.FindCommand(staticAttribute.LinkCommandName) is UIElementCommand linkCommand)
+                {
+                    link.IsLink = true;
+                    EventHandler clicked = (s, e) => _ = ExecuteCommandAsync(linkCommand);
+                    link.LinkClicked += clicked;
+                    _unbind.Add(() => link.LinkClicked -= clicked);
+                }
             }
             if (!(control is IEditControl editor))
                 return;
@@ -687,6 +703,8 @@ namespace FenraNix.UI.Runtime
                         SetListSource(list, binding.Value.GetValue(model));
                     else if (binding.Key is IEditControl editor && !Equals(editor.Value, ToEditorValue(binding.Value, binding.Value.GetValue(model))))
                         editor.Value = ToEditorValue(binding.Value, binding.Value.GetValue(model));
+                    else if (binding.Key is ILabelControl label && binding.Value.GetAttribute<UIStaticAttribute>() != null)
+                        label.Text = GetStaticText(model, binding.Value);
                 }
             }
             finally

@@ -205,6 +205,8 @@ namespace FenraNix.UI.WinForms.Design
             // The details are built against the list found above, which selects the item they
             // show.
             var details = CreateListControlDetails(model.CollectionMemberModel, model.CollectionSettings, filterableControl);
+            // They take the layout's width, their height their own; the layout scrolls the rest.
+            ((Control)details).Dock = DockStyle.Top;
             layout.Children.Add(details);
 
             // The frame below draws the right edge, so the list's own border is hidden to avoid a
@@ -240,6 +242,9 @@ namespace FenraNix.UI.WinForms.Design
             splitControl.Panel2.Content = layout;
 
             control = splitControl;
+            // In the view's stacks it fills the room the others leave, as a list there does.
+            if (IsInStacks(WindowModel.Content, model))
+                ControlManager.SetFill(splitControl);
 
             return control;
         }

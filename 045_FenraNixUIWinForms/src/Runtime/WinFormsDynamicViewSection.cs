@@ -172,6 +172,9 @@ namespace FenraNix.UI.WinForms.Runtime
                 {
                     ResumeLayoutInternal();
                     ClearResumeControls();
+                    // What the view changed while suspended (a member hidden, the menu shown) is
+                    // laid out.
+                    PerformLayoutControl(content, true);
                     Win32Native.Resume(content, true);
 
                     // A window whose content sizes itself grows until that content shows whole,

@@ -590,6 +590,7 @@ namespace DevExpress.XtraGrid.Views.Base
             g.CurrentCellChanged += OnGridCurrentCellChanged;
             g.SelectionChanged += OnGridSelectionChanged;
             g.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
+            g.MouseDown += OnGridMouseDown;
             g.ColumnWidthChanged += OnColumnWidthChanged;
             g.ColumnDisplayIndexChanged += OnColumnDisplayIndexChanged;
             g.CellBeginEdit += OnCellBeginEdit;
@@ -608,6 +609,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 g.CurrentCellChanged -= OnGridCurrentCellChanged;
                 g.SelectionChanged -= OnGridSelectionChanged;
                 g.ColumnHeaderMouseClick -= OnColumnHeaderMouseClick;
+                g.MouseDown -= OnGridMouseDown;
                 g.ColumnWidthChanged -= OnColumnWidthChanged;
                 g.ColumnDisplayIndexChanged -= OnColumnDisplayIndexChanged;
                 g.CellBeginEdit -= OnCellBeginEdit;
@@ -692,6 +694,14 @@ namespace DevExpress.XtraGrid.Views.Base
             if (cell == null) return;
             _focusedColumn = ColumnOf(cell.ColumnIndex);
             FocusedRowHandle = cell.RowIndex;
+        }
+
+        // A row header click focuses its row, as a click into its cells does (Mono's grid raises no
+        // row header click and keeps its current cell).
+        private void OnGridMouseDown(object sender, MouseEventArgs e)
+        {
+            var hit = GridControl.Grid.HitTest(e.X, e.Y);
+            if (hit.Type == DataGridViewHitTestType.RowHeader) FocusedRowHandle = hit.RowIndex;
         }
 
         private void OnGridSelectionChanged(object sender, EventArgs e)

@@ -266,7 +266,10 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             set
             {
                 if (m_mainView != null)
+                {
                     m_mainView.ColumnHeadersVisible = value;
+                    m_mainView.RefreshColumnSettings();
+                }
             }
         }
         public bool ShowIndicator

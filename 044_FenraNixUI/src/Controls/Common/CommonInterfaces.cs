@@ -27,6 +27,8 @@ namespace FenraNix.UI.Controls.Common
     }
     public interface IControlWithLink
     {
+        bool IsLink { get; set; }
+        event EventHandler LinkClicked;
     }
     public interface IControlWithStyle
     {
