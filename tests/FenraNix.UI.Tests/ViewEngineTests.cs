@@ -116,6 +116,7 @@ public class ViewEngineTests
         public IList<ITabbedPage> Pages { get; } = new List<ITabbedPage>();
         public ITabbedPage ActivePage { get; set; }
         public ITabbedPage CreatePage() => new Page();
+        public event EventHandler ActivePageChanged { add { } remove { } }
     }
     private class Grid : Fake, IGridControl
     {

@@ -53,16 +53,25 @@ namespace Zalledor.App.Tests
 
             // The session list saves the current session as a zip file.
             var file = Path.Combine(m_app.Folder, "session.zip");
+            var other = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(ApplicationInfo.Folders.SessionDirectory), "0-other"));
             try
             {
                 var sessions = Open(m_app.Command<DumpSessionDataCommand>());
-                Assert.Contains(Path.GetFileName(ApplicationInfo.Folders.SessionDirectory), sessions.Texts);
-                // Its details show whole beside the list, which shows no column headers.
-                var name = sessions.Find<Control>(x => x.GetType().Name == "DvTextEdit");
-                Assert.True(m_app.Invoke(() => TextRenderer.MeasureText(name.Text, name.Font).Width < name.Width && !sessions.Find<DataGridView>().ColumnHeadersVisible));
+                // A session focused in the list shows in its details, whole beside the list, which
+                // shows no column headers.
+                Control Name() => sessions.Find<Control>(x => x.GetType().Name == "DvTextEdit" && x.Visible);
+                var grid = sessions.Find<DataGridView>();
+                void Focus(string session)
+                {
+                    m_app.Run(() => ((DevExpress.XtraGrid.Views.Grid.GridView)sessions.Find<DevExpress.XtraGrid.GridControl>().MainView).FocusedRowHandle = grid.Rows.Cast<DataGridViewRow>().First(x => Equals(x.Cells[0].Value, session)).Index);
+                    StartedApp.WaitFor(() => m_app.Invoke(() => Name().Text) == session, "the focused session's details");
+                }
+                Focus(Path.GetFileName(ApplicationInfo.Folders.SessionDirectory));
+                Assert.True(m_app.Invoke(() => TextRenderer.MeasureText(Name().Text, Name().Font).Width < Name().Width && !grid.ColumnHeadersVisible));
                 var dump = m_app.Invoke(() => sessions.Find<ToolStrip>(x => x.Items.Cast<ToolStripItem>().Any(i => i.Text == "Zapisz dane sesji")).Items.Cast<ToolStripItem>().First(i => i.Text == "Zapisz dane sesji"));
                 m_app.Open(dump.PerformClick).ChooseFile(file);
                 StartedApp.WaitFor(() => File.Exists(file), "the dump");
+                Focus(other.Name);
                 sessions.Close();
                 m_app.Run(() => { });
                 using (var zip = ZipFile.OpenRead(file))
@@ -71,6 +80,7 @@ namespace Zalledor.App.Tests
             finally
             {
                 File.Delete(file);
+                other.Delete();
             }
         }
 

@@ -10,7 +10,9 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using Newtonsoft.Json;
 using Xunit;
+using Zalledor.App.Commands.Menu.Settings;
 using Zalledor.Data.DB;
+using Zalledor.Services.Plugins;
 
 namespace Zalledor.App.Tests
 {
@@ -31,11 +33,65 @@ namespace Zalledor.App.Tests
             var model = AppDomain.CurrentDomain.GetAssemblies().Single(x => x.GetName().Name == "ImportPlugin").GetType("ImportPlugin.Settings").GetProperty("Model");
             model.SetValue(null, JsonConvert.DeserializeObject("[{ ID: 'zd', Name: 'Zdarzenia', Stages: [{ Number: 1, ControllerUrl: '/CRM/Zdarzenia', Steps: [{ Number: 1, "
                 + "MethodUrl: '/CRM/Zdarzenia/Dodaj', ColumnNamesMap: { Temat: 'Temat', IDProcedury: 'Procedura' } }] }] }]", model.PropertyType));
-            var file = Path.Combine(m_app.Folder, "zdarzenia.xlsx");
-            WriteXlsx(file, new[] { "Temat", "Procedura" }, new[] { "Import A", "7" }, new[] { "Import B", "siedem" }, new[] { "Import C", "8" });
+            var picker = AssertImports("Zdarzenia", "Import");
+
+            // The picker lists the sheets the field's UIFile names.
+            Assert.Contains("*.xls; *.xlsx", picker.Texts);
+        }
+
+        [Fact]
+        public void AProcedureMadeInTheDesigner_IsStored_AndImportsASheet()
+        {
+            // The designer as the plug-in list's Settings opens it.
+            var list = m_app.Open(m_app.Command<ShowPluginManagerCommand>().Execute);
+            var rows = m_app.Invoke(() => ((IList)list.Find<GridControl>().DataSource).Cast<PluginListViewModel.PluginRow>().ToList());
+            m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)list.Find<GridControl>().MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "ImportPlugin.dll"));
+            var designer = m_app.Open(((SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
+            void Menu(StartedApp.OpenWindow w, string caption) => m_app.Invoke(() => w.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == caption).PerformClick());
+            // The controls of the pages shown.
+            T Shown<T>(Func<T, bool> match) where T : Control => designer.Find<T>(x => x.Visible && match(x));
+            void Press(string caption) => m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == caption).PerformClick());
+
+            // A procedure named, a stage of a controller, a step of its method whose fields take the sheet's columns.
+            Menu(designer, "Dodaj procedurę");
+            m_app.Invoke(() => Shown<TextEdit>(x => !(x is LookUpEdit)).EditValue = "Arkusz zdarzeń");
+            Press("Dodaj etap");
+            m_app.Invoke(() => Shown<LookUpEdit>(x => x.Properties.DataSource is IDictionary d && d.Contains("/CRM/Zdarzenia")).EditValue = "/CRM/Zdarzenia");
+            var step = m_app.Open(Shown<SimpleButton>(x => x.Text == "Dodaj krok").PerformClick);
+            m_app.Invoke(() => step.Find<LookUpEdit>().EditValue = "/CRM/Zdarzenia/Dodaj");
+            var fields = step.Find<DataGridView>();
+            void Map(string field, string column) => m_app.Invoke(() =>
+            {
+                fields.CurrentCell = fields.Rows.Cast<DataGridViewRow>().Single(x => (string)x.Cells[0].Value == field).Cells[3];
+                fields.BeginEdit(true);
+                fields.EditingControl.Text = column;
+                fields.EndEdit();
+            });
+            Map("Temat", "Temat");
+            Map("IDProcedury", "Procedura");
+            Menu(step, "OK");
+            StartedApp.WaitFor(() => !m_app.Invoke(() => step.Form.Visible), "the step to close");
+            // The stage lists its step; the designer's OK stores the procedure.
+            Assert.Equal("Dodaj /CRM/Zdarzenia/Dodaj", string.Join(";", m_app.Rows(Shown<GridControl>(x => true)).Select(x => x["Name"] + " " + x["MethodUrl"])));
+            Menu(designer, "OK");
+            StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the designer to close");
+            list.Close();
+            Assert.Contains("/CRM/Zdarzenia/Dodaj", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE name = {0}", "ImportPlugin"));
+            AssertImports("Arkusz zdarzeń", "Arkusz");
+        }
+
+        /// <summary>
+        /// Imports a sheet of three rows through the procedure as the Import window does: the
+        /// second's bad number is reported, the others are written. Gives the file picker.
+        /// </summary>
+        private StartedApp.OpenWindow AssertImports(string procedure, string subject)
+        {
+            var file = Path.Combine(m_app.Folder, subject + ".xlsx");
+            WriteXlsx(file, new[] { "Temat", "Procedura" }, new[] { subject + " A", "7" }, new[] { subject + " B", "siedem" }, new[] { subject + " C", "8" });
 
             var window = m_app.Open(m_app.Commands.Single(x => x.Caption == "Importuj obiekty").Execute);
-            m_app.Invoke(() => window.Find<LookUpEdit>().EditValue = "zd");
+            var procedures = window.Find<LookUpEdit>();
+            m_app.Invoke(() => procedures.EditValue = ((System.Collections.Generic.IDictionary<string, string>)procedures.Properties.DataSource).Single(x => x.Value == procedure).Key);
             var picker = m_app.Open(window.Find<Button>(x => x.Text == "..." && x.Parent.GetType().Name == "DvFileEditControl").PerformClick);
             picker.ChooseFile(file);
             m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Importuj").PerformClick());
@@ -43,11 +99,9 @@ namespace Zalledor.App.Tests
             StartedApp.WaitFor(() => Messages().LastOrDefault() == " Zakończono import", "the import's end");
             var messages = Messages();
             window.Close();
-
-            // The picker lists the sheets the field's UIFile names.
-            Assert.Contains("*.xls; *.xlsx", picker.Texts);
             Assert.Equal(new[] { " Wczytano wierszy: 3", "2 Wykonano wiersz 2", "3 Etap 1: Input string was not in a correct format.", "4 Wykonano wiersz 4" }, messages.Skip(1).Take(4));
-            Assert.Equal("Import A 7;Import C 8", DbManager.ExecuteScalar<string>("SELECT string_agg(zd_temat || ' ' || zd_idprocedury, ';' ORDER BY zd_id) FROM tb_zdarzenia WHERE zd_temat LIKE 'Import %'"));
+            Assert.Equal(subject + " A 7;" + subject + " C 8", DbManager.ExecuteScalar<string>("SELECT string_agg(zd_temat || ' ' || zd_idprocedury, ';' ORDER BY zd_id) FROM tb_zdarzenia WHERE zd_temat LIKE {0}", subject + " %"));
+            return picker;
         }
 
         [Fact]

@@ -208,16 +208,18 @@ namespace FenraNix.UI.Design
             }
             switch (property.Kind)
             {
-                case UIControlKind.List:
+                case UIControlKind.List when (property.Control as ListControlSettings)?.ViewType != UIListViewType.Page:
                     return CreateListControl(model, property.Control as ListControlSettings ?? new ListControlSettings())?.Control;
                 case UIControlKind.Tree:
                     return CreateTreeControl(model, property.Control as TreeControlSettings ?? new TreeControlSettings())?.Control;
+                case UIControlKind.List:
                 case UIControlKind.MultiWorkspace:
                 case UIControlKind.Workspace:
                     {
-                        // The member's items (workspaces, or the windows of one) show as pages;
-                        // the runtime keeps the pages in step with the list. A workspace's windows
-                        // are the platform's dock pages where it has them (tabs that close).
+                        // The member's items (a page list's, workspaces, or the windows of one)
+                        // show as pages; the runtime keeps the pages in step with the list. A
+                        // workspace's windows are the platform's dock pages where it has them (tabs
+                        // that close).
                         var tabs = (property.Kind == UIControlKind.Workspace ? Factory.CreateDockPagesControl() : null) ?? (object)Factory.CreateTabbedControl();
                         if (tabs == null)
                             return null;

@@ -151,6 +151,10 @@ namespace FenraNix.UI.Runtime
         /// </summary>
         internal IControlWithMenu MenuHolder { get; set; }
         /// <summary>
+        /// The section shows a page list's item: its page is captioned by the item's text.
+        /// </summary>
+        internal bool CaptionFromItem { get; set; }
+        /// <summary>
         /// What shows the view's menu: a window the view made, or the menu holder.
         /// </summary>
         private IControlWithMenu Menu => Parent == null ? Content as IControlWithMenu : MenuHolder;
@@ -454,7 +458,7 @@ namespace FenraNix.UI.Runtime
                 controlEvent.AddEventHandler(control, handler);
                 _unbind.Add(() => controlEvent.RemoveEventHandler(control, handler));
             }
-            if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace))
+            if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace || property.Kind == Design.Models.Controls.UIControlKind.List))
             {
                 BindWorkspace(control, property);
                 return;
@@ -509,7 +513,11 @@ namespace FenraNix.UI.Runtime
                 fromList = true;
                 SetMember(model, settings.FocusedItemMember, list.FocusedItem);
                 fromList = false;
-                Refresh();
+                // The details (the view of the focused item's member) show the item focused.
+                if (settings.FocusedItemMember == null)
+                    Refresh();
+                else
+                    OnModelPropertyChanged(settings.FocusedItemMember);
             };
             EventHandler selected = (s, e) =>
             {
@@ -563,12 +571,16 @@ namespace FenraNix.UI.Runtime
         /// window's own view is (its commands). The pages follow the list's changes, and the item
         /// the attribute's active member holds has the active page. Dock pages (a workspace's
         /// windows) are made with the item's id, and a page's close button closes its item (Close).
+        /// A page list's items show as their own views captioned by their text; its pages follow
+        /// the member when the model raises its change, and its focused item the active page.
         /// </summary>
         private void BindWorkspace(object control, UIProperty property)
         {
             var model = ViewModel;
             var isWindows = property.Kind == Design.Models.Controls.UIControlKind.Workspace;
-            var activeMember = isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
+            var isList = property.Kind == Design.Models.Controls.UIControlKind.List;
+            var activeMember = isList ? ((UIListControlSettings)property.Control).FocusedItemMember : isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
+            var syncing = false;
             var pages = new Dictionary<object, (object page, DynamicViewSection section)>();
             var tabs = control as Controls.Panels.ITabbedControl;
             var dock = control as Controls.Panels.IDockPagesControl;
@@ -583,6 +595,14 @@ namespace FenraNix.UI.Runtime
                     else
                         dock.ActivePage = (Controls.Panels.IDockElement)entry.page;
                 }
+                else if (isList)
+                    Follow();
+            }
+            void Follow()
+            {
+                SetMember(model, activeMember, pages.FirstOrDefault(x => x.Value.page == tabs.ActivePage).Key);
+                if (!IsDataPreparing)
+                    Refresh();
             }
             object CreatePage(object item, string caption)
             {
@@ -609,8 +629,14 @@ namespace FenraNix.UI.Runtime
                 else
                     ((IContentControl)page).Content = content;
             }
+            var view = View;
             void Sync()
             {
+                // A change posted before the view was dropped finds it gone.
+                if (View != view)
+                    return;
+                syncing = true;
+                var index = isList && tabs.ActivePage != null ? tabs.Pages.IndexOf(tabs.ActivePage) : -1;
                 var items = (property.GetValue(model) as System.Collections.IEnumerable)?.Cast<object>().ToList() ?? new List<object>();
                 foreach (var item in pages.Keys.Except(items).ToList())
                 {
@@ -628,7 +654,7 @@ namespace FenraNix.UI.Runtime
                 }
                 foreach (var item in items.Where(x => !pages.ContainsKey(x)))
                 {
-                    var title = GetMemberValue(item, "Caption") as string;
+                    var title = isList ? item.ToString() : GetMemberValue(item, "Caption") as string;
                     var page = CreatePage(item, title);
                     var content = isWindows ? GetMemberValue(item, "Content") : item;
                     var withMenu = isWindows ? Manager.Platform.ControlFactory.CreateContentControlWithMenu() : null;
@@ -651,12 +677,18 @@ namespace FenraNix.UI.Runtime
                     {
                         var owner = section ?? this;
                         var contentSection = Manager.CreateSection(owner, host);
+                        contentSection.CaptionFromItem = isList;
                         owner.Sections.Add(contentSection);
                         contentSection.SetSource(content);
                         section = section ?? contentSection;
                     }
                     pages.Add(item, (page, section));
                 }
+                syncing = false;
+                // A page list whose focused item is gone keeps its active page's place.
+                var active = GetMemberValue(model, activeMember);
+                if (index >= 0 && tabs.Pages.Count > 0 && (active == null || !pages.ContainsKey(active)))
+                    tabs.ActivePage = tabs.Pages[Math.Min(index, tabs.Pages.Count - 1)];
                 SelectActive();
             }
 
@@ -670,9 +702,21 @@ namespace FenraNix.UI.Runtime
             }
             if (model is INotifyPropertyChanged notify)
             {
-                PropertyChangedEventHandler activeChanged = (s, e) => { if (e.PropertyName == activeMember) Post(SelectActive); };
+                PropertyChangedEventHandler activeChanged = (s, e) =>
+                {
+                    if (e.PropertyName == activeMember)
+                        Post(SelectActive);
+                    else if (isList && (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == property.Name))
+                        Post(Sync);
+                };
                 notify.PropertyChanged += activeChanged;
                 _unbind.Add(() => notify.PropertyChanged -= activeChanged);
+            }
+            if (isList)
+            {
+                EventHandler followed = (s, e) => { if (!syncing) Follow(); };
+                tabs.ActivePageChanged += followed;
+                _unbind.Add(() => tabs.ActivePageChanged -= followed);
             }
         }
 
@@ -760,6 +804,8 @@ namespace FenraNix.UI.Runtime
             if (View == null)
                 return;
 
+            if (CaptionFromItem && Container is IControlWithCaption page)
+                page.Caption = ViewModel.ToString();
             var menuChanged = false;
             foreach (var binding in View.CommandBindings)
             {

@@ -28,6 +28,8 @@ namespace ImportPlugin.UI.Controllers
         {
             vm.Procedure.AddStage();
             vm.Refresh();
+            // The new stage's page is the one shown.
+            vm.FocusedStage = vm.Stages[vm.Stages.Count - 1];
         }
 
         [DisplayName("Usuń etap")]

@@ -30,6 +30,8 @@ namespace ImportPlugin.UI.Controllers
             // Every new procedure gets a unique GUID used to find it on removal.
             vm.Models.Add(new ProcedureModel() { ID = Guid.NewGuid().ToString() });
             vm.Refresh();
+            // The new procedure's page is the one shown.
+            vm.Focused = vm.Procedures.Last();
         }
 
         [DisplayName("Usuń procedurę")]

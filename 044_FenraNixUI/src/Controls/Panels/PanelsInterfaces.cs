@@ -68,6 +68,7 @@ namespace FenraNix.UI.Controls.Panels
         IList<ITabbedPage> Pages { get; }
         ITabbedPage? ActivePage { get; set; }
         ITabbedPage CreatePage();
+        event EventHandler ActivePageChanged;
     }
     public interface ITabbedPage : IContentControl, IControlWithCaption, IControlWithIcon, IControlWithLayoutSuspend
     {

@@ -45,7 +45,8 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
         [DisplayName("Włączony")]
         public bool IsActive
         {
-            get => Model.IsActive;
+            // A new step has no model until its method is chosen.
+            get => Model?.IsActive == true;
             set => Model.IsActive = value;
         }
 
@@ -140,6 +141,8 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
                         mapRow.IsPreprocessorActive = true;
                 }
             }
+            // The view reads the new method's fields again.
+            CallAllPropertyChanged();
         }
 
         public override string ToString() => "Krok " + MethodUrl;
