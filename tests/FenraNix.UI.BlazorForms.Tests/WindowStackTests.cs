@@ -95,6 +95,9 @@ public class WindowStackTests
         var saved = new UIMessage(UIMessageType.Success, "Saved");
         var failed = new UIMessage(UIMessageType.Error, "Failed");
         toasts.ShowMessage(saved);
+        // Apart, so that their removals (on pool threads here, with no renderer's dispatcher) do
+        // not race on the list.
+        await Task.Delay(500);
         toasts.ShowMessage(failed);
         Assert.Equal(new[] { saved, failed }, messages);
         // Each leaves 3 s after it came; the timers may run late on a busy machine.

@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
@@ -73,6 +74,23 @@ namespace Zalledor.App.Tests
             StartedApp.WaitFor(() => !m_app.Invoke(() => step.Form.Visible), "the step to close");
             // The stage lists its step; the designer's OK stores the procedure.
             Assert.Equal("Dodaj /CRM/Zdarzenia/Dodaj", string.Join(";", m_app.Rows(Shown<GridControl>(x => true)).Select(x => x["Name"] + " " + x["MethodUrl"])));
+            // Edytuj krok opens the step with its map, whose context menu opens a field's preprocessing.
+            step = m_app.Open(Shown<SimpleButton>(x => x.Text == "Edytuj krok").PerformClick);
+            fields = step.Find<DataGridView>();
+            Assert.Equal("IDProcedury Procedura;Temat Temat", m_app.Invoke(() => string.Join(";", fields.Rows.Cast<DataGridViewRow>().Where(x => x.Cells[3].Value != null).Select(x => x.Cells[0].Value + " " + x.Cells[3].Value))));
+            m_app.Invoke(() =>
+            {
+                fields.CurrentCell = fields.Rows[0].Cells[3];
+                var cell = fields.GetCellDisplayRectangle(3, 0, false);
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fields, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 2, cell.Y + 2, 0) });
+            });
+            ToolStripItem Preprocessing() => m_app.Invoke(() => ((IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<WeakReference>()
+                .Select(x => x.Target).OfType<ContextMenuStrip>().Where(x => x.Visible).SelectMany(x => x.Items.Cast<ToolStripItem>()).FirstOrDefault(x => x.Text == "Przetwarzanie wstępne"));
+            StartedApp.WaitFor(() => Preprocessing() != null, "the field map's menu", 20);
+            var preprocessing = m_app.Open(Preprocessing().PerformClick);
+            Assert.Contains("Wartość stała", preprocessing.Texts);
+            preprocessing.Close();
+            step.Close();
             Menu(designer, "OK");
             StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the designer to close");
             list.Close();
@@ -114,6 +132,10 @@ namespace Zalledor.App.Tests
             var height = m_app.Invoke(() => grid.Height);
             m_app.Run(() => window.Form.Height += 100);
             StartedApp.WaitFor(() => m_app.Invoke(() => grid.Height) == height + 100, "the messages to grow with their window", 20);
+            // Procedury beside the procedure opens the procedures' designer.
+            var designer = m_app.Open(window.Find<SimpleButton>(x => x.Text == "Procedury").PerformClick);
+            Assert.Equal("Procedury importu", designer.Title);
+            designer.Close();
             window.Close();
         }
 

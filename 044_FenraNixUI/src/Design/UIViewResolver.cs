@@ -176,11 +176,12 @@ namespace FenraNix.UI.Design
         }
         /// <summary>
         /// A window with a menu (or the control with a menu the view is for) shows its view's
-        /// commands there, all but the InPanel ones; the runtime binds them to menu buttons.
+        /// commands there, all but the InPanel ones and a member's (beside the member); the
+        /// runtime binds them to menu buttons.
         /// </summary>
         private bool AddToWindowMenu(UIButtonModel model)
         {
-            if (!(Builder.View.Content is IControlWithMenu || Builder.Settings.MenuHolder != null) || model.Command.Section == UICommandSection.InPanel)
+            if (!(Builder.View.Content is IControlWithMenu || Builder.Settings.MenuHolder != null) || model.Command.Section == UICommandSection.InPanel || model.Command.ContextMemberName != null)
                 return false;
             Builder.AddCommandBinding(null, model.Command);
             return true;

@@ -468,6 +468,12 @@ namespace FenraNix.UI.Runtime
                 SetListSource(list, property.GetValue(model));
                 if (property.Control is UIListControlSettings settings)
                     BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
+                // The member's ContextMenu commands are the menu of its items (the platform list's
+                // ItemMenu).
+                var items = property.Commands.Where(x => x.IsVisible && x.Section == UICommandSection.ContextMenu)
+                    .Select(x => (MenuSourceItem)new MenuSourceButton(x.Caption, (x.Command as IUIMenuItem)?.Icon, () => _ = ExecuteCommandAsync(x))).ToList();
+                if (items.Count > 0)
+                    control.GetType().GetProperty("ItemMenu")?.SetValue(control, new ContextMenuSource { Items = items }, null);
                 return;
             }
             // A static shows the text of the member its UIStatic names (else its own value); a

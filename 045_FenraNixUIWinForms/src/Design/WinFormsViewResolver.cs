@@ -67,11 +67,17 @@ namespace FenraNix.UI.WinForms.Design
 
                 var left = WinFormsControlManager.GetAsControl(Accept(model.Children[0].Content));
                 // When auto-sized, the left control docks to Top so the panel's height follows its
-                // content; Fill would need a height from outside.
+                // content (a list keeps its own size, the panel at least as large); Fill would need
+                // a height from outside.
                 if (model.AutoSize)
                 {
                     left.Dock = DockStyle.Top;
-                    left.AutoSize = true;
+                    if (left is IListBaseControl)
+                        control.MinimumSize = left.Size;
+                    else
+                        left.AutoSize = true;
+                    control.AutoSize = true;
+                    control.AutoSizeMode = AutoSizeMode.GrowAndShrink;
                 }
                 else
                 {

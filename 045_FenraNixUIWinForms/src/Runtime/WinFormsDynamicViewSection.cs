@@ -118,7 +118,9 @@ namespace FenraNix.UI.WinForms.Runtime
                 {
                     ResumeLayoutInternal();
                     ClearResumeControls();
-                    content?.PerformLayout();
+                    // Its layouts held while it was built are done, as a window's are.
+                    if (content != null)
+                        PerformLayoutControl(content);
                 }
                 base.OnCurrentViewChanged();
                 return;

@@ -540,7 +540,20 @@ namespace FenraNix.UI.Design.Models
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };
             }
-            return control;
+            // The member's Header commands are buttons on its right.
+            var buttons = property.Commands.Where(x => x.IsVisible && x.Section == UICommandSection.Header).OrderBy(x => x.Order).ToList();
+            if (buttons.Count == 0)
+                return control;
+            var grid = new UIGridLayoutModel { AutoSize = true };
+            grid.RowDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Auto });
+            grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Star, Value = 1 });
+            grid.Children.Add(new UIGridLayoutCell { Content = control });
+            foreach (var button in buttons)
+            {
+                grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Auto });
+                grid.Children.Add(new UIGridLayoutCell { Column = grid.ColumnDefinitions.Count - 1, Content = new UIButtonModel { Command = button } });
+            }
+            return grid;
         }
         private static string GetCaption(UIModel model, object item)
         {
