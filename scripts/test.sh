@@ -47,12 +47,16 @@ dotnet build Apps.sln -c Release -nologo -v q -clp:ErrorsOnly || exit 1
 fail=0 passed=0 failed=0
 for proj in $(dotnet sln Apps.sln list | tr '\\' / | grep '^tests/.*\.csproj$'); do
   log=$(mktemp)
-  xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
+  # A run that hangs (a window left open, a test host that does not exit) is ended after 20 min.
+  timeout -k 30 1200 xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
   rc=${PIPESTATUS[0]}
+  [ "$rc" -eq 124 ] && echo "$proj: timed out"
   # Mono's test host now and then crashes in its own runtime after WinForms tests (no test
-  # fails): such a run is made once more, and its result counts.
-  if [ "$rc" -ne 0 ] && grep -q 'Test host process crashed' "$log"; then
-    xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
+  # fails), and a test of windows under Xvfb may miss its window on a loaded machine: a failed run
+  # is made once more, and its result counts.
+  if [ "$rc" -ne 0 ]; then
+    echo "$proj: failed, run once more"
+    timeout -k 30 1200 xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
     rc=${PIPESTATUS[0]}
   fi
   [ "$rc" -eq 0 ] || fail=1

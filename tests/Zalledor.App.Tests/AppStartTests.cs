@@ -61,7 +61,8 @@ namespace Zalledor.App.Tests
 
         private static bool WaitFor(Func<bool> condition, int seconds = 150)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(500))
+            // Timed by the stopwatch: a change of the machine's clock does not end the wait.
+            for (var time = Stopwatch.StartNew(); time.Elapsed.TotalSeconds < seconds; Thread.Sleep(500))
                 if (condition())
                     return true;
             return false;

@@ -9,11 +9,22 @@ using Npgsql;
 using Xunit;
 using Zalledor.App.Commands;
 
+[assembly: Zalledor.App.Tests.LeftWindowsClosed]
+
 namespace Zalledor.App.Tests
 {
     [CollectionDefinition("App")]
     public class AppCollection : ICollectionFixture<StartedApp>
     {
+    }
+
+    /// <summary>
+    /// After each test the windows that a failed test left open are closed, so that the next test
+    /// finds the window it opens and the app's thread is not held by a modal window.
+    /// </summary>
+    public sealed class LeftWindowsClosedAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest) => StartedApp.Current?.CloseLeftWindows();
     }
 
     /// <summary>
@@ -33,6 +44,10 @@ namespace Zalledor.App.Tests
         /// </summary>
         public string Folder { get; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app_test_" + Guid.NewGuid().ToString("N"))).FullName;
         public Form MainForm => (Form)AllarenApp.MainWindow?.Target;
+        /// <summary>
+        /// The app started for the tests of the "App" collection, while they run.
+        /// </summary>
+        internal static StartedApp Current { get; private set; }
 
         public StartedApp()
         {
@@ -54,12 +69,26 @@ namespace Zalledor.App.Tests
             // Mono's file dialog opens in the folder it last showed, remembered across runs (the
             // shared temp folder otherwise, whose listing Mono now and then fails to draw).
             Invoke(() => typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig")?.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", Folder }));
+            Current = this;
+        }
+
+        /// <summary>
+        /// Closes the windows shown over the main window, the last opened first (Mono does not close
+        /// the main window while they disable it).
+        /// </summary>
+        internal void CloseLeftWindows()
+        {
+            if (MainForm == null)
+                return;
+            foreach (var form in Invoke(() => Application.OpenForms.Cast<Form>().Where(x => x != MainForm && x.Visible).Reverse().ToList()))
+                Invoke(() => form.Close());
         }
 
         public static void WaitFor(Func<bool> condition, string what, int seconds = 120)
         {
-            for (var end = DateTime.Now.AddSeconds(seconds); !condition(); Thread.Sleep(100))
-                if (DateTime.Now > end)
+            // Timed by the stopwatch: a change of the machine's clock does not end the wait.
+            for (var time = System.Diagnostics.Stopwatch.StartNew(); !condition(); Thread.Sleep(100))
+                if (time.Elapsed.TotalSeconds > seconds)
                     throw new TimeoutException("Waited in vain for " + what);
         }
 
@@ -195,12 +224,10 @@ namespace Zalledor.App.Tests
         {
             // A run that lost its main window (a failed restart) still shows its failure's message
             // on the app's thread, in a loop that the test host's unloading cannot end: it is closed.
+            Current = null;
             if (MainForm != null)
             {
-                // A failed test may leave its windows open over the main window, which Mono does not
-                // close while they disable it: they are closed first, the last opened first.
-                foreach (var form in Invoke(() => Application.OpenForms.Cast<Form>().Where(x => x != MainForm && x.Visible).Reverse().ToList()))
-                    Invoke(() => form.Close());
+                CloseLeftWindows();
                 Begin(new Action(AllarenApp.CloseMainWindow));
             }
             else
