@@ -8,7 +8,11 @@ using Xunit;
 using Zalledor.App.Commands;
 using Zalledor.App.Commands.Diagnostics;
 using Zalledor.App.Commands.Menu.Help;
+using Zalledor.App.Commands.Menu.Settings.Tools;
 using Zalledor.Data.DB;
+using Zalledor.Data.DB.Tables;
+using Zalledor.Data.DT;
+using Zalledor.UI.Diagnostics;
 
 namespace Zalledor.App.Tests
 {
@@ -71,6 +75,79 @@ namespace Zalledor.App.Tests
             Assert.Equal("Color Palette", palette.Title);
             palette.Close();
             Assert.Contains("The dialog \"LogsAnalyzerD\" is not available.", m_app.Message(m_app.Command<LogsAnalyzeFunctionsCommand>().Execute));
+        }
+
+        [Fact]
+        public void CSharpConsole_OpensAtOnceOnTheMainWindowsMembers_ReadingAMembersOwnWhenItsNodeExpands()
+        {
+            // A member's own members are read when its node expands (read all at once, the main
+            // window's graph held the app's thread for good).
+            var console = m_app.Open(m_app.Command<ShowObjectBrowserCommand>().Execute, 20);
+            try
+            {
+                var tree = console.Find<TreeView>();
+                var node = m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == "CommandProvider"));
+                m_app.Run(node.Expand);
+                Assert.Contains("m_commands", m_app.Invoke(() => node.Nodes.Cast<TreeNode>().Select(x => x.Text).ToList()));
+            }
+            finally
+            {
+                console.Close();
+            }
+        }
+
+        [Fact]
+        public void DTFieldChangedLogger_LogsAFieldChangedOfARecord_AsANumberedLine()
+        {
+            var klient = DbManager.ExecuteScalar<int>("INSERT INTO tb_klient (k_nazwa, k_miejscowosc) VALUES ('Zllogger', 'Przed') RETURNING k_idklienta");
+            var window = m_app.Open(m_app.Command<DTFieldChangedLoggerCommand>().Execute);
+            // The trigger: a row of the list its grid shows (the list's Add is #82's menu), taken by RefreshTriggers.
+            var settings = (IList)m_app.Invoke(() => ((FenraNix.UI.Controls.Lists.DataSourceAdapter)window.Find<DevExpress.XtraGrid.GridControl>().DataSource).DataSource);
+            var trigger = Activator.CreateInstance(typeof(DTFieldChangedLoggerCommand).GetNestedType("DTFieldChangedLoggerSettingsItem", BindingFlags.NonPublic));
+            trigger.GetType().GetProperty("FieldName").SetValue(trigger, "k_miejscowosc");
+            void Refresh() => m_app.Invoke(() => StartedApp.All(window.Form).OfType<ToolStrip>().SelectMany(x => x.Items.Cast<ToolStripItem>()).Single(x => x.Text == "RefreshTriggers").PerformClick());
+            try
+            {
+                settings.Add(trigger);
+                Refresh();
+                m_app.Run(() => ((DTKlient)DTManager.Default.GetDT<IKlient>(klient)).Record.AdresMiejscowosc = "Po");
+                var log = window.Find<LogsControl>();
+                StartedApp.WaitFor(() => m_app.Invoke(() => log.Text).Contains("# New Value: 'Po'"), "the change's line");
+                var lines = m_app.Invoke(() => log.Lines);
+                Assert.Matches("^1: Trigger: [0-9]+, Data Type: .*, ID: " + klient + ", Field Name: 'k_miejscowosc'$", lines[0]);
+                Assert.Equal("# Old Value: 'Przed'", lines[1]);
+            }
+            finally
+            {
+                settings.Remove(trigger);
+                Refresh();
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void PermissionsCheckTurnedOff_GrantsAUserTheRightsHeLacks()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_pracownicy (p_login, p_imie, p_czyaktywny, p_uprawnieniapriv, p_firma) VALUES ('marta', 'Marta', true, 1, 1)");
+            DbManager.ExecuteNonQuery("INSERT INTO tm_hasla (tm_login, tm_haslo, tm_encmethod, tm_centrala) VALUES ('marta', md5('tajne'), 1, 1)");
+            AccountTests.SignIn(m_app, "marta", "tajne");
+            var permissions = m_app.Command<TurnOnOffPermissionCheckCommand>();
+            try
+            {
+                // The API tester needs the additional services right, which Marta has not.
+                var tester = m_app.Command<ShowApiTesterCommand>();
+                Assert.False(m_app.Invoke(() => tester.Status.IsVisible));
+                m_app.Run(permissions.Execute);
+                Assert.True(m_app.Invoke(() => tester.Status.IsVisible));
+                m_app.Run(permissions.Execute);
+                Assert.False(m_app.Invoke(() => tester.Status.IsVisible));
+            }
+            finally
+            {
+                if (m_app.Invoke(() => Zalledor.Data.LogicalContext.CTX.SkipPermissions))
+                    m_app.Run(permissions.Execute);
+                AccountTests.SignIn(m_app, "admin", "admin");
+            }
         }
 
         [Fact]

@@ -16,8 +16,11 @@ namespace Zalledor
         private static readonly object s_lock = new object();
         private static UserRights s_rights;
 
-        public static bool HasPermission(eUPRAWNIENIA permission) => GetRights().Permissions.Contains((int)permission);
-        public static bool HasPermission(ePracownikUprawnienie permission) => (GetRights().EmployeePermissions & (1L << (int)permission)) != 0;
+        /// <summary>
+        /// While the context skips permission checks (the service mode's switch) every right is granted.
+        /// </summary>
+        public static bool HasPermission(eUPRAWNIENIA permission) => Data.LogicalContext.CTX.SkipPermissions || GetRights().Permissions.Contains((int)permission);
+        public static bool HasPermission(ePracownikUprawnienie permission) => Data.LogicalContext.CTX.SkipPermissions || (GetRights().EmployeePermissions & (1L << (int)permission)) != 0;
 
         internal static void ClearCache()
         {

@@ -1,7 +1,8 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): DevExpress.XtraTreeList.
 // The tree list builds nodes with parent/child from its data source (a flat list with key and
 // parent fields, a list of rows, or child lists supplied through the VirtualTreeGetChildNodes
-// event) and shows them in a WinForms TreeView with the first visible column's text.
+// event, a virtual node's children read when it is expanded) and shows them in a WinForms TreeView
+// with the first visible column's text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -241,6 +242,7 @@ namespace DevExpress.XtraTreeList
             _view.DragDrop += (s, e) => OnDragDrop(e);
             _view.DragLeave += (s, e) => OnDragLeave(e);
             _view.AfterLabelEdit += OnAfterLabelEdit;
+            _view.BeforeExpand += OnBeforeExpand;
         }
 
         public event VirtualTreeGetChildNodesEventHandler VirtualTreeGetChildNodes;
@@ -372,12 +374,12 @@ namespace DevExpress.XtraTreeList
             Nodes.ClearCore();
             if (_dataSource != null)
             {
-                if (VirtualTreeGetChildNodes != null) AddVirtualChildren(Nodes, _dataSource, 0);
+                if (VirtualTreeGetChildNodes != null) AddVirtualChildren(Nodes, _dataSource);
                 else AddListNodes();
             }
             if (Columns.Count == 0 && _dataSource != null) PopulateColumns();
             SortNodes(Nodes);
-            foreach (var n in Nodes.Recursive()) if (expanded.Contains(GetDataRecordByNode(n))) n.SetExpanded(true);
+            foreach (var n in Nodes.Recursive()) if (expanded.Contains(GetDataRecordByNode(n))) { n.SetExpanded(true); ReadChildren(n); }
             var refocus = focusedRecord == null ? null : FindNode(n => Equals(GetDataRecordByNode(n), focusedRecord));
             _focusedNode = null;
             RebuildView();
@@ -401,17 +403,33 @@ namespace DevExpress.XtraTreeList
                 });
         }
 
-        private void AddVirtualChildren(TreeListNodes target, object parentRecord, int depth)
+        /// <summary>Adds one level of virtual nodes; each node's own children are read when it is expanded.</summary>
+        private void AddVirtualChildren(TreeListNodes target, object parentRecord)
         {
-            if (depth > 64) return;
             var e = new VirtualTreeGetChildNodesInfo(parentRecord);
             VirtualTreeGetChildNodes?.Invoke(this, e);
             if (e.Children == null) return;
             foreach (var child in e.Children.Cast<object>().ToList())
-            {
-                var node = target.AddCore(child);
-                AddVirtualChildren(node.Nodes, child, depth + 1);
-            }
+                target.AddCore(child).ChildrenUnread = true;
+        }
+
+        internal void ReadChildren(TreeListNode node)
+        {
+            if (!node.ChildrenUnread) return;
+            node.ChildrenUnread = false;
+            AddVirtualChildren(node.Nodes, node.Record);
+            SortNodes(node.Nodes);
+        }
+
+        /// <summary>A virtual node shown with a blank child until expanded: its children are read and shown.</summary>
+        private void OnBeforeExpand(object sender, TreeViewCancelEventArgs e)
+        {
+            if (!(e.Node.Tag is TreeListNode n) || e.Node.Nodes.Count != 1 || e.Node.Nodes[0].Tag != null) return;
+            ReadChildren(n);
+            _view.BeginUpdate();
+            e.Node.Nodes.Clear();
+            AddShown(e.Node.Nodes, n.Nodes);
+            _view.EndUpdate();
         }
 
         private void AddListNodes()
@@ -526,7 +544,7 @@ namespace DevExpress.XtraTreeList
         // Expand -------------------------------------------------------------------------------------
         public void ExpandAll() { foreach (var n in Nodes.Recursive()) n.SetExpanded(true); RebuildView(); }
         public void CollapseAll() { foreach (var n in Nodes.Recursive()) n.SetExpanded(false); RebuildView(); }
-        public void ExpandToLevel(int level) { foreach (var n in Nodes.Recursive()) n.SetExpanded(n.Level < level); RebuildView(); }
+        public void ExpandToLevel(int level) { foreach (var n in Nodes.Recursive()) { n.SetExpanded(n.Level < level); if (n.Level < level) ReadChildren(n); } RebuildView(); }
 
         public TreeListNode FindNode(Predicate<TreeListNode> match) => Nodes.Recursive().FirstOrDefault(n => match(n));
         public TreeListNode FindNodeByFieldValue(string fieldName, object value) =>
@@ -632,29 +650,32 @@ namespace DevExpress.XtraTreeList
             try
             {
                 _view.Nodes.Clear();
-                void Add(TreeNodeCollection target, TreeListNodes nodes)
-                {
-                    foreach (var n in nodes)
-                    {
-                        if (!n.Visible) { n.Shown = null; continue; }
-                        var tn = new TreeNode(NodeText(n)) { Tag = n };
-                        var style = new AppearanceObject();
-                        var firstColumn = Columns.Cast<TreeListColumn>().Where(c => c.Visible).OrderBy(c => c.VisibleIndex).FirstOrDefault();
-                        NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(n, firstColumn, style));
-                        if (style.Options.UseBackColor) tn.BackColor = style.BackColor;
-                        if (style.Options.UseForeColor) tn.ForeColor = style.ForeColor;
-                        if (GetStateImage != null) { var e = new GetStateImageEventArgs(n); GetStateImage(this, e); tn.StateImageIndex = e.NodeImageIndex; }
-                        n.Shown = tn;
-                        target.Add(tn);
-                        Add(tn.Nodes, n.Nodes);
-                        if (n.Expanded) tn.Expand();
-                    }
-                }
-                Add(_view.Nodes, Nodes);
+                AddShown(_view.Nodes, Nodes);
                 _view.ShowRootLines = true;
                 if (_focusedNode?.Shown != null) _view.SelectedNode = _focusedNode.Shown;
             }
             finally { _view.EndUpdate(); }
+        }
+
+        private void AddShown(TreeNodeCollection target, TreeListNodes nodes)
+        {
+            foreach (var n in nodes)
+            {
+                if (!n.Visible) { n.Shown = null; continue; }
+                var tn = new TreeNode(NodeText(n)) { Tag = n };
+                var style = new AppearanceObject();
+                var firstColumn = Columns.Cast<TreeListColumn>().Where(c => c.Visible).OrderBy(c => c.VisibleIndex).FirstOrDefault();
+                NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(n, firstColumn, style));
+                if (style.Options.UseBackColor) tn.BackColor = style.BackColor;
+                if (style.Options.UseForeColor) tn.ForeColor = style.ForeColor;
+                if (GetStateImage != null) { var e = new GetStateImageEventArgs(n); GetStateImage(this, e); tn.StateImageIndex = e.NodeImageIndex; }
+                n.Shown = tn;
+                target.Add(tn);
+                if (n.Expanded) ReadChildren(n);
+                if (n.ChildrenUnread) tn.Nodes.Add(new TreeNode());
+                else AddShown(tn.Nodes, n.Nodes);
+                if (n.Expanded) tn.Expand();
+            }
         }
     }
 
@@ -722,9 +743,11 @@ namespace DevExpress.XtraTreeList.Nodes
         public bool Expanded
         {
             get => _expanded;
-            set { _expanded = value; if (Shown != null) { if (value) Shown.Expand(); else Shown.Collapse(); } }
+            set { _expanded = value; if (value) TreeList.ReadChildren(this); if (Shown != null) { if (value) Shown.Expand(); else Shown.Collapse(); } }
         }
         private bool _expanded;
+        /// <summary>A virtual node whose children are read when it is expanded.</summary>
+        internal bool ChildrenUnread { get; set; }
         internal void SetExpanded(bool value) => _expanded = value;
         public object GetValue(object column) => column is Columns.TreeListColumn c ? TreeList.GetRowCellValue(this, c) : null;
     }
