@@ -106,6 +106,25 @@ namespace Allaren.Tests
         }
 
         [Fact]
+        public void DepartmentChangeReport_ShowsAnEmployeeJoinedToAndRemovedFromADepartment()
+        {
+            var department = Add(new Department { Code = "MG", Name = "Magazyn" });
+            var employee = Employee("Przenoszony", null);
+            // As the department's screens save it: joined, then removed.
+            employee.DepartmentId = department.Id;
+            Add(employee);
+            employee.DepartmentId = null;
+            Add(employee);
+            SessionData.UpdateData(false);
+
+            var view = new DepartmentChangeRegisterView();
+            view.Filter.Model.EmployeeId = employee.Id;
+            view.RefreshCommand();
+
+            Assert.Equal(new[] { "MG - Magazyn", " - brak -" }, view.Items.Select(i => i.Department));
+        }
+
+        [Fact]
         public void PayrollRegister_ListsTheEmployeesComponentsAndSumsThem()
         {
             var employee = Employee("Nowak", null);

@@ -378,6 +378,7 @@ namespace FenraNix.UI.Design
             RegisterControl(control);
             if (control != null)
                 AddColumns(control, settings);
+            ShowFind(control, settings);
             Builder.AddPropertyBinding(control, model.Property);
             return Builder.View.FindControl(control);
         }
@@ -391,8 +392,17 @@ namespace FenraNix.UI.Design
                 foreach (var column in settings.Columns)
                     control.Columns.Add(column);
             }
+            ShowFind(control, settings);
             Builder.AddPropertyBinding(control, model.Property);
             return Builder.View.FindControl(control);
+        }
+        /// <summary>
+        /// A list marked ShowFind shows the platform list's find box (its FindPanelVisible).
+        /// </summary>
+        protected virtual void ShowFind(object control, UIListControlSettings settings)
+        {
+            if (control != null && settings.ShowFind)
+                control.GetType().GetProperty("FindPanelVisible")?.SetValue(control, true, null);
         }
         /// <summary>
         /// The modelled columns as columns of the grid's own kind, in their order, in one batch

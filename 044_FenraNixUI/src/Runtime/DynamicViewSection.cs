@@ -436,6 +436,20 @@ namespace FenraNix.UI.Runtime
                 model.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.SetValue(model, value, null);
         }
 
+        /// <summary>
+        /// The items as a list the member takes: a List of the member's own item type.
+        /// </summary>
+        private static System.Collections.IList ToMemberList(object model, string name, System.Collections.IList items)
+        {
+            if (items == null)
+                return null;
+            var type = name == null ? null : model.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.PropertyType;
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(type == null ? typeof(object) : FenraNix.Utils.CollectionHelper.GetItemType(type) ?? typeof(object)));
+            foreach (var item in items)
+                list.Add(item);
+            return list;
+        }
+
         private void BindProperty(object control, UIProperty property)
         {
             var model = ViewModel;
@@ -508,7 +522,8 @@ namespace FenraNix.UI.Runtime
         /// <summary>
         /// The list's focused and selected items go to the members its UIList names, and an item
         /// the model focuses is focused in the list; a row entered (Enter, double click) is focused
-        /// and runs the list's enter command, and the list shows its collection's changes.
+        /// and runs the list's enter command (a tree list's window item opens), and the list shows
+        /// its collection's changes.
         /// </summary>
         private void BindListItems(IListBaseControl list, UIListControlSettings settings, System.Collections.Specialized.INotifyCollectionChanged collection)
         {
@@ -527,14 +542,20 @@ namespace FenraNix.UI.Runtime
             };
             EventHandler selected = (s, e) =>
             {
-                SetMember(model, settings.SelectedItemsMember, ((IGridControl)list).SelectedItems?.Cast<object>().ToList());
+                SetMember(model, settings.SelectedItemsMember, ToMemberList(model, settings.SelectedItemsMember, ((IGridControl)list).SelectedItems));
                 Refresh();
+                // The window's commands (a nested view's list's too) may read the selection.
+                if (Root != this)
+                    Root.Refresh();
             };
             EventHandler<UIItemEventArgs> entered = (s, e) =>
             {
                 SetMember(model, settings.FocusedItemMember, e.Item);
                 if (settings.EnterCommand != null)
                     _ = ExecuteCommandAsync(settings.EnterCommand);
+                // A tree list's item that is a window's view model opens as its window.
+                else if (settings.ViewType == UIListViewType.Tree && e.Item?.GetType().GetCustomAttribute<UIWindowAttribute>(true) != null)
+                    _ = ExecuteLinkAsync(UICommand.ShowWindow(e.Item));
             };
             System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(list.RefreshItems);
             // Posted, after the list has shown the item the model added with it; the item the

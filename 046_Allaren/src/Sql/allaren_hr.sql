@@ -107,3 +107,15 @@ CREATE TABLE IF NOT EXISTS hr_worktimesummodel (
     overtime100hourssum numeric(8,2),
     nighthourssum numeric(8,2)
 );
+-- An employee's change of department is logged in hr_dblog: the employee's row as JSON, when, and
+-- the Zalledor user whose login is the database session's (0 when none is).
+CREATE OR REPLACE FUNCTION hr_employeemodel_dblog() RETURNS trigger AS $$
+BEGIN
+    INSERT INTO hr_dblog (recordid, logtablename, data, date, userid)
+    VALUES (NEW.id, 'EmployeeModel', row_to_json(NEW)::text, now(),
+        coalesce((SELECT min(p_idpracownika) FROM tb_pracownicy WHERE p_login = session_user), 0));
+    RETURN NEW;
+END;
+$$ LANGUAGE plpgsql;
+CREATE OR REPLACE TRIGGER hr_employeemodel_dblog AFTER UPDATE OF departmentid ON hr_employeemodel
+    FOR EACH ROW WHEN (OLD.departmentid IS DISTINCT FROM NEW.departmentid) EXECUTE FUNCTION hr_employeemodel_dblog();

@@ -1,7 +1,8 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): DevExpress.XtraGrid.
 // The grid control shows its main view's rows in a WinForms DataGridView (virtual mode). A view
 // keeps the columns, the options and a row list built from the data source: the find filter and
-// the columns' sort order are applied, and a row handle is the index of a row in that list.
+// the columns' sort order are applied, and a row handle is the index of a row in that list; the rows
+// of a grouped column's group follow a group row. A find box above the rows sets the find filter.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,11 +56,16 @@ namespace DevExpress.XtraGrid
             BackgroundColor = SystemColors.Window,
         };
 
+        /// <summary>The find panel: its text is the main view's find filter.</summary>
+        internal readonly TextBox FindBox = new TextBox { Dock = DockStyle.Top, Visible = false };
+
         protected override Size DefaultSize => new Size(400, 200);
 
         public GridControl()
         {
             Controls.Add(Grid);
+            Controls.Add(FindBox);
+            FindBox.TextChanged += (s, e) => { if (_mainView is ColumnView v) v.FindFilterText = FindBox.Text; };
             Grid.KeyDown += (s, e) => RaiseEditorKeyDown(e);
             // The grid takes the focus as one control: its rows' getting it is its own.
             Grid.GotFocus += (s, e) => OnGotFocus(e);
@@ -79,6 +85,7 @@ namespace DevExpress.XtraGrid
                 _mainView?.Detach();
                 _mainView = value;
                 _mainView?.Attach(this);
+                FindBox.Visible = (_mainView as ColumnView)?.FindPanelVisible == true;
             }
         }
 

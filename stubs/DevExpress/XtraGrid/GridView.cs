@@ -133,10 +133,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             switch (hit.Type)
             {
                 case DataGridViewHitTestType.ColumnHeader: info.HitTest = GridHitTest.Column; break;
-                case DataGridViewHitTestType.Cell: info.HitTest = GridHitTest.RowCell; info.RowHandle = hit.RowIndex; break;
-                case DataGridViewHitTestType.RowHeader: info.HitTest = GridHitTest.RowIndicator; info.RowHandle = hit.RowIndex; break;
+                case DataGridViewHitTestType.Cell: info.HitTest = GridHitTest.RowCell; info.RowHandle = HandleOf(hit.RowIndex); break;
+                case DataGridViewHitTestType.RowHeader: info.HitTest = GridHitTest.RowIndicator; info.RowHandle = HandleOf(hit.RowIndex); break;
             }
-            if (info.RowHandle >= 0) info.RowInfo = new GridRowInfo(info.RowHandle, g.GetRowDisplayRectangle(info.RowHandle, false));
+            if (info.RowHandle >= 0) info.RowInfo = new GridRowInfo(info.RowHandle, g.GetRowDisplayRectangle(GridRowOf(info.RowHandle), false));
             return info;
         }
 
@@ -144,14 +144,14 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             var g = GridControl?.Grid;
             if (g == null || !IsValidRowHandle(rowHandle)) return;
-            if (!g.Rows[rowHandle].Displayed) g.FirstDisplayedScrollingRowIndex = rowHandle;
+            if (!g.Rows[GridRowOf(rowHandle)].Displayed) g.FirstDisplayedScrollingRowIndex = GridRowOf(rowHandle);
         }
 
         public RowVisibleState IsRowVisible(int rowHandle)
         {
             var g = GridControl?.Grid;
             if (g == null || !IsValidRowHandle(rowHandle)) return RowVisibleState.Hidden;
-            return g.Rows[rowHandle].Displayed ? RowVisibleState.Visible : RowVisibleState.Hidden;
+            return g.Rows[GridRowOf(rowHandle)].Displayed ? RowVisibleState.Visible : RowVisibleState.Hidden;
         }
 
         /// <summary>Removes the row from the data source list.</summary>
@@ -244,11 +244,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         private void OnCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            if (!IsValidRowHandle(e.RowIndex)) return;
+            var handle = HandleOf(e.RowIndex);
+            // A group row is drawn bold on the grid's header colour.
+            if (GroupTextOf(e.RowIndex) != null) { e.CellStyle.Font = new Font(e.CellStyle.Font ?? GridControl.Font, FontStyle.Bold); e.CellStyle.BackColor = SystemColors.Control; }
+            if (!IsValidRowHandle(handle)) return;
             var appearance = new AppearanceObject();
-            RowStyle?.Invoke(this, new RowStyleEventArgs(e.RowIndex, appearance));
+            RowStyle?.Invoke(this, new RowStyleEventArgs(handle, appearance));
             var column = ColumnOf(e.ColumnIndex);
-            if (column != null) RowCellStyle?.Invoke(this, new RowCellStyleEventArgs(e.RowIndex, column, appearance));
+            if (column != null) RowCellStyle?.Invoke(this, new RowCellStyleEventArgs(handle, column, appearance));
             if (appearance.Options.UseBackColor) e.CellStyle.BackColor = appearance.BackColor;
             if (appearance.Options.UseForeColor) e.CellStyle.ForeColor = appearance.ForeColor;
             if (appearance.Options.UseFont || appearance.FontStyleDelta != FontStyle.Regular) e.CellStyle.Font = appearance.Font;
@@ -256,15 +259,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         internal override void OnCellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
-            if (e.RowIndex < 0 || !IsValidRowHandle(e.RowIndex)) return;
+            var handle = HandleOf(e.RowIndex);
+            if (e.RowIndex < 0 || !IsValidRowHandle(handle)) return;
             var column = ColumnOf(e.ColumnIndex);
             if (column == null) return;
             var appearance = new AppearanceObject { BackColor = e.CellStyle.BackColor, ForeColor = e.CellStyle.ForeColor, Font = e.CellStyle.Font };
             var state = GridRowCellState.Default;
-            if (e.RowIndex == FocusedRowHandle) state |= GridRowCellState.Focused;
+            if (handle == FocusedRowHandle) state |= GridRowCellState.Focused;
             if (GridControl.Grid.CurrentCell?.RowIndex == e.RowIndex && GridControl.Grid.CurrentCell?.ColumnIndex == e.ColumnIndex) state |= GridRowCellState.FocusedCell;
-            var cell = new GridCellInfo(column, new GridRowInfo(e.RowIndex, GridControl.Grid.GetRowDisplayRectangle(e.RowIndex, false)), e.CellBounds, state);
-            var args = new RowCellCustomDrawEventArgs(new GraphicsCache(e.Graphics), e.RowIndex, column, e.CellBounds, appearance, Convert.ToString(e.FormattedValue), cell, () => e.Paint(e.ClipBounds, DataGridViewPaintParts.All));
+            var cell = new GridCellInfo(column, new GridRowInfo(handle, GridControl.Grid.GetRowDisplayRectangle(e.RowIndex, false)), e.CellBounds, state);
+            var args = new RowCellCustomDrawEventArgs(new GraphicsCache(e.Graphics), handle, column, e.CellBounds, appearance, Convert.ToString(e.FormattedValue), cell, () => e.Paint(e.ClipBounds, DataGridViewPaintParts.All));
             RaiseCustomDrawCell(args);
             e.Handled = args.Handled;
         }
@@ -409,7 +413,7 @@ namespace DevExpress.XtraGrid.Views.Layout
             var g = GridControl?.Grid;
             if (g == null) return info;
             var hit = g.HitTest(point.X, point.Y);
-            if (hit.Type == DataGridViewHitTestType.Cell) { info.RowHandle = hit.RowIndex; info.Column = ColumnOf(hit.ColumnIndex); info.InFieldValue = true; }
+            if (hit.Type == DataGridViewHitTestType.Cell) { info.RowHandle = HandleOf(hit.RowIndex); info.Column = ColumnOf(hit.ColumnIndex); info.InFieldValue = true; }
             return info;
         }
         internal override BaseHitInfo CalcHitInfoCore(Point p) => CalcHitInfo(p);

@@ -306,6 +306,9 @@ namespace DevExpress.XtraGrid.Views.Base
     public class ColumnView : BaseView
     {
         private readonly List<int> _rows = new List<int>();
+        // With grouped columns, the grid's rows: a row handle, or ~k for the k-th group row.
+        private readonly List<int> _display = new List<int>();
+        private readonly List<string> _groupTexts = new List<string>();
         private IList _list;
         private PropertyDescriptorCollection _properties;
         private int _focusedRowHandle = GridControl.InvalidRowHandle;
@@ -335,7 +338,12 @@ namespace DevExpress.XtraGrid.Views.Base
         internal virtual ColumnViewOptionsSelection CreateOptionsSelection() => new ColumnViewOptionsSelection();
         internal virtual ColumnViewOptionsBehavior CreateOptionsBehavior() => new ColumnViewOptionsBehavior();
         public string ActiveFilterString { get; set; }
-        public bool FindPanelVisible { get; set; }
+        private bool _findPanelVisible;
+        public bool FindPanelVisible
+        {
+            get => _findPanelVisible;
+            set { _findPanelVisible = value; if (GridControl?.MainView == this) GridControl.FindBox.Visible = value; }
+        }
         public int BestFitMaxRowCount { get; set; }
         public int RowCount => _rows.Count;
         public int DataRowCount => _rows.Count;
@@ -390,6 +398,10 @@ namespace DevExpress.XtraGrid.Views.Base
         public int ViewRowHandleToDataSourceIndex(int rowHandle) => GetDataSourceRowIndex(rowHandle);
         public object GetRow(int rowHandle) => IsValidRowHandle(rowHandle) ? _list[_rows[rowHandle]] : null;
         public object GetFocusedRow() => GetRow(_focusedRowHandle);
+        /// <summary>The row handle of the grid's row (a group row's is invalid) and back.</summary>
+        internal int HandleOf(int gridRow) => _display.Count == 0 ? gridRow : gridRow >= 0 && gridRow < _display.Count && _display[gridRow] >= 0 ? _display[gridRow] : GridControl.InvalidRowHandle;
+        internal int GridRowOf(int rowHandle) => _display.Count == 0 ? rowHandle : _display.IndexOf(rowHandle);
+        internal string GroupTextOf(int gridRow) => gridRow >= 0 && gridRow < _display.Count && _display[gridRow] < 0 ? _groupTexts[~_display[gridRow]] : null;
 
         public object GetRowCellValue(int rowHandle, GridColumn column)
         {
@@ -421,7 +433,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 try { value = Convert.ChangeType(value, t, CultureInfo.CurrentCulture); } catch (Exception ex) when (ex is FormatException || ex is InvalidCastException) { return; }
             }
             p.SetValue(row, value);
-            GridControl?.Grid.InvalidateRow(rowHandle);
+            GridControl?.Grid.InvalidateRow(GridRowOf(rowHandle));
         }
 
         // Selection --------------------------------------------------------------------------
@@ -532,7 +544,7 @@ namespace DevExpress.XtraGrid.Views.Base
                 }
                 else _rows.Add(i);
             }
-            var sorts = Columns.Where(c => c.SortIndex >= 0 || c.GroupIndex >= 0 && c.SortOrder != ColumnSortOrder.None)
+            var sorts = Columns.Where(c => c.SortIndex >= 0 || c.GroupIndex >= 0)
                 .OrderBy(c => c.GroupIndex >= 0 ? -1000 + c.GroupIndex : c.SortIndex).ToList();
             if (sorts.Count > 0)
             {
@@ -554,13 +566,14 @@ namespace DevExpress.XtraGrid.Views.Base
             }
             _selected.Clear();
             foreach (var i in selectedIndexes) { var h = _rows.IndexOf(i); if (h >= 0) _selected.Add(h); }
+            BuildGroupRows();
             RebuildGridColumns();
             _syncGrid++;
             try
             {
                 var g = GridControl.Grid;
                 g.RowCount = 0;
-                g.RowCount = _rows.Count;
+                g.RowCount = _display.Count > 0 ? _display.Count : _rows.Count;
             }
             finally { _syncGrid--; }
             if (oldCount != _rows.Count) RowCountChanged?.Invoke(this, EventArgs.Empty);
@@ -571,6 +584,32 @@ namespace DevExpress.XtraGrid.Views.Base
             SyncGridFocus();
             if (prev != _focusedRowHandle || focusedIndex != GetDataSourceRowIndex(_focusedRowHandle))
                 FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, _focusedRowHandle));
+        }
+
+        /// <summary>
+        /// With grouped columns (GroupIndex), the rows of a group, sorted together, follow a group
+        /// row that shows the column and the group's value; a group within a group is indented.
+        /// </summary>
+        private void BuildGroupRows()
+        {
+            _display.Clear();
+            _groupTexts.Clear();
+            var groups = Columns.Where(c => c.GroupIndex >= 0).OrderBy(c => c.GroupIndex).ToList();
+            if (groups.Count == 0) return;
+            string[] previous = null;
+            for (var h = 0; h < _rows.Count; h++)
+            {
+                var keys = groups.Select(c => GetRowCellDisplayText(h, c)).ToArray();
+                var level = 0;
+                while (previous != null && level < groups.Count && keys[level] == previous[level]) level++;
+                for (var k = level; k < groups.Count; k++)
+                {
+                    _display.Add(~_groupTexts.Count);
+                    _groupTexts.Add(new string(' ', 4 * k) + groups[k].GetCaption() + ": " + keys[k]);
+                }
+                _display.Add(h);
+                previous = keys;
+            }
         }
 
         private static int CompareValues(object a, object b)
@@ -634,7 +673,7 @@ namespace DevExpress.XtraGrid.Views.Base
             try
             {
                 g.Columns.Clear();
-                foreach (var c in VisibleColumns)
+                foreach (var c in VisibleColumns.Where(c => c.GroupIndex < 0))
                 {
                     var col = new DataGridViewTextBoxColumn
                     {
@@ -665,13 +704,15 @@ namespace DevExpress.XtraGrid.Views.Base
         private void OnCellValueNeeded(object sender, DataGridViewCellValueEventArgs e)
         {
             var c = ColumnOf(e.ColumnIndex);
-            if (c != null && IsValidRowHandle(e.RowIndex)) e.Value = GetRowCellDisplayText(e.RowIndex, c);
+            var handle = HandleOf(e.RowIndex);
+            if (c != null && IsValidRowHandle(handle)) e.Value = GetRowCellDisplayText(handle, c);
+            else if (e.ColumnIndex == 0) e.Value = GroupTextOf(e.RowIndex);
         }
 
         private void OnCellValuePushed(object sender, DataGridViewCellValueEventArgs e)
         {
             var c = ColumnOf(e.ColumnIndex);
-            if (c != null) SetRowCellValueCore(e.RowIndex, c, e.Value, true);
+            if (c != null) SetRowCellValueCore(HandleOf(e.RowIndex), c, e.Value, true);
         }
 
         private void OnCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
@@ -679,7 +720,7 @@ namespace DevExpress.XtraGrid.Views.Base
             // The focused column is the edited cell's (Mono begins a clicked cell's edit before
             // its current cell changes).
             _focusedColumn = ColumnOf(e.ColumnIndex);
-            var args = new CancelEventArgs();
+            var args = new CancelEventArgs { Cancel = !IsValidRowHandle(HandleOf(e.RowIndex)) };
             ShowingEditor?.Invoke(this, args);
             e.Cancel = args.Cancel;
             if (!e.Cancel) ShownEditor?.Invoke(this, EventArgs.Empty);
@@ -693,7 +734,7 @@ namespace DevExpress.XtraGrid.Views.Base
             var cell = GridControl.Grid.CurrentCell;
             if (cell == null) return;
             _focusedColumn = ColumnOf(cell.ColumnIndex);
-            FocusedRowHandle = cell.RowIndex;
+            FocusedRowHandle = HandleOf(cell.RowIndex);
         }
 
         // A row header click focuses its row, as a click into its cells does (Mono's grid raises no
@@ -701,15 +742,15 @@ namespace DevExpress.XtraGrid.Views.Base
         private void OnGridMouseDown(object sender, MouseEventArgs e)
         {
             var hit = GridControl.Grid.HitTest(e.X, e.Y);
-            if (hit.Type == DataGridViewHitTestType.RowHeader) FocusedRowHandle = hit.RowIndex;
+            if (hit.Type == DataGridViewHitTestType.RowHeader) FocusedRowHandle = HandleOf(hit.RowIndex);
         }
 
         private void OnGridSelectionChanged(object sender, EventArgs e)
         {
             if (_syncGrid > 0 || !OptionsSelection.MultiSelect) return;
             _selected.Clear();
-            foreach (DataGridViewRow r in GridControl.Grid.SelectedRows) _selected.Add(r.Index);
-            foreach (DataGridViewCell c in GridControl.Grid.SelectedCells) _selected.Add(c.RowIndex);
+            foreach (DataGridViewRow r in GridControl.Grid.SelectedRows) if (IsValidRowHandle(HandleOf(r.Index))) _selected.Add(HandleOf(r.Index));
+            foreach (DataGridViewCell c in GridControl.Grid.SelectedCells) if (IsValidRowHandle(HandleOf(c.RowIndex))) _selected.Add(HandleOf(c.RowIndex));
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
@@ -750,10 +791,11 @@ namespace DevExpress.XtraGrid.Views.Base
             _syncGrid++;
             try
             {
-                if (!IsValidRowHandle(_focusedRowHandle) || g.Columns.Count == 0 || g.RowCount <= _focusedRowHandle) { g.ClearSelection(); return; }
+                var row = GridRowOf(_focusedRowHandle);
+                if (!IsValidRowHandle(_focusedRowHandle) || g.Columns.Count == 0 || row < 0 || g.RowCount <= row) { g.ClearSelection(); return; }
                 var colIndex = _focusedColumn != null ? g.Columns.Cast<DataGridViewColumn>().FirstOrDefault(x => x.Tag == _focusedColumn)?.Index ?? 0 : (g.CurrentCell?.ColumnIndex ?? 0);
                 var first = g.Columns.Cast<DataGridViewColumn>().FirstOrDefault(x => x.Visible)?.Index ?? 0;
-                g.CurrentCell = g.Rows[_focusedRowHandle].Cells[g.Columns[colIndex].Visible ? colIndex : first];
+                g.CurrentCell = g.Rows[row].Cells[g.Columns[colIndex].Visible ? colIndex : first];
             }
             catch (InvalidOperationException) { }
             finally { _syncGrid--; }
@@ -767,7 +809,7 @@ namespace DevExpress.XtraGrid.Views.Base
             try
             {
                 g.ClearSelection();
-                foreach (var h in _selected) if (h < g.RowCount) g.Rows[h].Selected = true;
+                foreach (var h in _selected) if (GridRowOf(h) >= 0 && GridRowOf(h) < g.RowCount) g.Rows[GridRowOf(h)].Selected = true;
             }
             finally { _syncGrid--; }
         }

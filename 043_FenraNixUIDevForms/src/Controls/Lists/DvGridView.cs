@@ -390,6 +390,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 v.PopupMenuShowing += ProxyXtraGridView_PopupMenuShowing;
 
                 v.RowStyle += View_RowStyle;
+                v.RowCellStyle += View_ObjectCellStyle;
                 v.RowCellStyle += View_CellStyle;
                 v.CustomDrawCell += View_CustomDrawCell;
                 v.CustomDrawCell += View_CustomDrawCell_ModelState;
@@ -1127,6 +1128,35 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         }
         private void View_RowStyle(object sender, RowStyleEventArgs e)
         {
+        }
+        /// <summary>
+        /// A row that styles itself (IGridRowObjectStyleProvider, IGridCellObjectStyleProvider)
+        /// colours its cells as the tree does: a cell's own value wins over the row's unless it is
+        /// default.
+        /// </summary>
+        private void View_ObjectCellStyle(object sender, RowCellStyleEventArgs e)
+        {
+            var row = GetRow(e.RowHandle);
+            var cellStyle = (row as IGridCellObjectStyleProvider)?.GetCellStyle(e.Column.FieldName);
+            var rowStyle = (row as IGridRowObjectStyleProvider)?.GetRowStyle();
+            if (rowStyle == null && cellStyle == null)
+                return;
+
+            var bg = cellStyle != null && (rowStyle == null || !cellStyle.BackColor.IsDefault) ? cellStyle.BackColor : rowStyle.BackColor;
+            if (!bg.IsDefault)
+            {
+                var color = bg.ToColor(e.Appearance.BackColor);
+                e.Appearance.BackColor = color;
+                e.Appearance.BackColor2 = color;
+            }
+            var fg = cellStyle != null && (rowStyle == null || !cellStyle.ForeColor.IsDefault) ? cellStyle.ForeColor : rowStyle.ForeColor;
+            if (!fg.IsDefault)
+                e.Appearance.ForeColor = fg.ToColor(e.Appearance.ForeColor);
+            var font = cellStyle != null && (rowStyle == null || !cellStyle.Font.IsDefault) ? cellStyle.Font : rowStyle.Font;
+            if (!font.IsDefault)
+                e.Appearance.FontStyleDelta = font.ToFont(e.Appearance.Font).Style;
+            if (cellStyle?.Alignment != null)
+                e.Appearance.TextOptions.HAlignment = DevFormsTypeConverter.ToHorzAlignment(cellStyle.Alignment.Value);
         }
         private void View_CellStyle(object sender, RowCellStyleEventArgs e)
         {

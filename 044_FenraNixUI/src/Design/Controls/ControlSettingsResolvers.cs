@@ -50,9 +50,11 @@ namespace FenraNix.UI.Design.Controls
             settings.EnterCommand = resolver.Model.FindCommand(attribute.EnterCommand);
             settings.InsertCommand = resolver.Model.FindCommand(attribute.AddCommand);
             settings.DeleteCommand = resolver.Model.FindCommand(attribute.DeleteCommand);
-            // A member typed object lists the items of the collection it holds.
-            var list = descriptor.Type == typeof(object) ? descriptor.Property.Getter(resolver.Model.Instance) : null;
-            settings.Columns.AddRange(CreateColumns(FenraNix.Utils.CollectionHelper.GetItemType(list) ?? FenraNix.Utils.CollectionHelper.GetItemType(descriptor.Type)));
+            // A member typed object lists the items of the collection it holds; a tree list shows
+            // the columns of its items' own type (its first item's).
+            var list = descriptor.Type == typeof(object) || attribute.ViewType == UIListViewType.Tree ? descriptor.Property.Getter(resolver.Model.Instance) : null;
+            var itemType = attribute.ViewType == UIListViewType.Tree ? (list as System.Collections.IEnumerable)?.Cast<object>().FirstOrDefault(x => x != null)?.GetType() : null;
+            settings.Columns.AddRange(CreateColumns(itemType ?? FenraNix.Utils.CollectionHelper.GetItemType(list) ?? FenraNix.Utils.CollectionHelper.GetItemType(descriptor.Type)));
         }
 
         /// <summary>

@@ -304,7 +304,7 @@ namespace FenraNix.UI.Design.Models
                 return UIControlKind.MultiWorkspace;
             if (descriptor.GetAttribute<UIWorkspaceAttribute>() != null)
                 return UIControlKind.Workspace;
-            if (descriptor.GetAttribute<UITreeAttribute>() != null)
+            if (descriptor.GetAttribute<UITreeAttribute>() != null || descriptor.GetAttribute<UIListAttribute>()?.ViewType == UIListViewType.Tree)
                 return UIControlKind.Tree;
             if (descriptor.GetAttribute<UIListAttribute>() != null)
                 return UIControlKind.List;

@@ -12,7 +12,7 @@ namespace Allaren.ViewModels.Reports
         internal override void SetItemView()
         {
             var userdt = (DTPracownik)DTManager.Default.GetDT<IPracownik>(Entity.UserId);
-            UserName = userdt.Record.ImieNazwisko;
+            UserName = userdt?.Record.ImieNazwisko;
         }
 
         [UIListColumn(17, GroupIndex = 0)]
