@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraBars.Ribbon;
 using Xunit;
 using Zalledor.App.Commands.Diagnostics;
 
@@ -25,6 +27,19 @@ namespace Zalledor.App.Tests
             m_app.Run(detailed.Execute);
             Assert.NotEqual(before, AllarenLogger.DetailedDiagnosticEnabled);
             m_app.Run(detailed.Execute);
+        }
+
+        [Fact]
+        public void TheMainRibbonShowsTheCommandTreesPagesAndGroups()
+        {
+            // The tabs of the ribbon's pages, and the shown page's groups and buttons beneath them.
+            var strips = m_app.Invoke(() => m_app.MainForm.Controls.OfType<RibbonControl>().First().Controls.OfType<ToolStrip>().ToList());
+            var tab = m_app.Invoke(() => strips[1].Items.Cast<ToolStripItem>().Single(x => x.Text == "Program"));
+            m_app.Run(tab.PerformClick);
+            var shown = m_app.Invoke(() => strips[0].Items.Cast<ToolStripItem>().Select(x => x.Text).ToList());
+            var sms = m_app.Command<Commands.Communication.SendSmsCommand>().Caption;
+            Assert.True(shown.IndexOf("Communication") >= 0 && shown.IndexOf("Communication") < shown.IndexOf(sms), string.Join(", ", shown));
+            Assert.DoesNotContain(m_app.Command<Commands.Menu.Help.AboutCommand>().Caption, shown);
         }
     }
 }

@@ -4,6 +4,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
 using FenraNix.UI;
 using Microsoft.Win32;
 using Xunit;
@@ -23,6 +25,28 @@ namespace Zalledor.App.Tests
         private readonly StartedApp m_app;
 
         public HelpTests(StartedApp app) => m_app = app;
+
+        [Fact]
+        public void AboutOpenedFromTheRibbon_ClosesByItsBackButtonAndByEscape_AndTheWorkspaceIsBack()
+        {
+            var form = m_app.MainForm;
+            var ribbon = m_app.Invoke(() => form.Controls.OfType<RibbonControl>().First());
+            var workspace = m_app.Invoke(() => form.Controls.Cast<Control>().ToList());
+            void Open()
+            {
+                m_app.Run(() => ribbon.Items.Cast<BarItem>().First(x => x.Caption == "O programie").PerformClick());
+                StartedApp.WaitFor(() => m_app.Invoke(() => form.Controls.OfType<AboutScreen>().Any()), "the About screen", 20);
+            }
+
+            Open();
+            var back = m_app.Invoke(() => form.Controls.Cast<Control>().SelectMany(x => x.Controls.OfType<Button>()).Single(x => x.Text == "\u2190"));
+            m_app.Run(back.PerformClick);
+            Assert.Equal(workspace, m_app.Invoke(() => form.Controls.Cast<Control>().ToList()));
+
+            Open();
+            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + m_app.Invoke(() => form.Handle).ToInt64() + " key Escape").WaitForExit();
+            StartedApp.WaitFor(() => m_app.Invoke(() => form.Controls.Cast<Control>().SequenceEqual(workspace)), "Escape to close the About screen", 20);
+        }
 
         [Fact]
         public void Help_ShowsAboutAndTheUnregisteredDatabase_RunsNoMissingTool_AndDumpsTheSession()

@@ -220,6 +220,9 @@ namespace Zalledor.App.Tests
                 .SelectMany(x => x.Items.Cast<ToolStripItem>()).Where(x => x.Visible && x.Placement == ToolStripItemPlacement.Main).ToList());
             bool Shown() => Buttons().Any(x => x.Text == print);
 
+            // On the ribbon's page of the command tree's group of pages (Fold), shown by its tab.
+            StartedApp.WaitFor(() => Buttons().Any(x => x.Text == Zalledor.ResourcesClasses.Names.Fold), "the page's ribbon pages", 20);
+            m_app.Run(Buttons().Last(x => x.Text == Zalledor.ResourcesClasses.Names.Fold).PerformClick);
             StartedApp.WaitFor(Shown, "the page's commands on the ribbon", 20);
             ListReportManager.Pages.Remove(page);
             // The close button beside the page's tab.

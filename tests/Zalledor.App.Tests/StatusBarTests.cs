@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using DevExpress.XtraBars.Ribbon;
 using ELMEVEX.Threading;
 using Xunit;
 using Zalledor.App.Commands.StatusBar;
@@ -56,6 +59,42 @@ namespace Zalledor.App.Tests
             m_app.Run(exceptions.Refresh);
             Assert.True(exceptions.Status.IsAvailable);
             Assert.NotEqual("0", exceptions.Caption);
+        }
+
+        [Fact]
+        public void TheDiagnosticsMenuShowsItsNames_AndTheMemoryShownEveryFewMoments_KeepsTheRibbonsButtons()
+        {
+            var status = m_app.Invoke(() => m_app.MainForm.Controls.OfType<StatusStrip>().Single());
+            var strips = m_app.Invoke(() => m_app.MainForm.Controls.OfType<RibbonControl>().First().Controls.OfType<ToolStrip>().ToList());
+            ToolStripItem Shown(string start) => m_app.Invoke(() => status.Items.Cast<ToolStripItem>().SingleOrDefault(x => x.Text.StartsWith(start)));
+            // The diagnostics' menu, opened by a click on its status, and a choice in it.
+            void Choose(string shown, string choice)
+            {
+                m_app.Run(Shown(shown).PerformClick);
+                ToolStripItem Item() => m_app.Invoke(() => ((IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<WeakReference>()
+                    .Select(x => x.Target).OfType<ContextMenuStrip>().Where(x => x.Visible).SelectMany(x => x.Items.Cast<ToolStripItem>()).FirstOrDefault(x => x.Text == choice));
+                StartedApp.WaitFor(() => Item() != null, "the diagnostics' menu", 20);
+                m_app.Run(Item().PerformClick);
+            }
+
+            Choose("App.LT: ", "App Resources (Memory, Managed Memory)");
+            try
+            {
+                StartedApp.WaitFor(() => Shown("M: ") != null, "the memory shown", 20);
+                var memory = Shown("M: ");
+                var text = m_app.Invoke(() => memory.Text);
+                var buttons = m_app.Invoke(() => strips.Select(x => x.Items.Cast<ToolStripItem>().ToList()).ToList());
+                // Memory taken: its caption changes in the same status item; the ribbon's buttons stay.
+                var taken = new byte[64 << 20];
+                StartedApp.WaitFor(() => m_app.Invoke(() => memory.Text) != text, "the memory to change", 30);
+                GC.KeepAlive(taken);
+                Assert.Same(memory, Shown("M: "));
+                Assert.Equal(buttons, m_app.Invoke(() => strips.Select(x => x.Items.Cast<ToolStripItem>().ToList()).ToList()));
+            }
+            finally
+            {
+                Choose("M: ", "App Startup Statistics");
+            }
         }
     }
 }

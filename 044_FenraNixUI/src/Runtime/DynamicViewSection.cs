@@ -313,7 +313,7 @@ namespace FenraNix.UI.Runtime
                         View.CommandBindings[i] = new KeyValuePair<object, UIElementCommand>(new MenuSourceButton(command.Caption, (command.Command as IUIMenuItem)?.Icon, () => _ = ExecuteCommandAsync(command)), command);
                 }
                 foreach (var section in View.CommandBindings.Where(x => x.Key is MenuSourceButton).GroupBy(x => x.Value.Section == UICommandSection.None || x.Value.Section == UICommandSection.Default ? UICommandSection.Tools : x.Value.Section))
-                    _menu.Sections.Add(new MenuSourceSection(section.Key, section.Select(x => (MenuSourceItem)x.Key).ToList()));
+                    _menu.Sections.Add(new MenuSourceSection(section.Key, GetMenuItems(section)));
 
                 // Controllers hear of the menu that shows their commands (UIControllerEvents).
                 var controllers = View.Model.Logic.Controllers.Select(x => x.Instance).ToList();
@@ -412,6 +412,44 @@ namespace FenraNix.UI.Runtime
             {
                 return false;
             }
+        }
+        /// <summary>
+        /// A menu section's buttons; those of a command tree's groups in menu groups nested as the
+        /// groups are (UIElementCommand.Group), after the buttons beside them, by their section and
+        /// order.
+        /// </summary>
+        private static IList<MenuSourceItem> GetMenuItems(IEnumerable<KeyValuePair<object, UIElementCommand>> bindings)
+        {
+            var items = new List<MenuSourceItem>();
+            var groups = new Dictionary<UICommandGroup, MenuSourceGroup>();
+            IList<MenuSourceItem> ItemsOf(UICommandGroup group)
+            {
+                if (group == null)
+                    return items;
+                if (!groups.TryGetValue(group, out var menuGroup))
+                {
+                    groups[group] = menuGroup = new MenuSourceGroup(group.Caption, new List<MenuSourceItem>());
+                    ItemsOf(group.Parent).Add(menuGroup);
+                }
+                return menuGroup.Items;
+            }
+            foreach (var binding in bindings)
+                ItemsOf(binding.Value.Group).Add((MenuSourceItem)binding.Key);
+
+            var ordered = groups.OrderBy(x => x.Key.Section).ThenBy(x => x.Key.Order).Select(x => (MenuSourceItem)x.Value).ToList();
+            void Sort(IList<MenuSourceItem> list)
+            {
+                var sorted = list.OrderBy(x => x is MenuSourceGroup ? ordered.IndexOf(x) + 1 : 0).ToList();
+                list.Clear();
+                foreach (var item in sorted)
+                {
+                    list.Add(item);
+                    if (item is MenuSourceGroup group)
+                        Sort(group.Items);
+                }
+            }
+            Sort(items);
+            return items;
         }
         /// <summary>
         /// Runs the method that the type's attribute of T names, without arguments; null when it

@@ -3,13 +3,11 @@ using System;
 namespace Zalledor
 {
     /// <summary>
-    /// The name an enum member is shown under.
+    /// The name an enum member is shown under: a display name, as the views read one.
     /// </summary>
     [AttributeUsage(AttributeTargets.Field)]
-    public class EnumDisplayNameAttribute : Attribute
+    public class EnumDisplayNameAttribute : System.ComponentModel.DisplayNameAttribute
     {
-        public string DisplayName { get; }
-
-        public EnumDisplayNameAttribute(string displayName) => DisplayName = displayName;
+        public EnumDisplayNameAttribute(string displayName) : base(displayName) { }
     }
 }

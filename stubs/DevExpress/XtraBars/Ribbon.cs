@@ -1,9 +1,11 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): the ribbon
 // (DevExpress.XtraBars.Ribbon). The ribbon holds pages, groups and item links and shows them as
-// two WinForms tool strips (page tabs, then the selected page's items, wrapping to as many rows
-// as they take); clicking a shown item raises its ItemClick. A merged ribbon is hidden and its
-// pages, as they change, show on the ribbon it is merged into. Backstage and recent views are
-// plain panels with button lists.
+// two WinForms tool strips (page tabs, then the selected page's items after their group's
+// caption, wrapping to as many rows as they take); clicking a shown item raises its ItemClick,
+// and a changed item updates the strip items that show it. A merged ribbon is hidden and its
+// pages, as they change, show on the ribbon it is merged into. The application-button content
+// covers the window under a bar with a back button; it or Escape closes it. Backstage and recent
+// views are plain panels with button lists.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -150,7 +152,7 @@ namespace DevExpress.XtraBars.Ribbon
             Pages.CollectionChanged += (s, e) => RefreshRibbon();
             QuickToolbarItemLinks.CollectionChanged += (s, e) => RefreshRibbon();
             PageHeaderItemLinks.CollectionChanged += (s, e) => RefreshRibbon();
-            Items.CollectionChanged += (s, e) => { foreach (BarItem i in Items) { i.Changed -= OnItemChanged; i.Changed += OnItemChanged; } };
+            Items.CollectionChanged += (s, e) => { foreach (BarItem i in Items) { i.Changed -= OnItemChanged; i.Changed += OnItemChanged; } _hiddenItems.RemoveWhere(i => !Items.Contains(i)); };
             Height = 2 * 25;
             AutoSize = true;
         }
@@ -248,14 +250,21 @@ namespace DevExpress.XtraBars.Ribbon
         protected virtual void RaiseMinimizedRibbonShowing(MinimizedRibbonEventArgs e) { }
         protected virtual void RaiseMinimizedRibbonHiding(MinimizedRibbonEventArgs e) { }
 
+        /// <summary>Covers the window with the content, under a bar with its back button; the back
+        /// button or Escape closes it.</summary>
         public void ShowApplicationButtonContentControl()
         {
             if (ApplicationButtonDropDownControl is Control c && FindForm() is Form form)
             {
                 c.Dock = DockStyle.Fill;
                 form.Controls.Add(c);
-                c.BringToFront();
                 c.VisibleChanged += OnContentVisibleChanged;
+                _contentBar = new ApplicationButtonContentBar(this);
+                form.Controls.Add(_contentBar);
+                _contentBar.BringToFront();
+                c.BringToFront();
+                _contentBar.Back.Select();
+                Application.AddMessageFilter(_contentBar);
             }
         }
 
@@ -265,7 +274,44 @@ namespace DevExpress.XtraBars.Ribbon
             {
                 c.VisibleChanged -= OnContentVisibleChanged;
                 c.Parent.Controls.Remove(c);
+                if (_contentBar != null)
+                {
+                    Application.RemoveMessageFilter(_contentBar);
+                    _contentBar.Parent?.Controls.Remove(_contentBar);
+                    _contentBar.Dispose();
+                    _contentBar = null;
+                }
                 AfterApplicationButtonContentControlHidden?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        private ApplicationButtonContentBar _contentBar;
+
+        /// <summary>The bar above the application-button content: its back button, and Escape
+        /// pressed in its window, close the content.</summary>
+        private sealed class ApplicationButtonContentBar : Panel, IMessageFilter
+        {
+            private const int WM_KEYDOWN = 0x100;
+            private readonly RibbonControl _ribbon;
+
+            public ApplicationButtonContentBar(RibbonControl ribbon)
+            {
+                _ribbon = ribbon;
+                Dock = DockStyle.Top;
+                Height = 30;
+                Back = new Button { Text = "\u2190", Dock = DockStyle.Left, Width = 40, FlatStyle = FlatStyle.Flat };
+                Back.Click += (s, e) => _ribbon.HideApplicationButtonContentControl();
+                Controls.Add(Back);
+            }
+
+            public Button Back { get; }
+
+            public bool PreFilterMessage(ref Message m)
+            {
+                if (m.Msg != WM_KEYDOWN || ((Keys)(int)(long)m.WParam & Keys.KeyCode) != Keys.Escape || FindForm() is not Form form || !form.ContainsFocus)
+                    return false;
+                BeginInvoke(new Action(_ribbon.HideApplicationButtonContentControl));
+                return true;
             }
         }
 
@@ -279,7 +325,32 @@ namespace DevExpress.XtraBars.Ribbon
 
         private IEnumerable<RibbonPage> AllPages => Pages.Cast<RibbonPage>().Concat(MergedPages.Cast<RibbonPage>());
 
-        private void OnItemChanged(object sender, EventArgs e) => RefreshRibbon();
+        private readonly HashSet<BarItem> _hiddenItems = new HashSet<BarItem>();
+
+        /// <summary>An item shown or hidden takes its place again, and once more after its pages
+        /// and groups have followed it; any other change updates the strip items that show it, the
+        /// others staying as they are.</summary>
+        private void OnItemChanged(object sender, EventArgs e)
+        {
+            var item = (BarItem)sender;
+            var visible = item.Visibility == BarItemVisibility.Always;
+            if (_hiddenItems.Contains(item) == visible)
+            {
+                if (visible) _hiddenItems.Remove(item);
+                else _hiddenItems.Add(item);
+                RefreshRibbon();
+                if (IsHandleCreated) BeginInvoke(new Action(() => { if (!IsDisposed) RefreshRibbon(); }));
+                return;
+            }
+            foreach (var link in item.Links)
+            {
+                if (link.Shown == null) continue;
+                link.Shown.Text = item.Caption;
+                link.Shown.Image = item.Glyph;
+                link.Shown.Enabled = item.Enabled;
+                if (link.Shown is ToolStripButton button) button.Checked = item is BarCheckItem c && c.Checked;
+            }
+        }
 
         /// <summary>Rebuilds the two tool strips from the pages, groups and links, and the status bar's strip.</summary>
         protected void RefreshRibbon()
@@ -305,6 +376,7 @@ namespace DevExpress.XtraBars.Ribbon
                 {
                     if (!g.Visible) continue;
                     if (_items.Items.Count > 0) _items.Items.Add(new ToolStripSeparator());
+                    if (!string.IsNullOrEmpty(g.Text)) _items.Items.Add(new ToolStripLabel(g.Text) { ForeColor = SystemColors.GrayText });
                     FillStrip(_items.Items, g.ItemLinks.Cast<BarItemLink>(), false);
                 }
             if (_statusBar != null)

@@ -118,11 +118,29 @@ namespace FenraNix.UI.Design.Descriptors
         /// key or its list but shows no button.
         /// </summary>
         public bool IsVisible { get; set; } = true;
+        /// <summary>
+        /// The group of a command tree the command is in (its UIGroup names a group member of its
+        /// controller's descriptor); null for a command in no group.
+        /// </summary>
+        public UICommandGroup Group { get; set; }
 
         public UIElementCommand(UIModelController controller)
         {
             Controller = controller;
         }
+    }
+
+    /// <summary>
+    /// A group of a command tree: a group member of a controller's descriptor, captioned by its
+    /// value, in its parent group (its UIGroup), at its UIOrder and in its UICommandSection.
+    /// </summary>
+    public class UICommandGroup
+    {
+        public string Name { get; set; }
+        public string Caption { get; set; }
+        public int Order { get; set; }
+        public UICommandSection Section { get; set; }
+        public UICommandGroup Parent { get; set; }
     }
 
     /// <summary>

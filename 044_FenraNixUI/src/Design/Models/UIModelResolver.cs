@@ -194,6 +194,7 @@ namespace FenraNix.UI.Design.Models
         private void FillDescriptorCommands(UIModelController controller, ITypeDescriptor descriptor)
         {
             IMethodDescriptor Find(string name) => name == null ? null : descriptor.Methods.FirstOrDefault(x => x.Name == name);
+            var groups = new Dictionary<string, UICommandGroup>();
 
             foreach (var method in descriptor.Methods)
             {
@@ -211,6 +212,7 @@ namespace FenraNix.UI.Design.Models
                     Behavior = attribute.Behavior,
                     Key = attribute.Shortcut != UIKey.None ? attribute.Shortcut : attribute.Key,
                     Order = attribute.Order,
+                    Group = GetCommandGroup(controller, descriptor, method.Attributes.OfType<UIGroupAttribute>().FirstOrDefault()?.Name, groups),
                     Command = new UIMethodCommand(controller.Instance, method, Find(attribute.StatusMethod))
                     {
                         Caption = caption ?? method.Name,
@@ -220,6 +222,30 @@ namespace FenraNix.UI.Design.Models
                     }
                 });
             }
+        }
+        /// <summary>
+        /// The command tree's group a descriptor's command names: the descriptor's member of that
+        /// name, captioned by its value, in the group its own UIGroup names; null for none.
+        /// </summary>
+        private static UICommandGroup GetCommandGroup(UIModelController controller, ITypeDescriptor descriptor, string name, Dictionary<string, UICommandGroup> groups)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            if (groups.TryGetValue(name, out var group))
+                return group;
+            var property = descriptor.Properties.FirstOrDefault(x => x.Name == name);
+            if (property == null)
+                return null;
+
+            groups[name] = group = new UICommandGroup
+            {
+                Name = name,
+                Caption = property.Getter(controller.Instance) as string,
+                Order = property.Attributes.OfType<UIOrderAttribute>().FirstOrDefault()?.Order ?? 0,
+                Section = property.Attributes.OfType<UICommandSectionAttribute>().FirstOrDefault()?.Section ?? UICommandSection.None
+            };
+            group.Parent = GetCommandGroup(controller, descriptor, property.Attributes.OfType<UIGroupAttribute>().FirstOrDefault()?.Name, groups);
+            return group;
         }
         private static bool IsConventionStatusMethod(List<MethodInfo> methods, MethodInfo method)
         {
