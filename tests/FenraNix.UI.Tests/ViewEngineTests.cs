@@ -53,6 +53,9 @@ public class ViewEngineTests
         decimal INumericEditControl.Maximum { get => 0; set { } }
         public decimal Increment { get; set; }
         public int DecimalPlaces { get; set; }
+        public object Unit { get; set; }
+        public int MinimumHeightLines { get; set; }
+        public int MaximumHeightLines { get; set; }
         public object Value { get => _value; set { _value = value; ValueChanged?.Invoke(this, EventArgs.Empty); } }
         public event EventHandler ValueChanged;
         public bool ReadOnly { get; set; }
@@ -75,6 +78,7 @@ public class ViewEngineTests
         public event EventHandler Opened, Activated, Deactivated, CloseButtonClicked, Closed;
         public void Close() => Closed?.Invoke(this, EventArgs.Empty);
         public void ClickClose() => CloseButtonClicked?.Invoke(this, EventArgs.Empty);
+        public void Open() => Opened?.Invoke(this, EventArgs.Empty);
         public bool TryBringToFront() => true;
     }
     private class Label : Fake, ILabelControl
@@ -283,6 +287,20 @@ public class ViewEngineTests
         public void Destroyed() => Events.Add("Destroyed");
         public IUICommandResult Closing() { Events.Add("Closing"); return Answer; }
         public void Closed() => Events.Add("Closed");
+    }
+
+    public class Term
+    {
+        private DateTime _start = new DateTime(2031, 7, 7);
+        public DateTime Start { get => _start; set => _start = value.Year == 2031 ? value : throw new InvalidOperationException("Conflict"); }
+    }
+
+    [UIWindowEvents]
+    public class Hinted
+    {
+        public readonly List<string> Events = new List<string>();
+        public void OnShowing() => Events.Add("Showing");
+        public void OnClosed() => Events.Add("Closed");
     }
 
     public class Picker
@@ -573,6 +591,29 @@ public class ViewEngineTests
         // A closed window's view is dropped: nothing is called again.
         window.ClickClose();
         Assert.Equal(6, editing.Events.Count);
+    }
+
+    [Fact]
+    public void Editor_OfAValueTheSetterRefuses_ShowsTheModelsValueAgain()
+    {
+        var platform = new Platform();
+        var term = new Term();
+        platform.Show(term);
+        var start = platform.Factory.Created.OfType<Editor>().Single();
+        start.Value = new DateTime(2032, 1, 1);
+        Assert.Equal(new DateTime(2031, 7, 7), start.Value);
+        start.Value = new DateTime(2031, 7, 8);
+        Assert.Equal(new DateTime(2031, 7, 8), term.Start);
+    }
+
+    [Fact]
+    public void Window_OfEventsNamingNone_CallsTheModelsMethodsOfTheEventsNames()
+    {
+        var hinted = new Hinted();
+        var window = (Window)new Platform().Show(hinted);
+        window.Open();
+        window.ClickClose();
+        Assert.Equal(new[] { "Showing", "Closed" }, hinted.Events);
     }
 
     [Fact]

@@ -56,7 +56,7 @@ namespace Zalledor.App.Tests
             m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)grid.MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "SamochodyLeasingKsiegowanieKHPlugin.dll"));
             // Its settings, opened by the list's Settings, show the defaults; OK saves them.
             var settings = m_app.Open(((DevExpress.XtraEditors.SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
-            Assert.Contains(settings.Texts, x => x.Trim() == "150 000,00");
+            Assert.Contains(settings.Texts, x => x.Trim() == "150 000,00 PLN");
             m_app.Invoke(() => settings.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "OK").PerformClick());
             StartedApp.WaitFor(() => !m_app.Invoke(() => settings.Form.Visible), "the settings to close");
             list.Close();

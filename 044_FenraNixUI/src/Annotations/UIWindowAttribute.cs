@@ -24,13 +24,15 @@ namespace FenraNix.UI.Annotations
     }
 
     /// <summary>
-    /// Names the view-model methods called when its window closes.
+    /// Names the view-model methods called when its window closes; naming none, the model's
+    /// methods named OnShowing, OnClosing and OnClosed are called when its window shows and closes.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class)]
     public class UIWindowEventsAttribute : Attribute
     {
         public string OnClosing { get; set; }
         public string OnClosed { get; set; }
+        internal bool NamesNone => OnClosing == null && OnClosed == null;
     }
 
     /// <summary>

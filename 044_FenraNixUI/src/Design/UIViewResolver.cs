@@ -228,6 +228,16 @@ namespace FenraNix.UI.Design
                         Builder.AddPropertyBinding(tabs, property);
                         return tabs;
                     }
+                case UIControlKind.Buttons:
+                    {
+                        // A bar of buttons, one per item of the member, made when the view is
+                        // bound; it has no label.
+                        var bar = Factory.CreateWrapLayoutControl();
+                        RegisterControl(bar);
+                        if (bar != null)
+                            Builder.AddPropertyBinding(bar, property);
+                        return bar;
+                    }
                 case UIControlKind.Instance:
                     {
                         // A member marked UIControl holds a control, shown as it is.
@@ -270,7 +280,18 @@ namespace FenraNix.UI.Design
                     {
                         var type = property.GetAttribute<UIStringAttribute>()?.Type ?? UIStringType.Default;
                         if (type == UIStringType.MultiLine || type == UIStringType.Memo || type == UIStringType.Code)
-                            return Factory.CreateTextAreaEditControl();
+                        {
+                            // At least MinimumLineCount lines high, at most MaximumLineCount (the
+                            // minimum when not set).
+                            var area = Factory.CreateTextAreaEditControl();
+                            var lines = property.GetAttribute<UIStringAttribute>();
+                            if (area != null && lines.MinimumLineCount > 0)
+                            {
+                                area.MinimumHeightLines = lines.MinimumLineCount;
+                                area.MaximumHeightLines = Math.Max(lines.MinimumLineCount, lines.MaximumLineCount);
+                            }
+                            return area;
+                        }
                         // A password's editor hides what is typed.
                         var control = Factory.CreateTextEditControl();
                         if (control != null)
@@ -295,6 +316,7 @@ namespace FenraNix.UI.Design
                         control.DecimalPlaces = numeric?.HasDecimalPlaces == true ? numeric.DecimalPlaces : whole ? 0 : UIPlatformSettings.Current.DefaultDecimalPlaces;
                         if (whole)
                             control.Increment = 1;
+                        control.Unit = numeric?.Unit;
                         return control;
                     }
                 case UIControlKind.Boolean:
@@ -369,7 +391,23 @@ namespace FenraNix.UI.Design
             RegisterControl(stack);
             AddChild(stack, label, null, null);
             AddChild(stack, control, model, null);
+            AddDescription(stack, model.Property);
             return stack;
+        }
+        /// <summary>
+        /// The member's description (its DescriptionAttribute, as UIDescription) under its control.
+        /// </summary>
+        private void AddDescription(object stack, UIProperty property)
+        {
+            var description = property.GetAttribute<System.ComponentModel.DescriptionAttribute>()?.Description;
+            if (string.IsNullOrEmpty(description) || !(Factory.CreateTextControl() is IControlWithCaption text))
+                return;
+
+            RegisterControl(text);
+            text.Caption = description;
+            if (GetControlVisual(text) is IControlLayoutController layout)
+                layout.Margin = DefaultDescriptionMargin;
+            AddChild(stack, text, null, null);
         }
 
         protected virtual UIViewControl CreateListControl(UIDataControlModel model, ListControlSettings settings)

@@ -293,7 +293,7 @@ namespace FenraNix.UI.Runtime
                 var command = binding.Value;
                 if (binding.Key is IButton button)
                 {
-                    EventHandler click = (s, e) => _ = ExecuteCommandAsync(command);
+                    EventHandler click = (s, e) => _ = ExecuteCommandAsync(command, s);
                     button.Click += click;
                     _unbind.Add(() => button.Click -= click);
                 }
@@ -310,7 +310,7 @@ namespace FenraNix.UI.Runtime
                 {
                     var command = View.CommandBindings[i].Value;
                     if (View.CommandBindings[i].Key == null)
-                        View.CommandBindings[i] = new KeyValuePair<object, UIElementCommand>(new MenuSourceButton(command.Caption, (command.Command as IUIMenuItem)?.Icon, () => _ = ExecuteCommandAsync(command)), command);
+                        View.CommandBindings[i] = new KeyValuePair<object, UIElementCommand>(new MenuSourceButton(command.Caption, (command.Command as IUIMenuItem)?.Icon, caller => _ = ExecuteCommandAsync(command, caller)), command);
                 }
                 foreach (var section in View.CommandBindings.Where(x => x.Key is MenuSourceButton).GroupBy(x => x.Value.Section == UICommandSection.None || x.Value.Section == UICommandSection.Default ? UICommandSection.Tools : x.Value.Section))
                     _menu.Sections.Add(new MenuSourceSection(section.Key, GetMenuItems(section)));
@@ -349,7 +349,8 @@ namespace FenraNix.UI.Runtime
             }
         }
         /// <summary>
-        /// A window the view made closes when its close button is clicked, unless the model's
+        /// A window the view made runs the model's OnShowing (UIWindowEvents naming none) when it
+        /// opens, and closes when its close button is clicked, unless the model's
         /// OnClosing keeps it (see OnClosing) or gives a result: that result is carried out, and a
         /// question answered no closes it. When it has closed, OnClosed runs and the views are
         /// dropped. A model or controller with UIAutoRefresh runs its OnRefresh and re-reads the
@@ -370,12 +371,14 @@ namespace FenraNix.UI.Runtime
                 };
                 EventHandler closed = (s, e) =>
                 {
-                    Call<UIWindowEventsAttribute>(model, x => x.OnClosed);
+                    Call<UIWindowEventsAttribute>(model, x => x.NamesNone ? "OnClosed" : x.OnClosed);
                     Manager.Dispose();
                 };
+                EventHandler opened = (s, e) => Call<UIWindowEventsAttribute>(model, x => x.NamesNone ? "OnShowing" : null);
                 window.CloseButtonClicked += clicked;
                 window.Closed += closed;
-                _unbind.Add(() => { window.CloseButtonClicked -= clicked; window.Closed -= closed; });
+                window.Opened += opened;
+                _unbind.Add(() => { window.CloseButtonClicked -= clicked; window.Closed -= closed; window.Opened -= opened; });
             }
 
             var view = View;
@@ -406,7 +409,7 @@ namespace FenraNix.UI.Runtime
         {
             try
             {
-                return Call<UIWindowEventsAttribute>(ViewModel, x => x.OnClosing);
+                return Call<UIWindowEventsAttribute>(ViewModel, x => x.NamesNone ? "OnClosing" : x.OnClosing);
             }
             catch (TargetInvocationException e) when (e.InnerException is OperationCanceledException)
             {
@@ -515,6 +518,11 @@ namespace FenraNix.UI.Runtime
                 BindWorkspace(control, property);
                 return;
             }
+            if (property.Kind == Design.Models.Controls.UIControlKind.Buttons)
+            {
+                BindButtons(control, property);
+                return;
+            }
             if (control is IListBaseControl list)
             {
                 SetListSource(list, property.GetValue(model));
@@ -541,6 +549,9 @@ namespace FenraNix.UI.Runtime
                     _unbind.Add(() => link.LinkClicked -= clicked);
                 }
             }
+            // A text (UIText) shows its member's value.
+            if (control is ITextControl && control is IControlWithCaption text)
+                text.Caption = Convert.ToString(property.GetValue(model));
             if (!(control is IEditControl editor))
                 return;
 
@@ -550,11 +561,69 @@ namespace FenraNix.UI.Runtime
                 if (_updating || !IsWritable(property))
                     return;
 
-                property.SetValue(model, ToModelValue(property, editor.Value));
+                try
+                {
+                    property.SetValue(model, ToModelValue(property, editor.Value));
+                }
+                catch (Exception exception)
+                {
+                    // A setter that refuses the value says why, and the editor shows the model's
+                    // value again.
+                    _ = ShowExceptionAsync(exception is TargetInvocationException invocation ? invocation.InnerException : exception);
+                    _updating = true;
+                    try
+                    {
+                        editor.Value = ToEditorValue(property, property.GetValue(model));
+                    }
+                    finally
+                    {
+                        _updating = false;
+                    }
+                }
                 Refresh();
             };
             editor.ValueChanged += changed;
             _unbind.Add(() => editor.ValueChanged -= changed);
+        }
+
+        /// <summary>
+        /// A button bar (UIButtons) shows a button per item of its member, with the caption and
+        /// icon of the item's members the attribute names, sized as it asks; a click carries out
+        /// the item's link (an action, a command result).
+        /// </summary>
+        private void BindButtons(object control, UIProperty property)
+        {
+            var attribute = property.GetAttribute<UIButtonsAttribute>();
+            foreach (var item in (property.GetValue(ViewModel) as System.Collections.IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+            {
+                var button = Manager.Platform.ControlFactory.CreateButtonControl();
+                if (button == null)
+                    return;
+                button.Caption = Convert.ToString(GetMemberValue(item, attribute.CaptionMember));
+                button.Icon = GetMemberValue(item, attribute.IconMember);
+                if (GetVisual(button) is IControlLayoutController layout)
+                {
+                    if (attribute.ButtonWidth > 0)
+                        layout.Width = attribute.ButtonWidth;
+                    if (attribute.ButtonHeight > 0)
+                        layout.Height = attribute.ButtonHeight;
+                }
+                EventHandler click = async (s, e) =>
+                {
+                    try
+                    {
+                        await ExecuteLinkAsync(GetMemberValue(item, attribute.LinkMember), s);
+                    }
+                    catch (Exception exception)
+                    {
+                        await ShowExceptionAsync(exception);
+                    }
+                    Refresh();
+                };
+                button.Click += click;
+                _unbind.Add(() => button.Click -= click);
+                Manager.ControlManager.InsertChild(control, button, null);
+            }
         }
 
         /// <summary>
@@ -814,6 +883,8 @@ namespace FenraNix.UI.Runtime
                         editor.Value = ToEditorValue(binding.Value, binding.Value.GetValue(model));
                     else if (binding.Key is ILabelControl label && binding.Value.GetAttribute<UIStaticAttribute>() != null)
                         label.Text = GetStaticText(model, binding.Value);
+                    else if (binding.Key is ITextControl && binding.Key is IControlWithCaption text)
+                        text.Caption = Convert.ToString(binding.Value.GetValue(model));
                 }
             }
             finally
@@ -951,9 +1022,10 @@ namespace FenraNix.UI.Runtime
         }
 
         /// <summary>
-        /// Runs the command when its status allows, then carries out its result in the window.
+        /// Runs the command when its status allows, then carries out its result in the window;
+        /// caller is the control clicked, at which a menu result shows.
         /// </summary>
-        public async Task ExecuteCommandAsync(UIElementCommand command)
+        public async Task ExecuteCommandAsync(UIElementCommand command, object caller = null)
         {
             OnBeforeCommandExecute();
             (command.Command as IUIMenuItemWithRefresh)?.Refresh();
@@ -971,7 +1043,7 @@ namespace FenraNix.UI.Runtime
                     command.Command.Execute();
 
                 if (result != null)
-                    await ExecuteLinkAsync(result);
+                    await ExecuteLinkAsync(result, caller);
                 // A form's commands confirm it: one that ends, not cancelled, closes it with OK.
                 else if (View?.Model.WindowType == UIWindowType.Form)
                     await ExecuteLinkAsync(UICommand.RequestOk());
@@ -1020,6 +1092,12 @@ namespace FenraNix.UI.Runtime
             if (result == null || context == null)
                 return null;
 
+            // A menu shows at the control whose command gave it.
+            if (result is UIMenu menu && caller != null)
+            {
+                await context.ShowContextMenuAsync(caller, menu.Items.Select(x => (MenuSourceItem)x.ToMenuSource(action => context.ExecuteAsync((object)Window ?? ViewModel, action))).ToList());
+                return null;
+            }
             if (result is UIQuestionResult question)
             {
                 var answer = await context.ShowConfirmationAsync(question.Question);

@@ -150,9 +150,11 @@ namespace DevExpress.XtraEditors
         public void SelectAll() => MaskBox.SelectAll();
         public void DeselectAll() => MaskBox.DeselectAll();
 
-        /// <summary>Shows the display text of the edit value in the box.</summary>
+        /// <summary>Shows the display text of the edit value in the box; the focused box keeps
+        /// the text typed into it while that text reads as the edit value.</summary>
         protected void RefreshText()
         {
+            if (MaskBox.Focused && EditValue != null && Equals(ParseEditValue(MaskBox.Text), EditValue)) return;
             var text = MaskBox.Focused ? FormatEditText(EditValue) : GetDisplayText();
             if (MaskBox.Text == text) return;
             _textSync++;
@@ -279,6 +281,13 @@ namespace DevExpress.XtraEditors
             Deactivate += (s, e) => Close();
         }
         public PopupBaseEdit OwnerEdit { get; }
+
+        /// <summary>Buttons put on the popup (its OK, an editor's own) show above its content.</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (e.Control is Button) e.Control.BringToFront();
+        }
     }
 
     /// <summary>A button editor that opens a popup form.</summary>

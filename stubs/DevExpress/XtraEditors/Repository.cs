@@ -55,10 +55,13 @@ namespace DevExpress.XtraEditors.Repository
         public void BeginUpdate() => _updateCount++;
         public void EndUpdate() { if (--_updateCount <= 0) { _updateCount = 0; OnPropertiesChanged(); } }
 
-        /// <summary>Text shown for a value: the display format, then CustomDisplayText handlers.</summary>
+        /// <summary>Text shown for a value: the display format (the edit mask where it is used as
+        /// one), then CustomDisplayText handlers.</summary>
         public virtual string GetDisplayText(object editValue)
         {
-            var text = editValue == null || editValue is DBNull ? NullText : DisplayFormat.GetDisplayText(editValue);
+            var text = editValue == null || editValue is DBNull ? NullText
+                : Mask.UseMaskAsDisplayFormat && !string.IsNullOrEmpty(Mask.EditMask) && editValue is IFormattable formattable ? formattable.ToString(Mask.EditMask, System.Globalization.CultureInfo.CurrentCulture)
+                : DisplayFormat.GetDisplayText(editValue);
             return RaiseCustomDisplayText(editValue, text);
         }
 

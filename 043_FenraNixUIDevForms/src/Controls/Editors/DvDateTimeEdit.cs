@@ -105,6 +105,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
                     Properties.VistaCalendarViewStyle = VistaCalendarViewStyle.All;
                     break;
                 case UIDateTimeType.DateTimeInMinutes:
+                case UIDateTimeType.Date:
                     Properties.CalendarTimeEditing = DefaultBoolean.False;
                     Properties.EditMask = "d";
                     Properties.VistaCalendarViewStyle = VistaCalendarViewStyle.All;

@@ -17,7 +17,7 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 	/// Group box whose context menu items are shown as header buttons, with extra items behind a
 	/// "more" button.
 	/// </summary>
-	internal class DvGroupPanelControl : DevExpress.XtraEditors.GroupControl, IGroupPanelControl
+	internal class DvGroupPanelControl : DevExpress.XtraEditors.GroupControl, IGroupPanelControl, IControlWithCaption
 	{
 		private readonly ContextMenuController _synchManager;
 
@@ -100,6 +100,28 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 			}
 
 			return base.GetPreferredSize(proposedSize);
+		}
+
+
+		/// <summary>
+		/// The content lies below the caption, as wide as the group: a control put in it with no
+		/// docking of its own is docked to the top, and the group is as high as the caption and it.
+		/// </summary>
+		protected override void OnControlAdded(ControlEventArgs e)
+		{
+			base.OnControlAdded(e);
+			if (e.Control.Dock != DockStyle.None)
+				return;
+
+			var content = e.Control;
+			content.Dock = DockStyle.Top;
+			void Fit(object sender, System.EventArgs args)
+			{
+				if (this.Controls.Contains(content))
+					this.Height = this.DisplayRectangle.Top + content.Height + this.ClientSize.Height - this.DisplayRectangle.Bottom;
+			}
+			content.SizeChanged += Fit;
+			Fit(null, null);
 		}
 
 

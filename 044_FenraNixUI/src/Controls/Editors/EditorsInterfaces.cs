@@ -74,12 +74,21 @@ namespace FenraNix.UI.Controls.Editors
         decimal Maximum { get; set; }
         decimal Increment { get; set; }
         int DecimalPlaces { get; set; }
+        /// <summary>
+        /// Shown beside the number (UINumeric.Unit).
+        /// </summary>
+        object Unit { get; set; }
     }
     public interface ISwitchEditControl : IEditControl, IControlWithReadOnly
     {
     }
     public interface ITextAreaEditControl : IEditControl, IControlWithReadOnly
     {
+        /// <summary>
+        /// The box is as high as its text's lines, within these (UIString's line counts).
+        /// </summary>
+        int MinimumHeightLines { get; set; }
+        int MaximumHeightLines { get; set; }
     }
     public interface ITextEditControl : IEditControl, IControlWithReadOnly
     {

@@ -15,7 +15,7 @@ namespace FenraNix.UI.WinForms.Controls.Common
     /// <seealso cref="IVisualControl"/>
     /// <seealso cref="IControl"/>
     /// <seealso cref="IControlWithLink" />
-    public class TextControl : Label, ITextControl, IControlWithLink
+    public class TextControl : Label, ITextControl, IControlWithLink, IControlWithCaption
     {
         private UIColor _color;
         private UIFont _font;
@@ -52,6 +52,14 @@ namespace FenraNix.UI.WinForms.Controls.Common
             }
         }
 
+        /// <summary>
+        /// The text shown (a [UIText] member's value).
+        /// </summary>
+        public string Caption
+        {
+            get { return Text; }
+            set { Text = value; }
+        }
         /// <summary>
         /// Gets or sets the horizontal text alignment.
         /// </summary>
@@ -107,6 +115,8 @@ namespace FenraNix.UI.WinForms.Controls.Common
         {
             VisualController = new WinFormsControlInfo(this);
             Padding = new Padding(0, 3, 0, 0);
+            // As wide as its text (its line is shown whole).
+            AutoSize = true;
         }
 
 

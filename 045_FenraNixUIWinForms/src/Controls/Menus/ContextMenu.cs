@@ -21,7 +21,7 @@ namespace FenraNix.UI.WinForms.Controls.Menus
             if (point == null)
                 Show();
             else
-                Show(point.Value);
+                base.Show(point.Value);
         }
         void IWinFormsContextMenu.Show(Control control, Point point)
         {

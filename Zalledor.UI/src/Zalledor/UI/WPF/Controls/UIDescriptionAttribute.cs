@@ -6,8 +6,8 @@ namespace Zalledor.UI.WPF.Controls
     /// A description shown with the field of a view model.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
-    public class UIDescriptionAttribute : Attribute
+    public class UIDescriptionAttribute : System.ComponentModel.DescriptionAttribute
     {
-        public string Description { get; set; }
+        public new string Description { get => DescriptionValue; set => DescriptionValue = value; }
     }
 }

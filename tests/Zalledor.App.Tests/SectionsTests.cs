@@ -1,0 +1,186 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid;
+using Xunit;
+using Zalledor.App.Commands.Menu.Settings;
+using Zalledor.Data.DB;
+using Zalledor.Data.DT;
+using Zalledor.UI;
+using Zalledor.UI.Native;
+using Zalledor.Services.Plugins;
+using static Zalledor.ApplicationComponentManager;
+
+namespace Zalledor.App.Tests
+{
+    /// <summary>
+    /// The plug-ins' and the HR module's screens opened as their own code opens them: what their
+    /// view models declare (typed numbers, menus, section titles, texts, button bars) on screen.
+    /// </summary>
+    [Collection("App")]
+    public class SectionsTests
+    {
+        private readonly StartedApp m_app;
+
+        public SectionsTests(StartedApp app) => m_app = app;
+
+        [Fact]
+        public void LeasingSettings_ANumberTypedKeyByKey_IsStoredAsTyped()
+        {
+            var list = m_app.Open(m_app.Command<ShowPluginManagerCommand>().Execute);
+            try
+            {
+                var grid = list.Find<GridControl>();
+                var rows = m_app.Invoke(() => ((IList)grid.DataSource).Cast<PluginListViewModel.PluginRow>().ToList());
+                m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)grid.MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "SamochodyLeasingKsiegowanieKHPlugin.dll"));
+                var settings = m_app.Open(((SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
+                // The electric cars' limit shows its unit and its description; the keys typed into
+                // it go to its box.
+                var limit = settings.Find<SpinEdit>(x => x.Text.Trim() == "225 000,00 PLN");
+                Assert.Contains("Limit dotyczy TYLKO aut elektrycznych.", settings.Texts);
+                var handle = m_app.Invoke(() => settings.Form.Handle).ToInt64();
+                Process.Start("xdotool", "windowfocus --sync " + handle).WaitForExit();
+                m_app.Invoke(() => limit.MaskBox.Focus());
+                StartedApp.WaitFor(() => m_app.Invoke(() => limit.MaskBox.Focused && limit.MaskBox.SelectionLength == limit.MaskBox.TextLength), "the limit's box focused", 30);
+                Process.Start("xdotool", "type --delay 100 160000").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => limit.MaskBox.Text) == "160000", "the typed limit", 30);
+                m_app.Invoke(() => settings.Find<RibbonControl>().Items.Cast<DevExpress.XtraBars.BarItem>().Single(x => x.Caption == "OK").PerformClick());
+                StartedApp.WaitFor(() => !m_app.Invoke(() => settings.Form.Visible), "the settings to close");
+                Assert.Contains("\"LimitElectric\":160000", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE context = 'Models' AND name = {0}", "SamochodyLeasingKsiegowanieKHPlugin"));
+            }
+            finally
+            {
+                list.Close();
+            }
+        }
+
+        [Fact]
+        public void HrTerminal_ItsMenuShowsAtItsButton_AndRunsTheChosenItem()
+        {
+            var (window, page) = OpenHrMenu();
+            try
+            {
+                var terminal = StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Terminal");
+                m_app.Invoke(terminal.PerformClick);
+                ToolStripDropDown menu = null;
+                StartedApp.WaitFor(() => (menu = m_app.Invoke(ShownMenu)) != null, "the menu");
+                Assert.Equal(new[] { "PueZusImportCheckConnection", "PueZusImportOpenOnline", "PueZusImportOpenOffline" }, m_app.Invoke(() => menu.Items.Cast<ToolStripItem>().Select(x => x.Text).ToList()));
+                Assert.Equal(m_app.Invoke(() => terminal.PointToScreen(new Point(0, terminal.Height))), m_app.Invoke(() => menu.Location));
+                Assert.Equal("PueZusImportOpenOnline: PUE ZUS nie jest dostępne w tej wersji modułu.", m_app.Message(() => menu.Items[1].PerformClick()));
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void HrScreenNotInThisBuild_ShowsItsText()
+        {
+            var (window, page) = OpenHrMenu();
+            try
+            {
+                var screen = m_app.Open(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Zestawienia: Pożyczki").PerformClick);
+                Assert.Contains("Pożyczki: ekran nie wchodzi w skład tej wersji modułu.", screen.Texts);
+                screen.Close();
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void LeaveTab_ShowsItsSectionTitlesAndDayCounts()
+        {
+            var id = DbManager.ExecuteScalar<int>("INSERT INTO tb_zdarzenia DEFAULT VALUES RETURNING zd_id");
+            var provider = GetExports<INativePageAppendProvider>("0C985D2A-B6B9-4177-A9AD-37F99A90EEAF").Single().Instance;
+            var host = m_app.Invoke(() =>
+            {
+                var form = new Form();
+                var page = provider.CreatePage(DTManager.Default.GetDTByType<DTZdarzenie>(id));
+                page.Dock = DockStyle.Fill;
+                page.Visible = true;
+                form.Controls.Add(page);
+                form.Show();
+                return form;
+            });
+            try
+            {
+                var groups = m_app.Invoke(() => StartedApp.All(host).OfType<GroupControl>().Select(x => x.Text).ToList());
+                Assert.Equal(new[] { "Planowany termin", "Wykorzystany urlop" }, groups);
+                var texts = m_app.Invoke(() => StartedApp.All(host).OfType<FenraNix.UI.WinForms.Controls.Common.TextControl>().Select(x => x.Text).ToList());
+                Assert.Equal(2, texts.Count(x => x.Length > 0));
+            }
+            finally
+            {
+                m_app.Invoke(host.Close);
+            }
+        }
+
+        [Fact]
+        public void ComplaintsRecordBrowser_ItsButtonBarRefreshesAndConfirms()
+        {
+            // The browser of the complaints plug-in (loaded from modules/), of no rows, counting
+            // the reads of its rows.
+            var plugin = AppDomain.CurrentDomain.GetAssemblies().Single(x => x.GetName().Name == "ReklamacjePlugin");
+            var row = plugin.GetType("ReklamacjePlugin.Models.Tables.TableAttachment");
+            var reads = 0;
+            Action read = () => reads++;
+            var parameters = new[] { typeof(string), typeof(int), typeof(DateTime), typeof(DateTime) }.Select(Expression.Parameter).ToArray();
+            var refresh = Expression.Lambda(typeof(Func<,,,,>).MakeGenericType(typeof(string), typeof(int), typeof(DateTime), typeof(DateTime), row.MakeArrayType()),
+                Expression.Block(Expression.Invoke(Expression.Constant(read)), Expression.NewArrayBounds(row, Expression.Constant(0))), parameters).Compile();
+            var browser = Activator.CreateInstance(plugin.GetType("ReklamacjePlugin.UI.VM.RecordBrowserVM`2").MakeGenericType(row, typeof(string)), "vm", 0, refresh, true, true);
+            var instance = browser.GetType().GetProperty("Instance");
+            var window = m_app.Open(() =>
+            {
+                instance.SetValue(browser, AllarenUIManager.CreateDynamicWindow(browser));
+                ((AllarenUIManager.IDynamicWindow)instance.GetValue(browser)).ShowDialog();
+            });
+            try
+            {
+                // Its date range shows whole dates.
+                Assert.Contains(((DateTime)browser.GetType().GetProperty("DateFrom").GetValue(browser)).ToString("d"), window.Texts);
+                var buttons = window.Find<FlowLayoutPanel>(x => x.Controls.OfType<Button>().Any());
+                Assert.Equal(new[] { "Odśwież", "Ok" }, m_app.Invoke(() => buttons.Controls.OfType<Button>().Select(x => x.Text).ToList()));
+                m_app.Invoke(buttons.Controls.OfType<Button>().First().PerformClick);
+                StartedApp.WaitFor(() => reads == 2, "the rows read again", 30);
+                m_app.Invoke(buttons.Controls.OfType<Button>().Last().PerformClick);
+                StartedApp.WaitFor(() => !m_app.Invoke(() => window.Form.Visible), "the browser to close", 30);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        /// <summary>
+        /// The HR module's window (as the app opens a module) and its menu page, opened by its link.
+        /// </summary>
+        private (StartedApp.OpenWindow window, Control page) OpenHrMenu()
+        {
+            m_app.Run(() => Zalledor.App.Windows.AllarenAppWindowManager.ShowModuleWindow("6c0b1d5e-3f2a-4b8e-9d71-2a4e5f8c9b10"));
+            var window = m_app.Dialog();
+            var link = window.Find<LinkLabel>(x => x.Text == "UnaHr menu");
+            m_app.Invoke(() => typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) }));
+            Control page = null;
+            StartedApp.WaitFor(() => (page = window.Find<Control>(x => !(x is LinkLabel) && x.Text == "UnaHr menu" && StartedApp.All(x).OfType<Button>().Any())) != null, "the menu page");
+            return (window, page);
+        }
+
+        /// <summary>
+        /// The menu shown (Mono keeps the tool strips it made in ToolStripManager's list).
+        /// </summary>
+        private static ToolStripDropDown ShownMenu() =>
+            ((List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+                .Select(x => x.Target).OfType<ContextMenuStrip>().FirstOrDefault(x => x.Visible);
+    }
+}
