@@ -36,6 +36,17 @@ namespace FenraNix.UI.DevForms.Tests
         [UILayout(1, 0, ColumnSpan = 2)] public List<Note> Notes { get; } = new List<Note> { new Note { Text = "One" }, new Note { Text = "Two" } };
     }
 
+    public class Step
+    {
+        [UIListColumn(0)] public string Text { get; set; }
+        [UIListColumn(1, Hidden = true)] public bool Preprocessed { get; set; }
+    }
+
+    public class StepLists
+    {
+        [UILayout(0, 0), UIList(AllowSorting = false)] public List<Step> Kept { get; } = new List<Step> { new Step { Text = "Two" }, new Step { Text = "One" } };
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -147,6 +158,62 @@ namespace FenraNix.UI.DevForms.Tests
                         Thread.Sleep(20);
                     }
                     Assert.Equal(1, controller.Saved);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        private static Form ShowWindow(object model)
+        {
+            var handle = (WindowContainer)UIManager.PrepareWindowAsync(model).Result;
+            var form = (Form)((IControl)handle.Window).VisualController.Control;
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void AHeaderClick_DoesNotSortAListThatAllowsNoSorting()
+        {
+            _ui.Run(() =>
+            {
+                var form = ShowWindow(new StepLists());
+                try
+                {
+                    var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
+                    var mouseUps = 0;
+                    grid.MouseUp += (s, e) => mouseUps++;
+                    // A real click on the list's header.
+                    var header = grid.RectangleToScreen(grid.GetCellDisplayRectangle(0, -1, false));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {header.X + header.Width / 2} {header.Y + header.Height / 2} click 1").WaitForExit();
+                    for (var i = 0; i < 250 && mouseUps == 0; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                    Application.DoEvents();
+                    Assert.Equal("Two,One", string.Join(",", Enumerable.Range(0, grid.RowCount).Select(r => grid.Rows[r].Cells[0].FormattedValue)));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void AHiddenListColumn_IsNotShown()
+        {
+            _ui.Run(() =>
+            {
+                var form = ShowWindow(new StepLists());
+                try
+                {
+                    var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
+                    Assert.Equal(new[] { "Text" }, grid.Columns.Cast<DataGridViewColumn>().Where(x => x.Visible).Select(x => x.HeaderText));
                 }
                 finally
                 {

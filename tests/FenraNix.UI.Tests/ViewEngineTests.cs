@@ -133,6 +133,7 @@ public class ViewEngineTests
         public bool AllowEditCollection { get; set; }
         public bool AllowNewItem { get; set; }
         public bool ColumnHeadersVisible { get; set; }
+        public bool AllowSorting { get; set; }
         public System.Collections.IList SelectedItems => null;
         public event EventHandler DataSourceChanged { add { } remove { } }
         public event EventHandler FocusedItemChanged;

@@ -52,6 +52,11 @@ namespace FenraNix.UI.WinForms.Tests
         [UILayout(1, 0)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
     }
 
+    public class Notes
+    {
+        [UILayout(0, 0)] public System.Collections.ObjectModel.ObservableCollection<Item> Items { get; } = new System.Collections.ObjectModel.ObservableCollection<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
+    }
+
     [UIWindow(UIWindowType.Form)]
     public class Chooser
     {
@@ -317,6 +322,45 @@ namespace FenraNix.UI.WinForms.Tests
             });
         }
     
+        [Fact]
+        public void ANoteTypedIntoTheGridsNewRow_IsAddedAndTheOthersKept()
+        {
+            _ui.Run(() =>
+            {
+                var notes = new Notes();
+                var handle = (WindowContainer)UIManager.PrepareWindowAsync(notes).Result;
+                var form = (Form)((IControl)handle.Window).VisualController.Control;
+                var grid = Assert.Single(All(form).OfType<GridControl>()).View;
+                Exception error = null;
+                // Real input while the window runs modally, as the example shows it: a click into
+                // the empty new row, a note typed and Enter.
+                form.Shown += (s, e) => new Thread(() =>
+                {
+                    T Read<T>(Func<T> read) => (T)form.Invoke(read);
+                    void Input(string arguments, Func<bool> done)
+                    {
+                        System.Diagnostics.Process.Start("xdotool", arguments).WaitForExit();
+                        for (var i = 0; i < 250 && !Read(done); i++)
+                            Thread.Sleep(20);
+                    }
+                    try
+                    {
+                        var row = Read(() => grid.NewRowIndex);
+                        var cell = Read(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(0, row, false)));
+                        Input($"mousemove --sync {cell.X + cell.Width / 2} {cell.Y + cell.Height / 2} click 1", () => grid.CurrentCell?.RowIndex == row);
+                        Input("type Three", () => grid.EditingControl?.Text == "Three");
+                        Input("key Return", () => !grid.IsCurrentCellInEditMode);
+                    }
+                    catch (Exception ex) { error = ex; }
+                    finally { form.BeginInvoke(new Action(form.Close)); }
+                }).Start();
+                form.ShowDialog();
+                Assert.Null(error);
+                // After them the blank items of the new row Mono's grid enters again.
+                Assert.Equal("One,Two,Three", string.Join(",", notes.Items.Take(3).Select(x => x.Text)));
+            });
+        }
+
         [Fact]
         public void AutoRefresh_RunsOnTheUIThreadAndClosingTheWindowStopsItAndCallsOnClosed()
         {

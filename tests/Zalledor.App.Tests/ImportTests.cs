@@ -98,6 +98,37 @@ namespace Zalledor.App.Tests
             AssertImports("Arkusz zdarzeń", "Arkusz");
         }
 
+        [Fact]
+        public void TheDesignersStagePage_HoldsItsControllerEditor_AtTheDesignersSize()
+        {
+            var list = m_app.Open(m_app.Command<ShowPluginManagerCommand>().Execute);
+            try
+            {
+                var rows = m_app.Invoke(() => ((IList)list.Find<GridControl>().DataSource).Cast<PluginListViewModel.PluginRow>().ToList());
+                m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)list.Find<GridControl>().MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "ImportPlugin.dll"));
+                var designer = m_app.Open(((SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
+                try
+                {
+                    T Shown<T>(Func<T, bool> match) where T : Control => designer.Find<T>(x => x.Visible && match(x));
+                    m_app.Invoke(() => designer.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Dodaj procedurę").PerformClick());
+                    m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == "Dodaj etap").PerformClick());
+                    var controller = Shown<LookUpEdit>(x => x.Properties.DataSource is IDictionary d && d.Contains("/CRM/Zdarzenia"));
+                    var page = m_app.Invoke(() => { Control c = controller; while (!(c is DevExpress.XtraTab.XtraTabPage)) c = c.Parent; return c; });
+                    // At the designer's own size the controller editor (its drop-down button too) lies inside the stage's page.
+                    Assert.Equal(new System.Drawing.Size(800, 600), m_app.Invoke(() => designer.Form.ClientSize));
+                    StartedApp.WaitFor(() => m_app.Invoke(() => page.RectangleToScreen(page.ClientRectangle).Contains(controller.RectangleToScreen(controller.ClientRectangle))), "the controller editor inside its page", 20);
+                }
+                finally
+                {
+                    designer.Close();
+                }
+            }
+            finally
+            {
+                list.Close();
+            }
+        }
+
         /// <summary>
         /// Imports a sheet of three rows through the procedure as the Import window does: the
         /// second's bad number is reported, the others are written. Gives the file picker.

@@ -313,6 +313,34 @@ namespace Zalledor.App.Tests
             m_app.Run(window.Close);
         }
 
+        [Fact]
+        public void AReportPagesHeaderClickedTwice_ShowsItsRowsUpThenDown()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep sort C'), ('Zlrep sort A'), ('Zlrep sort E'), ('Zlrep sort B'), ('Zlrep sort D')");
+            var page = AddPage("Zlrep sort", "Tb_klient", out var window, out _);
+            try
+            {
+                var list = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
+                var grid = m_app.Invoke(() => StartedApp.All(list).OfType<DataGridView>().Single());
+                string Names() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"]).Where(x => x?.StartsWith("Zlrep sort ") == true).Select(x => x.Substring(11)));
+                StartedApp.WaitFor(() => Names().Length == 9, "the page's rows", 20);
+                // Real clicks on the name column's header: the rows in the order of the page's SQL.
+                void Click(string order)
+                {
+                    var header = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(grid.Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == "K_nazwa").Index, -1, false)));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {header.X + header.Width / 2} {header.Y + header.Height / 2} click 1").WaitForExit();
+                    StartedApp.WaitFor(() => Names() == order, "the rows ordered " + order, 20);
+                }
+                Click("A,B,C,D,E");
+                Click("E,D,C,B,A");
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };

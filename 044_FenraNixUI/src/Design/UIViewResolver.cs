@@ -415,7 +415,10 @@ namespace FenraNix.UI.Design
             var control = Factory.CreateGridControl();
             RegisterControl(control);
             if (control != null)
+            {
+                control.AllowSorting = settings.AllowSorting;
                 AddColumns(control, settings);
+            }
             ShowFind(control, settings);
             Builder.AddPropertyBinding(control, model.Property);
             return Builder.View.FindControl(control);
@@ -459,7 +462,11 @@ namespace FenraNix.UI.Design
                 gridColumn.AutoSize = column.AutoSize;
                 gridColumn.Width = column.Width;
                 control.Columns.Add(gridColumn);
-                gridColumn.VisibleIndex = control.Columns.Count - 1;
+                // A grid may show a column as it is added: a hidden one is hidden again.
+                if (column.Visible)
+                    gridColumn.VisibleIndex = control.Columns.Count - 1;
+                else
+                    gridColumn.Visible = false;
             }
             batch?.EndUpdate();
         }

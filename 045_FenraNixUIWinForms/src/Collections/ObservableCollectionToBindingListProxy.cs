@@ -18,6 +18,7 @@ namespace FenraNix.UI.WinForms.Collections
     {
         private readonly IList m_container;
         private ListChangedEventHandler m_listChanged;
+        private object m_newItem;
 
         /// <summary>
         /// The container is subscribed only while at least one handler is attached, so an unbound
@@ -191,20 +192,24 @@ namespace FenraNix.UI.WinForms.Collections
         {
             var o = Activator.CreateInstance(CollectionHelper.GetItemType(m_container));
             m_container.Add(o);
+            m_newItem = o;
             return o;
         }
 
         void ICancelAddNew.CancelNew(int itemIndex)
         {
-            // Out of range indices are ignored, since the item may already be gone.
-            if (itemIndex >= 0 && itemIndex < m_container.Count)
+            // Out of range indices are ignored, since the item may already be gone; an index of
+            // any other item than the one AddNew added removes nothing.
+            if (itemIndex >= 0 && itemIndex < m_container.Count && ReferenceEquals(m_container[itemIndex], m_newItem))
                 RemoveAt(itemIndex);
         }
         /// <summary>
-        /// Nothing to do, as the item was committed when added.
+        /// The item was committed when added: a later cancel removes nothing.
         /// </summary>
         void ICancelAddNew.EndNew(int itemIndex)
-        { }
+        {
+            m_newItem = null;
+        }
 
         #endregion
 

@@ -280,7 +280,14 @@ namespace DevExpress.XtraGrid.Views.Base
 
         private void OnGridKeyDown(object sender, KeyEventArgs e) => KeyDown?.Invoke(this, e);
         private void OnGridMouseDown(object sender, MouseEventArgs e) => MouseDown?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
-        private void OnGridMouseUp(object sender, MouseEventArgs e) => MouseUp?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
+        private void OnGridMouseUp(object sender, MouseEventArgs e)
+        {
+            var args = DXMouseEventArgs.GetMouseArgs(e);
+            MouseUp?.Invoke(this, args);
+            OnMouseUpHandled(args.Handled);
+        }
+        /// <summary>After the MouseUp handlers: the view's own action on the mouse-up, unless one handled it.</summary>
+        internal virtual void OnMouseUpHandled(bool handled) { }
         private void OnGridMouseMove(object sender, MouseEventArgs e)
         {
             MouseMove?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
@@ -317,6 +324,7 @@ namespace DevExpress.XtraGrid.Views.Base
         private int _selectionLock;
         private bool _selectionChangedPending;
         private int _syncGrid;
+        private GridColumn _sortClicked;
         private GridColumn _focusedColumn;
 
         public ColumnView() { Columns = new GridColumnCollection(this); }
@@ -754,10 +762,20 @@ namespace DevExpress.XtraGrid.Views.Base
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
+        // A header click sorts by its column on the mouse-up that follows it (Mono's grid raises the
+        // click first), unless a MouseUp handler handled that.
         private void OnColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             var c = ColumnOf(e.ColumnIndex);
             if (c == null || e.Button != MouseButtons.Left || c.OptionsColumn.AllowSort == DefaultBoolean.False) return;
+            _sortClicked = c;
+        }
+
+        internal override void OnMouseUpHandled(bool handled)
+        {
+            var c = _sortClicked;
+            _sortClicked = null;
+            if (c == null || handled) return;
             var order = c.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
             foreach (var other in Columns) if (other != c && other.GroupIndex < 0) { other.SortIndex = -1; other.SortOrder = ColumnSortOrder.None; }
             c.SortOrder = order;

@@ -14,6 +14,7 @@ namespace FenraNix.UI.Controls.Lists
     {
         IList<IGridControlColumn> Columns { get; }
         System.Collections.IList SelectedItems { get; }
+        bool AllowSorting { get; set; }
 
         event EventHandler SelectedItemsChanged;
 

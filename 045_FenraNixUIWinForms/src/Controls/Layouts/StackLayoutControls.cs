@@ -219,6 +219,25 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
         }
 
         /// <summary>
+        /// Asked for its size at no width, the grid is no wider than its ancestors leave it: the
+        /// nearest one not sized by its content (a page), whose width its columns share.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            var size = base.GetPreferredSize(proposedSize);
+            if (proposedSize.Width <= 1)
+            {
+                var used = Margin.Horizontal;
+                var p = Parent;
+                for (; p != null && p.AutoSize; p = p.Parent)
+                    used += p.Padding.Horizontal + p.Margin.Horizontal;
+                if (p != null && p.DisplayRectangle.Width > used)
+                    size.Width = System.Math.Min(size.Width, p.DisplayRectangle.Width - used);
+            }
+            return size;
+        }
+
+        /// <summary>
         /// Puts the child in the cell, adding columns and rows as needed; columns share the width.
         /// </summary>
         public void SetCell(Control child, int row, int column, int rowSpan, int columnSpan)
