@@ -344,6 +344,29 @@ public class ViewEngineTests
         public void OnRefresh() => Interlocked.Increment(ref Ticks);
     }
 
+    public class TemplatesController
+    {
+        [UIInject] public Templates Model { get; set; }
+        [UICommand(nameof(Templates.Items), UICommandSection.Top)] public void Add() => Model.Items.Add("T");
+        [UICommand(nameof(Templates.Items), UICommandSection.Bottom)] public void Remove() => Model.Items.RemoveAt(0);
+        public bool CanRemove() => Model.Items.Count > 0;
+        [UICommand(nameof(Templates.Items), UICommandSection.CommandBar), Browsable(false)] public void Reload() { }
+    }
+    [UIController(typeof(TemplatesController)), UIWindow(UIWindowType.Dialog)]
+    public class Templates
+    {
+        [UIInject] public UIPlatform Platform { get; set; }
+        [UILayout(0, 0)] public List<string> Items { get; } = new List<string>();
+    }
+
+    public class Ruled
+    {
+        [UILayout(0, 0)] public string Code { get; set; }
+        public bool CodeCanWrite => false;
+        [UILayout(1, 0)] public string Note { get; set; }
+        public bool NoteCanRead => false;
+    }
+
     #endregion
 
     private static (Platform Platform, Design.ViewModels.UIWindowModel Window) Resolve(object viewModel, object controller = null)
@@ -483,6 +506,32 @@ public class ViewEngineTests
         Assert.False(p["D"].IsWritable(model));
         // A model that annotates members for the view shows those alone: its flags stay out.
         Assert.DoesNotContain("ShowA", p.Keys);
+    }
+
+    [Fact]
+    public void MembersCommands_AreButtonsAroundTheMember_RunByAControllerGivenItsModel()
+    {
+        var platform = new Platform();
+        var templates = new Templates();
+        platform.Show(templates);
+        Assert.Same(platform, templates.Platform);
+        // Top, Bottom and CommandBar (Browsable(false) too) commands are the member's buttons.
+        var buttons = platform.Factory.Created.OfType<Button>().ToDictionary(x => x.Caption);
+        Assert.Equal(new[] { "Add", "Reload", "Remove" }, buttons.Keys.OrderBy(x => x));
+        Assert.False(buttons["Remove"].VisualController.IsEnabled);
+        buttons["Add"].PerformClick();
+        Assert.Single(templates.Items);
+        Assert.True(buttons["Remove"].VisualController.IsEnabled);
+    }
+
+    [Fact]
+    public void MembersCanWriteAndCanRead_MakeTheirEditorsReadOnlyAndHidden()
+    {
+        var platform = new Platform();
+        platform.Show(new Ruled());
+        var editors = platform.Factory.Created.OfType<Editor>().ToList();
+        Assert.Equal((true, true), (editors[0].ReadOnly, editors[0].VisualController.IsVisible));
+        Assert.Equal((false, false), (editors[1].ReadOnly, editors[1].VisualController.IsVisible));
     }
 
     [Fact]

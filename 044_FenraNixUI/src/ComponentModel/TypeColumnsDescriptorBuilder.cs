@@ -65,13 +65,27 @@ namespace FenraNix.UI.ComponentModel
         {
         }
         public bool CanUse(DataSourceContext context) => true;
-        public bool CanWrite(DataSourceContext context, object component) => Property.Setter != null && (ColumnType & UIListColumnType.Read) == 0;
+        public bool CanWrite(DataSourceContext context, object component) => Property.Setter != null && (ColumnType & UIListColumnType.Read) == 0 && !(GetMember(component, "CanWrite") is false);
         public object GetValue(DataSourceContext context, object component) => component == null ? null : Property.Getter(component);
         public void SetValue(DataSourceContext context, object component, object value) => Property.Setter(component, value);
         public void FillCell(DataSourceContext context, UICell cell)
         {
             if (DisplayType == UIColumnDisplayType.Icon)
                 cell.Icon = cell.Value;
+            // The row's members named after the column + Color and + Icon give the cell's colour
+            // and icon.
+            if (GetMember(cell.Component, "Color") is UIColor color)
+                cell.Color = color;
+            if (GetMember(cell.Component, "Icon") is object icon)
+                cell.Icon = icon;
+        }
+        /// <summary>
+        /// The row's member named after the column with the suffix (FieldColumnNameCanWrite); null
+        /// when the row has none.
+        /// </summary>
+        private object GetMember(object component, string suffix)
+        {
+            return component?.GetType().GetProperty(Name + suffix, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)?.GetValue(component, null);
         }
     }
 }

@@ -343,6 +343,13 @@ namespace FenraNix.UI.Design
                             // member it names.
                             var instance = WindowModel.Logic.Instance;
                             control.DataSource = dictionary.GetDataSource() ?? instance?.GetType().GetProperty(dictionary.DataSourceProperty)?.GetValue(instance, null);
+                            // Key/value items with no members given: the key is the value, the
+                            // value its text.
+                            if (string.IsNullOrEmpty(control.ValueMember) && string.IsNullOrEmpty(control.DisplayMember) && IsKeyValueSource(control.DataSource))
+                            {
+                                control.ValueMember = "Key";
+                                control.DisplayMember = "Value";
+                            }
                         }
                         else if (control != null)
                         {
@@ -375,6 +382,14 @@ namespace FenraNix.UI.Design
                 default:
                     return Factory.CreateTextControl();
             }
+        }
+        /// <summary>
+        /// True for a dictionary's items (KeyValuePair values).
+        /// </summary>
+        private static bool IsKeyValueSource(object source)
+        {
+            return source is System.Collections.IDictionary || source?.GetType().GetInterfaces().Any(x => x.IsGenericType && x.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IEnumerable<>)
+                && x.GetGenericArguments()[0].IsGenericType && x.GetGenericArguments()[0].GetGenericTypeDefinition() == typeof(System.Collections.Generic.KeyValuePair<,>)) == true;
         }
         private object WithLabel(UIDataControlModel model, object control)
         {

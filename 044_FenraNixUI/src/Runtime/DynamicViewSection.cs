@@ -285,6 +285,10 @@ namespace FenraNix.UI.Runtime
         private void Bind()
         {
             var model = ViewModel;
+            // The model's and its controllers' UIInject members of the section's type get the
+            // section that shows them.
+            foreach (var controller in View.Model.Logic.Controllers)
+                Design.Models.UIModelResolver.Inject(controller.Instance, this);
             foreach (var binding in View.PropertyBindings)
                 BindProperty(binding.Key, binding.Value);
 
@@ -343,7 +347,14 @@ namespace FenraNix.UI.Runtime
 
             if (model is INotifyPropertyChanged notify)
             {
-                PropertyChangedEventHandler changed = (s, e) => OnModelPropertyChanged(e.PropertyName);
+                // A change made on another thread (a background import) is shown on the view's.
+                PropertyChangedEventHandler changed = (s, e) =>
+                {
+                    if (AppContext != null && !AppContext.IsCurrentContext)
+                        Post(() => OnModelPropertyChanged(e.PropertyName));
+                    else
+                        OnModelPropertyChanged(e.PropertyName);
+                };
                 notify.PropertyChanged += changed;
                 _unbind.Add(() => notify.PropertyChanged -= changed);
             }
@@ -970,8 +981,37 @@ namespace FenraNix.UI.Runtime
                 if (binding.Key is IControlWithReadOnly readOnly)
                     readOnly.ReadOnly = !IsWritable(binding.Value);
 
+            RefreshDictionaries();
             RefreshVariantVisible();
             RefreshDataState();
+        }
+
+        /// <summary>
+        /// A drop-down shows the items its UIDictionary's model member holds now: a dictionary the
+        /// model replaced is read again, the editor keeping its value.
+        /// </summary>
+        private void RefreshDictionaries()
+        {
+            var model = ViewModel;
+            foreach (var binding in View.PropertyBindings)
+            {
+                var dictionary = binding.Value.GetAttribute<UIDictionaryAttribute>();
+                if (!(binding.Key is IComboBoxEditControl editor) || dictionary?.DataSourceProperty == null || dictionary.GetDataSource() != null)
+                    continue;
+                var items = GetMemberValue(model, dictionary.DataSourceProperty);
+                if (ReferenceEquals(items, editor.DataSource))
+                    continue;
+                _updating = true;
+                try
+                {
+                    editor.DataSource = items;
+                    editor.Value = ToEditorValue(binding.Value, binding.Value.GetValue(model));
+                }
+                finally
+                {
+                    _updating = false;
+                }
+            }
         }
 
         protected virtual void RefreshVariantVisible()
@@ -984,14 +1024,16 @@ namespace FenraNix.UI.Runtime
         /// </summary>
         protected void RefreshVariantVisibleCore(Action<object> beforeChange)
         {
-            foreach (var binding in View.PropertyBindings.Where(x => x.Value.Access != null))
+            foreach (var binding in View.PropertyBindings.Where(x => x.Value.Access != null || x.Value.HasCanRead(ViewModel)))
             {
-                var visual = GetVisual(binding.Key);
+                // The member's control goes with its label (the control the view named after it).
+                var control = GetParentControl(binding.Key) is object parent && Manager.ControlManager.GetId(parent) == binding.Value.Name && GetVisual(parent) != null ? parent : binding.Key;
+                var visual = GetVisual(control);
                 var visible = binding.Value.IsVisible(ViewModel);
                 if (visual == null || visual.IsVisible == visible)
                     continue;
 
-                beforeChange?.Invoke(binding.Key);
+                beforeChange?.Invoke(control);
                 visual.IsVisible = visible;
             }
         }

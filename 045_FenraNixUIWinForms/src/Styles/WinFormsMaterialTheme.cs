@@ -44,6 +44,12 @@ namespace FenraNix.UI.WinForms.Styles
 
         "@link" => LinkColor,
 
+        // The data-state colours (an import's error row) are the palette's.
+        "@success" => UIColors.Green,
+        "@info" => UIColors.Blue,
+        "@warning" => UIColors.Orange,
+        "@danger" => UIColors.Red,
+
         _ => base.ResolveColor(colorName),
       };
     }

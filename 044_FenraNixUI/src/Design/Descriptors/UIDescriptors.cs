@@ -69,10 +69,13 @@ namespace FenraNix.UI.Design.Descriptors
 
         /// <summary>
         /// UIAccess: shown when the named member is true or, with a value, equals it; and when
-        /// CanReadProperty names a true member.
+        /// CanReadProperty names a true member. A model's member named after this one + CanRead
+        /// shows it only while true.
         /// </summary>
         public bool IsVisible(object model)
         {
+            if (GetMember(model, Name + "CanRead") is false)
+                return false;
             if (Access == null)
                 return true;
             if (Access.Property != null && !Equals(GetMember(model, Access.Property), Access.Value ?? true))
@@ -80,17 +83,23 @@ namespace FenraNix.UI.Design.Descriptors
             return Access.CanReadProperty == null || Equals(GetMember(model, Access.CanReadProperty), true);
         }
         /// <summary>
-        /// Writable unless read-only, or UIAccess.CanWriteProperty names a member that is not true.
+        /// Writable unless read-only, or UIAccess.CanWriteProperty names a member that is not true,
+        /// or the model's member named after this one + CanWrite is false.
         /// </summary>
         public bool IsWritable(object model)
         {
-            if (ReadOnly)
+            if (ReadOnly || GetMember(model, Name + "CanWrite") is false)
                 return false;
             return Access?.CanWriteProperty == null || Equals(GetMember(model, Access.CanWriteProperty), true);
         }
+        /// <summary>
+        /// True when the model has a member named after this one + CanRead (shown only while it
+        /// is true).
+        /// </summary>
+        public bool HasCanRead(object model) => model?.GetType().GetProperty(Name + "CanRead", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance) != null;
         private static object GetMember(object model, string name)
         {
-            return model.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(model, null);
+            return model?.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(model, null);
         }
     }
 

@@ -74,6 +74,8 @@ namespace FenraNix.UI.Design.Models
             foreach (var instance in instances)
                 model.Controllers.Add(new UIModelController(model, instance));
             model.Controllers.Add(new UIModelController(model, viewModel));
+            foreach (var controller in model.Controllers)
+                Inject(controller.Instance, viewModel, Platform);
 
             foreach (var controller in model.Controllers)
                 FillCommands(controller);
@@ -103,6 +105,17 @@ namespace FenraNix.UI.Design.Models
         }
 
         public UIProperty GetProperty(UIModelPropertyDescriptor descriptor) => Model.FindProperty(descriptor.Name);
+
+        /// <summary>
+        /// Sets the instance's UIInject members to the first of the values their type takes (the
+        /// view model, the platform, the section); a member no value fits is left as it is.
+        /// </summary>
+        internal static void Inject(object instance, params object[] values)
+        {
+            foreach (var property in instance.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+                if (property.CanWrite && property.GetCustomAttribute<UIInjectAttribute>(true) != null && values.FirstOrDefault(property.PropertyType.IsInstanceOfType) is object value)
+                    property.SetValue(instance, value, null);
+        }
 
         #region Commands
 
@@ -164,7 +177,8 @@ namespace FenraNix.UI.Design.Models
                 {
                     Caption = command.Caption,
                     Behavior = command.Behavior,
-                    Icon = UIMemberDisplayDescriptorProvider.GetDescriptor(method).GetImage()
+                    Icon = GetIcon(controller, methods.FirstOrDefault(x => x.Name == attribute?.IconMethod && x.GetParameters().Length == 0))
+                        ?? UIMemberDisplayDescriptorProvider.GetDescriptor(method).GetImage()
                 };
                 Model.MenuElements.Add(command);
             }
@@ -246,6 +260,21 @@ namespace FenraNix.UI.Design.Models
             };
             group.Parent = GetCommandGroup(controller, descriptor, property.Attributes.OfType<UIGroupAttribute>().FirstOrDefault()?.Name, groups);
             return group;
+        }
+        /// <summary>
+        /// The icon the command's IconMethod gives when the button is made; none when the model is
+        /// not ready for it yet (a new item without its data).
+        /// </summary>
+        private static object GetIcon(UIModelController controller, MethodInfo iconMethod)
+        {
+            try
+            {
+                return iconMethod?.Invoke(controller.Instance, null);
+            }
+            catch (TargetInvocationException)
+            {
+                return null;
+            }
         }
         private static bool IsConventionStatusMethod(List<MethodInfo> methods, MethodInfo method)
         {
@@ -566,10 +595,16 @@ namespace FenraNix.UI.Design.Models
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };
             }
-            // The member's Header commands are buttons on its right.
-            var buttons = property.Commands.Where(x => x.IsVisible && x.Section == UICommandSection.Header).OrderBy(x => x.Order).ToList();
-            if (buttons.Count == 0)
+            // The member's Header, CommandBar and Editor commands are buttons on its right, its Top
+            // commands a row of buttons above it and its Bottom commands one below it; Browsable
+            // keeps a member's command out of menus only.
+            var buttons = property.Commands.Where(x => x.Section == UICommandSection.Header || x.Section == UICommandSection.CommandBar || x.Section == UICommandSection.Editor).OrderBy(x => x.Order).ToList();
+            var top = CreateButtonsRow(property, UICommandSection.Top);
+            var bottom = CreateButtonsRow(property, UICommandSection.Bottom);
+            if (buttons.Count == 0 && top == null && bottom == null)
                 return control;
+            if (buttons.Count == 0)
+                return CreateColumn(property, top, control, bottom);
             var grid = new UIGridLayoutModel { AutoSize = true };
             grid.RowDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Auto });
             grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Star, Value = 1 });
@@ -579,6 +614,38 @@ namespace FenraNix.UI.Design.Models
                 grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Auto });
                 grid.Children.Add(new UIGridLayoutCell { Column = grid.ColumnDefinitions.Count - 1, Content = new UIButtonModel { Command = button } });
             }
+            return CreateColumn(property, top, grid, bottom);
+        }
+        /// <summary>
+        /// The member's commands of the section as one row of buttons, as the view's own are;
+        /// null when it has none.
+        /// </summary>
+        private static UIWrapLayoutModel CreateButtonsRow(UIProperty property, UICommandSection section)
+        {
+            var buttons = property.Commands.Where(x => x.Section == section).OrderBy(x => x.Order).ToList();
+            if (buttons.Count == 0)
+                return null;
+            var wrap = new UIWrapLayoutModel { Direction = UIWrapDirection.Right, AutoSize = true };
+            wrap.Children.AddRange(buttons.Select(x => new UIButtonModel { Command = x }));
+            return wrap;
+        }
+        /// <summary>
+        /// The member's control with its Top buttons above and its Bottom buttons below; a list or
+        /// tree takes the rest of the height.
+        /// </summary>
+        private static UIVisualModel CreateColumn(UIProperty property, UIVisualModel top, UIVisualModel control, UIVisualModel bottom)
+        {
+            if (top == null && bottom == null)
+                return control;
+            var fill = property.Kind == UIControlKind.List || property.Kind == UIControlKind.Tree;
+            var grid = new UIGridLayoutModel();
+            grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Star, Value = 1 });
+            foreach (var row in new[] { top, control, bottom }.Where(x => x != null))
+            {
+                grid.RowDefinitions.Add(row == control && fill ? new UIGridLength { UnitType = GridUnitType.Star, Value = 1 } : new UIGridLength { UnitType = GridUnitType.Auto });
+                grid.Children.Add(new UIGridLayoutCell { Row = grid.RowDefinitions.Count - 1, Content = row });
+            }
+            grid.AutoSize = !fill;
             return grid;
         }
         private static string GetCaption(UIModel model, object item)
