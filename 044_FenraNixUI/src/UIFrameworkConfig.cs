@@ -6,8 +6,9 @@ namespace FenraNix.UI
     public static class UIFrameworkConfig
     {
         /// <summary>
-        /// Whether lists show their menu unless the attribute says otherwise.
+        /// Whether lists show their menu unless the attribute says otherwise; off until the app
+        /// turns it on.
         /// </summary>
-        public static bool ListAttributeShowMenuDefault { get; set; } = true;
+        public static bool ListAttributeShowMenuDefault { get; set; }
     }
 }

@@ -7,6 +7,7 @@ using FenraNix.UI.ComponentModel;
 using FenraNix.UI.Controls;
 using FenraNix.UI.Design;
 using FenraNix.UI.Design.Controls;
+using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design.Views;
 using FenraNix.UI.Drawing;
 using FenraNix.UI.Runtime;
@@ -150,6 +151,10 @@ namespace FenraNix.UI.WinForms
         protected override UIViewResolver CreateViewResolver()
         {
             return new WinFormsViewResolver();
+        }
+        protected internal override UIModelResolver CreateModelResolver()
+        {
+            return new WinFormsModelResolver(this);
         }
         protected override UIViewBuilder CreateViewBuilder(UIView view, UIViewModelResolverSettings settings)
         {

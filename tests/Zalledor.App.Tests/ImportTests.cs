@@ -129,6 +129,33 @@ namespace Zalledor.App.Tests
             }
         }
 
+        [Fact]
+        public void AStagesStepsListShowsItsMenu_WhoseAddAddsAStepAndRemoveRemovesIt()
+        {
+            var list = m_app.Open(m_app.Command<ShowPluginManagerCommand>().Execute);
+            var rows = m_app.Invoke(() => ((IList)list.Find<GridControl>().DataSource).Cast<PluginListViewModel.PluginRow>().ToList());
+            m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)list.Find<GridControl>().MainView).FocusedRowHandle = rows.FindIndex(x => x.Name == "ImportPlugin.dll"));
+            var designer = m_app.Open(((SimpleButton)list.Find<Control>(x => x.Text == "Settings")).PerformClick);
+            T Shown<T>(Func<T, bool> match) where T : Control => designer.Find<T>(x => x.Visible && match(x));
+            void Press(string caption) => m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == caption).PerformClick());
+            m_app.Invoke(() => designer.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "Dodaj procedurę").PerformClick());
+            Press("Dodaj etap");
+            m_app.Invoke(() => Shown<LookUpEdit>(x => x.Properties.DataSource is IDictionary d && d.Contains("/CRM/Zdarzenia")).EditValue = "/CRM/Zdarzenia");
+            string Steps() => string.Join(";", m_app.Rows(Shown<GridControl>(x => true)).Select(x => x["MethodUrl"]));
+
+            // The steps' menu above them: Add opens a new step, Remove removes the step focused.
+            var step = m_app.Open(Shown<SimpleButton>(x => x.Text == "Add").PerformClick);
+            m_app.Invoke(() => step.Find<LookUpEdit>().EditValue = "/CRM/Zdarzenia/Dodaj");
+            m_app.Invoke(() => step.Find<RibbonControl>().Items.Cast<BarItem>().Single(x => x.Caption == "OK").PerformClick());
+            StartedApp.WaitFor(() => !m_app.Invoke(() => step.Form.Visible), "the step to close");
+            StartedApp.WaitFor(() => Steps() == "/CRM/Zdarzenia/Dodaj", "the step added", 20);
+            Assert.NotNull(Shown<SimpleButton>(x => x.Text == "Move up"));
+            Press("Remove");
+            StartedApp.WaitFor(() => Steps() == "", "the step removed", 20);
+            designer.Close();
+            list.Close();
+        }
+
         /// <summary>
         /// Imports a sheet of three rows through the procedure as the Import window does: the
         /// second's bad number is reported, the others are written. Gives the file picker.

@@ -341,6 +341,34 @@ namespace Zalledor.App.Tests
             }
         }
 
+        [Fact]
+        public void AReportPagesListSettings_ShowFiltersOrderAndSettingsTabs_AndWhatIsSetThereIsThePagesOnceClosed()
+        {
+            var page = AddPage("Zlrep list settings", "Tb_klient", out var window, out var commands);
+            var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+
+            // The page's List settings as its ribbon opens them: a tab of each view, captioned by
+            // its text; the filters' designer shows the page's filter, the order list its menu.
+            var settings = m_app.Open(commands.OfType<ShowListReportSettingsCommand>().Single().Execute);
+            var tabs = settings.Find<DevExpress.XtraTab.XtraTabControl>();
+            Assert.Equal("Filters,Order,Settings", m_app.Invoke(() => string.Join(",", tabs.TabPages.Select(x => x.Text))));
+            Assert.Same(control.GridContext.SectionFilter, m_app.Invoke(() => settings.Find<FenraNix.Reports.UI.WinForms.FilterDesignerControl>().Filter));
+            m_app.Invoke(() => tabs.SelectedTabPage = tabs.TabPages[1]);
+            Assert.Equal("Add,Remove,Move up,Move down", string.Join(",", m_app.Invoke(() => StartedApp.All(tabs.TabPages[1]).OfType<DevExpress.XtraEditors.SimpleButton>().Where(x => x.Visible).Select(x => x.Text).Take(4))));
+
+            // A row height set in the Settings tab (its box ticked as a click does) is the page's
+            // once the window has closed.
+            m_app.Invoke(() => tabs.SelectedTabPage = tabs.TabPages[2]);
+            m_app.Invoke(() => settings.Find<CheckBox>(x => x.Text == "CustomRowHeight").CheckState = CheckState.Checked);
+            StartedApp.WaitFor(() => settings.Find<DevExpress.XtraEditors.SpinEdit>(x => x.Visible) != null, "the row height's editor", 20);
+            m_app.Invoke(() => settings.Find<DevExpress.XtraEditors.SpinEdit>(x => x.Visible).EditValue = 40m);
+            settings.Close();
+            StartedApp.WaitFor(() => m_app.Invoke(() => ((GridView)((GridControl)control.ListControl).MainView).RowHeight) == 40, "the page's rows 40 high", 20);
+
+            ListReportManager.Pages.Remove(page);
+            m_app.Run(window.Close);
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };

@@ -216,8 +216,9 @@ namespace FenraNix.UI.Design
                 case UIControlKind.List:
                 case UIControlKind.MultiWorkspace:
                 case UIControlKind.Workspace:
+                case UIControlKind.Tabs:
                     {
-                        // The member's items (a page list's, workspaces, or the windows of one)
+                        // The member's items (a page list's or tabs', workspaces, or the windows of one)
                         // show as pages; the runtime keeps the pages in step with the list. A
                         // workspace's windows are the platform's dock pages where it has them (tabs
                         // that close).

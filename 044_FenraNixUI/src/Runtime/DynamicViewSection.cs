@@ -477,7 +477,7 @@ namespace FenraNix.UI.Runtime
         }
         private static string GetStaticText(object model, UIProperty property) =>
             Convert.ToString(property.GetAttribute<UIStaticAttribute>().TextProperty is string name ? GetMemberValue(model, name) : property.GetValue(model));
-        private static object GetMemberValue(object model, string name) => model.GetType().GetProperty(name)?.GetValue(model, null);
+        private static object GetMemberValue(object model, string name) => name == null ? null : model.GetType().GetProperty(name)?.GetValue(model, null);
         /// <summary>
         /// Gives the model's member (UIView's ViewInstanceProperty, UIControlInstance) the view or
         /// control made for it; a null name sets nothing.
@@ -524,7 +524,7 @@ namespace FenraNix.UI.Runtime
                 controlEvent.AddEventHandler(control, handler);
                 _unbind.Add(() => controlEvent.RemoveEventHandler(control, handler));
             }
-            if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace || property.Kind == Design.Models.Controls.UIControlKind.List))
+            if ((control is Controls.Panels.ITabbedControl || control is Controls.Panels.IDockPagesControl) && (property.Kind == Design.Models.Controls.UIControlKind.MultiWorkspace || property.Kind == Design.Models.Controls.UIControlKind.Workspace || property.Kind == Design.Models.Controls.UIControlKind.List || property.Kind == Design.Models.Controls.UIControlKind.Tabs))
             {
                 BindWorkspace(control, property);
                 return;
@@ -563,6 +563,10 @@ namespace FenraNix.UI.Runtime
             // A text (UIText) shows its member's value.
             if (control is ITextControl && control is IControlWithCaption text)
                 text.Caption = Convert.ToString(property.GetValue(model));
+            // A custom editor that is no edit control shows the member's value in its property
+            // that UIEditor names (the value's own object, which it edits in place).
+            if (!(control is IEditControl) && property.GetAttribute<UIEditorAttribute>()?.PropertyName is string editorProperty)
+                control.GetType().GetProperty(editorProperty)?.SetValue(control, property.GetValue(model), null);
             if (!(control is IEditControl editor))
                 return;
 
@@ -717,14 +721,15 @@ namespace FenraNix.UI.Runtime
         /// the attribute's active member holds has the active page. Dock pages (a workspace's
         /// windows) are made with the item's id, and a page's close button closes its item (Close).
         /// A page list's items show as their own views captioned by their text; its pages follow
-        /// the member when the model raises its change, and its focused item the active page.
+        /// the member when the model raises its change, and its focused item the active page. A
+        /// UITabs member's items show so too.
         /// </summary>
         private void BindWorkspace(object control, UIProperty property)
         {
             var model = ViewModel;
             var isWindows = property.Kind == Design.Models.Controls.UIControlKind.Workspace;
-            var isList = property.Kind == Design.Models.Controls.UIControlKind.List;
-            var activeMember = isList ? ((UIListControlSettings)property.Control).FocusedItemMember : isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
+            var isList = property.Kind == Design.Models.Controls.UIControlKind.List || property.Kind == Design.Models.Controls.UIControlKind.Tabs;
+            var activeMember = isList ? (property.Control as UIListControlSettings)?.FocusedItemMember : isWindows ? property.GetAttribute<UIWorkspaceAttribute>().ActiveProperty : property.GetAttribute<UIMultiWorkspaceAttribute>().ActiveProperty;
             var syncing = false;
             var pages = new Dictionary<object, (object page, DynamicViewSection section)>();
             var tabs = control as Controls.Panels.ITabbedControl;

@@ -6,6 +6,7 @@ using FenraNix.UI.Design.Descriptors;
 using FenraNix.UI.Design.Models;
 using FenraNix.UI.Design.Models.Controls;
 using FenraNix.UI.WinForms.Controls.Commands;
+using FenraNix.UI.WinForms.Resources;
 
 namespace FenraNix.UI.WinForms.Design
 {
@@ -33,16 +34,16 @@ namespace FenraNix.UI.WinForms.Design
                 // Captured by the local function and raised on each call, so the four commands get
                 // orders 0 to 3 in call order.
                 var index = 0;
-                AddAttachedCommand(() => new GridControlAddCommand(), control.InsertCommand, UIPlatformIcons.Add);
-                AddAttachedCommand(() => new GridControlRemoveCommand(), control.DeleteCommand, UIPlatformIcons.Remove);
-                AddAttachedCommand(() => new GridControlMoveUpCommand(), null, UIPlatformIcons.ArrowUp);
-                AddAttachedCommand(() => new GridControlMoveDownCommand(), null, UIPlatformIcons.ArrowDown);
+                AddAttachedCommand(() => new GridControlAddCommand(), control.InsertCommand, UIPlatformIcons.Add, "Add");
+                AddAttachedCommand(() => new GridControlRemoveCommand(), control.DeleteCommand, UIPlatformIcons.Remove, Strings.Remove);
+                AddAttachedCommand(() => new GridControlMoveUpCommand(), null, UIPlatformIcons.ArrowUp, "Move up");
+                AddAttachedCommand(() => new GridControlMoveDownCommand(), null, UIPlatformIcons.ArrowDown, "Move down");
 
-                void AddAttachedCommand(Func<CollectionCommandBase> creator, UIElementCommand existing, object defaultIcon)
+                void AddAttachedCommand(Func<CollectionCommandBase> creator, UIElementCommand existing, object defaultIcon, string caption)
                 {
                     // Controllers[0] is read only when there is no existing command or it has no
                     // controller, so the model then needs at least one controller.
-                    var command = new UIElementCommand(existing?.Controller ?? this.Model.Controllers[0]) { ContextMemberName = property.Name, Section = UICommandSection.ListMenu, Order = index++ };
+                    var command = new UIElementCommand(existing?.Controller ?? this.Model.Controllers[0]) { Caption = caption, ContextMemberName = property.Name, Section = UICommandSection.ListMenu, Order = index++ };
                     if (existing == null)
                     {
                         var controlCommand = creator();
@@ -77,13 +78,13 @@ namespace FenraNix.UI.WinForms.Design
                 var icons = WinFormsPlatform.Instance.Icons;
 
                 var index = 0;
-                AddAttachedCommand(() => new TreeListControlAddCommand(), control.InsertCommand, UIPlatformIcons.Add);
-                AddAttachedCommand(() => new TreeListControlAddChildCommand(), control.InsertChildCommand, UIPlatformIcons.AddChild);
-                AddAttachedCommand(() => new TreeListControlRemoveCommand(), control.DeleteCommand, UIPlatformIcons.Remove);
+                AddAttachedCommand(() => new TreeListControlAddCommand(), control.InsertCommand, UIPlatformIcons.Add, "Add");
+                AddAttachedCommand(() => new TreeListControlAddChildCommand(), control.InsertChildCommand, UIPlatformIcons.AddChild, "Add child");
+                AddAttachedCommand(() => new TreeListControlRemoveCommand(), control.DeleteCommand, UIPlatformIcons.Remove, Strings.Remove);
 
-                void AddAttachedCommand(Func<CollectionCommandBase> creator, UIElementCommand existing, object defaultIcon)
+                void AddAttachedCommand(Func<CollectionCommandBase> creator, UIElementCommand existing, object defaultIcon, string caption)
                 {
-                    var command = new UIElementCommand(existing?.Controller ?? this.Model.Controllers[0]) { ContextMemberName = property.Name, Section = UICommandSection.ListMenu, Order = index++ };
+                    var command = new UIElementCommand(existing?.Controller ?? this.Model.Controllers[0]) { Caption = caption, ContextMemberName = property.Name, Section = UICommandSection.ListMenu, Order = index++ };
                     if (existing == null)
                     {
                         var controlCommand = creator();

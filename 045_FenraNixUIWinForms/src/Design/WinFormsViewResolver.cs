@@ -72,7 +72,7 @@ namespace FenraNix.UI.WinForms.Design
                 if (model.AutoSize)
                 {
                     left.Dock = DockStyle.Top;
-                    if (left is IListBaseControl)
+                    if (left is IListBaseControl || left is ListWithMenuPanel)
                         control.MinimumSize = left.Size;
                     else
                         left.AutoSize = true;
@@ -134,6 +134,45 @@ namespace FenraNix.UI.WinForms.Design
             var button = base.VisitButtonModel(model);
             ((Control)button).TabStop = false;
             return button;
+        }
+        /// <summary>
+        /// A list's menu (its ListMenu commands: add, remove, move up and down) is a bar of buttons
+        /// above the list; the two take the list's place and size.
+        /// </summary>
+        protected override object VisitDataControlModel(UIDataControlModel model)
+        {
+            var control = base.VisitDataControlModel(model);
+            // A custom editor that has no size of its own (a designer surface) fills the room its
+            // view leaves it.
+            if (model.Property.Kind == FenraNix.UI.Design.Models.Controls.UIControlKind.Custom && control is Control custom && custom.Size.IsEmpty)
+                ControlManager.SetFill(custom);
+            var commands = model.Property.Commands.Where(x => x.IsVisible && x.Section == UICommandSection.ListMenu).Distinct().OrderBy(x => x.Order).ToList();
+            if (commands.Count == 0 || !(control is IListBaseControl) || !(control is Control list))
+                return control;
+
+            var menu = new UIWrapLayoutModel { Direction = UIWrapDirection.Right, AutoSize = true };
+            menu.Children.AddRange(commands.Select(x => new UIButtonModel { Command = x }));
+            var bar = (Control)Accept(menu);
+            bar.Padding = Padding.Empty;
+            bar.Dock = DockStyle.Top;
+            var panel = new ListWithMenuPanel { Size = new Size(list.Width, list.Height + bar.PreferredSize.Height), Margin = list.Margin };
+            RegisterControl(panel);
+            var fill = list.Dock == DockStyle.Fill;
+            list.Dock = DockStyle.Fill;
+            // The list is added first so that the bar docks above it.
+            panel.Controls.Add(list);
+            panel.Controls.Add(bar);
+            if (fill)
+                ControlManager.SetFill(panel);
+            return panel;
+        }
+        /// <summary>
+        /// A list with its menu: as large as it is made, also where its parent sizes itself to its
+        /// children (a list's own size is kept there too).
+        /// </summary>
+        private sealed class ListWithMenuPanel : Panel
+        {
+            public override Size GetPreferredSize(Size proposedSize) => Size;
         }
         protected override UIViewControl CreateTreeControl(UIDataControlModel model, TreeControlSettings settings)
         {
