@@ -134,5 +134,15 @@ namespace FenraNix.Reports.Tests
             Assert.Equal("\"Note\"", columns["Note"].Alias);
             Assert.Equal(ReportFromQueryColumnStatus.Remove, columns["Customer_id"].Status);
         }
+
+        [Fact]
+        public void AStaticDictionarysView_HasTheExportOfItsController_MadeWithTheDictionary()
+        {
+            var dictionary = new StaticDictionaryModel { Name = "Fxrep_dictionary" };
+            var window = new FenraNix.UI.Design.Models.UIModelResolver(null).Resolve(dictionary);
+
+            var export = window.Logic.MenuElements.Single(x => x.Name == "ExportDictionaryToFile");
+            Assert.Same(dictionary, ((UI.Controllers.StaticDictionaryController)export.Controller.Instance).Model);
+        }
     }
 }

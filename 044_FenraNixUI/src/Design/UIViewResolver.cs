@@ -495,8 +495,16 @@ namespace FenraNix.UI.Design
             RegisterControl(placeholder);
             if (settings.FocusedItemMember != null)
                 Builder.AddPartial(settings.FocusedItemMember, placeholder);
+            // A hierarchical grid shows the details of its item focused itself.
+            else if (settings.ViewType == UIListViewType.HierarchicalGrid)
+                Builder.AddPartial(model.Property.Name + FocusedItemPartialSuffix, placeholder);
             return placeholder;
         }
+
+        /// <summary>
+        /// Names the details of a list's item focused (no member of the view model holds them).
+        /// </summary>
+        internal const string FocusedItemPartialSuffix = "/FocusedItem";
 
         protected virtual object VisitCollectionMasterDetailViewModel(UICollectionMasterDetailViewModel model)
         {

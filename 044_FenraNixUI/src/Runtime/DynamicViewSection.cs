@@ -130,6 +130,7 @@ namespace FenraNix.UI.Runtime
         private readonly List<Action> _unbind = new List<Action>();
         private bool _initialized;
         private bool _updating;
+        private bool _validating;
         private MenuSource _menu;
 
         public DynamicViewManager Manager { get; private set; }
@@ -539,6 +540,8 @@ namespace FenraNix.UI.Runtime
                 SetListSource(list, property.GetValue(model));
                 if (property.Control is UIListControlSettings settings)
                     BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
+                if (property.Control is UIListControlSettings { ViewType: UIListViewType.HierarchicalGrid })
+                    BindFocusedItemDetails(list, property.Name + Design.UIViewResolver.FocusedItemPartialSuffix);
                 // The member's ContextMenu commands are the menu of its items (the platform list's
                 // ItemMenu).
                 var items = property.Commands.Where(x => x.IsVisible && x.Section == UICommandSection.ContextMenu)
@@ -639,6 +642,23 @@ namespace FenraNix.UI.Runtime
                 _unbind.Add(() => button.Click -= click);
                 Manager.ControlManager.InsertChild(control, button, null);
             }
+        }
+
+        /// <summary>
+        /// The details of a hierarchical grid show the view of its item focused.
+        /// </summary>
+        private void BindFocusedItemDetails(IListBaseControl list, string partial)
+        {
+            var index = View.Partials.FindIndex(x => x.Key == partial);
+            if (index < 0)
+                return;
+            EventHandler focused = (s, e) =>
+            {
+                if (index < Sections.Count)
+                    Sections[index].SetSource(list.FocusedItem);
+            };
+            list.FocusedItemChanged += focused;
+            _unbind.Add(() => list.FocusedItemChanged -= focused);
         }
 
         /// <summary>
@@ -1043,10 +1063,24 @@ namespace FenraNix.UI.Runtime
             }
         }
 
+        /// <summary>
+        /// A model whose validation changes its members (and so refreshes the view) is not
+        /// validated again from within its validation.
+        /// </summary>
         private void RefreshDataState()
         {
+            if (_validating)
+                return;
             var builder = new DataStateBuilder();
-            (ViewModel as TreeRelationObjectBase)?.Validate(builder);
+            _validating = true;
+            try
+            {
+                (ViewModel as TreeRelationObjectBase)?.Validate(builder);
+            }
+            finally
+            {
+                _validating = false;
+            }
             foreach (var binding in View.PropertyBindings)
             {
                 var state = builder.Entries.TryGetValue(binding.Value.Name, out var entry) ? entry.Type : DataStateType.None;
@@ -1098,6 +1132,13 @@ namespace FenraNix.UI.Runtime
                 // (no dialog of lists, whose commands work within it); its Cancel closes it refused.
                 else if (IsAnsweredByCommand(command))
                     await ExecuteLinkAsync(command.Name == "Cancel" ? UICommand.Close() : UICommand.RequestOk());
+                // A success command (a window's OK) applies the window's changes with its
+                // controller's Apply, then closes it with OK.
+                else if ((command.Behavior & UICommandBehavior.Success) != 0)
+                {
+                    View?.Model.Logic.MenuElements.FirstOrDefault(x => x.Controller == command.Controller && x.Name == Design.Models.UIModelResolver.ApplyMethodName)?.Command?.Execute();
+                    await ExecuteLinkAsync(UICommand.RequestOk());
+                }
             }
             catch (OperationCanceledException)
             {

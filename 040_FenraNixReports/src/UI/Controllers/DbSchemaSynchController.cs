@@ -2,12 +2,15 @@ using System;
 using FenraNix.DB;
 using FenraNix.Reports.Models;
 using FenraNix.Reports.UI.ViewModels;
+using FenraNix.UI;
+using FenraNix.UI.Annotations;
 using FenraNix.Utils;
 
 namespace FenraNix.Reports.UI.Controllers
 {
     class DbSchemaSynchController
     {
+        [UICommand(UICommandBehavior.Success, UIKey.None)]
         public void Ok(DbSchemaSynchViewModel model)
         {
             // Tables not marked Include are skipped entirely; nothing is removed for them.

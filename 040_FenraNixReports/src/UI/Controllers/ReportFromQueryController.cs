@@ -13,6 +13,7 @@ namespace FenraNix.Reports.UI.Controllers
     /// </summary>
     class ReportFromQueryController
     {
+        [UICommand(UICommandBehavior.Success, UIKey.None)]
         public void Create(ReportFromQueryViewModel model)
         {
         }

@@ -25,6 +25,11 @@ namespace FenraNix.UI.Design.Models
     {
         private static readonly UICommandSection[] s_memberSections = { UICommandSection.ListMenu, UICommandSection.Collection, UICommandSection.ContextMenu, UICommandSection.SelectedItem, UICommandSection.RecordInstance };
 
+        /// <summary>
+        /// The name of a controller's method that applies its window's changes.
+        /// </summary>
+        internal const string ApplyMethodName = "OnApply";
+
         public UIPlatform Platform { get; }
         /// <summary>
         /// A command the view shows as its button (or in its window's menu): no member's.
@@ -63,7 +68,9 @@ namespace FenraNix.UI.Design.Models
             {
                 var controllerType = type.GetCustomAttribute<UIControllerAttribute>(true)?.ControllerType;
                 if (controllerType != null)
-                    instances.Add(Activator.CreateInstance(controllerType));
+                    instances.Add(controllerType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { type }, null) is ConstructorInfo ctor
+                        ? ctor.Invoke(new[] { viewModel })
+                        : Activator.CreateInstance(controllerType));
             }
             // A feature controller serves the view model it belongs to: it is made with the view
             // model when its constructor takes one.
@@ -167,8 +174,13 @@ namespace FenraNix.UI.Design.Models
                     continue;
 
                 var statusName = attribute?.StatusMethod ?? "Can" + method.Name;
-                var status = methods.FirstOrDefault(x => x.Name == statusName);
+                // An asynchronous command's status method is named after the command without Async.
+                var status = methods.FirstOrDefault(x => x.Name == statusName) ?? (attribute?.StatusMethod == null ? methods.FirstOrDefault(x => x.Name + "Async" == statusName) : null);
                 var command = CreateCommand(controller, method.Name, method, attribute);
+                // A controller's OnApply applies the window's changes: it is the window's Apply
+                // (its success command, the OK, applies them too).
+                if (!isModel && attribute == null && method.Name == ApplyMethodName)
+                    command.Caption = "Apply";
                 if (command.ContextMemberName == null && members.TryGetValue(method.Name, out var member))
                     command.ContextMemberName = member;
                 if (attribute == null && text?.Invoke(controller.Instance, null) is string caption)
@@ -278,7 +290,7 @@ namespace FenraNix.UI.Design.Models
         }
         private static bool IsConventionStatusMethod(List<MethodInfo> methods, MethodInfo method)
         {
-            return method.Name.StartsWith("Can", StringComparison.Ordinal) && methods.Any(x => x.Name == method.Name.Substring(3));
+            return method.Name.StartsWith("Can", StringComparison.Ordinal) && methods.Any(x => x.Name == method.Name.Substring(3) || x.Name == method.Name.Substring(3) + "Async");
         }
         private static UIElementCommand CreateCommand(UIModelController controller, string name, MemberInfo member, UICommandAttribute attribute)
         {
@@ -590,7 +602,7 @@ namespace FenraNix.UI.Design.Models
             var control = new UIDataControlModel { Property = property, Id = property.Name };
             if (property.Control is ListControlSettings settings)
             {
-                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail)
+                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid)
                     return new UICollectionMasterDetailViewModel { Content = control, CollectionMemberModel = control, CollectionSettings = settings };
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };

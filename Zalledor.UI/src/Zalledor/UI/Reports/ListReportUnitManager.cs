@@ -53,14 +53,23 @@ namespace Zalledor.UI.Reports
 
         protected abstract ReportUnitModel CreateModel();
         protected abstract IReportDataSourceProvider CreateSourceProvider();
+        /// <summary>
+        /// The database the designer reads its tables and queries from (none: no synchronizing).
+        /// </summary>
+        protected virtual IDbLinkProvider LinkProvider => null;
 
         /// <summary>
-        /// Opens the unit designer on the unit's model.
+        /// Opens the unit designer on the unit's model; what the designer commits becomes the unit
+        /// the app's lists use.
         /// </summary>
         public void ShowDesigner()
         {
-            if (Unit != null)
-                AllarenUIManager.ShowView(Model);
+            if (Unit == null)
+                return;
+            Model.SourceProvider = m_unit.SourceProvider;
+            Model.LinkProvider = LinkProvider;
+            Model.CommitAction = x => m_unit = ReportManager.CreateUnitFromModel(x, m_unit.SourceProvider);
+            AllarenUIManager.ShowView(Model);
         }
     }
 
@@ -80,6 +89,7 @@ namespace Zalledor.UI.Reports
         }
 
         private IDbLinkProvider Provider => m_provider ?? DbManager.LinkProvider;
+        protected override IDbLinkProvider LinkProvider => Provider;
 
         protected override ReportUnitModel CreateModel()
         {

@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
+using Xunit;
+using Zalledor.App.Commands.Diagnostics;
+using Zalledor.App.Providers;
+using Zalledor.App.Windows.Documents;
+using Zalledor.Data.DB;
+using Zalledor.Data.DB.Entity.Models;
+using Zalledor.UI.Reports;
+using Zalledor.UI.Reports.Controls;
+
+namespace Zalledor.App.Tests
+{
+    /// <summary>
+    /// The reports unit designer through the started app: service mode takes the vendor's signed
+    /// code, so its command stays hidden; run as the ribbon runs it, it opens on the company unit,
+    /// and what it commits becomes the unit the app's lists use.
+    /// </summary>
+    [Collection("App")]
+    public class ReportsDesignerTests
+    {
+        private readonly StartedApp m_app;
+
+        public ReportsDesignerTests(StartedApp app) => m_app = app;
+
+        private Action Button(StartedApp.OpenWindow window, string caption)
+        {
+            var ribbon = window.Find<RibbonControl>();
+            return () => ribbon.Items.Cast<BarItem>().Single(x => x.Caption == caption).PerformClick();
+        }
+
+        [Fact]
+        public void TheDesignersApply_RebuildsTheAppsUnit_AndItsOkAppliesAndCloses()
+        {
+            var before = ListReportManager.CompanyUnitManager.Unit;
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                m_app.Run(Button(window, "Apply"));
+                var applied = ListReportManager.CompanyUnitManager.Unit;
+                Assert.NotSame(before, applied);
+                Assert.NotNull(applied.ViewDefinitionProvider["Tb_klient"]);
+
+                m_app.Run(Button(window, "Save"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => window.Form.Visible), "the designer to close");
+                Assert.NotSame(applied, ListReportManager.CompanyUnitManager.Unit);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void Synchronize_IncludesANewTable_AndAfterOkAReportPageOverItListsItsRows()
+        {
+            // The app's unit is made before the table is.
+            Assert.NotNull(ListReportManager.CompanyUnitManager.Unit);
+            DbManager.ExecuteNonQuery("CREATE TABLE zl_synch (id serial PRIMARY KEY, name text); INSERT INTO zl_synch (name) VALUES ('Zlrow')");
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var sync = m_app.Open(Button(window, "SynchronizeAsync"));
+                while (sync.Form.GetType().Name == "ProgressScreen")
+                    sync = m_app.Dialog();
+                // The database's tables; the new one focused shows its details, where it is included.
+                var row = m_app.Rows(sync.Form).FindIndex(x => x["TableFullName"] == "public.zl_synch");
+                m_app.Run(() => ((GridView)sync.Find<GridControl>().MainView).FocusedRowHandle = row);
+                StartedApp.WaitFor(() => sync.Find<CheckBox>(x => x.Text == "Include") != null, "the table's details");
+                m_app.Invoke(() => sync.Find<CheckBox>(x => x.Text == "Include").CheckState = CheckState.Checked);
+                m_app.Run(Button(sync, "Ok"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => sync.Form.Visible), "the synchronizing to close");
+                m_app.Run(Button(window, "Save"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => window.Form.Visible), "the designer to close");
+            }
+            finally
+            {
+                window.Close();
+            }
+
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            var added = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep synch", NazwaWidoku = "Zl_synch" };
+            ListReportManager.Pages.Add(added);
+            var page = m_app.Invoke(() =>
+            {
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == "Zlrep synch"), true);
+            });
+            var control = m_app.Invoke(() => (Control)((ReportPageControl)page.Content).ListControl);
+            StartedApp.WaitFor(() => m_app.Rows(control).Count == 1, "the page's rows");
+            var rows = m_app.Rows(control);
+            m_app.Run(page.Close);
+            ListReportManager.Pages.Remove(added);
+            m_app.Run(((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh);
+            // The table's key (its other columns are not included unless ticked).
+            Assert.Equal(DbManager.ExecuteScalar<int>("SELECT id FROM zl_synch").ToString(), Assert.Single(rows[0].Values));
+        }
+
+        [Fact]
+        public void AViewFromSql_IsCreatedInTheDesigner_AndAfterApplyListsItsRows()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var query = m_app.Open(Button(window, "InsertOrUpdateReportUsingQuery"));
+                // Its name follows the display name; the query's columns are read as it validates
+                // itself (which changes them, and so its view, once).
+                m_app.Invoke(() => query.Find<Control>(x => x.GetType().Name == "DvTextEdit").Text = "Zl query");
+                m_app.Invoke(() => query.Find<Control>(x => x.GetType().Name == "DvTextAreaEditControl").Text = "SELECT k_idklienta, k_nazwa FROM tb_klient");
+                StartedApp.WaitFor(() => m_app.Rows(query.Form).Count == 2, "the query's columns");
+                m_app.Run(Button(query, "Create"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => query.Form.Visible), "the query's window to close");
+
+                m_app.Run(Button(window, "Apply"));
+                var rows = ListReportManager.CreateListReportView("ZlQuery").DataSource;
+                rows.ForceLoad();
+                Assert.Equal(DbManager.ExecuteScalar<int>("SELECT count(*) FROM tb_klient"), rows.RowCount);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+    }
+}
