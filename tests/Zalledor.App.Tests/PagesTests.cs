@@ -369,6 +369,85 @@ namespace Zalledor.App.Tests
             m_app.Run(window.Close);
         }
 
+        [Fact]
+        public void AReportPagesListSettings_AFilterOnTheNameMadeInTheFiltersTab_AndAnOrderAddedInTheOrderTab_FilterAndOrderThePagesRows()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep set A'), ('Zlrep set C'), ('Zlrep set B'), ('Zlrep other')");
+            var page = AddPage("Zlrep filter", "Tb_klient", out var window, out var commands);
+            try
+            {
+                var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+                var settings = m_app.Open(commands.OfType<ShowListReportSettingsCommand>().Single().Execute);
+                var designer = settings.Find<FenraNix.Reports.UI.WinForms.FilterDesignerControl>();
+                // Real clicks (two: a double click) on the middle of the area of the control.
+                void Click(Control c, System.Drawing.Rectangle area, int times = 1)
+                {
+                    var r = m_app.Invoke(() => c.RectangleToScreen(area));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click --repeat {times} --delay 80 1").WaitForExit();
+                }
+                // An item of the designer's lines, clicked where it is drawn.
+                IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem> Items(IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNode> nodes) => nodes.SelectMany(n => n.ContentLines.SelectMany(l => l.Items).Concat(Items(n.Nodes)));
+                void Item(string text) => Click(designer, m_app.Invoke(() =>
+                {
+                    var layout = typeof(FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem).GetProperty("Layout", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).GetValue(Items(designer.Surface.Nodes).First(x => !x.IsStatic && x.ToString() == text));
+                    return (System.Drawing.Rectangle)layout.GetType().GetProperty("DisplayRectangleWithOffset").GetValue(layout);
+                }));
+                // The menu or the picker shown (Mono keeps the tool strips it made in ToolStripManager's list).
+                T Shown<T>() where T : ToolStripDropDown => m_app.Invoke(() => ((List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Select(x => x.Target).OfType<T>().FirstOrDefault(x => x.Visible));
+                void Choose(string item, string choice)
+                {
+                    Item(item);
+                    StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, item + "'s menu", 20);
+                    m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == choice).PerformClick());
+                }
+                void Pick(string item, string choice)
+                {
+                    Item(item);
+                    StartedApp.WaitFor(() => Shown<FenraNix.UI.WinForms.Screens.Popup>() != null, item + "'s picker", 20);
+                    var tree = m_app.Invoke(() => StartedApp.All(Shown<FenraNix.UI.WinForms.Screens.Popup>().Content).OfType<TreeView>().Single());
+                    Click(tree, m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == choice).Bounds), 2);
+                    StartedApp.WaitFor(() => Shown<FenraNix.UI.WinForms.Screens.Popup>() == null, item + "'s choice", 20);
+                }
+
+                // The Filters tab: a condition on the name (its column, operator and a new argument
+                // from the designer's pickers), the argument's value typed into its box.
+                Choose("And", "Add Conditional");
+                Pick("[Select Column]", "k_nazwa");
+                Choose("[Select Operator]", "starts with");
+                Pick("[Select Argument]", "Create new argument");
+                var box = m_app.Invoke(() => StartedApp.All(designer).OfType<TextBox>().Single());
+                Click(box, m_app.Invoke(() => box.ClientRectangle));
+                System.Diagnostics.Process.Start("xdotool", "type --delay 30 \"Zlrep set\"").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => box.Text) == "Zlrep set", "the value typed", 20);
+
+                // The Order tab: the name added through its Add (the column browser), then made
+                // descending in the details of the order focused.
+                var tabs = settings.Find<DevExpress.XtraTab.XtraTabControl>();
+                m_app.Invoke(() => tabs.SelectedTabPage = tabs.TabPages[1]);
+                var browser = m_app.Open(() => StartedApp.All(tabs.TabPages[1]).OfType<DevExpress.XtraEditors.SimpleButton>().First(x => x.Text == "Add").PerformClick());
+                m_app.Invoke(() => ((GridView)browser.Find<GridControl>().MainView).FocusedRowHandle = m_app.Rows(browser.Form).FindIndex(x => x["DisplayName"] == "k_nazwa"));
+                m_app.Invoke(() => browser.Find<DevExpress.XtraEditors.SimpleButton>(x => x.Text == "Add").PerformClick());
+                browser.Close();
+                StartedApp.WaitFor(() => settings.Find<CheckBox>(x => x.Text == "SortDescending" && x.Visible) != null, "the order's details", 20);
+                m_app.Invoke(() => settings.Find<CheckBox>(x => x.Text == "SortDescending").CheckState = CheckState.Checked);
+                settings.Close();
+
+                var list = m_app.Invoke(() => (Control)control.ListControl);
+                StartedApp.WaitFor(() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"])) == "Zlrep set C,Zlrep set B,Zlrep set A", "only the names filtered, in descending order", 20);
+
+                // The page stores them as it closes: opened again, it shows them.
+                m_app.Run(window.Close);
+                window = OpenPage(page.Nazwa);
+                list = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
+                StartedApp.WaitFor(() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"])) == "Zlrep set C,Zlrep set B,Zlrep set A", "the stored filter and order", 20);
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };

@@ -495,8 +495,8 @@ namespace FenraNix.UI.Design
             RegisterControl(placeholder);
             if (settings.FocusedItemMember != null)
                 Builder.AddPartial(settings.FocusedItemMember, placeholder);
-            // A hierarchical grid shows the details of its item focused itself.
-            else if (settings.ViewType == UIListViewType.HierarchicalGrid)
+            // A hierarchical grid and a resizable list show the details of their item focused themselves.
+            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable)
                 Builder.AddPartial(model.Property.Name + FocusedItemPartialSuffix, placeholder);
             return placeholder;
         }

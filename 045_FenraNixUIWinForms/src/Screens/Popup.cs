@@ -23,7 +23,8 @@ namespace FenraNix.UI.WinForms.Screens
             AutoSize = false;
             Padding = Padding.Empty;
             Margin = Padding.Empty;
-            var host = new ToolStripControlHost(content) { AutoSize = false, Padding = Padding.Empty, Margin = Padding.Empty };
+            // The content at the host's top left (Mono centred it on the host as sized before).
+            var host = new ToolStripControlHost(content) { AutoSize = false, Padding = Padding.Empty, Margin = Padding.Empty, ControlAlign = ContentAlignment.TopLeft };
             Items.Add(host);
             SizeChanged += (s, e) => host.Size = ClientSize;
         }

@@ -602,7 +602,7 @@ namespace FenraNix.UI.Design.Models
             var control = new UIDataControlModel { Property = property, Id = property.Name };
             if (property.Control is ListControlSettings settings)
             {
-                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid)
+                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable)
                     return new UICollectionMasterDetailViewModel { Content = control, CollectionMemberModel = control, CollectionSettings = settings };
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };

@@ -934,6 +934,10 @@ namespace FenraNix.Reports.UI.WinForms
 
                 public override string ToString()
                 {
+                    // A new condition has no operator yet (None has no operator text).
+                    if (Model.OperatorType == ListReportContextFilterConditionOperatorType.None)
+                        return "[Select Operator]";
+
                     return Model.GetOperatorTypeString();
                 }
             }
