@@ -117,6 +117,12 @@ namespace Zalledor.App.Tests
                     // At the designer's own size the controller editor (its drop-down button too) lies inside the stage's page.
                     Assert.Equal(new System.Drawing.Size(800, 600), m_app.Invoke(() => designer.Form.ClientSize));
                     StartedApp.WaitFor(() => m_app.Invoke(() => page.RectangleToScreen(page.ClientRectangle).Contains(controller.RectangleToScreen(controller.ClientRectangle))), "the controller editor inside its page", 20);
+                    // So do its step buttons, whole.
+                    foreach (var caption in new[] { "Dodaj krok", "Usuń krok" })
+                    {
+                        var button = Shown<SimpleButton>(x => x.Text == caption);
+                        StartedApp.WaitFor(() => m_app.Invoke(() => page.RectangleToScreen(page.ClientRectangle).Contains(button.RectangleToScreen(button.ClientRectangle))), caption + " inside the page", 20);
+                    }
                 }
                 finally
                 {

@@ -151,6 +151,9 @@ namespace Zalledor.App.Tests
                 Assert.Contains(((DateTime)browser.GetType().GetProperty("DateFrom").GetValue(browser)).ToString("d"), window.Texts);
                 var buttons = window.Find<FlowLayoutPanel>(x => x.Controls.OfType<Button>().Any());
                 Assert.Equal(new[] { "Odśwież", "Ok" }, m_app.Invoke(() => buttons.Controls.OfType<Button>().Select(x => x.Text).ToList()));
+                // Its bar (Alignment = End) ends where the list above it ends.
+                Control rows = window.Find<GridControl>(), ok = m_app.Invoke(() => buttons.Controls.OfType<Button>().Last());
+                Assert.InRange(m_app.Invoke(() => rows.RectangleToScreen(rows.ClientRectangle).Right - ok.RectangleToScreen(ok.ClientRectangle).Right), 0, 10);
                 m_app.Invoke(buttons.Controls.OfType<Button>().First().PerformClick);
                 StartedApp.WaitFor(() => reads == 2, "the rows read again", 30);
                 m_app.Invoke(buttons.Controls.OfType<Button>().Last().PerformClick);

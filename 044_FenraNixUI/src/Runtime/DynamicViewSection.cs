@@ -606,12 +606,15 @@ namespace FenraNix.UI.Runtime
 
         /// <summary>
         /// A button bar (UIButtons) shows a button per item of its member, with the caption and
-        /// icon of the item's members the attribute names, sized as it asks; a click carries out
-        /// the item's link (an action, a command result).
+        /// icon of the item's members the attribute names, sized as it asks, the bar at the side its
+        /// Alignment names; a click carries out the item's link (an action, a command result).
         /// </summary>
         private void BindButtons(object control, UIProperty property)
         {
             var attribute = property.GetAttribute<UIButtonsAttribute>();
+            // UIAlignment and UILayoutAlignment name their sides alike.
+            if (attribute.Alignment != UIAlignment.Start && GetVisual(control) is IControlLayoutController bar)
+                bar.Alignment = new ControlLayoutAlignment { HorizontalAlignment = (UILayoutAlignment)attribute.Alignment };
             foreach (var item in (property.GetValue(ViewModel) as System.Collections.IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
             {
                 var button = Manager.Platform.ControlFactory.CreateButtonControl();

@@ -81,7 +81,10 @@ namespace FenraNix.UI.WinForms.Design
                 }
                 else
                 {
+                    // Not auto-sized (a list beside its buttons), the panel fills its place, as a grid
+                    // given the remaining height does.
                     left.Dock = DockStyle.Fill;
+                    ControlManager.SetFill(control);
                 }
 
                 // The Auto columns are rebuilt as a right-flowing wrap layout so they share one

@@ -530,7 +530,8 @@ namespace FenraNix.UI.Design.Models
 
         /// <summary>
         /// Rows and columns as UILayout places the items; items without a place take the next
-        /// rows. Rows are Auto and columns Star unless a size mode says otherwise.
+        /// rows. Rows are Auto (a list's or tree's Star: it takes the rest of the height) and
+        /// columns Star unless a size mode says otherwise.
         /// </summary>
         private UIGridLayoutModel CreateGrid(UIModel model, List<object> items, List<UILayoutAttribute> layouts)
         {
@@ -557,7 +558,8 @@ namespace FenraNix.UI.Design.Models
             for (var r = 0; r < rows; r++)
             {
                 var layout = cells.Where(x => x.Cell.Row == r && x.Layout != null && x.Layout.RowSizeMode != SizeMode.Default).Select(x => x.Layout).FirstOrDefault();
-                grid.RowDefinitions.Add(GetLength(layout?.RowSizeMode ?? SizeMode.Default, layout?.RowSize ?? 0, GridUnitType.Auto));
+                var fill = cells.Any(x => x.Cell.Row == r && items[cells.IndexOf(x)] is UIProperty p && (p.Kind == UIControlKind.List || p.Kind == UIControlKind.Tree));
+                grid.RowDefinitions.Add(GetLength(layout?.RowSizeMode ?? SizeMode.Default, layout?.RowSize ?? 0, fill ? GridUnitType.Star : GridUnitType.Auto));
             }
             for (var c = 0; c < columns; c++)
             {
@@ -617,7 +619,8 @@ namespace FenraNix.UI.Design.Models
                 return control;
             if (buttons.Count == 0)
                 return CreateColumn(property, top, control, bottom);
-            var grid = new UIGridLayoutModel { AutoSize = true };
+            // A list or tree with its buttons beside it takes the rest of the height, as in a column.
+            var grid = new UIGridLayoutModel { AutoSize = property.Kind != UIControlKind.List && property.Kind != UIControlKind.Tree };
             grid.RowDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Auto });
             grid.ColumnDefinitions.Add(new UIGridLength { UnitType = GridUnitType.Star, Value = 1 });
             grid.Children.Add(new UIGridLayoutCell { Content = control });
