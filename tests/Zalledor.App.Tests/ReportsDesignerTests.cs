@@ -5,6 +5,7 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraTab;
 using Xunit;
 using Zalledor.App.Commands.Diagnostics;
 using Zalledor.App.Providers;
@@ -99,6 +100,67 @@ namespace Zalledor.App.Tests
             m_app.Run(((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh);
             // The table's key (its other columns are not included unless ticked).
             Assert.Equal(DbManager.ExecuteScalar<int>("SELECT id FROM zl_synch").ToString(), Assert.Single(rows[0].Values));
+        }
+
+        [Fact]
+        public void ADictionary_ExportedFromItsDetails_IsImportedBack()
+        {
+            var file = System.IO.Path.Combine(m_app.Folder, "ZlDict.model");
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                // The Dictionaries tab: a dictionary added is focused and its details are shown,
+                // with its own commands.
+                var page = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Dictionaries"));
+                m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(page)).SelectedTabPage = page);
+                m_app.Invoke(StartedApp.All(page).OfType<Button>().First(x => x.Text == "Add").PerformClick);
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Any(x => x.Text == "ExportDictionaryToFile")), "the dictionary's details");
+                m_app.Invoke(() => StartedApp.All(page).First(x => x.GetType().Name == "DvTextEdit").Text = "ZlDict");
+                var export = m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Single(x => x.Text == "ExportDictionaryToFile"));
+                // The details take the room the list leaves on the page: the button is in sight.
+                StartedApp.WaitFor(() => m_app.Invoke(() =>
+                {
+                    var shown = export.RectangleToScreen(export.ClientRectangle);
+                    for (var c = export.Parent; c != page.Parent; c = c.Parent)
+                        if (!c.RectangleToScreen(c.ClientRectangle).Contains(shown))
+                            return false;
+                    return true;
+                }), "the details in sight");
+                m_app.Open(export.PerformClick).ChooseFile(file);
+                StartedApp.WaitFor(() => System.IO.File.Exists(file), "the exported dictionary");
+
+                m_app.Open(Button(window, "ImportDictionaryFromFile")).ChooseFile(file);
+                StartedApp.WaitFor(() => m_app.Rows(page).Count == 2, "the imported dictionary");
+                Assert.All(m_app.Rows(page), x => Assert.Contains("ZlDict", x.Values));
+            }
+            finally
+            {
+                window.Close();
+                m_app.Invoke(ListReportManager.CompanyUnitManager.Model.Dictionaries.Clear);
+            }
+        }
+
+        [Fact]
+        public void AViewsDetails_ShowItsLayouts()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => ((GridView)StartedApp.All(views).OfType<GridControl>().First().MainView).FocusedRowHandle = row);
+                XtraTabPage page = null;
+                StartedApp.WaitFor(() => (page = m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabPage>().FirstOrDefault(x => x.Text == "Layouts"))) != null, "the view's layouts");
+                m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(page)).SelectedTabPage = page);
+                m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Add").PerformClick);
+                StartedApp.WaitFor(() => m_app.Rows(page).Count == 1, "the layout added");
+                m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Remove").PerformClick);
+                StartedApp.WaitFor(() => m_app.Rows(page).Count == 0, "the layout removed");
+            }
+            finally
+            {
+                window.Close();
+            }
         }
 
         [Fact]

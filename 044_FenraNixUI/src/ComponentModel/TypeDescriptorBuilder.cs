@@ -82,6 +82,10 @@ namespace FenraNix.UI.ComponentModel
                 .Select(x => (IPropertyDescriptor)new PropertyDescriptor(x))
                 .ToList();
         }
+        /// <summary>
+        /// A descriptor of the property, public or not.
+        /// </summary>
+        public static IPropertyDescriptor CreateProperty(PropertyInfo property) => new PropertyDescriptor(property);
         public static List<IMethodDescriptor> CreateMethods(Type type)
         {
             return type.GetMethods(BindingFlags.Public | BindingFlags.Instance)

@@ -495,8 +495,8 @@ namespace FenraNix.UI.Design
             RegisterControl(placeholder);
             if (settings.FocusedItemMember != null)
                 Builder.AddPartial(settings.FocusedItemMember, placeholder);
-            // A hierarchical grid and a resizable list show the details of their item focused themselves.
-            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable)
+            // A hierarchical grid, a resizable list and a list view show the details of their item focused themselves.
+            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView)
                 Builder.AddPartial(model.Property.Name + FocusedItemPartialSuffix, placeholder);
             return placeholder;
         }

@@ -216,6 +216,12 @@ namespace FenraNix.UI.WinForms.Design
         }
         private static bool IsInStacks(UIVisualModel content, UIVisualModel model)
             => content == model || content is UIStackLayoutModel stack && stack.Children.Any(x => IsInStacks(x, model));
+        /// <summary>
+        /// In the stacks of a page of tabs that are in the view's stacks (a window's tabs).
+        /// </summary>
+        private static bool IsInPageStacks(UIVisualModel content, UIVisualModel model)
+            => content is UIStackLayoutModel stack && stack.Children.Any(x => IsInPageStacks(x, model))
+            || content is UIMultiPageModel pages && pages.Pages.Any(x => IsInStacks(x.Content, model) || IsInPageStacks(x.Content, model));
         protected override object VisitCollectionMasterDetailViewModel(UICollectionMasterDetailViewModel model)
         {
             var control = Accept(model.Content);
@@ -290,8 +296,9 @@ namespace FenraNix.UI.WinForms.Design
             splitControl.Panel2.Content = layout;
 
             control = splitControl;
-            // In the view's stacks it fills the room the others leave, as a list there does.
-            if (IsInStacks(WindowModel.Content, model))
+            // In the view's stacks (or those of a page of its tabs) it fills the room the others
+            // leave, as a list there does.
+            if (IsInStacks(WindowModel.Content, model) || IsInPageStacks(WindowModel.Content, model))
                 ControlManager.SetFill(splitControl);
 
             return control;

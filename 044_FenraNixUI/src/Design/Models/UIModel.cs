@@ -31,7 +31,10 @@ namespace FenraNix.UI.Design.Models
         }
 
         public UIProperty FindProperty(string name) => Properties.FirstOrDefault(x => x.Name == name);
-        public UIElementCommand FindCommand(string name) => MenuElements.FirstOrDefault(x => x.Name == name);
+        /// <summary>
+        /// None for no name (a list's menu commands have none: a list naming no Add took another's).
+        /// </summary>
+        public UIElementCommand FindCommand(string name) => name == null ? null : MenuElements.FirstOrDefault(x => x.Name == name);
     }
 
     /// <summary>

@@ -89,6 +89,10 @@ namespace FenraNix.UI.Design.Models
 
             var descriptors = TypeDescriptorProvider.Default.CreateFromObject(viewModel).Properties
                 .Select((x, i) => new UIModelPropertyDescriptor(x, i)).ToList();
+            // A list the view model keeps to itself but annotates for the view is shown too (a
+            // report view's layouts and variants).
+            foreach (var property in viewModel.GetType().GetProperties(BindingFlags.NonPublic | BindingFlags.Instance).Where(x => x.GetCustomAttribute<UIListAttribute>(true) != null && x.GetIndexParameters().Length == 0))
+                descriptors.Add(new UIModelPropertyDescriptor(ReflectionMemberDescriptor.CreateProperty(property), descriptors.Count));
             // A view model that annotates members for the view shows those alone; its other
             // members are its logic's (owners, providers, the window's handles).
             var annotatedOnly = descriptors.Any(IsAnnotated);
@@ -604,7 +608,7 @@ namespace FenraNix.UI.Design.Models
             var control = new UIDataControlModel { Property = property, Id = property.Name };
             if (property.Control is ListControlSettings settings)
             {
-                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable)
+                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView)
                     return new UICollectionMasterDetailViewModel { Content = control, CollectionMemberModel = control, CollectionSettings = settings };
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };

@@ -18,7 +18,7 @@ namespace FenraNix.UI.WinForms.Controls.Commands
         }
         public override IUICommandResult Execute(IListBaseControl parameter)
         {
-            if (!(parameter.DataSource is IList list) || !(parameter.FocusedItem is object item))
+            if (!(GetRealDataSorce(parameter.DataSource) is IList list) || !(parameter.FocusedItem is object item))
                 return null;
             list.Remove(item);
             return null;
