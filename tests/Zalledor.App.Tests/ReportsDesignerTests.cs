@@ -154,7 +154,7 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(page)).SelectedTabPage = page);
                 m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Add").PerformClick);
                 StartedApp.WaitFor(() => m_app.Rows(page).Count == 1, "the layout added");
-                m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Remove").PerformClick);
+                m_app.Open(m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Remove")).PerformClick).Close(DialogResult.OK);
                 StartedApp.WaitFor(() => m_app.Rows(page).Count == 0, "the layout removed");
             }
             finally

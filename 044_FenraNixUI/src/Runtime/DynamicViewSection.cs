@@ -1115,6 +1115,9 @@ namespace FenraNix.UI.Runtime
             (command.Command as IUIMenuItemWithRefresh)?.Refresh();
             if (command.Command == null || !command.Command.Status.IsAvailable)
                 return;
+            // A status with a prompt asks it first: the command runs once it is answered yes.
+            if (command.Command.Status.Prompt != null && UIAppContext.Current != null && await UIAppContext.Current.ShowConfirmationAsync(command.Command.Status.Prompt) != true)
+                return;
 
             try
             {
@@ -1186,7 +1189,9 @@ namespace FenraNix.UI.Runtime
             // A menu shows at the control whose command gave it.
             if (result is UIMenu menu && caller != null)
             {
-                await context.ShowContextMenuAsync(caller, menu.Items.Select(x => (MenuSourceItem)x.ToMenuSource(action => context.ExecuteAsync((object)Window ?? ViewModel, action))).ToList());
+                // An item's result is the menu's: its Close closes the menu (shut by the click),
+                // not the window.
+                await context.ShowContextMenuAsync(caller, menu.Items.Select(x => (MenuSourceItem)x.ToMenuSource(action => context.ExecuteAsync(menu, action))).ToList());
                 return null;
             }
             if (result is UIQuestionResult question)

@@ -403,6 +403,9 @@ namespace FenraNix.UI.Design.Models
                 return UIControlKind.Numeric;
             if (descriptor.GetAttribute<UIDateTimeAttribute>() != null)
                 return UIControlKind.DateTime;
+            // A member marked UIControl holds a control, whatever type it is declared as.
+            if (descriptor.GetAttribute<UIControlAttribute>() != null)
+                return UIControlKind.Instance;
 
             var type = Nullable.GetUnderlyingType(descriptor.Type) ?? descriptor.Type;
             if (type == typeof(string))
