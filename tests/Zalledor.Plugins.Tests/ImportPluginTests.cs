@@ -73,13 +73,15 @@ namespace Zalledor.Plugins.Tests
                 new ProcedureModel
                 {
                     ID = "imp-1", Name = "Import klientów", IgnoreNullValues = true,
-                    Stages = { new StageModel { Number = 1, ControllerUrl = "/Test/Klienci", Steps = { new StepModel
+                    // Stage 1's output (the field's name, as the designer keeps it) is #E1 to stage 2.
+                    Stages = { new StageModel { Number = 1, ControllerUrl = "/Test/Klienci", OutputFieldPath = "Int32", Steps = { new StepModel
                     {
                         Number = 1, MethodUrl = "/Test/Klienci/Dodaj",
                         ColumnNamesMap = new Dictionary<string, string> { ["Miejscowosc"] = "Miasto", ["Ulica"] = "Ulica" },
                         PreprocesorMap = new Dictionary<string, StepPreprocessorModel> { ["NrDomu"] = new StepPreprocessorModel { IsActive = true,
                             DynamicExpression = new DynamicExpressionContent { Enable = true, Code = "return TryGetRowValueStr(\"Miasto\").Length;" } } }
-                    } } } }
+                    } } }, new StageModel { Number = 2, ControllerUrl = "/Test/Klienci", Steps = { new StepModel { Number = 1, MethodUrl = "/Test/Klienci/Dodaj",
+                        ColumnNamesMap = new Dictionary<string, string> { ["Miejscowosc"] = "Ulica", ["Ulica"] = "#E1" } } } } }
                 }
             };
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
@@ -93,6 +95,7 @@ namespace Zalledor.Plugins.Tests
 
                 Assert.Equal(new int?[] { 2, 3 }, vm.Messages.Where(x => x.Status == DataStateType.Success).Select(x => x.FileRowId));
                 Assert.Equal(2L, DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_klient WHERE (k_miejscowosc, k_ulica, k_nrdomu) IN (('Opole', 'Ozimska', '5'), ('Nysa', 'Rynek', '4'))"));
+                Assert.Equal(2L, DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_klient a JOIN tb_klient b ON b.k_ulica = a.k_idklienta::text AND b.k_miejscowosc = a.k_ulica WHERE a.k_miejscowosc IN ('Opole', 'Nysa')"));
             }
             finally
             {

@@ -7,8 +7,8 @@ using Zalledor.DynamicExpression;
 namespace ImportPlugin.Logic
 {
     /// <summary>
-    /// A stage of a procedure: its active steps are called in order; the value at the output
-    /// field path of the last call's result is the stage's output.
+    /// A stage of a procedure: its active steps are called in order; the value of the output
+    /// field of the last call's result is the stage's output.
     /// </summary>
     public class Stage
     {
@@ -53,7 +53,11 @@ namespace ImportPlugin.Logic
             foreach (var step in Steps)
                 if (IsElementActive(step.Model.IsActive, step.Model.IsActiveDynamicExpression, values))
                     result = step.Execute(values, Procedure.Model.IgnoreNullValues);
-            return string.IsNullOrEmpty(Model.OutputFieldPath) ? result : Step.GetValue(result, Model.OutputFieldPath);
+            if (string.IsNullOrEmpty(Model.OutputFieldPath))
+                return result;
+            // The designer keeps the output field's name (its list's key); its path is the steps'.
+            var path = Steps.SelectMany(x => x.GetAllReturnLeafs()).FirstOrDefault(x => x.Name == Model.OutputFieldPath)?.Path ?? Model.OutputFieldPath;
+            return path.Length == 0 ? result : Step.GetValue(result, path);
         }
 
         /// <summary>
