@@ -101,5 +101,26 @@ namespace Zalledor.App.Tests
             StartedApp.WaitFor(() => m_app.Invoke(() => ((IDictionary<string, string>)procedures.Properties.DataSource).Values.Contains("Z Procedur")), "the procedure to be offered", 20);
             window.Close();
         }
+
+        [Fact]
+        public void StagesScriptButton_ShowsWhole_AndItsEditorsOkKeepsTheScript()
+        {
+            var (list, designer) = OpenDesigner();
+            T Shown<T>(Func<T, bool> match) where T : Control => designer.Find<T>(x => x.Visible && match(x));
+            Menu(m_app, designer, "Dodaj procedurę");
+            m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == "Dodaj etap").PerformClick());
+            // The button beside Włączony lies whole in its bar (it was cut to the check box's height).
+            var button = Shown<SimpleButton>(x => x.Text == "" && x.Parent?.Parent?.Controls.Cast<Control>().Any(c => c.Text == "Włączony") == true);
+            StartedApp.WaitFor(() => m_app.Invoke(() => button.Parent.ClientRectangle.Contains(button.Bounds)), "the script button whole", 20);
+            // Its editor's OK keeps the script written there; the designer's OK stores it.
+            var script = m_app.Open(button.PerformClick);
+            m_app.Invoke(() => script.Find<MemoEdit>().EditValue = "return 1 == 1;");
+            Menu(m_app, script, "OK");
+            StartedApp.WaitFor(() => !m_app.Invoke(() => script.Form.Visible), "the editor to close");
+            Menu(m_app, designer, "OK");
+            StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the designer to close");
+            list.Close();
+            Assert.Contains("return 1 == 1;", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE name = {0}", "ImportPlugin"));
+        }
     }
 }

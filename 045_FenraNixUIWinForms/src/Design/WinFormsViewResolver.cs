@@ -100,6 +100,10 @@ namespace FenraNix.UI.WinForms.Design
                 right.Padding = Padding.Empty;
                 right.Dock = DockStyle.Right;
                 right.AutoSize = true;
+                // An auto-sized panel is at least as high as its buttons (beside a check box they
+                // were cut to its height).
+                if (model.AutoSize)
+                    control.MinimumSize = new Size(control.MinimumSize.Width, Math.Max(control.MinimumSize.Height, right.PreferredSize.Height));
 
                 // Left is added before right; both are children of the same panel, and any change
                 // to this order changes how their docking is applied.

@@ -8,6 +8,7 @@ namespace Zalledor.UI.DynamicExpression
     /// <summary>
     /// The editor of a dynamic expression: whether it is on and its code, with what it must return.
     /// </summary>
+    [UIController(typeof(DynamicExpressionController))]
     [UIWindowLayout(Width = 800, Height = 600)]
     public class DynamicExpressionVM : AllarenViewModelBase
     {
