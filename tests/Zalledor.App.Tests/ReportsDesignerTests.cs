@@ -188,5 +188,46 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void AfterApplySortsTheViews_TheViewFocusedIsTheOneItsDetailsShow()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var grid = m_app.Invoke(() => (GridView)StartedApp.All(views).OfType<GridControl>().First().MainView);
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => grid.FocusedRowHandle = row);
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(views).Any(x => x.GetType().Name == "DvTextEdit" && x.Text == "Klienci")), "the view's details");
+                // Moved up out of the order that Apply sorts the views in.
+                m_app.Invoke(StartedApp.All(views).OfType<Button>().First(x => x.Text == "Move up").PerformClick);
+                StartedApp.WaitFor(() => m_app.Invoke(() => grid.FocusedRowHandle) == row - 1, "the view moved up");
+                m_app.Run(Button(window, "Apply"));
+                StartedApp.WaitFor(() => m_app.Rows(views)[m_app.Invoke(() => grid.FocusedRowHandle)].Values.Contains("Klienci"), "the view focused where it is sorted to", 20);
+                Assert.Contains("Klienci", m_app.Invoke(() => StartedApp.All(views).Where(x => x.GetType().Name == "DvTextEdit").Select(x => x.Text).ToList()));
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
+
+        [Fact]
+        public void TheDesignerOpens_ShowingTheDetailsOfTheViewItFocuses()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var grid = m_app.Invoke(() => (GridView)StartedApp.All(views).OfType<GridControl>().First().MainView);
+                var focused = m_app.Rows(views)[m_app.Invoke(() => grid.FocusedRowHandle)]["ListDisplayName"];
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(views).Any(x => x.GetType().Name == "DvTextEdit" && x.Text == focused)), "the focused view's details", 20);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
 }

@@ -662,6 +662,8 @@ namespace FenraNix.UI.Runtime
             };
             list.FocusedItemChanged += focused;
             _unbind.Add(() => list.FocusedItemChanged -= focused);
+            // The item the list focuses as it is shown (its first) shows its details too.
+            Post(() => focused(list, EventArgs.Empty));
         }
 
         /// <summary>
@@ -674,8 +676,10 @@ namespace FenraNix.UI.Runtime
         {
             var model = ViewModel;
             var fromList = false;
+            object shown = null;
             EventHandler focused = (s, e) =>
             {
+                shown = list.FocusedItem;
                 fromList = true;
                 SetMember(model, settings.FocusedItemMember, list.FocusedItem);
                 fromList = false;
@@ -702,7 +706,14 @@ namespace FenraNix.UI.Runtime
                 else if (settings.ViewType == UIListViewType.Tree && e.Item?.GetType().GetCustomAttribute<UIWindowAttribute>(true) != null)
                     _ = ExecuteLinkAsync(UICommand.ShowWindow(e.Item));
             };
-            System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(list.RefreshItems);
+            System.Collections.Specialized.NotifyCollectionChangedEventHandler changed = (s, e) => Post(() =>
+            {
+                list.RefreshItems();
+                // The item focused stays focused where its collection, refilled, now holds it (the
+                // list keeps the row, whose item may be another: the unit designer's Apply sorts).
+                if (shown != null && !Equals(list.FocusedItem, shown) && (collection as System.Collections.IList)?.Contains(shown) == true)
+                    list.FocusedItem = shown;
+            });
             // Posted, after the list has shown the item the model added with it; the item the
             // list itself gave the model is left alone.
             PropertyChangedEventHandler modelFocused = (s, e) =>
