@@ -229,5 +229,90 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void ATemplateSavedInTheEditor_IsKeptAfterApply_AndTheReportPageOverTheViewShowsIt()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zltpl B'), ('Zltpl A')");
+            // The two clients' names in the order a list shows them.
+            string Names(Control list) => string.Join(",", m_app.Rows(list).Select(x => x["Nazwa"]).Where(x => x.StartsWith("Zltpl")));
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            var view = ListReportManager.CompanyUnitManager.Model.Views.OfType<FenraNix.Reports.Models.ReportSourceViewModel>().Single(x => x.Name == "Klienci");
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => ((GridView)StartedApp.All(views).OfType<GridControl>().First().MainView).FocusedRowHandle = row);
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(views).OfType<Button>().Any(x => x.Text == "EditTemplate")), "the view's details");
+                var editor = m_app.Open(m_app.Invoke(() => StartedApp.All(views).OfType<Button>().Single(x => x.Text == "EditTemplate")).PerformClick);
+                string asked = null;
+                try
+                {
+                    StartedApp.WaitFor(() => Names(editor.Form) == "Zltpl B,Zltpl A", "the preview's rows");
+                    // The report's settings: on their Order tab the name is added from the column chooser.
+                    var settings = m_app.Open(editor.Find<Button>(x => x.Text == "Settings").PerformClick);
+                    try
+                    {
+                        var order = m_app.Invoke(() => StartedApp.All(settings.Form).OfType<XtraTabPage>().Single(x => x.Text == "Order"));
+                        m_app.Invoke(() => StartedApp.All(settings.Form).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(order)).SelectedTabPage = order);
+                        var chooser = m_app.Open(m_app.Invoke(() => StartedApp.All(order).OfType<Button>().Single(x => x.Text == "AddColumn")).PerformClick);
+                        try
+                        {
+                            var column = m_app.Rows(chooser.Form).FindIndex(x => x["DisplayName"] == "Nazwa");
+                            m_app.Run(() => ((GridView)chooser.Find<GridControl>().MainView).FocusedRowHandle = column);
+                            m_app.Invoke(chooser.Find<Button>(x => x.Text == "Add").PerformClick);
+                            StartedApp.WaitFor(() => m_app.Rows(order).Count == 1, "the order's column");
+                        }
+                        finally
+                        {
+                            chooser.Close();
+                        }
+                    }
+                    finally
+                    {
+                        settings.Close();
+                    }
+                    StartedApp.WaitFor(() => Names(editor.Form) == "Zltpl A,Zltpl B", "the preview in the new order");
+                }
+                finally
+                {
+                    // Closing asks whether to save; its OK saves the template into the view.
+                    var question = m_app.Open(() => editor.Form.Close());
+                    asked = question.Texts.Last();
+                    m_app.Invoke(question.Find<Button>(x => x.Text == "OK").PerformClick);
+                    StartedApp.WaitFor(() => !m_app.Invoke(() => editor.Form.Visible), "the editor to close");
+                }
+                Assert.Equal("Save changes?", asked);
+                StartedApp.WaitFor(() => view.Template != null, "the saved template");
+                m_app.Run(Button(window, "Apply"));
+            }
+            finally
+            {
+                window.Close();
+                m_app.Invoke(() => view.Template = null);
+            }
+
+            // The app's report page over the view, made from the applied unit, lists in the template's order.
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            var added = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = "Zlrep tpl", NazwaWidoku = "Klienci" };
+            ListReportManager.Pages.Add(added);
+            var page = m_app.Invoke(() =>
+            {
+                ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == "Zlrep tpl"), true);
+            });
+            try
+            {
+                var control = m_app.Invoke(() => (Control)((ReportPageControl)page.Content).ListControl);
+                StartedApp.WaitFor(() => Names(control).Contains(","), "the page's rows");
+                Assert.Equal("Zltpl A,Zltpl B", Names(control));
+            }
+            finally
+            {
+                m_app.Run(page.Close);
+                ListReportManager.Pages.Remove(added);
+                m_app.Run(((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh);
+            }
+        }
     }
 }
