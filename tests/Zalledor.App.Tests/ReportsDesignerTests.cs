@@ -314,5 +314,41 @@ namespace Zalledor.App.Tests
                 m_app.Run(((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh);
             }
         }
+
+        [Fact]
+        public void ALayoutsTemplate_EditedFromItsDetails_IsKeptByTheLayout()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => ((GridView)StartedApp.All(views).OfType<GridControl>().First().MainView).FocusedRowHandle = row);
+                XtraTabPage page = null;
+                StartedApp.WaitFor(() => (page = m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabPage>().FirstOrDefault(x => x.Text == "Layouts"))) != null, "the view's layouts");
+                m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(page)).SelectedTabPage = page);
+                m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Add").PerformClick);
+                // The layout added is focused: its details show its own commands.
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Any(x => x.Text == "EditLayoutTemplate")), "the layout's details");
+                Action edit = () => StartedApp.All(page).OfType<Button>().Single(x => x.Text == "EditLayoutTemplate").PerformClick();
+                var designer = m_app.Open(edit);
+                // A row added (the first list), then OK.
+                m_app.Invoke(StartedApp.All(designer.Form).OfType<Button>().First(x => x.Text == "Add").PerformClick);
+                StartedApp.WaitFor(() => m_app.Rows(designer.Form).Count == 1, "the row added");
+                m_app.Run(Button(designer, "Ok"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the layout designer to close");
+
+                // Opened again, the designer shows the layout kept.
+                designer = m_app.Open(edit);
+                Assert.Single(m_app.Rows(designer.Form));
+                designer.Close();
+            }
+            finally
+            {
+                window.Close();
+                var view = m_app.Invoke(() => ListReportManager.CompanyUnitManager.Model.Views.Single(x => x.Name == "Klienci"));
+                m_app.Invoke(((System.Collections.IList)view.GetType().GetProperty("Layouts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).Clear);
+            }
+        }
     }
 }

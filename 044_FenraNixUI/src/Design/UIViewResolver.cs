@@ -495,8 +495,8 @@ namespace FenraNix.UI.Design
             RegisterControl(placeholder);
             if (settings.FocusedItemMember != null)
                 Builder.AddPartial(settings.FocusedItemMember, placeholder);
-            // A hierarchical grid, a resizable list and a list view show the details of their item focused themselves.
-            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView)
+            // A hierarchical grid, a resizable list, a list view and a tile list show the details of their item focused themselves.
+            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView || settings.ViewType == UIListViewType.Tile)
                 Builder.AddPartial(model.Property.Name + FocusedItemPartialSuffix, placeholder);
             return placeholder;
         }

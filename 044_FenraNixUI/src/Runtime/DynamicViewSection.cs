@@ -540,7 +540,7 @@ namespace FenraNix.UI.Runtime
                 SetListSource(list, property.GetValue(model));
                 if (property.Control is UIListControlSettings settings)
                     BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
-                if (property.Control is UIListControlSettings { ViewType: UIListViewType.HierarchicalGrid or UIListViewType.Resizable or UIListViewType.ListView })
+                if (property.Control is UIListControlSettings { ViewType: UIListViewType.HierarchicalGrid or UIListViewType.Resizable or UIListViewType.ListView or UIListViewType.Tile })
                     BindFocusedItemDetails(list, property.Name + Design.UIViewResolver.FocusedItemPartialSuffix);
                 // The member's ContextMenu commands are the menu of its items (the platform list's
                 // ItemMenu).
@@ -648,7 +648,7 @@ namespace FenraNix.UI.Runtime
         }
 
         /// <summary>
-        /// The details of a hierarchical grid, a resizable list or a list view show the view of its item focused.
+        /// The details of a hierarchical grid, a resizable list, a list view or a tile list show the view of its item focused.
         /// </summary>
         private void BindFocusedItemDetails(IListBaseControl list, string partial)
         {

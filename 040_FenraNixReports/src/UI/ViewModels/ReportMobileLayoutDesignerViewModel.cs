@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FenraNix.Reports.Data;
 using FenraNix.Reports.Models;
+using FenraNix.Reports.UI.Controllers;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Styles;
@@ -12,6 +13,7 @@ using FenraNix.UI.Components;
 namespace FenraNix.Reports.UI.ViewModels
 {
     [UIWindowLayout(MinWidth = 1200, MinHeight = 600)]
+    [UIController(typeof(ReportMobileLayoutDesignerController))]
     internal class ReportMobileLayoutDesignerViewModel : TreeRelationModelBase
     {
         [UILayout(0, 0, RowSize = 250, RowSizeMode = SizeMode.Stretch)]
