@@ -276,10 +276,10 @@ namespace Zalledor.App.Tests
                 }
                 finally
                 {
-                    // Closing asks whether to save; its OK saves the template into the view.
+                    // Closing asks whether to save; its Yes saves the template into the view.
                     var question = m_app.Open(() => editor.Form.Close());
                     asked = question.Texts.Last();
-                    m_app.Invoke(question.Find<Button>(x => x.Text == "OK").PerformClick);
+                    m_app.Invoke(question.Find<Button>(x => x.Text.Replace("&", "") == "Yes").PerformClick);
                     StartedApp.WaitFor(() => !m_app.Invoke(() => editor.Form.Visible), "the editor to close");
                 }
                 Assert.Equal("Save changes?", asked);
@@ -332,6 +332,10 @@ namespace Zalledor.App.Tests
                 StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Any(x => x.Text == "EditLayoutTemplate")), "the layout's details");
                 Action edit = () => StartedApp.All(page).OfType<Button>().Single(x => x.Text == "EditLayoutTemplate").PerformClick();
                 var designer = m_app.Open(edit);
+                // Its Children list, the lowest, is in sight under Rows and Columns.
+                var children = m_app.Invoke(() => designer.Form.RectangleToClient(StartedApp.All(designer.Form).OfType<GridControl>()
+                    .Select(x => x.RectangleToScreen(x.ClientRectangle)).OrderBy(x => x.Top).Last()));
+                Assert.True(children.Height > 100 && m_app.Invoke(() => designer.Form.ClientRectangle).Contains(children), children.ToString());
                 // A row added (the first list), then OK.
                 m_app.Invoke(StartedApp.All(designer.Form).OfType<Button>().First(x => x.Text == "Add").PerformClick);
                 StartedApp.WaitFor(() => m_app.Rows(designer.Form).Count == 1, "the row added");

@@ -378,7 +378,8 @@ namespace FenraNix.UI.Runtime
                     var result = OnClosing();
                     if (result is false)
                         return;
-                    if (result == null || await ExecuteLinkAsync(result) is false)
+                    // Its question is answered yes (its action runs), no (the window closes) or cancel.
+                    if (result == null || await (result is UIQuestionResult question ? AskAsync(question, true) : ExecuteLinkAsync(result)) is false)
                         window.Close();
                 };
                 EventHandler closed = (s, e) =>
@@ -1206,14 +1207,19 @@ namespace FenraNix.UI.Runtime
                 return null;
             }
             if (result is UIQuestionResult question)
-            {
-                var answer = await context.ShowConfirmationAsync(question.Question);
-                if (answer == true && question.OnYes != null)
-                    await context.ExecuteAsync((object)Window ?? ViewModel, question.OnYes);
-                return answer;
-            }
+                return await AskAsync(question, false);
             await context.ExecuteAsync((object)Window ?? ViewModel, result);
             return null;
+        }
+        private async Task<object> AskAsync(UIQuestionResult question, bool isYesNoCancel)
+        {
+            var context = UIAppContext.Current;
+            if (context == null)
+                return null;
+            var answer = await context.ShowConfirmationAsync(question.Question, isYesNoCancel);
+            if (answer == true && question.OnYes != null)
+                await context.ExecuteAsync((object)Window ?? ViewModel, question.OnYes);
+            return answer;
         }
         public void RegisterToolTip(object control)
         {

@@ -584,6 +584,10 @@ namespace FenraNix.UI.Design.Models
                 case SizeMode.AbsoluteMax:
                 case SizeMode.Absolute100:
                     return new UIGridLength { UnitType = GridUnitType.Pixel, Value = mode == SizeMode.Absolute100 && size <= 0 ? 100 : size };
+                // A stretched row or column given a size has that size, the rows of lists sharing
+                // the rest (the layout designer's Rows and Columns above its Children).
+                case SizeMode.Stretch when size > 0:
+                    return new UIGridLength { UnitType = GridUnitType.Pixel, Value = size };
                 case SizeMode.Fill:
                 case SizeMode.AutoFill:
                 case SizeMode.FillParent:
