@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
@@ -352,6 +354,68 @@ namespace Zalledor.App.Tests
                 window.Close();
                 var view = m_app.Invoke(() => ListReportManager.CompanyUnitManager.Model.Views.Single(x => x.Name == "Klienci"));
                 m_app.Invoke(((System.Collections.IList)view.GetType().GetProperty("Layouts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).Clear);
+            }
+        }
+
+        [Fact]
+        public void TheTemplateEditorsComponents_AddAChartAndAPivot_RemoveOneAnswered_AndOpenWithThem()
+        {
+            Action Click(StartedApp.OpenWindow w, string caption) => () => StartedApp.All(w.Form).OfType<Button>().First(x => x.Text.Replace("&", "") == caption && x.Visible).PerformClick();
+            ToolStripItem Item(string text) => m_app.Invoke(() => ((System.Collections.IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Cast<WeakReference>()
+                .Select(x => x.Target).OfType<ContextMenuStrip>().Where(x => x.Visible).SelectMany(x => x.Items.Cast<ToolStripItem>()).FirstOrDefault(x => x.Text == text));
+            List<string> Names(StartedApp.OpenWindow w) => m_app.Rows(w.Form).Select(x => x["Name"]).ToList();
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            StartedApp.OpenWindow editor = null, components = null;
+            try
+            {
+                // A view made from SQL, focused, shows its details with its template's editor (the
+                // template saved as it closes is the view's own).
+                var query = m_app.Open(Button(window, "InsertOrUpdateReportUsingQuery"));
+                m_app.Invoke(() => query.Find<Control>(x => x.GetType().Name == "DvTextEdit").Text = "Zl components");
+                m_app.Invoke(() => query.Find<Control>(x => x.GetType().Name == "DvTextAreaEditControl").Text = "SELECT k_idklienta, k_nazwa FROM tb_klient");
+                StartedApp.WaitFor(() => m_app.Rows(query.Form).Count == 2, "the query's columns");
+                m_app.Run(Button(query, "Create"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => query.Form.Visible), "the query's window to close");
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Zl components"));
+                m_app.Run(() => ((GridView)StartedApp.All(views).OfType<GridControl>().First().MainView).FocusedRowHandle = row);
+                StartedApp.WaitFor(() => window.Find<Control>(x => x.GetType().Name == "DvTextEdit" && x.Text == "Zl components") != null, "the view's details");
+                editor = m_app.Open(Click(window, "EditTemplate"));
+                Assert.Equal("Zl components", editor.Title);
+                components = m_app.Open(Click(editor, "Components"));
+                foreach (var type in new[] { "Chart", "Pivot" })
+                {
+                    m_app.Run(Click(components, "Add"));
+                    StartedApp.WaitFor(() => Item(type) != null, "the Add menu");
+                    var template = m_app.Open(Item(type).PerformClick);
+                    // A new chart is set up by its wizard first.
+                    if (type == "Chart")
+                        template = m_app.Open(Click(template, "OK"));
+                    Assert.NotNull(template.Find<Control>(x => x.GetType().Name == "Dv" + type + "Control"));
+                    template.Close();
+                }
+                Assert.Equal(new[] { "Chart 1", "Pivot 1" }, Names(components));
+
+                // The chart focused is removed once its question is answered.
+                m_app.Run(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)components.Find<GridControl>().MainView).FocusedRowHandle = 0);
+                var question = m_app.Open(Click(components, "Remove"));
+                Assert.Contains("wykres", question.Texts.Last());
+                m_app.Run(Click(question, "OK"));
+                StartedApp.WaitFor(() => m_app.Rows(components.Form).Count == 1, "the chart removed");
+                components.Close();
+                components = m_app.Open(Click(editor, "Components"));
+                Assert.Equal(new[] { "Pivot 1" }, Names(components));
+            }
+            finally
+            {
+                components?.Close();
+                if (editor != null)
+                {
+                    // Its closing asks whether to save: No closes it unsaved.
+                    m_app.Run(Click(m_app.Open(() => editor.Form.Close()), "No"));
+                    StartedApp.WaitFor(() => !m_app.Invoke(() => editor.Form.Visible), "the editor to close");
+                }
+                window.Close();
             }
         }
     }
