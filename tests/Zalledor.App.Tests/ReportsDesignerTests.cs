@@ -418,5 +418,23 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void AViewsDetails_ShowTheTabsOfTheGroupsItUses_CaptionedByTheirTexts()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                XtraTabControl tabs = null;
+                StartedApp.WaitFor(() => (tabs = m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabControl>().FirstOrDefault(x => x.TabPages.Any(p => p.Text == "Columns")))) != null, "the focused view's details", 20);
+                // The groups the view declares but puts nothing in (relations, arguments...) are not shown.
+                Assert.Equal(new[] { "Columns", "SQL", "Variants", "Layouts", "Style", "Settings" }, m_app.Invoke(() => tabs.TabPages.Cast<XtraTabPage>().Select(x => x.Text).ToList()));
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
 }

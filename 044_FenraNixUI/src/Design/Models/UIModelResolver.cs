@@ -514,7 +514,7 @@ namespace FenraNix.UI.Design.Models
 
         private UIVisualModel CreateGroupContent(UIModel model, GroupNode node)
         {
-            var items = node.Items.Distinct().Select((x, i) => (Item: x, Index: i)).OrderBy(x => GetOrder(x.Item)).ThenBy(x => x.Index).Select(x => x.Item).ToList();
+            var items = node.Items.Distinct().Where(x => !HoldsNothing(x)).Select((x, i) => (Item: x, Index: i)).OrderBy(x => GetOrder(x.Item)).ThenBy(x => x.Index).Select(x => x.Item).ToList();
             if (node.IsTabs)
             {
                 var pages = new UIMultiPageModel();
@@ -683,6 +683,11 @@ namespace FenraNix.UI.Design.Models
             var node = (GroupNode)item;
             return node.Header?.GetValue(model.Instance) as string ?? node.Header?.DisplayName ?? node.Name;
         }
+        /// <summary>
+        /// A group with nothing in it, and a member that declares a group (a nameless UIGroup, or a
+        /// tab of the group its UIGroup names) that no member uses, hold nothing: they are not drawn.
+        /// </summary>
+        private static bool HoldsNothing(object item) => item is GroupNode node ? node.Items.All(HoldsNothing) : ((UIProperty)item).IsTabGroup || ((UIProperty)item).GetAttribute<UIGroupAttribute>() is { Name: null };
         private static UILayoutAttribute GetLayout(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Layout;
         private static int GetOrder(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Order ?? 0;
 
