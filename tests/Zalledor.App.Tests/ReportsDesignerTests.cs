@@ -436,5 +436,35 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void AViewRenamedInItsDetails_ShowsItsNewNameInTheList()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            var view = m_app.Invoke(() => ListReportManager.CompanyUnitManager.Model.Views.Single(x => x.DisplayName == "Klienci"));
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var grid = m_app.Invoke(() => (GridView)StartedApp.All(views).OfType<GridControl>().First().MainView);
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => grid.FocusedRowHandle = row);
+                Control name = null;
+                StartedApp.WaitFor(() => (name = m_app.Invoke(() => StartedApp.All(views).FirstOrDefault(x => x.GetType().Name == "DvTextEdit" && x.Text == "Klienci"))) != null, "the view's details");
+                // The text the list draws (its cells are read as they are painted).
+                var painted = false;
+                m_app.Invoke(() =>
+                {
+                    var cells = StartedApp.All(grid.GridControl).OfType<DataGridView>().Single();
+                    cells.CellFormatting += (s, e) => painted |= Equals(e.Value, "Klienci Zl");
+                });
+                m_app.Invoke(() => name.Text = "Klienci Zl");
+                StartedApp.WaitFor(() => m_app.Invoke(() => painted), "the renamed view's row", 20);
+            }
+            finally
+            {
+                window.Close();
+                m_app.Invoke(() => view.DisplayName = "Klienci");
+            }
+        }
     }
 }

@@ -8,6 +8,8 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
 using Xunit;
 using Zalledor.App.Commands.Menu.Settings;
 using Zalledor.Data.DB;
@@ -121,6 +123,47 @@ namespace Zalledor.App.Tests
             StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the designer to close");
             list.Close();
             Assert.Contains("return 1 == 1;", DbManager.ExecuteScalar<string>("SELECT value FROM settings WHERE name = {0}", "ImportPlugin"));
+        }
+
+        [Fact]
+        public void StagesRefresh_RenumbersItsSteps_AndTheirListShowsTheNewNumbers()
+        {
+            var (list, designer) = OpenDesigner();
+            T Shown<T>(Func<T, bool> match) where T : Control => designer.Find<T>(x => x.Visible && match(x));
+            LookUpEdit Controller() => Shown<LookUpEdit>(x => x.Properties.DataSource is IDictionary d && d.Contains("/CRM/Zdarzenia"));
+            ColumnView Steps() => (ColumnView)Shown<GridControl>(x => ((ColumnView)x.MainView).Columns.Cast<GridColumn>().Any(c => c.FieldName == "Number")).MainView;
+            try
+            {
+                Menu(m_app, designer, "Dodaj procedurę");
+                m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == "Dodaj etap").PerformClick());
+                m_app.Invoke(() => Controller().EditValue = "/CRM/Zdarzenia");
+                for (var i = 0; i < 2; i++)
+                {
+                    var step = m_app.Open(Shown<SimpleButton>(x => x.Text == "Dodaj krok").PerformClick);
+                    m_app.Invoke(() => step.Find<LookUpEdit>().EditValue = "/CRM/Zdarzenia/Dodaj");
+                    Menu(m_app, step, "OK");
+                    StartedApp.WaitFor(() => !m_app.Invoke(() => step.Form.Visible), "the step to close");
+                }
+                // The first step removed, the second keeps its number 2 until Odśwież renumbers it.
+                StartedApp.WaitFor(() => m_app.Invoke(() => Steps().RowCount) == 2, "the steps");
+                m_app.Invoke(() => Steps().FocusedRowHandle = 0);
+                m_app.Invoke(() => Shown<SimpleButton>(x => x.Text == "Usuń krok").PerformClick());
+                StartedApp.WaitFor(() => m_app.Invoke(() => Steps().RowCount == 1 && Steps().GetRowCellDisplayText(0, Steps().Columns["Number"]) == "2"), "the step removed");
+                // The number the grid draws (its cells are read as they are painted).
+                var painted = "";
+                m_app.Invoke(() =>
+                {
+                    var grid = StartedApp.All(Steps().GridControl).OfType<DataGridView>().Single();
+                    grid.CellFormatting += (s, e) => { if ((grid.Columns[e.ColumnIndex].Tag as GridColumn)?.FieldName == "Number") painted = Convert.ToString(e.Value); };
+                });
+                m_app.Invoke(() => StartedApp.All(Controller().Parent.Parent).OfType<SimpleButton>().Single(x => x.Text == "Odśwież").PerformClick());
+                StartedApp.WaitFor(() => m_app.Invoke(() => painted) == "1", "the step renumbered", 20);
+            }
+            finally
+            {
+                designer.Close();
+                list.Close();
+            }
         }
     }
 }

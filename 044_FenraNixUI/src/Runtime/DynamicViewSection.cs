@@ -665,6 +665,38 @@ namespace FenraNix.UI.Runtime
             _unbind.Add(() => list.FocusedItemChanged -= focused);
             // The item the list focuses as it is shown (its first) shows its details too.
             Post(() => focused(list, EventArgs.Empty));
+            BindFocusedItemChanges(list);
+        }
+
+        /// <summary>
+        /// A change the list's focused item raises (a value its details wrote) has the list read its
+        /// rows again, so the item's row shows its current values; the list keeps its focus.
+        /// </summary>
+        private void BindFocusedItemChanges(IListBaseControl list)
+        {
+            var view = View;
+            INotifyPropertyChanged item = null;
+            PropertyChangedEventHandler changed = (s, e) => Post(() =>
+            {
+                if (View == view)
+                    list.RefreshItems();
+            });
+            EventHandler focused = (s, e) =>
+            {
+                if (item != null)
+                    item.PropertyChanged -= changed;
+                item = list.FocusedItem as INotifyPropertyChanged;
+                if (item != null)
+                    item.PropertyChanged += changed;
+            };
+            focused(list, EventArgs.Empty);
+            list.FocusedItemChanged += focused;
+            _unbind.Add(() =>
+            {
+                list.FocusedItemChanged -= focused;
+                if (item != null)
+                    item.PropertyChanged -= changed;
+            });
         }
 
         /// <summary>
@@ -1165,7 +1197,24 @@ namespace FenraNix.UI.Runtime
             {
                 await ShowExceptionAsync(e);
             }
+            RefreshListItems();
             Refresh();
+        }
+
+        /// <summary>
+        /// A command may have changed the lists' collections or their items in place, raising
+        /// nothing: the view's lists read their rows again, each keeping its focused item where its
+        /// collection still holds it.
+        /// </summary>
+        private void RefreshListItems()
+        {
+            foreach (var list in View?.PropertyBindings.Select(x => x.Key).OfType<IListBaseControl>().ToList() ?? new List<IListBaseControl>())
+            {
+                var focused = list.FocusedItem;
+                list.RefreshItems();
+                if (focused != null && !Equals(list.FocusedItem, focused) && ((list.DataSource as DataSourceAdapter)?.DataSource ?? list.DataSource) is System.Collections.IList items && items.Contains(focused))
+                    list.FocusedItem = focused;
+            }
         }
 
         private bool IsAnsweredByCommand(UIElementCommand command)
