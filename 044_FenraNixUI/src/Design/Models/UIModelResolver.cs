@@ -687,7 +687,7 @@ namespace FenraNix.UI.Design.Models
         /// A group with nothing in it, and a member that declares a group (a nameless UIGroup, or a
         /// tab of the group its UIGroup names) that no member uses, hold nothing: they are not drawn.
         /// </summary>
-        private static bool HoldsNothing(object item) => item is GroupNode node ? node.Items.All(HoldsNothing) : ((UIProperty)item).IsTabGroup || ((UIProperty)item).GetAttribute<UIGroupAttribute>() is { Name: null };
+        private static bool HoldsNothing(object item) => item is GroupNode node ? node.Items.All(HoldsNothing) : item is UIProperty property && (property.IsTabGroup || property.GetAttribute<UIGroupAttribute>() is { Name: null });
         private static UILayoutAttribute GetLayout(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Layout;
         private static int GetOrder(object item) => (item as UIProperty ?? (item as GroupNode)?.Header)?.Order ?? 0;
 
