@@ -22,6 +22,7 @@ namespace Zalledor.App.Tests
         private static readonly string s_port = Environment.GetEnvironmentVariable("PGPORT") ?? "5432";
         private readonly string m_db = "app_test_" + Guid.NewGuid().ToString("N").Substring(0, 12);
         private Process m_app;
+        private DateTime m_started;
         // Windows already on the display (the app the command tests start in this process leaves
         // its X windows behind) are not the started app's.
         private readonly string[] m_foreign = XDoTool("search --onlyvisible --name \".*\"");
@@ -50,6 +51,7 @@ namespace Zalledor.App.Tests
                 RedirectStandardError = true
             };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            m_started = DateTime.Now;
             m_app = Process.Start(info);
             m_app.OutputDataReceived += (s, e) => { };
             m_app.ErrorDataReceived += (s, e) => { };
@@ -124,7 +126,8 @@ namespace Zalledor.App.Tests
         private string SessionFile(string name)
         {
             var sessions = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Allaren", "Sessions");
-            var folder = Directory.Exists(sessions) ? Directory.GetDirectories(sessions, "*_" + m_app.Id).FirstOrDefault() : null;
+            // This run's folder: an earlier run's process may have had the same id.
+            var folder = Directory.Exists(sessions) ? Directory.GetDirectories(sessions, "*_" + m_app.Id).FirstOrDefault(x => Directory.GetLastWriteTime(x) >= m_started.AddSeconds(-1)) : null;
             return folder == null ? null : Path.Combine(folder, name);
         }
         private object Scalar(string sql)
