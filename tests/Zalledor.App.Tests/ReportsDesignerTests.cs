@@ -466,5 +466,33 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(() => view.DisplayName = "Klienci");
             }
         }
+
+        [Fact]
+        public void Synchronize_ASecondTablesDetails_AreWholeInTheirGroup()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            StartedApp.OpenWindow sync = null;
+            try
+            {
+                sync = m_app.Open(Button(window, "SynchronizeAsync"));
+                while (sync.Form.GetType().Name == "ProgressScreen")
+                    sync = m_app.Dialog();
+                StartedApp.WaitFor(() => sync.Find<CheckBox>(x => x.Text == "Include") != null, "the first table's details");
+                var row = m_app.Rows(sync.Form).FindIndex(x => x["TableFullName"] == "public.tb_klient");
+                m_app.Run(() => ((GridView)sync.Find<GridControl>().MainView).FocusedRowHandle = row);
+                // Its key's editor lies inside its Settings group, as wide as the group.
+                StartedApp.WaitFor(() => m_app.Invoke(() =>
+                {
+                    var key = StartedApp.All(sync.Form).FirstOrDefault(x => x.GetType().Name == "DvTextEdit" && x.Text == "k_idklienta");
+                    var group = StartedApp.All(sync.Form).OfType<GroupBox>().Single(x => x.Text == "Settings");
+                    return key != null && group.RectangleToScreen(group.ClientRectangle).Contains(key.RectangleToScreen(key.ClientRectangle)) && key.Width > group.Width / 2;
+                }), "the second table's details whole", 20);
+            }
+            finally
+            {
+                sync?.Close();
+                window.Close();
+            }
+        }
     }
 }

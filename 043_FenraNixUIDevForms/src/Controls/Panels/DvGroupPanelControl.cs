@@ -121,6 +121,9 @@ namespace FenraNix.UI.DevForms.Controls.Panels
 					this.Height = this.DisplayRectangle.Top + content.Height + this.ClientSize.Height - this.DisplayRectangle.Bottom;
 			}
 			content.SizeChanged += Fit;
+			// Also when the group is resized to another height (laid out by a parent that read its
+			// height before its content was laid out, as when a list's details show another item).
+			this.SizeChanged += Fit;
 			Fit(null, null);
 		}
 
