@@ -495,11 +495,17 @@ namespace FenraNix.UI.Design
             RegisterControl(placeholder);
             if (settings.FocusedItemMember != null)
                 Builder.AddPartial(settings.FocusedItemMember, placeholder);
-            // A hierarchical grid, a resizable list, a list view and a tile list show the details of their item focused themselves.
-            else if (settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView || settings.ViewType == UIListViewType.Tile)
+            else if (ShowsFocusedItemDetails(settings))
                 Builder.AddPartial(model.Property.Name + FocusedItemPartialSuffix, placeholder);
             return placeholder;
         }
+        /// <summary>
+        /// A hierarchical grid, a resizable list, a list view, and a tile list whose view model does
+        /// not keep its focused item, show the details of their item focused themselves.
+        /// </summary>
+        public static bool ShowsFocusedItemDetails(UIListControlSettings settings)
+            => settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView
+            || settings.ViewType == UIListViewType.Tile && settings.FocusedItemMember == null;
 
         /// <summary>
         /// Names the details of a list's item focused (no member of the view model holds them).

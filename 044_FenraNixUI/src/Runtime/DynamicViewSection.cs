@@ -541,7 +541,7 @@ namespace FenraNix.UI.Runtime
                 SetListSource(list, property.GetValue(model));
                 if (property.Control is UIListControlSettings settings)
                     BindListItems(list, settings, property.GetValue(model) as System.Collections.Specialized.INotifyCollectionChanged);
-                if (property.Control is UIListControlSettings { ViewType: UIListViewType.HierarchicalGrid or UIListViewType.Resizable or UIListViewType.ListView or UIListViewType.Tile })
+                if (property.Control is UIListControlSettings shown && Design.UIViewResolver.ShowsFocusedItemDetails(shown))
                     BindFocusedItemDetails(list, property.Name + Design.UIViewResolver.FocusedItemPartialSuffix);
                 // The member's ContextMenu commands are the menu of its items (the platform list's
                 // ItemMenu).

@@ -615,8 +615,7 @@ namespace FenraNix.UI.Design.Models
             var control = new UIDataControlModel { Property = property, Id = property.Name };
             if (property.Control is ListControlSettings settings)
             {
-                // A tile list shows its focused item's details unless its view model keeps that item itself.
-                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || settings.ViewType == UIListViewType.HierarchicalGrid || settings.ViewType == UIListViewType.Resizable || settings.ViewType == UIListViewType.ListView || settings.ViewType == UIListViewType.Tile && settings.FocusedItemMember == null)
+                if (settings.ViewType == UIListViewType.Details || settings.ViewType == UIListViewType.Detail || UIViewResolver.ShowsFocusedItemDetails(settings))
                     return new UICollectionMasterDetailViewModel { Content = control, CollectionMemberModel = control, CollectionSettings = settings };
                 if (settings.FiltersViewProperty != null)
                     return new UICollectionWithFiltersViewModel { Content = control, FilterViewProperty = settings.FiltersViewProperty };
