@@ -185,5 +185,53 @@ namespace Zalledor.App.Tests
         private static ToolStripDropDown ShownMenu() =>
             ((List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
                 .Select(x => x.Target).OfType<ContextMenuStrip>().FirstOrDefault(x => x.Visible);
+
+        [Fact]
+        public void LeaveTab_ADateTypedKeyByKey_IsStoredOnceAsTyped()
+        {
+            // A leave request of 17-21.12.2026 at its first stage (its dates can be changed) and
+            // its employee's request in January: a date taken before its typing is done (18.1 is
+            // 18.01.2026) pulls the start back over January, which the plug-in refuses.
+            var provider = GetExports<INativePageAppendProvider>("0C985D2A-B6B9-4177-A9AD-37F99A90EEAF").Single().Instance;
+            var procedure = DbManager.ExecuteScalar<int>("WITH p AS (INSERT INTO tb_procedury (pr_nazwa) VALUES ('Urlop') RETURNING pr_id), "
+                + "e AS (INSERT INTO tb_proceduryetapy (pe_idprocedury, pe_kolejnosc) SELECT pr_id, k FROM p, generate_series(1, 2) k) SELECT pr_id FROM p");
+            var settings = provider.GetType().Assembly.GetType("UrlopPlugin.PluginSettings");
+            var model = Activator.CreateInstance(settings);
+            settings.GetProperty("VacationProcedureId").SetValue(model, procedure);
+            settings.GetProperty("Settings").SetValue(null, model);
+            Func<DateTime, DateTime, int> request = (start, end) => DbManager.ExecuteScalar<int>("INSERT INTO tb_zdarzenia (zd_idprocedury, zd_idetapu, zd_idpracownika, zd_dataod, zd_datado) "
+                + "SELECT pe_idprocedury, pe_id, 92, {1}, {2} FROM tb_proceduryetapy WHERE pe_idprocedury = {0} ORDER BY pe_kolejnosc LIMIT 1 RETURNING zd_id", procedure, start, end);
+            request(new DateTime(2026, 1, 12), new DateTime(2026, 1, 16));
+            var dt = DTManager.Default.GetDTByType<DTZdarzenie>(request(new DateTime(2026, 12, 17), new DateTime(2026, 12, 21)));
+            var host = m_app.Invoke(() =>
+            {
+                var form = new Form();
+                var page = provider.CreatePage(dt);
+                page.Dock = DockStyle.Fill;
+                page.Visible = true;
+                form.Controls.Add(page);
+                form.Show();
+                return form;
+            });
+            try
+            {
+                var end = m_app.Invoke(() => StartedApp.All(host).OfType<DateEdit>().Single(x => x.Text == new DateTime(2026, 12, 21).ToString("g")));
+                Process.Start("xdotool", "windowfocus --sync " + m_app.Invoke(() => host.Handle).ToInt64()).WaitForExit();
+                m_app.Invoke(() => end.MaskBox.Focus());
+                StartedApp.WaitFor(() => m_app.Invoke(() => end.MaskBox.Focused && end.MaskBox.SelectionLength == end.MaskBox.TextLength), "the end's box focused", 30);
+                Process.Start("xdotool", "type --delay 100 18.12.2026").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => end.MaskBox.Text) == "18.12.2026", "the typed end", 30);
+                Assert.Equal(new DateTime(2026, 12, 21), m_app.Invoke(() => dt.Record.DataDo));
+                // Enter ends the typing: the date is stored, the start kept, no message shown.
+                Process.Start("xdotool", "key Return").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => dt.Record.DataDo) == new DateTime(2026, 12, 18), "the end stored", 30);
+                Assert.Equal(new DateTime(2026, 12, 17), m_app.Invoke(() => dt.Record.DataOd));
+                Assert.Empty(m_app.Invoke(() => Application.OpenForms.Cast<Form>().Where(x => x.TopLevel && x != m_app.MainForm && x != host && x.Visible).Select(x => x.Text).ToList()));
+            }
+            finally
+            {
+                m_app.Invoke(host.Close);
+            }
+        }
     }
 }

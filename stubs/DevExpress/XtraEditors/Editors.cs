@@ -92,7 +92,7 @@ namespace DevExpress.XtraEditors
         protected virtual void OnPropertiesChanged() => LayoutChanged();
         protected virtual void LayoutChanged() => PerformLayout();
         public virtual int CalcMinHeight() => Font.Height + 6;
-        /// <summary>Fires a buffered change now; changes are not buffered here, so nothing is pending.</summary>
+        /// <summary>Takes now a change held back by a buffered editor (EditValueChangedFiringMode.Buffered).</summary>
         public virtual void CompleteChanges() { }
         public virtual string GetDisplayText() => _properties.GetDisplayText(EditValue);
         protected override Size DefaultSize => new Size(100, 20);
@@ -109,6 +109,7 @@ namespace DevExpress.XtraEditors
     public class TextEdit : BaseEdit
     {
         private int _textSync;
+        private bool _textPending;
 
         public TextEdit()
         {
@@ -118,7 +119,7 @@ namespace DevExpress.XtraEditors
             MaskBox.TextChanged += (s, e) => OnMaskBoxTextChanged();
             MaskBox.GotFocus += (s, e) => OnMaskBox_GotFocus(s, e);
             MaskBox.LostFocus += (s, e) => OnMaskBox_LostFocus(s, e);
-            MaskBox.PreviewKeyDown += (s, e) => OnPreviewKeyDown(e);
+            MaskBox.PreviewKeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) CompleteChanges(); OnPreviewKeyDown(e); };
             MaskBox.KeyDown += (s, e) => OnKeyDown(e);
             Controls.Add(MaskBox);
             Height = MaskBox.PreferredHeight;
@@ -140,6 +141,7 @@ namespace DevExpress.XtraEditors
             get => base.EditValue;
             set
             {
+                _textPending = false;
                 base.EditValue = value;
                 RefreshText();
             }
@@ -168,20 +170,35 @@ namespace DevExpress.XtraEditors
         /// <summary>Turns typed text into an edit value; null when it cannot be read.</summary>
         protected virtual object ParseEditValue(string text) => text;
 
+        /// <summary>Typed text becomes the edit value at once, or, in a buffered editor, when its
+        /// editing is done: Enter, leaving the box, CompleteChanges.</summary>
         private void OnMaskBoxTextChanged()
         {
             if (_textSync == 0)
             {
-                var text = MaskBox.Text;
-                var value = string.IsNullOrEmpty(text) && Properties.AllowNullInput == DefaultBoolean.True ? null : ParseEditValue(text);
-                if (value != null || string.IsNullOrEmpty(text))
-                    SetEditValueCore(value, true);
+                if (Properties.EditValueChangedFiringMode == EditValueChangedFiringMode.Buffered) _textPending = true;
+                else TakeText();
             }
             OnTextChanged(EventArgs.Empty);
         }
 
+        private void TakeText()
+        {
+            var text = MaskBox.Text;
+            var value = string.IsNullOrEmpty(text) && Properties.AllowNullInput == DefaultBoolean.True ? null : ParseEditValue(text);
+            if (value != null || string.IsNullOrEmpty(text))
+                SetEditValueCore(value, true);
+        }
+
+        public override void CompleteChanges()
+        {
+            if (!_textPending) return;
+            _textPending = false;
+            TakeText();
+        }
+
         protected virtual void OnMaskBox_GotFocus(object sender, EventArgs e) => RefreshText();
-        protected virtual void OnMaskBox_LostFocus(object sender, EventArgs e) => RefreshText();
+        protected virtual void OnMaskBox_LostFocus(object sender, EventArgs e) { CompleteChanges(); RefreshText(); }
 
         protected override void OnPropertiesChanged()
         {
@@ -399,7 +416,7 @@ namespace DevExpress.XtraEditors
         public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)PropertiesCore;
     }
 
-    /// <summary>A date editor; the popup holds a month calendar.</summary>
+    /// <summary>A date editor; the popup holds a month's days to pick from.</summary>
     public class DateEdit : PopupBaseEdit
     {
         protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemDateEdit();
@@ -422,13 +439,52 @@ namespace DevExpress.XtraEditors
             DateTime.TryParseExact(text, Format, CultureInfo.CurrentCulture, DateTimeStyles.None, out var d) || DateTime.TryParse(text, CultureInfo.CurrentCulture, DateTimeStyles.None, out d)
                 ? (object)d : null;
 
+        /// <summary>The month of the edit value (of today when there is none): its days under the
+        /// names of the week's days, the culture's first day first; the arrows show the month
+        /// before or after. A day picked is the edit value, at its time of day. (Mono's MonthCalendar
+        /// draws no days at the editors' font.)</summary>
         protected override void FillPopup(PopupBaseForm form)
         {
-            var calendar = new MonthCalendar { MaxSelectionCount = 1, Dock = DockStyle.Top };
-            if (EditValue is DateTime d) calendar.SetDate(d);
-            calendar.DateSelected += (s, e) => { DateTime = DateTime.Date == default ? e.Start : e.Start.Date + DateTime.TimeOfDay; form.Close(); };
-            form.Controls.Add(calendar);
-            form.ClientSize = new Size(calendar.Width, calendar.Height + 36);
+            var format = CultureInfo.CurrentCulture.DateTimeFormat;
+            var table = new TableLayoutPanel { Dock = DockStyle.Top, ColumnCount = 7, RowCount = 8, Size = new Size(7 * 32, 8 * 24) };
+            for (var i = 0; i < 7; i++) table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / 7));
+            for (var i = 0; i < 8; i++) table.RowStyles.Add(new RowStyle(SizeType.Absolute, 24));
+            Button Cell(string text, int column, int row)
+            {
+                var b = new Button { Text = text, Dock = DockStyle.Fill, Margin = Padding.Empty, FlatStyle = FlatStyle.Flat };
+                b.FlatAppearance.BorderSize = 0;
+                table.Controls.Add(b, column, row);
+                return b;
+            }
+            var title = new Label { Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter };
+            table.Controls.Add(title, 1, 0);
+            table.SetColumnSpan(title, 5);
+            for (var i = 0; i < 7; i++)
+                table.Controls.Add(new Label { Text = format.ShortestDayNames[((int)format.FirstDayOfWeek + i) % 7], Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter }, i, 1);
+            void ShowMonth(DateTime month)
+            {
+                table.SuspendLayout();
+                foreach (var old in table.Controls.OfType<Button>().Where(x => x.Tag is DateTime).ToList()) old.Dispose();
+                title.Text = month.ToString("Y", CultureInfo.CurrentCulture);
+                var offset = ((int)month.DayOfWeek - (int)format.FirstDayOfWeek + 7) % 7;
+                for (var day = month; day.Month == month.Month; day = day.AddDays(1))
+                {
+                    var cell = offset + day.Day - 1;
+                    var b = Cell(day.Day.ToString(CultureInfo.CurrentCulture), cell % 7, 2 + cell / 7);
+                    b.Tag = day;
+                    if (EditValue is DateTime v && v.Date == day) { b.BackColor = SystemColors.Highlight; b.ForeColor = SystemColors.HighlightText; }
+                    if (day == System.DateTime.Today) b.Font = new Font(b.Font, FontStyle.Bold);
+                    b.Click += (s, e) => { var picked = (DateTime)((Button)s).Tag; DateTime = DateTime.Date == default ? picked : picked + DateTime.TimeOfDay; form.Close(); };
+                }
+                table.ResumeLayout();
+            }
+            var shown = EditValue is DateTime d ? d : System.DateTime.Today;
+            shown = new DateTime(shown.Year, shown.Month, 1);
+            Cell("<", 0, 0).Click += (s, e) => ShowMonth(shown = shown.AddMonths(-1));
+            Cell(">", 6, 0).Click += (s, e) => ShowMonth(shown = shown.AddMonths(1));
+            ShowMonth(shown);
+            form.Controls.Add(table);
+            form.ClientSize = new Size(table.Width, table.Height + 36);
         }
     }
 
