@@ -52,6 +52,12 @@ namespace FenraNix.UI.WinForms.Tests
         [UILayout(1, 0)] public List<Item> Items { get; } = new List<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
     }
 
+    public class NotesSaver
+    {
+        public int Saved = -1;
+        public void Save(Notes notes) => Saved = notes.Items.Count;
+    }
+
     public class Notes
     {
         [UILayout(0, 0)] public System.Collections.ObjectModel.ObservableCollection<Item> Items { get; } = new System.Collections.ObjectModel.ObservableCollection<Item> { new Item { Text = "One" }, new Item { Text = "Two" } };
@@ -323,17 +329,18 @@ namespace FenraNix.UI.WinForms.Tests
         }
     
         [Fact]
-        public void ANoteTypedIntoTheGridsNewRow_IsAddedAndTheOthersKept()
+        public void NotesTypedIntoTheGridsNewRow_AreSavedAfterTheOthers_AndNoBlankOnes()
         {
             _ui.Run(() =>
             {
                 var notes = new Notes();
-                var handle = (WindowContainer)UIManager.PrepareWindowAsync(notes).Result;
+                var saver = new NotesSaver();
+                var handle = (WindowContainer)UIManager.PrepareWindowAsync(new UIModelContext(notes, saver)).Result;
                 var form = (Form)((IControl)handle.Window).VisualController.Control;
                 var grid = Assert.Single(All(form).OfType<GridControl>()).View;
                 Exception error = null;
                 // Real input while the window runs modally, as the example shows it: a click into
-                // the empty new row, a note typed and Enter.
+                // the empty new row, a note typed and Enter, another note and Enter, then Save.
                 form.Shown += (s, e) => new Thread(() =>
                 {
                     T Read<T>(Func<T> read) => (T)form.Invoke(read);
@@ -343,21 +350,26 @@ namespace FenraNix.UI.WinForms.Tests
                         for (var i = 0; i < 250 && !Read(done); i++)
                             Thread.Sleep(20);
                     }
+                    void Click(System.Drawing.Rectangle r, Func<bool> done) => Input($"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click 1", done);
                     try
                     {
                         var row = Read(() => grid.NewRowIndex);
-                        var cell = Read(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(0, row, false)));
-                        Input($"mousemove --sync {cell.X + cell.Width / 2} {cell.Y + cell.Height / 2} click 1", () => grid.CurrentCell?.RowIndex == row);
-                        Input("type Three", () => grid.EditingControl?.Text == "Three");
-                        Input("key Return", () => !grid.IsCurrentCellInEditMode);
+                        Click(Read(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(0, row, false))), () => grid.CurrentCell?.RowIndex == row);
+                        foreach (var text in new[] { "Three", "Four" })
+                        {
+                            Input("type " + text, () => grid.EditingControl?.Text == text);
+                            Input("key Return", () => !grid.IsCurrentCellInEditMode);
+                        }
+                        var save = Read(() => All(form).OfType<ButtonControl>().Single(x => x.Caption == "Save"));
+                        Click(Read(() => save.RectangleToScreen(save.ClientRectangle)), () => saver.Saved >= 0);
                     }
                     catch (Exception ex) { error = ex; }
                     finally { form.BeginInvoke(new Action(form.Close)); }
                 }).Start();
                 form.ShowDialog();
                 Assert.Null(error);
-                // After them the blank items of the new row Mono's grid enters again.
-                Assert.Equal("One,Two,Three", string.Join(",", notes.Items.Take(3).Select(x => x.Text)));
+                Assert.Equal(4, saver.Saved);
+                Assert.Equal("One,Two,Three,Four", string.Join(",", notes.Items.Select(x => x.Text)));
             });
         }
 

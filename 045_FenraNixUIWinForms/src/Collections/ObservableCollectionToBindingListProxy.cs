@@ -18,7 +18,10 @@ namespace FenraNix.UI.WinForms.Collections
     {
         private readonly IList m_container;
         private ListChangedEventHandler m_listChanged;
-        private object m_newItem;
+        // Items AddNew added that are not yet in the container: the last rows of the list.
+        private readonly List<object> m_newItems = new List<object>();
+        private object[] m_newItemValues;
+        private bool m_newItemCancelled;
 
         /// <summary>
         /// The container is subscribed only while at least one handler is attached, so an unbound
@@ -59,7 +62,7 @@ namespace FenraNix.UI.WinForms.Collections
 
         public IList Real => m_container;
 
-        public int Count => m_container.Count;
+        public int Count => m_container.Count + m_newItems.Count;
         public bool IsReadOnly => m_container.IsReadOnly;
         /// <summary>
         /// New items need an instantiable type: value types always, reference types only when
@@ -81,7 +84,7 @@ namespace FenraNix.UI.WinForms.Collections
 
         public object this[int index]
         {
-            get => m_container[index];
+            get => index < m_container.Count ? m_container[index] : m_newItems[index - m_container.Count];
             set => m_container[index] = value;
         }
 
@@ -108,8 +111,12 @@ namespace FenraNix.UI.WinForms.Collections
 
         #region IList
 
-        public int IndexOf(object value) => m_container.IndexOf(value);
-        public bool Contains(object value) => m_container.Contains(value);
+        public int IndexOf(object value)
+        {
+            var index = m_newItems.FindIndex(x => ReferenceEquals(x, value));
+            return index >= 0 ? m_container.Count + index : m_container.IndexOf(value);
+        }
+        public bool Contains(object value) => IndexOf(value) >= 0;
         public void CopyTo(Array array, int index) => m_container.CopyTo(array, index);
 
         public int Add(object value) => m_container.Add(value);
@@ -123,7 +130,7 @@ namespace FenraNix.UI.WinForms.Collections
 
         public IEnumerator GetEnumerator()
         {
-            return m_container.GetEnumerator();
+            return m_container.Cast<object>().Concat(m_newItems).GetEnumerator();
         }
 
         #endregion
@@ -136,6 +143,10 @@ namespace FenraNix.UI.WinForms.Collections
         /// </summary>
         private void Container_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // A new item put into the container keeps the row it has.
+            if (e.Action == NotifyCollectionChangedAction.Add && m_newItems.Any(x => ReferenceEquals(x, e.NewItems[0])))
+                return;
+
             ListChangedEventArgs l;
             switch (e.Action)
             {
@@ -186,30 +197,66 @@ namespace FenraNix.UI.WinForms.Collections
         #region ICancelAddNew
 
         /// <summary>
-        /// Creates and adds an item immediately; a later cancel removes it again by index.
+        /// A new item is a row of the list but goes into the container only once it holds what
+        /// was put in it, so a row left as it was added never reaches the container. A grid that
+        /// enters its new row again gets the same item, unless the row was cancelled: Mono's grid
+        /// then wants a row more, so it gets another one.
         /// </summary>
         public object AddNew()
         {
+            var last = m_newItems.LastOrDefault();
+            if (last != null && !m_newItemCancelled && IsAsAdded(last))
+                return last;
+
+            EndNew();
             var o = Activator.CreateInstance(CollectionHelper.GetItemType(m_container));
-            m_container.Add(o);
-            m_newItem = o;
+            m_newItemValues = GetValues(o);
+            m_newItems.Add(o);
+            m_newItemCancelled = false;
+            m_listChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemAdded, Count - 1));
             return o;
         }
 
+        /// <summary>
+        /// Only the last new item left as it was added is cancelled (Mono's grid also cancels the
+        /// row it has just ended).
+        /// </summary>
         void ICancelAddNew.CancelNew(int itemIndex)
         {
-            // Out of range indices are ignored, since the item may already be gone; an index of
-            // any other item than the one AddNew added removes nothing.
-            if (itemIndex >= 0 && itemIndex < m_container.Count && ReferenceEquals(m_container[itemIndex], m_newItem))
-                RemoveAt(itemIndex);
+            if (itemIndex == Count - 1 && itemIndex >= m_container.Count && IsAsAdded(this[itemIndex]))
+                m_newItemCancelled = true;
         }
         /// <summary>
-        /// The item was committed when added: a later cancel removes nothing.
+        /// An index of any other item than a new one commits nothing; new items given values go
+        /// into the container. Once the grid leaves the last one, the rows before it left as they
+        /// were added are taken back when the grid is done (a row removed while Mono's grid moves
+        /// makes it enter its new row again).
         /// </summary>
         void ICancelAddNew.EndNew(int itemIndex)
         {
-            m_newItem = null;
+            if (itemIndex < m_container.Count || itemIndex >= Count)
+                return;
+
+            if (itemIndex == Count - 1)
+                foreach (var item in m_newItems.Take(m_newItems.Count - 1).Where(IsAsAdded).ToList())
+                    UIManager.Post(() =>
+                    {
+                        var index = IndexOf(item);
+                        if (m_newItems.Remove(item))
+                            m_listChanged?.Invoke(this, new ListChangedEventArgs(ListChangedType.ItemDeleted, index));
+                    });
+            EndNew();
         }
+        private void EndNew()
+        {
+            foreach (var item in m_newItems.Where(x => !IsAsAdded(x)).ToList())
+            {
+                m_container.Add(item);
+                m_newItems.Remove(item);
+            }
+        }
+        private bool IsAsAdded(object item) => GetValues(item).SequenceEqual(m_newItemValues);
+        private object[] GetValues(object item) => ((ITypedList)this).GetItemProperties(null).Cast<PropertyDescriptor>().Select(x => x.GetValue(item)).ToArray();
 
         #endregion
 
