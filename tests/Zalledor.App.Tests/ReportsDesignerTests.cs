@@ -494,5 +494,40 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void AViewFromSqlOverAMissingTable_StaysOpenWithItsError_AndAddsNoView()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var query = m_app.Open(Button(window, "InsertOrUpdateReportUsingQuery"));
+                m_app.Invoke(() => query.Find<Control>(x => x.GetType().Name == "DvTextEdit").Text = "Zl missing");
+                var sql = query.Find<Control>(x => x.GetType().Name == "DvTextAreaEditControl");
+                m_app.Invoke(() => sql.Text = "SELECT id FROM zl_missing");
+                m_app.Run(Button(query, "Create"));
+                // What Create posted (a closing) has run.
+                m_app.Run(() => { });
+                Assert.True(m_app.Invoke(() => query.Form.Visible));
+                // The query's error is the tooltip its box shows (the tooltip that the pointer
+                // entering it shows).
+                var tip = m_app.Invoke(() =>
+                {
+                    var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sql);
+                    var entered = events[typeof(Control).GetField("MouseEnterEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)];
+                    return entered?.GetInvocationList().Select(x => x.Target).OfType<ToolTip>().Select(x => x.GetToolTip(sql)).FirstOrDefault();
+                });
+                Assert.Contains("zl_missing", tip);
+                query.Close();
+                StartedApp.WaitFor(() => !m_app.Invoke(() => query.Form.Visible), "the query's window to close");
+                // Its caller has read the answer.
+                m_app.Run(() => { });
+                Assert.DoesNotContain(m_app.Invoke(() => ListReportManager.CompanyUnitManager.Model.Views.Select(x => x.Name).ToList()), x => x == "ZlMissing");
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
 }

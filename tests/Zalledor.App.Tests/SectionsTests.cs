@@ -233,5 +233,80 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(host.Close);
             }
         }
+
+        [Fact]
+        public void LeaveTab_ItsDayCountFollowsADateChange()
+        {
+            // A vacation request (the first stage of the procedure the plug-in's settings name) has
+            // its dates open to changes.
+            var plugin = AppDomain.CurrentDomain.GetAssemblies().Single(x => x.GetName().Name == "UrlopPlugin");
+            var procedure = DbManager.ExecuteScalar<int>("WITH p AS (INSERT INTO tb_procedury (pr_nazwa) VALUES ('Zl urlop') RETURNING pr_id), "
+                + "e AS (INSERT INTO tb_proceduryetapy (pe_idprocedury, pe_kolejnosc) SELECT pr_id, 1 FROM p) SELECT pr_id FROM p");
+            var settings = plugin.GetType("UrlopPlugin.PluginSettings").GetProperty("Settings");
+            var stored = settings.GetValue(null);
+            var ours = Activator.CreateInstance(settings.PropertyType);
+            settings.PropertyType.GetProperty("VacationProcedureId").SetValue(ours, procedure);
+            settings.SetValue(null, ours);
+            var id = (int)plugin.GetType("UrlopPlugin.Helpers.UrlopHelper").GetMethod("CreateNewAction").Invoke(null, new object[] { procedure });
+            var provider = GetExports<INativePageAppendProvider>("0C985D2A-B6B9-4177-A9AD-37F99A90EEAF").Single().Instance;
+            var host = m_app.Invoke(() =>
+            {
+                var form = new Form();
+                var page = provider.CreatePage(DTManager.Default.GetDTByType<DTZdarzenie>(id));
+                page.Dock = DockStyle.Fill;
+                page.Visible = true;
+                form.Controls.Add(page);
+                form.Show();
+                return form;
+            });
+            try
+            {
+                var dates = m_app.Invoke(() => StartedApp.All(host).OfType<DateEdit>().OrderBy(x => x.RectangleToScreen(x.ClientRectangle).Left).ToList());
+                // Monday to Wednesday: the end set after the start, which it follows.
+                m_app.Invoke(() => dates[0].EditValue = new DateTime(2031, 7, 7));
+                Assert.Equal(new DateTime(2031, 7, 7), m_app.Invoke(() => dates[1].EditValue));
+                m_app.Invoke(() => dates[1].EditValue = new DateTime(2031, 7, 9));
+                Assert.Contains("Dni robocze urlopu: 3", m_app.Invoke(() => StartedApp.All(host).OfType<FenraNix.UI.WinForms.Controls.Common.TextControl>().Select(x => x.Text).ToList()));
+            }
+            finally
+            {
+                m_app.Invoke(host.Close);
+                settings.SetValue(null, stored);
+            }
+        }
+
+        [Fact]
+        public void ComplaintAttachments_OneDeleted_LeavesTheList()
+        {
+            // A complaint item with two attachments; their view placed in a page, as the app
+            // places a plug-in's view (AllarenUIManager.CreateDynamicControl).
+            var item = DbManager.ExecuteScalar<int>("INSERT INTO tg_planzlecen (pz_nazwa) VALUES ('Zl complaint') RETURNING pz_id");
+            var api = Zalledor.Logic.ControllerService.GetController<Zalledor.Logic.Controllers.Media.ICZalaczniki>();
+            foreach (var name in new[] { "a.pdf", "b.jpg" })
+                api.DodajPlik(new Zalledor.Logic.DTO.Media.ZalacznikPlikNowyDTO { Nazwa = name, Wlasciciel = new Zalledor.Logic.DTO.TIDDTO { DataType = Zalledor.Logic.DTO.TypDanychRekordu.PozycjaReklamacji, ID = item }, Zawartosc = "AQID" });
+            var plugin = AppDomain.CurrentDomain.GetAssemblies().Single(x => x.GetName().Name == "ReklamacjePlugin");
+            var vm = Activator.CreateInstance(plugin.GetType("ReklamacjePlugin.UI.VM.ComplaintElementAttachmentsVM"), DTManager.Default.GetDTByType<DTPlanZlecenia>(item));
+            var host = m_app.Invoke(() =>
+            {
+                var form = new Form();
+                var page = (Control)AllarenUIManager.CreateDynamicControl(vm);
+                page.Dock = DockStyle.Fill;
+                form.Controls.Add(page);
+                form.Show();
+                return form;
+            });
+            try
+            {
+                Assert.Equal(2, m_app.Rows(host).Count);
+                m_app.Invoke(() => ((DevExpress.XtraGrid.Views.Base.ColumnView)StartedApp.All(host).OfType<GridControl>().Single().MainView).FocusedRowHandle = 0);
+                m_app.Invoke(StartedApp.All(host).OfType<Button>().Single(x => x.Text == "Usuń").PerformClick);
+                StartedApp.WaitFor(() => m_app.Rows(host).Count == 1, "the attachment to leave the list", 20);
+                Assert.Equal("b.jpg", m_app.Rows(host).Single()["FileName"]);
+            }
+            finally
+            {
+                m_app.Invoke(host.Close);
+            }
+        }
     }
 }

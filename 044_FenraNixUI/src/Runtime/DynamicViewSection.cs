@@ -132,6 +132,7 @@ namespace FenraNix.UI.Runtime
         private bool _updating;
         private bool _validating;
         private MenuSource _menu;
+        private Controls.Features.IToolTipManager _toolTips;
 
         public DynamicViewManager Manager { get; private set; }
         /// <summary>
@@ -599,7 +600,9 @@ namespace FenraNix.UI.Runtime
                         _updating = false;
                     }
                 }
-                Refresh();
+                // The view shows the members as the model now holds them (a setter may change
+                // others and raise nothing), the editor typed in left as it is.
+                OnModelPropertyChanged(null, editor);
             };
             editor.ValueChanged += changed;
             _unbind.Add(() => editor.ValueChanged -= changed);
@@ -939,17 +942,29 @@ namespace FenraNix.UI.Runtime
 
         /// <summary>
         /// Grids read their rows through an adapter the platform's data source manager makes; a
-        /// source the grid already shows is not wrapped again.
+        /// source the grid already shows is not wrapped again, and is read again when refresh is
+        /// set (its items may have changed in place). The item focused stays focused where the
+        /// collection still holds it.
         /// </summary>
-        private void SetListSource(IListBaseControl list, object value)
+        private void SetListSource(IListBaseControl list, object value, bool refresh = false)
         {
+            var focused = list.FocusedItem;
+            var shown = ReferenceEquals((list.DataSource as DataSourceAdapter)?.DataSource ?? list.DataSource, value);
             if (!(list is IGridControl))
                 list.DataSource = value;
-            else if (!ReferenceEquals((list.DataSource as DataSourceAdapter)?.DataSource ?? list.DataSource, value))
+            else if (!shown)
                 Manager.Platform.DataSourceManager.SetDataSourceAdapter(this, list, value, null);
+            if (shown && refresh)
+                list.RefreshItems();
+            if (focused != null && !Equals(list.FocusedItem, focused) && value is System.Collections.IList items && items.Contains(focused))
+                list.FocusedItem = focused;
         }
 
-        private void OnModelPropertyChanged(string propertyName)
+        /// <summary>
+        /// The view shows the member (all members when no name is given) as the model holds it;
+        /// the control edited, if given, is left as it is.
+        /// </summary>
+        private void OnModelPropertyChanged(string propertyName, object edited = null)
         {
             if (View == null)
                 return;
@@ -958,7 +973,7 @@ namespace FenraNix.UI.Runtime
             _updating = true;
             try
             {
-                foreach (var binding in View.PropertyBindings.Where(x => string.IsNullOrEmpty(propertyName) || x.Value.Name == propertyName))
+                foreach (var binding in View.PropertyBindings.Where(x => (string.IsNullOrEmpty(propertyName) || x.Value.Name == propertyName) && x.Key != edited))
                 {
                     if (binding.Key is IListBaseControl list)
                         SetListSource(list, binding.Value.GetValue(model));
@@ -975,12 +990,10 @@ namespace FenraNix.UI.Runtime
                 _updating = false;
             }
 
-            for (var i = 0; i < View.Partials.Count; i++)
-            {
-                var partial = View.Partials[i];
-                if ((string.IsNullOrEmpty(propertyName) || partial.Key == propertyName) && i < Sections.Count)
-                    Sections[i].SetSource(GetMemberValue(model, partial.Key));
-            }
+            // A partial shows the view of its member in the section made in its placeholder; the
+            // details of a list's focused item (no member holds them) follow the list.
+            foreach (var partial in View.Partials.Where(x => (string.IsNullOrEmpty(propertyName) || x.Key == propertyName) && !x.Key.EndsWith(Design.UIViewResolver.FocusedItemPartialSuffix)))
+                Sections.FirstOrDefault(x => x.Container == partial.Value)?.SetSource(GetMemberValue(model, partial.Key));
             if (Parent == null && View.Model.CaptionFromModel && Window is IWindow window && window.Caption != model.ToString())
                 window.Caption = model.ToString();
             Refresh();
@@ -1111,13 +1124,31 @@ namespace FenraNix.UI.Runtime
         }
 
         /// <summary>
-        /// A model whose validation changes its members (and so refreshes the view) is not
-        /// validated again from within its validation.
+        /// Each member's control shows its state: coloured for it, its message the control's
+        /// tooltip.
         /// </summary>
         private void RefreshDataState()
         {
-            if (_validating)
+            var builder = Validate();
+            if (builder == null)
                 return;
+            foreach (var binding in View.PropertyBindings)
+            {
+                builder.Entries.TryGetValue(binding.Value.Name, out var entry);
+                SetStyleForDataState(binding.Key, entry?.Type ?? DataStateType.None);
+                if (entry?.Message != null || _toolTips != null)
+                    (_toolTips ?? (_toolTips = Manager.Platform.ControlFactory.CreateToolTipManager()))?.SetToolTip(binding.Key, entry?.Message);
+            }
+        }
+        /// <summary>
+        /// The states the model's validation gives its members; null from within its validation (a
+        /// model whose validation changes its members, and so refreshes the view, is not validated
+        /// again).
+        /// </summary>
+        private DataStateBuilder Validate()
+        {
+            if (_validating)
+                return null;
             var builder = new DataStateBuilder();
             _validating = true;
             try
@@ -1128,11 +1159,7 @@ namespace FenraNix.UI.Runtime
             {
                 _validating = false;
             }
-            foreach (var binding in View.PropertyBindings)
-            {
-                var state = builder.Entries.TryGetValue(binding.Value.Name, out var entry) ? entry.Type : DataStateType.None;
-                SetStyleForDataState(binding.Key, state);
-            }
+            return builder;
         }
         /// <summary>
         /// Colours the control for the state of its member; false when the platform does not.
@@ -1159,6 +1186,13 @@ namespace FenraNix.UI.Runtime
             (command.Command as IUIMenuItemWithRefresh)?.Refresh();
             if (command.Command == null || !command.Command.Status.IsAvailable)
                 return;
+            // A success command (a window's OK) does not run while the model's state holds an
+            // error: the window stays open, the error shown at its member's control.
+            if ((command.Behavior & UICommandBehavior.Success) != 0 && Validate()?.StateType >= DataStateType.Error)
+            {
+                Refresh();
+                return;
+            }
             // A status with a prompt asks it first: the command runs once it is answered yes.
             if (command.Command.Status.Prompt != null && UIAppContext.Current != null && await UIAppContext.Current.ShowConfirmationAsync(command.Command.Status.Prompt) != true)
                 return;
@@ -1197,24 +1231,20 @@ namespace FenraNix.UI.Runtime
             {
                 await ShowExceptionAsync(e);
             }
+            // The view shows the members as the command left them.
             RefreshListItems();
-            Refresh();
+            OnModelPropertyChanged(null);
         }
 
         /// <summary>
-        /// A command may have changed the lists' collections or their items in place, raising
-        /// nothing: the view's lists read their rows again, each keeping its focused item where its
-        /// collection still holds it.
+        /// A command may have replaced the lists' collections, or changed them or their items in
+        /// place, raising nothing: the view's lists show their members' collections and read their
+        /// rows again, each keeping its focused item where its collection still holds it.
         /// </summary>
         private void RefreshListItems()
         {
-            foreach (var list in View?.PropertyBindings.Select(x => x.Key).OfType<IListBaseControl>().ToList() ?? new List<IListBaseControl>())
-            {
-                var focused = list.FocusedItem;
-                list.RefreshItems();
-                if (focused != null && !Equals(list.FocusedItem, focused) && ((list.DataSource as DataSourceAdapter)?.DataSource ?? list.DataSource) is System.Collections.IList items && items.Contains(focused))
-                    list.FocusedItem = focused;
-            }
+            foreach (var binding in View?.PropertyBindings.Where(x => x.Key is IListBaseControl).ToList() ?? new List<KeyValuePair<object, UIProperty>>())
+                SetListSource((IListBaseControl)binding.Key, binding.Value.GetValue(ViewModel), true);
         }
 
         private bool IsAnsweredByCommand(UIElementCommand command)

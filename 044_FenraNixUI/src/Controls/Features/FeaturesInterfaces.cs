@@ -8,5 +8,9 @@ namespace FenraNix.UI.Controls.Features
 {
     public interface IToolTipManager
     {
+        /// <summary>
+        /// The text the control shows as its tooltip; null shows none.
+        /// </summary>
+        void SetToolTip(object control, string text);
     }
 }

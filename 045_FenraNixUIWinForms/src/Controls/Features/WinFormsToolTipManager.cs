@@ -16,6 +16,9 @@ namespace FenraNix.UI.WinForms.Controls.Features
             var c = control as Control ?? (control as IControl)?.VisualController.Control as Control;
             if (c != null)
                 _toolTip.SetToolTip(c, text);
+            // The box a control wraps (an editor's text box, which covers it) shows it too.
+            if ((control as IWrappedControl)?.Content is Control inner)
+                _toolTip.SetToolTip(inner, text);
         }
     }
 }
