@@ -43,8 +43,9 @@ namespace Zalledor.App.Tests
             m_app.Run(back.PerformClick);
             Assert.Equal(workspace, m_app.Invoke(() => form.Controls.Cast<Control>().ToList()));
 
+            // Escape pressed in the window as it is, active, with no focus given to it first.
             Open();
-            System.Diagnostics.Process.Start("xdotool", "windowfocus --sync " + m_app.Invoke(() => form.Handle).ToInt64() + " key Escape").WaitForExit();
+            System.Diagnostics.Process.Start("xdotool", "key --window " + m_app.Invoke(() => form.Handle).ToInt64() + " Escape").WaitForExit();
             StartedApp.WaitFor(() => m_app.Invoke(() => form.Controls.Cast<Control>().SequenceEqual(workspace)), "Escape to close the About screen", 20);
         }
 

@@ -448,6 +448,35 @@ namespace Zalledor.App.Tests
             }
         }
 
+        [Fact]
+        public void AReportPagesRibbon_HasOneViewPage_HoldingTheMainWindowsGroupsAndThePages_AndItsItemRunsItsOwnCommand()
+        {
+            var page = AddPage("Zlrep view", "Settings", out var window, out var commands);
+            var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+            var loadDefault = m_app.Invoke(() => commands.OfType<LoadDefaultListReportStateCommand>().Single().Caption);
+            var restoreLast = m_app.Invoke(() => m_app.Command<Zalledor.App.Commands.View.Desktops.RestoreLastDesktopStateCommand>().Caption);
+            // The buttons a person sees on the main window's bars.
+            List<ToolStripItem> Buttons() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
+                .SelectMany(x => x.Items.Cast<ToolStripItem>()).Where(x => x.Visible && x.Placement == ToolStripItemPlacement.Main).ToList());
+            try
+            {
+                // The page's View page is shown as its tab is activated: one View page, the main
+                // window's desktop layout and the page's list layout on it.
+                StartedApp.WaitFor(() => Buttons().Any(x => x.Text == loadDefault), "the page's View group", 20);
+                Assert.Single(Buttons(), x => x.Text == Zalledor.ResourcesClasses.Names.View);
+                Assert.Contains(Buttons(), x => x.Text == restoreLast);
+
+                var layout = control.GridContext;
+                m_app.Run(Buttons().Single(x => x.Text == loadDefault).PerformClick);
+                StartedApp.WaitFor(() => !ReferenceEquals(layout, control.GridContext), "the page's default layout", 20);
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
+
         private ZakladkaRaportowa AddPage(string name, string view, out AppDesktopWindow window, out List<AllarenAppCommand> commands)
         {
             var page = new ZakladkaRaportowa { ID = ListReportManager.Pages.Select(x => x.ID).DefaultIfEmpty(0).Max() + 1, Nazwa = name, NazwaWidoku = view };

@@ -3,7 +3,8 @@
 // two WinForms tool strips (page tabs, then the selected page's items after their group's
 // caption, wrapping to as many rows as they take); clicking a shown item raises its ItemClick,
 // and a changed item updates the strip items that show it. A merged ribbon is hidden and its
-// pages, as they change, show on the ribbon it is merged into. The application-button content
+// pages, as they change, show on the ribbon it is merged into, one named as a page there showing
+// its groups in that page. The application-button content
 // covers the window under a bar with a back button; it or Escape closes it. Backstage and recent
 // views are plain panels with button lists.
 using System;
@@ -212,7 +213,8 @@ namespace DevExpress.XtraBars.Ribbon
         public void BeginUpdateVisual() => _tabs.SuspendLayout();
         public void EndUpdateVisual() { _tabs.ResumeLayout(); RefreshRibbon(); }
 
-        /// <summary>Shows the pages of another ribbon among this ribbon's pages.</summary>
+        /// <summary>Shows the pages of another ribbon among this ribbon's pages; one named as a page
+        /// of this ribbon shows its groups in that page, after the page's own.</summary>
         public virtual void MergeRibbon(RibbonControl ribbon)
         {
             if (ribbon == null || ribbon == this) return;
@@ -225,7 +227,7 @@ namespace DevExpress.XtraBars.Ribbon
             if (ribbon.IsHandleCreated)
                 ribbon.BeginInvoke(new Action(() => { if (ribbon.MergeOwner == null || ribbon.IsDisposed || ribbon.Disposing) return; ribbon.Visible = true; ribbon.Visible = false; }));
             if (ribbon.StatusBar != null) ribbon.StatusBar.Visible = false;
-            MergedPages.AddRange(ribbon.Pages.Cast<RibbonPage>());
+            AddMergedPages();
             RefreshRibbon();
             RaiseMerge(new RibbonMergeEventArgs(ribbon));
         }
@@ -263,7 +265,7 @@ namespace DevExpress.XtraBars.Ribbon
                 form.Controls.Add(_contentBar);
                 _contentBar.BringToFront();
                 c.BringToFront();
-                _contentBar.Back.Select();
+                _contentBar.Back.Focus();
                 Application.AddMessageFilter(_contentBar);
             }
         }
@@ -323,7 +325,15 @@ namespace DevExpress.XtraBars.Ribbon
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData) =>
             Manager.ProcessCommandKeyCore(keyData) || base.ProcessCmdKey(ref msg, keyData);
 
-        private IEnumerable<RibbonPage> AllPages => Pages.Cast<RibbonPage>().Concat(MergedPages.Cast<RibbonPage>());
+        private IEnumerable<RibbonPage> AllPages => Pages.Cast<RibbonPage>().Concat(MergedPages.Cast<RibbonPage>().Where(p => !Pages.Contains(p)));
+
+        /// <summary>The merged ribbon's pages as they show here: one named as a page of this ribbon is that page.</summary>
+        private void AddMergedPages() =>
+            MergedPages.AddRange(MergedRibbon.Pages.Select(p => Pages.FirstOrDefault(o => o.Text == p.Text) ?? p).Distinct());
+
+        /// <summary>A page's groups, then those of the merged ribbon's shown pages of its name.</summary>
+        private IEnumerable<RibbonPageGroup> GroupsOf(RibbonPage page) =>
+            MergedRibbon == null || !Pages.Contains(page) ? page.Groups : page.Groups.Concat(MergedRibbon.Pages.Where(p => p.Visible && p.Text == page.Text).SelectMany(p => p.Groups));
 
         private readonly HashSet<BarItem> _hiddenItems = new HashSet<BarItem>();
 
@@ -372,7 +382,7 @@ namespace DevExpress.XtraBars.Ribbon
             if (header.Count > 0) FillStrip(_tabs.Items, header, false, ToolStripItemAlignment.Right);
             _items.Items.Clear();
             if (_selectedPage != null)
-                foreach (RibbonPageGroup g in _selectedPage.Groups)
+                foreach (var g in GroupsOf(_selectedPage))
                 {
                     if (!g.Visible) continue;
                     if (_items.Items.Count > 0) _items.Items.Add(new ToolStripSeparator());
@@ -387,9 +397,9 @@ namespace DevExpress.XtraBars.Ribbon
         /// <summary>The merged ribbon changed: its pages as they are now show here, the selection staying on them.</summary>
         private void OnMergedRibbonChanged()
         {
-            var onMerged = _selectedPage != null && MergedPages.Contains(_selectedPage);
+            var onMerged = _selectedPage != null && MergedPages.Contains(_selectedPage) && !Pages.Contains(_selectedPage);
             MergedPages.Clear();
-            MergedPages.AddRange(MergedRibbon.Pages.Cast<RibbonPage>());
+            AddMergedPages();
             if (onMerged && !MergedPages.Contains(_selectedPage)) _selectedPage = MergedPages.Cast<RibbonPage>().FirstOrDefault(p => p.Visible) ?? _selectedPage;
             RefreshRibbon();
         }
