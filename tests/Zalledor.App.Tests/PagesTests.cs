@@ -498,5 +498,30 @@ namespace Zalledor.App.Tests
                 return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.Definition is ReportPageWindowDefinition && x.Definition.Caption == name), true);
             });
         }
+
+        [Fact]
+        public void AReportPagesOrderColumnChooser_ShowsNoColumnHeaders()
+        {
+            var page = AddPage("Zlrep chooser", "Tb_klient", out var window, out var commands);
+            try
+            {
+                // List settings › Order › Add: the chooser lists the view's columns, without headers.
+                var settings = m_app.Open(commands.OfType<ShowListReportSettingsCommand>().Single().Execute);
+                var tabs = settings.Find<DevExpress.XtraTab.XtraTabControl>();
+                m_app.Invoke(() => tabs.SelectedTabPage = tabs.TabPages[1]);
+                var chooser = m_app.Open(() => StartedApp.All(tabs.TabPages[1]).OfType<DevExpress.XtraEditors.SimpleButton>().First(x => x.Text == "Add").PerformClick());
+                var list = m_app.Invoke(() => StartedApp.All(chooser.Find<GridControl>()).OfType<DataGridView>().Single());
+                StartedApp.WaitFor(() => m_app.Invoke(() => list.RowCount) > 0, "the chooser's columns", 20);
+                var headers = m_app.Invoke(() => list.ColumnHeadersVisible);
+                chooser.Close();
+                settings.Close();
+                Assert.False(headers);
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
     }
 }

@@ -529,5 +529,74 @@ namespace Zalledor.App.Tests
                 window.Close();
             }
         }
+
+        [Fact]
+        public void ALayoutsChild_GivenAContentAndStylesInItsCells_IsKeptByOk()
+        {
+            // Real clicks and keys, where the control draws the area.
+            void Click(Control c, System.Drawing.Rectangle area)
+            {
+                var r = m_app.Invoke(() => c.RectangleToScreen(area));
+                System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click 1").WaitForExit();
+            }
+            void Key(string key) => System.Diagnostics.Process.Start("xdotool", "key " + key).WaitForExit();
+            Form Popup() => m_app.Invoke(() => Application.OpenForms.OfType<DevExpress.XtraEditors.PopupBaseForm>().FirstOrDefault(x => x.Visible));
+            GridControl Lowest(Form form) => m_app.Invoke(() => StartedApp.All(form).OfType<GridControl>().OrderBy(x => x.RectangleToScreen(x.ClientRectangle).Top).Last());
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                var row = m_app.Rows(views).FindIndex(x => x.Values.Contains("Klienci"));
+                m_app.Run(() => ((GridView)StartedApp.All(views).OfType<GridControl>().First().MainView).FocusedRowHandle = row);
+                XtraTabPage page = null;
+                StartedApp.WaitFor(() => (page = m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabPage>().FirstOrDefault(x => x.Text == "Layouts"))) != null, "the view's layouts");
+                m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabControl>().Single(x => x.TabPages.Contains(page)).SelectedTabPage = page);
+                m_app.Invoke(StartedApp.All(page).OfType<Button>().Single(x => x.Text == "Add").PerformClick);
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(page).OfType<Button>().Any(x => x.Text == "EditLayoutTemplate")), "the layout's details");
+                Action edit = () => StartedApp.All(page).OfType<Button>().Single(x => x.Text == "EditLayoutTemplate").PerformClick();
+                var designer = m_app.Open(edit);
+                // A child added by the Add of the Children list (the lowest).
+                var children = Lowest(designer.Form);
+                m_app.Invoke(StartedApp.All(children.Parent).OfType<Button>().First(x => x.Text == "Add").PerformClick);
+                StartedApp.WaitFor(() => m_app.Rows(children).Count == 1, "the child added");
+                // Its cells' drop-downs opened as a user opens them: the cell clicked, then F2.
+                var grid = m_app.Invoke(() => StartedApp.All(children).OfType<DataGridView>().Single());
+                void Edit(string column)
+                {
+                    Click(grid, m_app.Invoke(() => grid.GetCellDisplayRectangle(grid.Columns[column].Index, 0, false)));
+                    Key("F2");
+                    StartedApp.WaitFor(() => Popup() != null, column + "'s drop-down", 20);
+                }
+                // The Content: a column of the view's tree, its node clicked, then Enter.
+                Edit("Content");
+                var tree = m_app.Invoke(() => StartedApp.All(Popup()).OfType<TreeView>().Single());
+                Click(tree, m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == "Nazwa").Bounds));
+                Key("Return");
+                StartedApp.WaitFor(() => Popup() == null, "the content chosen", 20);
+                // The styles: an item of their lists clicked.
+                foreach (var (column, item) in new[] { ("FontStyle", "Body 1"), ("TextColorStyle", "Primary") })
+                {
+                    Edit(column);
+                    var list = m_app.Invoke(() => StartedApp.All(Popup()).OfType<DataGridView>().Single());
+                    var index = m_app.Rows(Popup()).FindIndex(x => x.Values.Contains(item));
+                    Click(list, m_app.Invoke(() => list.GetCellDisplayRectangle(0, index, false)));
+                    StartedApp.WaitFor(() => Popup() == null, item + " chosen", 20);
+                }
+                m_app.Run(Button(designer, "Ok"));
+                StartedApp.WaitFor(() => !m_app.Invoke(() => designer.Form.Visible), "the layout designer to close");
+
+                // Opened again, the designer shows the child kept.
+                designer = m_app.Open(edit);
+                var kept = m_app.Rows(Lowest(designer.Form)).Single();
+                designer.Close();
+                Assert.Equal("Nazwa,Body 1,Primary", kept["Content"] + "," + kept["FontStyle"] + "," + kept["TextColorStyle"]);
+            }
+            finally
+            {
+                window.Close();
+                var view = m_app.Invoke(() => ListReportManager.CompanyUnitManager.Model.Views.Single(x => x.Name == "Klienci"));
+                m_app.Invoke(((System.Collections.IList)view.GetType().GetProperty("Layouts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).Clear);
+            }
+        }
     }
 }

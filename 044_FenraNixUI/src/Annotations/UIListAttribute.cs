@@ -15,7 +15,7 @@ namespace FenraNix.UI.Annotations
         public string EditableProperty { get; set; }
         public bool ShowMenu { get; set; } = UIFrameworkConfig.ListAttributeShowMenuDefault;
         public bool ShowFind { get; set; }
-        public bool ShowColumns { get; set; }
+        public bool ShowColumns { get; set; } = true;
         public bool AllowSorting { get; set; } = true;
         public UIListSelectMode SelectMode { get; set; }
         public string FocusedRowProperty { get; set; }

@@ -434,6 +434,9 @@ namespace FenraNix.UI.Design
             {
                 control.AllowSorting = settings.AllowSorting;
                 AddColumns(control, settings);
+                // A list marked ShowColumns = false shows no column headers.
+                if (!settings.ShowColumns)
+                    control.ColumnHeadersVisible = false;
             }
             ShowFind(control, settings);
             Builder.AddPropertyBinding(control, model.Property);

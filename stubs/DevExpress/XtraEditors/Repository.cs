@@ -221,6 +221,8 @@ namespace DevExpress.XtraEditors.Repository
         public PopupContainerControl PopupControl { get; set; }
         public event QueryDisplayTextEventHandler QueryDisplayText;
         public event QueryResultValueEventHandler QueryResultValue;
+        /// <summary>The text QueryDisplayText gives the value.</summary>
+        public override string GetDisplayText(object editValue) => RaiseQueryDisplayText(this, editValue, base.GetDisplayText(editValue)) ?? "";
         internal string RaiseQueryDisplayText(object sender, object value, string text)
         {
             var e = new QueryDisplayTextEventArgs(value, text);

@@ -731,7 +731,54 @@ namespace DevExpress.XtraGrid.Views.Base
             var args = new CancelEventArgs { Cancel = !IsValidRowHandle(HandleOf(e.RowIndex)) };
             ShowingEditor?.Invoke(this, args);
             e.Cancel = args.Cancel;
+            // A popup container column's cell is edited in its popup, not typed into.
+            if (!e.Cancel && _focusedColumn?.RealColumnEdit is RepositoryItemPopupContainerEdit popup)
+            {
+                e.Cancel = true;
+                ShowPopupEditor(HandleOf(e.RowIndex), _focusedColumn, popup, GridControl.Grid.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false));
+            }
             if (!e.Cancel) ShownEditor?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Opens the column editor's popup under the cell; as it closes, the value the editor gives
+        /// (QueryResultValue) is the cell's.
+        /// </summary>
+        private void ShowPopupEditor(int rowHandle, GridColumn column, RepositoryItemPopupContainerEdit item, Rectangle cell)
+        {
+            var g = GridControl.Grid;
+            var edit = new InplacePopupEdit(item) { Bounds = cell, Visible = false, EditValue = GetRowCellValue(rowHandle, column) };
+            g.Controls.Add(edit);
+            edit.ShowPopup();
+            edit.PopupForm.FormClosed += (s, a) =>
+            {
+                var value = item.RaiseQueryResultValue(edit, edit.EditValue);
+                g.Controls.Remove(edit);
+                edit.Dispose();
+                // The grid has the focus back, as before the popup.
+                g.FindForm()?.Activate();
+                g.Focus();
+                if (!Equals(value, GetRowCellValue(rowHandle, column))) SetRowCellValueCore(rowHandle, column, value, true);
+            };
+        }
+
+        /// <summary>The editor of a popup container's cell: its popup shows the column editor's control.</summary>
+        private sealed class InplacePopupEdit : PopupBaseEdit
+        {
+            private readonly RepositoryItemPopupContainerEdit _item;
+            public InplacePopupEdit(RepositoryItemPopupContainerEdit item) { _item = item; }
+
+            protected override void FillPopup(PopupBaseForm form)
+            {
+                var control = _item.PopupControl;
+                form.ClientSize = control.Size;
+                control.Dock = DockStyle.Fill;
+                control.OwnerEdit = this;
+                form.Controls.Add(control);
+                // The control outlives the popup (the next one shows it again).
+                form.FormClosing += (s, e) => { form.Controls.Remove(control); control.OwnerEdit = null; };
+                _item.RaisePopup(this);
+            }
         }
 
         private void OnCellEndEdit(object sender, DataGridViewCellEventArgs e) => HiddenEditor?.Invoke(this, EventArgs.Empty);

@@ -110,8 +110,9 @@ namespace FenraNix.Reports.UI.ViewModels
                 Column = x.Column,
                 ColumnSpan = x.ColumnSpan,
                 Content = x.Content.Clone(),
-                FontStyleName = x.FontStyle.ToString(),
-                TextColorStyleName = x.TextColorStyle.Name,
+                // The styles' names, by which the layout is read back.
+                FontStyleName = FontStylesDataSource.FirstOrDefault(y => y.Item1 == x.FontStyle)?.Item2,
+                TextColorStyleName = TextColorStylesDataSource.FirstOrDefault(y => y.Item1 == x.TextColorStyle)?.Item2,
                 DefaultText = x.DefaultText,
                 VerticalAlignment = x.VerticalAlignment,
                 HorizontalAlignment = x.HorizontalAlignment

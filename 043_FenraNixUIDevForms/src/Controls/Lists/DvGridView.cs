@@ -1199,11 +1199,11 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         private void View_CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
         {
             var cell = GetCell(e.Column, e.ListSourceRowIndex);
-            if (cell == null)
+            // A dictionary column shows its item's text, as its editor gives it.
+            if (cell == null || e.Column.ColumnEdit is RepositoryItemPopupContainerEdit)
                 return;
 
-            // The cell caption always replaces the formatted value, including when the caption is
-            // null.
+            // The cell caption replaces the formatted value, including when the caption is null.
             e.DisplayText = cell.Caption;
         }
         private void View_CustomDrawCell(object sender, RowCellCustomDrawEventArgs e)

@@ -42,6 +42,7 @@ namespace FenraNix.UI.Design.Controls
             settings.ReadOnly = attribute.ReadOnly;
             settings.ShowMenu = attribute.ShowMenu;
             settings.ShowFind = attribute.ShowFind;
+            settings.ShowColumns = attribute.ShowColumns;
             settings.AllowSorting = attribute.AllowSorting;
             settings.SelectMode = attribute.SelectMode;
             settings.FocusedItemMember = attribute.FocusedItemProperty ?? attribute.FocusedRowProperty;

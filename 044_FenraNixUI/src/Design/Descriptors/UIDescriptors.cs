@@ -247,6 +247,7 @@ namespace FenraNix.UI.Design.Descriptors
         public bool ReadOnly { get; set; }
         public bool ShowMenu { get; set; }
         public bool ShowFind { get; set; }
+        public bool ShowColumns { get; set; } = true;
         public bool AllowSorting { get; set; }
         public UIListSelectMode SelectMode { get; set; }
         public string FocusedItemMember { get; set; }
