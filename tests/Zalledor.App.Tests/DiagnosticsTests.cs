@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -85,10 +86,13 @@ namespace Zalledor.App.Tests
             var console = m_app.Open(m_app.Command<ShowObjectBrowserCommand>().Execute, 20);
             try
             {
-                var tree = console.Find<TreeView>();
-                var node = m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == "CommandProvider"));
-                m_app.Run(node.Expand);
-                Assert.Contains("m_commands", m_app.Invoke(() => node.Nodes.Cast<TreeNode>().Select(x => x.Text).ToList()));
+                var tree = console.Find<DevExpress.XtraTreeList.TreeList>();
+                var rows = m_app.Invoke(() => tree.Controls.OfType<DataGridView>().Single());
+                List<string> Names() => m_app.Invoke(() => Enumerable.Range(0, rows.RowCount).Select(i => Convert.ToString(rows.Rows[i].Cells[0].FormattedValue)).ToList());
+                var index = Names().IndexOf("CommandProvider");
+                var node = m_app.Invoke(() => tree.Nodes[index]);
+                m_app.Run(() => node.Expanded = true);
+                Assert.Contains("m_commands", Names());
             }
             finally
             {

@@ -184,10 +184,42 @@ namespace Zalledor.App.Tests
                 StartedApp.WaitFor(() => (tree = payroll.Find<TreeList>()) != null && m_app.Invoke(() => tree.Nodes.Count) == 1, "the analyses' tree");
                 Assert.Equal(new[] { "Analiza", "Suma" }, m_app.Invoke(() => tree.Columns.Cast<DevExpress.XtraTreeList.Columns.TreeListColumn>().Where(x => x.Visible).OrderBy(x => x.VisibleIndex).Select(x => x.Caption).ToList()));
 
-                var analysis = m_app.Open(() => { tree.FocusedNode = tree.Nodes[0]; PressEnter(tree.Controls.OfType<TreeView>().Single()); });
+                var analysis = m_app.Open(() => { tree.FocusedNode = tree.Nodes[0]; PressEnter(tree.Controls.OfType<DataGridView>().Single()); });
                 var row = Assert.Single(m_app.Rows(analysis.Form));
                 analysis.Close();
                 Assert.Equal("Do wypłaty", row["Name"]);
+            }
+            finally
+            {
+                payroll.Close();
+                module.Close();
+            }
+        }
+
+        [Fact]
+        public void PaymentAnalysis_TreeShowsTheSumUnderItsCaption_AndADoubleClickOnARowsIndicatorOpensTheAnalysis()
+        {
+            var employee = Sql("INSERT INTO hr_employeemodel (nazwisko, imie) VALUES ('Wskazany', 'Jan') RETURNING id");
+            var agreement = Sql("INSERT INTO hr_agreement (employeeid, symbol) VALUES ({0}, 'UOP/W') RETURNING id", employee);
+            Sql("INSERT INTO hr_payment (agreementid, analysis) VALUES ({0}, {1}) RETURNING id", agreement, "[{\"Key\":\"NETTO\",\"Value\":[{\"Lp\":1,\"Name\":\"Na konto\",\"Value\":12.25}]}]");
+            var module = OpenModule();
+            var payroll = m_app.Open(module.Find<Button>(x => x.Text == "Płace").PerformClick);
+            try
+            {
+                var grid = payroll.Find<DevExpress.XtraGrid.GridControl>();
+                m_app.Invoke(() => { FocusRow(grid, "Agreement", "UOP/W"); PressEnter(grid.Controls.OfType<DataGridView>().Single()); });
+                DataGridView rows = null;
+                StartedApp.WaitFor(() => (rows = payroll.Find<TreeList>()?.Controls.OfType<DataGridView>().Single()) != null && m_app.Invoke(() => rows.RowCount) == 1, "the analyses' tree");
+                // What the tree shows: each column's caption over the analysis' cell.
+                var shown = m_app.Invoke(() => string.Join(" | ", rows.Columns.Cast<DataGridViewColumn>().Select(x => x.HeaderText + ": " + rows.Rows[0].Cells[x.Index].FormattedValue)));
+                Assert.Equal("Analiza: Do wypłaty | Suma: 12,25", shown);
+
+                var indicator = m_app.Invoke(() => rows.RectangleToScreen(rows.GetCellDisplayRectangle(-1, 0, false)));
+                System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {indicator.X + indicator.Width / 2} {indicator.Y + indicator.Height / 2} click --repeat 2 --delay 80 1").WaitForExit();
+                var analysis = m_app.Dialog();
+                var row = Assert.Single(m_app.Rows(analysis.Form));
+                analysis.Close();
+                Assert.Equal("Na konto", row["Name"]);
             }
             finally
             {

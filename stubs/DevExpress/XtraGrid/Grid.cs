@@ -69,6 +69,8 @@ namespace DevExpress.XtraGrid
             Grid.KeyDown += (s, e) => RaiseEditorKeyDown(e);
             // The grid takes the focus as one control: its rows' getting it is its own.
             Grid.GotFocus += (s, e) => OnGotFocus(e);
+            // A click focuses the grid (Mono's click leaves the keyboard with a control a screen change took away).
+            Grid.MouseDown += (s, e) => Grid.Focus();
         }
 
         public event EventHandler DataSourceChanged;

@@ -1,8 +1,10 @@
 // Plain stand-in for DevExpress v19.2 WinForms (not served here): DevExpress.XtraTreeList.
 // The tree list builds nodes with parent/child from its data source (a flat list with key and
 // parent fields, a list of rows, or child lists supplied through the VirtualTreeGetChildNodes
-// event, a virtual node's children read when it is expanded) and shows them in a WinForms TreeView
-// with the first visible column's text.
+// event, a virtual node's children read when it is shown, so that its expander shows only when it
+// has any) and shows them in a WinForms DataGridView: a row per shown node under the visible
+// columns' captions, the first column indented by the node's level after its expander, and the row
+// header as the row indicator.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -215,10 +217,19 @@ namespace DevExpress.XtraTreeList
         public static DXDragEventArgs GetDXDragEventArgs(this DragEventArgs args, TreeList tree) => new DXDragEventArgs(args, tree);
     }
 
-    /// <summary>A tree of data records with columns, shown in a WinForms TreeView.</summary>
+    /// <summary>A tree of data records with columns, shown in a WinForms DataGridView.</summary>
     public class TreeList : Control, ISupportInitialize
     {
-        private readonly TreeView _view = new TreeView { Dock = DockStyle.Fill, HideSelection = false, FullRowSelect = true };
+        private const int LevelIndent = 16;
+        private readonly NodeGrid _view;
+        private readonly List<TreeListNode> _shown = new List<TreeListNode>();
+        private int _sync;
+        private bool _columnsChanged = true;
+        private ImageList _stateImages;
+        private LineStyle _treeLineStyle = LineStyle.Percent50;
+        private TreeListNode _dragNode;
+        private Point _dragFrom;
+        private bool _pushing;
         private object _dataSource;
         private TreeListNode _focusedNode;
         private TreeListColumn _focusedColumn;
@@ -231,18 +242,49 @@ namespace DevExpress.XtraTreeList
         public TreeList()
         {
             Nodes = new TreeListNodes(this, null);
+            _view = new NodeGrid(this)
+            {
+                Dock = DockStyle.Fill,
+                VirtualMode = true,
+                AllowUserToAddRows = false,
+                AllowUserToDeleteRows = false,
+                AllowUserToResizeRows = false,
+                AutoGenerateColumns = false,
+                RowHeadersWidth = 24,
+                SelectionMode = DataGridViewSelectionMode.FullRowSelect,
+                MultiSelect = false,
+                BackgroundColor = SystemColors.Window,
+            };
             Controls.Add(_view);
-            _view.AfterSelect += (s, e) => { if (_updateCount == 0 && e.Node?.Tag is TreeListNode n) SetFocusedNode(n); };
-            _view.KeyDown += (s, e) => OnKeyDown(e);
-            _view.MouseDown += (s, e) => OnMouseDown(DXMouseEventArgs.GetMouseArgs(e));
-            _view.MouseUp += (s, e) => { OnMouseUp(DXMouseEventArgs.GetMouseArgs(e)); if (e.Button == MouseButtons.Right) ShowMenu(e.Location); };
-            _view.MouseDoubleClick += (s, e) => OnMouseDoubleClick(e);
-            _view.ItemDrag += (s, e) => { if (OptionsDragAndDrop.DragNodesMode != DragNodesMode.None && e.Item is TreeNode tn && tn.Tag is TreeListNode n) DoDragDrop(new DataObject(typeof(TreeListNode).FullName, n), DragDropEffects.Move | DragDropEffects.Copy); };
+            _view.CellValueNeeded += (s, e) => e.Value = e.RowIndex < _shown.Count ? CellText(_shown[e.RowIndex], ColumnOf(e.ColumnIndex)) : null;
+            _view.CellValuePushed += OnCellValuePushed;
+            _view.CellFormatting += OnCellFormatting;
+            _view.CellPainting += OnCellPainting;
+            _view.CellBeginEdit += OnCellBeginEdit;
+            _view.CellEndEdit += (s, e) => RaiseHiddenEditor();
+            _view.CurrentCellChanged += (s, e) =>
+            {
+                if (_sync > 0 || _view.CurrentCell == null || _view.CurrentCell.RowIndex >= _shown.Count) return;
+                _focusedColumn = ColumnOf(_view.CurrentCell.ColumnIndex) ?? _focusedColumn;
+                SetFocusedNode(_shown[_view.CurrentCell.RowIndex]);
+            };
+            _view.PreviewKeyDown += (s, e) => OnPreviewKeyDown(e);
+            // A click focuses the list: Mono's click only makes it its form's active control, which
+            // leaves the keyboard with a control a screen change has taken away.
+            _view.MouseDown += (s, e) => { _view.Focus(); _dragNode = e.Button == MouseButtons.Left ? CalcHitInfo(e.Location).Node : null; _dragFrom = e.Location; OnMouseDown(DXMouseEventArgs.GetMouseArgs(e)); };
+            _view.MouseMove += OnViewMouseMove;
+            _view.MouseUp += (s, e) => { _dragNode = null; OnMouseUp(DXMouseEventArgs.GetMouseArgs(e)); if (e.Button == MouseButtons.Right) ShowMenu(e.Location); };
+            _view.MouseClick += (s, e) => { var hit = CalcHitInfo(e.Location); if (e.Button == MouseButtons.Left && hit.HitInfoType == HitInfoType.Button) hit.Node.Expanded = !hit.Node.Expanded; };
+            _view.MouseDoubleClick += (s, e) =>
+            {
+                OnMouseDoubleClick(e);
+                // A double-click on a parent's cell that opened no editor expands or collapses it.
+                var hit = CalcHitInfo(e.Location);
+                if (hit.InRowCell && hit.Node.HasChildren && !_view.IsCurrentCellInEditMode) hit.Node.Expanded = !hit.Node.Expanded;
+            };
             _view.DragOver += (s, e) => OnDragOver(e);
             _view.DragDrop += (s, e) => OnDragDrop(e);
             _view.DragLeave += (s, e) => OnDragLeave(e);
-            _view.AfterLabelEdit += OnAfterLabelEdit;
-            _view.BeforeExpand += OnBeforeExpand;
         }
 
         public event VirtualTreeGetChildNodesEventHandler VirtualTreeGetChildNodes;
@@ -268,10 +310,11 @@ namespace DevExpress.XtraTreeList
         public TreeListAppearanceCollection Appearance { get; } = new TreeListAppearanceCollection();
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public BorderStyles BorderStyle { get => _view.BorderStyle == System.Windows.Forms.BorderStyle.None ? BorderStyles.NoBorder : BorderStyles.Default; set => _view.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
-        public LineStyle TreeLineStyle { get => _view.ShowLines ? LineStyle.Percent50 : LineStyle.None; set => _view.ShowLines = value != LineStyle.None; }
+        /// <summary>Whether dotted lines join a node's expander to its parent's.</summary>
+        public LineStyle TreeLineStyle { get => _treeLineStyle; set { _treeLineStyle = value; _view.Invalidate(); } }
         public string KeyFieldName { get; set; } = "ID";
         public string ParentFieldName { get; set; } = "ParentID";
-        public object StateImageList { get => _view.StateImageList; set => _view.StateImageList = value as ImageList; }
+        public object StateImageList { get => _stateImages; set { _stateImages = value as ImageList; _view.Invalidate(); } }
         public object SelectImageList { get; set; }
         public EditorContainerHelper EditorHelper => _editorHelper ?? (_editorHelper = CreateHelper());
         private EditorContainerHelper _editorHelper;
@@ -281,8 +324,8 @@ namespace DevExpress.XtraTreeList
 
         public int TopVisibleNodeIndex
         {
-            get => _view.TopNode != null ? GetVisibleIndexByNode(_view.TopNode.Tag as TreeListNode) : 0;
-            set { var n = GetNodeByVisibleIndex(value); if (n?.Shown != null) _view.TopNode = n.Shown; }
+            get => Math.Max(0, _view.FirstDisplayedScrollingRowIndex);
+            set { if (value >= 0 && value < _view.RowCount) _view.FirstDisplayedScrollingRowIndex = value; }
         }
 
         public object DataSource
@@ -308,7 +351,7 @@ namespace DevExpress.XtraTreeList
             set
             {
                 SetFocusedNode(value);
-                if (value?.Shown != null && _view.SelectedNode != value.Shown) _view.SelectedNode = value.Shown;
+                ShowFocus();
             }
         }
 
@@ -328,14 +371,14 @@ namespace DevExpress.XtraTreeList
 
         public void BeginInit() => BeginUpdate();
         public void EndInit() => EndUpdate();
-        public virtual void BeginUpdate() { if (_updateCount++ == 0) _view.BeginUpdate(); }
+        public virtual void BeginUpdate() => _updateCount++;
         public virtual void EndUpdate()
         {
             if (_updateCount == 0) return;
-            if (--_updateCount == 0) { _view.EndUpdate(); RebuildView(); }
+            if (--_updateCount == 0) RebuildView();
         }
-        public void BeginExpandCollapse() => _view.BeginUpdate();
-        public void EndExpandCollapse() => _view.EndUpdate();
+        public void BeginExpandCollapse() => BeginUpdate();
+        public void EndExpandCollapse() => EndUpdate();
         public void ForceInitialize() => RefreshDataSource();
 
         protected override void OnCreateControl()
@@ -363,7 +406,7 @@ namespace DevExpress.XtraTreeList
             }
         }
 
-        internal void OnColumnsChanged() => RebuildView();
+        internal void OnColumnsChanged() { _columnsChanged = true; RebuildView(); }
 
         // Data ---------------------------------------------------------------------------------
         /// <summary>Rebuilds the nodes from the data source.</summary>
@@ -419,17 +462,6 @@ namespace DevExpress.XtraTreeList
             node.ChildrenUnread = false;
             AddVirtualChildren(node.Nodes, node.Record);
             SortNodes(node.Nodes);
-        }
-
-        /// <summary>A virtual node shown with a blank child until expanded: its children are read and shown.</summary>
-        private void OnBeforeExpand(object sender, TreeViewCancelEventArgs e)
-        {
-            if (!(e.Node.Tag is TreeListNode n) || e.Node.Nodes.Count != 1 || e.Node.Nodes[0].Tag != null) return;
-            ReadChildren(n);
-            _view.BeginUpdate();
-            e.Node.Nodes.Clear();
-            AddShown(e.Node.Nodes, n.Nodes);
-            _view.EndUpdate();
         }
 
         private void AddListNodes()
@@ -514,12 +546,12 @@ namespace DevExpress.XtraTreeList
         public string GetDisplayText(TreeListNode node, TreeListColumn column)
         {
             var value = GetRowCellValue(node, column);
-            return column?.Format.FormatType != FormatType.None ? column.Format.GetDisplayText(value) : Convert.ToString(value, CultureInfo.CurrentCulture);
+            return column?.Format.FormatType != FormatType.None ? column.Format.GetDisplayText(value) : column.RealColumnEdit.GetDisplayText(value);
         }
 
         protected void RefreshVirtualCellCore(TreeListNode node, TreeListColumn column) => RefreshNode(node);
         public void RefreshCell(TreeListNode node, TreeListColumn column) => RefreshNode(node);
-        public void RefreshNode(TreeListNode node) { if (node?.Shown != null) node.Shown.Text = NodeText(node); }
+        public void RefreshNode(TreeListNode node) { var row = _shown.IndexOf(node); if (row >= 0) _view.InvalidateRow(row); }
         protected virtual void LayoutChanged() => RebuildView();
 
         // Find / filter --------------------------------------------------------------------------
@@ -570,21 +602,41 @@ namespace DevExpress.XtraTreeList
         // Hit test and menus --------------------------------------------------------------------------
         public TreeListHitInfo CalcHitInfo(Point point)
         {
-            var info = new TreeListHitInfo();
-            var hit = _view.HitTest(point);
-            if (hit.Node?.Tag is TreeListNode n)
+            var info = new TreeListHitInfo { HitInfoType = HitInfoType.Empty };
+            var hit = _view.HitTest(point.X, point.Y);
+            if (hit.Type == DataGridViewHitTestType.ColumnHeader) { info.HitInfoType = HitInfoType.Column; info.Column = ColumnOf(hit.ColumnIndex); }
+            else if (hit.Type == DataGridViewHitTestType.TopLeftHeader) info.HitInfoType = HitInfoType.ColumnPanel;
+            else if ((hit.Type == DataGridViewHitTestType.Cell || hit.Type == DataGridViewHitTestType.RowHeader) && hit.RowIndex < _shown.Count)
             {
-                info.Node = n;
-                info.Column = FocusedColumn;
-                info.Bounds = RectangleToClient(_view.RectangleToScreen(new Rectangle(0, hit.Node.Bounds.Top, _view.ClientSize.Width, hit.Node.Bounds.Height)));
-                info.HitInfoType = hit.Location == TreeViewHitTestLocations.Indent ? HitInfoType.RowIndicator
-                    : hit.Location == TreeViewHitTestLocations.PlusMinus ? HitInfoType.Button : HitInfoType.Cell;
+                info.Node = _shown[hit.RowIndex];
+                info.Column = hit.Type == DataGridViewHitTestType.Cell ? ColumnOf(hit.ColumnIndex) ?? FocusedColumn : FocusedColumn;
+                info.Bounds = _view.GetRowDisplayRectangle(hit.RowIndex, false);
+                var cell = _view.GetCellDisplayRectangle(0, hit.RowIndex, false);
+                var expander = new Rectangle(cell.X + info.Node.Level * LevelIndent, cell.Y, LevelIndent, cell.Height);
+                info.HitInfoType = hit.Type == DataGridViewHitTestType.RowHeader ? HitInfoType.RowIndicator
+                    : hit.ColumnIndex == 0 && info.Node.HasChildren && expander.Contains(point) ? HitInfoType.Button : HitInfoType.Cell;
             }
-            else info.HitInfoType = HitInfoType.Empty;
             return info;
         }
 
-        internal bool IsUpperHalf(TreeListNode node, Point p) => node.Shown != null && p.Y < node.Shown.Bounds.Top + node.Shown.Bounds.Height / 2;
+        internal bool IsUpperHalf(TreeListNode node, Point p)
+        {
+            var row = _shown.IndexOf(node);
+            if (row < 0) return false;
+            var bounds = _view.GetRowDisplayRectangle(row, false);
+            return p.Y < bounds.Top + bounds.Height / 2;
+        }
+
+        /// <summary>A node dragged by the mouse beyond the drag size starts dragging it (when nodes may be dragged).</summary>
+        private void OnViewMouseMove(object sender, MouseEventArgs e)
+        {
+            if (_dragNode == null || OptionsDragAndDrop.DragNodesMode == DragNodesMode.None) return;
+            var size = SystemInformation.DragSize;
+            if (Math.Abs(e.X - _dragFrom.X) <= size.Width / 2 && Math.Abs(e.Y - _dragFrom.Y) <= size.Height / 2) return;
+            var node = _dragNode;
+            _dragNode = null;
+            DoDragDrop(new DataObject(typeof(TreeListNode).FullName, node), DragDropEffects.Move | DragDropEffects.Copy);
+        }
 
         private void ShowMenu(Point p)
         {
@@ -602,31 +654,35 @@ namespace DevExpress.XtraTreeList
         protected virtual bool GetCanShowEditor(int rowIndex, int cellIndex, TreeListColumn column) =>
             OptionsBehavior.Editable && !OptionsBehavior.ReadOnly && column != null && column.OptionsColumn.AllowEdit;
 
-        /// <summary>Edits the focused node's text in place (first visible column).</summary>
+        /// <summary>Edits the focused node's focused cell in place.</summary>
         public void ShowEditor()
         {
-            if (!CanShowEditor || FocusedNode?.Shown == null) return;
-            _view.LabelEdit = true;
-            FocusedNode.Shown.BeginEdit();
-            ShownEditor?.Invoke(this, EventArgs.Empty);
+            if (!CanShowEditor || !ShowFocus()) return;
+            _view.BeginEdit(true);
         }
 
-        public void PostEditor() { if (FocusedNode?.Shown?.IsEditing == true) FocusedNode.Shown.EndEdit(false); }
+        // Not while the value the editor ends with is being set (its handlers post it again).
+        public void PostEditor() { if (!_pushing && _view.IsCurrentCellInEditMode) _view.EndEdit(); }
         public void CloseEditor() => PostEditor();
 
-        private void OnAfterLabelEdit(object sender, NodeLabelEditEventArgs e)
+        private void OnCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
         {
-            _view.LabelEdit = false;
-            if (e.Label != null && e.Node.Tag is TreeListNode n && FocusedColumn != null)
+            var column = ColumnOf(e.ColumnIndex);
+            e.Cancel = column == null || e.RowIndex >= _shown.Count || !GetCanShowEditor(_shown[e.RowIndex].Id, column.AbsoluteIndex, column);
+            if (!e.Cancel) ShownEditor?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void OnCellValuePushed(object sender, DataGridViewCellValueEventArgs e)
+        {
+            var column = ColumnOf(e.ColumnIndex);
+            if (column == null || e.RowIndex >= _shown.Count) return;
+            _pushing = true;
+            try { SetRowCellValue(_shown[e.RowIndex], column, e.Value); OnActiveEditor_ValueChanged(this, EventArgs.Empty); }
+            catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
             {
-                try { SetRowCellValue(n, FocusedColumn, e.Label); OnActiveEditor_ValueChanged(this, EventArgs.Empty); }
-                catch (Exception ex) when (ex is FormatException || ex is ArgumentException || ex is InvalidCastException)
-                {
-                    e.CancelEdit = true;
-                    RaiseInvalidValueException(new InvalidValueExceptionEventArgs(ex.Message, e.Label));
-                }
+                RaiseInvalidValueException(new InvalidValueExceptionEventArgs(ex.Message, e.Value));
             }
-            RaiseHiddenEditor();
+            finally { _pushing = false; }
         }
 
         protected virtual void RaiseInvalidValueException(InvalidValueExceptionEventArgs e) { }
@@ -637,44 +693,148 @@ namespace DevExpress.XtraTreeList
         protected virtual int CalcNodeAutoHeight(RowInfo ri, int nodeHeight, Internal.IHeaderObjectCollection headers, bool even, bool includeColumnIndent, AppearanceObject additionalApp) => nodeHeight;
 
         // View ----------------------------------------------------------------------------------------
-        private string NodeText(TreeListNode node)
-        {
-            var column = Columns.Cast<TreeListColumn>().Where(c => c.Visible).OrderBy(c => c.VisibleIndex).FirstOrDefault();
-            return column != null ? GetDisplayText(node, column) : Convert.ToString(node.Record, CultureInfo.CurrentCulture);
-        }
+        private IEnumerable<TreeListColumn> VisibleColumns() => Columns.Cast<TreeListColumn>().Where(c => c.Visible).OrderBy(c => c.VisibleIndex);
+
+        private TreeListColumn ColumnOf(int viewColumn) => viewColumn >= 0 && viewColumn < _view.Columns.Count ? _view.Columns[viewColumn].Tag as TreeListColumn : null;
+
+        /// <summary>A cell's text: its column's display text, or the record's own text in a tree without columns.</summary>
+        private string CellText(TreeListNode node, TreeListColumn column) =>
+            column != null ? GetDisplayText(node, column) : Convert.ToString(node.Record, CultureInfo.CurrentCulture);
 
         internal void RebuildView()
         {
             if (_updateCount > 0) return;
-            _view.BeginUpdate();
+            // Reading the shown nodes' children may add columns: they are laid out once it ends.
+            _updateCount++;
+            _shown.Clear();
+            try { AddShown(Nodes); }
+            finally { _updateCount--; }
+            _sync++;
             try
             {
-                _view.Nodes.Clear();
-                AddShown(_view.Nodes, Nodes);
-                _view.ShowRootLines = true;
-                if (_focusedNode?.Shown != null) _view.SelectedNode = _focusedNode.Shown;
+                _view.ColumnHeadersVisible = OptionsView.ShowColumns;
+                _view.RowHeadersVisible = OptionsView.ShowIndicator;
+                _view.AutoSizeColumnsMode = OptionsView.AutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
+                _view.CellBorderStyle = OptionsView.ShowHorzLines && OptionsView.ShowVertLines ? DataGridViewCellBorderStyle.Single
+                    : OptionsView.ShowHorzLines ? DataGridViewCellBorderStyle.SingleHorizontal
+                    : OptionsView.ShowVertLines ? DataGridViewCellBorderStyle.SingleVertical : DataGridViewCellBorderStyle.None;
+                if (_columnsChanged)
+                {
+                    _columnsChanged = false;
+                    _view.RowCount = 0;
+                    _view.Columns.Clear();
+                    foreach (var c in VisibleColumns())
+                        _view.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = ((IDataColumnInfo)c).Caption, Width = Math.Max(c.MinWidth, c.Width), FillWeight = Math.Max(1, c.Width), SortMode = DataGridViewColumnSortMode.NotSortable, Tag = c });
+                    if (_view.Columns.Count == 0) _view.Columns.Add(new DataGridViewTextBoxColumn { SortMode = DataGridViewColumnSortMode.NotSortable });
+                }
+                _view.RowCount = _shown.Count;
+                _view.Invalidate();
             }
-            finally { _view.EndUpdate(); }
+            finally { _sync--; }
+            ShowFocus();
         }
 
-        private void AddShown(TreeNodeCollection target, TreeListNodes nodes)
+        /// <summary>Each shown node has its children read, so that it shows an expander only when it has any.</summary>
+        private void AddShown(TreeListNodes nodes)
         {
             foreach (var n in nodes)
             {
-                if (!n.Visible) { n.Shown = null; continue; }
-                var tn = new TreeNode(NodeText(n)) { Tag = n };
-                var style = new AppearanceObject();
-                var firstColumn = Columns.Cast<TreeListColumn>().Where(c => c.Visible).OrderBy(c => c.VisibleIndex).FirstOrDefault();
-                NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(n, firstColumn, style));
-                if (style.Options.UseBackColor) tn.BackColor = style.BackColor;
-                if (style.Options.UseForeColor) tn.ForeColor = style.ForeColor;
-                if (GetStateImage != null) { var e = new GetStateImageEventArgs(n); GetStateImage(this, e); tn.StateImageIndex = e.NodeImageIndex; }
-                n.Shown = tn;
-                target.Add(tn);
-                if (n.Expanded) ReadChildren(n);
-                if (n.ChildrenUnread) tn.Nodes.Add(new TreeNode());
-                else AddShown(tn.Nodes, n.Nodes);
-                if (n.Expanded) tn.Expand();
+                if (!n.Visible) continue;
+                _shown.Add(n);
+                ReadChildren(n);
+                if (n.Expanded) AddShown(n.Nodes);
+            }
+        }
+
+        /// <summary>Makes the focused node's focused cell the view's current cell; false when it is not shown.</summary>
+        private bool ShowFocus()
+        {
+            var row = _focusedNode == null ? -1 : _shown.IndexOf(_focusedNode);
+            if (row < 0 || row >= _view.RowCount || _updateCount > 0) return false;
+            var column = _view.Columns.Cast<DataGridViewColumn>().FirstOrDefault(c => c.Tag == FocusedColumn)?.Index ?? 0;
+            _sync++;
+            try { _view.CurrentCell = _view.Rows[row].Cells[column]; }
+            catch (InvalidOperationException) { return false; }
+            finally { _sync--; }
+            return true;
+        }
+
+        private void OnCellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            if (NodeCellStyle == null || e.RowIndex < 0 || e.RowIndex >= _shown.Count) return;
+            var style = new AppearanceObject();
+            NodeCellStyle(this, new GetCustomNodeCellStyleEventArgs(_shown[e.RowIndex], ColumnOf(e.ColumnIndex), style));
+            if (style.Options.UseBackColor) e.CellStyle.BackColor = style.BackColor;
+            if (style.Options.UseForeColor) e.CellStyle.ForeColor = style.ForeColor;
+        }
+
+        /// <summary>The first column's cell: the node's expander indented by its level, its state image, then its text.</summary>
+        private void OnCellPainting(object sender, DataGridViewCellPaintingEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.RowIndex >= _shown.Count || e.ColumnIndex != 0) return;
+            var n = _shown[e.RowIndex];
+            var b = e.CellBounds;
+            var selected = (e.State & DataGridViewElementStates.Selected) != 0;
+            using (var back = new SolidBrush(selected ? e.CellStyle.SelectionBackColor : e.CellStyle.BackColor)) e.Graphics.FillRectangle(back, b);
+            e.Paint(e.ClipBounds, DataGridViewPaintParts.Border);
+            var x = b.X + n.Level * LevelIndent;
+            var middle = b.Y + b.Height / 2;
+            if (_treeLineStyle != LineStyle.None)
+                using (var pen = new Pen(SystemColors.ControlDark) { DashStyle = System.Drawing.Drawing2D.DashStyle.Dot })
+                {
+                    e.Graphics.DrawLine(pen, x + LevelIndent / 2, middle, x + LevelIndent, middle);
+                    for (TreeListNode p = n, parent = n.ParentNode; p != null; p = parent, parent = p?.ParentNode)
+                    {
+                        var siblings = parent?.Nodes ?? Nodes;
+                        var lineX = b.X + p.Level * LevelIndent + LevelIndent / 2;
+                        var last = siblings.Count == 0 || siblings[siblings.Count - 1] == p;
+                        if (p == n) e.Graphics.DrawLine(pen, lineX, b.Y, lineX, last ? middle : b.Bottom);
+                        else if (!last) e.Graphics.DrawLine(pen, lineX, b.Y, lineX, b.Bottom);
+                    }
+                }
+            if (n.HasChildren)
+            {
+                var box = new Rectangle(x + LevelIndent / 2 - 4, middle - 4, 8, 8);
+                e.Graphics.FillRectangle(SystemBrushes.Window, box);
+                e.Graphics.DrawRectangle(SystemPens.ControlDark, box);
+                e.Graphics.DrawLine(SystemPens.ControlText, box.X + 2, middle, box.Right - 2, middle);
+                if (!n.Expanded) e.Graphics.DrawLine(SystemPens.ControlText, box.X + LevelIndent / 4, box.Y + 2, box.X + LevelIndent / 4, box.Bottom - 2);
+            }
+            x += LevelIndent;
+            if (_stateImages != null && GetStateImage != null)
+            {
+                var args = new GetStateImageEventArgs(n);
+                GetStateImage(this, args);
+                if (args.NodeImageIndex >= 0 && args.NodeImageIndex < _stateImages.Images.Count)
+                {
+                    e.Graphics.DrawImage(_stateImages.Images[args.NodeImageIndex], x, middle - _stateImages.ImageSize.Height / 2, _stateImages.ImageSize.Width, _stateImages.ImageSize.Height);
+                    x += _stateImages.ImageSize.Width + 2;
+                }
+            }
+            TextRenderer.DrawText(e.Graphics, Convert.ToString(e.FormattedValue), e.CellStyle.Font, new Rectangle(x, b.Y, Math.Max(0, b.Right - x), b.Height),
+                selected ? e.CellStyle.SelectionForeColor : e.CellStyle.ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+            e.Handled = true;
+        }
+
+        /// <summary>The view the tree list shows its nodes in: the tree list's own keys go first.</summary>
+        private sealed class NodeGrid : DataGridView
+        {
+            private readonly TreeList _owner;
+            public NodeGrid(TreeList owner) { _owner = owner; }
+
+            // Enter ends an edit where it is (the grid would move to the next row).
+            protected override bool ProcessDialogKey(Keys keyData) => keyData == Keys.Enter && IsCurrentCellInEditMode ? EndEdit() : base.ProcessDialogKey(keyData);
+
+            protected override void OnKeyDown(KeyEventArgs e)
+            {
+                var focused = _owner.FocusedNode;
+                _owner.OnKeyDown(e);
+                // A key the tree list handled, or one that moved its focus, is not the grid's.
+                if (e.Handled || _owner.FocusedNode != focused) return;
+                if (e.KeyData == Keys.Right && focused?.HasChildren == true && !focused.Expanded) focused.Expanded = true;
+                else if (e.KeyData == Keys.Left && focused?.Expanded == true && focused.HasChildren) focused.Expanded = false;
+                else if (e.KeyData == Keys.Left && focused?.ParentNode != null) _owner.FocusedNode = focused.ParentNode;
+                else base.OnKeyDown(e);
             }
         }
     }
@@ -737,16 +897,15 @@ namespace DevExpress.XtraTreeList.Nodes
         public bool Visible { get; set; } = true;
         public object Tag { get; set; }
         internal object Record { get; }
-        internal TreeNode Shown { get; set; }
         public TreeListNode NextVisibleNode => TreeList.NextVisible(this);
         public TreeListNode PrevVisibleNode => TreeList.PrevVisible(this);
         public bool Expanded
         {
             get => _expanded;
-            set { _expanded = value; if (value) TreeList.ReadChildren(this); if (Shown != null) { if (value) Shown.Expand(); else Shown.Collapse(); } }
+            set { _expanded = value; if (value) TreeList.ReadChildren(this); TreeList.RebuildView(); }
         }
         private bool _expanded;
-        /// <summary>A virtual node whose children are read when it is expanded.</summary>
+        /// <summary>A virtual node whose children are read when it is shown.</summary>
         internal bool ChildrenUnread { get; set; }
         internal void SetExpanded(bool value) => _expanded = value;
         public object GetValue(object column) => column is Columns.TreeListColumn c ? TreeList.GetRowCellValue(this, c) : null;
