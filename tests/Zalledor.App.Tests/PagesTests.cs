@@ -523,5 +523,59 @@ namespace Zalledor.App.Tests
                 m_app.Run(window.Close);
             }
         }
+
+        [Fact]
+        public void AReportPageWithAFilterArgument_ReopenedFillsItsTab_AndItsFilterPanelOpensAndClosesAtItsSplitter()
+        {
+            var page = AddPage("Zlrep reopened", "Tb_klient", out var window, out _);
+            try
+            {
+                // A condition on the name with an argument of the user's, as the filters' designer
+                // makes them.
+                m_app.Invoke(() =>
+                {
+                    var context = ((ReportPageControl)window.Content).GridContext;
+                    var condition = new FenraNix.Reports.Settings.ListReportContextFilterCondition
+                    {
+                        OperandLeft = new FenraNix.Reports.Settings.ListReportContextFilterColumn(context.Directory.GetColumns().SelectMany(x => x.Filters).First(x => FenraNix.Reports.ReportDisplayHelper.GetFilterDisplayName(x) == "k_nazwa")),
+                        OperatorType = FenraNix.Reports.Settings.ListReportContextFilterConditionOperatorType.StartsWith,
+                    };
+                    context.SectionFilter.Root.Childs.Add(condition);
+                    var argument = context.AddArgument();
+                    argument.Type = condition.SupportOperandRightTypes.First();
+                    condition.OperandRightName = argument.Name;
+                });
+                m_app.Run(window.Close);
+                window = OpenPage(page.Nazwa);
+
+                // The list and the panel with the argument's box take the page's dock page.
+                var grid = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
+                var host = m_app.Invoke(() => { var c = grid; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                var box = m_app.Invoke(() => StartedApp.All(host).Single(x => x.GetType().Name == "DvTextEdit"));
+                StartedApp.WaitFor(() => m_app.Invoke(() =>
+                {
+                    var room = host.RectangleToScreen(host.ClientRectangle);
+                    var list = grid.RectangleToScreen(grid.ClientRectangle);
+                    return box.Visible && room.Contains(box.RectangleToScreen(box.ClientRectangle)) && room.Right - list.Right <= 12 && room.Bottom - list.Bottom <= 12;
+                }), "the list and the filter panel filling the page", 20);
+
+                // Its splitter double-clicked closes the panel, and again opens it.
+                var splitter = m_app.Invoke(() => StartedApp.All(host).Single(x => x.Cursor == Cursors.VSplit && x.Visible));
+                void DoubleClick()
+                {
+                    var r = m_app.Invoke(() => splitter.RectangleToScreen(splitter.ClientRectangle));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click --repeat 2 --delay 80 1").WaitForExit();
+                }
+                DoubleClick();
+                StartedApp.WaitFor(() => !m_app.Invoke(() => box.Visible), "the filter panel closed", 20);
+                DoubleClick();
+                StartedApp.WaitFor(() => m_app.Invoke(() => box.Visible), "the filter panel opened", 20);
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
     }
 }

@@ -598,5 +598,26 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(((System.Collections.IList)view.GetType().GetProperty("Layouts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view)).Clear);
             }
         }
+
+        [Fact]
+        public void AViewsDetailsTabs_FillTheRoomTheDetailsHave()
+        {
+            var window = m_app.Open(m_app.Command<ShowReportsDesignerCommand>().Execute);
+            try
+            {
+                var views = m_app.Invoke(() => StartedApp.All(window.Form).OfType<XtraTabPage>().Single(x => x.Text == "Views"));
+                XtraTabPage columns = null;
+                StartedApp.WaitFor(() => (columns = m_app.Invoke(() => StartedApp.All(views).OfType<XtraTabPage>().FirstOrDefault(x => x.Text == "Columns"))) != null, "the focused view's details", 20);
+                // The Columns tab's list takes its page, and grows as the window does.
+                var list = m_app.Invoke(() => StartedApp.All(columns).OfType<GridControl>().Single());
+                var height = m_app.Invoke(() => list.Height);
+                m_app.Run(() => window.Form.Height += 100);
+                StartedApp.WaitFor(() => m_app.Invoke(() => list.Height) == height + 100, "the view's columns to grow with the window", 20);
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
 }

@@ -53,6 +53,10 @@ namespace FenraNix.UI.WinForms.Design
                     if (page is ScrollableControl sc)
                         sc.AutoScroll = true;
 
+            // In the view's stacks (a view's details below its fields) the tabs fill the room the
+            // others leave, as a list there does.
+            if (IsInStacks(WindowModel.Content, model))
+                ControlManager.SetFill(control);
             return control;
         }
         protected override object VisitGridLayoutModel(UIGridLayoutModel model)
@@ -201,9 +205,9 @@ namespace FenraNix.UI.WinForms.Design
         protected override UIViewControl CreateListControl(UIDataControlModel model, ListControlSettings settings)
         {
             var viewControl = base.CreateListControl(model, settings);
-            // A list that is the whole view fills it; one in the view's stacks fills the room the
-            // others leave it.
-            if (IsInStacks(WindowModel.Content, model))
+            // A list that is the whole view fills it; one in the view's stacks (or those of a page
+            // of its tabs) fills the room the others leave it.
+            if (IsInStacks(WindowModel.Content, model) || IsInPageStacks(WindowModel.Content, model))
                 ControlManager.SetFill(viewControl.Control);
 
             // Same binding as for trees: collection commands for this property get the list
@@ -352,6 +356,10 @@ namespace FenraNix.UI.WinForms.Design
             control.Panel2.Content = content;
 
             viewControl.AddAction("ToggleFilters", ToggleFilters);
+            // In the view's stacks (or those of a page of its tabs) it fills the room the others
+            // leave, as the master-detail split does.
+            if (IsInStacks(WindowModel.Content, model) || IsInPageStacks(WindowModel.Content, model))
+                ControlManager.SetFill(control);
             return control;
         }
 

@@ -302,7 +302,10 @@ namespace DevExpress.XtraEditors
             var pos = collapse1 ? 0 : collapse2 ? (_horizontal ? r.Width : r.Height) - size : _splitterPosition;
             if (_horizontal)
             {
-                Panel1.SetBounds(r.X, r.Y, Math.Max(0, pos), r.Height);
+                // A collapsed panel keeps its size while hidden (Mono leaves one shown again from
+                // no width unpainted).
+                if (!collapse1)
+                    Panel1.SetBounds(r.X, r.Y, Math.Max(0, pos), r.Height);
                 _splitter.SetBounds(r.X + pos, r.Y, size, r.Height);
                 Panel2.SetBounds(r.X + pos + size, r.Y, Math.Max(0, r.Width - pos - size), r.Height);
             }

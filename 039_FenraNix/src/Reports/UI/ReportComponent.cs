@@ -594,10 +594,11 @@ namespace FenraNix.Reports.UI
                 if (name == ListKey)
                     return Context?.ViewLayout;
 
+                // A splitter never stored (its position 0) leaves the filters shown.
                 if (name.EndsWith("/Splitter", StringComparison.Ordinal))
                     return _filtersSplitterLayout ?? (_filtersSplitterLayout = new SplitterLayoutModel()
                     {
-                        Collapsed = Context.ViewSettings.FiltersVisible == false,
+                        Collapsed = Context.ViewSettings.FiltersSpliterPosition > 0 && Context.ViewSettings.FiltersVisible == false,
                         Position = Context.ViewSettings.FiltersSpliterPosition
                     });
 
