@@ -227,5 +227,72 @@ namespace Zalledor.App.Tests
                 module.Close();
             }
         }
+
+        [Fact]
+        public void DepartmentEmployees_TwoEmployeesSelectedByCtrlClick_AreBothJoined()
+        {
+            var department = Sql("INSERT INTO hr_department (code, name) VALUES ('DW', 'Dwaj') RETURNING id");
+            var first = Sql("INSERT INTO hr_employeemodel (nazwisko, imie) VALUES ('Pierwszy', 'Jan') RETURNING id");
+            var second = Sql("INSERT INTO hr_employeemodel (nazwisko, imie) VALUES ('Drugi', 'Jan') RETURNING id");
+            var module = OpenModule();
+            var settings = m_app.Open(module.Find<Button>(x => x.Text == "Ustawienia").PerformClick);
+            try
+            {
+                var grid = settings.Find<DevExpress.XtraGrid.GridControl>();
+                m_app.Invoke(() => { FocusRow(grid, "Code", "DW"); PressEnter(grid.Controls.OfType<DataGridView>().Single()); });
+                StartedApp.WaitFor(() => settings.Find<Control>(x => x.Text == "Dodaj" && x.Visible) != null, "the department's employees");
+                var form = m_app.Open(() => ((Button)settings.Find<Control>(x => x.Text == "Dodaj" && x.Visible)).PerformClick());
+                // Real clicks on the two employees' rows: the first, then the second with Ctrl held.
+                var rows = form.Find<DataGridView>();
+                void Click(string name, string keys)
+                {
+                    var cell = m_app.Invoke(() => rows.RectangleToScreen(rows.GetCellDisplayRectangle(0, rows.Rows.Cast<DataGridViewRow>().Single(x => Equals(x.Cells[0].Value, name)).Index, false)));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {cell.X + cell.Width / 2} {cell.Y + cell.Height / 2} {keys} click 1 {keys.Replace("down", "up")}").WaitForExit();
+                    System.Threading.Thread.Sleep(500);
+                }
+                Click("Pierwszy", "");
+                Click("Drugi", "keydown ctrl");
+                var ok = form.Find<Control>(x => x.Text == "OK");
+                StartedApp.WaitFor(() => m_app.Invoke(() => ok.Enabled), "OK enabled");
+                m_app.Invoke(() => ((Button)ok).PerformClick());
+                StartedApp.WaitFor(() => !m_app.Invoke(() => form.Form.Visible), "the picker to close");
+                Assert.Equal(2, DbManager.ExecuteScalar<int>("SELECT count(*)::int FROM hr_employeemodel WHERE departmentid = {0} AND id IN ({1}, {2})", department, first, second));
+            }
+            finally
+            {
+                settings.Close();
+                module.Close();
+            }
+        }
+
+        [Fact]
+        public void PayrollRegister_ADateOnlyColumnShowsTheDateOnly()
+        {
+            var definition = Sql("INSERT INTO hr_payrolldef (name) VALUES ('Etat') RETURNING id");
+            var payroll = Sql("INSERT INTO hr_payroll (payrolldefid, symbol, year, month, paymentdate) VALUES ({0}, 'LP/D', 2026, 11, '2026-11-28') RETURNING id", definition);
+            var employee = Sql("INSERT INTO hr_employeemodel (nazwisko, imie) VALUES ('Wypłacany', 'Jan') RETURNING id");
+            var agreement = Sql("INSERT INTO hr_agreement (employeeid, symbol) VALUES ({0}, 'UOP/D') RETURNING id", employee);
+            var payment = Sql("INSERT INTO hr_payment (payrollid, agreementid) VALUES ({0}, {1}) RETURNING id", payroll, agreement);
+            var component = Sql("INSERT INTO hr_payrollcomponent (code, name) VALUES ('WYN', 'Wynagrodzenie') RETURNING id");
+            Sql("INSERT INTO hr_paymentcomponent (paymentid, payrollcomponentid, valuecalc) VALUES ({0}, {1}, 100) RETURNING id", payment, component);
+            var module = OpenModule();
+            var reports = m_app.Open(module.Find<Button>(x => x.Text == "Zestawienia").PerformClick);
+            try
+            {
+                m_app.Invoke(() => ((Button)reports.Find<Control>(x => x.Text == "Rejestr wypłat")).PerformClick());
+                StartedApp.WaitFor(() => reports.Find<Control>(x => x.Text == "Odśwież" && x.Visible) != null, "the payroll register");
+                m_app.Invoke(() => ((Button)reports.Find<Control>(x => x.Text == "Odśwież" && x.Visible)).PerformClick());
+                // The payment date as the grid shows it: the date, as the app writes dates.
+                var grid = reports.Find<DataGridView>();
+                string date = null;
+                StartedApp.WaitFor(() => (date = m_app.Invoke(() => grid.Rows.Cast<DataGridViewRow>().Where(x => Equals(x.Cells[grid.Columns["PayrollSymbol"].Index].Value, "LP/D")).Select(x => Convert.ToString(x.Cells[grid.Columns["PaymentDate"].Index].Value)).FirstOrDefault())) != null, "the payment's row");
+                Assert.Equal(m_app.Invoke(() => new DateTime(2026, 11, 28).ToShortDateString()), date);
+            }
+            finally
+            {
+                reports.Close();
+                module.Close();
+            }
+        }
     }
 }

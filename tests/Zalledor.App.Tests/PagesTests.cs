@@ -577,5 +577,38 @@ namespace Zalledor.App.Tests
                 m_app.Run(window.Close);
             }
         }
+
+        [Fact]
+        public void AReportPagesColumnResizedByItsHeadersEdge_KeepsItsRowsOrderAndStoredOrder()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep edge C'), ('Zlrep edge A'), ('Zlrep edge B')");
+            var page = AddPage("Zlrep edge", "Tb_klient", out var window, out _);
+            try
+            {
+                var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+                var list = m_app.Invoke(() => (Control)control.ListControl);
+                var grid = m_app.Invoke(() => StartedApp.All(list).OfType<DataGridView>().Single());
+                string Names() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"]).Where(x => x?.StartsWith("Zlrep edge ") == true).Select(x => x.Substring(11)));
+                DataGridViewColumn Column() => grid.Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == "K_nazwa");
+                string Order() => m_app.Invoke(() => string.Join(",", control.GridContext.SectionOrderBy.Select(x => x.ColumnLocation + (x.SortDescending ? " desc" : ""))));
+                StartedApp.WaitFor(() => Names().Length == 5, "the page's rows", 20);
+                var (names, order, width) = (Names(), Order(), m_app.Invoke(() => Column().Width));
+
+                // A real drag of the name column header's right edge 30 px to the left: released
+                // over the name's header.
+                var header = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(Column().Index, -1, false)));
+                var y = header.Y + header.Height / 2;
+                System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {header.Right - 2} {y} mousedown 1 mousemove --sync {header.Right - 20} {y} mousemove --sync {header.Right - 32} {y} mouseup 1").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => Column().Width) < width, "the column narrowed", 20);
+                // Its handling (a sort, were it taken for a click) given time.
+                System.Threading.Thread.Sleep(2000);
+                Assert.Equal((names, order), (Names(), Order()));
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
     }
 }

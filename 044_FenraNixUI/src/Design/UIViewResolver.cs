@@ -433,6 +433,9 @@ namespace FenraNix.UI.Design
             if (control != null)
             {
                 control.AllowSorting = settings.AllowSorting;
+                // A list that selects several items selects them by rows (the platform list's SelectMode).
+                if (settings.SelectMode == UIListSelectMode.Multiple)
+                    control.GetType().GetProperty("SelectMode")?.SetValue(control, GridControlSelectMode.MultipleRow, null);
                 AddColumns(control, settings);
                 // A list marked ShowColumns = false shows no column headers.
                 if (!settings.ShowColumns)

@@ -238,8 +238,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public BaseEdit ActiveEditor { get; protected set; }
         public bool IsEditing => ActiveEditor != null || GridControl?.Grid.IsCurrentCellInEditMode == true;
         public bool IsDefaultState => !IsEditing && !IsSizingState && !IsDraggingState;
-        public bool IsSizingState => false;
-        public bool IsDraggingState => false;
+        /// <summary>A column header's edge is being dragged (the grid resizes the column).</summary>
+        public bool IsSizingState { get; private set; }
+        /// <summary>A column header is being dragged: pressed and moved past the drag size.</summary>
+        public bool IsDraggingState { get; private set; }
+        private Point? _headerPressed;
         protected bool IsUpdating => _updateCount > 0;
 
         public void BeginUpdate() => _updateCount++;
@@ -279,17 +282,32 @@ namespace DevExpress.XtraGrid.Views.Base
         }
 
         private void OnGridKeyDown(object sender, KeyEventArgs e) => KeyDown?.Invoke(this, e);
-        private void OnGridMouseDown(object sender, MouseEventArgs e) => MouseDown?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
+        private void OnGridMouseDown(object sender, MouseEventArgs e)
+        {
+            // A left press on a header's last 4 px is on the edge the grid resizes its column by.
+            var g = GridControl.Grid;
+            var hit = g.HitTest(e.X, e.Y);
+            if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.ColumnHeader)
+            {
+                IsSizingState = g.AllowUserToResizeColumns && e.X >= g.GetColumnDisplayRectangle(hit.ColumnIndex, false).Right - 4;
+                _headerPressed = IsSizingState ? (Point?)null : e.Location;
+            }
+            MouseDown?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
+        }
         private void OnGridMouseUp(object sender, MouseEventArgs e)
         {
             var args = DXMouseEventArgs.GetMouseArgs(e);
             MouseUp?.Invoke(this, args);
-            OnMouseUpHandled(args.Handled);
+            OnMouseUpHandled(args.Handled || IsSizingState || IsDraggingState);
+            IsSizingState = IsDraggingState = false;
+            _headerPressed = null;
         }
         /// <summary>After the MouseUp handlers: the view's own action on the mouse-up, unless one handled it.</summary>
         internal virtual void OnMouseUpHandled(bool handled) { }
         private void OnGridMouseMove(object sender, MouseEventArgs e)
         {
+            if (_headerPressed is Point p && e.Button == MouseButtons.Left && (Math.Abs(e.X - p.X) > SystemInformation.DragSize.Width / 2 || Math.Abs(e.Y - p.Y) > SystemInformation.DragSize.Height / 2))
+                IsDraggingState = true;
             MouseMove?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
             OnCellMouseMove(CalcHitInfoCore(e.Location));
         }
@@ -860,7 +878,10 @@ namespace DevExpress.XtraGrid.Views.Base
                 if (!IsValidRowHandle(_focusedRowHandle) || g.Columns.Count == 0 || row < 0 || g.RowCount <= row) { g.ClearSelection(); return; }
                 var colIndex = _focusedColumn != null ? g.Columns.Cast<DataGridViewColumn>().FirstOrDefault(x => x.Tag == _focusedColumn)?.Index ?? 0 : (g.CurrentCell?.ColumnIndex ?? 0);
                 var first = g.Columns.Cast<DataGridViewColumn>().FirstOrDefault(x => x.Visible)?.Index ?? 0;
-                g.CurrentCell = g.Rows[row].Cells[g.Columns[colIndex].Visible ? colIndex : first];
+                var col = g.Columns[colIndex].Visible ? colIndex : first;
+                // A cell the grid made current itself (a click, whose Ctrl or Shift selects rows) is
+                // not made current again: that selects its row alone.
+                if (g.CurrentCellAddress != new Point(col, row)) g.CurrentCell = g.Rows[row].Cells[col];
             }
             catch (InvalidOperationException) { }
             finally { _syncGrid--; }

@@ -1199,12 +1199,14 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         private void View_CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
         {
             var cell = GetCell(e.Column, e.ListSourceRowIndex);
-            // A dictionary column shows its item's text, as its editor gives it.
-            if (cell == null || e.Column.ColumnEdit is RepositoryItemPopupContainerEdit)
+            if (cell == null)
                 return;
 
-            // The cell caption replaces the formatted value, including when the caption is null.
-            e.DisplayText = cell.Caption;
+            // A caption the column gave the cell is shown; a cell whose caption is its plain value
+            // (the adapter's, where the column gave none) shows the value in the column's format.
+            e.DisplayText = cell.Caption == Convert.ToString(cell.Value, System.Globalization.CultureInfo.CurrentCulture)
+                ? e.Column.RealColumnEdit.GetDisplayText(cell.Value)
+                : cell.Caption;
         }
         private void View_CustomDrawCell(object sender, RowCellCustomDrawEventArgs e)
         {
