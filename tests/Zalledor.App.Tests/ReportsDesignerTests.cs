@@ -569,8 +569,9 @@ namespace Zalledor.App.Tests
                 }
                 // The Content: a column of the view's tree, its node clicked, then Enter.
                 Edit("Content");
-                var tree = m_app.Invoke(() => StartedApp.All(Popup()).OfType<TreeView>().Single());
-                Click(tree, m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == "Nazwa").Bounds));
+                var tree = m_app.Invoke(() => StartedApp.All(Popup()).OfType<DataGridView>().Single());
+                var node = m_app.Invoke(() => Enumerable.Range(0, tree.RowCount).Single(i => Convert.ToString(tree.Rows[i].Cells[0].FormattedValue) == "Nazwa"));
+                Click(tree, m_app.Invoke(() => tree.GetCellDisplayRectangle(0, node, false)));
                 Key("Return");
                 StartedApp.WaitFor(() => Popup() == null, "the content chosen", 20);
                 // The styles: an item of their lists clicked.
