@@ -509,15 +509,17 @@ namespace Zalledor.App.Tests
                 // What Create posted (a closing) has run.
                 m_app.Run(() => { });
                 Assert.True(m_app.Invoke(() => query.Form.Visible));
-                // The query's error is the tooltip its box shows (the tooltip that the pointer
-                // entering it shows).
+                // The query's error is the tooltip its box shows as the pointer rests on it (the
+                // tooltip that the pointer entering it shows).
                 var tip = m_app.Invoke(() =>
                 {
                     var events = (System.ComponentModel.EventHandlerList)typeof(System.ComponentModel.Component).GetProperty("Events", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sql);
                     var entered = events[typeof(Control).GetField("MouseEnterEvent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)];
-                    return entered?.GetInvocationList().Select(x => x.Target).OfType<ToolTip>().Select(x => x.GetToolTip(sql)).FirstOrDefault();
+                    return (Control)typeof(ToolTip).GetField("tooltip_window", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(entered?.GetInvocationList().Select(x => x.Target).OfType<ToolTip>().First());
                 });
-                Assert.Contains("zl_missing", tip);
+                var box = m_app.Invoke(() => sql.RectangleToScreen(sql.ClientRectangle));
+                System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {box.X + box.Width / 2} {box.Y + box.Height / 2} mousemove_relative --sync 2 2").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => tip.Visible && tip.Text.Contains("zl_missing")), "the query's error shown at its box", 20);
                 query.Close();
                 StartedApp.WaitFor(() => !m_app.Invoke(() => query.Form.Visible), "the query's window to close");
                 // Its caller has read the answer.

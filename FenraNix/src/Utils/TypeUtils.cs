@@ -17,7 +17,12 @@ namespace FenraNix.Utils
         public static PropertyInfo GetProperty(Type type, string propertyName, bool nonPublic, bool isStatic)
         {
             Guard.ArgumentNotNull(type, nameof(type));
-            return type.GetProperty(propertyName, GetFlags(nonPublic, isStatic));
+            // A property hidden by one of the same name (new) is the one the type declares last, as
+            // the compiler binds it.
+            for (var t = type; t != null; t = t.BaseType)
+                if (t.GetProperty(propertyName, GetFlags(nonPublic, isStatic) | BindingFlags.DeclaredOnly) is PropertyInfo property)
+                    return property;
+            return null;
         }
 
         /// <summary>

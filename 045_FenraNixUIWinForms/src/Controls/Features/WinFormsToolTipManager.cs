@@ -5,11 +5,12 @@ using FenraNix.UI.Controls.Features;
 namespace FenraNix.UI.WinForms.Controls.Features
 {
     /// <summary>
-    /// Shows the tooltips of the controls of a view through one WinForms ToolTip.
+    /// Shows the tooltips of the controls of a view through one WinForms ToolTip, also while its
+    /// window is not the active one (Mono takes a window without a window manager for inactive).
     /// </summary>
     public class WinFormsToolTipManager : IToolTipManager
     {
-        private readonly ToolTip _toolTip = new ToolTip();
+        private readonly ToolTip _toolTip = new ToolTip { ShowAlways = true };
 
         public void SetToolTip(object control, string text)
         {
