@@ -822,8 +822,16 @@ namespace DevExpress.XtraTreeList
             private readonly TreeList _owner;
             public NodeGrid(TreeList owner) { _owner = owner; }
 
-            // Enter ends an edit where it is (the grid would move to the next row).
-            protected override bool ProcessDialogKey(Keys keyData) => keyData == Keys.Enter && IsCurrentCellInEditMode ? EndEdit() : base.ProcessDialogKey(keyData);
+            // Enter ends an edit where it is (the grid would move to the next row); Escape cancels
+            // it, the editor reported hidden as after Enter (Mono's cancel ends no edit).
+            protected override bool ProcessDialogKey(Keys keyData)
+            {
+                if (keyData == Keys.Enter && IsCurrentCellInEditMode) return EndEdit();
+                if (keyData != Keys.Escape || !IsCurrentCellInEditMode) return base.ProcessDialogKey(keyData);
+                CancelEdit();
+                _owner.RaiseHiddenEditor();
+                return true;
+            }
 
             protected override void OnKeyDown(KeyEventArgs e)
             {

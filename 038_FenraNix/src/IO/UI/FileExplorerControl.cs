@@ -318,6 +318,7 @@ namespace FenraNix.IO.UI
             // Editing is switched on only for the duration of a rename and switched off again when
             // the editor closes.
             m_tree.HiddenEditor += (s, e) => m_tree.AllowEditItems = false;
+            m_tree.AllowEditItems = false;
             m_tree.AllowEditCollection = false;
 
             var font = new System.Drawing.Font("sans-serif", 10.5f);
