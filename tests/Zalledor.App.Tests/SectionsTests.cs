@@ -308,5 +308,41 @@ namespace Zalledor.App.Tests
                 m_app.Invoke(host.Close);
             }
         }
+
+        [Fact]
+        public void ComplaintsRecordBrowser_ADateTypedAndItsOkClicked_IsTheDateTaken()
+        {
+            var plugin = AppDomain.CurrentDomain.GetAssemblies().Single(x => x.GetName().Name == "ReklamacjePlugin");
+            var row = plugin.GetType("ReklamacjePlugin.Models.Tables.TableAttachment");
+            var parameters = new[] { typeof(string), typeof(int), typeof(DateTime), typeof(DateTime) }.Select(Expression.Parameter).ToArray();
+            var refresh = Expression.Lambda(typeof(Func<,,,,>).MakeGenericType(typeof(string), typeof(int), typeof(DateTime), typeof(DateTime), row.MakeArrayType()),
+                Expression.NewArrayBounds(row, Expression.Constant(0)), parameters).Compile();
+            var browser = Activator.CreateInstance(plugin.GetType("ReklamacjePlugin.UI.VM.RecordBrowserVM`2").MakeGenericType(row, typeof(string)), "vm", 0, refresh, true, true);
+            var instance = browser.GetType().GetProperty("Instance");
+            var from = browser.GetType().GetProperty("DateFrom");
+            var window = m_app.Open(() =>
+            {
+                instance.SetValue(browser, AllarenUIManager.CreateDynamicWindow(browser));
+                ((AllarenUIManager.IDynamicWindow)instance.GetValue(browser)).ShowDialog();
+            });
+            try
+            {
+                // The start date typed into its box (the window not made active: no window manager
+                // here), which keeps the focus while the ribbon's Ok is clicked: the date is taken
+                // before the window closes.
+                var box = window.Find<DateEdit>(x => x.Text == ((DateTime)from.GetValue(browser)).ToString("d"));
+                m_app.Invoke(() => box.MaskBox.Focus());
+                StartedApp.WaitFor(() => m_app.Invoke(() => box.MaskBox.Focused && box.MaskBox.SelectionLength == box.MaskBox.TextLength), "the start's box focused", 30);
+                Process.Start("xdotool", "type --delay 100 --window " + m_app.Invoke(() => box.MaskBox.Handle).ToInt64() + " 01.06.2026").WaitForExit();
+                StartedApp.WaitFor(() => m_app.Invoke(() => box.MaskBox.Text) == "01.06.2026", "the typed start", 30);
+                m_app.Invoke(() => window.Find<RibbonControl>().Items.Cast<DevExpress.XtraBars.BarItem>().Single(x => x.Caption == "Ok").PerformClick());
+                StartedApp.WaitFor(() => !m_app.Invoke(() => window.Form.Visible), "the browser to close", 30);
+                Assert.Equal(new DateTime(2026, 6, 1), from.GetValue(browser));
+            }
+            finally
+            {
+                window.Close();
+            }
+        }
     }
 }

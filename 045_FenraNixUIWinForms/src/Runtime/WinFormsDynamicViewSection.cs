@@ -331,7 +331,8 @@ namespace FenraNix.UI.WinForms.Runtime
             var focusedControl = Win32Native.GetFocusedControl();
             if (focusedControl != null)
             {
-                var editControl = Manager.ControlManager.GetControlInterface<IBufferedEditControl>(focusedControl);
+                // The focus is in the editor or in its wrapped box (a date editor's text box).
+                var editControl = Manager.ControlManager.GetControlInterface<IBufferedEditControl>(focusedControl.Parent is IWrappedControl ? focusedControl.Parent : focusedControl);
                 editControl?.CompleteChanges();
             }
         }

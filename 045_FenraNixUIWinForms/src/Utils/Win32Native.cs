@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -43,8 +44,9 @@ namespace FenraNix.UI.WinForms.Utils
       }
       catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
       {
-        // No user32 (Mono): the focused control of the active form.
-        Control c = Form.ActiveForm;
+        // No user32 (Mono): the focused control of the active form (of the form holding the
+        // focus where no window manager made it active).
+        Control c = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.ContainsFocus);
         while (c is ContainerControl cc && cc.ActiveControl != null)
           c = cc.ActiveControl;
         return c;
