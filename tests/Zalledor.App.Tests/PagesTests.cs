@@ -610,5 +610,34 @@ namespace Zalledor.App.Tests
                 m_app.Run(window.Close);
             }
         }
+
+        [Fact]
+        public void AReportPagesListLayoutLoadedFromItsMenu_ShowsItsColumnWidthAtOnce_AndTheDefaultOneTheDefaultWidth()
+        {
+            var page = AddPage("Zlrep load", "Tb_klient", out var window, out var commands);
+            try
+            {
+                var list = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
+                // The name column's width as the grid shows it, and a width given to it.
+                int Shown() => m_app.Invoke(() => StartedApp.All(list).OfType<DataGridView>().Single().Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == "K_nazwa").Width);
+                void Resize(int width) => m_app.Run(() => ((GridView)((GridControl)list).MainView).Columns["K_nazwa"].Width = width);
+                void Run<T>() where T : AllarenAppCommand => m_app.Invoke(() => UIManager.ExecuteAsync(window.Content, commands.OfType<T>().Single().ExecuteWithResult())).GetAwaiter().GetResult();
+                var width = Shown();
+
+                Resize(225);
+                Run<SaveListReportStateToDbCommand>();
+                Resize(60);
+                Run<LoadListReportStateFromDbCommand>();
+                Assert.Equal(225, Shown());
+
+                Run<LoadDefaultListReportStateCommand>();
+                Assert.Equal(width, Shown());
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
     }
 }

@@ -996,6 +996,9 @@ namespace FenraNix.UI.Runtime
                 Sections.FirstOrDefault(x => x.Container == partial.Value)?.SetSource(GetMemberValue(model, partial.Key));
             if (Parent == null && View.Model.CaptionFromModel && Window is IWindow window && window.Caption != model.ToString())
                 window.Caption = model.ToString();
+            // The change of the state container its UIState names brings its layouts, as when built.
+            if (!string.IsNullOrEmpty(propertyName) && propertyName == model.GetType().GetCustomAttribute<UIStateAttribute>(true)?.Name)
+                View.RestoreLayoutState();
             Refresh();
         }
 

@@ -51,6 +51,8 @@ namespace FenraNix.Reports.UI
                         _context.ModelChanged += OnContextModelChanged;
 
                     RecreateLayoutIfNeeded();
+                    // The view shows the context's layout (its list's columns) as it does once built.
+                    PropertyChanged?.Invoke(this, new(nameof(StateContainer)));
                 }
             }
         }

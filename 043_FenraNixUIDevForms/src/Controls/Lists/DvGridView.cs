@@ -583,6 +583,11 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         }
         public void RestoreLayoutFromString(string layout)
         {
+            // The layout is laid over the columns the source gives, as on the grid's first showing;
+            // with none, those columns show as they come.
+            PopulateColumns(true);
+            if (layout == null)
+                return;
             // The string is read back as UTF-8, and it must come from SaveLayoutToString on a view
             // of the same type.
             using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(layout)))
@@ -1524,6 +1529,10 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         private void ResetLayout2()
         {
             DataSourceAdapter?.AdapterContext.ResetLayout();
+            // The grid takes the source's default layout (with none, the columns it gives) and
+            // reads the source's rows anew, as after its own sort.
+            RestoreLayoutFromString((DataSourceAdapter?.DataSource as IDataSourceWithDefaultLayout)?.GetDefaultLayout() as string);
+            GridControl.RecreateDataSource(DataSourceAdapter);
         }
 
         private void TurnOffColumnsAutoSize()

@@ -39,11 +39,7 @@ namespace FenraNix.UI.Design.Views
                 return;
 
             foreach (var control in Controls.Where(x => x.LayoutStateName != null))
-            {
-                var layout = container[control.LayoutStateName];
-                if (layout != null)
-                    SetLayout(control.Control, layout);
-            }
+                SetLayout(control.Control, container[control.LayoutStateName]);
         }
 
         private IStateContainer GetStateContainer(out bool restore)
@@ -76,11 +72,12 @@ namespace FenraNix.UI.Design.Views
         {
             switch (control)
             {
-                case IControlWithLayoutState withLayout:
+                case IControlWithLayoutState withLayout when layout != null:
                     withLayout.Layout = layout;
                     break;
-                case IGridViewLegacy grid when layout is string text:
-                    grid.RestoreLayoutFromString(text);
+                // A grid with no layout kept shows the columns its source gives.
+                case IGridViewLegacy grid when layout is null or string:
+                    grid.RestoreLayoutFromString((string)layout);
                     break;
                 case ISplitLayoutControl split when layout is SplitterLayoutModel splitter:
                     split.IsCollapsed = splitter.Collapsed;
