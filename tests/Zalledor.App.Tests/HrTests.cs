@@ -201,7 +201,7 @@ namespace Zalledor.App.Tests
         {
             var employee = Sql("INSERT INTO hr_employeemodel (nazwisko, imie) VALUES ('Wskazany', 'Jan') RETURNING id");
             var agreement = Sql("INSERT INTO hr_agreement (employeeid, symbol) VALUES ({0}, 'UOP/W') RETURNING id", employee);
-            Sql("INSERT INTO hr_payment (agreementid, analysis) VALUES ({0}, {1}) RETURNING id", agreement, "[{\"Key\":\"NETTO\",\"Value\":[{\"Lp\":1,\"Name\":\"Na konto\",\"Value\":12.25}]}]");
+            Sql("INSERT INTO hr_payment (agreementid, analysis) VALUES ({0}, {1}) RETURNING id", agreement, "[{\"Key\":\"NETTO\",\"Value\":[{\"Lp\":1,\"Name\":\"Na konto\",\"Value\":12.5}]}]");
             var module = OpenModule();
             var payroll = m_app.Open(module.Find<Button>(x => x.Text == "Płace").PerformClick);
             try
@@ -212,7 +212,7 @@ namespace Zalledor.App.Tests
                 StartedApp.WaitFor(() => (rows = payroll.Find<TreeList>()?.Controls.OfType<DataGridView>().Single()) != null && m_app.Invoke(() => rows.RowCount) == 1, "the analyses' tree");
                 // What the tree shows: each column's caption over the analysis' cell.
                 var shown = m_app.Invoke(() => string.Join(" | ", rows.Columns.Cast<DataGridViewColumn>().Select(x => x.HeaderText + ": " + rows.Rows[0].Cells[x.Index].FormattedValue)));
-                Assert.Equal("Analiza: Do wypłaty | Suma: 12,25", shown);
+                Assert.Equal("Analiza: Do wypłaty | Suma: 12,50", shown);
 
                 var indicator = m_app.Invoke(() => rows.RectangleToScreen(rows.GetCellDisplayRectangle(-1, 0, false)));
                 System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {indicator.X + indicator.Width / 2} {indicator.Y + indicator.Height / 2} click --repeat 2 --delay 80 1").WaitForExit();

@@ -190,8 +190,8 @@ namespace Zalledor.App.Tests
             Assert.Equal(new[] { "", "0", "0", "", "Gdynia" }, lines.Single(x => x.Contains("Gdynia")).Skip(1).Take(town));
 
             // The list's grid, once it shows its rows, exported to a sheet (as data and as it
-            // looks): each column of the page (in the grid's order) with its cells; its charts
-            // window opens on the grid's data.
+            // looks): each column of the page (in the grid's order) with its cells, a fractional
+            // number's with its column's two decimals; its charts window opens on the grid's data.
             IEnumerable<string> Cells(List<string[]> table) => table[0].Select((x, i) => x + "=" + table.Single(r => r.Contains("Gdynia"))[i]).OrderBy(x => x);
             var grid = m_app.Invoke(() => (GridControl)((ReportPageControl)window.Content).ListControl);
             StartedApp.WaitFor(() => m_app.Invoke(() => ((GridView)grid.MainView).RowCount) > 1, "the grid's rows");
@@ -199,7 +199,7 @@ namespace Zalledor.App.Tests
                 using (var zip = ZipFile.OpenRead(Export(command.Execute, command.GetType().Name + ".xlsx")))
                 {
                     var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants().Where(x => x.Name.LocalName == "row").Select(x => x.Elements().Select(c => c.Value).ToArray()).ToList();
-                    Assert.Equal(Cells(lines), Cells(rows));
+                    Assert.Equal(Cells(lines).Select(x => x.StartsWith("k_geo") ? x + ",00" : x), Cells(rows));
                 }
             m_app.Open(Command<ShowListReportChartsCommand>().Execute).Close();
             var chart = m_app.Dialog();
@@ -638,6 +638,30 @@ namespace Zalledor.App.Tests
                 ListReportManager.Pages.Remove(page);
                 m_app.Run(window.Close);
             }
+        }
+
+        [Fact]
+        public void AReportPagesNameTypedIntoItsCell_IsKeptByEnter()
+        {
+            var dialog = m_app.Open(m_app.Command<Commands.General.AddListReportCommand>().Execute);
+            var grid = dialog.Find<DataGridView>();
+            var row = m_app.Invoke(() => grid.RowCount);
+            m_app.Invoke(() => dialog.Find<DevExpress.XtraEditors.SimpleButton>(x => x.Text == "Add").PerformClick());
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.CurrentRow?.Index) == row, "the new row highlighted", 10);
+
+            // Real clicks into the new row's name cell open its editor; a name typed there, then Enter.
+            var cell = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(grid.Columns["Name"].Index, row, false)));
+            System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {cell.X + cell.Width / 2} {cell.Y + cell.Height / 2} click 1 sleep 1 click 1").WaitForExit();
+            StartedApp.WaitFor(() => m_app.Invoke(() => grid.IsCurrentCellInEditMode), "the name's editor", 10);
+            System.Diagnostics.Process.Start("xdotool", "key ctrl+a type --delay 20 \"Zlrep entered\"").WaitForExit();
+            System.Diagnostics.Process.Start("xdotool", "key Return").WaitForExit();
+            StartedApp.WaitFor(() => !m_app.Invoke(() => grid.IsCurrentCellInEditMode), "the name's editor closed", 10);
+            dialog.Close();
+
+            dialog = m_app.Open(m_app.Command<Commands.General.AddListReportCommand>().Execute);
+            Assert.Equal("Zlrep entered", m_app.Rows(dialog.Form)[row]["Name"]);
+            dialog.Close();
+            ListReportManager.Pages.Remove(ListReportManager.Pages.Single(x => x.Nazwa == "Zlrep entered"));
         }
     }
 }

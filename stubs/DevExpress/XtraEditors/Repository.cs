@@ -119,6 +119,12 @@ namespace DevExpress.XtraEditors.Repository
     public class RepositoryItemCalcEdit : RepositoryItemPopupBase
     {
         public int Precision { get; set; } = 6;
+
+        /// <summary>A number is shown with Precision decimals, unless a display format is set.</summary>
+        public override string GetDisplayText(object editValue) =>
+            DisplayFormat.FormatType == FormatType.None && editValue is IConvertible c && c.GetTypeCode() >= TypeCode.SByte && c.GetTypeCode() <= TypeCode.Decimal
+                ? RaiseCustomDisplayText(editValue, ((IFormattable)editValue).ToString("F" + Precision, System.Globalization.CultureInfo.CurrentCulture))
+                : base.GetDisplayText(editValue);
     }
 
     public class RepositoryItemDateEdit : RepositoryItemPopupBase

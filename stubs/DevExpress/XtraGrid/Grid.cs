@@ -44,7 +44,7 @@ namespace DevExpress.XtraGrid
         private object _dataSource;
         private BaseView _mainView;
         private int _updateCount;
-        internal readonly DataGridView Grid = new DataGridView
+        internal readonly DataGridView Grid = new ViewGrid
         {
             Dock = DockStyle.Fill,
             VirtualMode = true,
@@ -130,6 +130,22 @@ namespace DevExpress.XtraGrid
 
         protected virtual void OnLoaded() { }
         protected virtual void RaiseEditorKeyDown(KeyEventArgs e) { }
+
+        /// <summary>The view's rows: the cell's editor takes its Enter and Escape before the controls around it.</summary>
+        private sealed class ViewGrid : DataGridView
+        {
+            // Enter ends an edit where it is, its value posted; Escape cancels it, the grid focused
+            // and the editor reported hidden as after Enter (Mono's cancel does neither).
+            protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+            {
+                if (keyData == Keys.Enter && IsCurrentCellInEditMode) return EndEdit();
+                if (keyData != Keys.Escape || !IsCurrentCellInEditMode) return base.ProcessCmdKey(ref msg, keyData);
+                CancelEdit();
+                Focus();
+                OnCellEndEdit(new DataGridViewCellEventArgs(CurrentCellAddress.X, CurrentCellAddress.Y));
+                return true;
+            }
+        }
 
         /// <summary>Writes the main view's rows (column captions first) as an .xlsx workbook of one sheet.</summary>
         public void ExportToXlsx(string filePath, object options)
