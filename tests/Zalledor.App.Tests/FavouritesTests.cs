@@ -43,9 +43,8 @@ namespace Zalledor.App.Tests
             AppDesktopWindow window = null, copy = null;
             try
             {
-                // The copy tab command after its name dialog (a screen of the old core): the
-                // window's favourite is registered, takes the page's saved settings and opens as a
-                // new tab.
+                // The copy tab command's steps after its name dialog: the window's favourite is
+                // registered, takes the page's saved settings and opens as a new tab.
                 m_app.Run(() =>
                 {
                     provider.Refresh();

@@ -79,10 +79,8 @@ namespace Zalledor.App.Tests
             Assert.Equal("Settings", settings.Title);
             settings.Close();
 
-            // The tab's name dialog (copy, rename: nothing is copied or renamed) and the print
-            // templates are screens of the old core.
-            foreach (var command in new AllarenAppCommand[] { Command<CopyDocumentCommand>(), Command<RenameDocumentCommand>(), Command<PrintOrExportListReportWithTemplateCommand>() })
-                Assert.Contains("is not available", m_app.Message(command.Execute));
+            // The print templates are a screen of the old core.
+            Assert.Contains("is not available", m_app.Message(Command<PrintOrExportListReportWithTemplateCommand>().Execute));
 
             Assert.Equal(page.Nazwa, window.Caption);
             Assert.Single(desktop.Windows.Where(x => x.Identity.Definition is ReportPageWindowDefinition));
@@ -662,6 +660,70 @@ namespace Zalledor.App.Tests
             Assert.Equal("Zlrep entered", m_app.Rows(dialog.Form)[row]["Name"]);
             dialog.Close();
             ListReportManager.Pages.Remove(ListReportManager.Pages.Single(x => x.Nazwa == "Zlrep entered"));
+        }
+
+        [Fact]
+        public void ATabCopiedUnderANameTyped_ShowsTheSameRows_RenamedReopenedKeepsItsName_AndCancelChangesNothing()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep tab row')");
+            var page = AddPage("Zlrep tab", "Tb_klient", out var window, out var commands);
+            var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
+            AppDesktopWindow copy = null;
+            // The command's name window: its title and text, then the name typed into its box
+            // and the button pressed.
+            (string, string) Answer(AllarenAppCommand command, string name, string button)
+            {
+                var dialog = m_app.Open(command.Execute);
+                var box = dialog.Find<TextBox>();
+                var shown = (dialog.Title, m_app.Invoke(() => box.Text));
+                m_app.Invoke(() => box.Text = name);
+                m_app.Invoke(() => dialog.Find<Button>(x => x.Text == button).PerformClick());
+                StartedApp.WaitFor(() => m_app.Invoke(() => !dialog.Form.Visible), "the name window to close", 20);
+                return shown;
+            }
+            List<Dictionary<string, string>> Rows(AppDesktopWindow w)
+            {
+                var list = m_app.Invoke(() => (Control)((ReportPageControl)w.Content).ListControl);
+                StartedApp.WaitFor(() => m_app.Rows(list).Any(x => x["K_nazwa"] == "Zlrep tab row"), "the page's rows", 20);
+                return m_app.Rows(list);
+            }
+            // Closed, then opened again as the desktop offers it.
+            AppDesktopWindow Reopen(AppDesktopWindow w)
+            {
+                m_app.Run(w.Close);
+                return m_app.Invoke(() =>
+                {
+                    ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
+                    return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.InstanceId == w.Identity.InstanceId), true);
+                });
+            }
+            try
+            {
+                Assert.Equal(("Nazwa zakladki", "Zlrep tab - Copy"), Answer(commands.OfType<CopyDocumentCommand>().Single(), "Zlrep tab copy", "OK"));
+                copy = m_app.Invoke(() => desktop.ActiveWindow);
+                Assert.NotSame(window, copy);
+                Assert.Equal("Zlrep tab copy", copy.Caption);
+                Assert.Equal(Rows(window), Rows(copy));
+
+                // The copy reopened, renamed by its own commands (its tab on the main window's
+                // bar shows the name), then Cancel pressed on another name.
+                copy = Reopen(copy);
+                foreach (var command in commands)
+                    command.Owner = copy;
+                var rename = commands.OfType<RenameDocumentCommand>().Single();
+                Assert.Equal(("Fold name", "Zlrep tab copy"), Answer(rename, "Zlrep renamed", "OK"));
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().SelectMany(x => x.Items.Cast<ToolStripItem>()).Any(x => x.Visible && x.Text == "Zlrep renamed")), "the tab renamed", 20);
+                Answer(rename, "Zlrep cancelled", "Cancel");
+                Assert.Equal("Zlrep renamed", copy.Caption);
+                copy = Reopen(copy);
+                Assert.Equal("Zlrep renamed", copy.Caption);
+            }
+            finally
+            {
+                DbManager.ExecuteNonQuery("DELETE FROM tb_appcustomwindows WHERE acw_destopid = {0}", desktop.Id.ToString());
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(() => { copy?.Close(); window.Close(); });
+            }
         }
     }
 }

@@ -114,14 +114,14 @@ namespace Zalledor.Tests
         {
             Assert.False(DialogManager.ShowDialog("ImportCennikD"));
             DialogManager.Show(ViewName.ZalogowaniUzytkownicyD);
-            Assert.Null(DialogManager.DefaultObjectDetailsDialogProvider.ShowDialog("TextD", "x", null));
+            Assert.Null(DialogManager.DefaultObjectDetailsDialogProvider.ShowDialog("CPowitalnaWiadomoscDniaD", "x", null));
 
             Assert.Empty(TestDialog.Calls);
             Assert.Equal(3, TestPlatform.Default.Messages.Count);
             Assert.All(TestPlatform.Default.Messages, x => Assert.Equal(UIMessageType.Warning, x.Type));
             Assert.Contains("ImportCennikD", TestPlatform.Default.Messages[0].Message);
             Assert.Contains("ZalogowaniUzytkownicyD", TestPlatform.Default.Messages[1].Message);
-            Assert.Contains("TextD", TestPlatform.Default.Messages[2].Message);
+            Assert.Contains("CPowitalnaWiadomoscDniaD", TestPlatform.Default.Messages[2].Message);
         }
 
         [Fact]

@@ -209,10 +209,10 @@ namespace Zalledor.App.Providers
                     if (identity == null)
                         continue;
 
-                    // Unlike report favourites, report page favourites are not wrapped in a
-                    // FavoriteWindowDefinition.
+                    // Wrapped as report favourites are, so that the copied tab is renamed and
+                    // removed as one, not as the page's own tab.
                     var definition = new ReportPageWindowDefinition(identity, true);
-                    yield return new AppWindowIdentity(definition, identity.Address,
+                    yield return new AppWindowIdentity(new FavoriteWindowDefinition(userInstance.ID, definition), identity.Address,
                         new Guid(userInstance.InstanceID), userInstance.Caption);
 
                     hasFavorites |= definition.WindowType == AppWindowType.Document;

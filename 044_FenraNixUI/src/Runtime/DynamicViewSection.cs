@@ -840,6 +840,13 @@ namespace FenraNix.UI.Runtime
                 EventHandler clicked = (s, e) => item.GetType().GetMethod("Close", Type.EmptyTypes)?.Invoke(item, null);
                 page.CloseButtonClicked += clicked;
                 _unbind.Add(() => page.CloseButtonClicked -= clicked);
+                // A window renamed shows its new caption on its page.
+                if (item is INotifyPropertyChanged notify)
+                {
+                    PropertyChangedEventHandler renamed = (s, e) => { if (e.PropertyName == "Caption") page.Caption = GetMemberValue(item, "Caption") as string; };
+                    notify.PropertyChanged += renamed;
+                    _unbind.Add(() => notify.PropertyChanged -= renamed);
+                }
                 return page;
             }
             void SetContent(object page, object content)

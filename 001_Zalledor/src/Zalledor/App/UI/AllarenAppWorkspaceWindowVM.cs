@@ -13,7 +13,7 @@ using ELMEVEX.IO;
 namespace Zalledor.App.UI
 {
 	[UIFeatureController(typeof(AllarenAppWorkspaceWindowController))]
-	internal class AllarenAppWorkspaceWindowVM : AppDesktopWindow, ICustomTypeDescriptorProvider
+	internal class AllarenAppWorkspaceWindowVM : AllarenAppWindowElementVM, AppDesktopWindow, ICustomTypeDescriptorProvider
 	{
 		public event EventHandler Closed;
 
@@ -24,7 +24,14 @@ namespace Zalledor.App.UI
 		public bool IsClosed { get; private set; }
 		public bool IsPanel => Identity.Definition.WindowType.In(AppWindowType.Toolbox, AppWindowType.FloatingToolbox);
 
-		public string Caption { get; set; }
+		/// <summary>
+		/// A change (the tab renamed) is told, so that the window's tab shows it.
+		/// </summary>
+		public string Caption
+		{
+			get => _caption;
+			set => SetValue(ref _caption, value);
+		}
 		/// <summary>
 		/// Content is created once; the first read also restores saved state, so reading it early
 		/// triggers creation and restore.
@@ -36,6 +43,7 @@ namespace Zalledor.App.UI
 		public IStateStore StateStore => _stateStore ?? (_stateStore = Desktop?.MainWindow.WindowStateStoreProvider.GetWindowStore(Identity));
 		private IStateStore _stateStore;
 		private object _content;
+		private string _caption;
 
 		internal AllarenAppWorkspaceWindowVM(AllarenAppWorkspaceVM desktop, AppWindowIdentity identity)
 		{

@@ -42,5 +42,12 @@ namespace Zalledor.App.Windows
             // Foreign definitions must return a Control, otherwise the cast throws.
             return (Control)RootDefinition.CreateContent(arguments.Window);
         }
+        /// <summary>
+        /// A copy of the copied tab takes its content as a copy of the wrapped window would.
+        /// </summary>
+        public override void CopyContentState(AppDesktopWindow window, AppWindowIdentity newInstanceIdentity)
+        {
+            (RootDefinition as AllarenAppWindowDefinitionBase)?.CopyContentState(window, newInstanceIdentity);
+        }
     }
 }
