@@ -694,7 +694,7 @@ namespace Zalledor.App.Tests
                 return m_app.Invoke(() =>
                 {
                     ((IAllarenAppWindowProviderRefreshSupport)desktop.WindowsProvider).Refresh();
-                    return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.InstanceId == w.Identity.InstanceId), true);
+                    return desktop.AddWindow(desktop.WindowsProvider.GetIdentities().Single(x => x.InstanceId == w.Identity.InstanceId && x.Address == w.Identity.Address), true);
                 });
             }
             try
@@ -717,6 +717,13 @@ namespace Zalledor.App.Tests
                 Assert.Equal("Zlrep renamed", copy.Caption);
                 copy = Reopen(copy);
                 Assert.Equal("Zlrep renamed", copy.Caption);
+
+                // The page's own tab renamed keeps its name once reopened too.
+                foreach (var command in commands)
+                    command.Owner = window;
+                Assert.Equal(("Domyslna nazwa zakladki", "Zlrep tab"), Answer(rename, "Zlrep own", "OK"));
+                window = Reopen(window);
+                Assert.Equal("Zlrep own", window.Caption);
             }
             finally
             {

@@ -164,7 +164,7 @@ namespace Zalledor.App.Providers
 
                     var identity = new ReportPageIdentity(page);
                     var definition = new ReportPageWindowDefinition(identity, false);
-                    yield return new AppWindowIdentity(definition, identity.Address, m_desktopOrModuleWindowId);
+                    yield return new AppWindowIdentity(definition, identity.Address, m_desktopOrModuleWindowId, AllarenAppWindowManager.GetCustomCaption(identity.Address));
 
                     hasFavorites |= definition.WindowType == AppWindowType.Document;
                 }
