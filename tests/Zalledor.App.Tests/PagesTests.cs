@@ -732,5 +732,111 @@ namespace Zalledor.App.Tests
                 m_app.Run(() => { copy?.Close(); window.Close(); });
             }
         }
+
+        /// <summary>
+        /// A clients page added in the report pages' list, and opened; the firms of the office
+        /// switch that restarts the app (as the Account tests do).
+        /// </summary>
+        private AppDesktopWindow AddSavedPage(string name)
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_firma (fm_index, fm_idcentrali, fm_idindextab, fm_nazwaskr, fm_flagacentr) VALUES (11, 11, 2, 'CENTRALA2', 1), (12, 1, 1, 'ODDZIAL', 0) ON CONFLICT DO NOTHING");
+            var list = new ReportPageListViewModel();
+            list.Add();
+            list.FocusedPage.ViewName = "Tb_klient";
+            list.FocusedPage.Name = name;
+            return OpenPage(name);
+        }
+        private static void DeleteSavedPage(string name)
+        {
+            var list = new ReportPageListViewModel();
+            list.FocusedPage = list.Pages.Single(x => x.Page.Nazwa == name);
+            list.Delete();
+        }
+
+        [Fact]
+        public void AReportPageSavedAsTheOnlyWindow_ComesBackAtTheStart_WithOneViewPageHoldingEachGroupOnce()
+        {
+            var window = AddSavedPage("Zlrep start");
+            try
+            {
+                // The page alone on the desktop, View › Save layout, and a restart: the page is the
+                // active window as the app starts.
+                m_app.Run(() => { foreach (var other in AllarenApp.MainWindow.ActiveDesktop.Windows.Where(x => x != window).ToList()) other.Close(); });
+                m_app.Run(m_app.Command<Commands.View.Desktops.SaveDesktopStateCommand>().Execute);
+                AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
+                window = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop.ActiveWindow);
+                Assert.Equal("Zlrep start", window.Caption);
+
+                // The tabs and buttons a person sees on the main window's ribbon.
+                List<ToolStripItem> Shown() => m_app.Invoke(() => StartedApp.All(m_app.MainForm).OfType<ToolStrip>().Where(x => x.Visible)
+                    .SelectMany(x => x.Items.Cast<ToolStripItem>()).Where(x => x.Visible).ToList());
+                StartedApp.WaitFor(() => Shown().Any(x => x.Text == Zalledor.ResourcesClasses.Names.Fold), "the page's ribbon pages", 20);
+                var view = Shown().Where(x => x.Text == Zalledor.ResourcesClasses.Names.View).ToList();
+                Assert.Single(view);
+                m_app.Run(view[0].PerformClick);
+                var groups = Shown().OfType<ToolStripLabel>().Where(x => x.ForeColor == System.Drawing.SystemColors.GrayText).Select(x => x.Text).ToList();
+                Assert.Equal(groups.Distinct(), groups);
+                Assert.Contains(Shown(), x => x.Text == Zalledor.ResourcesClasses.Names.ListSettings);
+            }
+            finally
+            {
+                // The desktop as at first (no stored layout: its menu) after another restart.
+                m_app.Run(window.Close);
+                DeleteSavedPage("Zlrep start");
+                DbManager.ExecuteNonQuery("DELETE FROM settings WHERE context = 'Desktops'");
+                AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
+            }
+        }
+
+        [Fact]
+        public void AReportPageWithAFilterArgument_OpenedFirstAfterARestart_ShowsItsRowsAtOnce()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep first')");
+            var window = AddSavedPage("Zlrep first");
+            try
+            {
+                // A condition on the name with an argument of the user's, kept as the page closes.
+                m_app.Invoke(() =>
+                {
+                    var context = ((ReportPageControl)window.Content).GridContext;
+                    var condition = new FenraNix.Reports.Settings.ListReportContextFilterCondition
+                    {
+                        OperandLeft = new FenraNix.Reports.Settings.ListReportContextFilterColumn(context.Directory.GetColumns().SelectMany(x => x.Filters).First(x => FenraNix.Reports.ReportDisplayHelper.GetFilterDisplayName(x) == "k_nazwa")),
+                        OperatorType = FenraNix.Reports.Settings.ListReportContextFilterConditionOperatorType.StartsWith,
+                    };
+                    context.SectionFilter.Root.Childs.Add(condition);
+                    var argument = context.AddArgument();
+                    argument.Type = condition.SupportOperandRightTypes.First();
+                    condition.OperandRightName = argument.Name;
+                });
+                m_app.Run(window.Close);
+                AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
+                window = OpenPage("Zlrep first");
+
+                // Its grid's panel takes the room beside the filter panel, and the grid is drawn
+                // with its rows at once: its first row shows highlighted on the screen.
+                var grid = m_app.Invoke(() => StartedApp.All((Control)((ReportPageControl)window.Content).ListControl).OfType<DataGridView>().Single());
+                var time = System.Diagnostics.Stopwatch.StartNew();
+                StartedApp.WaitFor(() => m_app.Invoke(() => grid.RowCount) > 0, "the page's rows", 20);
+                var split = m_app.Invoke(() => { Control c = grid; while (!(c is DevExpress.XtraEditors.SplitContainerControl)) c = c.Parent; return (DevExpress.XtraEditors.SplitContainerControl)c; });
+                Assert.True(m_app.Invoke(() => split.Panel2.Width > 0 && split.Panel2.Right == split.ClientSize.Width), "the grid's panel beside the filter panel");
+                StartedApp.WaitFor(() => m_app.Invoke(() =>
+                {
+                    var r = grid.RectangleToScreen(grid.GetRowDisplayRectangle(0, true));
+                    using (var shot = new System.Drawing.Bitmap(r.Width, r.Height))
+                    {
+                        using (var g = System.Drawing.Graphics.FromImage(shot))
+                            g.CopyFromScreen(r.Location, System.Drawing.Point.Empty, r.Size);
+                        return Enumerable.Range(0, r.Width).Any(x => shot.GetPixel(x, r.Height / 2).ToArgb() == grid.DefaultCellStyle.SelectionBackColor.ToArgb());
+                    }
+                }), "the grid drawn with its rows", 60);
+                Assert.True(time.Elapsed.TotalSeconds < 2.5, "drawn after " + time.Elapsed);
+            }
+            finally
+            {
+                m_app.Run(window.Close);
+                DeleteSavedPage("Zlrep first");
+            }
+        }
     }
 }

@@ -3,8 +3,8 @@
 // two WinForms tool strips (page tabs, then the selected page's items after their group's
 // caption, wrapping to as many rows as they take); clicking a shown item raises its ItemClick,
 // and a changed item updates the strip items that show it. A merged ribbon is hidden and its
-// pages, as they change, show on the ribbon it is merged into, one named as a page there showing
-// its groups in that page. The application-button content
+// pages, as they change, show on the ribbon it is merged into, one named as a page there (also
+// one added there later) showing its groups in that page. The application-button content
 // covers the window under a bar with a back button; it or Escape closes it. Backstage and recent
 // views are plain panels with button lists.
 using System;
@@ -150,7 +150,8 @@ namespace DevExpress.XtraBars.Ribbon
             Controls.Add(_items);
             Controls.Add(_tabs);
             Dock = DockStyle.Top;
-            Pages.CollectionChanged += (s, e) => RefreshRibbon();
+            // A page added or removed here takes the merged ribbon's pages of its name, or gives them back.
+            Pages.CollectionChanged += (s, e) => { if (MergedRibbon != null) OnMergedRibbonChanged(); else RefreshRibbon(); };
             QuickToolbarItemLinks.CollectionChanged += (s, e) => RefreshRibbon();
             PageHeaderItemLinks.CollectionChanged += (s, e) => RefreshRibbon();
             Items.CollectionChanged += (s, e) => { foreach (BarItem i in Items) { i.Changed -= OnItemChanged; i.Changed += OnItemChanged; } _hiddenItems.RemoveWhere(i => !Items.Contains(i)); };
@@ -394,7 +395,8 @@ namespace DevExpress.XtraBars.Ribbon
             MergeOwner?.OnMergedRibbonChanged();
         }
 
-        /// <summary>The merged ribbon changed: its pages as they are now show here, the selection staying on them.</summary>
+        /// <summary>The merged ribbon or this ribbon's pages changed: the merged pages as they are now show
+        /// here, the selection staying on them.</summary>
         private void OnMergedRibbonChanged()
         {
             var onMerged = _selectedPage != null && MergedPages.Contains(_selectedPage) && !Pages.Contains(_selectedPage);
