@@ -103,14 +103,15 @@ namespace Zalledor.App.Tests
 
         /// <summary>
         /// The start's message of the day is a native dialog that is not here: its message is
-        /// closed first.
+        /// closed first. It is the start's last step, posted once the main window's loop runs (the
+        /// window is on the screen earlier, while the start goes on), so it is awaited as the window is.
         /// </summary>
         private void CloseStartMessage()
         {
-            WaitFor(() => Windows("Warning").Length == 1, 30);
+            Assert.True(WaitFor(() => Windows("Warning").Length == 1), "the start's message did not show");
             foreach (var warning in Windows("Warning"))
                 CloseWindow(warning);
-            WaitFor(() => Windows("Warning").Length == 0, 30);
+            Assert.True(WaitFor(() => Windows("Warning").Length == 0, 30), "the start's message did not close");
         }
         /// <summary>
         /// What a window manager sends when the window's close box is pressed.
