@@ -522,6 +522,21 @@ namespace Zalledor.App.Tests
             }
         }
 
+        /// <summary>A condition on the page's name column whose right operand is an argument of the user's.</summary>
+        private void AddNameFilterWithArgument(AppDesktopWindow window) => m_app.Invoke(() =>
+        {
+            var context = ((ReportPageControl)window.Content).GridContext;
+            var condition = new FenraNix.Reports.Settings.ListReportContextFilterCondition
+            {
+                OperandLeft = new FenraNix.Reports.Settings.ListReportContextFilterColumn(context.Directory.GetColumns().SelectMany(x => x.Filters).First(x => FenraNix.Reports.ReportDisplayHelper.GetFilterDisplayName(x) == "k_nazwa")),
+                OperatorType = FenraNix.Reports.Settings.ListReportContextFilterConditionOperatorType.StartsWith,
+            };
+            context.SectionFilter.Root.Childs.Add(condition);
+            var argument = context.AddArgument();
+            argument.Type = condition.SupportOperandRightTypes.First();
+            condition.OperandRightName = argument.Name;
+        });
+
         [Fact]
         public void AReportPageWithAFilterArgument_ReopenedFillsItsTab_AndItsFilterPanelOpensAndClosesAtItsSplitter()
         {
@@ -530,19 +545,7 @@ namespace Zalledor.App.Tests
             {
                 // A condition on the name with an argument of the user's, as the filters' designer
                 // makes them.
-                m_app.Invoke(() =>
-                {
-                    var context = ((ReportPageControl)window.Content).GridContext;
-                    var condition = new FenraNix.Reports.Settings.ListReportContextFilterCondition
-                    {
-                        OperandLeft = new FenraNix.Reports.Settings.ListReportContextFilterColumn(context.Directory.GetColumns().SelectMany(x => x.Filters).First(x => FenraNix.Reports.ReportDisplayHelper.GetFilterDisplayName(x) == "k_nazwa")),
-                        OperatorType = FenraNix.Reports.Settings.ListReportContextFilterConditionOperatorType.StartsWith,
-                    };
-                    context.SectionFilter.Root.Childs.Add(condition);
-                    var argument = context.AddArgument();
-                    argument.Type = condition.SupportOperandRightTypes.First();
-                    condition.OperandRightName = argument.Name;
-                });
+                AddNameFilterWithArgument(window);
                 m_app.Run(window.Close);
                 window = OpenPage(page.Nazwa);
 
@@ -795,20 +798,8 @@ namespace Zalledor.App.Tests
             var window = AddSavedPage("Zlrep first");
             try
             {
-                // A condition on the name with an argument of the user's, kept as the page closes.
-                m_app.Invoke(() =>
-                {
-                    var context = ((ReportPageControl)window.Content).GridContext;
-                    var condition = new FenraNix.Reports.Settings.ListReportContextFilterCondition
-                    {
-                        OperandLeft = new FenraNix.Reports.Settings.ListReportContextFilterColumn(context.Directory.GetColumns().SelectMany(x => x.Filters).First(x => FenraNix.Reports.ReportDisplayHelper.GetFilterDisplayName(x) == "k_nazwa")),
-                        OperatorType = FenraNix.Reports.Settings.ListReportContextFilterConditionOperatorType.StartsWith,
-                    };
-                    context.SectionFilter.Root.Childs.Add(condition);
-                    var argument = context.AddArgument();
-                    argument.Type = condition.SupportOperandRightTypes.First();
-                    condition.OperandRightName = argument.Name;
-                });
+                // The same condition, kept as the page closes.
+                AddNameFilterWithArgument(window);
                 m_app.Run(window.Close);
                 AccountTests.Restart<Commands.Menu.Account.SwitchCompanyOfficeCommand>(m_app, w => AccountTests.Click(m_app, w, "Zmień"));
                 window = OpenPage("Zlrep first");
