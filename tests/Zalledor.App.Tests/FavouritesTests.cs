@@ -44,7 +44,7 @@ namespace Zalledor.App.Tests
             try
             {
                 // The copy tab command's steps after its name dialog: the window's favourite is
-                // registered, takes the page's saved settings and opens as a new tab.
+                // registered, takes the page's settings as they are now and opens as a new tab.
                 m_app.Run(() =>
                 {
                     provider.Refresh();
@@ -55,7 +55,7 @@ namespace Zalledor.App.Tests
                     copy = desktop.AddWindow(identity, true);
                 });
                 Assert.Equal("Zlfav copy", Scalar("SELECT acw_caption FROM tb_appcustomwindows WHERE acw_ownerid = 1 AND acw_destopid = {0}", desktop.Id));
-                Assert.Equal("2/1", Scalar("SELECT count(*) || '/' || count(DISTINCT value) FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%"));
+                Assert.Equal(2L, Scalar("SELECT count(*) FROM settings WHERE context = 'ReportPages' AND name LIKE {0}", page.ID + "/%"));
 
                 // Listed: the provider offers it with the two navigation menus (documents now
                 // exist), and the desktop's menu shows it; its item opens (activates) the tab.

@@ -53,9 +53,9 @@ namespace Zalledor.App.Commands.View.Lists
             if (definition == null)
                 return;
 
-            // Default name is the custom caption if set, else the definition caption, with a copy
-            // suffix.
-            var name = AllarenDataHelper.FirstNotNullOrEmpty(window.Identity.CustomCaption, window.Identity.Definition.Caption) + " - " + Zalledor.ResourcesClasses.Names.Copy;
+            // Default name is the tab's caption (as renamed), else the definition caption, with a
+            // copy suffix.
+            var name = AllarenDataHelper.FirstNotNullOrEmpty(window.Caption, window.Identity.Definition.Caption) + " - " + Zalledor.ResourcesClasses.Names.Copy;
             name = AllarenDataHelper.TryChangeTypeDefault<string>(DialogManager.DefaultObjectDetailsDialogProvider.ShowDialog("TextD", name, new Dictionary<string, string> { { "title", Zalledor.App.Resources.Names.CopyDocumentCommand_Execute_Nazwa_zakladki } }), null);
             name = name?.Trim();
             // Empty input, whitespace or the null marker string counts as cancel.

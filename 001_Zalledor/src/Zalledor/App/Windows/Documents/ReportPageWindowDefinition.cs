@@ -86,10 +86,19 @@ namespace Zalledor.App.Windows.Documents
 			var sourceLocation = page.SettingsContext.Location;
 			var destLocation = ListReportManager.GetReportPageSettingsLocation(page.PageModel.ID, newInstanceIdentity.InstanceId);
 
-			// The stored settings value (a JSON object of the page's settings) is copied as-is, so
-			// the duplicate opens with the source's current layout.
+			// The stored settings value (a JSON object of the page's settings) is copied as-is, with
+			// the list as it is now (the source stores it only as it closes), so the duplicate opens
+			// with the source's current layout and filters.
 			var xml = SettingsManager.GetValue<object>(sourceLocation, null);
 			SettingsManager.SetValue(destLocation, xml);
+			// The grid's layout (its widths) goes into the page's context first, as the list's Save does.
+			UIManager.ExecuteAsync(page, UICommand.SaveLayoutState()).Wait();
+			if (page.GridContext != null)
+			{
+				var copy = new DbSettingsContext(destLocation);
+				copy["GridContext"] = FenraNix.Reports.ReportManager.SaveListReportContextToString(page.GridContext);
+				copy.Save();
+			}
 		}
 	}
 }
