@@ -665,6 +665,21 @@ namespace Zalledor.App.Tests
             ListReportManager.Pages.Remove(ListReportManager.Pages.Single(x => x.Nazwa == "Zlrep entered"));
         }
 
+        /// <summary>
+        /// A command's name window: its title and text, then the name typed into its box and the
+        /// button pressed.
+        /// </summary>
+        private (string Title, string Text) Answer(AllarenAppCommand command, string name, string button)
+        {
+            var dialog = m_app.Open(command.Execute);
+            var box = dialog.Find<TextBox>();
+            var shown = (dialog.Title, m_app.Invoke(() => box.Text));
+            m_app.Invoke(() => box.Text = name);
+            m_app.Invoke(() => dialog.Find<Button>(x => x.Text == button).PerformClick());
+            StartedApp.WaitFor(() => m_app.Invoke(() => !dialog.Form.Visible), "the name window to close", 20);
+            return shown;
+        }
+
         [Fact]
         public void ATabCopiedUnderANameTyped_ShowsTheSameRows_RenamedReopenedKeepsItsName_AndCancelChangesNothing()
         {
@@ -672,18 +687,6 @@ namespace Zalledor.App.Tests
             var page = AddPage("Zlrep tab", "Tb_klient", out var window, out var commands);
             var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
             AppDesktopWindow copy = null;
-            // The command's name window: its title and text, then the name typed into its box
-            // and the button pressed.
-            (string, string) Answer(AllarenAppCommand command, string name, string button)
-            {
-                var dialog = m_app.Open(command.Execute);
-                var box = dialog.Find<TextBox>();
-                var shown = (dialog.Title, m_app.Invoke(() => box.Text));
-                m_app.Invoke(() => box.Text = name);
-                m_app.Invoke(() => dialog.Find<Button>(x => x.Text == button).PerformClick());
-                StartedApp.WaitFor(() => m_app.Invoke(() => !dialog.Form.Visible), "the name window to close", 20);
-                return shown;
-            }
             List<Dictionary<string, string>> Rows(AppDesktopWindow w)
             {
                 var list = m_app.Invoke(() => (Control)((ReportPageControl)w.Content).ListControl);
@@ -836,30 +839,19 @@ namespace Zalledor.App.Tests
             var page = AddPage("Zlrep widened", "Tb_klient", out var window, out var commands);
             var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
             AppDesktopWindow copy = null;
-            // The name window: the text it shows, then the name typed into its box and the button pressed.
-            string Answer<T>(string name, string button) where T : AllarenAppCommand
-            {
-                var dialog = m_app.Open(commands.OfType<T>().Single().Execute);
-                var box = dialog.Find<TextBox>();
-                var shown = m_app.Invoke(() => box.Text);
-                m_app.Invoke(() => box.Text = name);
-                m_app.Invoke(() => dialog.Find<Button>(x => x.Text == button).PerformClick());
-                StartedApp.WaitFor(() => m_app.Invoke(() => !dialog.Form.Visible), "the name window to close", 20);
-                return shown;
-            }
             GridControl List(AppDesktopWindow w) => m_app.Invoke(() => (GridControl)((ReportPageControl)w.Content).ListControl);
             try
             {
                 // Widened since the page opened (the page stores its list only as it closes).
                 m_app.Run(() => ((GridView)List(window).MainView).Columns["K_nazwa"].Width = 225);
-                Answer<CopyDocumentCommand>("Zlrep wide copy", "OK");
+                Answer(commands.OfType<CopyDocumentCommand>().Single(), "Zlrep wide copy", "OK");
                 copy = m_app.Invoke(() => desktop.ActiveWindow);
                 StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(List(copy)).OfType<DataGridView>().Single().Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == "K_nazwa").Width) == 225, "the copy's name column as wide", 20);
 
                 foreach (var command in commands)
                     command.Owner = copy;
-                Answer<RenameDocumentCommand>("Zlrep renamed", "OK");
-                Assert.Equal("Zlrep renamed - Copy", Answer<CopyDocumentCommand>("Zlrep none", "Cancel"));
+                Answer(commands.OfType<RenameDocumentCommand>().Single(), "Zlrep renamed", "OK");
+                Assert.Equal("Zlrep renamed - Copy", Answer(commands.OfType<CopyDocumentCommand>().Single(), "Zlrep none", "Cancel").Text);
             }
             finally
             {
