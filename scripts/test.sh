@@ -51,17 +51,22 @@ for proj in $(dotnet sln Apps.sln list | tr '\\' / | grep '^tests/.*\.csproj$');
   timeout -k 30 1200 xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
   rc=${PIPESTATUS[0]}
   [ "$rc" -eq 124 ] && echo "$proj: timed out"
-  # Mono's test host now and then crashes in its own runtime after WinForms tests (no test
-  # fails), and a test of windows under Xvfb may miss its window on a loaded machine: a failed run
-  # is made once more, and its result counts.
-  if [ "$rc" -ne 0 ]; then
-    echo "$proj: failed, run once more"
-    timeout -k 30 1200 xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo 2>&1 | tee "$log"
-    rc=${PIPESTATUS[0]}
-  fi
-  [ "$rc" -eq 0 ] || fail=1
   p=$(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')
   f=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')
+  # Mono's test host now and then crashes in its own runtime after WinForms tests (no test
+  # fails), and a test of windows under Xvfb may miss its window on a loaded machine: a failed run
+  # is made once more (the failed tests alone where the run names them), and its result counts.
+  if [ "$rc" -ne 0 ]; then
+    names=$(grep -oE '^\s+Failed [A-Za-z0-9_.]+ \[' "$log" | awk '{print "FullyQualifiedName="$2}' | sort -u | paste -sd'|')
+    [ "$(echo "$names" | tr '|' '\n' | grep -c .)" -eq "$f" ] || names=
+    echo "$proj: failed, run once more ${names:-(all)}"
+    [ -n "$names" ] || p=0
+    timeout -k 30 1200 xvfb-run -a dotnet test "$proj" -c Release --no-build -nologo ${names:+--filter "$names"} 2>&1 | tee "$log"
+    rc=${PIPESTATUS[0]}
+    p=$((p + $(grep -oE 'Passed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')))
+    f=$(grep -oE 'Failed: +[0-9]+' "$log" | awk '{s+=$2} END{print s+0}')
+  fi
+  [ "$rc" -eq 0 ] || fail=1
   passed=$((passed+p)) failed=$((failed+f))
 done
 echo "$passed passed, $failed failed"
