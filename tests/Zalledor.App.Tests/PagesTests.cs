@@ -331,6 +331,11 @@ namespace Zalledor.App.Tests
                 }
                 Click("A,B,C,D,E");
                 Click("E,D,C,B,A");
+                // The page's column list, which its settings store and its query reads, holds
+                // each column once.
+                var columns = m_app.Invoke(() => ((ReportPageControl)window.Content).GridContext.SectionData.Select(x => x.ColumnLocation).ToList());
+                Assert.Equal(grid.ColumnCount, columns.Distinct().Count());
+                Assert.Equal(grid.ColumnCount, columns.Count);
             }
             finally
             {

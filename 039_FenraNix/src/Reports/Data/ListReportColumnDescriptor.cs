@@ -58,7 +58,10 @@ namespace FenraNix.Reports.Data
         {
             if (context.DataSource is ReportSource reportSource)
             {
-                reportSource.Context.InternalDataForColumns.Add(Location);
+                // A source that has read its rows is not told (its next read, after a reset or a
+                // sort, would take the column twice).
+                if (reportSource.DataSource == null)
+                    reportSource.Context.InternalDataForColumns.Add(Location);
             }
             else
             {

@@ -822,6 +822,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         /// </summary>
         internal async void RecreateDataSource(object? value)
         {
+            var shown = DataSource;
             _pendingDataSource = value;
             base.DataSource = null;
 
@@ -836,8 +837,10 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             {
                 if (value is DataSourceAdapter adapter)
                 {
-                    // Columns the source offers are made before its rows are read, which read them.
-                    m_mainView.PopulateColumns();
+                    // Columns the source offers are made before its rows are read, which read them;
+                    // the source shown again (after its own sort) keeps the columns it knows.
+                    if (value != shown)
+                        m_mainView.PopulateColumns();
                     (MainView as GridView)?.ShowLoadingPanel();
                     await adapter.InitializeAsync();
 
