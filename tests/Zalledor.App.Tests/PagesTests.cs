@@ -437,6 +437,9 @@ namespace Zalledor.App.Tests
 
                 var list = m_app.Invoke(() => (Control)control.ListControl);
                 StartedApp.WaitFor(() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"])) == "Zlrep set C,Zlrep set B,Zlrep set A", "only the names filtered, in descending order", 20);
+                // The page shows its filter panel at once, with the argument's value.
+                var host = m_app.Invoke(() => { var c = (Control)control.ListControl; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(host).Any(x => x.GetType().Name == "DvTextEdit" && x.Visible && x.Text == "Zlrep set")), "the filter panel", 20);
 
                 // The page stores them as it closes: opened again, it shows them.
                 m_app.Run(window.Close);
@@ -641,6 +644,55 @@ namespace Zalledor.App.Tests
             }
             finally
             {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
+
+        [Fact]
+        public void AFilteredReportPagesPanel_FollowsTheListLayoutLoaded_AndItsArgumentFiltersTheRows()
+        {
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep panel A'), ('Zlrep panel B')");
+            var page = AddPage("Zlrep panel", "Tb_klient", out var window, out var commands);
+            void Run<T>() where T : AllarenAppCommand => m_app.Invoke(() => UIManager.ExecuteAsync(window.Content, commands.OfType<T>().Single().ExecuteWithResult())).GetAwaiter().GetResult();
+            try
+            {
+                var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+                var host = m_app.Invoke(() => { var c = (Control)control.ListControl; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                Control Box() => m_app.Invoke(() => StartedApp.All(host).SingleOrDefault(x => x.GetType().Name == "DvTextEdit" && x.Visible));
+                string Names() => string.Join(",", m_app.Rows((Control)m_app.Invoke(() => control.ListControl)).Select(x => x["K_nazwa"]).Where(x => x?.StartsWith("Zlrep panel ") == true).Select(x => x.Substring(12)));
+                // The argument typed into the panel's box, then a click into the list reads its rows.
+                void Filter(string argument, string names)
+                {
+                    foreach (var c in new[] { Box(), m_app.Invoke(() => StartedApp.All((Control)control.ListControl).OfType<DataGridView>().Single()) })
+                    {
+                        var r = m_app.Invoke(() => c.RectangleToScreen(c.ClientRectangle));
+                        System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click 1").WaitForExit();
+                        if (c == Box()) System.Diagnostics.Process.Start("xdotool", $"key ctrl+a type --delay 20 \"{argument}\"").WaitForExit();
+                    }
+                    StartedApp.WaitFor(() => Names() == names, "the rows filtered " + names, 20);
+                }
+
+                // A filter added while the page is open shows its panel.
+                AddNameFilterWithArgument(window);
+                StartedApp.WaitFor(() => Box() != null, "the filter panel", 20);
+                Filter("Zlrep panel A", "A");
+                Run<SaveListReportStateToDbCommand>();
+
+                // The layout loaded: the panel writes into its list.
+                Run<LoadListReportStateFromDbCommand>();
+                Filter("Zlrep panel B", "B");
+                // The default layout has no filter, and no panel; the saved one brings it back.
+                Run<LoadDefaultListReportStateCommand>();
+                StartedApp.WaitFor(() => Box() == null && Names() == "A,B", "no panel and every row", 20);
+                Run<LoadListReportStateFromDbCommand>();
+                StartedApp.WaitFor(() => Box() != null, "the filter panel back", 20);
+                Filter("Zlrep panel B", "B");
+            }
+            finally
+            {
+                // The page's settings (kept by its id, which a later page takes) are left unfiltered.
+                Run<LoadDefaultListReportStateCommand>();
                 ListReportManager.Pages.Remove(page);
                 m_app.Run(window.Close);
             }

@@ -131,6 +131,7 @@ namespace FenraNix.UI.Runtime
         private bool _initialized;
         private bool _updating;
         private bool _validating;
+        private bool _rebuilding;
         private MenuSource _menu;
         private Controls.Features.IToolTipManager _toolTips;
 
@@ -202,7 +203,8 @@ namespace FenraNix.UI.Runtime
 
                 if (source != null)
                 {
-                    Call<UIViewEventsAttribute>((source as UIModelContext)?.ViewModel ?? source, x => x.OnViewCreating);
+                    if (!_rebuilding)
+                        Call<UIViewEventsAttribute>((source as UIModelContext)?.ViewModel ?? source, x => x.OnViewCreating);
                     var settings = Parent == null ? Manager.Settings : new UIViewModelResolverSettings { MenuHolder = MenuHolder };
                     View = Manager.Platform.ViewModelResolver.Resolve(Manager.Platform, source, settings);
                     SetMember(ViewModel, ViewModel.GetType().GetCustomAttribute<UIViewAttribute>(true)?.ViewInstanceProperty, Content);
@@ -224,7 +226,8 @@ namespace FenraNix.UI.Runtime
                         else
                             Manager.ControlManager.InsertChild(Container, Content, null);
                     }
-                    Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewCreated);
+                    if (!_rebuilding)
+                        Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewCreated);
                 }
 
                 OnCurrentViewChanged();
@@ -236,6 +239,25 @@ namespace FenraNix.UI.Runtime
         }
 
         /// <summary>
+        /// The view of the source built again, as its description now gives it; the model is not
+        /// told of a view destroyed and created (it keeps being shown).
+        /// </summary>
+        private void Rebuild()
+        {
+            var source = Source;
+            Source = null;
+            _rebuilding = true;
+            try
+            {
+                SetSource(source);
+            }
+            finally
+            {
+                _rebuilding = false;
+            }
+        }
+
+        /// <summary>
         /// Drops the view: unbinds it, clears the sub-sections and takes the content out of the
         /// container.
         /// </summary>
@@ -243,7 +265,8 @@ namespace FenraNix.UI.Runtime
         {
             if (View != null)
             {
-                Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewDestroyed);
+                if (!_rebuilding)
+                    Call<UIViewEventsAttribute>(ViewModel, x => x.OnViewDestroyed);
                 SetMember(ViewModel, ViewModel.GetType().GetCustomAttribute<UIViewAttribute>(true)?.ViewInstanceProperty, null);
             }
             foreach (var unbind in _unbind)
@@ -352,7 +375,11 @@ namespace FenraNix.UI.Runtime
                 // A change made on another thread (a background import) is shown on the view's.
                 PropertyChangedEventHandler changed = (s, e) =>
                 {
-                    if (AppContext != null && !AppContext.IsCurrentContext)
+                    // A model that describes itself tells by a change of all its members that its
+                    // description may be another: its view is built again, once the change is done.
+                    if (string.IsNullOrEmpty(e.PropertyName) && model is ICustomTypeDescriptorProvider && Container != null)
+                        Post(() => { if (ReferenceEquals(ViewModel, model)) Rebuild(); });
+                    else if (AppContext != null && !AppContext.IsCurrentContext)
                         Post(() => OnModelPropertyChanged(e.PropertyName));
                     else
                         OnModelPropertyChanged(e.PropertyName);

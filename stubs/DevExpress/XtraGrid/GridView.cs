@@ -143,7 +143,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void MakeRowVisible(int rowHandle)
         {
             var g = GridControl?.Grid;
-            if (g == null || !IsValidRowHandle(rowHandle)) return;
+            // The grid may not hold the view's rows yet (its handle made before they are shown).
+            if (g == null || !IsValidRowHandle(rowHandle) || GridRowOf(rowHandle) >= g.RowCount) return;
             if (!g.Rows[GridRowOf(rowHandle)].Displayed) g.FirstDisplayedScrollingRowIndex = GridRowOf(rowHandle);
         }
 

@@ -322,6 +322,8 @@ namespace FenraNix.Reports.UI
         private void ResetFilters()
         {
             _listFilters = null;
+            // The view's panel shows the filters anew.
+            PropertyChanged?.Invoke(this, new(nameof(ListFilters)));
         }
         
         private void SetRowHeight()
