@@ -685,6 +685,8 @@ namespace Zalledor.App.Tests
                 // The default layout has no filter, and no panel; the saved one brings it back.
                 Run<LoadDefaultListReportStateCommand>();
                 StartedApp.WaitFor(() => Box() == null && Names() == "A,B", "no panel and every row", 20);
+                // The list shows its rows at once, as its view holds them.
+                Assert.Equal(m_app.Invoke(() => ((GridView)((GridControl)control.ListControl).MainView).RowCount), m_app.Invoke(() => StartedApp.All((Control)control.ListControl).OfType<DataGridView>().Single().RowCount));
                 Run<LoadListReportStateFromDbCommand>();
                 StartedApp.WaitFor(() => Box() != null, "the filter panel back", 20);
                 Filter("Zlrep panel B", "B");

@@ -719,6 +719,9 @@ namespace DevExpress.XtraGrid.Views.Base
                     else if (c.SortOrder == ColumnSortOrder.Descending) col.HeaderCell.SortGlyphDirection = SortOrder.Descending;
                     g.Columns.Add(col);
                 }
+                // The grid drops its rows with its last column: it holds the view's rows again.
+                if (g.ColumnCount > 0)
+                    g.RowCount = _display.Count > 0 ? _display.Count : _rows.Count;
                 g.MultiSelect = OptionsSelection.MultiSelect;
                 ApplyGridOptions(g);
             }
