@@ -300,7 +300,7 @@ namespace Zalledor.App.Tests
             var grid = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
             // The page: the main window's dock page the list's view is shown in. The list is as
             // wide as it but the margins, and as much higher as the main window is made.
-            var host = m_app.Invoke(() => { var c = grid; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+            var host = DockPageOf(grid);
             StartedApp.WaitFor(() => m_app.Invoke(() => host.ClientSize.Width - grid.Width <= 12), "the list as wide as its page", 20);
             var height = m_app.Invoke(() => grid.Height);
             m_app.Run(() => m_app.MainForm.Height += 100);
@@ -438,7 +438,7 @@ namespace Zalledor.App.Tests
                 var list = m_app.Invoke(() => (Control)control.ListControl);
                 StartedApp.WaitFor(() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"])) == "Zlrep set C,Zlrep set B,Zlrep set A", "only the names filtered, in descending order", 20);
                 // The page shows its filter panel at once, with the argument's value.
-                var host = m_app.Invoke(() => { var c = (Control)control.ListControl; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                var host = DockPageOf(m_app.Invoke(() => (Control)control.ListControl));
                 StartedApp.WaitFor(() => m_app.Invoke(() => StartedApp.All(host).Any(x => x.GetType().Name == "DvTextEdit" && x.Visible && x.Text == "Zlrep set")), "the filter panel", 20);
 
                 // The page stores them as it closes: opened again, it shows them.
@@ -495,6 +495,10 @@ namespace Zalledor.App.Tests
                 command.Owner = window;
             return page;
         }
+        /// <summary>
+        /// The main window's dock page the control is shown in.
+        /// </summary>
+        private Control DockPageOf(Control control) => m_app.Invoke(() => { var c = control; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
         private AppDesktopWindow OpenPage(string name)
         {
             var desktop = m_app.Invoke(() => AllarenApp.MainWindow.ActiveDesktop);
@@ -559,7 +563,7 @@ namespace Zalledor.App.Tests
 
                 // The list and the panel with the argument's box take the page's dock page.
                 var grid = m_app.Invoke(() => (Control)((ReportPageControl)window.Content).ListControl);
-                var host = m_app.Invoke(() => { var c = grid; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                var host = DockPageOf(grid);
                 var box = m_app.Invoke(() => StartedApp.All(host).Single(x => x.GetType().Name == "DvTextEdit"));
                 StartedApp.WaitFor(() => m_app.Invoke(() =>
                 {
@@ -658,7 +662,7 @@ namespace Zalledor.App.Tests
             try
             {
                 var control = m_app.Invoke(() => (ReportPageControl)window.Content);
-                var host = m_app.Invoke(() => { var c = (Control)control.ListControl; while (c.GetType().Name != "DvDockDocument") c = c.Parent; return c; });
+                var host = DockPageOf(m_app.Invoke(() => (Control)control.ListControl));
                 Control Box() => m_app.Invoke(() => StartedApp.All(host).SingleOrDefault(x => x.GetType().Name == "DvTextEdit" && x.Visible));
                 string Names() => string.Join(",", m_app.Rows((Control)m_app.Invoke(() => control.ListControl)).Select(x => x["K_nazwa"]).Where(x => x?.StartsWith("Zlrep panel ") == true).Select(x => x.Substring(12)));
                 // The argument typed into the panel's box, then a click into the list reads its rows.
