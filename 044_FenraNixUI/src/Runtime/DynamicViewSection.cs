@@ -132,6 +132,7 @@ namespace FenraNix.UI.Runtime
         private bool _updating;
         private bool _validating;
         private bool _rebuilding;
+        private bool _rebuildPosted;
         private MenuSource _menu;
         private Controls.Features.IToolTipManager _toolTips;
 
@@ -376,9 +377,16 @@ namespace FenraNix.UI.Runtime
                 PropertyChangedEventHandler changed = (s, e) =>
                 {
                     // A model that describes itself tells by a change of all its members that its
-                    // description may be another: its view is built again, once the change is done.
+                    // description may be another: its view is built again, once the change is done,
+                    // and once for the changes told before then.
                     if (string.IsNullOrEmpty(e.PropertyName) && model is ICustomTypeDescriptorProvider && Container != null)
-                        Post(() => { if (ReferenceEquals(ViewModel, model)) Rebuild(); });
+                    {
+                        if (!_rebuildPosted)
+                        {
+                            _rebuildPosted = true;
+                            Post(() => { _rebuildPosted = false; if (ReferenceEquals(ViewModel, model)) Rebuild(); });
+                        }
+                    }
                     else if (AppContext != null && !AppContext.IsCurrentContext)
                         Post(() => OnModelPropertyChanged(e.PropertyName));
                     else
