@@ -47,6 +47,11 @@ namespace FenraNix.UI.DevForms.Tests
         [UILayout(0, 0), UIList(AllowSorting = false)] public List<Step> Kept { get; } = new List<Step> { new Step { Text = "Two" }, new Step { Text = "One" } };
     }
 
+    public class Shown
+    {
+        public bool Visible { get; set; } = true;
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -214,6 +219,33 @@ namespace FenraNix.UI.DevForms.Tests
                 {
                     var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
                     Assert.Equal(new[] { "Text" }, grid.Columns.Cast<DataGridViewColumn>().Where(x => x.Visible).Select(x => x.HeaderText));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void AYesNoMembersEditor_AsTheControlFactoryMakesIt_OpensShowingTheMembersValue_AndAClickChangesIt()
+        {
+            _ui.Run(() =>
+            {
+                var model = new Shown();
+                var form = new Form();
+                form.Show();
+                try
+                {
+                    // As a designer's editor item opens it: made for the member, then placed.
+                    var editor = (DevExpress.XtraEditors.CheckEdit)FenraNix.UI.WinForms.WinFormsPlatform.Instance.ControlFactory.CreateControl(model, nameof(Shown.Visible));
+                    form.Controls.Add(editor);
+                    Application.DoEvents();
+                    Assert.Equal(CheckState.Checked, editor.CheckState);
+                    Assert.True(model.Visible);
+
+                    editor.Toggle();
+                    Assert.False(model.Visible);
                 }
                 finally
                 {

@@ -382,30 +382,9 @@ namespace Zalledor.App.Tests
                 var control = m_app.Invoke(() => (ReportPageControl)window.Content);
                 var settings = m_app.Open(commands.OfType<ShowListReportSettingsCommand>().Single().Execute);
                 var designer = settings.Find<FenraNix.Reports.UI.WinForms.FilterDesignerControl>();
-                // Real clicks (two: a double click) on the middle of the area of the control.
-                void Click(Control c, System.Drawing.Rectangle area, int times = 1)
-                {
-                    var r = m_app.Invoke(() => c.RectangleToScreen(area));
-                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click --repeat {times} --delay 80 1").WaitForExit();
-                }
-                // An item of the designer's lines, clicked where it is drawn.
-                IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem> Items(IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNode> nodes) => nodes.SelectMany(n => n.ContentLines.SelectMany(l => l.Items).Concat(Items(n.Nodes)));
-                void Item(string text) => Click(designer, m_app.Invoke(() =>
-                {
-                    var layout = typeof(FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem).GetProperty("Layout", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).GetValue(Items(designer.Surface.Nodes).First(x => !x.IsStatic && x.ToString() == text));
-                    return (System.Drawing.Rectangle)layout.GetType().GetProperty("DisplayRectangleWithOffset").GetValue(layout);
-                }));
-                // The menu or the picker shown (Mono keeps the tool strips it made in ToolStripManager's list).
-                T Shown<T>() where T : ToolStripDropDown => m_app.Invoke(() => ((List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Select(x => x.Target).OfType<T>().FirstOrDefault(x => x.Visible));
-                void Choose(string item, string choice)
-                {
-                    Item(item);
-                    StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, item + "'s menu", 20);
-                    m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == choice).PerformClick());
-                }
                 void Pick(string item, string choice)
                 {
-                    Item(item);
+                    Item(designer, item);
                     StartedApp.WaitFor(() => Shown<FenraNix.UI.WinForms.Screens.Popup>() != null, item + "'s picker", 20);
                     var tree = m_app.Invoke(() => StartedApp.All(Shown<FenraNix.UI.WinForms.Screens.Popup>().Content).OfType<TreeView>().Single());
                     Click(tree, m_app.Invoke(() => tree.Nodes.Cast<TreeNode>().Single(x => x.Text == choice).Bounds), 2);
@@ -414,9 +393,9 @@ namespace Zalledor.App.Tests
 
                 // The Filters tab: a condition on the name (its column, operator and a new argument
                 // from the designer's pickers), the argument's value typed into its box.
-                Choose("And", "Add Conditional");
+                Choose(designer, "And", "Add Conditional");
                 Pick("[Select Column]", "k_nazwa");
-                Choose("[Select Operator]", "starts with");
+                Choose(designer, "[Select Operator]", "starts with");
                 Pick("[Select Argument]", "Create new argument");
                 var box = m_app.Invoke(() => StartedApp.All(designer).OfType<TextBox>().Single());
                 Click(box, m_app.Invoke(() => box.ClientRectangle));
@@ -452,6 +431,72 @@ namespace Zalledor.App.Tests
                 ListReportManager.Pages.Remove(page);
                 m_app.Run(window.Close);
             }
+        }
+
+        [Fact]
+        public void AReportPagesFilterDesigner_OffersNoRemoveForTheRootGroup_AndANestedGroupsRemoveTakesItOutOfThePagesFilter()
+        {
+            var page = AddPage("Zlrep groups", "Tb_klient", out var window, out var commands);
+            try
+            {
+                var control = m_app.Invoke(() => (ReportPageControl)window.Content);
+                var settings = m_app.Open(commands.OfType<ShowListReportSettingsCommand>().Single().Execute);
+                var designer = settings.Find<FenraNix.Reports.UI.WinForms.FilterDesignerControl>();
+                // A group with a condition of its own in the root, the root made an Or to tell them apart.
+                var root = m_app.Invoke(() => control.GridContext.SectionFilter.Root);
+                var held = root.Childs.ToList();
+                Choose(designer, "And", "Add Group");
+                Choose(designer, "And", "Or");
+                Choose(designer, "And", "Add Conditional");
+                var group = root.Childs.Except(held).Cast<FenraNix.Reports.Settings.ListReportContextFilterGroup>().Single();
+                Assert.Single(group.Childs);
+
+                Item(designer, "Or");
+                StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, "the root group's menu", 20);
+                Assert.DoesNotContain("Remove", m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Select(x => x.Text).ToList()));
+                m_app.Invoke(() => Shown<ContextMenuStrip>().Close());
+                Choose(designer, "And", "Remove");
+                // The root an And again: a later page given this one's number reads what it stores.
+                Choose(designer, "Or", "And");
+                settings.Close();
+                Assert.Equal(held, m_app.Invoke(() => control.GridContext.SectionFilter.Root.Childs.ToList()));
+            }
+            finally
+            {
+                ListReportManager.Pages.Remove(page);
+                m_app.Run(window.Close);
+            }
+        }
+
+        /// <summary>
+        /// A real click (two: a double click) on the middle of the area of the control.
+        /// </summary>
+        private void Click(Control c, System.Drawing.Rectangle area, int times = 1)
+        {
+            var r = m_app.Invoke(() => c.RectangleToScreen(area));
+            System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {r.X + r.Width / 2} {r.Y + r.Height / 2} click --repeat {times} --delay 80 1").WaitForExit();
+        }
+        private static IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem> Items(IEnumerable<FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNode> nodes) => nodes.SelectMany(n => n.ContentLines.SelectMany(l => l.Items).Concat(Items(n.Nodes)));
+        /// <summary>
+        /// The designer's first item that shows the text, clicked where it is drawn.
+        /// </summary>
+        private void Item(FenraNix.Reports.UI.WinForms.FilterDesignerControl designer, string text) => Click(designer, m_app.Invoke(() =>
+        {
+            var layout = typeof(FenraNix.UI.WinForms.Controls.TreeDesigners.TreeDesignerNodeLineItem).GetProperty("Layout", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly).GetValue(Items(designer.Surface.Nodes).First(x => !x.IsStatic && x.ToString() == text));
+            return (System.Drawing.Rectangle)layout.GetType().GetProperty("DisplayRectangleWithOffset").GetValue(layout);
+        }));
+        /// <summary>
+        /// The menu or the picker shown (Mono keeps the tool strips it made in ToolStripManager's list).
+        /// </summary>
+        private T Shown<T>() where T : ToolStripDropDown => m_app.Invoke(() => ((List<WeakReference>)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Select(x => x.Target).OfType<T>().FirstOrDefault(x => x.Visible));
+        /// <summary>
+        /// The designer item's menu, opened by a click, and its choice clicked.
+        /// </summary>
+        private void Choose(FenraNix.Reports.UI.WinForms.FilterDesignerControl designer, string item, string choice)
+        {
+            Item(designer, item);
+            StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, item + "'s menu", 20);
+            m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == choice).PerformClick());
         }
 
         [Fact]

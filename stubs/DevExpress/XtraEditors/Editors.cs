@@ -607,6 +607,8 @@ namespace DevExpress.XtraEditors
                 SetEditValueCore(StateToValue(_box.CheckState), true);
                 CheckStateChanged?.Invoke(this, EventArgs.Empty);
             };
+            // The keys pressed in the box are the editor's.
+            _box.PreviewKeyDown += (s, e) => OnPreviewKeyDown(e);
             Controls.Add(_box);
             base.EditValue = false;
             _box.Checked = false;
@@ -637,10 +639,11 @@ namespace DevExpress.XtraEditors
             get => base.EditValue;
             set
             {
-                base.EditValue = value;
+                // The box first: a handler of the change reads CheckState.
                 _sync++;
                 try { _box.CheckState = ValueToState(value); }
                 finally { _sync--; }
+                base.EditValue = value;
             }
         }
 

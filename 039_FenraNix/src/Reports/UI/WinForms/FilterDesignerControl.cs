@@ -658,9 +658,9 @@ namespace FenraNix.Reports.UI.WinForms
                     yield return new NamedValue<object>(ListReportContextFilterGroupType.NotAnd, ListReportContextFilterGroup.GetGroupTypeString(ListReportContextFilterGroupType.NotAnd));
                     yield return new NamedValue<object>(ListReportContextFilterGroupType.NotOr, ListReportContextFilterGroup.GetGroupTypeString(ListReportContextFilterGroupType.NotOr));
 
-                    // The root group has no parent node, so Remove is offered only for nested
-                    // groups.
-                    if (base.Line.Node.Parent != null)
+                    // The root group's parent is the Filter header, not a group, so Remove is
+                    // offered only for nested groups.
+                    if (base.Line.Node.Parent is GroupNode)
                     {
                         yield return null;
                         // DBNull.Value marks the Remove entry so it cannot be mistaken for a group
@@ -678,8 +678,8 @@ namespace FenraNix.Reports.UI.WinForms
                     }
                     else if (menuItem is DBNull)
                     {
-                        // Removal goes through the parent node collection rather than the model.
-                        base.Line.Node.Parent.Nodes.Remove(base.Line.Node);
+                        // The group leaves its parent group's model; the nodes follow.
+                        ((GroupNode)base.Line.Node.Parent).Model.Childs.Remove(group);
                     }
                     else if (menuItem is Type)
                     {
