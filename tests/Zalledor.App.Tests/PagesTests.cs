@@ -312,9 +312,9 @@ namespace Zalledor.App.Tests
         }
 
         [Fact]
-        public void AReportPagesHeaderClickedTwice_ShowsItsRowsUpThenDown()
+        public void AReportPagesHeaderClickedTwice_ShowsItsRowsUpThenDown_AndItsColumnMenuSortsThem()
         {
-            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa) VALUES ('Zlrep sort C'), ('Zlrep sort A'), ('Zlrep sort E'), ('Zlrep sort B'), ('Zlrep sort D')");
+            DbManager.ExecuteNonQuery("INSERT INTO tb_klient (k_nazwa, k_miejscowosc) VALUES ('Zlrep sort C', 'Zlrep town 2'), ('Zlrep sort A', 'Zlrep town 5'), ('Zlrep sort E', 'Zlrep town 1'), ('Zlrep sort B', 'Zlrep town 4'), ('Zlrep sort D', 'Zlrep town 3')");
             var page = AddPage("Zlrep sort", "Tb_klient", out var window, out _);
             try
             {
@@ -322,15 +322,38 @@ namespace Zalledor.App.Tests
                 var grid = m_app.Invoke(() => StartedApp.All(list).OfType<DataGridView>().Single());
                 string Names() => string.Join(",", m_app.Rows(list).Select(x => x["K_nazwa"]).Where(x => x?.StartsWith("Zlrep sort ") == true).Select(x => x.Substring(11)));
                 StartedApp.WaitFor(() => Names().Length == 9, "the page's rows", 20);
-                // Real clicks on the name column's header: the rows in the order of the page's SQL.
-                void Click(string order)
+                // Real clicks on a column's header, with the button given.
+                DataGridViewColumn Column(string field) => grid.Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == field);
+                void Press(string field, int button)
                 {
-                    var header = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(grid.Columns.Cast<DataGridViewColumn>().Single(x => ((GridColumn)x.Tag).FieldName == "K_nazwa").Index, -1, false)));
-                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {header.X + header.Width / 2} {header.Y + header.Height / 2} click 1").WaitForExit();
+                    var header = m_app.Invoke(() => grid.RectangleToScreen(grid.GetCellDisplayRectangle(Column(field).Index, -1, false)));
+                    System.Diagnostics.Process.Start("xdotool", $"mousemove --sync {header.X + header.Width / 2} {header.Y + header.Height / 2} click {button}").WaitForExit();
+                }
+                // The arrows the headers show.
+                string Arrows() => m_app.Invoke(() => string.Join(",", grid.Columns.Cast<DataGridViewColumn>().Where(x => x.HeaderCell.SortGlyphDirection != SortOrder.None).Select(x => ((GridColumn)x.Tag).FieldName + " " + x.HeaderCell.SortGlyphDirection)));
+                // A header click: the rows in the order of the page's SQL.
+                void Click(string field, string order)
+                {
+                    Press(field, 1);
                     StartedApp.WaitFor(() => Names() == order, "the rows ordered " + order, 20);
                 }
-                Click("A,B,C,D,E");
-                Click("E,D,C,B,A");
+                // The column's menu, its item clicked: the grid's own sort.
+                void Sort(string field, string item, string order)
+                {
+                    Press(field, 3);
+                    StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, field + "'s menu", 20);
+                    m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == item).PerformClick());
+                    StartedApp.WaitFor(() => Names() == order, "the rows ordered " + order, 20);
+                }
+                Click("K_nazwa", "A,B,C,D,E");
+                Click("K_nazwa", "E,D,C,B,A");
+                Sort("K_miejscowosc", "Sort Descending", "A,B,D,C,E");
+                Assert.Equal("K_miejscowosc Descending", Arrows());
+                Sort("K_nazwa", "Sort Ascending", "A,B,C,D,E");
+                Assert.Equal("K_nazwa Ascending", Arrows());
+                // A header click after it sorts by its column, and no arrow stays.
+                Click("K_miejscowosc", "E,C,D,B,A");
+                Assert.Equal("", Arrows());
                 // The page's column list, which its settings store and its query reads, holds
                 // each column once.
                 var columns = m_app.Invoke(() => ((ReportPageControl)window.Content).GridContext.SectionData.Select(x => x.ColumnLocation).ToList());

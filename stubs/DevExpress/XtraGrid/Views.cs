@@ -61,7 +61,9 @@ namespace DevExpress.XtraGrid.Columns
         public int GroupIndex { get; set; } = -1;
         public ColumnGroupInterval GroupInterval { get; set; }
         public int SortIndex { get; set; } = -1;
-        public ColumnSortOrder SortOrder { get; set; }
+        private ColumnSortOrder _sortOrder;
+        /// <summary>A column given no order sorts the rows no more.</summary>
+        public ColumnSortOrder SortOrder { get => _sortOrder; set { _sortOrder = value; if (value == ColumnSortOrder.None) SortIndex = -1; } }
         public ColumnSortMode SortMode { get; set; }
         public ColumnFilterMode FilterMode { get; set; }
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
@@ -830,24 +832,23 @@ namespace DevExpress.XtraGrid.Views.Base
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs());
         }
 
-        // A header click sorts by its column on the mouse-up that follows it (Mono's grid raises the
-        // click first), unless a MouseUp handler handled that.
+        // A header click sorts by its column alone before the MouseUp handlers (Mono's grid raises
+        // the click first), which may undo that; the rows follow after them.
         private void OnColumnHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
         {
             var c = ColumnOf(e.ColumnIndex);
-            if (c == null || e.Button != MouseButtons.Left || c.OptionsColumn.AllowSort == DefaultBoolean.False) return;
+            if (c == null || e.Button != MouseButtons.Left || c.OptionsColumn.AllowSort == DefaultBoolean.False || IsSizingState || IsDraggingState) return;
+            var order = c.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
+            foreach (var other in Columns) if (other != c && other.GroupIndex < 0) { other.SortIndex = -1; other.SortOrder = ColumnSortOrder.None; }
+            c.SortOrder = order;
+            c.SortIndex = 0;
             _sortClicked = c;
         }
 
         internal override void OnMouseUpHandled(bool handled)
         {
-            var c = _sortClicked;
+            if (_sortClicked == null) return;
             _sortClicked = null;
-            if (c == null || handled) return;
-            var order = c.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
-            foreach (var other in Columns) if (other != c && other.GroupIndex < 0) { other.SortIndex = -1; other.SortOrder = ColumnSortOrder.None; }
-            c.SortOrder = order;
-            c.SortIndex = 0;
             RefreshData();
         }
 

@@ -16,7 +16,7 @@ namespace FenraNix.UI.Controls.Lists
     /// the source itself as a list); a source that prepares rows on demand is asked to prepare the
     /// ranges the control shows. Cells are filled by the column descriptors against DataContext.
     /// </summary>
-    public class DataSourceAdapter : IBindingList, IDisposable
+    public class DataSourceAdapter : IBindingList, ITypedList, IDisposable
     {
         private IList _list;
 
@@ -222,6 +222,12 @@ namespace FenraNix.UI.Controls.Lists
         void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction) => throw new NotSupportedException();
         void IBindingList.RemoveSort() => throw new NotSupportedException();
         int IBindingList.Find(PropertyDescriptor property, object key) => throw new NotSupportedException();
+
+        // The rows' members are the grid's fields (its own sort reads them): those the source's
+        // list gives, else the browsable ones of the first row's type.
+        string ITypedList.GetListName(PropertyDescriptor[] listAccessors) => (List as ITypedList)?.GetListName(listAccessors) ?? "";
+        PropertyDescriptorCollection ITypedList.GetItemProperties(PropertyDescriptor[] listAccessors)
+            => List is ITypedList typed ? typed.GetItemProperties(listAccessors) : TypeDescriptor.GetProperties(GetItem(0)?.GetType() ?? typeof(object), new Attribute[] { BrowsableAttribute.Yes });
 
         internal IList Rows => List;
     }
