@@ -298,14 +298,13 @@ namespace DevExpress.XtraGrid.Views.Base
         }
         private void OnGridMouseUp(object sender, MouseEventArgs e)
         {
-            var args = DXMouseEventArgs.GetMouseArgs(e);
-            MouseUp?.Invoke(this, args);
-            OnMouseUpHandled(args.Handled || IsSizingState || IsDraggingState);
+            MouseUp?.Invoke(this, DXMouseEventArgs.GetMouseArgs(e));
+            OnMouseUpDone();
             IsSizingState = IsDraggingState = false;
             _headerPressed = null;
         }
-        /// <summary>After the MouseUp handlers: the view's own action on the mouse-up, unless one handled it.</summary>
-        internal virtual void OnMouseUpHandled(bool handled) { }
+        /// <summary>After the MouseUp handlers: the view's own action on the mouse-up.</summary>
+        internal virtual void OnMouseUpDone() { }
         private void OnGridMouseMove(object sender, MouseEventArgs e)
         {
             if (_headerPressed is Point p && e.Button == MouseButtons.Left && (Math.Abs(e.X - p.X) > SystemInformation.DragSize.Width / 2 || Math.Abs(e.Y - p.Y) > SystemInformation.DragSize.Height / 2))
@@ -845,7 +844,7 @@ namespace DevExpress.XtraGrid.Views.Base
             _sortClicked = c;
         }
 
-        internal override void OnMouseUpHandled(bool handled)
+        internal override void OnMouseUpDone()
         {
             if (_sortClicked == null) return;
             _sortClicked = null;
