@@ -341,8 +341,7 @@ namespace Zalledor.App.Tests
                 void Sort(string field, string item, string order)
                 {
                     Press(field, 3);
-                    StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, field + "'s menu", 20);
-                    m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == item).PerformClick());
+                    ChooseInMenu(field, item);
                     StartedApp.WaitFor(() => Names() == order, "the rows ordered " + order, 20);
                 }
                 Click("K_nazwa", "A,B,C,D,E");
@@ -518,7 +517,14 @@ namespace Zalledor.App.Tests
         private void Choose(FenraNix.Reports.UI.WinForms.FilterDesignerControl designer, string item, string choice)
         {
             Item(designer, item);
-            StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, item + "'s menu", 20);
+            ChooseInMenu(item, choice);
+        }
+        /// <summary>
+        /// The choice clicked in the menu that what has opened.
+        /// </summary>
+        private void ChooseInMenu(string what, string choice)
+        {
+            StartedApp.WaitFor(() => Shown<ContextMenuStrip>() != null, what + "'s menu", 20);
             m_app.Invoke(() => Shown<ContextMenuStrip>().Items.Cast<ToolStripItem>().Single(x => x.Text == choice).PerformClick());
         }
 
