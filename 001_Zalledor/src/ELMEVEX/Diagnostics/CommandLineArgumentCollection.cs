@@ -363,7 +363,15 @@ namespace ELMEVEX.Diagnostics
     /// <summary>
     /// Gets <see cref="CommandLineArgumentCollection"/> as command line.
     /// </summary>
-    public string GetAsCommandLine() => string.Join(" ", m_paramsValues.Select(i => string.IsNullOrEmpty(i.Value) ? $"/{i.Key}" : $"/{i.Key}:\"{i.Value}\""));
+    public string GetAsCommandLine() => string.Join(" ", m_paramsValues.Select(i => string.IsNullOrEmpty(i.Value) ? $"/{i.Key}" : $"/{i.Key}:{QuoteValue(i.Value)}"));
+
+    private static string QuoteValue(string value)
+    {
+      // Trailing backslashes go after the closing quote, since a backslash before a quote is read as an escape.
+      var trimmed = value.TrimEnd('\\');
+      var quoted = trimmed.Length == 0 ? string.Empty : $"\"{trimmed.Replace("\"", "\\\"")}\"";
+      return quoted + value.Substring(trimmed.Length);
+    }
 
     /// <summary>
     /// Returns an enumerator that iterates through the <see cref="CommandLineArgumentCollection"/>.
