@@ -64,7 +64,7 @@ namespace Zalledor.App
                 if (_appMaskColor != value)
                 {
                     _appMaskColor = value;
-                    AppMaskColorInternal = value;
+                    RefreshDefaultAppMaskColor();
                 }
             }
         }
