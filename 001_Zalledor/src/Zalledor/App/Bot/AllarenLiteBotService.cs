@@ -106,7 +106,7 @@ namespace Zalledor.App.Bot
             if (_process != null)
             {
                 try { _process?.Kill(); } catch { }
-                finally { _process = null; }
+                finally { _process.Dispose(); _process = null; }
             }
             if (_server != null)
             {
