@@ -127,6 +127,7 @@ namespace Zalledor.App.Bot
             }
             finally
             {
+                _process?.Dispose();
                 _process = null;
             }
 
