@@ -83,12 +83,12 @@ namespace Zalledor.App.Bot
                 else if (currentTask != null)
                 {
                     // Only the first '=' splits, so "a=b=c" gives the name "a" and the value
-                    // "b=c". Name and value are not trimmed here.
+                    // "b=c". The name is trimmed; the value is not trimmed here.
                     var propSeparatorIndex = xLine.IndexOf('=');
                     if (propSeparatorIndex == -1)
                         currentTaskArguments.Add(new BotConfigTaskArgument(xLine, null));
                     else
-                        currentTaskArguments.Add(new BotConfigTaskArgument(xLine.Substring(0, propSeparatorIndex), xLine.Substring(propSeparatorIndex + 1, xLine.Length - propSeparatorIndex - 1)));
+                        currentTaskArguments.Add(new BotConfigTaskArgument(xLine.Substring(0, propSeparatorIndex).Trim(), xLine.Substring(propSeparatorIndex + 1, xLine.Length - propSeparatorIndex - 1)));
                 }
             }
 
