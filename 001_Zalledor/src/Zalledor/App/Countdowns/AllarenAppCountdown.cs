@@ -163,7 +163,7 @@ namespace Zalledor.App.Countdowns
         {
             // With no reason given, a default text is built from the time remaining.
             if (string.IsNullOrEmpty(reasonMessage))
-                reasonMessage = DbServiceModeOperationSettings.GetDefaultMessage(autoCloseDateTime - DateTime.Now, TimeSpan.Zero, closeApp: false, disconnectFromDb: false);
+                reasonMessage = DbServiceModeOperationSettings.GetDefaultMessage(autoCloseDateTime - DateTime.Now, TimeSpan.Zero, closeApp: true, disconnectFromDb: false);
 
             return new AllarenAppCountdown
             {
