@@ -260,6 +260,7 @@ namespace Zalledor.App.UI
             {
                 _windows.SuspendCollectionChanged();
                 _windows.Clear();
+                ActiveWindow = null;
 
                 if (state != null)
                 {
@@ -307,7 +308,10 @@ namespace Zalledor.App.UI
                     // Drops the placeholder windows so the caller can fall back to the default
                     // state.
                     if (!anyAdded)
+                    {
                         _windows.Clear();
+                        ActiveWindow = null;
+                    }
 
                     return anyAdded;
                 }
@@ -325,7 +329,10 @@ namespace Zalledor.App.UI
             if (stateReader != null)
                 stateReader.Read(x => ((IObjectState)this).RestoreState(x));
             else
+            {
                 Windows.Clear();
+                ActiveWindow = null;
+            }
         }
 
         public void OnViewCreating()
