@@ -49,7 +49,10 @@ namespace Zalledor.App.UI
             if (!HasCommands)
                 return;
 
+            var wasAttached = _commandsAttached;
+            _commandsAttached = true;
             RefreshCommands();
+            _commandsAttached = wasAttached;
         }
         public void OnMenuAttached()
         {
