@@ -162,7 +162,7 @@ namespace Zalledor.App.Windows.Services
 
                 return k != Keys.Back &&
                        k != Keys.Tab &&
-                       k != (Keys.Shift | Keys.Enter) &&
+                       e.KeyData != (Keys.Shift | Keys.Enter) &&
                        k != Keys.Delete &&
                        k != Keys.Down && k != Keys.Up && k != Keys.Right && k != Keys.Left &&
                        k != Keys.Home && k != Keys.End &&
