@@ -18,11 +18,11 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Input.WM {
         public decimal ObjetoscBazowa => _objetoscbazowa;
 
         /// <summary>
-        /// Returns the larger of the request and the quantity used so far. Example: with 5 used, a
-        /// request of 3 returns 5.
+        /// Returns the smaller of the request and the quantity used so far. Example: with 5 used, a
+        /// request of 3 returns 3.
         /// </summary>
         internal decimal IleMoznaCofnac(decimal maxExpectedIlosc) {
-            return Math.Max(maxExpectedIlosc, -_deltailosci);
+            return Math.Min(maxExpectedIlosc, -_deltailosci);
         }
 
         /// <summary>
