@@ -521,7 +521,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn
             get
             {
                 // A missing foreign number does not make the location unavailable.
-                return MiejsceMagazynoweSimple.Dostepne && (NumerObcy == null || NumerObcy.Dostepne);
+                return (MiejsceMagazynoweSimple == null || MiejsceMagazynoweSimple.Dostepne) && (NumerObcy == null || NumerObcy.Dostepne);
             }
         }
 
@@ -529,7 +529,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Magazyn
         {
             get
             {
-                return MiejsceMagazynoweSimple.ZnacznikPartii;
+                return MiejsceMagazynoweSimple?.ZnacznikPartii;
             }
         }
 
