@@ -47,6 +47,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Output.Helper
         {
             _wmOrder = wmOrder;
             _mainOrder = wmOrder;
+            _id = MainOrder.OrderIDGenerator();
             _iloscInputOrder = wmOrder.Ilosc;
             _IDMiejscaDst = miejsceDst.IDMiejsca;
         }
