@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Zalledor.Data.DB.Tables;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Input;
 using Zalledor.Data.Scripts.Interfaces.BigSimulation.Allaren;
@@ -27,7 +28,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.WToku
 
       public AllarenObjectID IDTowaru { get { return _idTowaru; } }
       public PartiaObjectID IDPartiiPZ { get { return _idPartiiPZ; } }
-      public AllarenObjectID? IDMiejscaDst { get { return this._IDMiejscaDst; } }
+      public AllarenObjectID? IDMiejscaDst { get { return EqualityComparer<AllarenObjectID>.Default.Equals(this._IDMiejscaDst, default(AllarenObjectID)) ? (AllarenObjectID?)null : this._IDMiejscaDst; } }
       public decimal Ilosc { get { return _ilosc; } }
       /// <summary>
       /// For example, a quantity of 4 with a base weight of 2.5 gives a weight of 10.
