@@ -22,9 +22,8 @@ namespace Zalledor.Data.Scripts.Interfaces.EWDOC.ZdalneStanyMagazynowe
       {
          lock( _sync )
          {
-            // The query is evaluated twice (Except, then AddRange), so a response that becomes
-            // ready between the two calls can be lost from both lists.
-            var readyRresponses = _responses.Where(x => x.ReadyCount > 0);
+            // The query is evaluated once, so Except and AddRange see the same set of responses.
+            var readyRresponses = _responses.Where(x => x.ReadyCount > 0).ToList();
             _responses = _responses.Except(readyRresponses).ToList();
             _readyResponses.AddRange(readyRresponses);
 
