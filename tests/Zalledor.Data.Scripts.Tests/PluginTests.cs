@@ -22,7 +22,7 @@ namespace Zalledor.Data.Scripts.Tests
             Assert.Equal(1, line.IDWaluty);
             Assert.Equal(1L, line.KursWaluty.Numerator / line.KursWaluty.Denominator);
             Assert.Equal("Przykladowy zapis", line.Opis);
-            Assert.Null(line.WymiaryMa);
+            Assert.Empty(line.WymiaryMa);
             Assert.Equal(new[] { "44", "45", "46", "47" }, line.WymiaryWn.Select(x => x.Referencja));
             Assert.Equal(new[] { 1m, 2m, 3m, 4m }, line.WymiaryWn.Select(x => x.WartoscWAL));
             Assert.All(line.WymiaryWn, x => Assert.Equal(6, x.IDWymiaru));

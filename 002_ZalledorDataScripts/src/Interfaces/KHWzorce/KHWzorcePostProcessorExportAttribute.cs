@@ -166,16 +166,16 @@ namespace Zalledor.Data.Scripts.Interfaces.KHWzorce
       #endregion Public Getter Properties
       #region Private Explicit Properties
       /// <summary>
-      /// Through the interface, the dimension lists are null until the public property has been
-      /// read once; consumers must handle null.
+      /// Through the interface, the dimension lists are read via the public properties, so they
+      /// are never null.
       /// </summary>
       IEnumerable<IOutWymiarElem> IOutZapisElem.WymiaryWn
       {
-         get { return _wymiaryWn; }
+         get { return WymiaryWn; }
       }
       IEnumerable<IOutWymiarElem> IOutZapisElem.WymiaryMa
       {
-         get { return _wymiaryMa; }
+         get { return WymiaryMa; }
       }
       #endregion Private Explicit Properties
    }
