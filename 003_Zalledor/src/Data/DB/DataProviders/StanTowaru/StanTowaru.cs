@@ -49,7 +49,7 @@ namespace Zalledor.Data.DB.DataProviders.StanTowaru
                         
                     
                     this.m_useSPObject = true;
-                    this.m_viewByPartie = Module1.__clrHandle2_CStanyPartii_showAll (sp, true);
+                    this.m_viewByPartie = !Module1.__clrHandle2_CStanyPartii_showAll (sp, true);
                 }
                 else
                 {
