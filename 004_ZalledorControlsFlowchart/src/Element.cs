@@ -78,9 +78,14 @@ namespace Zalledor.Controls.Flowchart
             get { return this.Container.FocusItem == this; }
             set
             {
-                if (this.Container.FocusItem != this)
+                if (value && this.Container.FocusItem != this)
                 {
                     this.Container.FocusItem = this;
+                    this.Container.Invalidate();
+                }
+                else if (!value && this.Container.FocusItem == this)
+                {
+                    this.Container.FocusItem = null;
                     this.Container.Invalidate();
                 }
             }
@@ -244,14 +249,19 @@ namespace Zalledor.Controls.Flowchart
 
         protected virtual void Draw(Graphics graphics, Rectangle rec, bool vidmoMode, bool drawText)
         {
+            bool ownPen = !vidmoMode && this.Selected;
             Pen borderPen = vidmoMode ? Pens.Silver : this.Selected ? new Pen(Color.FromArgb(0, 162, 232)) : this.BorderPen;
-            GraphicsPath path = GetDrawPath(rec);
-
-            graphics.FillPath(new LinearGradientBrush(rec, TopFillColor, BottomFillColor, FillAngle), path);
-            graphics.DrawPath(borderPen, path);
+            using (GraphicsPath path = GetDrawPath(rec))
+            using (Brush fillBrush = new LinearGradientBrush(rec, TopFillColor, BottomFillColor, FillAngle))
+            {
+                graphics.FillPath(fillBrush, path);
+                graphics.DrawPath(borderPen, path);
+            }
+            if (ownPen) borderPen.Dispose();
 
             if (drawText)
-                graphics.DrawString(Controller.GetTitle(this.Data), Element.Font, new SolidBrush(Color.FromArgb(60, 60, 60)), rec, Element.StringFormat);
+                using (Brush textBrush = new SolidBrush(Color.FromArgb(60, 60, 60)))
+                    graphics.DrawString(Controller.GetTitle(this.Data), Element.Font, textBrush, rec, Element.StringFormat);
 
             bool drawOut = Container.ContainerMode == ContainerMode.ConnectElements && Container.m_addingConnector.FromHandler == null;
             bool drawIn = Container.ContainerMode == ContainerMode.ConnectElements && Container.m_addingConnector.ToHandler == null && this != Container.m_addingConnector.From;
