@@ -59,7 +59,7 @@ namespace Zalledor.Controls.Flowchart
             set
             {
                 var h = FromHandler;
-                if (h != null)
+                if (h != null && h.Connector == this)
                     h.Connector = null;
 
                 if (value != null)
@@ -87,7 +87,7 @@ namespace Zalledor.Controls.Flowchart
             set
             {
                 var h = ToHandler;
-                if (h != null)
+                if (h != null && h.Connector == this)
                     h.Connector = null;
                 if (value != null)
                 {
@@ -122,6 +122,7 @@ namespace Zalledor.Controls.Flowchart
             s_penArrow = new Pen(Color.Silver, 2.0f);
             s_penArrowSellected = new Pen(Color.Gold, 2.0f);
             
+            SelectedPoint = -1;
             DrawBeginArrow = false;
             DrawEndArrow = true;
         }
@@ -383,6 +384,8 @@ namespace Zalledor.Controls.Flowchart
             var c = new PointF(p2.X - p1.X, p2.Y - p1.Y);
             var p = new PointF(-c.Y, c.X);
             var lenght = Length(c);
+            if (lenght == 0.0f)
+                return;
 
             float widthByLenght = 7 / (2 * lenght);
             float headLenth = 7 / (2 * (float)Math.Tan(0.35f) * lenght);
