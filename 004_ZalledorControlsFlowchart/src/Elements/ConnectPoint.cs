@@ -32,7 +32,8 @@ namespace Zalledor.Controls.Flowchart.Elements
 
         protected override void Draw(Graphics graphics, Rectangle rec, bool vidmoMode, bool drawText)
         {
-            graphics.FillPath(Brushes.Black, GetDrawPath(rec));
+            using (var path = GetDrawPath(rec))
+                graphics.FillPath(Brushes.Black, path);
         }
         /// <summary>
         /// Draws a 10 by 10 dot centred in the 20 by 20 box, so the box leaves a 5-pixel margin on
