@@ -55,12 +55,14 @@ namespace Zalledor.Controls.Flowchart.Elements
             var drawRectangle = new Rectangle(rec.Left + 5, rec.Bottom - 32 - 5, rec.Width - 10, 32);
             graphics.DrawImage(Icons.nested_flowchart_32x32, drawRectangle.X, drawRectangle.Y);
 
-            // The caption text starts right of the icon. Width shrinks by only 30 while X moves
-            // 33, so the text can run 3 pixels past the band.
+            // The caption text starts right of the icon. Width shrinks by the same 33 that X
+            // moves, so the text stays inside the band.
             drawRectangle.X += 33;
-            drawRectangle.Width -= 30;
-            // A new Font, StringFormat and brush are made on every draw and never disposed.
-            graphics.DrawString(Names.NestedFlowchartElement_Draw_procedura_zagniezdzona, new Font("Verdana", 7.25f, FontStyle.Regular), Brushes.Gray, drawRectangle, sf);
+            drawRectangle.Width -= 33;
+            // A new Font, StringFormat and brush are made on every draw and disposed after use.
+            using (var font = new Font("Verdana", 7.25f, FontStyle.Regular))
+                graphics.DrawString(Names.NestedFlowchartElement_Draw_procedura_zagniezdzona, font, Brushes.Gray, drawRectangle, sf);
+            sf.Dispose();
 
             if (drawText)
             {
@@ -69,7 +71,8 @@ namespace Zalledor.Controls.Flowchart.Elements
                 // caption band.
                 drawRectangle.Height -= 40;
 
-                graphics.DrawString(Controller.GetTitle(Data), Font, new SolidBrush(Color.FromArgb(60, 60, 60)), drawRectangle, StringFormat);
+                using (var brush = new SolidBrush(Color.FromArgb(60, 60, 60)))
+                    graphics.DrawString(Controller.GetTitle(Data), Font, brush, drawRectangle, StringFormat);
             }
         }
     }
