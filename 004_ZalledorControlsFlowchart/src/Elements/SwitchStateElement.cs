@@ -118,12 +118,12 @@ namespace Zalledor.Controls.Flowchart.Elements
 
             // Out connectors are spread across the bottom edge from 20% of the width onward.
             var start = 0.2f;
-            var space = (1 - 2 * start) / m_connectors.Count;
+            var space = (1 - 2 * start) / (m_connectors.Count + 1);
 
             // The new handler takes the next id.
             m_connectors.Add(new ElementConnectorHandler((m_connectors.Count - 1).ToString(), this, false, new PointF(0.5f, 1)));
 
-            for (var n = 1; n < m_connectors.Count - 1; n++)
+            for (var n = 1; n < m_connectors.Count; n++)
                 m_connectors[n].InnerLocation = new PointF(start + space * n, 1);
         }
     }
