@@ -202,6 +202,7 @@ namespace Zalledor.Controls.Flowchart
                     AddConnector((IElementConnectorData)item.Clone());
 
                 Invalidate();
+                m_callDataChanged = false;
                 ResumeLayout();
 
                 // This runs after ResumeLayout because RefreshLayout does nothing while the
@@ -294,7 +295,7 @@ namespace Zalledor.Controls.Flowchart
         {
             if (m_invalidate == 0)
             {
-                m_callDataChanged = true;
+                m_callDataChanged = false;
                 if (DataChanged != null)
                     DataChanged(this, EventArgs.Empty);
             }
@@ -608,6 +609,7 @@ namespace Zalledor.Controls.Flowchart
                 IncreseSizeIfNeede(item.Rectangle);
             }
 
+            OnSizeChanged();
             Invalidate();
         }
 
@@ -997,7 +999,7 @@ namespace Zalledor.Controls.Flowchart
                         // A maximum of 0 means no upper limit. Each axis is accepted or rejected
                         // on its own, so an invalid width still lets a valid height through.
                         var validWidth = m_resizingElement.MinimumSize.Width <= rec.Size.Width && (m_resizingElement.MaximumSize.Width == 0 || !(m_resizingElement.MaximumSize.Width < rec.Size.Width));
-                        var validHeight = m_resizingElement.MinimumSize.Height < rec.Size.Height && (m_resizingElement.MaximumSize.Height == 0 || !(m_resizingElement.MaximumSize.Height < rec.Size.Height));
+                        var validHeight = m_resizingElement.MinimumSize.Height <= rec.Size.Height && (m_resizingElement.MaximumSize.Height == 0 || !(m_resizingElement.MaximumSize.Height < rec.Size.Height));
 
                         // With a fixed ratio, both axes must be valid or neither changes, so the
                         // shape is never stretched along one axis alone.
@@ -1108,9 +1110,11 @@ namespace Zalledor.Controls.Flowchart
         /// </summary>
         public void Draw(Graphics graphics)
         {
-            var matrix = new System.Drawing.Drawing2D.Matrix();
-            matrix.Scale(Zoom, Zoom, System.Drawing.Drawing2D.MatrixOrder.Append);
-            graphics.Transform = matrix;
+            using (var matrix = new System.Drawing.Drawing2D.Matrix())
+            {
+                matrix.Scale(Zoom, Zoom, System.Drawing.Drawing2D.MatrixOrder.Append);
+                graphics.Transform = matrix;
+            }
 
             foreach (var item in Elements)
                 if (!(item is Elements.ConnectPoint))
