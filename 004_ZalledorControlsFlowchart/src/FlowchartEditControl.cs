@@ -180,7 +180,7 @@ namespace Zalledor.Controls.Flowchart
                 }
                 else if (ctc != null)
                 {
-                    ctc.Icon = icon_state;
+                    im = ctc.Icon = icon_state;
                 }
             }
 
