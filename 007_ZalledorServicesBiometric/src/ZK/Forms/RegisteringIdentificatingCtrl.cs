@@ -69,7 +69,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms
             zkDeviceCtrl.OnRegistrationFinished += zkDeviceCtrl_OnRegistrationFinished;
 
             zkDeviceCtrl.OnQualityBad += zkDeviceCtrl_OnQualityBad;
-            // This handler is not detached in UnregisterEvents, unlike the others.
+            // This handler is detached in UnregisterEvents, like the others.
             zkDeviceCtrl.OnIdentificatedSuccessfully += zkDeviceCtrl_OnIdentificatedSuccessfully;
             ClearStatusText();
         }
@@ -87,6 +87,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms
             zkDeviceCtrl.OnRegistrationFinished -= zkDeviceCtrl_OnRegistrationFinished;
 
             zkDeviceCtrl.OnQualityBad -= zkDeviceCtrl_OnQualityBad;
+            zkDeviceCtrl.OnIdentificatedSuccessfully -= zkDeviceCtrl_OnIdentificatedSuccessfully;
         }
 
         void zkDeviceCtrl_OnQualityBad(object sender, EventArgs e)
@@ -127,7 +128,16 @@ namespace Zalledor.Services.Biometric.ZK.Forms
                     {
                         // The clear runs on a worker thread, so it is marshalled to the UI thread;
                         // the control must still have a handle then.
-                        this.Invoke(new MethodInvoker(ClearStatusText));//Wymagane zeby moc zmienic text z innego watku
+                        try
+                        {
+                            this.Invoke(new MethodInvoker(ClearStatusText));//Wymagane zeby moc zmienic text z innego watku
+                        }
+                        catch (ObjectDisposedException)
+                        {
+                        }
+                        catch (InvalidOperationException)
+                        {
+                        }
                     }
                 });
         }
