@@ -36,6 +36,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms {
             this.m_device.ConnectToDevice();
             // Image events are hooked only after a successful connect; if ConnectToDevice throws,
             // no handler is attached.
+            this.UnregisterEvents();
             this.RegisterEvents();
         }
 
