@@ -157,8 +157,6 @@ namespace Zalledor.Services.Biometric.ZK
         {
             RegistrationFinishedEventArgs args = new RegistrationFinishedEventArgs();
             args.IDFor = m_registeringIDFor;
-            // State goes to Idle before handlers run so a handler may start a new operation.
-            CurrentState = eCurrentState.Idle;
             if (!e.actionResult)
             {
                 args.Successed = false;
@@ -176,6 +174,9 @@ namespace Zalledor.Services.Biometric.ZK
                 if(fpV10Str.Length<=0)throw new Exception(Resources.Names.ZKDevice_axZK_OnEnroll_Blad_przy_rejestracji_dlugosc_szablonu_v10_wynosi_0);
                 args.FingerprintTemplate = new ZKFingerprintTemplate(fpMinVerStr, fpV10Str);
             }
+
+            // Registration is stopped before handlers run so a handler may start a new operation.
+            StopRegistering();
 
             // StopRegistering runs whether or not a handler throws, so the device never stays in
             // enrol mode; the exception is still rethrown.
@@ -249,6 +250,7 @@ namespace Zalledor.Services.Biometric.ZK
                     // StopIdentificating decrements the counter; it is saved and restored so
                     // identification resumes after this registration ends.
                     var counter = _identificationStateCounter;
+                    _identificationStateCounter = 1;
                     StopIdentificating();
                     _identificationStateCounter = counter;
                     goto case eCurrentState.Idle;//Establish registration
@@ -333,6 +335,7 @@ namespace Zalledor.Services.Biometric.ZK
                     _identificationStateCounter++;
                     break;
                 case eCurrentState.Idle:
+                    _identificationStateCounter++;
                     CurrentState = eCurrentState.Identificating;
                     if (OnIdentificationStarted != null) OnIdentificationStarted(this, new EventArgs());
                     RaiseEvent(eDeviceEvent.GreenOn);
@@ -354,7 +357,8 @@ namespace Zalledor.Services.Biometric.ZK
                 _identificationStateCounter = Math.Max(0, _identificationStateCounter - 1);
                 return;
             }
-            _identificationStateCounter--;
+            _identificationStateCounter = Math.Max(0, _identificationStateCounter - 1);
+            if (_identificationStateCounter > 0) return;
             CurrentState = eCurrentState.Idle;
             RaiseEvent(eDeviceEvent.GreenOff);
             if (OnIdentificationFinished != null) OnIdentificationFinished(this, new EventArgs());//Change state to IDLE
@@ -368,7 +372,7 @@ namespace Zalledor.Services.Biometric.ZK
             // counter again.
             if ((_identificationStateCounter > 0) && (previousState != eCurrentState.Identificating))//Wczesniej byl stan indetyfikacji, przywroc go
             {
-                // StartIdentificating from Idle does not touch the counter, but the saved value is
+                // StartIdentificating from Idle raises the counter, so the saved value is
                 // restored so the count is kept whatever path it takes.
                 var counter = _identificationStateCounter;
                 StartIdentificating();
