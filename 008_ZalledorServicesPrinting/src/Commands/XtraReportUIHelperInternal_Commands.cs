@@ -18,7 +18,7 @@ namespace Zalledor.Services.Printing.Commands
     }
 
     /// <summary>
-    /// Takes over only SaveFile, SaveFileAs and OpenFile; every other command falls through to the
+    /// Takes over only SaveFile and SaveFileAs; every other command falls through to the
     /// next handler.
     /// </summary>
     internal class ReportDesignerSaveCommandHandler : DevExpress.XtraReports.UserDesigner.ICommandHandler
@@ -33,14 +33,14 @@ namespace Zalledor.Services.Printing.Commands
         public bool CanHandleCommand(DevExpress.XtraReports.UserDesigner.ReportCommand command, ref bool useNextHandler)
         {
             // useNextHandler is true for all other commands, so this handler claims exactly the
-            // three listed ones.
-            useNextHandler = command != DevExpress.XtraReports.UserDesigner.ReportCommand.SaveFile && command != DevExpress.XtraReports.UserDesigner.ReportCommand.SaveFileAs && command != DevExpress.XtraReports.UserDesigner.ReportCommand.OpenFile;
+            // two listed ones.
+            useNextHandler = command != DevExpress.XtraReports.UserDesigner.ReportCommand.SaveFile && command != DevExpress.XtraReports.UserDesigner.ReportCommand.SaveFileAs;
             return !useNextHandler;
         }
         public void HandleCommand(DevExpress.XtraReports.UserDesigner.ReportCommand command, object[] args)
         {
-            // Save As still writes to a user-chosen file through the panel; OpenFile is handled
-            // like Save and routed to the host callback.
+            // Save As still writes to a user-chosen file through the panel; Save is routed to
+            // the host callback.
             if (command == DevExpress.XtraReports.UserDesigner.ReportCommand.SaveFileAs)
                 Panel.SaveReportAs();
             else
