@@ -114,7 +114,15 @@ namespace Zalledor.Services.Printing
             }
             // Blocks until the designer is closed, so the temporary file is complete when the
             // caller reads it.
-            designer.ShowDialog();
+            try
+            {
+                designer.ShowDialog();
+            }
+            finally
+            {
+                designer.Dispose();
+                report.Dispose();
+            }
         }
 
         /// <summary>
