@@ -465,7 +465,7 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static unsafe bool get_IsValid(NMV.CMVInfoBase* e)
     {
-        return getFromObject((ng*)(*(int*)((byte*)e + 4))).IsInvalid;
+        return !getFromObject((ng*)(*(int*)((byte*)e + 4))).IsInvalid;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
