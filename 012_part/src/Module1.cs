@@ -1228,7 +1228,7 @@ internal unsafe partial class Module1
     {
         // Checks only against the upper bound, so a sum below int.MinValue is not detected here;
         // for example 2147483640 + 10 fails because 7 < 10.
-        if (2147483647 - tLeft < tRight) {
+        if (tLeft > 0 && 2147483647 - tLeft < tRight) {
             return -2147024362;
         }
         *ptResult = tLeft + tRight;
