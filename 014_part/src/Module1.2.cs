@@ -313,11 +313,17 @@ internal partial class Module1 {
     
     [SpecialName]
     internal static unsafe ATL.CHandle* HandleAssign(ATL.CHandle* f, ATL.CHandle* h) {
+        if (f != h && *(int*)f != 0) {
+            Module1.CloseOsHandle((void*)(*(int*)f));
+        }
         int i = *(int*)h;
         *(int*)h = 0;
         *(int*)f = i;
         return f;
     }
+    
+    [DllImport("kernel32.dll", EntryPoint = "CloseHandle")]
+    private static extern unsafe int CloseOsHandle(void* hObject);
     
     internal static unsafe void HandleAttach(ATL.CHandle* f, void* h) {
         *(int*)f = (int)h;
@@ -340,6 +346,9 @@ internal partial class Module1 {
     
     [SpecialName]
     internal static unsafe ATL.CRegKey* RegKeyAssign(ATL.CRegKey* f, ATL.CRegKey* key) {
+        if (*(int*)f != *(int*)key && *(int*)f != 0) {
+            Module1.CloseRegKey((void*)(*(int*)f));
+        }
         int n = *(int*)((byte*)key + 4);
         ATL.CAtlTransactionManager* o = (ATL.CAtlTransactionManager*)(*(int*)((byte*)key + 8));
         HKEY__* i = (HKEY__*)(*(int*)key);
@@ -351,6 +360,9 @@ internal partial class Module1 {
         *(int*)((byte*)f + 8) = (int)o;
         return f;
     }
+    
+    [DllImport("advapi32.dll", EntryPoint = "RegCloseKey")]
+    private static extern unsafe int CloseRegKey(void* hKey);
     
     internal static unsafe HKEY__* RegKeyDetach(ATL.CRegKey* f) {
         int h = *(int*)f;
@@ -704,7 +716,7 @@ internal partial class Module1 {
     }
     
     internal static unsafe int AddInt(int* ptResult, int tLeft, int tRight) {
-        if (2147483647 - tLeft < tRight) {
+        if (tRight > 0 ? tLeft > 2147483647 - tRight : tLeft < int.MinValue - tRight) {
             return -2147024362;
         }
         *ptResult = tLeft + tRight;
@@ -816,6 +828,11 @@ internal partial class Module1 {
     
     [SpecialName]
     internal static unsafe w.__l2.jv* GcRootAssign(w.__l2.jv* f, w.__l2.jv* A_0) {
+        if (*(int*)f != 0) {
+            GCHandle g = GCHandle.FromIntPtr(new IntPtr(*(int*)f));
+            g.Target = GCHandle.FromIntPtr(new IntPtr(*(int*)A_0)).Target;
+            return f;
+        }
         Module1.GcHandleCopy((jw*)f, (jw*)A_0);
         return f;
     }
