@@ -12,6 +12,8 @@ namespace FenraNix.UI.BlazorForms.Utils
 
         private static readonly ConcurrentDictionary<string, string> s_hostedImages = new ConcurrentDictionary<string, string>();
 
+        private static readonly object s_fileLock = new object();
+
         #endregion
 
         #region Resources
@@ -42,13 +44,16 @@ namespace FenraNix.UI.BlazorForms.Utils
                 // Naming by content hash means identical content maps to one file, and an existing
                 // file is reused instead of rewritten.
                 var imagePath = Path.Combine(assemblyPath, md5 + extension);
-                if (!File.Exists(imagePath))
+                lock (s_fileLock)
                 {
-                    // The first stream was consumed by hashing, so a fresh one is opened for the
-                    // copy.
-                    using (stream = image.TryGetAsEmbeddedResourceStream())
-                    using (var fileStream = File.Create(imagePath))
-                        stream.CopyTo(fileStream);
+                    if (!File.Exists(imagePath))
+                    {
+                        // The first stream was consumed by hashing, so a fresh one is opened for the
+                        // copy.
+                        using (stream = image.TryGetAsEmbeddedResourceStream())
+                        using (var fileStream = File.Create(imagePath))
+                            stream.CopyTo(fileStream);
+                    }
                 }
 
                 url = Path.GetRelativePath(rootPath, imagePath);
