@@ -18,12 +18,17 @@ public static class AnalyticsLauncher
         // window.
         if (!Directory.Exists(path))
         {
-            MessageBox.Show(
-                owner,
-                string.Format(LocalizationManager.Instance["Msg_DiskMap_RemoteRefused_Body"], path),
-                LocalizationManager.Instance["DiskMap_Heading"],
-                MessageBoxButton.OK,
-                MessageBoxImage.Information);
+            var text = string.Format(LocalizationManager.Instance["Msg_DiskMap_RemoteRefused_Body"], path);
+            var caption = LocalizationManager.Instance["DiskMap_Heading"];
+            if (owner is null)
+            {
+                MessageBox.Show(text, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            else
+            {
+                MessageBox.Show(owner, text, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+
             return;
         }
 
