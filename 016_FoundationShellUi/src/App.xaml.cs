@@ -424,11 +424,14 @@ public partial class App : Application
             // First-run product tour, fired AFTER the splash is dismissed so the first
             // window exists as an owner anchor. `BeginInvoke` lets the first window finish
             // its render pass.
-            var ownerWindow = FindTopmostWindow();
             // Background priority runs the tour after the first window has finished rendering.
             Application.Current.Dispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Background,
-                new Action(() => IntroTour.MaybeAutoShow(ownerWindow)));
+                new Action(() =>
+                {
+                    var ownerWindow = FindTopmostWindow();
+                    IntroTour.MaybeAutoShow(ownerWindow);
+                }));
         }
         catch (Exception ex)
         {
@@ -644,7 +647,7 @@ public partial class App : Application
                     // default mode so the redirect still produces a visible result.
                     SpawnNewMainWindow();
                 }
-                var top = FindTopmostWindow();
+                var top = FindNewestShellWindow();
                 if (top != null)
                 {
                     if (top.WindowState == WindowState.Minimized)
@@ -740,6 +743,18 @@ public partial class App : Application
                 topmost = w;
         }
         return topmost;
+    }
+
+    /// <summary>The most recently created open shell window of any mode, or null.</summary>
+    private static Window? FindNewestShellWindow()
+    {
+        Window? newest = null;
+        foreach (Window w in Application.Current.Windows)
+        {
+            if (w is MainWindow || w is ExplorerWindow || w is FinderWindow || w is ConsoleWindow)
+                newest = w;
+        }
+        return newest;
     }
 
     private static void OpenSettingsFromTray()
