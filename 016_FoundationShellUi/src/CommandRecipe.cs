@@ -50,16 +50,16 @@ namespace Foundation.Shell.Ui
 
             new CommandRecipe { Name = "Convert to MP3 (q2)…",
                 Tool = "ffmpeg", Extensions = new[] { "wav","flac","m4a","aac","ogg","opus","wma","mp3" },
-                Template = "ffmpeg -i {file} -c:a libmp3lame -q:a 2 \"{dir}/{filestem}.mp3\"" },
+                Template = "ffmpeg -i {file} -c:a libmp3lame -q:a 2 \"{dir}/{filestem}_q2.mp3\"" },
 
             // ── ImageMagick (raster) ──
             new CommandRecipe { Name = "Convert to PNG…",
                 Tool = "magick", Extensions = new[] { "jpg","jpeg","gif","bmp","tif","tiff","webp","heic","avif","png" },
-                Template = "magick {file} \"{dir}/{filestem}.png\"" },
+                Template = "magick {file} \"{dir}/{filestem}_conv.png\"" },
 
             new CommandRecipe { Name = "Convert to JPG (q90)…",
                 Tool = "magick", Extensions = new[] { "png","gif","bmp","tif","tiff","webp","heic","avif","jpg","jpeg" },
-                Template = "magick {file} -quality 90 \"{dir}/{filestem}.jpg\"" },
+                Template = "magick {file} -quality 90 \"{dir}/{filestem}_q90.jpg\"" },
 
             new CommandRecipe { Name = "Resize (1024 wide)…",
                 Tool = "magick", Extensions = new[] { "png","jpg","jpeg","gif","bmp","tif","tiff","webp","heic","avif" },
