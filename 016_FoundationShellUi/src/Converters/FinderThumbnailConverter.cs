@@ -163,8 +163,8 @@ public sealed class FinderThumbnailConverter : IValueConverter
         var generic = LoadBundled(GenericFolderUri);
         if (generic is not null) return generic;
 
-        // Passes isDirectory false even for folders, matching the file fallback.
-        return ShellIcon.Resolve(row.Path, isDirectory: false);
+        // Passes isDirectory true so the OS resolver returns a folder icon.
+        return ShellIcon.Resolve(row.Path, isDirectory: true);
     }
 
     private static ImageSource? PickFileImage(DirEntryRow row)
