@@ -24,7 +24,7 @@ public sealed class ThumbnailConverter : IValueConverter
         if (row.IsDirectory)
         {
             // Shell-jumbo icon; falls back to small icon if jumbo is unavailable.
-            return ShellIcon.ResolveJumbo(row.Path) ?? ShellIcon.Resolve(row.Path, isDirectory: false);
+            return ShellIcon.ResolveJumbo(row.Path) ?? ShellIcon.Resolve(row.Path, isDirectory: true);
         }
 
         // Unlike FinderThumbnailConverter, an exception from extension parsing is not caught here.
