@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Foundation.Shell.Ui;
 
@@ -50,28 +51,22 @@ public static class CommandTemplate
     {
         if (string.IsNullOrEmpty(pattern) || ctx == null) return pattern ?? string.Empty;
         var first = ctx.FirstFile;
-        // Longer wildcards are replaced before their prefixes: {dirname} before {dir}, {selname}
-        // before {sel}, and {filename}, {filestem}, {fileext} before {file}. Reordering would let
-        // "{dir}" eat the start of "{dirname}" and leave "name}" behind. Values are inserted raw,
-        // so a path containing a wildcard can be expanded again by a later step.
-        return pattern
-            .Replace("{dirname}", SafeName(ctx.Directory),
-                StringComparison.Ordinal)
-            .Replace("{dir}", ctx.Directory ?? string.Empty,
-                StringComparison.Ordinal)
-            .Replace("{selname}", JoinQuoted(
-                ctx.Selection.Select(SafeName)),
-                StringComparison.Ordinal)
-            .Replace("{sel}", JoinQuoted(ctx.Selection),
-                StringComparison.Ordinal)
-            .Replace("{filename}", SafeName(first),
-                StringComparison.Ordinal)
-            .Replace("{filestem}", StemOf(first),
-                StringComparison.Ordinal)
-            .Replace("{fileext}", ExtOf(first),
-                StringComparison.Ordinal)
-            .Replace("{file}", Quote(first),
-                StringComparison.Ordinal);
+        // Every wildcard is matched whole, braces included, in a single pass: {dirname} never
+        // matches as {dir}, {selname} never as {sel}, and so on. Values are inserted raw, but
+        // inserted text is not scanned again, so a path containing a wildcard stays as it is.
+        return Regex.Replace(pattern,
+            @"\{(dirname|dir|selname|sel|filename|filestem|fileext|file)\}",
+            m => m.Groups[1].Value switch
+            {
+                "dirname" => SafeName(ctx.Directory),
+                "dir" => ctx.Directory ?? string.Empty,
+                "selname" => JoinQuoted(ctx.Selection.Select(SafeName)),
+                "sel" => JoinQuoted(ctx.Selection),
+                "filename" => SafeName(first),
+                "filestem" => StemOf(first),
+                "fileext" => ExtOf(first),
+                _ => Quote(first)
+            });
     }
 
     private static string SafeName(string path)
