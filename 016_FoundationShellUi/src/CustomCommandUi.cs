@@ -48,12 +48,12 @@ public static class CustomCommandUi
     }
 
     /// <summary>Runs the first command whose hotkey matches the combo.
-    /// Keys pressed without a modifier are never dispatched here.</summary>
+    /// Keys pressed without a modifier are dispatched here only when they are function keys.</summary>
     public static bool TryRunHotkey(Key key, ModifierKeys mods, Func<CommandContext>? contextFactory, Window owner)
     {
-        // Bare keys are never dispatched, even though the editor accepts a lone function key like
-        // F5 as a hotkey; such a binding never fires from here.
-        if (mods == ModifierKeys.None) return false;
+        // Bare keys are not dispatched, except a lone function key like F5, which the editor
+        // accepts as a hotkey.
+        if (mods == ModifierKeys.None && (key < Key.F1 || key > Key.F24)) return false;
 
         foreach (var cmd in Commands)
         {
