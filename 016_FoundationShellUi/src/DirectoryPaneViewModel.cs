@@ -958,6 +958,8 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
         {
             if (string.IsNullOrEmpty(v.Path)) continue;
             if (!path.StartsWith(v.Path, StringComparison.OrdinalIgnoreCase)) continue;
+            if (path.Length > v.Path.Length && !v.Path.EndsWith('\\') && !v.Path.EndsWith('/')
+                && path[v.Path.Length] != '\\' && path[v.Path.Length] != '/') continue;
             if (v.Path.Length > bestLen) { bestLen = v.Path.Length; best = v; }
         }
         return string.Equals(best?.Kind, "FoundationCloud", StringComparison.Ordinal);
@@ -1000,6 +1002,8 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
         {
             if (string.IsNullOrEmpty(v.Path)) continue;
             if (!path.StartsWith(v.Path, StringComparison.OrdinalIgnoreCase)) continue;
+            if (path.Length > v.Path.Length && !v.Path.EndsWith('\\') && !v.Path.EndsWith('/')
+                && path[v.Path.Length] != '\\' && path[v.Path.Length] != '/') continue;
             if (v.Path.Length > bestLen) { best = v; bestLen = v.Path.Length; }
         }
         // The backing field is written directly and the change raised by hand. The flag is also
@@ -1305,8 +1309,10 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
 
     public async Task OpenAsync(string path)
     {
+        var gen = ++_openGeneration;
         // Tear down any prior subscription before issuing the next one.
         await CloseActiveAsync();
+        if (gen != _openGeneration) return;
         ResetTypeAhead();
         // Push the current path onto the back stack unless this navigation IS the back/forward
         // pop (which sets _suppressHistoryPush around its own OpenAsync call). Same-path
@@ -1367,6 +1373,11 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
         {
             var sub = await _transport.SubscribeAsync<OpenDirectoryRequest, OpenDirectoryResponse>(
                 "directories.open", new OpenDirectoryRequest(path));
+            if (gen != _openGeneration)
+            {
+                try { await sub.Subscription.DisposeAsync(); } catch { }
+                return;
+            }
             // _activeSub is assigned before the reader starts so CloseActiveAsync can always find
             // and dispose it.
             _activeSub = sub.Subscription;
@@ -1752,6 +1763,7 @@ public sealed class DirectoryPaneViewModel : INotifyPropertyChanged, IAsyncDispo
 
     private readonly IClientTransport _transport;
     private IClientSubscription? _activeSub;
+    private int _openGeneration;
     private IClientSubscription? _activeOperationSub;
     private int _opInFlight;
     private async Task CloseActiveAsync()
