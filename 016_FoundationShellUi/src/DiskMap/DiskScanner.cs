@@ -103,7 +103,7 @@ public static class DiskScanner
 
         IEnumerable<FileSystemInfo> entries;
         try { entries = new DirectoryInfo(path).EnumerateFileSystemInfos(); }
-        catch { return; } // protected dir — treat as opaque
+        catch { state.Folders++; return; } // protected dir — treat as opaque
 
         try
         {
@@ -143,7 +143,7 @@ public static class DiskScanner
                 state.MaybeSnapshot();
             }
         }
-        catch { /* tolerate partial reads */ }
+        catch (Exception ex) when (ex is not OperationCanceledException) { /* tolerate partial reads */ }
 
         // Counted even for unreadable or partly read directories, and including the root.
         state.Folders++;
