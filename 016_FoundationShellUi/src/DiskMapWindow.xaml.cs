@@ -105,11 +105,13 @@ public partial class DiskMapWindow : Window
         }
         catch (OperationCanceledException)
         {
+            _scanComplete = true;
             SubheadingText.Text = "Scan cancelled.";
             CancelButton.Content = "Close";
         }
         catch (Exception ex)
         {
+            _scanComplete = true;
             SubheadingText.Text = $"Scan failed: {ex.Message}";
             CancelButton.Content = "Close";
         }
@@ -118,7 +120,8 @@ public partial class DiskMapWindow : Window
     private void OnCancelClick(object sender, RoutedEventArgs e)
     {
         // While scanning, this button only cancels, and the catch in StartScanAsync relabels it
-        // "Close". Once the scan is complete, the same button closes the window.
+        // "Close". Once the scan has ended (finished, cancelled or failed), the same button
+        // closes the window.
         try { _cts?.Cancel(); } catch { }
         if (_scanComplete)
             Close();
