@@ -51,7 +51,7 @@ internal static class DriveReadiness
         // unsupported platform.
         if (!PackagedApp.IsCloudMountArchitectureSupported())
         {
-            MessageBox.Show(
+            ShowMessage(
                 owner,
                 LocalizationManager.Instance["Msg_CloudMount_NoArch_Body"],
                 LocalizationManager.Instance["Msg_CloudMount_Unavailable_Title"],
@@ -62,7 +62,7 @@ internal static class DriveReadiness
 
         if (!IsDokanDriverInstalled())
         {
-            var answer = MessageBox.Show(
+            var answer = ShowMessage(
                 owner,
                 LocalizationManager.Instance["Msg_CloudMount_NoDriver_Body"],
                 LocalizationManager.Instance["Msg_CloudMount_Unavailable_Title"],
@@ -77,6 +77,12 @@ internal static class DriveReadiness
         }
         return true;
     }
+
+    private static MessageBoxResult ShowMessage(Window? owner, string text, string caption,
+        MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult = MessageBoxResult.None)
+        => owner != null
+            ? MessageBox.Show(owner, text, caption, button, icon, defaultResult)
+            : MessageBox.Show(text, caption, button, icon, defaultResult);
 
     /// <summary>
     /// Opens the Dokan GitHub releases page.
