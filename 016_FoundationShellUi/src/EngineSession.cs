@@ -581,7 +581,7 @@ public sealed class EngineSession : INotifyPropertyChanged, IAsyncDisposable
             // Inherit the UI's log directory into the engine so a spawned engine
             // writes its diagnostics into the same place as the UI. The engine
             // runs without a console window.
-            Process.Start(new ProcessStartInfo
+            using var engineProcess = Process.Start(new ProcessStartInfo
             {
                 FileName = enginePath,
                 UseShellExecute = false,
