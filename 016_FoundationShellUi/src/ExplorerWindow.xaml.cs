@@ -426,6 +426,7 @@ public partial class ExplorerWindow : Window
     private void OnPanePropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName != nameof(PaneViewModel.ActiveTab)) return;
+        var previous = _activeTabSubscribed;
         ApplyActiveTabDataContexts();
         if (ActiveTab is not null)
         {
@@ -435,7 +436,11 @@ public partial class ExplorerWindow : Window
         }
         // Hide the filter bar when switching tabs because the TextBox
         // shows the previous tab's filter text and would be misleading.
-        if (FilterBar.Visibility == Visibility.Visible) HideFilterBar();
+        if (FilterBar.Visibility == Visibility.Visible)
+        {
+            previous?.ClearFilter();
+            HideFilterBar();
+        }
     }
 
     private void OnEntriesHeaderClick(object sender, RoutedEventArgs e)
@@ -1940,7 +1945,7 @@ public partial class ExplorerWindow : Window
         try { markdown = File.ReadAllText(path); }
         catch (Exception ex) { markdown = "Failed to read: " + ex.Message; }
 
-        var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().Build();
+        var pipeline = new MarkdownPipelineBuilder().UseAdvancedExtensions().DisableHtml().Build();
         var body = Markdig.Markdown.ToHtml(markdown, pipeline);
         const string css =
             // Dark theme matching the app: flat background, light text, muted accents.
