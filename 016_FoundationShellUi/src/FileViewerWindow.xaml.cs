@@ -1184,9 +1184,9 @@ public partial class FileViewerWindow : Window
         int start;
         if (forward)
         {
-            // The search starts one byte past the current byte, so repeating Next never lands on
-            // the same hit again.
-            start = currentByte < 0 ? 0 : currentByte + 1;
+            // The search starts one byte past the current byte, or past the whole selected match,
+            // so repeating Next never lands on the same hit again or inside it.
+            start = currentByte < 0 ? 0 : currentByte + (ContentBox.SelectionLength > 0 ? needle.Length : 1);
         }
         else
         {
@@ -1196,7 +1196,10 @@ public partial class FileViewerWindow : Window
             start = currentByte < 0 ? max : currentByte - 1;
         }
 
-        int hit = FindBytesInBuffer(needle, start, forward, insensitive);
+        // A start before byte 0, or a forward start past the last fitting offset, has nothing left
+        // on that side, so it wraps instead of being clamped back onto the current match.
+        int hit = start < 0 || (forward && start > _viewModel.HexBuffer.Length - needle.Length)
+            ? -1 : FindBytesInBuffer(needle, start, forward, insensitive);
         bool wrapped = false;
         if (hit < 0)
         {
