@@ -1130,8 +1130,8 @@ public partial class FinderWindow : Window
         GalleryHost.Visibility = Visibility.Collapsed;
         UpdateViewModeChrome();
         // The first column starts at the tab's folder, or at the start folder if there is no tab
-        // yet. This method does not dispose existing columns. Callers that rebuild the strip do
-        // that first.
+        // yet. Existing columns are disposed first, so the strip is rebuilt from that folder.
+        DisposeColumns();
         var path = ActiveTab?.CurrentPath ?? ResolveInitialPath();
         await OpenColumnAsync(path);
     }
@@ -1438,6 +1438,7 @@ public partial class FinderWindow : Window
 
     private void OnListSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
+        if (DataContext is FinderTagFilterView) return;
         RefreshChromeFromActiveTab();
     }
 
@@ -2236,12 +2237,13 @@ public partial class FinderWindow : Window
         foreach (var t in Tags) t.IsActive = false;
         foreach (var s in BuiltInFavorites) s.IsActive = false;
         foreach (var s in BuiltInLocations) s.IsActive = false;
-        // ActiveTab is the fallback when nothing was suspended. The tab's own back stack was never
+        // The listing goes back to the tab that is active now. The tab's own back stack was never
         // touched, so the browsing history is still there.
-        DataContext = _suspendedTab ?? ActiveTab;
+        DataContext = ActiveTab;
         _suspendedTab = null;
         if (_columnBinder != null) _columnBinder.Suspended = false;
         RefreshChromeFromActiveTab();
+        RefreshSidebarActiveStates();
     }
 
     /// <summary>
