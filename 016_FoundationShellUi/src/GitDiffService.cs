@@ -123,6 +123,7 @@ namespace Foundation.Shell.Ui
             var result = new List<DiffLine>();
             int oldLine = 0;
             int newLine = 0;
+            bool inHunk = false;
 
             // Splitting on '\n' and then trimming '\r' copes with both LF and CRLF patches.
             string[] lines = patchText.Split('\n');
@@ -136,8 +137,8 @@ namespace Foundation.Shell.Ui
                 // not read as added or removed lines.
                 if (line.StartsWith("diff --git", StringComparison.Ordinal) ||
                     line.StartsWith("index ", StringComparison.Ordinal) ||
-                    line.StartsWith("--- ", StringComparison.Ordinal) ||
-                    line.StartsWith("+++ ", StringComparison.Ordinal) ||
+                    (!inHunk && line.StartsWith("--- ", StringComparison.Ordinal)) ||
+                    (!inHunk && line.StartsWith("+++ ", StringComparison.Ordinal)) ||
                     line.StartsWith("new file mode", StringComparison.Ordinal) ||
                     line.StartsWith("deleted file mode", StringComparison.Ordinal) ||
                     line.StartsWith("old mode", StringComparison.Ordinal) ||
@@ -164,6 +165,7 @@ namespace Foundation.Shell.Ui
                 {
                     // "@@ -1,4 +1,5 @@ heading" → reset counters at the hunk's start lines.
                     (oldLine, newLine) = ParseHunkHeader(line);
+                    inHunk = true;
                     result.Add(new DiffLine { Kind = DiffLineKind.HunkHeader, Text = line });
                     continue;
                 }
