@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using LibGit2Sharp;
 
 namespace Foundation.Shell.Ui
@@ -70,10 +71,15 @@ namespace Foundation.Shell.Ui
                 string? found = Repository.Discover(normalized);
                 if (!string.IsNullOrEmpty(found))
                 {
-                    // LibGit2Sharp.Repository.Discover returns ".../repo/.git/" — we want the
-                    // parent so the caller can hand us back a path that *is* the repo root.
+                    // LibGit2Sharp.Repository.Discover returns the git directory — we want the
+                    // working directory so the caller can hand us back a path that *is* the repo root.
                     string trimmed = found.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                     string? parent = Path.GetDirectoryName(trimmed);
+                    using (Repository probe = new Repository(found))
+                    {
+                        string? wd = probe.Info.WorkingDirectory;
+                        if (!string.IsNullOrEmpty(wd)) parent = wd.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                    }
                     if (!string.IsNullOrEmpty(parent)) result = parent;
                 }
             }
@@ -297,12 +303,32 @@ namespace Foundation.Shell.Ui
                 if (!Touched(changedName)) return;
                 // Debounce: collapse a burst of writes into a single RepoChanged event.
                 DateTime now = DateTime.UtcNow;
+                bool trailing = false;
                 lock (slot.QueryLock)
                 {
-                    // Events less than 250 ms after the last one that fired are dropped without a
-                    // later retry, so a final write in a burst can be missed.
-                    if ((now - slot.LastFire).TotalMilliseconds < 250) return;
-                    slot.LastFire = now;
+                    // Events less than 250 ms after the last one that fired are folded into one
+                    // trailing event raised 250 ms later.
+                    if ((now - slot.LastFire).TotalMilliseconds < 250)
+                    {
+                        if (slot.TrailingScheduled) return;
+                        slot.TrailingScheduled = true;
+                        trailing = true;
+                    }
+                    else slot.LastFire = now;
+                }
+                if (trailing)
+                {
+                    Task.Delay(250).ContinueWith(_ =>
+                    {
+                        lock (slot.QueryLock)
+                        {
+                            slot.TrailingScheduled = false;
+                            slot.LastFire = DateTime.UtcNow;
+                        }
+                        try { RepoChanged?.Invoke(repoRoot); }
+                        catch { }
+                    });
+                    return;
                 }
                 // RepoChanged is raised on the watcher's thread pool thread, and handlers that
                 // touch the UI have to marshal to the UI thread themselves.
@@ -396,6 +422,7 @@ namespace Foundation.Shell.Ui
             public Repository Repo = null!;
             public FileSystemWatcher? Watcher;
             public DateTime LastFire = DateTime.MinValue;
+            public bool TrailingScheduled;
         }
     }
 }
