@@ -16,7 +16,7 @@ namespace Foundation.Shell.Ui
         {
             string? path = value as string;
             // Values that start with neither "/" nor "pack:" use the folder image. A "pack:" value
-            // still gets "/" and the application prefix added in front.
+            // is used as given.
             string config = string.IsNullOrEmpty(path)
                             || (!path.StartsWith("/", StringComparison.Ordinal)
                                 && !path.StartsWith("pack:", StringComparison.OrdinalIgnoreCase))
@@ -26,7 +26,9 @@ namespace Foundation.Shell.Ui
             try
             {
                 Uri u = new Uri(
-                    "pack://application:,,," + (config.StartsWith("/", StringComparison.Ordinal) ? config : "/" + config),
+                    config.StartsWith("pack:", StringComparison.OrdinalIgnoreCase)
+                        ? config
+                        : "pack://application:,,," + (config.StartsWith("/", StringComparison.Ordinal) ? config : "/" + config),
                     UriKind.Absolute);
                 return new BitmapImage(u);
             }
