@@ -128,9 +128,9 @@ public static class ImageMetadataExtractor
         if (gps is { } g)
         {
             var coordText = $"{g.Lat:0.######}, {g.Lon:0.######}";
-            // The invariant-style "0.######" format is not culture-forced; a culture with a comma
-            // decimal separator would alter both the text and the URL.
-            var gpsUrl = $"https://www.google.com/maps?q={g.Lat:0.######},{g.Lon:0.######}";
+            // The "0.######" format of the text is not culture-forced; a culture with a comma
+            // decimal separator would alter the text, while the URL uses the invariant culture.
+            var gpsUrl = FormattableString.Invariant($"https://www.google.com/maps?q={g.Lat:0.######},{g.Lon:0.######}");
             var loc = new MetadataSection
             {
                 Title = LocalizationManager.Instance["ImgMeta_Section_Location"],
