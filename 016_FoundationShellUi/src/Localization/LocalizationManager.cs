@@ -29,6 +29,9 @@ namespace Foundation.Shell.Ui.Localization
 
         private CultureInfo _culture;
 
+        // OS UI culture captured at first access, before any switch overwrites the thread culture.
+        private readonly CultureInfo _systemCulture = CultureInfo.CurrentUICulture;
+
         private LocalizationManager()
         {
             // Starts from the OS UI culture at first access; nothing is persisted.
@@ -63,7 +66,7 @@ namespace Foundation.Shell.Ui.Localization
         /// </summary>
         public void SetCulture(CultureInfo? culture)
         {
-            var c = culture ?? CultureInfo.CurrentUICulture;
+            var c = culture ?? _systemCulture;
             // Reassigning the same culture raises no events, so bindings are not needlessly
             // refreshed.
             if (Equals(c, _culture)) return;
