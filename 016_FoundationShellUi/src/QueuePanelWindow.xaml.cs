@@ -40,7 +40,7 @@ public partial class QueuePanelWindow : Window
 
         // First fetch fires once the window is shown — avoids blocking
         // the IPC pipe at construction time.
-        Loaded += async (_, _) => await LoadAsync();
+        Loaded += async (_, _) => { try { await LoadAsync(); } catch (Exception) { } };
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public partial class QueuePanelWindow : Window
             : $"{rows.Count} entr{(rows.Count == 1 ? "y" : "ies")} across {_main.ActiveQueueMountIds.Count} mount(s).";
     }
 
-    private async void OnRefreshClick(object sender, RoutedEventArgs e) => await LoadAsync();
+    private async void OnRefreshClick(object sender, RoutedEventArgs e) { try { await LoadAsync(); } catch (Exception) { } }
     private void OnCloseClick(object sender, RoutedEventArgs e)         => Close();
 
     private static int StatusRank(string status) => status switch
