@@ -283,8 +283,8 @@ public sealed class IndexWatcherService : IDisposable
             path,
             _ => new PendingChange(action, now),
             (_, existing) => new PendingChange(
-                // A Delete cancels pending updates; any event otherwise refreshes the stamp.
-                existing.Action == ChangeAction.Delete ? ChangeAction.Delete : action,
+                // The latest event's action wins, and any event refreshes the stamp.
+                action,
                 now));
     }
 
@@ -324,12 +324,17 @@ public sealed class IndexWatcherService : IDisposable
                 {
                     if (kv.Value.Action == ChangeAction.Delete)
                         await _indexer.RemoveAsync(kv.Key, CancellationToken.None);
-                    else
-                        await _indexer.ProcessFileAsync(kv.Key, CancellationToken.None);
+                    // ProcessFileAsync reports failure by its result rather than by throwing; a
+                    // file that still exists is queued again unless a newer event replaced it.
+                    else if (await _indexer.ProcessFileAsync(kv.Key, CancellationToken.None) == SearchIndexer.FileOutcome.Failed
+                             && File.Exists(kv.Key))
+                        _pending.TryAdd(kv.Key, new PendingChange(kv.Value.Action, DateTime.UtcNow));
                 }
                 catch
                 {
                     // A single file's hiccup must not stop the rest of the batch.
+                    // The change is queued again unless a newer event has already replaced it.
+                    _pending.TryAdd(kv.Key, new PendingChange(kv.Value.Action, DateTime.UtcNow));
                 }
             }
 
