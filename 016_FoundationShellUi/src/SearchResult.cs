@@ -62,8 +62,8 @@ public sealed class SearchResult
             ModifiedUtc      = ModifiedUtc,
             SizeBytes        = SizeBytes,
             Score            = Score,                                   // keep own score for display
-            Excerpt          = donor?.Excerpt ?? Excerpt,               // marker-stripped
-            ExcerptMarked    = donor?.ExcerptMarked ?? ExcerptMarked,   // marked
+            Excerpt          = string.IsNullOrEmpty(donor?.Excerpt) ? Excerpt : donor.Excerpt,                     // marker-stripped
+            ExcerptMarked    = string.IsNullOrEmpty(donor?.ExcerptMarked) ? ExcerptMarked : donor.ExcerptMarked,   // marked
         };
     }
 
@@ -148,7 +148,7 @@ public sealed class SearchResult
             SizeBytes        = h.SizeBytes,
             // bm25 is lower-better, negative. Map into a 0..1000 score for
             // the column subtitle without purposely over-trusting the range.
-            Score            = (int)Math.Clamp(1000.0 - (h.Bm25 * 10.0), 0.0, 1000.0),
+            Score            = (int)Math.Clamp(-(h.Bm25 * 10.0), 0.0, 1000.0),
             Excerpt          = StripMarkers(h.Excerpt),
             ExcerptMarked    = h.Excerpt,
         };
