@@ -66,13 +66,17 @@ namespace Foundation.Shell.Ui
             try
             {
                 string capturedPath = _targetPath;
-                // Any scan exception is swallowed and shown as an empty list. The user then sees
-                // "Nothing is holding this file open." even though the query failed.
+                // A scan exception clears the rows and shows the error message instead of the
+                // summary, so a failed query is not reported as an unlocked file.
                 scanResult = await Task.Run(() => ProcessLockService.GetLocks(capturedPath));
             }
-            catch
+            catch (Exception ex)
             {
-                scanResult = Array.Empty<ProcessLockInfo>();
+                Locks.Clear();
+                HeaderSummary.Text = "Could not check which processes hold this file open.";
+                EmptyState.Text = "Could not check which processes hold this file open.\n\n" + ex.Message;
+                EmptyState.Visibility = Visibility.Visible;
+                return;
             }
 
             // Clear and Add run after the await, back on the UI thread's context. The ListView's
