@@ -18,6 +18,7 @@ public partial class SpotlightWindow : Window
     private readonly Action<SearchResult> _onActivate;
     private readonly Action<string>? _onShowAll;
     private CancellationTokenSource? _cts;
+    private bool _closing;
     private const int DebounceMs = 180;
     private const int ResultCap = 12;
 
@@ -41,9 +42,11 @@ public partial class SpotlightWindow : Window
 
         Loaded     += (_, _) => InputBox.Focus();
         // Losing focus dismisses the overlay, so clicking elsewhere behaves like Esc.
-        Deactivated += (_, _) => Close();
+        Deactivated += (_, _) => { if (!_closing) Close(); };
+        Closing    += (_, _) => _closing = true;
         Closed     += (_, _) =>
         {
+            _debounce.Stop();
             // Cancels a search still running when the window closes, so its results are discarded
             // instead of touching a closed window.
             try { _cts?.Cancel(); } catch { }
