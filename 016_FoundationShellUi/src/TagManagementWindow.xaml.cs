@@ -99,10 +99,9 @@ public partial class TagManagementWindow : Window
             var r = rows[i];
             var s = source[i];
             if (r is null || s is null) return false;
-            // Compares OriginalName as well, so a row whose box shows uncommitted text still
+            // Compares OriginalName only, so a row whose box shows uncommitted text still
             // counts as matching when the stored name is the same.
             if (!string.Equals(r.OriginalName, s.Name, StringComparison.Ordinal)) return false;
-            if (!string.Equals(r.Name, s.Name, StringComparison.Ordinal)) return false;
             // Colour compared case-insensitively, so "#ff0000" and "#FF0000" do not force a
             // reload.
             if (!string.Equals(r.ColorHex, s.ColorHex, StringComparison.OrdinalIgnoreCase)) return false;
