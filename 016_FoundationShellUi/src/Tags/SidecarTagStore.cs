@@ -57,7 +57,11 @@ public sealed class SidecarTagStore : ITagStore
                 if (!string.IsNullOrWhiteSpace(t)) cleaned.Add(t);
 
         // Re-read the sidecar fresh before mutating so external edits don't get clobbered.
-        var sidecar = LoadSidecarFromDisk(dir) ?? new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+        var sidecar = LoadSidecarFromDisk(dir);
+        // A sidecar that exists but cannot be read (e.g. locked) is left untouched so other files'
+        // tags survive; corrupt JSON reads fine and is replaced.
+        if (sidecar == null && SidecarUnreadable(dir)) return;
+        sidecar ??= new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
         // An empty or all-whitespace tag list removes the file's entry rather than storing [],
         // which lets SaveSidecar delete the sidecar once no entries remain.
         if (cleaned.Count == 0)
@@ -111,6 +115,20 @@ public sealed class SidecarTagStore : ITagStore
         if (loaded != null)
             _cache[dir] = new SidecarCacheEntry { ByBasename = loaded, LastWriteUtc = mtime };
         return loaded;
+    }
+
+    private static bool SidecarUnreadable(string dir)
+    {
+        try
+        {
+            var p = Path.Combine(dir, SidecarFileName);
+            if (File.Exists(p)) File.ReadAllText(p, Encoding.UTF8);
+            return false;
+        }
+        catch
+        {
+            return true;
+        }
     }
 
     private static Dictionary<string, List<string>>? LoadSidecarFromDisk(string dir)
