@@ -97,11 +97,10 @@ public static class TagAssignmentIndex
         // never hits the store again.
         if (_byPath.TryGetValue(path, out var existing)) return existing;
 
-        // Two threads missing at once may both read the store; the last assignment wins, with
-        // identical content.
+        // Two threads missing at once may both read the store; the first entry added wins, so a
+        // concurrent Write's newer cache entry is never replaced by a stale read.
         var fromStore = _store?.Read(path) ?? Array.Empty<string>();
-        _byPath[path] = fromStore;
-        return fromStore;
+        return _byPath.GetOrAdd(path, fromStore);
     }
 
     /// <summary>
@@ -324,7 +323,8 @@ public static class TagAssignmentIndex
             // Already-cached paths are skipped, so a stale entry is not refreshed by this path.
             if (_byPath.ContainsKey(path)) continue;
             var tags = _store?.Read(path) ?? Array.Empty<string>();
-            _byPath[path] = tags;
+            // TryAdd, so a concurrent Write's newer entry is not replaced by this read.
+            _byPath.TryAdd(path, tags);
         }
     }
 
