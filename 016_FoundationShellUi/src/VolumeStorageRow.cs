@@ -310,6 +310,7 @@ internal sealed class VolumeStorageRow : Border
         if (_volume == null || string.IsNullOrEmpty(_volume.Path) || !Directory.Exists(_volume.Path))
         {
             _analyzeButton.IsEnabled = false;
+            _analyzeButton.Content = _lastAnalysis is null ? "Analyze" : "Re-analyze";
             _analyzeButton.ToolTip = "Storage analysis requires a local filesystem path. S3 / WebDAV mounts are listed for reference but can't be walked here.";
             return;
         }
