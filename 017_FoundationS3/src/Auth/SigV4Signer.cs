@@ -183,9 +183,9 @@ public static class SigV4Signer
             // Decode first so the encoder walks the canonical (decoded) form. This also normalises already-encoded
             // input from callers that pass URIs from a parser that escaped them.
             string decoded = Uri.UnescapeDataString(segment);
-            // Slash is not encoded here, but segments never contain one after the split, so the
+            // Slash is encoded here, but segments never contain one after the split, so the
             // flag only matters for a decoded "%2F", which does get encoded.
-            segments[i] = UriEncode(decoded, false);
+            segments[i] = UriEncode(decoded, true);
         }
 
         return string.Join("/", segments);
