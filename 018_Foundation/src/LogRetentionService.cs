@@ -61,7 +61,7 @@ internal sealed class LogRetentionService
             // Get all expired log files for this logger, ordered by creation time to delete the oldest files first
             var logFiles = Directory.GetFiles(logDirectory, currentLogger.FileName + "*.log")
                 .Select(f => new FileInfo(f))
-                .Where(f => f.CreationTime < cutoffDate || f.LastWriteTime < cutoffDate)
+                .Where(f => f.LastWriteTime < cutoffDate)
                 .OrderBy(f => f.CreationTime)
                 .Take(MaxFilesToDeletePerRun - totalDeleted)
                 .ToList();
