@@ -85,7 +85,9 @@ public sealed partial class WebDavDiskChunkCache
 
         int chunkSize = _opts.ChunkSize;
         long chunkStart = (offset / chunkSize) * chunkSize;
-        var ck = new ChunkKey(key, currentEtag, chunkStart);
+        // The gate leaves out the etag, as the blob path does, so fetches of different versions
+        // of one chunk do not write the same blob at once.
+        var ck = new ChunkKey(key, string.Empty, chunkStart);
 
         var existing = await _catalog.TryGetAsync(key, chunkStart, ct).ConfigureAwait(false);
         if (existing is not null &&
@@ -106,7 +108,8 @@ public sealed partial class WebDavDiskChunkCache
         }
 
         var gate = GetGate(ck);
-        await gate.WaitAsync(ct).ConfigureAwait(false);
+        try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+        catch { ReleaseGate(ck); throw; }
         try
         {
             // Re-check after acquiring the gate — a foreground read may have filled it in while
@@ -149,6 +152,7 @@ public sealed partial class WebDavDiskChunkCache
 
             var record = new ChunkRecord
             {
+                Id = existing?.Id ?? 0,
                 Key = key,
                 Etag = currentEtag ?? string.Empty,
                 Offset = chunkStart,
@@ -159,7 +163,7 @@ public sealed partial class WebDavDiskChunkCache
             // Write the blob first, then the catalog row, so a row never points at a file that was
             // never written.
             await _catalog.UpsertAsync(record, ct).ConfigureAwait(false);
-            Interlocked.Add(ref _totalBytes, bytes.Length);
+            Interlocked.Add(ref _totalBytes, (long)bytes.Length - (existing?.Length ?? 0));
             return WarmResult.Warmed;
         }
         finally
@@ -194,7 +198,7 @@ public sealed partial class WebDavDiskChunkCache
     private async Task<byte[]?> GetOrFaultChunkAsync(
         string key, string etag, long chunkStart, CancellationToken ct)
     {
-        var ck = new ChunkKey(key, etag, chunkStart);
+        var ck = new ChunkKey(key, string.Empty, chunkStart);
 
         // Fast path: catalog hit + ETag matches + blob still on disk.
         var row = await _catalog.TryGetAsync(key, chunkStart, ct).ConfigureAwait(false);
@@ -209,24 +213,11 @@ public sealed partial class WebDavDiskChunkCache
             await _catalog.UpsertAsync(row, ct).ConfigureAwait(false);
             return hit;
         }
-        if (row is not null)
-        {
-            // ETag mismatch or missing blob — drop the stale row.
-            try
-            {
-                if (File.Exists(row.BlobPath)) File.Delete(row.BlobPath);
-            }
-            catch { /* tolerate */ }
-            // Subtracted even when the delete threw, so _totalBytes tracks catalog rows, not bytes
-            // actually on disk.
-            Interlocked.Add(ref _totalBytes, -(long)row.Length);
-            await _catalog.DeleteAsync(row.Id, ct).ConfigureAwait(false);
-        }
-
-        // The gate is keyed by (key, etag, offset), so concurrent misses for the same version
+        // The gate is keyed by (key, offset), so concurrent misses for the same chunk
         // serialize and only the first fetches. The rest pick up its row on the re-check.
         var gate = GetGate(ck);
-        await gate.WaitAsync(ct).ConfigureAwait(false);
+        try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+        catch { ReleaseGate(ck); throw; }
         try
         {
             // Re-check after gate (another caller may have populated).
@@ -236,6 +227,19 @@ public sealed partial class WebDavDiskChunkCache
                 File.Exists(row.BlobPath))
             {
                 return await File.ReadAllBytesAsync(row.BlobPath, ct).ConfigureAwait(false);
+            }
+            if (row is not null)
+            {
+                // ETag mismatch or missing blob — drop the stale row.
+                try
+                {
+                    if (File.Exists(row.BlobPath)) File.Delete(row.BlobPath);
+                }
+                catch { /* tolerate */ }
+                // Subtracted even when the delete threw, so _totalBytes tracks catalog rows, not bytes
+                // actually on disk.
+                Interlocked.Add(ref _totalBytes, -(long)row.Length);
+                await _catalog.DeleteAsync(row.Id, ct).ConfigureAwait(false);
             }
 
             byte[]? fetched = await FetchChunkAsync(key, etag, chunkStart, ct).ConfigureAwait(false);
