@@ -24,6 +24,7 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
     private readonly SemaphoreSlim _lock = new(1, 1);
     private readonly Dictionary<ChunkKey, CachedChunk> _chunks = new();
     private readonly Dictionary<ChunkKey, SemaphoreSlim> _gates = new();
+    private readonly Dictionary<ChunkKey, int> _gateRefs = new();
     private long _totalBytes = 0;
     private long _lastForegroundReadAtUtcTicks;
     private int _disposed;
@@ -135,7 +136,8 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
         // The gate is taken outside the main lock because the fetch is awaited while the gate is
         // held.
         var gate = await GetGateAsync(ck, ct).ConfigureAwait(false);
-        await gate.WaitAsync(ct).ConfigureAwait(false);
+        try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+        catch { ReleaseGate(ck); throw; }
         try
         {
             await _lock.WaitAsync(ct).ConfigureAwait(false);
@@ -244,7 +246,8 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
 
         // Slow path: fetch under per-chunk gate.
         var gate = await GetGateAsync(ck, ct).ConfigureAwait(false);
-        await gate.WaitAsync(ct).ConfigureAwait(false);
+        try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+        catch { ReleaseGate(ck); throw; }
         try
         {
             // Re-check after gate acquired (another caller may have filled it).
@@ -286,8 +289,8 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
         }
         finally
         {
-            // The gate is released before ReleaseGate runs, so an idle gate shows a count of 1 and
-            // can be removed from the map.
+            // The gate is released before ReleaseGate runs, and the last caller holding a
+            // reference to it removes it from the map.
             gate.Release();
             ReleaseGate(ck);
         }
@@ -345,6 +348,7 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
                 gate = new SemaphoreSlim(1, 1);
                 _gates[ck] = gate;
             }
+            _gateRefs[ck] = _gateRefs.TryGetValue(ck, out var refs) ? refs + 1 : 1;
             return gate;
         }
         finally
@@ -359,10 +363,15 @@ public sealed class WebDavInMemoryChunkCache : IChunkCache, IAsyncDisposable
         _lock.Wait();
         try
         {
-            // If the gate has no waiters, remove it from the dict to avoid leaks.
-            if (_gates.TryGetValue(ck, out var gate) && gate.CurrentCount == 1)
+            // If the gate has no other users, remove it from the dict to avoid leaks.
+            if (_gateRefs.TryGetValue(ck, out var refs) && refs > 1)
+            {
+                _gateRefs[ck] = refs - 1;
+            }
+            else
             {
                 _gates.Remove(ck);
+                _gateRefs.Remove(ck);
             }
         }
         finally
