@@ -53,8 +53,13 @@ public sealed class WebDavSeeder
         }
         catch (WebDavNotFoundException)
         {
-            // A missing directory is stamped as seeded, so it is not listed again until the TTL
-            // runs out or Invalidate is called.
+            // A missing directory loses its cached children and is stamped as seeded, so it is
+            // not listed again until the TTL runs out or Invalidate is called.
+            var cachedChildren = await _cache.ListChildrenAsync(prefix, ct).ConfigureAwait(false);
+            foreach (var oldRec in cachedChildren)
+            {
+                await _cache.DeleteAsync(oldRec.Key, ct).ConfigureAwait(false);
+            }
             _prefixSeededAt[prefix] = DateTime.UtcNow;
             return;
         }
