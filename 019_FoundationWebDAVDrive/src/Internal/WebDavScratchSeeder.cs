@@ -52,10 +52,11 @@ public static class WebDavScratchSeeder
             }
             catch
             {
-                // Seeding is best-effort. The handle stays open with whatever is in
-                // scratch (probably empty); wrapping the exception here would break the
-                // file-open contract that callers expect.
+                // Seeding failed: clear any partial content so a later open seeds again, close
+                // the handle and surface the error rather than hand out an incomplete scratch.
                 fs.SetLength(0);
+                fs.Dispose();
+                throw;
             }
         }
 
