@@ -145,6 +145,11 @@ public sealed class WebDavDokanOperations : IDokanOperations
                 return NtStatus.NotADirectory;
             }
 
+            if (mode == FileMode.CreateNew)
+            {
+                return DokanResult.AlreadyExists;
+            }
+
             // IsDirectory must be set on the handle so that Dokan routes later calls, such as
             // FindFiles, as directory operations.
             info.IsDirectory = true;
@@ -260,6 +265,18 @@ public sealed class WebDavDokanOperations : IDokanOperations
             catch (Exception ex)
             {
                 _log?.LogWarning(ex, "CreateFile truncate failed for {Key}", existing.Key);
+                if (!string.IsNullOrEmpty(ctx.WriteLeaseId))
+                {
+                    try
+                    {
+                        _locks.ReleaseWriteLeaseAsync(
+                            leaseId: ctx.WriteLeaseId,
+                            owner: _opts.MountId).GetAwaiter().GetResult();
+                    }
+                    catch { /* best-effort */ }
+                    ctx.WriteLeaseId = null;
+                }
+                CloseFile(fileName, info);
                 return DokanResult.Error;
             }
         }
@@ -481,6 +498,21 @@ public sealed class WebDavDokanOperations : IDokanOperations
             return;
         }
 
+        // A new file that was never written has no scratch file yet; an empty one is created so
+        // the file still reaches the server.
+        if (ctx is not null && ctx.Dirty && ctx.Scratch is null
+            && !string.IsNullOrEmpty(ctx.ScratchPath) && !File.Exists(ctx.ScratchPath))
+        {
+            try
+            {
+                EnsureScratchOpen(ctx, seedFromServer: false);
+            }
+            catch (Exception ex)
+            {
+                _log?.LogWarning(ex, "Cleanup scratch create failed for {Key}", key);
+            }
+        }
+
         // Nothing gets uploaded unless the handle is dirty and its scratch file still exists; the
         // write lease is still released on this path so it is not held until it expires.
         if (ctx is null || !ctx.Dirty || string.IsNullOrEmpty(ctx.ScratchPath) || !File.Exists(ctx.ScratchPath))
@@ -623,8 +655,11 @@ public sealed class WebDavDokanOperations : IDokanOperations
             // seen at open.
             if (ctx.Dirty && ctx.Scratch is not null)
             {
-                ctx.Scratch.Position = offset;
-                bytesRead = ctx.Scratch.Read(buffer, 0, want);
+                lock (ctx)
+                {
+                    ctx.Scratch.Position = offset;
+                    bytesRead = ctx.Scratch.Read(buffer, 0, want);
+                }
                 return DokanResult.Success;
             }
 
@@ -691,22 +726,25 @@ public sealed class WebDavDokanOperations : IDokanOperations
 
             // For an append-style write the scratch length is the true end of file, and the offset
             // the caller passed is ignored.
-            long writeOffset = info.WriteToEndOfFile
-                ? ctx.Scratch!.Length
-                : offset;
             int n = buffer.Length;
+            lock (ctx)
+            {
+                long writeOffset = info.WriteToEndOfFile
+                    ? ctx.Scratch!.Length
+                    : offset;
 
-            ctx.Scratch!.Position = writeOffset;
-            ctx.Scratch.Write(buffer, 0, n);
-            ctx.Scratch.Flush();
+                ctx.Scratch!.Position = writeOffset;
+                ctx.Scratch.Write(buffer, 0, n);
+                ctx.Scratch.Flush();
 
-            // The size only grows on write: writing 10 bytes at offset 5 into a 100-byte file
-            // keeps it at 100 bytes, while writing at offset 95 makes it 105.
-            long newSize = Math.Max(ctx.Size, writeOffset + n);
-            ctx.Size = newSize;
-            ctx.Inode.Size = newSize;
-            ctx.Inode.LastModifiedUtc = DateTime.UtcNow;
-            ctx.Dirty = true;
+                // The size only grows on write: writing 10 bytes at offset 5 into a 100-byte file
+                // keeps it at 100 bytes, while writing at offset 95 makes it 105.
+                long newSize = Math.Max(ctx.Size, writeOffset + n);
+                ctx.Size = newSize;
+                ctx.Inode.Size = newSize;
+                ctx.Inode.LastModifiedUtc = DateTime.UtcNow;
+                ctx.Dirty = true;
+            }
 
             bytesWritten = n;
             return DokanResult.Success;
