@@ -23,6 +23,11 @@ public sealed class WebDavWriteBackQueue : BackgroundService
     private int _pendingCount;
     private int _inFlightCount;
 
+    // Ids queued by startup replay or by an EnqueueAsync call that overlapped it, so the same row
+    // is written to the channel once.
+    private readonly System.Collections.Concurrent.ConcurrentDictionary<object, byte> _replayIds = new();
+    private bool _replayDone;
+
     /// <summary>Fires on every <see cref="EnqueueAsync"/> call and for each startup-replay row. May be null.</summary>
     public event Action<DirtyWriteRecord>? EntryEnqueued;
 
@@ -71,6 +76,9 @@ public sealed class WebDavWriteBackQueue : BackgroundService
         // The durable row is written before the in-memory signal, so a crash between the two still
         // leaves the record for startup replay.
         await _meta.EnqueueDirtyAsync(record, ct).ConfigureAwait(false);
+        // A row already queued by startup replay is not queued a second time.
+        if (!_replayIds.TryAdd(record.Id, 0)) { _replayIds.TryRemove(record.Id, out _); return; }
+        if (Volatile.Read(ref _replayDone)) _replayIds.TryRemove(record.Id, out _);
         await _channel.Writer.WriteAsync(record, ct).ConfigureAwait(false);
         Interlocked.Increment(ref _pendingCount);
         // Events are raised after the record is queued, and subscriber exceptions are swallowed so
@@ -91,11 +99,13 @@ public sealed class WebDavWriteBackQueue : BackgroundService
         // anything enqueued afterwards is read.
         foreach (DirtyWriteRecord rec in pending)
         {
+            if (!_replayIds.TryAdd(rec.Id, 0)) { _replayIds.TryRemove(rec.Id, out _); continue; }
             await _channel.Writer.WriteAsync(rec, stoppingToken).ConfigureAwait(false);
             Interlocked.Increment(ref _pendingCount);
             try { EntryEnqueued?.Invoke(rec); }
             catch { /* ignore */ }
         }
+        Volatile.Write(ref _replayDone, true);
 
         // ReadAllAsync ends when stoppingToken is cancelled; records still in the channel are not
         // lost because their rows remain in the cache.
@@ -114,12 +124,19 @@ public sealed class WebDavWriteBackQueue : BackgroundService
                 try { EntryCompleted?.Invoke(rec); }
                 catch { /* ignore */ }
             }
+            catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested)
+            {
+                // Shutdown: the row stays dirty in the cache and is replayed on the next start.
+                Interlocked.Decrement(ref _inFlightCount);
+                break;
+            }
             catch (Exception ex)
             {
                 _log?.LogWarning(ex, "Write-back failed for {Key}", rec.Key);
                 // Failed rows are marked rather than re-queued, so this loop makes no further
                 // attempt on them.
-                await _meta.MarkDirtyFailedAsync(rec.Id, ex.Message, stoppingToken).ConfigureAwait(false);
+                try { await _meta.MarkDirtyFailedAsync(rec.Id, ex.Message, stoppingToken).ConfigureAwait(false); }
+                catch (Exception markEx) { _log?.LogWarning(markEx, "Could not mark write-back failure for {Key}", rec.Key); }
                 Interlocked.Decrement(ref _inFlightCount);
                 try { EntryFailed?.Invoke(rec, ex); }
                 catch { /* ignore */ }
