@@ -66,7 +66,13 @@ public sealed class NamedPipeClientTransport : IClientTransport
             _pipe = null;
             throw new TransportException("connectTimeout", $"Timed out connecting to pipe '{_pipeName}'.", ex);
         }
-        catch (Exception ex) when (ex is not OperationCanceledException)
+        catch (OperationCanceledException)
+        {
+            _pipe.Dispose();
+            _pipe = null;
+            throw;
+        }
+        catch (Exception ex)
         {
             _pipe.Dispose();
             _pipe = null;
@@ -77,28 +83,39 @@ public sealed class NamedPipeClientTransport : IClientTransport
         // teardown path.
         _stream = new FrameStream(_pipe, ownsStream: false);
 
-        await _stream.WriteFrameAsync(handshake, ct).ConfigureAwait(false);
-
-        var responseBytes = await _stream.ReadFrameAsync(ct).ConfigureAwait(false);
-        using (var doc = JsonDocument.Parse(responseBytes))
+        try
         {
-            // Accepted and rejected replies are told apart only by the presence of sessionId; a
-            // reply without it is treated as a rejection even if it carries no code or message.
-            if (doc.RootElement.TryGetProperty("sessionId", out _))
+            await _stream.WriteFrameAsync(handshake, ct).ConfigureAwait(false);
+
+            var responseBytes = await _stream.ReadFrameAsync(ct).ConfigureAwait(false);
+            using (var doc = JsonDocument.Parse(responseBytes))
             {
-                _session = JsonSerializer.Deserialize<SessionAccepted>(responseBytes, WireJson.Default);
+                // Accepted and rejected replies are told apart only by the presence of sessionId; a
+                // reply without it is treated as a rejection even if it carries no code or message.
+                if (doc.RootElement.TryGetProperty("sessionId", out _))
+                {
+                    _session = JsonSerializer.Deserialize<SessionAccepted>(responseBytes, WireJson.Default);
+                }
+                else
+                {
+                    var rejected = JsonSerializer.Deserialize<SessionRejected>(responseBytes, WireJson.Default);
+                    var code = rejected?.Code ?? "internal";
+                    var msg = rejected?.Message ?? "Session rejected.";
+                    _stream.Dispose();
+                    _stream = null;
+                    _pipe.Dispose();
+                    _pipe = null;
+                    throw new TransportException(code, msg);
+                }
             }
-            else
-            {
-                var rejected = JsonSerializer.Deserialize<SessionRejected>(responseBytes, WireJson.Default);
-                var code = rejected?.Code ?? "internal";
-                var msg = rejected?.Message ?? "Session rejected.";
-                _stream.Dispose();
-                _stream = null;
-                _pipe.Dispose();
-                _pipe = null;
-                throw new TransportException(code, msg);
-            }
+        }
+        catch
+        {
+            _stream?.Dispose();
+            _stream = null;
+            _pipe?.Dispose();
+            _pipe = null;
+            throw;
         }
 
         _readLoopCts = new CancellationTokenSource();
