@@ -482,5 +482,6 @@ internal static class PdfiumNative
         public IntPtr FFI_SetTextFieldFocus;
         public IntPtr FFI_DoURIAction;
         public IntPtr FFI_DoGoToAction;
+        public IntPtr m_pJsPlatform;
     }
 }
