@@ -118,9 +118,12 @@ public sealed class PdfToMarkdownConverter
                     // After flattening, inputBytes holds the rewritten document, so PdfPig below
                     // parses the flattened version. The pdfium handle is reloaded from the same
                     // bytes so both libraries see identical pages.
-                    inputBytes = pdfiumDocument.SaveToBytes();
-                    pdfiumDocument.Dispose();
-                    pdfiumDocument = PdfDocument.LoadFromMemory(inputBytes);
+                    var flattenedBytes = pdfiumDocument.SaveToBytes();
+                    var reloadedDocument = PdfDocument.LoadFromMemory(flattenedBytes);
+                    var previousDocument = pdfiumDocument;
+                    pdfiumDocument = reloadedDocument;
+                    inputBytes = flattenedBytes;
+                    previousDocument.Dispose();
                 }
                 catch
                 {
