@@ -96,7 +96,7 @@ public sealed class InMemoryMetadataCache : IMetadataCache
         // dictionary.
         if (expires <= DateTime.UtcNow)
         {
-            _negatives.TryRemove(k, out _);
+            _negatives.TryRemove(new KeyValuePair<string, DateTime>(k, expires));
             return Task.FromResult(false);
         }
 
