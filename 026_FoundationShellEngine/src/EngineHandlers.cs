@@ -38,6 +38,9 @@ public static class EngineHandlers
                 return Task.FromResult(RequestResult.Fail(ex.Code, ex.Message));
             }
 
+            if (req?.Id is null)
+                return Task.FromResult(RequestResult.Fail("invalidArgument", "A volume id is required."));
+
             // Ids are compared by their string value; with duplicate ids the first listed volume
             // wins.
             var match = volumes.List().FirstOrDefault(v => v.Id.Value == req.Id.Value);
