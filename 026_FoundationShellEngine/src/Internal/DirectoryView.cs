@@ -46,6 +46,10 @@ internal sealed class DirectoryView : IDisposable
     private readonly object _lock = new();
     private readonly List<DirectoryViewSubscriber> _subscribers = new();
     private readonly CancellationTokenSource _lifetime = new();
+    // Latest pending create/change per normalized path; a handler whose generation is no longer
+    // current, or whose path was deleted meanwhile, leaves the snapshot alone.
+    private readonly Dictionary<string, long> _pendingGenerations = new(StringComparer.OrdinalIgnoreCase);
+    private long _generationCounter;
     /// <summary>
     /// Continuations run asynchronously, so MarkReady does not run awaiting code on the caller's
     /// thread.
@@ -279,6 +283,7 @@ internal sealed class DirectoryView : IDisposable
     /// </summary>
     private async Task HandleCreatedAsync(string fullPath, FileEntry entry)
     {
+        var generation = NextGeneration(NormalizePath(fullPath));
         entry = await EnrichWithCloudStateAsync(entry).ConfigureAwait(false);
         List<DirectoryViewSubscriber>? snapshotSubs;
         lock (_lock)
@@ -286,6 +291,7 @@ internal sealed class DirectoryView : IDisposable
             // Disposal can finish while the cloud lookup is awaited, so the check must repeat here
             // rather than only at entry.
             if (Volatile.Read(ref _disposed) != 0) return;
+            if (!TakeGeneration(NormalizePath(fullPath), generation)) return;
             _snapshot[NormalizePath(fullPath)] = entry;
             // Subscribers are copied under the lock and pushed to outside it, so a slow push never
             // holds the lock and Attach/Detach during a push cannot change the list being walked.
@@ -309,6 +315,7 @@ internal sealed class DirectoryView : IDisposable
         {
             if (Volatile.Read(ref _disposed) != 0) return;
             _snapshot.Remove(NormalizePath(fullPath));
+            _pendingGenerations.Remove(NormalizePath(fullPath));
             snapshotSubs = _subscribers.Count == 0 ? null : new List<DirectoryViewSubscriber>(_subscribers);
         }
         if (snapshotSubs is null) return;
@@ -330,16 +337,20 @@ internal sealed class DirectoryView : IDisposable
 
     private async Task HandleChangedAsync(string fullPath, FileEntry entry)
     {
+        var generation = NextGeneration(NormalizePath(fullPath));
         entry = await EnrichWithCloudStateAsync(entry).ConfigureAwait(false);
         List<DirectoryViewSubscriber>? snapshotSubs;
+        bool added;
         lock (_lock)
         {
             if (Volatile.Read(ref _disposed) != 0) return;
             var normalized = NormalizePath(fullPath);
+            if (!TakeGeneration(normalized, generation)) return;
             // Watchers often fire Changed several times for one write; comparing the whole record
-            // drops repeats that altered nothing. An entry not yet in the snapshot is stored and
-            // reported as a change.
-            if (_snapshot.TryGetValue(normalized, out var prev) && EntriesEqual(prev, entry))
+            // drops repeats that altered nothing. An entry not yet in the snapshot (its create
+            // handler was superseded by this change) is stored and reported as an add.
+            added = !_snapshot.TryGetValue(normalized, out var prev);
+            if (!added && EntriesEqual(prev!, entry))
             {
                 // No change — suppress redundant emit.
                 return;
@@ -350,11 +361,37 @@ internal sealed class DirectoryView : IDisposable
         if (snapshotSubs is null) return;
         foreach (var s in snapshotSubs)
         {
+            if (added)
+            {
+                _ = s.Ctx.PushEventAsync(
+                    "directories.entryAdded",
+                    new DirectoryEntryAddedEvent(s.Handle, entry),
+                    s.Ctx.ClosedToken);
+                continue;
+            }
             _ = s.Ctx.PushEventAsync(
                 "directories.entryChanged",
                 new DirectoryEntryChangedEvent(s.Handle, entry),
                 s.Ctx.ClosedToken);
         }
+    }
+
+    private long NextGeneration(string key)
+    {
+        lock (_lock)
+        {
+            var generation = ++_generationCounter;
+            _pendingGenerations[key] = generation;
+            return generation;
+        }
+    }
+
+    // Caller holds _lock. True when the generation is still the latest for the key.
+    private bool TakeGeneration(string key, long generation)
+    {
+        if (!_pendingGenerations.TryGetValue(key, out var latest) || latest != generation) return false;
+        _pendingGenerations.Remove(key);
+        return true;
     }
 
     private void OnRenamed(object sender, RenamedEventArgs e)
