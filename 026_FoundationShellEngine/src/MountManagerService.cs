@@ -115,6 +115,7 @@ namespace Foundation.Shell.Engine
             {
                 foreach (var sm in persisted)
                 {
+                    if (_activeInstances.ContainsKey(sm.Config.Id.Value)) continue;
                     // One failing mount must not stop the rest: the exception is logged, audited
                     // and reported as an inactive state, and the loop continues.
                     try
@@ -190,8 +191,9 @@ namespace Foundation.Shell.Engine
             }
 
             // Registered before StartAsync, so path lookups and queue requests can see the
-            // instance while it is still starting. Indexer assignment replaces any entry already
-            // under this id.
+            // instance while it is still starting. Any instance already registered under this id
+            // is stopped and disposed first.
+            await StopInstanceAsync(config.Id).ConfigureAwait(false);
             _activeInstances[config.Id.Value] = instance;
             Audit(config.Id, "info", $"Starting mount (kind={config.GetType().Name}, mountPoint={config.MountPoint}).");
             // The handler captures config and instance; the null check and swallow keep a failing
@@ -268,12 +270,13 @@ namespace Foundation.Shell.Engine
                 var mp = inst.MountPoint;
                 if (string.IsNullOrEmpty(mp)) continue;
                 // Trailing separators are stripped so "X:\" and "X:" compare the same. The match
-                // is a plain string prefix, so a mount point "X:\data" also matches
+                // must end at a directory boundary, so a mount point "X:\data" does not match
                 // "X:\database\f".
                 var mpTrimmed = mp.TrimEnd('\\', '/');
                 // Keeping the longest match picks the innermost mount: with mounts at "X:\a"
                 // (length 4) and "X:\a\b" (length 6), "X:\a\b\c.txt" resolves to the second.
                 if (fullPath.StartsWith(mpTrimmed, StringComparison.OrdinalIgnoreCase)
+                    && (fullPath.Length == mpTrimmed.Length || fullPath[mpTrimmed.Length] == '\\' || fullPath[mpTrimmed.Length] == '/')
                     && mpTrimmed.Length > bestLen)
                 {
                     best = inst;
@@ -532,9 +535,9 @@ namespace Foundation.Shell.Engine
             switch (req)
             {
                 case UpdateS3MountRequest s3:
-                    // The new config reuses the stored CredentialId, so a mount added without
-                    // credentials (null id) cannot gain them through Update; the blob is then
-                    // ignored by the check below.
+                    // The new config reuses the stored CredentialId; a mount added without
+                    // credentials (null id) is given its mount id as vault id below when a blob
+                    // is supplied.
                     newConfig = new S3MountConfig(
                         Id: req.Id,
                         FriendlyName: s3.FriendlyName ?? sm.Config.FriendlyName,
@@ -582,9 +585,11 @@ namespace Foundation.Shell.Engine
             // race the credential replace.
             await StopInstanceAsync(req.Id).ConfigureAwait(false);
 
-            // Credentials are replaced only when a blob was supplied and the mount already has a
-            // vault id; otherwise the existing vault entry is left untouched.
-            if (credBlob is not null && !string.IsNullOrEmpty(newConfig.CredentialId))
+            // Credentials are replaced only when a blob was supplied; a mount without a vault id
+            // gets its mount id as vault id. Otherwise the existing vault entry is left untouched.
+            if (credBlob is not null && string.IsNullOrEmpty(newConfig.CredentialId))
+                newConfig = newConfig with { CredentialId = req.Id.Value };
+            if (credBlob is not null)
             {
                 try
                 {
