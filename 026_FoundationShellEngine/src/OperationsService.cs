@@ -390,14 +390,15 @@ public sealed class OperationsService
         // An item that matches no top is returned unchanged as its own key.
         string best = itemSource;
         int bestLen = 0;
-        foreach (var t in tops)
+        foreach (var top in tops)
         {
+            string t; try { t = Path.GetFullPath(top); } catch { continue; }
             // The match is a plain case-insensitive prefix test, so a top such as "C:\a" also
             // matches items under "C:\ab"; the longest match wins, so the more specific top is
             // chosen when both are sources.
             if (itemSource.StartsWith(t, StringComparison.OrdinalIgnoreCase) && t.Length > bestLen)
             {
-                best = t; bestLen = t.Length;
+                best = top; bestLen = t.Length;
             }
         }
         return best;
@@ -457,6 +458,7 @@ public sealed class OperationsService
                     var action = ResolveConflict(item, opts.OnConflict);
                     if (action == ConflictAction.Skip)
                     {
+                        if (!item.IsDirectory) failedSourceTops.Add(TopLevelSource(item.SourcePath, sources));
                         skipped++;
                         // A failure to push this progress event leaves the try block and is
                         // recorded as a failure for the skipped item.
@@ -546,7 +548,7 @@ public sealed class OperationsService
             foreach (var top in sources)
             {
                 // A top-level source is deleted only when at least one of its items succeeded and
-                // none failed; a source that produced no plan entries never enters the success set
+                // none failed or was a skipped file; a source that produced no plan entries never enters the success set
                 // and is kept.
                 if (!succeededSourceTops.Contains(top) || failedSourceTops.Contains(top)) continue;
                 try
