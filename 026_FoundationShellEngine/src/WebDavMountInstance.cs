@@ -314,6 +314,7 @@ public sealed class WebDavMountInstance : IMountInstance, IAsyncDisposable
             // callers get entries only for paths under the mount point.
             if (!path.StartsWith(mountPointRoot, StringComparison.OrdinalIgnoreCase)) continue;
             var relative = path[mountPointRoot.Length..];
+            if (relative.Length > 0 && mountPointRoot.Length > 0 && relative[0] != '\\' && relative[0] != '/') continue;
             // The mount root itself ("X:" with root "X:") maps to the remote root "\".
             if (string.IsNullOrEmpty(relative)) relative = "\\";
             var remoteKey = _keyMapper.ToRemoteKey(relative);
