@@ -202,8 +202,8 @@ public sealed class BucketSeeder
         // Example: "a/b/c.txt" gives parent "a/b/" and name "c.txt". A key with no slash gives
         // parent "" and the whole key as name.
         var slash = key.LastIndexOf('/');
-        // A missing LastModified is replaced with the current time. The ETag from HEAD is stored
-        // as returned, with no quote trimming.
+        // A missing LastModified is replaced with the current time. Surrounding quotes are trimmed
+        // from the HEAD ETag, matching the listing form.
         var record = new InodeRecord
         {
             Key              = key,
@@ -211,7 +211,7 @@ public sealed class BucketSeeder
             Name             = slash < 0 ? key : key[(slash + 1)..],
             IsDirectory      = false,
             Size             = head.ContentLength,
-            Etag             = head.ETag,
+            Etag             = (head.ETag ?? string.Empty).Trim('"'),
             ContentType      = head.ContentType,
             LastModifiedUtc  = head.LastModified ?? DateTime.UtcNow,
             LastSyncedUtc    = DateTime.UtcNow,
