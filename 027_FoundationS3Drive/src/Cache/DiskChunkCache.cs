@@ -17,10 +17,10 @@ using Microsoft.Extensions.Logging;
 /// under <c>&lt;CacheRoot&gt;</c>. <see cref="S3DriveOptions.ChunkSize"/>
 /// defines the chunk granule for <see cref="ReadAsync"/> and <see cref="WarmAsync"/>.
 ///
-/// Concurrency: per-<c>(Key, Etag, Offset)</c> in-flight fetch coalescing via
+/// Concurrency: per-<c>(Key, Offset)</c> in-flight fetch coalescing via
 /// <see cref="SemaphoreSlim"/>. An ETag mismatch drops the stale chunk; the
-/// fetch is made with <c>If-Match: &lt;currentEtag&gt;</c> and a 412 falls back
-/// to a fresh unguarded fetch (covered by <see cref="S3PreconditionFailedException"/>).
+/// fetch is made with <c>If-Match: &lt;currentEtag&gt;</c> and a 412 is rethrown
+/// as <see cref="S3PreconditionFailedException"/>.
 /// </summary>
 public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 {
@@ -31,6 +31,7 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 	private string _chunksRoot = null!;
 	private long _totalBytes;
 	private readonly Dictionary<ChunkKey, SemaphoreSlim> _gates = new();
+	private readonly Dictionary<ChunkKey, int> _gateRefs = new();
 	private readonly object _gateLock = new();
 	private int _disposed;
 	private long _lastForegroundReadAtUtcTicks;
@@ -128,11 +129,12 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 		// Bail before paying for a fetch if we're already over cap.
 		if (Interlocked.Read(in _totalBytes) + chunkSize > _opts.MaxChunkCacheBytes)
 			return WarmResult.BudgetExceeded;
-		// The gate key includes the etag, so callers with different etags for the same offset are
-		// not serialized against each other.
-		var ck = new ChunkKey(key, currentEtag, chunkStart);
+		// The gate key leaves out the etag, as the blob path does, so callers with different
+		// etags for the same offset are serialized against each other.
+		var ck = new ChunkKey(key, null, chunkStart);
 		var gate = GetGate(ck);
-		await gate.WaitAsync(ct).ConfigureAwait(false);
+		try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+		catch { ReleaseGate(ck); throw; }
 		try
 		{
 			// Re-check after acquiring the gate.
@@ -142,6 +144,9 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				if (string.Equals(existing1.Etag, currentEtag ?? string.Empty, StringComparison.Ordinal) &&
 					File.Exists(existing1.BlobPath))
 					return WarmResult.AlreadyCached;
+				try { if (File.Exists(existing1.BlobPath)) File.Delete(existing1.BlobPath); } catch { /* ignored */ }
+				Interlocked.Add(ref _totalBytes, -existing1.Length);
+				await _catalog!.DeleteAsync(existing1.Id, ct).ConfigureAwait(false);
 			}
 			// Checked again because another warm may have added bytes while this one waited on the
 			// gate.
@@ -204,7 +209,7 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 
 	private async Task<byte[]?> GetOrFaultChunkAsync(string key, string? etag, long chunkStart, CancellationToken ct)
 	{
-		var ck = new ChunkKey(key, etag, chunkStart);
+		var ck = new ChunkKey(key, null, chunkStart);
 
 		// Fast path: catalog hit + on-disk file present + matching etag.
 		var existing = await _catalog!.TryGetAsync(key, chunkStart, ct).ConfigureAwait(false);
@@ -220,17 +225,12 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				await _catalog!.UpsertAsync(existing, ct).ConfigureAwait(false);
 				return bytes;
 			}
-			// Etag changed or file gone — drop the stale row, proceed.
-			try { if (File.Exists(existing.BlobPath)) File.Delete(existing.BlobPath); } catch { /* ignored */ }
-			// The stale row's bytes come off the total before the row is removed, so a refetch
-			// added below is not counted twice.
-			Interlocked.Add(ref _totalBytes, -existing.Length);
-			await _catalog!.DeleteAsync(existing.Id, ct).ConfigureAwait(false);
 		}
 
-		// In-flight fetch coalescing per (Key, Etag, Offset).
+		// In-flight fetch coalescing per (Key, Offset).
 		var gate = GetGate(ck);
-		await gate.WaitAsync(ct).ConfigureAwait(false);
+		try { await gate.WaitAsync(ct).ConfigureAwait(false); }
+		catch { ReleaseGate(ck); throw; }
 		try
 		{
 			// Another waiter may have fetched while we were blocked.
@@ -242,6 +242,15 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				File.Exists(again.BlobPath))
 			{
 				return await File.ReadAllBytesAsync(again.BlobPath, ct).ConfigureAwait(false);
+			}
+			if (again is not null)
+			{
+				// Etag changed or file gone — drop the stale row, proceed.
+				try { if (File.Exists(again.BlobPath)) File.Delete(again.BlobPath); } catch { /* ignored */ }
+				// The stale row's bytes come off the total before the row is removed, so a refetch
+				// added below is not counted twice.
+				Interlocked.Add(ref _totalBytes, -again.Length);
+				await _catalog!.DeleteAsync(again.Id, ct).ConfigureAwait(false);
 			}
 
 			byte[]? bytes = await FetchChunkAsync(key, etag, chunkStart, ct).ConfigureAwait(false);
@@ -296,21 +305,10 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 		}
 		catch (S3PreconditionFailedException)
 		{
-			// Etag drift — fall back to unguarded fetch.
-			_log?.LogDebug("If-Match precondition failed for {Key}@{Offset}; refetching without precondition.",
+			// Etag drift — rethrown so bytes of another version are never recorded under this etag.
+			_log?.LogDebug("If-Match precondition failed for {Key}@{Offset}; the object changed since this etag was observed.",
 				key, chunkStart);
-			try
-			{
-				// The retry drops the If-Match guard. The bytes that come back are still recorded
-				// by the caller under the etag it passed in.
-				return await FetchRangeAsync(key, null, chunkStart, rangeEnd, ct).ConfigureAwait(false);
-			}
-			catch (Foundation.S3.Models.S3Exception ex2) when (ex2.StatusCode == HttpStatusCode.RequestedRangeNotSatisfiable)
-			{
-				// A 416 means the offset is at or past the object's end, which is reported as an
-				// empty chunk.
-				return Array.Empty<byte>();
-			}
+			throw;
 		}
 	}
 
@@ -381,19 +379,25 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				s = new SemaphoreSlim(1, 1);
 				_gates[ck] = s;
 			}
+			_gateRefs[ck] = _gateRefs.TryGetValue(ck, out var n) ? n + 1 : 1;
 			return s;
 		}
 	}
 
 	private void ReleaseGate(ChunkKey ck)
 	{
-		// Idempotent cleanup: drop the dictionary entry if no one is holding it.
+		// Cleanup: drop the dictionary entry once no caller still uses it.
 		lock (_gateLock)
 		{
-			// A count of 1 means no holder right now. The caller has already released, so an idle
-			// gate is removed, while a gate held by another waiter stays in place.
-			if (_gates.TryGetValue(ck, out var s) && s.CurrentCount == 1)
+			// Each GetGate call counts as a user. The entry is removed only when the last user
+			// leaves, so a caller that has taken the gate but not yet waited keeps it shared.
+			if (_gateRefs.TryGetValue(ck, out var n) && n > 1)
+				_gateRefs[ck] = n - 1;
+			else
+			{
+				_gateRefs.Remove(ck);
 				_gates.Remove(ck);
+			}
 		}
 	}
 
@@ -411,6 +415,7 @@ public sealed class DiskChunkCache : IChunkCache, IAsyncDisposable, IDisposable
 				try { s.Dispose(); } catch { /* ignored */ }
 			}
 			_gates.Clear();
+			_gateRefs.Clear();
 		}
 	}
 
