@@ -199,6 +199,7 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
             {
                 // Unlike the foreground path, no eviction runs here. The cap checks above are what
                 // keep warming within MaxChunkCacheBytes.
+                if (_chunks.TryGetValue(ck, out var existing)) _totalBytes -= existing.Bytes.Length;
                 _chunks[ck] = new CachedChunk { Bytes = bytes, LastAccessUtc = DateTime.UtcNow };
                 _totalBytes += bytes.Length;
             }
@@ -298,6 +299,7 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
             await _lock.WaitAsync(ct).ConfigureAwait(false);
             try
             {
+                if (_chunks.TryGetValue(ck, out var existing)) _totalBytes -= existing.Bytes.Length;
                 _chunks[ck] = new CachedChunk { Bytes = bytes, LastAccessUtc = DateTime.UtcNow };
                 _totalBytes += bytes.Length;
                 // Runs right after the insert, while _lock is still held. Being the newest entry,
@@ -328,9 +330,9 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
     ///
     /// <para>
     /// When a newer version was pushed to S3, our cached etag is stale.
-    /// The first attempt passes <c>currentEtag</c> as an If-Match
-    /// precondition; on 412, we retry without a precondition so we get
-    /// whatever's current.
+    /// The fetch passes <c>currentEtag</c> as an If-Match
+    /// precondition; on 412, the precondition failure is rethrown so bytes
+    /// of another version are never cached under this etag.
     /// </para>
     /// </summary>
     private async Task<byte[]?> FetchChunkAsync(string key, string etag, long chunkStart, CancellationToken ct)
@@ -340,8 +342,8 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
         long rangeEnd = chunkStart + _opts.ChunkSize - 1; // inclusive
 
         // When the cache has a candidate etag from a prior reconcile, send it
-        // as If-Match. On 412, retry unconditionally so the caller still gets
-        // current bytes. When the candidate is empty (cold-cache read with no
+        // as If-Match. On 412, rethrow so the caller can reconcile the new
+        // etag. When the candidate is empty (cold-cache read with no
         // prior observation) skip the precondition entirely.
         try
         {
@@ -356,18 +358,8 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
         }
         catch (S3PreconditionFailedException)
         {
-            _log?.LogDebug("If-Match precondition failed for {Key}@{Offset}; refetching without precondition.", key, chunkStart);
-            try
-            {
-                // Passing a null etag drops the If-Match header, so this attempt returns whatever
-                // version is current. The bytes are still cached under the etag the caller passed
-                // in.
-                return await FetchRangeAsync(key, null, chunkStart, rangeEnd, ct).ConfigureAwait(false);
-            }
-            catch (S3Exception ex2) when (ex2.StatusCode == System.Net.HttpStatusCode.RequestedRangeNotSatisfiable)
-            {
-                return Array.Empty<byte>();
-            }
+            _log?.LogDebug("If-Match precondition failed for {Key}@{Offset}; the object changed since this etag was observed.", key, chunkStart);
+            throw;
         }
     }
 
