@@ -191,8 +191,11 @@ internal struct NOTIFY_DELETE_PARAMS { public uint Flags; public IntPtr TargetFi
 internal struct NOTIFY_RENAME_PARAMS
 {
     public uint      Flags;
-    public IntPtr    SourcePath;
     public IntPtr    TargetPath;
+    /// <summary>
+    /// Not part of the native rename parameters; the source path is CF_CALLBACK_INFO.NormalizedPath.
+    /// </summary>
+    public IntPtr    SourcePath;
 }
 
 [StructLayout(LayoutKind.Sequential)]
@@ -299,6 +302,7 @@ internal unsafe struct TRANSFER_PLACEHOLDERS_OP
 {
     public uint      Flags;
     public int       CompletionStatus;
+    public long      PlaceholderTotalCount;
     /// <summary>
     /// Points to PlaceholderCount contiguous CF_PLACEHOLDER_CREATE_INFO entries. EntriesProcessed
     /// is filled by the call.
