@@ -113,7 +113,7 @@ internal static class NtStatus
     /// </summary>
     public const int UNSUCCESSFUL = unchecked((int)0xC0000001);
     public const int NETWORK_UNREACHABLE = unchecked((int)0xC000023C);
-    public const int CLOUD_FILE_REQUEST_CANCELED = unchecked((int)0xC00701A0);
+    public const int CLOUD_FILE_REQUEST_CANCELED = unchecked((int)0xC000CF1B);
     public const int ACCESS_DENIED = unchecked((int)0xC0000022);
 }
 
