@@ -24,7 +24,7 @@ internal static class S3CloudFilesRegistration
         string userSid;
         // If the current identity or its SID cannot be read, the fixed SID "S-1-0-0" is used.
         // Every such caller then gets the same id for a given mount.
-        try { userSid = System.Security.Principal.WindowsIdentity.GetCurrent().User?.Value ?? "S-1-0-0"; }
+        try { using var identity = System.Security.Principal.WindowsIdentity.GetCurrent(); userSid = identity.User?.Value ?? "S-1-0-0"; }
         catch { userSid = "S-1-0-0"; }
         return $"{providerPart}!{userSid}!{mountId}";
     }
