@@ -23,8 +23,8 @@ public static class S3ScratchSeeder
     /// empty AND <paramref name="expectedSize"/> is positive — stream
     /// the remote bytes in via <see cref="S3Client.GetObjectAsync"/>.
     ///
-    /// On any throw during the seed, the scratch is truncated and
-    /// the caller receives a valid empty handle.
+    /// On any throw during the seed, the scratch is truncated, the
+    /// handle is closed and the exception propagates to the caller.
     /// </summary>
     public static async Task<FileStream> OpenAndMaybeSeedAsync(
         string scratchPath,
@@ -59,8 +59,10 @@ public static class S3ScratchSeeder
             catch
             {
                 // Truncates a partial download so the caller never sees half-seeded content;
-                // cancellation is swallowed here too.
+                // cancellation propagates too.
                 fs.SetLength(0);
+                fs.Dispose();
+                throw;
             }
         }
 
