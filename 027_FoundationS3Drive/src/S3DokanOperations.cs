@@ -162,6 +162,7 @@ public sealed class S3DokanOperations : IDokanOperations
                 return NtStatus.ObjectPathNotFound;
             }
             if (!existing.IsDirectory) return NtStatus.NotADirectory;
+            if (mode == FileMode.CreateNew) return NtStatus.ObjectNameCollision;
 
             info.IsDirectory = true;
             string dirLeaseId = _locks.RegisterOpenAsync(existing.Key, (uint)(int)access, 0, mid).GetAwaiter().GetResult().LeaseId;
@@ -257,6 +258,13 @@ public sealed class S3DokanOperations : IDokanOperations
             catch (Exception ex)
             {
                 _log?.LogWarning(ex, "CreateFile truncate failed for {Key}", existing.Key);
+                if (!string.IsNullOrEmpty(writeLeaseId))
+                {
+                    try { _locks.ReleaseWriteLeaseAsync(writeLeaseId!, mid).GetAwaiter().GetResult(); } catch { }
+                }
+                try { _locks.ReleaseOpenAsync(leaseRegId).GetAwaiter().GetResult(); } catch { }
+                ctx.Dispose();
+                info.Context = null;
                 return NtStatus.Error;
             }
         }
@@ -449,6 +457,14 @@ public sealed class S3DokanOperations : IDokanOperations
                 ctx.WriteLeaseId = null;
             }
             return;
+        }
+
+        // A dirty handle that never wrote (for example a new empty file) gets an empty scratch
+        // here, so its object is still uploaded.
+        if (ctx is not null && ctx.Dirty && !string.IsNullOrEmpty(ctx.ScratchPath) && !File.Exists(ctx.ScratchPath!))
+        {
+            try { ctx.SetScratchLength(() => OpenScratchStream(ctx, seedFromS3: false), 0); }
+            catch (Exception ex) { _log?.LogWarning(ex, "Cleanup empty scratch create failed for {Key}", key); }
         }
 
         // Non-dirty handles, and handles whose scratch file was never created, upload nothing.
