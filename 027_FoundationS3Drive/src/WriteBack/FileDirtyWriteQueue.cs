@@ -38,7 +38,7 @@ namespace Foundation.S3.Drive.WriteBack
 
         /// <summary>
         /// Replay and compaction must finish before the append stream opens. Otherwise
-        /// File.WriteAllLines would conflict with the open handle.
+        /// the compaction rewrite would conflict with the open handle.
         /// </summary>
         public FileDirtyWriteQueue(string directory, ILogger? log = null)
         {
@@ -164,10 +164,18 @@ namespace Foundation.S3.Drive.WriteBack
                     _log?.LogInformation("FileDirtyWriteQueue: {Pending} upload(s) pending after restart ({Dropped} dropped as unrecoverable).", _pending.Count, lost.Count);
                 // Compact: rewrite as nothing but the surviving pending adds.
                 var rewritten = _pending.Values.OrderBy(r => r.Id).Select(rec => JsonSerializer.Serialize(new Op { Kind = "add", Id = rec.Id, Rec = rec }, s_json)).ToList();
-                // Overwrites the whole file. Attempts and LastError from the replayed fail lines
+                // Replaces the whole file. Attempts and LastError from the replayed fail lines
                 // are kept inside each rewritten add record. An empty pending set leaves an empty
                 // file.
-                File.WriteAllLines(_logPath, rewritten);
+                var tmpPath = _logPath + ".tmp";
+                using (var fs = new FileStream(tmpPath, FileMode.Create, FileAccess.Write, FileShare.None))
+                using (var sw = new StreamWriter(fs))
+                {
+                    foreach (var l in rewritten) sw.WriteLine(l);
+                    sw.Flush();
+                    fs.Flush(true);
+                }
+                File.Move(tmpPath, _logPath, true);
             }
         }
 
