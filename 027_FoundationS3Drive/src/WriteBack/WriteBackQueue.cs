@@ -42,6 +42,8 @@ public sealed class WriteBackQueue : BackgroundService
     private int _failedCount;
     private volatile bool _paused;
     private readonly ManualResetEventSlim _resumeSignal = new(initialState: true);
+    private readonly ConcurrentDictionary<object, byte> _queuedIds = new();
+    private readonly ConcurrentDictionary<object, string> _uploadKeys = new();
 
     /// <summary>
     /// Raised when a record has been durably persisted (i.e.
@@ -156,6 +158,8 @@ public sealed class WriteBackQueue : BackgroundService
         // The row is persisted before the record reaches the channel. If the process dies between
         // the two steps, the startup scan in ExecuteAsync still finds the row and re-queues it.
         await _meta.EnqueueDirtyAsync(record, ct).ConfigureAwait(false);
+        // The startup scan may already have queued this row.
+        if (!_queuedIds.TryAdd(record.Id, 0)) return;
         await _channel.Writer.WriteAsync(record, ct).ConfigureAwait(false);
         // The counter goes up only after the channel write succeeds, so a cancelled WriteAsync
         // leaves the pending count unchanged.
@@ -180,6 +184,7 @@ public sealed class WriteBackQueue : BackgroundService
         // Startup rows go through the same counting and event path as new enqueues.
         foreach (var rec in existing)
         {
+            if (!_queuedIds.TryAdd(rec.Id, 0)) continue;
             await _channel.Writer.WriteAsync(rec, stoppingToken).ConfigureAwait(false);
             Interlocked.Increment(ref _pendingCount);
             try { EntryEnqueued?.Invoke(rec); } catch { /* swallow */ }
@@ -202,6 +207,7 @@ public sealed class WriteBackQueue : BackgroundService
                 // Pending is decremented only after the pause gate, so items waiting while paused
                 // still count as pending and keep HasOutstandingWork true.
                 Interlocked.Decrement(ref _pendingCount);
+                _queuedIds.TryRemove(rec.Id, out _);
                 Interlocked.Increment(ref _inFlightCount);
                 try { EntryStarted?.Invoke(rec); } catch { /* swallow */ }
 
@@ -233,6 +239,7 @@ public sealed class WriteBackQueue : BackgroundService
                         "Write-back FAILED after retries for '{Key}' — file is NOT on S3 yet; will retry on next launch. Total failed this session: {Failed}.",
                         LogScrubber.Key(rec.Key), Volatile.Read(ref _failedCount));
                     // Mark failed so the next startup scan can retry.
+                    _uploadKeys.TryRemove(rec.Id, out _);
                     await _meta.MarkDirtyFailedAsync(rec.Id, ex.Message, stoppingToken).ConfigureAwait(false);
                     // In-flight is decremented only after MarkDirtyFailedAsync returns, so the
                     // record is never absent from both in-flight and failed while its row is being
@@ -277,6 +284,10 @@ public sealed class WriteBackQueue : BackgroundService
         //
         // Best-effort: if HEAD fails we proceed with the original upload.
         string uploadKey = rec.Key;
+        // A repeated attempt for the same record reuses the key chosen by its first attempt,
+        // so its own earlier upload is not taken for a remote change.
+        bool resolved = _uploadKeys.TryGetValue(rec.Id, out var priorKey);
+        if (resolved) uploadKey = priorKey!;
         var cached = await _meta.TryGetAsync(rec.Key, ct).ConfigureAwait(false);
 
         // Carry forward the cached creation time onto the uploaded object
@@ -296,7 +307,7 @@ public sealed class WriteBackQueue : BackgroundService
         var cachedEtag = (cached?.Etag ?? string.Empty).Trim('"');
         // With no cached ETag there is nothing to compare against, so no HEAD is sent and the
         // upload always uses the original key.
-        if (!string.IsNullOrEmpty(cachedEtag))
+        if (!resolved && !string.IsNullOrEmpty(cachedEtag))
         {
             try
             {
@@ -323,6 +334,7 @@ public sealed class WriteBackQueue : BackgroundService
             }
         }
 
+        _uploadKeys[rec.Id] = uploadKey;
         var fi = new FileInfo(rec.ScratchPath);
 
         string? etag;
@@ -402,6 +414,7 @@ public sealed class WriteBackQueue : BackgroundService
 
         // Mark the dirty row complete and clean up scratch file.
         await _meta.MarkDirtyCompleteAsync(rec.Id, ct).ConfigureAwait(false);
+        _uploadKeys.TryRemove(rec.Id, out _);
         // The scratch file is deleted only after the row is marked complete, so a failure in
         // marking leaves the data available for another attempt.
         try { File.Delete(rec.ScratchPath); } catch { /* scratch may already be gone */ }
