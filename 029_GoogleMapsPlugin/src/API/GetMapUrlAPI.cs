@@ -29,9 +29,16 @@ namespace GoogleMapsPlugin.API
                {
                     PunktLokalizacja = mapsURL.PlaceURL,
                     PunktWieleLokalizacja = mapsURL.MultiplePalcesURL,
-                    Trasa = mapsURL.DirectionURL,
-                    TrasaOkrag = mapsURL.DirectionCricleURL
+                    Trasa = mapsURL.DirectionURL
                };
+               try
+               {
+                    returningarét.TrasaOkrag = mapsURL.DirectionCricleURL;
+               }
+               catch (System.Exception)
+               {
+                    // The circle route cannot be built for this selection; the other links are still returned.
+               }
                return returningarét;
           }
      }
