@@ -36,12 +36,13 @@ namespace GoogleMapsPlugin.Logic
             }
             set
             {
-                // An empty value selects the company address. Spaces become '+' so the value can
-                // go straight into the query string, e.g. "Main St 5" gives "Main+St+5".
+                // An empty value selects the company address. Spaces become '+' and '%', '&', '#'
+                // and '+' are escaped so the value can go straight into the query string, e.g.
+                // "Main St 5" gives "Main+St+5".
                 if (string.IsNullOrEmpty(value))
                     _originAdress = GetCompanyAdress();
                 else
-                    _originAdress = value.Replace(" ", "+");
+                    _originAdress = JoinAdress(new List<string> { value });
             }
         }
         /// <summary>
@@ -103,10 +104,10 @@ namespace GoogleMapsPlugin.Logic
         private string JoinAdress(List<string> adressElems, string separator = "+")
         {
             // Empty parts are dropped, so a missing flat number leaves no doubled separator. For
-            // example, "Kraków", "Długa", "5" and "" give "Kraków+Długa+5".
+            // example, "Main", "Long St", "5" and "" give "Main+Long+St+5".
             List<string> modyfikedAdress = adressElems
                 .Where(x => !string.IsNullOrEmpty(x))
-                .Select(y => y.Replace(" ", "+")).ToList();
+                .Select(y => y.Replace("%", "%25").Replace("&", "%26").Replace("#", "%23").Replace("+", "%2B").Replace(" ", "+")).ToList();
             return string.Join(separator, modyfikedAdress);
         }
         /// <summary>
@@ -211,7 +212,7 @@ namespace GoogleMapsPlugin.Logic
                 throw new Exception("Maksymalna liczba punktów pośrednich to 10!");
             // Returns null for no waypoints, which interpolates as an empty string, so the
             // parameter is omitted.
-            return "&waypoints=" + JoinAdress(adresses, waypointSeparator);
+            return "&waypoints=" + string.Join(waypointSeparator, adresses.Where(x => !string.IsNullOrEmpty(x)));
         }
         /// <summary>
         /// Metoda służąca do wyznaczania trasy.
