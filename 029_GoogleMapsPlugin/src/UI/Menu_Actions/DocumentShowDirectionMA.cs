@@ -29,6 +29,7 @@ namespace GoogleMapsPlugin.UI.Menu_Actions
             List<int> ids = new List<int>();
             //dla dokumentów
             if (context.List?.DataType == eDataType.CListaPZamowienD
+                || context.List?.DataType == eDataType.CListaZamowienD
                 )
                 ids = context.List.SelectedRecords.Select(x => x.ID).ToList();
             //dla pozycji

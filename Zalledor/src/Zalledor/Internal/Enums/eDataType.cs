@@ -22,6 +22,7 @@ namespace Zalledor.Internal.Enums
         MBasicObject,
         MSchematWymiany,
         Zdarzenie,
-        KlientOsoba
+        KlientOsoba,
+        CListaZamowienD
     }
 }
