@@ -26,7 +26,7 @@ namespace GoogleMapsPlugin.UI.Menu_Actions
         {
             if (context.List?.SelectedRecords == null) return;
             List<int> ids = new List<int>();
-            if (context.List?.DataType == eDataType.CListaPZamowienD)
+            if (context.List?.DataType == eDataType.CListaPZamowienD || context.List?.DataType == eDataType.CListaZamowienD)
                 ids = context.List.SelectedRecords.Select(x => x.ID).ToList();
             //dla pozycji
             else if (context.List?.DataType == eDataType.CListaTransakcjiCommonD)
