@@ -182,10 +182,10 @@ namespace HybridWebBrowser {
 		protected virtual void OnDocumentLoaded(string url) {
 			// Set before draining so any call an action makes goes straight through rather than
 			// being requeued behind the lock.
-			this.m_canExecuteJavaScript = true;
 			// Actions run while the lock is held, so a call from another thread waits until the
 			// whole queue is drained.
 			lock (this.m_delayActions) {
+				this.m_canExecuteJavaScript = true;
 				while (this.m_delayActions.Count > 0) { 
 					var action = this.m_delayActions.Dequeue();
 					action();
@@ -213,19 +213,20 @@ namespace HybridWebBrowser {
 		/// throws.
 		/// </summary>
 		private void ExecuteOrDelay(Action action) {
-			if (this.CanExecuteJavaScript) {
-				action();
-			} else if (this.DelayJavaScriptExecution) {
-				lock (m_delayActions) {
+			lock (m_delayActions) {
+				if (this.CanExecuteJavaScript) {
+					action();
+				} else if (this.DelayJavaScriptExecution) {
 					m_delayActions.Enqueue(action);
+				} else {
+					// Reached when DelayJavaScriptExecution is false and the page is not loaded.
+					throw new Exception("Control is not ready to execute JavaScript.");
 				}
-			} else {
-				// Reached when DelayJavaScriptExecution is false and the page is not loaded.
-				throw new Exception("Control is not ready to execute JavaScript.");
 			}
 		}
 
 		private Task<T> ExecuteOrDelay<T>(Func<Task<T>> action) {
+			lock (m_delayActions) {
 			if (this.CanExecuteJavaScript) {
 				return action();
 			} else if (this.DelayJavaScriptExecution) {
@@ -247,6 +248,7 @@ namespace HybridWebBrowser {
 				return tsc.Task;
 			} else {
 				throw new Exception("Control is not ready to execute JavaScript.");
+			}
 			}
 		}
 
