@@ -39,7 +39,7 @@ namespace ImportPlugin.UI.Controllers
         {
             // Nothing to remove on an empty list; the UI list and the model are then both updated
             // so they stay in step.
-            if (vm.Procedure.Model.Stages.Count == 0)
+            if (vm.Procedure.Model.Stages.Count == 0 || vm.FocusedStage == null)
                 return;
 
             //core
