@@ -67,7 +67,7 @@ namespace ImportPlugin.UI.Controllers
                 return;
 
             // Editing works on a new Step built from the model, not the list row.
-            if (vm.StepFocused.Model == null)
+            if (vm.StepFocused?.Model == null)
                 return;
 
             var step = new Step(vm.StepFocused.Model);
