@@ -155,6 +155,7 @@ namespace ImportPlugin.UI.ViewModels
             if (model == null) return;
 
             ProcedureLogic = new Procedure(model);
+            Messages.Clear();
             ProcedureLogic.FileLoading += FileLoadingProgress;
             ProcedureLogic.FileLoading += FileLoading;
             // Handler order matters: progress is updated before the busy flag and the list refresh
