@@ -27,7 +27,8 @@ public class PitHelperTests
 
         Assert.Equal("PIT-11 (27)", map["kodSystemowy"]);
         Assert.Equal("27", map["WariantFormularza"]);
-        Assert.Equal("2023", map["Value"]);
+        Assert.Equal("PIT11", map["Value"]);
+        Assert.Equal("2023", map["Value_2"]);
         Assert.Equal("1234", map["KodUrzedu"]);
         Assert.Equal("1234567890", map["NIP"]);
         Assert.Equal("Kowalski", map["Nazwisko"]);

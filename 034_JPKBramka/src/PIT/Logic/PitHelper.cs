@@ -45,13 +45,26 @@ namespace JPKBramka.PIT.Logic
 
 
                 if (pi.PropertyType.IsPrimitive || pi.PropertyType == typeof(string) || pi.PropertyType == typeof(sbyte)
-                        || pi.PropertyType == typeof(decimal) || pi.PropertyType == typeof(Enum) ||  pi.PropertyType == typeof(DateTime)  )
+                        || pi.PropertyType == typeof(decimal) || pi.PropertyType.IsEnum ||  pi.PropertyType == typeof(DateTime)  )
                 {
                     if (pi.Name == "poz")
                         continue;
 
                     if (value != null)
-                        PropertyList.Add(pi.Name, value.ToString());
+                        AddUnique(PropertyList, pi.Name, value.ToString());
+                }
+                else if (value is System.Collections.IEnumerable)
+                {
+                    foreach (var item in (System.Collections.IEnumerable)value)
+                    {
+                        if (item == null)
+                            continue;
+                        var itemType = item.GetType();
+                        if (itemType.IsPrimitive || itemType.IsEnum || item is string || item is decimal || item is DateTime)
+                            AddUnique(PropertyList, pi.Name, item.ToString());
+                        else
+                            ListOfPropertiesFromInstance(item, PropertyList);
+                    }
                 }
                 else
                 {
@@ -61,6 +74,15 @@ namespace JPKBramka.PIT.Logic
             }
         }
 
+
+        private static void AddUnique(IDictionary<string, string> propertyList, string name, string value)
+        {
+            var key = name;
+            var n = 1;
+            while (propertyList.ContainsKey(key))
+                key = name + "_" + (++n);
+            propertyList.Add(key, value);
+        }
 
         public string Serializer()
         {
