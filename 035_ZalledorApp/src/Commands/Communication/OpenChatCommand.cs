@@ -45,7 +45,8 @@ namespace Zalledor.App.Commands.Communication
             // password.
             args.Add("dbpass", config.DbUserPassEnc ? config.DbUserPass : CryptographyHelper.Encrypt(config.DbUserPass));
 
-            var p = new Process();
+            using (var p = new Process())
+            {
             p.StartInfo = new ProcessStartInfo(path, args.GetAsCommandLine()) { UseShellExecute = false };
 
 
@@ -54,6 +55,7 @@ namespace Zalledor.App.Commands.Communication
             // Blocks until the client's message loop is idle; a client without a GUI makes this
             // call throw InvalidOperationException.
             p.WaitForInputIdle();
+            }
         }
     }
 }
