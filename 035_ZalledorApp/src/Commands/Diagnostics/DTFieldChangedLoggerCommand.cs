@@ -185,12 +185,12 @@ namespace Zalledor.App.Commands.Diagnostics
                 if (DataType.HasValue && ((IRecordDataType)context.TID).DataType != (int)DataType.Value) return;
                 if (!string.IsNullOrEmpty(FieldName) && context.ChangedFieldName != FieldName) return;
                 // An empty old value counts as a filter only when AllowNullOrEmpty is set; it then
-                // needs an exact ordinal match against an old value that is null or empty.
+                // matches an old value that is null or empty. Other values need an exact ordinal match.
                 if (!string.IsNullOrEmpty(OldFieldValue) || OldFieldValueAllowNullOrEmpty)
-                    if (!string.Equals(context.ChangedFieldOldValue, OldFieldValue, StringComparison.Ordinal)) return;
+                    if (string.IsNullOrEmpty(OldFieldValue) ? !string.IsNullOrEmpty(context.ChangedFieldOldValue) : !string.Equals(context.ChangedFieldOldValue, OldFieldValue, StringComparison.Ordinal)) return;
 
                 if (!string.IsNullOrEmpty(NewFieldValue) || NewFieldValueAllowNullOrEmpty)
-                    if (!string.Equals(context.DT.Record.GetField(context.ChangedFieldName), NewFieldValue, StringComparison.Ordinal)) return;
+                    if (string.IsNullOrEmpty(NewFieldValue) ? !string.IsNullOrEmpty(context.DT.Record.GetField(context.ChangedFieldName)) : !string.Equals(context.DT.Record.GetField(context.ChangedFieldName), NewFieldValue, StringComparison.Ordinal)) return;
 
                 _owner.Log(this, context, context.DT.Record.GetField(context.ChangedFieldName));
                 // When a debugger is attached this stops execution right in the field-change call.
