@@ -134,6 +134,7 @@ namespace Zalledor.App.Commands.Diagnostics
             private static readonly System.Collections.Generic.Dictionary<DbLinkTransactionContext, (string file, Stopwatch idle, Stopwatch duration)> s_files = new System.Collections.Generic.Dictionary<DbLinkTransactionContext, (string, Stopwatch, Stopwatch)>();
             private static void DbManager_Query(object sender, DbLinkQueryExecutedEventArgs e)
             {
+                if (!Enabled) return;
                 if (!(sender is PgSqlLinkContext pgConnection)) return;
                 // Cursor connections and work done outside a transaction are not logged.
                 if (pgConnection.Provider == DbManager.LinkProviderForCursors) return;
