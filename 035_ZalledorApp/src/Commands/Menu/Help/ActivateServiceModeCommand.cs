@@ -27,12 +27,13 @@ namespace Zalledor.App.Commands.Menu.Help
             return;
          }
 
-         var form = new TextValueDialog { IsPassword = true, Text = Names.ActivateServiceModeCommand_Caption_Tryb_serwisowy };
+         using (var form = new TextValueDialog { IsPassword = true, Text = Names.ActivateServiceModeCommand_Caption_Tryb_serwisowy })
+         {
+            if (form.ShowDialog() != DialogResult.OK)
+               return;
 
-         if (form.ShowDialog() != DialogResult.OK)
-            return;
-
-         AllarenUserModeManager.ActivateServiceMode(form.Value);
+            AllarenUserModeManager.ActivateServiceMode(form.Value);
+         }
       }
    }
 }
