@@ -23,7 +23,7 @@ namespace Zalledor.App.Commands.Menu.Help
 
          var url = $"https://info.vendor.example/changehistory?version={Uri.EscapeUriString(ApplicationInfo.AllarenBuildVersionString)}";
 
-         if (DbManager.IsManufacturerDatabase)
+         if (!DbManager.IsManufacturerDatabase)
             url += "&published=1";
 
          using (var client = new TimeoutWebClient(4000))
