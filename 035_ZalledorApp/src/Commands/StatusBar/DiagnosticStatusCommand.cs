@@ -190,7 +190,7 @@ namespace Zalledor.App.Commands.StatusBar
                     var s = m_diagnosticType == DiagnosticType.DatabaseTimeQueriesRows
                         ? string.Empty
                         : m_diagnosticType == DiagnosticType.DatabaseTimeQueriesRowsForMainThread ? ".MT" : ".BT";
-                    text = "BT" + s + " (T,Q,R): (" + AllarenStatistics.GetTimeString(m_lastValue[0]) + ", " + m_lastValue[1].ToString("N0", nfi) + ", " + m_lastValue[2].ToString("N0", nfi) + ")";
+                    text = "DB" + s + " (T,Q,R): (" + AllarenStatistics.GetTimeString(m_lastValue[0]) + ", " + m_lastValue[1].ToString("N0", nfi) + ", " + m_lastValue[2].ToString("N0", nfi) + ")";
                     break;
 
                 case DiagnosticType.DatabaseCurrentQueries:
