@@ -42,6 +42,7 @@ namespace Zalledor.App.Commands.StatusBar
             foreach (var item in _lastExceptions)
                 cms.Items.Add(item.Exception.Message?.EllipsisTo(120) ?? string.Empty, null, (s, e) => AllarenUIManager.ShowException(null, item.Exception));
 
+            cms.Closed += (s, e) => cms.BeginInvoke(new Action(cms.Dispose));
             cms.Show(Cursor.Position);
         }
 
