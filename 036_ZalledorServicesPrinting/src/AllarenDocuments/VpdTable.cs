@@ -274,10 +274,9 @@ namespace Zalledor.Services.Printing.AllarenDocuments
                                     if (cell.ElementType == VpdElementType.BarCode)
                                     {
                                         (string barCodeKind, bool hasCheckSum, int width, int widthWithCheckSum, _) = VpdBarCodeHelper.FromKind(cell.ElementTypeKind, false);
-                                        // A barcode cell sets minWidth outright rather than taking
-                                        // a maximum with it, so a later cell in the loop can
-                                        // override it.
-                                        minWidth = hasCheckSum ? widthWithCheckSum : width;
+                                        // A barcode cell raises minWidth to the barcode width if
+                                        // that is larger.
+                                        minWidth = Math.Max(minWidth, hasCheckSum ? widthWithCheckSum : width);
                                     }
                                     else
                                     {
@@ -354,16 +353,15 @@ namespace Zalledor.Services.Printing.AllarenDocuments
                                             {
                                                 //přiblížit ke cílové šířce co se bude dát
                                                 float lackWidth = cellWidth - width;
-                                                for (int j = 1; j < cell.ColSpan && i + j < columnsCount && lackWidth > 0; j++)
+                                                for (int j = 0; j < cell.ColSpan && i + j < columnsCount && lackWidth > 0; j++)
                                                 {
-                                                    // Only the first column of the span (index i) is
-                                                    // widened, up to its own maximum; the loop over j
-                                                    // just limits how many times that is tried.
-                                                    if (columnsPrefferedWidth[i] < columnsMaximalWidth[i])
+                                                    // Each spanned column in turn is widened, up to
+                                                    // its own maximum, until the lack is covered.
+                                                    if (columnsPrefferedWidth[i + j] < columnsMaximalWidth[i + j])
                                                     {
-                                                        float changeWidth = Math.Min(lackWidth, columnsMaximalWidth[i] - columnsPrefferedWidth[i]);
+                                                        float changeWidth = Math.Min(lackWidth, columnsMaximalWidth[i + j] - columnsPrefferedWidth[i + j]);
                                                         lackWidth -= changeWidth;
-                                                        columnsPrefferedWidth[i] += changeWidth;
+                                                        columnsPrefferedWidth[i + j] += changeWidth;
                                                     }
                                                 }
                                             }
