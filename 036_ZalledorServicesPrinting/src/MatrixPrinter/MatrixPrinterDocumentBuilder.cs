@@ -196,9 +196,9 @@ namespace Zalledor.Services.Printing.MatrixPrinter
                 {
                     foreach (var line in m_header.Buffer.Take(headerFooterMaxSize))
                         LineToResult(line);
-                    // The full header height is reserved even when Take cuts it to
-                    // headerFooterMaxSize, so a long header leaves blank room below it.
-                    currentHeight += m_header.Buffer.Count;
+                    // Only the printed header lines are reserved, as Take cuts a long header to
+                    // headerFooterMaxSize.
+                    currentHeight += Math.Min(m_header.Buffer.Count, headerFooterMaxSize);
                 }
 
                 // When ignoreLastPageFooter is set, the footer is left out only if the remaining
@@ -256,8 +256,11 @@ namespace Zalledor.Services.Printing.MatrixPrinter
 
                 // Count aditional page variable.
                 int formFeedIndex = IndexOf(m_result, NewPageString, index);
-                if (formFeedIndex >= 0 && formFeedIndex < macroIndex)
+                while (formFeedIndex >= 0 && formFeedIndex < macroIndex)
+                {
                     currentPage++;
+                    formFeedIndex = IndexOf(m_result, NewPageString, formFeedIndex + NewPageString.Length);
+                }
 
                 // Remove a macro.
                 m_result.Remove(macroIndex, macro.Length);
@@ -313,9 +316,6 @@ namespace Zalledor.Services.Printing.MatrixPrinter
 
             // End the page.
             m_buffer = null;
-            // These counters also go up in NewPageToResult, so one page can be counted twice.
-            m_currentPage++;
-            m_pageCount++;
         }
 
         private struct StringSpan
@@ -448,9 +448,9 @@ namespace Zalledor.Services.Printing.MatrixPrinter
         public Size CalculateColumnSize(string text, int startIndex, int count, int maxColumnWidth)
         {
             // Quick path: text that is shorter than the column and has no newline fits on one
-            // line. It checks the whole string and ignores startIndex and count.
-            if (text.Length < maxColumnWidth && !text.Contains('\n'))
-                return new Size(text.Length, 1);
+            // line. It checks only the requested range.
+            if (count < maxColumnWidth && text.IndexOf('\n', startIndex, count) < 0)
+                return new Size(count, 1);
 
             int lines = 0;
             int maxLineWidth = 0;
