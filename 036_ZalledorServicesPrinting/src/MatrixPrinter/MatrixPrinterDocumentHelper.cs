@@ -44,7 +44,8 @@ namespace Zalledor.Services.Printing.MatrixPrinter
                         {
                             XRTableCell senderCell = (XRTableCell)sender;
                             XRTableRow senderRow = (XRTableRow)senderCell.Parent;
-                            float cellHeight = report.PageHeight - report.Margins.Top - report.Margins.Bottom - senderRow.LocationF.Y;
+                            float pageContentHeight = report.PageHeight - report.Margins.Top - report.Margins.Bottom;
+                            float cellHeight = pageContentHeight - senderRow.LocationF.Y % pageContentHeight;
                             senderCell.HeightF = cellHeight;
                         };
                     breake.Cells.Add(breakeCell);
