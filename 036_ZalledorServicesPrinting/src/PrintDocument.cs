@@ -95,14 +95,16 @@ namespace Zalledor.Services.Printing
 				{
 					// Word and RTF files only convert to PDF, RTF or plain text. Any other format
 					// jumps to EXIT and throws.
-					var re = new RichEditDocumentServer();
-					re.LoadDocument(m_fileName);
-					switch (exportFormat)
+					using (var re = new RichEditDocumentServer())
 					{
-						case PrintDocumentExportFormat.Pdf: re.ExportToPdf(exportFileName); break;
-						case PrintDocumentExportFormat.Rtf: re.SaveDocument(exportFileName, DevExpress.XtraRichEdit.DocumentFormat.Rtf); break;
-						case PrintDocumentExportFormat.Txt: re.SaveDocument(exportFileName, DevExpress.XtraRichEdit.DocumentFormat.PlainText); break;
-						default: goto EXIT;
+						re.LoadDocument(m_fileName);
+						switch (exportFormat)
+						{
+							case PrintDocumentExportFormat.Pdf: re.ExportToPdf(exportFileName); break;
+							case PrintDocumentExportFormat.Rtf: re.SaveDocument(exportFileName, DevExpress.XtraRichEdit.DocumentFormat.Rtf); break;
+							case PrintDocumentExportFormat.Txt: re.SaveDocument(exportFileName, DevExpress.XtraRichEdit.DocumentFormat.PlainText); break;
+							default: goto EXIT;
+						}
 					}
 					return;
 				}
@@ -138,16 +140,24 @@ namespace Zalledor.Services.Printing
 				}
 				// This changes the report itself, so a report-backed document keeps the watermark
 				// after the export.
-				report = AddWatermark(report);
-				switch (exportFormat)
+				try
 				{
-					case PrintDocumentExportFormat.Pdf: report.ExportToPdf(exportFileName); break;
-					case PrintDocumentExportFormat.Html: report.ExportToHtml(exportFileName); break;
-					case PrintDocumentExportFormat.Rtf: report.ExportToRtf(exportFileName); break;
-					case PrintDocumentExportFormat.Xlsx: report.ExportToXlsx(exportFileName); break;
-					case PrintDocumentExportFormat.Txt: report.ExportToText(exportFileName); break;
-					case PrintDocumentExportFormat.Png: report.ExportToImage(exportFileName); break;
-					default: throw new NotSupportedException(string.Format("Not supported export format ({0}).", exportFormat));
+					report = AddWatermark(report);
+					switch (exportFormat)
+					{
+						case PrintDocumentExportFormat.Pdf: report.ExportToPdf(exportFileName); break;
+						case PrintDocumentExportFormat.Html: report.ExportToHtml(exportFileName); break;
+						case PrintDocumentExportFormat.Rtf: report.ExportToRtf(exportFileName); break;
+						case PrintDocumentExportFormat.Xlsx: report.ExportToXlsx(exportFileName); break;
+						case PrintDocumentExportFormat.Txt: report.ExportToText(exportFileName); break;
+						case PrintDocumentExportFormat.Png: report.ExportToImage(exportFileName); break;
+						default: throw new NotSupportedException(string.Format("Not supported export format ({0}).", exportFormat));
+					}
+				}
+				finally
+				{
+					if (!IsReport)
+						report.Dispose();
 				}
 			}
 		}
@@ -167,10 +177,18 @@ namespace Zalledor.Services.Printing
 #pragma warning disable CS0612 // Type or member is obsolete
 				m_report = AddWatermark(m_report);
 				// use given printer settings
-				m_report.PrintingSystem.StartPrint += (s, e) => { e.PrintDocument.PrinterSettings = settings; };
+				DevExpress.XtraPrinting.PrintDocumentEventHandler startPrint = (s, e) => { e.PrintDocument.PrinterSettings = settings; };
+				m_report.PrintingSystem.StartPrint += startPrint;
 				// The StartPrint handler copies the full settings onto the job, so more than the
 				// printer name applies.
-				m_report.Print(settings.PrinterName);
+				try
+				{
+					m_report.Print(settings.PrinterName);
+				}
+				finally
+				{
+					m_report.PrintingSystem.StartPrint -= startPrint;
+				}
 #pragma warning restore CS0612 // Type or member is obsolete
 			}
 			else if (!IsFile)
@@ -232,22 +250,45 @@ namespace Zalledor.Services.Printing
 				if (!IsFile)
 				{
 					var exportedFileName = AllarenPathHelper.GetTempFileName(Path.GetExtension(formatFileName));
-					Export(exportFormat, exportedFileName);
-					MergeFiles(new[] { exportedFileName, other.m_fileName }, mergedFileName);
+					try
+					{
+						Export(exportFormat, exportedFileName);
+						MergeFiles(new[] { exportedFileName, other.m_fileName }, mergedFileName);
+					}
+					finally
+					{
+						File.Delete(exportedFileName);
+					}
 				}
 				else if (!other.IsFile)
 				{
 					var exportedFileName = AllarenPathHelper.GetTempFileName(Path.GetExtension(formatFileName));
-					other.Export(exportFormat, exportedFileName);
-					MergeFiles(new[] { m_fileName, exportedFileName }, mergedFileName);
+					try
+					{
+						other.Export(exportFormat, exportedFileName);
+						MergeFiles(new[] { m_fileName, exportedFileName }, mergedFileName);
+					}
+					finally
+					{
+						File.Delete(exportedFileName);
+					}
 				}
 				else
 				{
 					MergeFiles(new[] { m_fileName, other.m_fileName }, mergedFileName);
 				}
 				// After a file merge this document holds only the merged temp file.
+				if (IsFile && m_ownFile)
+				{
+					try { File.Delete(m_fileName); }
+					catch { }
+				}
+				if (m_ownReport)
+					m_report?.Dispose();
 				m_fileName = mergedFileName;
+				m_ownFile = true;
 				m_report = null;
+				m_ownReport = false;
 				m_matrixDocument = null;
 				return;
 			}
@@ -305,6 +346,8 @@ namespace Zalledor.Services.Printing
 			m_matrixDocument = null;
 			if (m_report != null)
 			{
+				if (m_ownReport)
+					m_report.Dispose();
 				m_report = null;
 				GC.Collect();
 			}
