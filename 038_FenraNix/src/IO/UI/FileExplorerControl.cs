@@ -418,7 +418,10 @@ namespace FenraNix.IO.UI
         {
             base.OnHandleDestroyed(e);
 
+            var explorer = _explorer;
             DetachExplorer();
+            // The explorer is kept so that OnHandleCreated attaches it again.
+            _explorer = explorer;
         }
         protected override void OnBackColorChanged(EventArgs e)
         {
@@ -542,6 +545,7 @@ namespace FenraNix.IO.UI
                 var link = node.Link;
 
                 var menu = new ContextMenuStrip();
+                menu.Closed += (s, e2) => BeginInvoke(new Action(menu.Dispose));
 
                 if (link != null)
                 {
@@ -715,9 +719,9 @@ namespace FenraNix.IO.UI
                 }
                 finally
                 {
-                    // Only models created by Reload get a Parent, so the root model reaching this
-                    // line would throw here.
-                    node.Parent.Reload();
+                    // Only models created by Reload get a Parent; it is null for the root model,
+                    // hence the null check.
+                    node.Parent?.Reload();
                     RefreshDataSource();
                 }
             }
