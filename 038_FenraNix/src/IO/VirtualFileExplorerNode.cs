@@ -260,6 +260,9 @@ namespace FenraNix.IO
         /// </summary>
         public VirtualFileExplorerNode CreateNewFile()
         {
+            if (IsVirtual)
+                throw new InvalidOperationException();
+
             if (Type != FileSystemLinkType.Directory)
                 throw new InvalidOperationException("Can not add file to file.");
 
@@ -285,6 +288,9 @@ namespace FenraNix.IO
         }
         public VirtualFileExplorerNode CreateDirectoryFile()
         {
+            if (IsVirtual)
+                throw new InvalidOperationException();
+
             if (Type != FileSystemLinkType.Directory)
                 throw new InvalidOperationException("Can not add directory to file.");
 
