@@ -15,9 +15,9 @@ namespace FenraNix.Collections
         public int Count => Source.Count;
 
         /// <summary>
-        /// Source collection is read-only.
+        /// Collection is read-only.
         /// </summary>
-        public bool IsReadOnly => Source.IsReadOnly;
+        public bool IsReadOnly => true;
 
         /// <summary>
         /// Source collection.
