@@ -105,7 +105,7 @@ namespace FenraNix.DataStructures
         /// </summary>
         public static Tree<T> CopyConditional<T>(this ITree<T> tree, Func<ITreeNode<T>, bool> conditional)
         {
-            if (!conditional(tree.Root))
+            if (tree.Root == null || !conditional(tree.Root))
                 return new Tree<T>();
 
             var result = new Tree<T>(tree.Root.Value);
