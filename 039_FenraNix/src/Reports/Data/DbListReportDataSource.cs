@@ -204,7 +204,7 @@ namespace FenraNix.Reports.Data
                 foreach (var node in tree.GetPreOrder().Skip(1))
                 {
                     if (node.Value.IsPartOfBaseList)
-                        queryBuilder.AppendFormat(" LEFT JOIN {0} AS {1} ON ({2})", node.Value.Source.List.Definition.BaseQuery, node.Value.Source.RealAlias, GetJoinCondition(node));
+                        queryBuilder.AppendFormat(" LEFT JOIN {0} AS {1} ON ({2})", GetListConstructQuery(node.Value.Source.List.Definition), node.Value.Source.RealAlias, GetJoinCondition(node));
                 }
             }
 
