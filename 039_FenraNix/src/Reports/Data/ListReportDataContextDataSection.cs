@@ -35,7 +35,7 @@ namespace FenraNix.Reports.Data
         }
         /// <summary>
         /// Fields are deduplicated by full path; the same path asked for again returns the existing
-        /// entry and marks it as requested, no longer auxiliary.
+        /// entry, and a non-auxiliary ask marks it as requested, no longer auxiliary.
         /// </summary>
         private Property AddInner(ReportViewColumnLocation property, string expression, bool isAuxiliary, string customDisplayName = null)
         {
@@ -44,7 +44,7 @@ namespace FenraNix.Reports.Data
             foreach (var existsProperty in m_properties)
                 if (existsProperty.PropertyLocation.FullPath == property.FullPath)
                 {
-                    existsProperty.IsAuxiliary = false;
+                    existsProperty.IsAuxiliary &= isAuxiliary;
                     return existsProperty;
                 }
 
