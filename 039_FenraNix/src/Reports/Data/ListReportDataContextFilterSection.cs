@@ -46,6 +46,7 @@ namespace FenraNix.Reports.Data
         private string Add(ReportViewColumnFilter filter)
         {
             m_owner.CheckProperty(filter.PropertyLocation);
+            m_usedPropertiesFilters.Add(filter);
             return m_owner.IncludePropertyPrimitive(filter.PropertyLocation, filter.PropertyPrimitive.Primitive);
         }
         /// <summary>
