@@ -45,7 +45,7 @@ namespace FenraNix.Reports.Data
                     return existsProperty;
                 }
 
-            var result = new Property(property, sortDescending);
+            var result = new Property(property, sortDescending) { IsAuxiliary = false };
             m_properties.Add(result);
 
             foreach (var orderPart in property.Property.Logic.GetOrderParts(property.Property, sortDescending))
@@ -54,7 +54,9 @@ namespace FenraNix.Reports.Data
                 {
                     // The nested column is sorted with the direction of the order part, which can
                     // differ from the outer request.
-                    Add(property.GetPropertyFromPrimitive(orderPart.Primitive.Primitive), orderPart.SortDescending);
+                    var nestedLocation = property.GetPropertyFromPrimitive(orderPart.Primitive.Primitive);
+                    var wasAuxiliary = m_properties.FirstOrDefault(x => x.PropertyLocation == nestedLocation)?.IsAuxiliary ?? true;
+                    Add(nestedLocation, orderPart.SortDescending).IsAuxiliary = wasAuxiliary;
                 }
                 else
                 {
