@@ -121,7 +121,7 @@ namespace FenraNix.Reports.Data
         private object _searchKeyReal;
 
         private readonly Dictionary<int, DataStateEntry> m_errorStatesGlobal = new Dictionary<int, DataStateEntry>();
-        private readonly DoubleDictionary<int, int, DataStateEntry> m_errorStatesLocal = new DoubleDictionary<int, int, DataStateEntry>();
+        private DoubleDictionary<int, int, DataStateEntry> m_errorStatesLocal = new DoubleDictionary<int, int, DataStateEntry>();
 
         #endregion
         #region Abstract
@@ -242,6 +242,9 @@ namespace FenraNix.Reports.Data
                     for (var i = 0; i < m_rowPropertiesCount; i++)
                         m_propertyValueContext[i] = new PropertyValueContext(this, Context.DataSection.Properties[i]);
                 }
+
+                m_errorStatesGlobal.Clear();
+                m_errorStatesLocal = new DoubleDictionary<int, int, DataStateEntry>();
 
                 ClearOnRefresh();
             }
