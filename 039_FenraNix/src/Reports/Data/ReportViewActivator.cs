@@ -164,6 +164,7 @@ namespace FenraNix.Reports.Data
             while (stack.Count > 0)
             {
                 var state = stack.Pop();
+                var waitingOnChild = false;
                 if (state.SimpleListRelationForestBase == null)
                     state.SimpleListRelationForestBase = new List<Tree<ReportViewBuildStructure.SimpleListRelation>>();
                 if (state.ComplexListRelations == null)
@@ -231,7 +232,7 @@ namespace FenraNix.Reports.Data
 
                         // Throws a cached error of the child; null means the child has not been
                         // built yet.
-                        var childBuildStructure = childUnit.ViewActivator.GetCreatedDataListBuildStructure(childView);
+                        var childBuildStructure = GetCreatedDataListBuildStructure(childView);
                         if (childBuildStructure != null)
                         {
                             state.ComplexListRelations.Add(new ReportViewBuildStructure.ComplexListRelation(relation, childBuildStructure));
@@ -240,10 +241,11 @@ namespace FenraNix.Reports.Data
                         else
                         {
                             // Push the current state first so the child is popped and built before
-                            // this view resumes; the loop goes on, so later unbuilt children are
-                            // pushed above it too.
+                            // this view resumes; the loop stops here and resumes on the next pop.
                             stack.Push(state);
                             stack.Push(new DataListBuildStructureStackState(childView));
+                            waitingOnChild = true;
+                            break;
                         }
                     }
 
@@ -265,6 +267,9 @@ namespace FenraNix.Reports.Data
                     // Rethrows the first caught exception, not the wrapped one kept in the cache.
                     throw;
                 }
+
+                if (waitingOnChild)
+                    continue;
 
                 // Reached only when every relation is built; a state left to resume is cached
                 // again when it completes.
