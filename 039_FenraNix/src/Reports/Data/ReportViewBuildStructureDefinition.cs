@@ -85,9 +85,9 @@ namespace FenraNix.Reports.Data
                 if (!allProxies.Add(complexListRelation.Alias))
                     throw new ArgumentException($"Proxy \"{complexListRelation.Alias}\" is already in use.", nameof(complexListRelations));
 
-                // Unlike tree nodes, an extension always adds its variant name, so a null variant
-                // name can be added only once across all extensions.
-                if (!allProxies.Add(complexListRelation.VariantName))
+                // Like tree nodes, an extension adds its variant name only when present, so any
+                // number of extensions may have a null variant name.
+                if (complexListRelation.VariantName != null && !allProxies.Add(complexListRelation.VariantName))
                     throw new ArgumentException($"Variant name \"{complexListRelation.VariantName}\" is already in use.", nameof(complexListRelations));
             }
 
