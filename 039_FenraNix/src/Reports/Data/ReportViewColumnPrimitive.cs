@@ -213,8 +213,8 @@ namespace FenraNix.Reports.Data
 
             foreach (var pair in map)
             {
-                // An alias that maps to itself is skipped; otherwise the loop would replace it
-                // with itself at the same index forever.
+                // An alias that maps to itself is skipped, since replacing it would change
+                // nothing.
                 if (pair.Key != pair.Value)
                 {
                     for (int i = 0; (i = this.SafeIndexOf(fullName, pair.Key, i)) != -1;)
@@ -229,9 +229,10 @@ namespace FenraNix.Reports.Data
                             continue;
                         }
 
-                        // The search goes on from i, not past the new text, so a value containing
-                        // its own key followed by a dot would be replaced again.
+                        // The search goes on past the new text, so a value containing its own key
+                        // is not replaced again.
                         fullName = fullName.Substring(0, i) + pair.Value + fullName.Substring(i + pair.Key.Length);
+                        i += pair.Value.Length;
                         usedAliasDelegate?.Invoke(pair.Value);
                     }
                 }
