@@ -438,12 +438,13 @@ namespace FenraNix.Reports.Data
 
                                     if (stackPath.Contains(relColumn))
                                         throw new Exception("Recursive relationship \"" +
-                                                            String.Join("\" -> \"", stackPath.Combine(relColumn)) + "\".");
+                                                            String.Join("\" -> \"", stackPath.Reverse().Concat(new[] { relColumn })) + "\".");
 
                                     if (!nonLoopColumns.Contains(relColumn))
                                     {
                                         good = true;
                                         stackPath.Push(relColumn);
+                                        break;
                                     }
                                 }
                             }
