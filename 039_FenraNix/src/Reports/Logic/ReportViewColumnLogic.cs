@@ -92,7 +92,7 @@ namespace FenraNix.Reports.Logic
                 var dictEntry = dict?.GetEntry(columnValue);
                 if (dictEntry != null)
                 {
-                    style.Icon = context.ListUnit.ImageProvider.GetImage(dictEntry.IconName);
+                    style.Icon = context.ListUnit.ImageProvider?.GetImage(dictEntry.IconName);
                     style.CustomCaption = true;
                     style.Caption = dictEntry.DisplayName;
                 }
@@ -114,8 +114,8 @@ namespace FenraNix.Reports.Logic
                         CustomCaption = true,
                         Caption = descriptor.DisplayName,
                         Icon = descriptor.GetImage() ??
-                               imageProvider.GetImage($"{columnValue.GetType().Name}_{columnValue}") ??
-                               imageProvider.GetImage($"{columnValue}") ??
+                               imageProvider?.GetImage($"{columnValue.GetType().Name}_{columnValue}") ??
+                               imageProvider?.GetImage($"{columnValue}") ??
                                descriptor.GetImage(),
                     };
                 }
