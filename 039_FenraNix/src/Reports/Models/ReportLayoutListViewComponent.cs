@@ -112,8 +112,8 @@ namespace FenraNix.Reports.Models
             }
 
             /// <summary>
-            /// Copies only position, spans and a clone of the content. Font and text color style
-            /// names, default text and alignments are left at their defaults on the copy.
+            /// Copies position, spans, font and text color style names, default text, alignments
+            /// and a clone of the content.
             /// </summary>
             internal Child Clone()
             {
@@ -124,6 +124,11 @@ namespace FenraNix.Reports.Models
                     _column = _column,
                     _columnSpan = _columnSpan,
                     _content = _content?.Clone(),
+                    _fontStyleName = _fontStyleName,
+                    _textColorStyleName = _textColorStyleName,
+                    _defaultText = _defaultText,
+                    _verticalAlignment = _verticalAlignment,
+                    _horizontalAlignment = _horizontalAlignment,
                 };
             }
         }
