@@ -128,8 +128,8 @@ namespace FenraNix.Reports
 
             // Seed index placed in the same first position that each data row fills with its row
             // index.
-            baseQuery.Append("-1, ");
-            baseQuery.Append(String.Join(", ", columns.Select(x => "CAST(NULL AS " + queryResolver.GetTypeName(x.Property.Type) + ")")));
+            baseQuery.Append("-1");
+            baseQuery.Append(String.Concat(columns.Select(x => ", CAST(NULL AS " + queryResolver.GetTypeName(x.Property.Type) + ")")));
 
             baseQuery.Append(")");
 
@@ -160,7 +160,7 @@ namespace FenraNix.Reports
             baseQuery.Append(" ORDER BY column1 OFFSET 1");
             // The alias names must match the column builders' lower-cased source names and the
             // index column's "_index_", in the same order as the VALUES tuples.
-            baseQuery.Append(") as t(_index_, " + String.Join(",", columns.Select(x => x.Property.Name.ToLower())) + ")");
+            baseQuery.Append(") as t(_index_" + String.Concat(columns.Select(x => "," + x.Property.Name.ToLower())) + ")");
 
             viewBuilder.BaseQuery = baseQuery.ToString();
 
