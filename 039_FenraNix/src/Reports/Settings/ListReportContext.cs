@@ -188,6 +188,7 @@ namespace FenraNix.Reports.Settings
 
             InternalFilter = null;
             InternalData.Clear();
+            InternalDataForColumns.Clear();
             InternalOrderBy.Clear();
 
             foreach (var item in SectionData)
