@@ -192,7 +192,10 @@ namespace FenraNix.Reports.Settings
                 // values with no entry are skipped.
                 if (type.Source == ReportViewArgumentSource.Dictionary)
                 {
-                    var unit = this.GetParent<ListReportContext>().Directory.Unit;
+                    var directory = this.GetParent<ListReportContext>()?.Directory;
+                    if (directory == null)
+                        return "ERROR (no dictionary)";
+                    var unit = directory.Unit;
 
                     var typeName = type.TypeName;
                     var dictionary = unit.DictionaryProvider[typeName];
