@@ -47,7 +47,13 @@ namespace FenraNix.Reports.Settings
         public string ColumnFullPath
         {
             get => m_columnFullPath;
-            set => this.SetValue(nameof(ColumnFullPath), ref m_columnFullPath, value?.Trim());
+            set
+            {
+                value = value?.Trim();
+                if (m_columnFullPath != value)
+                    ResetCache();
+                this.SetValue(nameof(ColumnFullPath), ref m_columnFullPath, value);
+            }
         }
 
         [IgnoreDataMember]
