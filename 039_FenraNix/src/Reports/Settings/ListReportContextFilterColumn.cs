@@ -44,7 +44,16 @@ namespace FenraNix.Reports.Settings
         public string FilterName
         {
             get => m_filterName;
-            set => this.SetValue(nameof(FilterName), ref m_filterName, value?.Trim());
+            set
+            {
+                var name = value?.Trim();
+                if (name != m_filterName)
+                {
+                    m_filter = null;
+                    m_filterNotFound = false;
+                }
+                this.SetValue(nameof(FilterName), ref m_filterName, name);
+            }
         }
 
         /// <summary>
@@ -95,6 +104,12 @@ namespace FenraNix.Reports.Settings
             ret.m_filter = null;
             ret.m_filterNotFound = false;
             return ret;
+        }
+        protected override void ResetCache()
+        {
+            base.ResetCache();
+            m_filter = null;
+            m_filterNotFound = false;
         }
 
         #endregion
