@@ -120,7 +120,7 @@ namespace FenraNix.Reports.Settings
             var result = (ListReportContextFilterGroup)base.CloneData();
             // A fresh child collection bound to the clone, so the clone's children report to the
             // clone and not to the original group.
-            result._childs = new TreeRelationObjectBase.ChildCollection<ListReportContextFilterNode>(result);
+            result._childs = new ChildCollection(result);
             result._childs.AddRange(Childs.Select(x => (ListReportContextFilterNode)x.CloneData()));
             return result;
         }
