@@ -93,7 +93,7 @@ namespace FenraNix.Reports.UI.Designer.ViewModels
             var ds = Parent?.DataSource;
             switch (_control)
             {
-                case IChartControl c:
+                case IChartControlOld c:
                     c.DataSource = ds;
                     break;
                 case IPivotControl p:
