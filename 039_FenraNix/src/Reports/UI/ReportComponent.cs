@@ -356,14 +356,20 @@ namespace FenraNix.Reports.UI
 
                 if (_pendingFocusedRecord != null)
                 {
-                    changedListFocusedItem = !Equals(FocusedRecord, record);
+                    var previousFocused = _listFocusedItem;
                     _pendingFocusedRecord = null;
+                    var row = ds.GetRowByKey(record);
+                    if (row != null)
+                        _listFocusedItem = row;
+                    changedListFocusedItem = !Equals(_listFocusedItem, previousFocused);
                 }
 
                 if (_pendingSelectedRecords != null)
                 {
-                    changedListSelectedItems = !ComparerUtils.Equals(SelectedRecords, records);
+                    var previousSelected = _listSelectedItems;
                     _pendingSelectedRecords = null;
+                    _listSelectedItems = ds.GetRowsByKeys(records);
+                    changedListSelectedItems = !ComparerUtils.Equals(_listSelectedItems, previousSelected);
                 }
             }
 
@@ -655,7 +661,7 @@ namespace FenraNix.Reports.UI
         private int _suspendContextChanged;
         private bool _resetPending;
 
-        private bool NeedFilters => IsFilersVisible && ((ReportControlFiltersViewModel)ListFilters).GetVisibleFilters().Any();
+        private bool NeedFilters => IsFilersVisible && (ListFilters as ReportControlFiltersViewModel)?.GetVisibleFilters().Any() == true;
         ITypeDescriptor ICustomTypeDescriptorProvider.GetTypeDescriptor()
         {
             var builder = new TypeDescriptorBuilder(GetType(), true, true);
