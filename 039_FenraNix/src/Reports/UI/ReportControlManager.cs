@@ -58,7 +58,7 @@ namespace FenraNix.Reports.UI
                         {
                             var combo = new CheckComboBox();
                             foreach (var path in dict)
-                                combo.Items.Add(new CheckComboBoxItem(path.Key, path.DisplayName, WinFormsTypesConverter.ToImage(unit.ImageProvider.GetImage(path.IconName))));
+                                combo.Items.Add(new CheckComboBoxItem(path.Key, path.DisplayName, WinFormsTypesConverter.ToImage(unit.ImageProvider?.GetImage(path.IconName))));
 
                             if (!onlyCustomWithoutBinding)
                             {
@@ -74,7 +74,7 @@ namespace FenraNix.Reports.UI
                         {
                             var combo = new ImageComboBox();
                             foreach (var path in dict)
-                                combo.Items.Add(new ImageComboBoxItem(path.Key, path.DisplayName, WinFormsTypesConverter.ToImage(unit.ImageProvider.GetImage(path.IconName))));
+                                combo.Items.Add(new ImageComboBoxItem(path.Key, path.DisplayName, WinFormsTypesConverter.ToImage(unit.ImageProvider?.GetImage(path.IconName))));
 
                             if (!onlyCustomWithoutBinding)
                             {
@@ -150,7 +150,7 @@ namespace FenraNix.Reports.UI
 
             // Each missing display or search column falls back to the other, and finally to the
             // key column, so the selector never receives null columns.
-            var selector = new ListSearchBoxDataSelector(view, keyProperty, displayProperty ?? searchProperty ?? keyProperty, searchProperty ?? displayProperty ?? keyProperty, selectMany);
+            var selector = new ListSearchBoxDataSelector(view, keyProperty, searchProperty ?? displayProperty ?? keyProperty, displayProperty ?? searchProperty ?? keyProperty, selectMany);
 
             var searchBox = new ListSearchBox { AcceptEmpty = true, DataSelector = selector, MinimumSize = new System.Drawing.Size(60, 20) };
             if (!withoutBinding)
