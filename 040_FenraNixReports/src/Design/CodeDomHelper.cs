@@ -89,10 +89,10 @@ namespace FenraNix.Reports.Design
             if (!type.HasDefaultConstructor())
                 throw new ArgumentException("Default constructor not found.");
 
-            // Public readable properties and public fields are taken, except those marked
-            // IgnoreDataMember.
-            var members = type.GetRuntimeProperties().Where(x => x.GetMethod?.IsPublic ?? false).Cast<MemberInfo>()
-                .Concat(type.GetRuntimeFields().Where(x => x.IsPublic))
+            // Public readable instance properties without index parameters and public writable
+            // instance fields are taken, except those marked IgnoreDataMember.
+            var members = type.GetRuntimeProperties().Where(x => (x.GetMethod?.IsPublic ?? false) && !x.GetMethod.IsStatic && x.GetIndexParameters().Length == 0).Cast<MemberInfo>()
+                .Concat(type.GetRuntimeFields().Where(x => x.IsPublic && !x.IsStatic && !x.IsInitOnly && !x.IsLiteral))
                 .Where(x => x.GetCustomAttribute<IgnoreDataMemberAttribute>() == null)
                 .ToList();
             if (members.Count == 0)
@@ -124,10 +124,10 @@ namespace FenraNix.Reports.Design
                 {
                     case PropertyInfo property:
                         {
-                            // A property with no setter is still visited when its type is a
+                            // A property with no public setter is still visited when its type is a
                             // reference type other than string, because such a property can be
                             // filled in place.
-                            if (property.SetMethod != null || (!property.PropertyType.IsValueType && property.PropertyType != typeof(string)))
+                            if ((property.SetMethod?.IsPublic ?? false) || (!property.PropertyType.IsValueType && property.PropertyType != typeof(string)))
                             {
                                 var value = property.GetValue(obj, null);
                                 // Null values and value-type defaults are skipped, since new T()
@@ -136,12 +136,12 @@ namespace FenraNix.Reports.Design
                                 {
                                     var target = MemberTarget(VariableTarget(currentVariable.Name), property);
 
-                                    if (property.SetMethod == null)
+                                    if (!(property.SetMethod?.IsPublic ?? false))
                                     {
                                         // A get-only collection is filled by generating an Add
                                         // call for each item. Any other get-only property is
                                         // skipped.
-                                        if (value is System.Collections.IEnumerable e && e is System.Collections.ICollection && (typeof(System.Collections.ICollection).IsAssignableFrom(property.PropertyType) || property.PropertyType.ContainsGenericDefinition(typeof(ICollection<>))))
+                                        if (value is System.Collections.IEnumerable e && (e is System.Collections.ICollection || e.GetType().GetInterfaces().Any(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(ICollection<>))) && (typeof(System.Collections.ICollection).IsAssignableFrom(property.PropertyType) || property.PropertyType.ContainsGenericDefinition(typeof(ICollection<>))))
                                         {
                                             foreach (var o in e)
                                             {
@@ -224,7 +224,8 @@ namespace FenraNix.Reports.Design
 
         /// <summary>
         /// A defined value becomes Type.Member. An undefined value is split into named flags,
-        /// largest first. If no flag matches, it becomes a cast of the raw number.
+        /// largest first. If no flag matches, or some bits match no flag, it becomes a cast of
+        /// the raw number.
         /// </summary>
         public static CodeExpression EnumValue(Enum value)
         {
@@ -240,9 +241,9 @@ namespace FenraNix.Reports.Design
             foreach (var v in ((System.Collections.IEnumerable)Enum.GetValues(value.GetType())).Cast<object>().OrderByDescending(x => x))
             {
                 var cv = Convert.ToInt64(v);
-                // A zero-valued member always matches here and is added. Bits left over when the
-                // loop ends are dropped from the result.
-                if ((val & cv) == cv)
+                // A zero-valued member would match any value, so it is skipped. Bits left over when
+                // the loop ends make the result a cast of the raw number.
+                if (cv != 0 && (val & cv) == cv)
                 {
                     constValues.Add(v);
                     val &= ~cv;
@@ -252,8 +253,8 @@ namespace FenraNix.Reports.Design
                 }
             }
 
-            if (constValues.Count == 0)
-                return new CodeCastExpression(new CodeTypeReference(value.GetType()), Primitive(val));
+            if (constValues.Count == 0 || val != 0)
+                return new CodeCastExpression(new CodeTypeReference(value.GetType()), Primitive(Convert.ToInt64(value)));
 
             CodeExpression result = new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(value.GetType()), constValues[0].ToString());
             for (var i = 1; i < constValues.Count; i++)
