@@ -427,7 +427,7 @@ namespace FenraNix.Reports.Design
                 if (!String.IsNullOrEmpty(customModel.DictionaryName))
                     yield return CodeDomHelper.Assign(ColumnBuilderVariable.Member(x => x.Metadata.DictionaryName), CodeDomHelper.Primitive(customModel.DictionaryName));
                 if (!String.IsNullOrEmpty(customModel.DisplayFormat))
-                    yield return CodeDomHelper.Assign(ColumnBuilderVariable.Member(x => x.Metadata.DictionaryName), CodeDomHelper.Primitive(customModel.DisplayFormat));
+                    yield return CodeDomHelper.Assign(ColumnBuilderVariable.Member(x => x.Metadata.DisplayFormat), CodeDomHelper.Primitive(customModel.DisplayFormat));
 
                 // Elements are added in primitive order. That order sets the context indexes used
                 // by the value and style scripts.
