@@ -370,7 +370,7 @@ namespace FenraNix.Reports.Design
             {
                 var primitive = ((ListCollection<ReportViewPrimitiveModel>)column.Primitives)[i];
                 if ((primitive.Destination & ReportViewColumnPrimitiveDestination.Value) == ReportViewColumnPrimitiveDestination.Value)
-                    builder.AppendTabFormatLine(1, "var {0} = column.Primitives[{1}];", primitive.Name, i);
+                    builder.AppendTabFormatLine(1, "var {0} = column.Primitives[{1}];", primitive.Name, i + (column.ValueType == ReportViewCustomColumnValueType.Query ? 1 : 0));
             }
 
             builder.AppendLine();
