@@ -55,7 +55,8 @@ namespace FenraNix.Reports.Models
 				else
 				{
 					using (var stream = new System.IO.MemoryStream(value))
-						Bitmap = new Bitmap(stream);
+					using (var image = new Bitmap(stream))
+						Bitmap = new Bitmap(image);
 
 					// The tag is set after the new bitmap is assigned, so it carries the current
 					// Name; renaming later does not update it.
