@@ -117,9 +117,9 @@ namespace FenraNix.Reports.Models
                     return null;
 
                 var sb = new StringBuilder();
-                // The macro text is placed inside a string literal unescaped, so quotes or
-                // backslashes in it become part of the script syntax.
-                sb.AppendTabFormatLine(1, "var __macro = \"{0}\";", Macro);
+                // The macro text is placed inside a string literal with quotes and backslashes
+                // escaped.
+                sb.AppendTabFormatLine(1, "var __macro = \"{0}\";", EscapeLiteral(Macro));
                 // Double braces survive string.Format, so the emitted code builds "{" + name + "}"
                 // at run time, e.g. "{Amount}".
                 sb.AppendTabLine(1, "__macro = __macro.Replace(String.Format(\"{{{0}}}\", column.Name), Functions.ToStringDefault(columnValue));");
@@ -161,9 +161,9 @@ namespace FenraNix.Reports.Models
                     var prefix = first ? "else if" : "if";
                     first = true;
 
-                    // Keys and values are inserted into string literals as typed, without
-                    // escaping.
-                    sb.AppendTabFormatLine(1, prefix + "(__iconSource == \"{0}\") style.{1} = {2};", item.Key, GetFieldName(styleType), GetValue($"\"{item.Value}\"", styleType));
+                    // Keys and values are inserted into string literals with quotes and
+                    // backslashes escaped.
+                    sb.AppendTabFormatLine(1, prefix + "(__iconSource == \"{0}\") style.{1} = {2};", EscapeLiteral(item.Key), GetFieldName(styleType), GetValue($"\"{EscapeLiteral(item.Value)}\"", styleType));
                 }
 
                 sb.Append("}");
@@ -183,11 +183,15 @@ namespace FenraNix.Reports.Models
 
                 var sb = new StringBuilder();
                 sb.AppendFormatLine("if (style.{0}{1})", fieldName, styleType == StyleType.Icon ? " == null" : ".IsDefault");
-                sb.AppendTabFormatLine(1, "style.{0} = {1};", fieldName, GetValue($"\"{DefaultValue}\"", styleType));
+                sb.AppendTabFormatLine(1, "style.{0} = {1};", fieldName, GetValue($"\"{EscapeLiteral(DefaultValue)}\"", styleType));
 
                 return sb.ToString();
             }
 
+            private static string EscapeLiteral(string text)
+            {
+                return text.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            }
             /// <summary>
             /// Icons are loaded by name through the context; colours are parsed from their string
             /// form.
