@@ -136,10 +136,9 @@ namespace FenraNix.Reports.Models
 
             // Name eq to property Name ?
             var prop = GetProperty();
-            // Only the owning column is compared, and the error is reported against PrimitiveType
-            // rather than Name.
+            // Only the owning column is compared, and the error is reported against Name.
             if (prop != null && Name == prop.Name)
-                stateBuilder.Add(nameof(PrimitiveType), DataStateType.Error, ExceptionNames.PrimitiveNameEqualsPropertyNameException);
+                stateBuilder.Add(nameof(Name), DataStateType.Error, ExceptionNames.PrimitiveNameEqualsPropertyNameException);
 
             // Type lookup is skipped once an error exists, so a name clash does not also report a
             // missing type.
