@@ -253,7 +253,7 @@ namespace FenraNix.UI.BlazorForms.Controls
                 // once and keeps the value as pending until OnDataSourceChanged picks it up.
                 if (DataSource != value)
                 {
-                    _dataSourceAdapter = null;
+                    DataSourceAdapter = null;
                     _pendingDataSource = value;
 
                     OnDataSourceChanged();
@@ -550,7 +550,7 @@ namespace FenraNix.UI.BlazorForms.Controls
 
             var image = !hasDetails
                 ? _expandDetailsImage ?? (_expandDetailsImage = BlazorFormsTypeConverter.GetImageMarkup(UIPlatformIcons.ExpandMore))
-                : _collapseDetailsImage ?? (_collapseDetailsImage = BlazorFormsTypeConverter.GetImageMarkup(UIPlatformIcons.More));
+                : _collapseDetailsImage ?? (_collapseDetailsImage = BlazorFormsTypeConverter.GetImageMarkup(UIPlatformIcons.ExpandLess));
             BlazorRenderHelper.RenderImage(builder, image);
 
             builder.CloseElement(); // a
@@ -1101,6 +1101,7 @@ namespace FenraNix.UI.BlazorForms.Controls
             catch
             {
                 // Ignored
+                _currentViewReady = true;
             }
         }
         private void RefreshPageInfo(int currentPageIndex)
@@ -1135,7 +1136,7 @@ namespace FenraNix.UI.BlazorForms.Controls
                 _focusedRowPending = null;
 
                 var newHandle = await _dataSourceAdapter.FindRowHandleAsync(expected, _focusedItemHandle?.Index ?? -1).ConfigureAwait(false);
-                _focusedItemHandle = newHandle ?? (_dataSourceAdapter.RowCount > 0 ? _dataSourceAdapter.GetRowHandle(_currentPage.PageIndex * _pageRowCount) : null);
+                _focusedItemHandle = newHandle ?? (_dataSourceAdapter.RowCount > 0 && _currentPage.PageIndex * _pageRowCount < _dataSourceAdapter.RowCount ? _dataSourceAdapter.GetRowHandle(_currentPage.PageIndex * _pageRowCount) : null);
                 changed = true;
             }
             else
