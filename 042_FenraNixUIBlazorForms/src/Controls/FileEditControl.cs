@@ -301,9 +301,9 @@ namespace FenraNix.UI.BlazorForms.Controls
                         Value = new UIFileSource(file.Name, () => ms);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // ignored
+                    await Section.ShowExceptionAsync(ex);
                 }
                 finally
                 {
