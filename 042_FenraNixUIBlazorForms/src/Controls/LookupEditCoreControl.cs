@@ -90,7 +90,7 @@ namespace FenraNix.UI.BlazorForms.Controls
                 else
                     builder.Skip(2);
 
-                if (!ReadOnly)
+                if (!ReadOnly && !IsLoading)
                 {
                     builder.OpenElement("button");
                     builder.AddAttribute("onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OnClearRequested));
