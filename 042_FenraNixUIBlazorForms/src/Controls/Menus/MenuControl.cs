@@ -46,8 +46,8 @@ internal class MenuControl : ContainerControl
     }
     public void Rebuild(IList<MenuSourceGroup> groups)
     {
-        // A null group list throws here on Cast.
-        SynchManager.Recreate(groups.Cast<MenuSourceItem>().ToList(), -1);
+        // A null group list is treated as an empty one.
+        SynchManager.Recreate((groups ?? new List<MenuSourceGroup>()).Cast<MenuSourceItem>().ToList(), -1);
     }
     public void ClearBindings()
     {
