@@ -421,8 +421,8 @@ public class RibbonControl : ContainerControl, IRibbonControlWithMenuButton
         private object _icon;
         private string _caption;
         private UIColor _color;
-        private bool _enabled;
-        private bool _visible;
+        private bool _enabled = true;
+        private bool _visible = true;
         private string _shortcutKeyDisplayString;
 
         private HtmlImage _blazorIcon;
