@@ -614,7 +614,7 @@ namespace FenraNix.UI.BlazorForms.Controls.Panels
                     pages.Size = 0;
 
                     pages = CreatePageContainer();
-                    newParent.Elements.Add(pages);
+                    newParent.Elements.Insert(dockPlace == DockIndex.Right || dockPlace == DockIndex.Bottom ? 1 : 0, pages);
 
                     oldParent.Elements.Insert(oldParentDockIndex, newParent);
                 }
