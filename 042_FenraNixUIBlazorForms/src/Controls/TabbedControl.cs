@@ -69,7 +69,8 @@ namespace FenraNix.UI.BlazorForms.Controls
             if (pages.Count == 0)
                 return;
 
-            ((Page)ActivePage).WasRendered = true;
+            if (ActivePage != null)
+                ((Page)ActivePage).WasRendered = true;
 
             using (builder.Begin(Template, RenderAttributes))
             {
@@ -180,6 +181,8 @@ namespace FenraNix.UI.BlazorForms.Controls
             protected override void OnIsVisibleChanged()
             {
                 base.OnIsVisibleChanged();
+                if (Owner.ActivePage == null && VisualController.IsVisible)
+                    Owner.ActivePage = this;
                 Owner.StateHasChanged();
             }
         }
