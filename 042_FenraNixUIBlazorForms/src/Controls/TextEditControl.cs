@@ -48,8 +48,10 @@ namespace FenraNix.UI.BlazorForms.Controls
         }
         protected override string GetInputType()
         {
-            // A specific keyboard takes precedence over IsPassword, so a password field with a
-            // Phone keyboard renders as "tel".
+            // IsPassword takes precedence over a specific keyboard, so a password field with a
+            // Phone keyboard still renders as "password".
+            if (IsPassword)
+                return "password";
             return Keyboard switch
             {
                 UIKeyboard.Email => "email",
