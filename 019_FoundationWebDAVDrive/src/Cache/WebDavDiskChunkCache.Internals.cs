@@ -18,25 +18,30 @@ public sealed partial class WebDavDiskChunkCache
                 gate = new System.Threading.SemaphoreSlim(1, 1);
                 _gates[ck] = gate;
             }
+            _gateRefs[ck] = _gateRefs.TryGetValue(ck, out var refs) ? refs + 1 : 1;
             return gate;
         }
     }
 
     /// <summary>
-    /// Called after Release. A waiter still queued keeps CurrentCount at 0 (or re-acquires it), so
-    /// the gate stays. A caller who fetched the gate but has not yet waited can still end up
-    /// holding a removed instance.
+    /// Called after Release. Each GetGate call counts as a user, and the gate stays until the last
+    /// user leaves, so a caller who fetched the gate but has not yet waited keeps it shared.
     /// </summary>
     private void ReleaseGate(ChunkKey ck)
     {
         lock (_gateLock)
         {
-            if (_gates.TryGetValue(ck, out var gate) && gate.CurrentCount == 1)
+            if (_gateRefs.TryGetValue(ck, out var refs) && refs > 1)
             {
-                // Gate is free and uncontended — drop it from the dict so the
+                _gateRefs[ck] = refs - 1;
+            }
+            else
+            {
+                // Last user gone — drop it from the dict so the
                 // underlying SemaphoreSlim does not live for the cache's
                 // entire lifetime.
                 _gates.Remove(ck);
+                _gateRefs.Remove(ck);
             }
         }
     }

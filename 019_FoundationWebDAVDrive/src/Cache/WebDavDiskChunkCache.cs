@@ -92,16 +92,19 @@ public sealed partial class WebDavDiskChunkCache : IChunkCache, IAsyncDisposable
                 try { gate.Dispose(); } catch { /* tolerate */ }
             }
             _gates.Clear();
+            _gateRefs.Clear();
         }
 
         return ValueTask.CompletedTask;
     }
 
     /// <summary>
-    /// Includes Etag so that fetches of different versions of the same offset do not share a gate.
+    /// Gates are taken with an empty Etag, so fetches of different versions of the same offset,
+    /// which share one blob path, share a gate.
     /// </summary>
     private readonly record struct ChunkKey(string Key, string Etag, long Offset);
 
     private readonly Dictionary<ChunkKey, SemaphoreSlim> _gates = new();
+    private readonly Dictionary<ChunkKey, int> _gateRefs = new();
     private readonly object _gateLock = new();
 }
