@@ -262,6 +262,7 @@ public sealed class S3MountInstance : IMountInstance, IAsyncDisposable
             if (string.IsNullOrEmpty(fp)) continue;
             if (!fp.StartsWith(mountRoot, StringComparison.OrdinalIgnoreCase)) continue;
             var relWin = fp.Substring(mountRoot.Length);
+            if (relWin.Length > 0 && mountRoot.Length > 0 && relWin[0] != '\\' && relWin[0] != '/') continue;
             // The mount root itself maps to "\" so it gets the root key instead of an empty one.
             if (string.IsNullOrEmpty(relWin)) relWin = "\\";
             var key = _keyMapper.ToRemoteKey(relWin);
