@@ -91,7 +91,7 @@ namespace FenraNix.Reports.Models
 
             var image = unit.Icons.FirstOrDefault(x => x.Name == name)?.Bitmap;
             if (image == null)
-                image = unit.UnitBase?.ImageProvider.GetImage(name) as Bitmap;
+                image = unit.UnitBase?.ImageProvider?.GetImage(name) as Bitmap;
 
             return image;
         }
