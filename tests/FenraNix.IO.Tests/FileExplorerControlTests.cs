@@ -66,6 +66,26 @@ namespace FenraNix.IO.Tests
         }
 
         [Fact]
+        public void A_recreated_handle_shows_the_tree_again()
+        {
+            Directory.CreateDirectory(_dir);
+            System.IO.File.WriteAllText(Path.Combine(_dir, "a.txt"), "a");
+            var explorer = new VirtualFileExplorer { Root = new VirtualFileExplorerNode(FileSystem.Local.GetDirectory(_dir)) };
+
+            var (same, count) = Ui(() =>
+            {
+                using (var control = new FileExplorerControl { Explorer = explorer })
+                {
+                    Assert.NotEqual(IntPtr.Zero, control.Handle);
+                    typeof(Control).GetMethod("RecreateHandle", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, null);
+                    return (control.Explorer == explorer, control.Controls.OfType<TreeList>().Single().Nodes.Count);
+                }
+            });
+            Assert.True(same);
+            Assert.Equal(1, count);
+        }
+
+        [Fact]
         public void A_double_click_on_a_file_opens_it_without_a_rename_editor_also_after_a_rename_cancelled_by_Escape()
         {
             Directory.CreateDirectory(_dir);
