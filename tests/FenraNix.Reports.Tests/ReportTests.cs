@@ -1,7 +1,9 @@
 using System.Linq;
+using FenraNix.DataStructures;
 using FenraNix.DB;
 using FenraNix.DB.Postgres;
 using FenraNix.Reports.Data;
+using FenraNix.Reports.Design;
 using FenraNix.Reports.Expressions;
 using FenraNix.Reports.Models;
 using FenraNix.Reports.Settings;
@@ -120,6 +122,38 @@ namespace FenraNix.Reports.Tests
         }
 
         [Fact]
+        public void ColumnReadingTheSameColumnTwice_IsNotRecursive()
+        {
+            var model = CreateModel();
+            // Squared comes before the column it reads, so the check walks into Amount from it.
+            var item = model.Views.Single(x => x.Name == "Fxrep_item");
+            var squared = new ReportViewCustomColumnModel { Name = "Squared", DisplayName = "Squared", ValueType = ReportViewCustomColumnValueType.Script, ColumnType = "int", ScriptValue = "return First * Second;" };
+            item.Columns.Add(squared);
+            item.Columns.Add(new ReportViewCustomColumnModel { Name = "Amount", DisplayName = "Amount", ValueType = ReportViewCustomColumnValueType.Query, ColumnType = "int", ConstructValue = "qty" });
+            squared.Primitives.Add(new ReportViewPrimitiveModel { Name = "First", PrimitiveType = "int", SourceType = ReportViewColumnValueSourceType.ReportView, ConstructValue = "Amount", Destination = ReportViewColumnPrimitiveDestination.All });
+            squared.Primitives.Add(new ReportViewPrimitiveModel { Name = "Second", PrimitiveType = "int", SourceType = ReportViewColumnValueSourceType.ReportView, ConstructValue = "Amount", Destination = ReportViewColumnPrimitiveDestination.All });
+
+            var unit = ReportManager.CreateUnitFromModel(model, new DbReportDataSourceProvider(Provider));
+            var context = ListReportContext.CreateDefault(unit, "Fxrep_item");
+            context.SectionData.Add(new ListReportContextColumnSettings(context.Directory.GetColumn("Squared")));
+            context.SectionOrderBy.Add(new ListReportContextColumnOrder(context.Directory.GetColumn("Id")));
+            var source = unit.SourceProvider.CreateDataSource(context.CreateContext());
+            Assert.Equal(25, source[0, "Squared"]);
+        }
+
+        [Fact]
+        public void BuildStructure_TakesTwoExtensionsWithoutVariantNames()
+        {
+            var root = new ReportViewBuildStructureDefinition.SourceListRelation("Fxrep_item", "i");
+            var definition = new ReportViewBuildStructureDefinition(new Tree<ReportViewBuildStructureDefinition.SourceListRelation>(root), new[]
+            {
+                new ReportViewBuildStructureDefinition.ComplexListRelation("Fxrep_customer", "c1", null, root),
+                new ReportViewBuildStructureDefinition.ComplexListRelation("Fxrep_customer", "c2", null, root),
+            }, null);
+            Assert.Equal(2, definition.ComplexListRelations.Count);
+        }
+
+        [Fact]
         public void ReportFromQuery_MapsColumnsToTheExistingView()
         {
             var model = CreateModel();
@@ -143,6 +177,28 @@ namespace FenraNix.Reports.Tests
 
             var export = window.Logic.MenuElements.Single(x => x.Name == "ExportDictionaryToFile");
             Assert.Same(dictionary, ((UI.Controllers.StaticDictionaryController)export.Controller.Instance).Model);
+        }
+
+        public class Counter
+        {
+            public int Count { get; private set; } = 3;
+            public string Name { get; set; } = "c";
+        }
+
+        [Fact]
+        public void FlagsValueWithUnnamedBits_IsWrittenWhole()
+        {
+            // Read (1) and the unnamed bit 32.
+            var expression = Assert.IsType<System.CodeDom.CodeCastExpression>(CodeDomHelper.EnumValue((System.IO.FileShare)33));
+            Assert.Equal(33L, ((System.CodeDom.CodePrimitiveExpression)expression.Expression).Value);
+        }
+
+        [Fact]
+        public void ObjectWithPrivateSetter_IsRebuiltThroughItsPublicMembersOnly()
+        {
+            var statements = CodeDomHelper.CreateObject(new Counter()).Item1;
+            var assigned = statements.OfType<System.CodeDom.CodeAssignStatement>().Select(x => x.Left).OfType<System.CodeDom.CodePropertyReferenceExpression>().Select(x => x.PropertyName);
+            Assert.Equal(new[] { "Name" }, assigned);
         }
     }
 }
