@@ -124,4 +124,27 @@ public class GridControlTests
         ((Action<MouseEventArgs>)Render(grid)[1].Click)(new MouseEventArgs());
         Assert.Equal(new object[] { null, "table-active", null }, Render(grid).Select(x => x.Class));
     }
+
+    [Fact]
+    public void NewDataSource_LetsGoOfTheOldAdapter()
+    {
+        var grid = Grid(3, out _, out _);
+        var old = (DataSourceAdapter)grid.DataSource;
+        grid.DataSource = new DataSourceAdapter(new List<Item>());
+        Assert.Null(typeof(DataSourceAdapter).GetField("Refreshed", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(old));
+        Assert.Null(typeof(DataSourceAdapter).GetField("Reset", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(old));
+    }
+
+    [Fact]
+    public void FailedRebuild_LeavesLaterRefreshesWorking()
+    {
+        var fail = true;
+        var grid = new BlazorGridControl();
+        grid.Columns.Add(grid.CreateColumn(new Col("No", x => fail ? throw new InvalidOperationException() : x.No)));
+        grid.DataSource = new DataSourceAdapter(Enumerable.Range(0, 3).Select(i => new Item(i, "g")).ToList());
+
+        fail = false;
+        grid.RefreshItems();
+        Assert.Equal(3, Rows(grid).Count);
+    }
 }
