@@ -95,4 +95,14 @@ public class MenuTests
         Assert.Equal("File", Assert.Single(NavBar(screen.Menu).Groups.SelectMany(x => x.Items)).Caption);
         Assert.Null(((ILinkResolver)screen).Resolve("elsewhere"));
     }
+
+    [Fact]
+    public void Menu_RebuiltWithNoItems_IsCleared()
+    {
+        var menu = new MenuControl();
+        menu.Rebuild(new List<MenuSourceGroup> { new MenuSourceGroup("File", new List<MenuSourceItem> { new MenuSourceButton("Open", null, () => { }) }) });
+
+        menu.Rebuild((IList<MenuSourceItem>)null);
+        Assert.Empty(NavBar(menu).Groups);
+    }
 }
