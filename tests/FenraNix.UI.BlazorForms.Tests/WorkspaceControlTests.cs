@@ -73,4 +73,15 @@ public class WorkspaceControlTests
         Script(workspace, "OnPageReordered", LocalId(b), LocalId(a));
         Assert.Equal(new[] { ("b,a", (double?)1) }, Containers((DockLayoutModel)workspace.Layout));
     }
+
+    [Fact]
+    public void PageDroppedAtTheTopEdge_LandsAboveItsTarget()
+    {
+        var workspace = Workspace("a", "b");
+        var (a, b) = (workspace.Pages[0], workspace.Pages[1]);
+
+        // 2: the top edge, across the side-by-side split of the root.
+        Script(workspace, "OnPageMoved", LocalId(b), ContainerId(a), 2);
+        Assert.Equal(new[] { "b", "a" }, Containers((DockLayoutModel)workspace.Layout).Select(x => x.Pages));
+    }
 }
