@@ -200,6 +200,18 @@ public sealed class S3DriveTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task NewEmptyFile_ClosedWithoutAWrite_IsUploaded()
+    {
+        var ops = Ops(Mount(o => o.SyncOnClose = true));
+
+        Assert.Equal(DokanResult.Success, Open(ops, "\\empty.txt", FileMode.CreateNew, FileAccess.GenericWrite, out var info));
+        Close(ops, "\\empty.txt", info);
+
+        Assert.True(await Exists("empty.txt"));
+        Assert.Equal("", await Text("empty.txt"));
+    }
+
+    [Fact]
     public async Task LargeWrite_OnClose_GoesUpAsMultipart()
     {
         var data = new byte[6 * MiB + 5];
