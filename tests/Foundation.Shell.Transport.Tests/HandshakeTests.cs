@@ -58,6 +58,22 @@ public class HandshakeTests
     }
 
     [Fact]
+    public async Task A_cancelled_connect_leaves_the_client_free_to_connect_later()
+    {
+        await using var pipe = new PipeServer();
+        var client = pipe.NewClient();
+        var handshake = new SessionHandshake(new[] { 1 }, "tests", "1.0", PipeServer.Token);
+
+        using (var cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(300)))
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.ConnectAsync(handshake, cts.Token));
+        Assert.False(client.IsConnected);
+
+        await pipe.StartAsync();
+        await client.ConnectAsync(handshake, PipeServer.Timeout());
+        Assert.True(client.IsConnected);
+    }
+
+    [Fact]
     public async Task Connecting_to_a_pipe_nobody_serves_fails()
     {
         var client = new NamedPipeClientTransport("fst-none-" + Guid.NewGuid().ToString("N"));
