@@ -27,6 +27,20 @@ public sealed class DiskTests
     }
 
     [Fact]
+    public async Task Disk_scan_cancelled_midway_ends_cancelled_not_with_a_partial_tree()
+    {
+        var root = Sized(("a.bin", 10), ("d/b.bin", 20), ("d/e/c.bin", 30));
+        using var cts = new CancellationTokenSource();
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => DiskScanner.ScanAsync(root, new Reports<ScanProgress>(), cts.Token,
+            new CancelOnReport(cts), TimeSpan.FromTicks(1)));
+    }
+
+    private sealed class CancelOnReport(CancellationTokenSource cts) : IProgress<DiskNode>
+    {
+        public void Report(DiskNode value) => cts.Cancel();
+    }
+
+    [Fact]
     public void Squarified_layout_tiles_the_bounds_in_proportion()
     {
         var values = new double[] { 6, 6, 4, 3, 2, 2, 1, -5 };
