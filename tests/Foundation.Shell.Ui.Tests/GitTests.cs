@@ -50,4 +50,26 @@ public sealed class GitTests
         Assert.Empty(Diff("src/c.txt"));
         Assert.Empty(Diff(Sandbox.Tree(("x", "x")) + "/x")); // outside the repository
     }
+
+    [Fact]
+    public void Working_tree_diff_keeps_a_removed_line_that_starts_with_two_dashes()
+    {
+        File.WriteAllText(P("q.sql"), "-- note\nselect 1;\n");
+        using (var repo = new Repository(_root))
+        {
+            Commands.Stage(repo, "q.sql");
+            var me = new Signature("T", "t@t", DateTimeOffset.Now);
+            repo.Commit("sql", me, me);
+        }
+        File.WriteAllText(P("q.sql"), "select 1;\n");
+        Assert.Equal("HunkHeader:@@ -1,2 +1 @@:-1:-1|Remove:-- note:1:-1|Context:select 1;:2:1", Diff("q.sql"));
+    }
+
+    [Fact]
+    public void A_linked_worktree_is_its_own_repo_root()
+    {
+        var wt = Path.Combine(Sandbox.Tree(), "wt");
+        using (var repo = new Repository(_root)) repo.Worktrees.Add("wt", wt, false);
+        Assert.Equal(wt, GitStatusService.FindRepoRoot(Path.Combine(wt, "a.txt")));
+    }
 }
