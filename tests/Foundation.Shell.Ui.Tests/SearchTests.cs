@@ -113,6 +113,31 @@ public sealed class SearchTests : IDisposable
     }
 
     [Fact]
+    public async Task Watcher_keeps_a_file_saved_by_delete_then_rename()
+    {
+        var root = Tree(("sub/x", ""));
+        _idx.AddWatchedRoot(root);
+        using var watcher = new IndexWatcherService(_idx, Indexer());
+        watcher.StartFromPersistedRoots();
+        File.WriteAllText(root + "/sub/otter.txt", "an otter");
+        await Until(() => Find("otter").Count == 1);
+        File.WriteAllText(root + "/sub/otter.tmp", "an otter and a beaver"); // editor save: temp file, delete, rename onto the name
+        File.Delete(root + "/sub/otter.txt");
+        File.Move(root + "/sub/otter.tmp", root + "/sub/otter.txt");
+        await Until(() => Find("beaver").SequenceEqual(new[] { "otter.txt" }));
+    }
+
+    [Fact]
+    public void Full_text_scores_follow_the_bm25_rank()
+    {
+        Put("/r/a/alpha.txt", "the quarterly report of sales in the north and the south");
+        Put("/r/b/beta.md", "sales sales sales");
+        foreach (var n in new[] { "c", "d", "e", "f", "g", "h" }) Put($"/r/{n}.txt", "weather notes"); // makes "sales" a rare word
+        var scores = _idx.Query("sales", null).Select(h => SearchResult.FromHit(h).Score).ToList();
+        Assert.True(scores[0] > scores[1] && scores[1] > 0, string.Join(",", scores));
+    }
+
+    [Fact]
     public async Task Hybrid_search_falls_back_to_keywords_and_merges_by_rank()
     {
         Put("/r/cats.txt", "cat list");
