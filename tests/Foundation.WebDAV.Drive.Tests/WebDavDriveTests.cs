@@ -174,6 +174,27 @@ public sealed class WebDavDriveTests : IClassFixture<BouncerServerFixture>, IAsy
     }
 
     [Fact]
+    public async Task DiskCache_WarmingANewerVersion_ReplacesTheChunkInTheByteCount()
+    {
+        var key = _folder + "v.bin";
+        await Put("v.bin", new byte[1000]);
+        var etag1 = (await _dav.StatAsync(key))!.ETag!;
+        var cache = Mount(cache: ChunkCacheKind.Disk).GetRequiredService<IChunkCache>();
+        var buffer = new byte[1000];
+        var pin = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
+        try { Assert.Equal(1000, await cache.ReadAsync(key, etag1, 0, 1000, pin.AddrOfPinnedObject())); }
+        finally { pin.Free(); }
+
+        await Put("v.bin", new byte[600]);
+        var etag2 = (await _dav.StatAsync(key))!.ETag!;
+        Assert.NotEqual(etag1, etag2);
+        Assert.Equal(WarmResult.Warmed, await cache.WarmAsync(key, etag2, 0, 600));
+        Assert.Equal(600, await cache.GetSizeBytesAsync());
+        await cache.InvalidateAsync(key);
+        Assert.Equal(0, await cache.GetSizeBytesAsync());
+    }
+
+    [Fact]
     public async Task WriteFile_NewFile_IsPutByTheWriteBackQueue()
     {
         var sp = Mount();
@@ -198,6 +219,19 @@ public sealed class WebDavDriveTests : IClassFixture<BouncerServerFixture>, IAsy
         Assert.Equal(text.Length, inode.Size);
         Assert.Empty(await sp.GetRequiredService<IMetadataCache>().ListDirtyAsync());
         await queue.StopAsync(CancellationToken.None);
+    }
+
+    [Fact]
+    public async Task NewEmptyFile_ClosedWithoutAWrite_IsPut()
+    {
+        var ops = Ops(Mount(syncOnClose: true));
+
+        Assert.Equal(DokanResult.Success, Open(ops, "\\empty.txt", FileMode.CreateNew, FileAccess.WriteData, out var info));
+        ops.Cleanup("\\empty.txt", info);
+        ops.CloseFile("\\empty.txt", info);
+
+        Assert.NotNull(await _dav.StatAsync(_folder + "empty.txt"));
+        Assert.Equal("", await GetText("empty.txt"));
     }
 
     [Fact]
