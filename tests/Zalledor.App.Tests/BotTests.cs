@@ -36,5 +36,26 @@ namespace Zalledor.App.Tests
             }
             File.Delete(file);
         }
+
+        [Fact]
+        public void ConfigArguments_WithSpacesAroundTheEqualsSign_AreFoundByName()
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllLines(file, new[] { "[VL]", "urls = http://localhost:5000" });
+            Assert.Equal("http://localhost:5000", BotConfig.Parse(file).GetTask("VL").GetValue<string>("urls"));
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void ServiceCommandLine_KeepsAFolderEndingInABackslash_AsOneArgument()
+        {
+            var args = new ELMEVEX.Diagnostics.CommandLineArgumentCollection();
+            args.Add("spath", @"C:\Sessions\B2B\");
+            args.Add("apipipe", "abc");
+
+            var read = new ELMEVEX.Diagnostics.CommandLineArgumentCollection(args.GetAsCommandLine());
+            Assert.Equal(@"C:\Sessions\B2B\", read.GetFirstOrDefault("spath"));
+            Assert.Equal("abc", read.GetFirstOrDefault("apipipe"));
+        }
     }
 }
