@@ -143,5 +143,30 @@ namespace Zalledor.Controls.Flowchart.Tests
             Assert.Equal(2, control.FlowchartContainer.Elements.Count());
             Assert.False(redo.Enabled);
         }
+
+        [Fact]
+        public void SelectingAnElementAfterLoadingDoesNotMarkTheDiagramChanged()
+        {
+            var control = new FlowchartEditControl();
+            var data = new FlowchartData();
+            Add(data, "start", typeof(StartElement));
+            control.FlowchartContainer.Data = data;
+
+            control.FlowchartContainer.Select(control.FlowchartContainer.Elements.Single());
+
+            Assert.False(control.DataChanged);
+        }
+
+        [Fact]
+        public void WiringTheFirstSwitchOutputSpreadsTheOutputsApart()
+        {
+            var element = new SwitchStateElement();
+            element.GetConnectors().Single(c => !c.IsInConnector).Connector = new ElementConnector();
+
+            var outs = element.GetConnectors().Where(c => !c.IsInConnector).ToList();
+
+            Assert.Equal(2, outs.Count);
+            Assert.NotEqual(outs[0].InnerLocation, outs[1].InnerLocation);
+        }
     }
 }
