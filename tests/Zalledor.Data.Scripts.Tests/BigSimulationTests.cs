@@ -99,5 +99,29 @@ namespace Zalledor.Data.Scripts.Tests
             Assert.Equal(6m, order.Ilosc);
             Assert.Equal(0m, view.FindMiejsceByID(4).SumaWagi);
         }
+
+        [Fact]
+        public void TheEmptyLocation_IsAvailable_AndHasNoBatchMarker()
+        {
+            var sim = new Rozmieszczenie();
+            typeof(BigSimulation).GetProperty(nameof(BigSimulation.MagazynView)).SetValue(sim, new MagazynViewWithCtx(new Widok(new Miejsce(1, 100)), null));
+
+            var zero = sim.MagazynView.MiejsceZerowe;
+            Assert.Equal("<PUSTE>", zero.NumerMiejsca);
+            Assert.True(zero.Dostepne);
+            Assert.Null(zero.ZnacznikPartii);
+        }
+
+        [Fact]
+        public void MovesOfAWarehouseOrder_EachGetTheirOwnOrderId()
+        {
+            var sim = new Rozmieszczenie();
+            typeof(BigSimulation).GetProperty(nameof(BigSimulation.MagazynView)).SetValue(sim, new MagazynViewWithCtx(new Widok(new Miejsce(1, 100), new Miejsce(2, 100)), null));
+            var doc = new AllarenObjectID(eDataType.dokument, 7);
+            var order = new WMOrder(doc, doc, null) { IDMiejscaSrc = Id(1), Ilosc = 10, WagaBazowa = 1 };
+
+            var dst = sim.MagazynView.FindMiejsceByID(2);
+            Assert.NotEqual(new OutputOrderMove(order, dst).OrderID, new OutputOrderMove(order, dst).OrderID);
+        }
     }
 }
