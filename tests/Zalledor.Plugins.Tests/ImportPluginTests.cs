@@ -103,6 +103,38 @@ namespace Zalledor.Plugins.Tests
             }
         }
 
+        [Fact]
+        public void Import_OfAnotherProcedureAfterARun_ShowsOnlyItsOwnMessages()
+        {
+            ImportPlugin.Settings.Model = new List<ProcedureModel> { new ProcedureModel { ID = "imp-a", Name = "A" }, new ProcedureModel { ID = "imp-b", Name = "B" } };
+            var first = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            var second = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            WriteXlsx(first, new[] { "Miasto" }, new[] { "Opole" }, new[] { "Nysa" });
+            WriteXlsx(second, new[] { "Miasto" }, new[] { "Brzeg" });
+            try
+            {
+                var vm = new ImportVM();
+                void Run(string procedure, string file)
+                {
+                    vm.ProcedureID = procedure;
+                    vm.DataFile = new UIFileSource(file);
+                    new ImportResultsController().Execute(vm);
+                    for (var i = 0; i < 300 && !(vm.Messages.LastOrDefault()?.Message == "Zakończono import" && vm.ProcedureNameCanWrite); i++)
+                        Thread.Sleep(100);
+                }
+                Run("imp-a", first);
+                Run("imp-b", second);
+
+                Assert.Equal("Wczytywanie pliku " + second, vm.Messages.First().Message);
+                Assert.Equal(new int?[] { 2 }, vm.Messages.Where(x => x.Status == DataStateType.Success).Select(x => x.FileRowId));
+            }
+            finally
+            {
+                File.Delete(first);
+                File.Delete(second);
+            }
+        }
+
         // A minimal .xlsx: one sheet of inline strings.
         private static void WriteXlsx(string path, params string[][] rows)
         {
