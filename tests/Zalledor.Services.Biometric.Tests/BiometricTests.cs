@@ -98,6 +98,31 @@ namespace Zalledor.Services.Biometric.Tests
         }
 
         [Fact]
+        public void IdentificationResumesAfterARegistrationEnds()
+        {
+            var reader = new AxZKFPEngX();
+            var device = new ZKDevice(reader);
+            device.ConnectToDevice();
+            device.StartIdentificating();
+            Enrol(device, reader, "anna", Finger, Finger, Finger);
+            Assert.False(device.IsNowRegistration);
+            Assert.True(device.IsNowIdentificating);
+        }
+
+        [Fact]
+        public void NestedIdentificationEndsOnlyWithItsLastStop()
+        {
+            var device = new ZKDevice(new AxZKFPEngX());
+            device.ConnectToDevice();
+            device.StartIdentificating();
+            device.StartIdentificating();
+            device.StopIdentificating();
+            Assert.True(device.IsNowIdentificating);
+            device.StopIdentificating();
+            Assert.False(device.IsNowIdentificating);
+        }
+
+        [Fact]
         public void EnrolmentOfDifferentFingersFails()
         {
             var reader = new AxZKFPEngX();
