@@ -179,6 +179,24 @@ namespace Zalledor.Services.Printing.Tests
         }
 
         [Fact]
+        public void FixedPagesAreCountedOnceAndMacrosGetTheirPage()
+        {
+            var b = new MatrixPrinterDocumentBuilder { PageWidth = 10, PageHeight = 2 };
+            b.BeginDocument();
+            foreach (var text in new[] { "A #", "B", "C #" })
+            {
+                b.BeginPage();
+                b.WriteColumn(text, 0, 9);
+                b.EndPage();
+            }
+            b.EndDocument();
+            b.ResolvePageInfoMacro("#", (m, page, count) => $"{page + 1}/{count}");
+
+            Assert.Equal(3, b.PageCount);
+            Assert.Equal(new[] { "A 1/3", "B", "C 3/3" }, Pages(b.Result).Select(p => string.Concat(p)));
+        }
+
+        [Fact]
         public void MergingOpenDocumentsThrows()
         {
             var a = Build(1);
@@ -228,6 +246,18 @@ namespace Zalledor.Services.Printing.Tests
                 doc.MergeWith(PrintDocument.CreateFileDocument(b));
                 Assert.Equal(new[] { "First", "Second" }, PdfPages(doc.FileName));
             }
+        }
+
+        [Fact]
+        public void MergedTempFileIsDeletedWithTheDocument()
+        {
+            string merged;
+            using (var doc = PrintDocument.CreateFileDocument(Pdf("a.pdf", "First")))
+            {
+                doc.MergeWith(PrintDocument.CreateFileDocument(Pdf("b.pdf", "Second")));
+                merged = doc.FileName;
+            }
+            Assert.False(File.Exists(merged));
         }
 
         [Fact]
