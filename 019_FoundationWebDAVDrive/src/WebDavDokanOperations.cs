@@ -265,17 +265,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
             catch (Exception ex)
             {
                 _log?.LogWarning(ex, "CreateFile truncate failed for {Key}", existing.Key);
-                if (!string.IsNullOrEmpty(ctx.WriteLeaseId))
-                {
-                    try
-                    {
-                        _locks.ReleaseWriteLeaseAsync(
-                            leaseId: ctx.WriteLeaseId,
-                            owner: _opts.MountId).GetAwaiter().GetResult();
-                    }
-                    catch { /* best-effort */ }
-                    ctx.WriteLeaseId = null;
-                }
+                ReleaseWriteLease(ctx);
                 CloseFile(fileName, info);
                 return DokanResult.Error;
             }
@@ -483,17 +473,7 @@ public sealed class WebDavDokanOperations : IDokanOperations
                 _log?.LogWarning(ex, "Cleanup delete-on-close failed for {Key}", ctx.Key);
             }
 
-            if (!string.IsNullOrEmpty(ctx.WriteLeaseId))
-            {
-                try
-                {
-                    _locks.ReleaseWriteLeaseAsync(
-                        leaseId: ctx.WriteLeaseId,
-                        owner: _opts.MountId).GetAwaiter().GetResult();
-                }
-                catch { /* best-effort */ }
-                ctx.WriteLeaseId = null;
-            }
+            ReleaseWriteLease(ctx);
 
             return;
         }
@@ -517,17 +497,8 @@ public sealed class WebDavDokanOperations : IDokanOperations
         // write lease is still released on this path so it is not held until it expires.
         if (ctx is null || !ctx.Dirty || string.IsNullOrEmpty(ctx.ScratchPath) || !File.Exists(ctx.ScratchPath))
         {
-            if (ctx is not null && !string.IsNullOrEmpty(ctx.WriteLeaseId))
-            {
-                try
-                {
-                    _locks.ReleaseWriteLeaseAsync(
-                        leaseId: ctx.WriteLeaseId,
-                        owner: _opts.MountId).GetAwaiter().GetResult();
-                }
-                catch { /* best-effort */ }
-                ctx.WriteLeaseId = null;
-            }
+            if (ctx is not null)
+                ReleaseWriteLease(ctx);
             return;
         }
 
@@ -583,6 +554,24 @@ public sealed class WebDavDokanOperations : IDokanOperations
             }
             ctx.WriteLeaseId = null;
         }
+    }
+
+    /// <summary>
+    /// Releases the handle's write lease, if it holds one; a failed release is ignored and the
+    /// lease is forgotten either way.
+    /// </summary>
+    private void ReleaseWriteLease(FileContext ctx)
+    {
+        if (string.IsNullOrEmpty(ctx.WriteLeaseId))
+            return;
+        try
+        {
+            _locks.ReleaseWriteLeaseAsync(
+                leaseId: ctx.WriteLeaseId,
+                owner: _opts.MountId).GetAwaiter().GetResult();
+        }
+        catch { /* best-effort */ }
+        ctx.WriteLeaseId = null;
     }
 
     public void CloseFile(string fileName, IDokanFileInfo info)
