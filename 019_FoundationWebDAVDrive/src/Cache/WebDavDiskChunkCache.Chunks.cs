@@ -87,7 +87,7 @@ public sealed partial class WebDavDiskChunkCache
         long chunkStart = (offset / chunkSize) * chunkSize;
         // The gate leaves out the etag, as the blob path does, so fetches of different versions
         // of one chunk do not write the same blob at once.
-        var ck = new ChunkKey(key, string.Empty, chunkStart);
+        var ck = new ChunkKey(key, chunkStart);
 
         var existing = await _catalog.TryGetAsync(key, chunkStart, ct).ConfigureAwait(false);
         if (existing is not null &&
@@ -198,7 +198,7 @@ public sealed partial class WebDavDiskChunkCache
     private async Task<byte[]?> GetOrFaultChunkAsync(
         string key, string etag, long chunkStart, CancellationToken ct)
     {
-        var ck = new ChunkKey(key, string.Empty, chunkStart);
+        var ck = new ChunkKey(key, chunkStart);
 
         // Fast path: catalog hit + ETag matches + blob still on disk.
         var row = await _catalog.TryGetAsync(key, chunkStart, ct).ConfigureAwait(false);

@@ -99,10 +99,10 @@ public sealed partial class WebDavDiskChunkCache : IChunkCache, IAsyncDisposable
     }
 
     /// <summary>
-    /// Gates are taken with an empty Etag, so fetches of different versions of the same offset,
-    /// which share one blob path, share a gate.
+    /// Leaves out the etag, so fetches of different versions of the same offset, which share one
+    /// blob path, share a gate.
     /// </summary>
-    private readonly record struct ChunkKey(string Key, string Etag, long Offset);
+    private readonly record struct ChunkKey(string Key, long Offset);
 
     private readonly Dictionary<ChunkKey, SemaphoreSlim> _gates = new();
     private readonly Dictionary<ChunkKey, int> _gateRefs = new();
