@@ -76,7 +76,10 @@ internal partial class SchedulerControl : WebControl, ISchedulerViewControl
             var item = new ItemLayout(Item, Id, ResourceId)
             {
                 StartMinutes = middleMinutes,
-                EndMinutes = EndMinutes
+                EndMinutes = EndMinutes,
+                DaysGridItem = DaysGridItem,
+                StartShift = StartShift,
+                EndShift = EndShift
             };
 
             EndMinutes = middleMinutes;
