@@ -387,6 +387,7 @@ namespace FenraNix.UI.BlazorForms.Controls
             // After disposal, posted scripts are queued again until a new component is attached.
             Component = null;
             IsLoaded = false;
+            OnAfterFullRenderInternal();
         }
 
         private List<(string Identifier, object[] Args)> _pendingScripts;
