@@ -28,6 +28,7 @@ namespace DevExpress.XtraCharts
         public ViewType Type { get; }
         // Read by name (reflection): the colour the series is drawn with.
         internal Color ActualColor { get; set; }
+        public Color Color { get; set; }
     }
 
     public class BarSeriesView : SeriesViewBase
@@ -35,7 +36,6 @@ namespace DevExpress.XtraCharts
         public BarSeriesView() : base(ViewType.Bar) { }
         internal BarSeriesView(ViewType type) : base(type) { }
         public double BarWidth { get; set; } = 0.6;
-        public Color Color { get; set; }
     }
 
     public static class SeriesViewFactory

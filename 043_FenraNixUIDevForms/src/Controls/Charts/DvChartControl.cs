@@ -151,7 +151,7 @@ namespace FenraNix.UI.DevForms.Controls.Charts
 
                 if (xyDiagram != null)
                 {
-                    xyDiagram.AxisY.GridLines.Visible = false;
+                    xyDiagram.AxisX.GridLines.Visible = false;
                     xyDiagram.AxisY.GridLines.Visible = false;
                     xyDiagram.AxisX.Visibility = DevExpress.Utils.DefaultBoolean.False;
                     xyDiagram.AxisY.Visibility = DevExpress.Utils.DefaultBoolean.False;
@@ -255,7 +255,7 @@ namespace FenraNix.UI.DevForms.Controls.Charts
                 // The pairs are collected with ToList before any colour is written. Every colour
                 // is therefore read before any view is changed.
                 foreach (var (series, color) in Series.Select(x => (Series: (DevExpress.XtraCharts.Series)x, Color: (System.Drawing.Color)Series[names[x.Name]].View.GetPropertyValue("ActualColor", true))).ToList())
-                    ((BarSeriesView)series.View).Color = color;
+                    series.View.Color = color;
             }
         }
 
