@@ -44,6 +44,7 @@ namespace FenraNix.UI.DevForms.Controls.Common
                     if (_progressControl != null)
                     {
                         this.Controls.Remove(_progressControl);
+                        _progressControl.Dispose();
                         _progressControl = null;
                     }
                     return;
