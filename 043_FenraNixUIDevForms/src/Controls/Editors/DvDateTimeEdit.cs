@@ -68,7 +68,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
             get =>
                 Properties.CalendarTimeEditing == DefaultBoolean.True
                     ? UIDateTimeType.DateTime
-                    : Properties.EditMask == "d"
+                    : Properties.EditMask == "g"
                         ? UIDateTimeType.DateTimeInMinutes
                         : UIDateTimeType.Date;
             set => this.RefreshPrecision(value);
@@ -105,6 +105,10 @@ namespace FenraNix.UI.DevForms.Controls.Editors
                     Properties.VistaCalendarViewStyle = VistaCalendarViewStyle.All;
                     break;
                 case UIDateTimeType.DateTimeInMinutes:
+                    Properties.CalendarTimeEditing = DefaultBoolean.False;
+                    Properties.EditMask = "g";
+                    Properties.VistaCalendarViewStyle = VistaCalendarViewStyle.All;
+                    break;
                 case UIDateTimeType.Date:
                     Properties.CalendarTimeEditing = DefaultBoolean.False;
                     Properties.EditMask = "d";
