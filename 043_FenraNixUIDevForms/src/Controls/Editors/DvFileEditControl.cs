@@ -161,10 +161,15 @@ namespace FenraNix.UI.DevForms.Controls.Editors
                 await SectionController.ShowExceptionAsync(ex);
             }
         }
-        private void OnSearch()
+        private async void OnSearch()
         {
             if (!string.IsNullOrEmpty(Text) && File.Exists(Text))
-                Value = new UIFileSource(Text);
+            {
+                if (MaximumFileLength > 0 && new FileInfo(Text).Length > MaximumFileLength)
+                    await SectionController.ExecuteLinkAsync(new UIMessage(UIMessageType.Error, string.Format(CultureInfo.InvariantCulture,  Strings.FileEditControl_MaximumFileLength, StringExtensions.GetSizeString(MaximumFileLength))));
+                else
+                    Value = new UIFileSource(Text);
+            }
             else
                 OnBrowse();
         }
