@@ -186,6 +186,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
                 if (_progressBarControl != null)
                 {
                     Controls.Remove(_progressBarControl);
+                    _progressBarControl.Dispose();
                     _progressBarControl = null;
                 }
             }
