@@ -169,7 +169,7 @@ namespace FenraNix.UI.DevForms.Controls.Editors
             Properties.AllowEditSeconds = precision <= UITimeSpanPrecision.Second;
             Properties.AllowEditMinutes = precision <= UITimeSpanPrecision.Minute;
             Properties.AllowEditHours = precision <= UITimeSpanPrecision.Hour;
-            Properties.AllowEditDays = (int)minimum.TotalDays > 0 || (int)maximum.TotalDays > 0 || maximum.Ticks == 0;
+            Properties.AllowEditDays = (int)minimum.TotalDays != 0 || (int)maximum.TotalDays > 0 || maximum.Ticks == 0;
 
             var mask = "";
             if (Properties.AllowEditDays)
