@@ -141,6 +141,8 @@ namespace FenraNix.UI.DevForms.Controls.Editors
 
             BeginUpdate();
 
+            Properties.Tokens.Clear();
+
             foreach (var item in list)
             {
                 var itemValue = GetValue(item);
