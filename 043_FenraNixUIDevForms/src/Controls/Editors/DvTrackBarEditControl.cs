@@ -104,13 +104,13 @@ namespace FenraNix.UI.DevForms.Controls.Editors
             // The underlying track bar works in integer steps from 0, so the decimal range is
             // mapped onto at most 10000 ticks; with Minimum 0, Maximum 5 and Increment 0.5 the bar
             // gets 10 ticks.
-            var maximum = Math.Min(10000, Math.Abs(Maximum - Minimum));
+            var maximum = Math.Abs(Maximum - Minimum);
             Properties.Minimum = 0;
             Properties.Maximum = (int)Math.Min(10000, maximum / Increment);
-            // Below 100 ticks the small change is a fixed 10 and the large change 1; from 100
+            // Below 100 ticks the small change is a fixed 1 and the large change 10; from 100
             // ticks up they are one hundredth and one tenth of the range.
-            Properties.SmallChange = Properties.Maximum >= 100 ? Properties.Maximum / 100 : 10;
-            Properties.LargeChange = Properties.Maximum >= 100 ? Properties.Maximum / 10 : 1;
+            Properties.SmallChange = Properties.Maximum >= 100 ? Properties.Maximum / 100 : 1;
+            Properties.LargeChange = Properties.Maximum >= 100 ? Properties.Maximum / 10 : 10;
 
             try
             {
