@@ -425,7 +425,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                     if (ProxyView.GetCell(h.Column, GetDataSourceRowIndex(h.RowHandle))?.Link is not null)
                     {
                         SetCursor(Cursors.Hand);
-                        result = false;
+                        result = true;
                     }
                 }
 
@@ -792,10 +792,10 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         /// </summary>
         internal static GridViewType GetViewType(BaseView view)
         {
+            if (view is BandedGridView)
+                return GridViewType.BandedGridView;
             if (view is GridView)
                 return GridViewType.GridView;
-            if (view is CardView)
-                return GridViewType.BandedGridView;
             if (view is LayoutView)
                 return GridViewType.LayoutView;
             if (view is TileView)
@@ -878,7 +878,8 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                     return;
 
                 (MainView as GridView)?.HideLoadingPanel();
-                await SectionController.ShowExceptionAsync(exc);
+                if (SectionController is not null)
+                    await SectionController.ShowExceptionAsync(exc);
             }
         }
         /// <summary>
@@ -911,14 +912,15 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                         new DXMenuItem("Show Wizard", (s2, e2) => new ChartWizard(c).ShowDialog())
                     }
                 };
-                ((IDXDropDownControl)menu).Show(new SkinMenuManager(UserLookAndFeel.Default), this, e.Location);
+                ((IDXDropDownControl)menu).Show(new SkinMenuManager(UserLookAndFeel.Default), c, e.Location);
             };
 
-            new Form
+            using (var form = new Form
             {
                 MinimumSize = new Size(700, 550),
                 Controls = { c }
-            }.ShowDialog();
+            })
+                form.ShowDialog();
         }
 
         #endregion
