@@ -91,7 +91,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             else if (columnTypeWithoutNullable == typeof(DateTime))
             {
                 var attr = attributes != null ? attributes.OfType<UIDateTimeAttribute>().FirstOrDefault() : null;
-                var withTime = attr == null || attr.DateTimeType == UIDateTimeType.DateOnly ? DefaultBoolean.True : DefaultBoolean.False;
+                var withTime = attr == null || !attr.DateTimeType.In(UIDateTimeType.Date, UIDateTimeType.ShortDate, UIDateTimeType.DateOnly) ? DefaultBoolean.True : DefaultBoolean.False;
 
                 // Date editors are shared per CalendarTimeEditing value; the edit mask is fixed
                 // when the editor is first created.
@@ -146,16 +146,8 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                     // Every value change is posted to the owning grid view or tree list at once,
                     // so a toggle is committed without leaving the cell.
                     repositoryItemCheckEdit.EditValueChangedFiringMode = EditValueChangedFiringMode.Default;
-                    repositoryItemCheckEdit.EditValueChanged += (s, e) =>
-                    {
-                        if (!(s is BaseEdit baseEdit))
-                            return;
-
-                        if (baseEdit.Parent is GridControl gc)
-                            gc.MainView?.PostEditor();
-                        else if (baseEdit.Parent is TreeList tl)
-                            tl.PostEditor();
-                    };
+                    repositoryItemCheckEdit.EditValueChanged -= OnCheckEditValueChanged;
+                    repositoryItemCheckEdit.EditValueChanged += OnCheckEditValueChanged;
                     break;
             }
 
@@ -217,7 +209,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             else if (columnTypeWithoutNullable == typeof(DateTime))
             {
                 var attr = attributes != null ? attributes.OfType<UIDateTimeAttribute>().FirstOrDefault() : null;
-                var withTime = attr == null || attr.DateTimeType == UIDateTimeType.DateOnly ? DefaultBoolean.True : DefaultBoolean.False;
+                var withTime = attr == null || !attr.DateTimeType.In(UIDateTimeType.Date, UIDateTimeType.ShortDate, UIDateTimeType.DateOnly) ? DefaultBoolean.True : DefaultBoolean.False;
 
                 repository = defaultRepository.Items.OfType<RepositoryItemDateEdit>().FirstOrDefault(x => x.CalendarTimeEditing == withTime);
                 if (repository == null)
@@ -265,20 +257,23 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
                 case RepositoryItemCheckEdit repositoryItemCheckEdit:
                     repositoryItemCheckEdit.EditValueChangedFiringMode = EditValueChangedFiringMode.Default;
-                    repositoryItemCheckEdit.EditValueChanged += (s, e) =>
-                    {
-                        if (!(s is BaseEdit baseEdit))
-                            return;
-
-                        if (baseEdit.Parent is GridControl gc)
-                            gc.MainView?.PostEditor();
-                        else if (baseEdit.Parent is TreeList tl)
-                            tl.PostEditor();
-                    };
+                    repositoryItemCheckEdit.EditValueChanged -= OnCheckEditValueChanged;
+                    repositoryItemCheckEdit.EditValueChanged += OnCheckEditValueChanged;
                     break;
             }
 
             return repository;
+        }
+
+        private static void OnCheckEditValueChanged(object s, EventArgs e)
+        {
+            if (!(s is BaseEdit baseEdit))
+                return;
+
+            if (baseEdit.Parent is GridControl gc)
+                gc.MainView?.PostEditor();
+            else if (baseEdit.Parent is TreeList tl)
+                tl.PostEditor();
         }
 
         /// <summary>
