@@ -488,7 +488,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
         private void TreeListControl_VirtualTreeGetChildNodes(object sender, VirtualTreeGetChildNodesInfo e)
         {
-            if (_knownCollections.Count == 0)
+            if (ReferenceEquals(e.Node, _emptyDataSource))
                 _knownCollections.Clear();
 
             Func<IList> accessor = null;
@@ -1166,10 +1166,9 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 var ft = cellStyle != null && (rowStyle == null || !cellStyle.Font.IsDefault) ? cellStyle.Font : rowStyle.Font;
                 if (!ft.IsDefault)
                 {
-                    // The font is taken from the cell style whenever one exists, even when the
-                    // check above chose the row font; only the style is applied, as a delta on the
+                    // The font chosen above is used; only the style is applied, as a delta on the
                     // current font.
-                    var font = (cellStyle != null ? cellStyle.Font : rowStyle.Font).ToFont(e.Appearance.Font);
+                    var font = ft.ToFont(e.Appearance.Font);
                     e.Appearance.FontStyleDelta = font.Style;
                 }
             }
@@ -1222,9 +1221,9 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
             if (img != null)
             {
-                // With center alignment the value is an offset from the top of the cell, not an
-                // absolute Y; otherwise the top of the cell is used.
-                var iSize = e.Appearance.TextOptions.VAlignment == VertAlignment.Center ? (e.Bounds.Height - img.Height) / 2 : e.Bounds.Y;
+                // With center alignment the icon is centered vertically in the cell; otherwise the
+                // top of the cell is used.
+                var iSize = e.Appearance.TextOptions.VAlignment == VertAlignment.Center ? e.Bounds.Y + (e.Bounds.Height - img.Height) / 2 : e.Bounds.Y;
                 e.Graphics.DrawImage(img, new Rectangle(e.Bounds.X + 2, iSize, img.Width, img.Height));
 
                 // The text starts 22 pixels in so it does not overlap the icon.
@@ -1320,11 +1319,11 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         }
         private void PopulateColumnsInternal(bool force = false)
         {
-            // Columns are made only once, unless forced by Reset; force still fails when there is
+            // Columns are made only once, unless forced by Reset; force does nothing when there is
             // no data source.
             if (Columns.Count > 0 || DataSource == null)
             {
-                if (!force)
+                if (!force || DataSource == null)
                     return;
             }
 
@@ -1390,7 +1389,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                         }
                         catch (Exception exception)
                         {
-                            SectionController.ShowExceptionAsync(exception);
+                            SectionController?.ShowExceptionAsync(exception);
                         }
                     }
                 }
