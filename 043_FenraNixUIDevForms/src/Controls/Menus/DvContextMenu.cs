@@ -17,10 +17,10 @@ namespace FenraNix.UI.DevForms.Controls.Menus
         { }
 
         /// <summary>
-        /// Buttons must be DvContextSubMenuButton; any other implementation throws an
+        /// Buttons must derive from DXMenuItem; any other implementation throws an
         /// InvalidCastException here.
         /// </summary>
-        public void Add(IContextMenuButton item) => Items.Add((DvContextSubMenuButton)item);
+        public void Add(IContextMenuButton item) => Items.Add((DXMenuItem)item);
 
         /// <summary>
         /// A null point shows the menu at the origin with no owner control.
