@@ -231,12 +231,33 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             private object _icon;
             private UIColor _dataStateColor;
+            private EventHandler _click;
 
             #endregion
 
             #region Event
 
-            public event EventHandler Click;
+            /// <summary>
+            /// Forwards the element's click with the wrapper as sender. The element handler is
+            /// attached only while this wrapper has subscribers.
+            /// </summary>
+            public event EventHandler Click
+            {
+                add
+                {
+                    var wasEmpty = _click == null;
+                    _click += value;
+                    if (wasEmpty && _click != null)
+                        RealGroup.Click += Item_LinkClicked;
+                }
+                remove
+                {
+                    var hadAny = _click != null;
+                    _click -= value;
+                    if (hadAny && _click == null)
+                        RealGroup.Click -= Item_LinkClicked;
+                }
+            }
 
             #endregion
 
@@ -346,10 +367,6 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                     CloneHelper.ShallowInterfaceUpdate<INavBarItem>(ae, newItem);
                     return newItem.RealGroup;
                 }, ae => (ae as DvElement)?.RealGroup);
-
-                // Forwards the element's click with the wrapper as sender. Each wrapper created
-                // for the same element adds its own handler.
-                RealGroup.Click += Item_LinkClicked;
             }
 
             #endregion
@@ -358,7 +375,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             private void Item_LinkClicked(object sender, EventArgs e)
             {
-                Click?.Invoke(this, EventArgs.Empty);
+                _click?.Invoke(this, EventArgs.Empty);
             }
 
             #endregion
