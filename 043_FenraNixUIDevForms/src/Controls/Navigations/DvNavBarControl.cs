@@ -296,7 +296,25 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
         {
             #region Event
 
-            public event EventHandler Click;
+            private EventHandler _click;
+
+            public event EventHandler Click
+            {
+                add
+                {
+                    var hadHandlers = _click != null;
+                    _click += value;
+                    if (!hadHandlers && _click != null)
+                        RealLink.Item.LinkClicked += Item_LinkClicked;
+                }
+                remove
+                {
+                    if (_click == null) return;
+                    _click -= value;
+                    if (_click == null)
+                        RealLink.Item.LinkClicked -= Item_LinkClicked;
+                }
+            }
 
             #endregion
 
@@ -345,7 +363,6 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
                 RealLink = realLink;
                 // The click is taken from the shared NavBarItem, so a click on any link of that
                 // item raises Click.
-                RealLink.Item.LinkClicked += Item_LinkClicked;
             }
 
             #endregion
@@ -354,7 +371,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             private void Item_LinkClicked(object sender, NavBarLinkEventArgs e)
             {
-                Click?.Invoke(this, EventArgs.Empty);
+                _click?.Invoke(this, EventArgs.Empty);
             }
 
             #endregion
