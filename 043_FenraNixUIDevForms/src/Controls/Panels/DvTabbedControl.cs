@@ -55,6 +55,11 @@ namespace FenraNix.UI.DevForms.Controls.Panels
             IsActivePageChanging = true;
             SuspendLayout();
             base.OnSelectedPageChanging(sender, e);
+            if (e.Cancel)
+            {
+                ResumeLayout();
+                IsActivePageChanging = false;
+            }
         }
         protected override void OnSelectedPageChanged(object? sender, ViewInfoTabPageChangedEventArgs e)
         {
