@@ -19,8 +19,21 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
         {
             // Each subscribe or unsubscribe reports whether any handler remains, letting
             // subclasses adjust item behaviour.
-            add { m_click += value; OnClickEventChanged(m_click != null); }
-            remove { m_click -= value; OnClickEventChanged(m_click != null); }
+            add
+            {
+                bool hadHandlers = m_click != null;
+                m_click += value;
+                if (!hadHandlers && m_click != null)
+                    RealItem.ItemClick += RealItem_ItemClick;
+                OnClickEventChanged(m_click != null);
+            }
+            remove
+            {
+                m_click -= value;
+                if (m_click == null)
+                    RealItem.ItemClick -= RealItem_ItemClick;
+                OnClickEventChanged(m_click != null);
+            }
         }
         public new RecentTextGlyphItemBase RealItem => (RecentTextGlyphItemBase)base.RealItem;
         public string Caption { get => RealItem.Caption; set => RealItem.Caption = value; }
@@ -44,7 +57,6 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
 
         public DvRecentViewItem(RecentTextGlyphItemBase realItem) : base(realItem)
         {
-            realItem.ItemClick += RealItem_ItemClick;
         }
 
         private void RealItem_ItemClick(object sender, RecentItemEventArgs e)
