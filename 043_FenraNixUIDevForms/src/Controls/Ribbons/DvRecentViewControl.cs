@@ -41,7 +41,8 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
         }
         public IRecentViewLabelItem CreateLabelItem()
         {
-            return new DvRecentViewLabelItem(new RecentLabelItem());
+            // Not selectable until a click handler subscribes.
+            return new DvRecentViewLabelItem(new RecentLabelItem { AllowSelect = DevExpress.Utils.DefaultBoolean.Default });
         }
         public IRecentViewButtonItem CreateButtonItem()
         {

@@ -11,8 +11,8 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
 
         public DvRecentViewLabelItem(RecentLabelItem realItem) : base(realItem)
         {
-            // Selectable from the start; narrowed again once click subscriptions change.
-            realItem.AllowSelect = DefaultBoolean.True;
+            // The selectable state is left as it is, so wrapping the item again keeps it; a new
+            // label starts not selectable (see DvRecentViewControl.CreateLabelItem).
         }
 
         protected override void OnClickEventChanged(bool isSubscribed)
