@@ -21,6 +21,7 @@ namespace FenraNix.UI.DevForms.Controls.Views
     class DvSchedulerControl : SchedulerControl, ISchedulerViewControl
     {
         private SchedulerDataSourceAdapter _dataSourceAdapter;
+        private bool _timeRulerAdded;
 
         public IControlVisualController VisualController { get; }
 
@@ -163,8 +164,11 @@ namespace FenraNix.UI.DevForms.Controls.Views
         {
             base.OnHandleCreated(e);
 
-            // One ruler instance is shared by the three time-grid views. It is added each time a
-            // handle is created, so a recreated handle adds another ruler.
+            // One ruler instance is shared by the three time-grid views. It is added when the
+            // first handle is created, so a recreated handle adds no further ruler.
+            if (_timeRulerAdded)
+                return;
+            _timeRulerAdded = true;
             var timeRuler = new TimeRuler();
             Views.DayView.TimeRulers.Add(timeRuler);
             Views.FullWeekView.TimeRulers.Add(timeRuler);
