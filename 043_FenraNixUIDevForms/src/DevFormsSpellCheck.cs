@@ -79,6 +79,8 @@ namespace FenraNix.UI.DevForms
                 }
             }
 
+            if (!s_storage.Dictionaries.Any(x => Equals(x.Culture, culture)))
+                return;
 
             SpellChecker spellChecker = null;
             // The checker is held only weakly. Once it is collected, a new one is configured from
