@@ -187,6 +187,11 @@ namespace FenraNix.UI.DevForms
             prepare?.Invoke(control);
             applyStyles(control);
 
+            control.HandleCreated += (s, e) =>
+            {
+                GlobalController.PropertiesChanged -= OnCurrentSkinChanged;
+                GlobalController.PropertiesChanged += OnCurrentSkinChanged;
+            };
             control.HandleDestroyed += (s, e) => GlobalController.PropertiesChanged -= OnCurrentSkinChanged;
             control.Disposed += (s, e) => GlobalController.PropertiesChanged -= OnCurrentSkinChanged;
 
