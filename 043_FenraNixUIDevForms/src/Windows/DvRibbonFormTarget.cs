@@ -29,6 +29,8 @@ namespace FenraNix.UI.DevForms.Windows
                 if (Navigation != value)
                 {
                     var nc = WinFormsControlManager.GetAsControl(value);
+                    if (NavigationControl != null)
+                        Controls.Remove(NavigationControl);
                     if (nc != null)
                     {
                         nc.Dock = DockStyle.Left;
