@@ -33,7 +33,7 @@ public class DataSourceItemHandle
     }
     public override bool Equals(object obj)
     {
-        return ReferenceEquals(this, obj) || obj is DataSourceItemHandle other && Equals(other);
+        return ReferenceEquals(this, obj) || obj is DataSourceItemHandle other && other.GetType() == GetType() && Equals(other);
     }
     /// <summary>
     /// Unchecked so the multiply wraps instead of throwing; e.g. Index 2 with a null Item gives
