@@ -31,7 +31,7 @@ namespace FenraNix.UI.WinForms.Controls.Common
             get { return _value; }
             set
             {
-                if (_value != value)
+                if (!object.Equals(_value, value))
                 {
                     _value = value;
                     RefreshPlainText();
