@@ -20,6 +20,7 @@ namespace FenraNix.UI.WinForms.Controls.Common
         private UIColor _color;
         private UIFont _font;
         private bool _isLink;
+        private System.Drawing.Font _linkFont;
 
         /// <summary>
         /// Represents the method that will handle the <see cref="IControlWithLink.LinkClicked" /> event emitted by the control.
@@ -126,6 +127,29 @@ namespace FenraNix.UI.WinForms.Controls.Common
             Cursor = IsLink ? Cursors.Hand : Cursors.Default;
         }
 
+        private void SetLinkFont(FontStyle style)
+        {
+            var previousFont = _linkFont;
+            _linkFont = new System.Drawing.Font(base.Font, style);
+            base.Font = _linkFont;
+            previousFont?.Dispose();
+        }
+
+        /// <summary>
+        /// Releases the resources used by the control.
+        /// </summary>
+        /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources.</param>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                _linkFont?.Dispose();
+                _linkFont = null;
+            }
+        }
+
         /// <summary>
         /// Raises the <see cref="Control.Click"/> event.
         /// </summary>
@@ -148,7 +172,7 @@ namespace FenraNix.UI.WinForms.Controls.Common
             if (IsLink)
             {
                 if (Font.IsDefault)
-                    base.Font = new Font(base.Font, FontStyle.Underline);
+                    SetLinkFont(FontStyle.Underline);
             }
         }
         /// <summary>
@@ -162,7 +186,7 @@ namespace FenraNix.UI.WinForms.Controls.Common
             if (IsLink)
             {
                 if (Font.IsDefault)
-                    base.Font = new Font(base.Font, FontStyle.Regular);
+                    SetLinkFont(FontStyle.Regular);
             }
         }
     }
