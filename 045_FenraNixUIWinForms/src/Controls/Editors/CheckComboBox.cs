@@ -128,6 +128,8 @@ public class CheckComboBox : ComboBox
                 e2.Cancel = true;
         };
 
+        cms.Closed += (s, e2) => cms.BeginInvoke(new Action(cms.Dispose));
+
         cms.Show(this, 0, Height);
     }
 
