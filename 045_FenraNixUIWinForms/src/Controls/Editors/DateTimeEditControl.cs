@@ -15,7 +15,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
 
         #region IDateTimeEditControl
 
-        object IEditControl.Value { get => Value; set => Value = (DateTime)value; }
+        object IEditControl.Value { get => Value; set => Value = (DateTime?)value; }
 
         public new DateTime? Value
         {
