@@ -136,8 +136,11 @@ namespace FenraNix.UI.WinForms.Controls.Editors
                 {
                     try
                     {
-                        var image = (Bitmap)Bitmap.FromFile(path);
-                        Image = image;
+                        using (var fileImage = Bitmap.FromFile(path))
+                        {
+                            var image = new Bitmap(fileImage);
+                            Image = image;
+                        }
                     }
                     catch (Exception exc)
                     {
@@ -159,6 +162,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
                         }
                     }
                 };
+                cms.Closed += (s3, e3) => cms.BeginInvoke(new Action(cms.Dispose));
                 cms.Show(Cursor.Position);
             }
         }
