@@ -17,6 +17,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
         private IDisplayProvider _displayProvider;
         private object _value;
         private bool _textChanging;
+        private bool _readOnly;
         private bool m_mouseOver;
         private bool m_mouseDown;
         private System.ComponentModel.IContainer components;
@@ -47,6 +48,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
                 if (_value != value)
                 {
                     _value = value;
+                    RefreshControls();
                     RefreshDisplayValue();
                     ValueChanged?.Invoke(this, EventArgs.Empty);
                 }
@@ -89,7 +91,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
             }
         }
         public bool AllowNull { get; set; }
-        public bool ReadOnly { get => TB_Text.ReadOnly; set => TB_Text.ReadOnly = value; }
+        public bool ReadOnly { get => TB_Text.ReadOnly; set { _readOnly = value; TB_Text.ReadOnly = value; } }
         public IDisplayProvider DisplayProvider
         {
             get => _displayProvider;
@@ -125,7 +127,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
             L_Clear.MouseLeave += L_Button_MouseLeave;
             L_Clear.MouseDown += L_Button_MouseDown;
             L_Clear.MouseUp += L_Button_MouseUp;
-            L_Clear.MouseUp += (s, e) => Value = null;
+            L_Clear.MouseUp += (s, e) => { if (!ReadOnly) Value = null; };
             EnabledChanged += (s, e) => RefreshText(true);
             ForeColorChanged += (s, e) =>
             {
@@ -230,7 +232,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
         {
             P_Button.Visible = ItemLookup != null;
             P_Clear.Visible = ItemLookup != null && Value != null;
-            TB_Text.ReadOnly = ItemLookup == null;
+            TB_Text.ReadOnly = ItemLookup == null || _readOnly;
 
             P_Clear.Parent.Controls.SetChildIndex(P_Clear, 1);
         }
