@@ -28,7 +28,7 @@ public class NiceComboBox : ComboBox
     {
         var g = e.Graphics;
 
-        var greyPen = new Pen(Enabled ? BackColor : SystemColors.Control, 2);
+        using var greyPen = new Pen(Enabled ? BackColor : SystemColors.Control, 2);
         var rect = new Rectangle(2, 2, Width - 3, Height - 3);
         using (var backgroundBrush = new SolidBrush(Enabled ? BackColor : Color.FromArgb(240, 240, 240)))
             g.FillRectangle(backgroundBrush, rect);
@@ -37,7 +37,7 @@ public class NiceComboBox : ComboBox
         rect.Width -= DropDownButtonWidth;
         using (var brush = new SolidBrush(ForeColor))
         {
-            var verticalAlignment = new StringFormat();
+            using var verticalAlignment = new StringFormat();
             verticalAlignment.LineAlignment = StringAlignment.Center;
             verticalAlignment.FormatFlags |= StringFormatFlags.NoWrap;
             verticalAlignment.Trimming = StringTrimming.EllipsisCharacter;
@@ -124,7 +124,7 @@ public class NiceComboBox : ComboBox
         int temp = 0;
         foreach (var s in Items)
         {
-            temp = TextRenderer.MeasureText(s.ToString(), Font).Width;
+            temp = TextRenderer.MeasureText(GetItemText(s), Font).Width;
             if (temp > maw)
                 maw = temp;
         }
