@@ -21,6 +21,7 @@ public class NumericEditControl : TextBox, INumericEditControl
     private decimal _maximum = Decimal.MaxValue;
     private bool m_suppressTextChange;
     private decimal _value;
+    private bool _isNull;
     private object _unit;
 
     public event EventHandler ValueChanged;
@@ -32,7 +33,7 @@ public class NumericEditControl : TextBox, INumericEditControl
     object IEditControl.Value
     {
         get => Value;
-        set => Value = (decimal)value;
+        set => Value = value == null || value is DBNull ? null : (decimal?)value;
     }
 
     public decimal Increment
@@ -102,12 +103,14 @@ public class NumericEditControl : TextBox, INumericEditControl
     }
     public decimal? Value
     {
-        get => _value;
+        get => _isNull ? null : _value;
         set
         {
+            var isNull = AllowNull && value == null;
             value = CorrectNumber(value ?? Minimum);
-            if (_value != value)
+            if (_value != value || _isNull != isNull)
             {
+                _isNull = isNull;
                 _value = (decimal)value;
                 OnValueChanged(EventArgs.Empty);
             }
@@ -152,7 +155,7 @@ public class NumericEditControl : TextBox, INumericEditControl
         try
         {
             m_suppressTextChange = true;
-            var s = GetNumberText(Value ?? Minimum, ignoreThousandsSeparator);
+            var s = Value.HasValue ? GetNumberText(Value.Value, ignoreThousandsSeparator) : String.Empty;
             if (s != Text)
                 Text = s;
         }
@@ -167,8 +170,9 @@ public class NumericEditControl : TextBox, INumericEditControl
         if (DataHelper.TryParse(Text, out num))
         {
             num = CorrectNumber(num);
-            if (_value != num)
+            if (_value != num || _isNull)
             {
+                _isNull = false;
                 _value = (decimal)num;
                 OnValueChanged(EventArgs.Empty);
             }
