@@ -25,7 +25,7 @@ namespace FenraNix.UI.WinForms.Controls.Editors
         object IEditControl.Value
         {
             get => Value;
-            set => Value = (TimeSpan)value;
+            set => Value = (TimeSpan?)value;
         }
 
         [Category("Appearance")]
@@ -299,7 +299,10 @@ namespace FenraNix.UI.WinForms.Controls.Editors
             var dTBtnHeight = TB_Hours.Height - 13;
             var height = 21 + dTBtnHeight;
             if (height != Height)
-                this.MaximumSize = this.MinimumSize = this.Size = new Size(0, height);
+            {
+                this.MaximumSize = this.MinimumSize = new Size(0, height);
+                this.Size = new Size(Width, height);
+            }
         }
     }
 }
