@@ -98,7 +98,7 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
                 {
                     FillLine(i - 1);
 
-                    y += ps.Height;
+                    y += height;
                     lineWidth = 0;
                     lineStartIndex = i;
                 }
