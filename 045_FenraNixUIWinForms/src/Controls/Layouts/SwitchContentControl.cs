@@ -99,7 +99,7 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
 
         #region ILayout
 
-        public IList GetChildren() => Controls;
+        public IList GetChildren() => (IList)_children;
 
         /// <summary>
         /// The layout info is a bool that is true only for the active child, and InsertChild reads
@@ -123,6 +123,10 @@ namespace FenraNix.UI.WinForms.Controls.Layouts
             // active.
             if (ActiveChild == child)
                 ActiveChild = _children.FirstOrDefault();
+
+            var control = WinFormsControlManager.GetAsControl(child);
+            if (control != null && Controls.Contains(control))
+                Controls.Remove(control);
 
             return true;
         }
