@@ -60,7 +60,7 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                 if (_stateStyleProvider != value)
                 {
                     _stateStyleProvider = value;
-                    Invalidate();
+                    View.Invalidate();
                 }
             }
         }
@@ -168,8 +168,10 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                         return;
 
                     var row = View.Rows[value];
+                    var cell = row.IsNewRow ? null : row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
+                    if (cell != null)
+                        View.CurrentCell = cell;
                     row.Selected = true;
-
                     if (row.Cells.Count > 0)
                         row.Cells[0].Selected = true;
 
@@ -513,7 +515,11 @@ namespace FenraNix.UI.WinForms.Controls.Lists
             {
                 var menu = ItemMenu?.Items;
                 if (menu != null)
-                    UIAppContext.Current.ShowContextMenuAsync(((object)this, e.Location), menu);
+                {
+                    var cellBounds = View.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+                    var location = PointToClient(View.PointToScreen(new Point(cellBounds.X + e.X, cellBounds.Y + e.Y)));
+                    UIAppContext.Current.ShowContextMenuAsync(((object)this, location), menu);
+                }
             }
         }
         private void View_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
@@ -572,7 +578,7 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                 return;
 
             var color = WinFormsTypesConverter.ToColor(provider.GetDataStateColor(source), Color.Empty);
-            e.CellStyle.BackColor = color;
+            e.CellStyle.BackColor = color.IsEmpty ? Color.White : color;
         }
         private void View_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
