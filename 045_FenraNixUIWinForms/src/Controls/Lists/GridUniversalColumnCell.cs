@@ -194,7 +194,7 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                 // Floating and decimal values are painted with three decimal places, e.g. 2.5
                 // becomes "2.500".
                 if (value is float || value is double || value is decimal)
-                    value = string.Format("{0:0.000}", value);
+                    formattedValue = string.Format("{0:0.000}", value);
 
                 base.Paint(graphics, clipBounds, cellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts);
             }
