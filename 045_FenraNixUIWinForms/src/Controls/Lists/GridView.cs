@@ -110,6 +110,9 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                         return;
 
                     var row = View.Rows[value];
+                    var currentCell = row.IsNewRow ? null : row.Cells.Cast<DataGridViewCell>().FirstOrDefault(c => c.Visible);
+                    if (currentCell != null)
+                        View.CurrentCell = currentCell;
                     row.Selected = true;
                     // Selecting the first cell as well keeps cell-select modes in step, since a
                     // row-only selection does not show there.
@@ -265,7 +268,11 @@ namespace FenraNix.UI.WinForms.Controls.Lists
             {
                 var itemMenu = Owner.ItemMenu?.Items;
                 if (itemMenu != null)
-                    UIAppContext.Current.ShowContextMenuAsync(((object)Owner, e.Location), itemMenu);
+                {
+                    var cellBounds = View.GetCellDisplayRectangle(e.ColumnIndex, e.RowIndex, false);
+                    var location = Owner.PointToClient(View.PointToScreen(new System.Drawing.Point(cellBounds.X + e.X, cellBounds.Y + e.Y)));
+                    UIAppContext.Current.ShowContextMenuAsync(((object)Owner, location), itemMenu);
+                }
             }
         }
         private void View_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
@@ -319,9 +326,9 @@ namespace FenraNix.UI.WinForms.Controls.Lists
             if (dataStateColorProvider == null || row == null)
                 return;
 
-            // When the provider gives no colour, Color.Empty is set as the cell background.
+            // When the provider gives no colour, the cell keeps the white set above.
             var color = WinFormsTypesConverter.ToColor(dataStateColorProvider.GetDataStateColor(row), System.Drawing.Color.Empty);
-            e.CellStyle.BackColor = color;
+            e.CellStyle.BackColor = color.IsEmpty ? System.Drawing.Color.White : color;
         }
         private void View_RowPostPaint(object? sender, DataGridViewRowPostPaintEventArgs e)
         {
