@@ -63,7 +63,10 @@ namespace FenraNix.UI.WinForms.Controls.Menus
 			var visibleCount0 = Controls.Count > 0 ? Controls.Cast<Control>().Count(x => x.Visible) : 0;
 	        try
 	        {
+		        var oldControls = Controls.Cast<Control>().ToArray();
 		        Controls.Clear();
+		        foreach (var oldControl in oldControls)
+			        oldControl.Dispose();
 
 				if (controller.MoreItems.Count > 0)
 		        {
