@@ -150,7 +150,7 @@ namespace FenraNix.UI.WinForms.Controls.Navigations
 				return;
 
 			using var stringFormat = GetStringFormat();
-			var graphics = CreateGraphics();
+			using var graphics = CreateGraphics();
 
 			// Measure
 			var items = new List<Tuple<CrumbBarItem, Size>>();
