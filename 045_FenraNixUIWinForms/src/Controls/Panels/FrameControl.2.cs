@@ -134,6 +134,8 @@ public partial class FrameControl : Panel, IFrameControl
             e.Graphics.DrawLine(pen, rectangle.Left, rectangle.Top, rectangle.Left, rectangle.Bottom);
         if (CanDrawSite(FrameControlEdge.Right))
             e.Graphics.DrawLine(pen, rectangle.Right, rectangle.Top, rectangle.Right, rectangle.Bottom);
+
+        base.OnPaint(e);
     }
 
 
