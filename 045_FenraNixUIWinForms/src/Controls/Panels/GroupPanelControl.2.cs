@@ -180,7 +180,7 @@ public partial class GroupPanelControl : Panel, IGroupPanelControl
             }
         }
     }
-    [DefaultValue(true)]
+    [DefaultValue(false)]
     public bool FullHeaderWidth
     {
         get => _fullHeaderWidth;
@@ -282,7 +282,7 @@ public partial class GroupPanelControl : Panel, IGroupPanelControl
     }
     protected override void OnPaint(PaintEventArgs e)
     {
-        var stringFormat = new StringFormat();
+        using var stringFormat = new StringFormat();
         stringFormat.Alignment = HeadStringAlignment;
         stringFormat.LineAlignment = StringAlignment.Center;
         stringFormat.Trimming = StringTrimming.EllipsisCharacter;
@@ -339,7 +339,8 @@ public partial class GroupPanelControl : Panel, IGroupPanelControl
                     else
                         border.AddRectangle(new Rectangle(rectangle.X, rectangle.Y, rectangle.Width - 1, rectangle.Height));
 
-                    e.Graphics.FillPath(new LinearGradientBrush(rectangle, HeadFillColorTop, HeadFillColorBottom, LinearGradientMode.Vertical), border);
+                    using (var headBrush = new LinearGradientBrush(rectangle, HeadFillColorTop, HeadFillColorBottom, LinearGradientMode.Vertical))
+                        e.Graphics.FillPath(headBrush, border);
 
                     var dataStateColor = WinFormsTypesConverter.ToColor(DataStateColor, Color.Empty);
                     // The data-state colour is a 2 px bar along the bottom of the header, drawn
@@ -351,7 +352,8 @@ public partial class GroupPanelControl : Panel, IGroupPanelControl
                         e.Graphics.FillRectangle(brush, new Rectangle(rectangle.Left + 1, rectangle.Bottom - 2, rectangle.Width - 2, 2));
                     }
 
-                    e.Graphics.DrawPath(new Pen(BorderColor), border);
+                    using (var borderPen = new Pen(BorderColor))
+                        e.Graphics.DrawPath(borderPen, border);
                 }
             }
 
@@ -360,15 +362,18 @@ public partial class GroupPanelControl : Panel, IGroupPanelControl
             var headFont = ShowBorder ? new Font(HeadFont, HeadFont.Style) : new(Font, FontStyle.Bold);
             using (headFont)
             {
-                e.Graphics.DrawString(Text, headFont, new SolidBrush(HeadFontColor), new Rectangle(rectangle.X + padding, rectangle.Y, rectangle.Width - 2 * padding, rectangle.Height), stringFormat);
+                using var textBrush = new SolidBrush(HeadFontColor);
+                e.Graphics.DrawString(Text, headFont, textBrush, new Rectangle(rectangle.X + padding, rectangle.Y, rectangle.Width - 2 * padding, rectangle.Height), stringFormat);
             }
         }
 
         // The body frame starts at HeadHeight, so its top line sits directly under the header tab.
         if (ShowBorder)
         {
-            e.Graphics.FillRectangle(new SolidBrush(BackgroundColor), 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
-            e.Graphics.DrawRectangle(new Pen(BorderColor), 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
+            using var backgroundBrush = new SolidBrush(BackgroundColor);
+            using var framePen = new Pen(BorderColor);
+            e.Graphics.FillRectangle(backgroundBrush, 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
+            e.Graphics.DrawRectangle(framePen, 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
         }
     }
 }
