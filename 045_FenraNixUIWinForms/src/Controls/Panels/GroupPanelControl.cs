@@ -368,7 +368,10 @@ namespace FenraNix.UI.WinForms.Controls.Panels
                         }
                         
 
-                        e.Graphics.FillPath(new LinearGradientBrush(headRect, HeadFillColorTop, HeadFillColorBottom, LinearGradientMode.Vertical), path);
+                        using (var headBrush = new LinearGradientBrush(headRect, HeadFillColorTop, HeadFillColorBottom, LinearGradientMode.Vertical))
+                        {
+                            e.Graphics.FillPath(headBrush, path);
+                        }
 
                         var c = WinFormsTypesConverter.ToColor(DataStateColor, Color.Empty);
                         // The status strip is 2 pixels high along the header bottom, inset 1 pixel
@@ -382,7 +385,10 @@ namespace FenraNix.UI.WinForms.Controls.Panels
                             }
                         }
 
-                        e.Graphics.DrawPath(new Pen(BorderColor), path);
+                        using (var pen = new Pen(BorderColor))
+                        {
+                            e.Graphics.DrawPath(pen, path);
+                        }
                     }
 
                 }
@@ -392,8 +398,9 @@ namespace FenraNix.UI.WinForms.Controls.Panels
                 var padding = ShowBorder ? 5 : 1;
                 var font = ShowBorder ? new Font(HeadFont, HeadFont.Style) : new Font(Font, FontStyle.Bold);
                 using (font)
+                using (var textBrush = new SolidBrush(HeadFontColor))
                 {
-                    e.Graphics.DrawString(Text, font, new SolidBrush(HeadFontColor),
+                    e.Graphics.DrawString(Text, font, textBrush,
                         new RectangleF(headRect.X + padding, headRect.Y, headRect.Width - 2 * padding, headRect.Height), alignment);
                 }
             }
@@ -403,9 +410,15 @@ namespace FenraNix.UI.WinForms.Controls.Panels
             {
                 // The body fill and frame begin at HeadHeight, so they butt against the header's
                 // bottom edge; the -1 keeps the right and bottom lines visible.
-                e.Graphics.FillRectangle(new SolidBrush(BackgroundColor), 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
-                e.Graphics.DrawRectangle(new Pen(BorderColor), 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
+                using (var bodyBrush = new SolidBrush(BackgroundColor))
+                using (var framePen = new Pen(BorderColor))
+                {
+                    e.Graphics.FillRectangle(bodyBrush, 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
+                    e.Graphics.DrawRectangle(framePen, 0, HeadHeight, Width - 1, Height - HeadHeight - 1);
+                }
             }
+
+            alignment.Dispose();
         }
     }
 }
