@@ -19,6 +19,14 @@ namespace FenraNix.UI.WinForms.Controls.Panels
             Padding = new System.Windows.Forms.Padding(1, 21, 1, 1);
         }
         
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                HeadFont.Dispose();
+
+            base.Dispose(disposing);
+        }
+
         protected override int GetHeaderHeight(Page page)
         {
             if (page != ActivePanel)
