@@ -17,6 +17,7 @@ namespace FenraNix.UI.WinForms.Controls.TreeDesigners
         protected internal override void OnChildCollectionChanged()
         {
             base.OnChildCollectionChanged();
+            Layout.NeedRecalculateSize();
             NeedPerformLayout();
         }
 
