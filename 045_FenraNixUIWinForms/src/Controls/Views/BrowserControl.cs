@@ -24,6 +24,9 @@ namespace FenraNix.UI.WinForms.Controls.Views
                 {
                     _dataSource = value;
                     _selectedItem = value;
+
+                    if (this.IsHandleCreated)
+                        RecreateGridView();
                 }
             }
         }
