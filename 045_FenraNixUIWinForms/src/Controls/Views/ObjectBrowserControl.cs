@@ -78,7 +78,10 @@ public class ObjectBrowserControl : UserControl, IObjectBrowserControl
     protected override void OnHandleCreated(EventArgs e)
     {
         base.OnHandleCreated(e);
-        CreateListControl();
+        if (_grid == null)
+            CreateListControl();
+        else
+            RefreshDataSource();
     }
 
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
@@ -87,7 +90,7 @@ public class ObjectBrowserControl : UserControl, IObjectBrowserControl
         {
             // F3 only opens a window when the focused row wraps a node with a non-null value; any
             // other key, or F3 on an empty row, goes to the base handler.
-            if (((IControlWithFocusedItem)_grid).FocusedItem is DataSourceItem { Value: { } node })
+            if (((IControlWithFocusedItem)_grid).FocusedItem is DataSourceItem { ObjectValue: { } node })
             {
                 // The window is opened through a post rather than from inside key processing, and
                 // returning true keeps F3 from reaching other handlers.
@@ -205,6 +208,8 @@ public class ObjectBrowserControl : UserControl, IObjectBrowserControl
         public string Name => m_objectNode.Name;
 
         public string Value => m_objectNode.Value?.ToString();
+
+        internal object ObjectValue => m_objectNode.Value;
 
         /// <summary>
         /// Shows one type when declared and runtime types match; otherwise the runtime type comes
