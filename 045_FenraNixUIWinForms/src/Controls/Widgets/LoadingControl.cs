@@ -85,7 +85,7 @@ namespace FenraNix.UI.WinForms.Controls.Widgets
             if (Loading)
             {
                 PB_Loading.Location = new System.Drawing.Point(Math.Max(0, (Width - PB_Loading.Width) / 2), Math.Max(0, (Height - PB_Loading.Height - (hasText ? L_Status.Font.Height + 12 : 0)) / 2));
-                top += PB_Loading.Bottom + 10;
+                top = PB_Loading.Bottom + 10;
             }
             if (hasText)
             {
