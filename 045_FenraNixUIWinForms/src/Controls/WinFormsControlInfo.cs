@@ -309,7 +309,7 @@ namespace FenraNix.UI.WinForms.Controls
             }
 
             if (Control.IsHandleCreated)
-                Control.Select();
+                Created(Control, EventArgs.Empty);
             else
                 Control.HandleCreated += Created;
         }
