@@ -125,14 +125,16 @@ namespace FenraNix.UI.WinForms.Controls
         }
         public override void RestoreFocusState(object container, IViewFocusState focusState)
         {
-            if (!(focusState is FocusState fs))
+            if (focusState == null)
                 return;
 
+            var fs = focusState as FocusState;
             var c = GetAsControl(container);
             var control = (Control)null;
-            if (c.Contains(fs.Control))
-                control = fs.Control;
-            else if (!string.IsNullOrEmpty(fs.ControlName))
+            var stateControl = GetAsControl(focusState.Control);
+            if (stateControl != null && c.Contains(stateControl))
+                control = stateControl;
+            else if (fs != null && !string.IsNullOrEmpty(fs.ControlName))
                 control = c.Controls.Find(fs.ControlName, true).FirstOrDefault();
 
             if (control != null)
