@@ -112,15 +112,13 @@ namespace FenraNix.UI.WinForms.Drawing
         public static string CreateHtmlImageSourceString(Image image)
         {
             var source = new StringBuilder();
-            // The prefix always says PNG, but the bytes are written in the image's own RawFormat,
-            // which may be another format.
+            // The prefix says PNG, and the bytes are always written as PNG to match it.
             source.Append("data:image/png;base64,");
 
             using (var stream = new MemoryStream())
             {
-                // Saving with RawFormat needs an encoder for that format, which an image created
-                // in memory may not have.
-                image.Save(stream, image.RawFormat);
+                // PNG has an encoder even for an image created in memory.
+                image.Save(stream, ImageFormat.Png);
                 source.Append(Convert.ToBase64String(stream.ToArray()));
             }
 
@@ -167,10 +165,10 @@ namespace FenraNix.UI.WinForms.Drawing
                     imageRectangle.Width = (int)(imageSize.Width * ratio);
                     imageRectangle.Height = (int)(imageSize.Height * ratio);
 
-                    // This position is relative to the client origin, because clientRectangle.X
-                    // and Y are not added.
-                    imageRectangle.X = (clientRectangle.Width - imageRectangle.Width) / 2;
-                    imageRectangle.Y = (clientRectangle.Height - imageRectangle.Height) / 2;
+                    // This position is offset from the client origin, because clientRectangle.X
+                    // and Y are added.
+                    imageRectangle.X = clientRectangle.X + (clientRectangle.Width - imageRectangle.Width) / 2;
+                    imageRectangle.Y = clientRectangle.Y + (clientRectangle.Height - imageRectangle.Height) / 2;
 
                     break;
                 }
@@ -183,8 +181,8 @@ namespace FenraNix.UI.WinForms.Drawing
                     imageRectangle.Width = (int)(imageSize.Width * ratio);
                     imageRectangle.Height = (int)(imageSize.Height * ratio);
 
-                    imageRectangle.X = (clientRectangle.Width - imageRectangle.Width) / 2;
-                    imageRectangle.Y = (clientRectangle.Height - imageRectangle.Height) / 2;
+                    imageRectangle.X = clientRectangle.X + (clientRectangle.Width - imageRectangle.Width) / 2;
+                    imageRectangle.Y = clientRectangle.Y + (clientRectangle.Height - imageRectangle.Height) / 2;
 
                     break;
                 }
@@ -214,8 +212,8 @@ namespace FenraNix.UI.WinForms.Drawing
         {
             var size = ImageScale(image.Width, image.Height, maxWidth, maxHeight);
             // Truncating to int can give 0 for extreme aspect ratios, and new Bitmap rejects a
-            // width or height of 0.
-            return ResizeImage(image, (int)size.Width, (int)size.Height);
+            // width or height of 0, so each side is kept at 1 or more.
+            return ResizeImage(image, Math.Max(1, (int)size.Width), Math.Max(1, (int)size.Height));
         }
         public static Bitmap ResizeImage(Image image, int width, int height)
         {
