@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using FenraNix.UI.Drawing;
 using FenraNix.Utils;
 
@@ -100,17 +101,18 @@ namespace FenraNix.UI.WinForms.Drawing
                 using (var data = new MemoryStream())
                 {
                     fontStream.CopyTo(data);
-                    // The font is copied into managed memory so it can be pinned for
-                    // AddMemoryFont.
+                    // The font is copied into managed memory so it can be copied on to
+                    // unmanaged memory for AddMemoryFont.
                     fontData = data.ToArray();
                 }
 
                 unsafe
                 {
-                    // The buffer is pinned only for this call, so the collection must not depend
-                    // on that memory staying at this address afterwards.
-                    fixed (byte* fontPtr = fontData)
-                        s_fonts.AddMemoryFont(new IntPtr(fontPtr), fontData.Length);
+                    // The collection keeps reading this memory, so it is unmanaged and stays
+                    // allocated for as long as the collection lives.
+                    var fontPtr = Marshal.AllocCoTaskMem(fontData.Length);
+                    Marshal.Copy(fontData, 0, fontPtr, fontData.Length);
+                    s_fonts.AddMemoryFont(fontPtr, fontData.Length);
                 }
 
                 // Throws when the loaded font's family name differs from fontName.
