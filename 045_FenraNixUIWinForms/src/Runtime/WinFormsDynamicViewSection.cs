@@ -261,7 +261,7 @@ namespace FenraNix.UI.WinForms.Runtime
                 for (var i = 0; i < _resumeControls.Count; i++)
                 {
                     var item = _resumeControls[i];
-                    WinFormsControlManager.Default.ResumeLayout(item, i > l);
+                    WinFormsControlManager.Default.ResumeLayout(item, i < l);
                 }
             }
             void ClearResumeControls()
