@@ -59,7 +59,7 @@ namespace FenraNix.UI.WinForms.Threading
           Plan.ProgressChanged += Plan_ProgressChanged;
 
         m_status = BackgroundPlanExecutorStatus.Executing;
-        m_dispatcher = SynchronizationContext.Current;
+        m_dispatcher = SynchronizationContext.Current ?? new SynchronizationContext();
         m_backgroundTaskToken = new CancellationTokenSource();
         var backgroundToken = m_backgroundTaskToken.Token;
 
