@@ -210,7 +210,7 @@ namespace FenraNix.UI.WinForms.Utils
 
                     foreach (var item in (IEnumerable)value)
                     {
-                        var itemClone = TryCloneObject(item);
+                        dynamic itemClone = TryCloneObject(item);
                         clone.Add(itemClone);
                     }
 
