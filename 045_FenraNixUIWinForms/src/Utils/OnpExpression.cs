@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace FenraNix.UI.WinForms.Utils
 {
@@ -77,7 +78,7 @@ namespace FenraNix.UI.WinForms.Utils
       }
 
       var lastArg = ParseToArgument(word);
-      if (lastArg is null)
+      if (lastArg is null && (exp.m_items.Count == 0 || !string.IsNullOrEmpty(word)))
         return null;
 
       exp.AddArgument(lastArg);
@@ -160,7 +161,7 @@ namespace FenraNix.UI.WinForms.Utils
       if (value == ";")
         return OnpSpecialAgrumentType.Separator;
 
-      if (decimal.TryParse(value.Replace('.', ','), out var dec) || decimal.TryParse(value.Replace(',', '.'), out dec))
+      if (decimal.TryParse(value.Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out var dec))
         return dec;
 
       return OnpExpressionOperator<T>.GetOperator(value);
