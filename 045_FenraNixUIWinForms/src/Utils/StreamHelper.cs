@@ -23,7 +23,7 @@ namespace FenraNix.UI.WinForms.Utils
       FenraNix.Utils.Guard.ArgumentNotNullOrEmpty(fileName, nameof(fileName));
 
       var dir = Path.GetDirectoryName(fileName);
-      if (dir != null)
+      if (!string.IsNullOrEmpty(dir))
         Directory.CreateDirectory(dir);
 
       using var stream = File.Create(fileName);
