@@ -227,9 +227,9 @@ namespace FenraNix.UI.WinForms
                 }
                 if (wa.Height < Height)
                 {
-                    // Fitting a too-tall window scales the width by a third of the height ratio,
-                    // so width shrinks more than height.
-                    var ratio = wa.Height / 3.0 / Height;
+                    // Fitting a too-tall window scales the width by the same height ratio, so the
+                    // proportions are kept.
+                    var ratio = (double)wa.Height / Height;
                     bounds.Height = wa.Height;
                     bounds.Width = (int)(bounds.Width * ratio);
                 }
@@ -272,7 +272,10 @@ namespace FenraNix.UI.WinForms
                     _layout = Controller.CreateLayout();
                     _layout.Calculate();
                     _buttons.Clear();
+                    var oldControls = Controls.Cast<Control>().ToArray();
                     Controls.Clear();
+                    foreach (var control in oldControls)
+                        control.Dispose();
                 }
 
                 var clientSize = ClientSize;
@@ -346,7 +349,11 @@ namespace FenraNix.UI.WinForms
                             if (IsShiftDown)
                                 isUpper = !isUpper;
 
-                            key.Control.Text = isUpper ? key.Text.ToUpper() : key.Text.ToLower();
+                            if (key.Control is VirtualButton button)
+                            {
+                                button.Text2 = isUpper ? key.Text.ToUpper() : key.Text.ToLower();
+                                button.Invalidate();
+                            }
                         }
                     }
                 }
@@ -534,7 +541,10 @@ namespace FenraNix.UI.WinForms
             if (--_layoutSuspended == 0)
             {
                 if (_refreshButtonsPending)
+                {
+                    _refreshButtonsPending = false;
                     RefreshButtons();
+                }
 
                 base.ResumeLayout(false);
                 if (_paintSuspended)
