@@ -26,6 +26,7 @@ namespace FenraNix.UI.WinForms
 
             // Blocks until the box closes. The returned task is therefore already complete.
             box.ShowDialog();
+            box.Dispose();
 
             return Task.CompletedTask;
         }
