@@ -211,7 +211,7 @@ namespace FenraNix.UI.WinForms
         {
             // The collection is cleared unless it already holds exactly this content, so setting
             // the same content again does not remove and re-add it.
-            if (content == null || collection.Count > 1 || (collection.Count == 1 && collection[0] != content))
+            if (content == null || collection.Count > 1 || (collection.Count == 1 && collection[0] != (content is IControl ic ? ic.VisualController.Control : content)))
                 collection.Clear();
 
             // A toolkit control is unwrapped to its native Control. Any other content type is not
@@ -302,11 +302,11 @@ namespace FenraNix.UI.WinForms
             if (iconObject?.GetType().IsEnum == true)
                 iconObject = WinFormsPlatform.Instance.EnumIconCache.GetEnumIcon(iconObject);
 
-            // The image is read from the stream while it is still open.
+            // The stream stays open for as long as the image may read from it.
             if (iconObject is byte[] memoryImage)
             {
-                using (var ms = new MemoryStream(memoryImage))
-                    iconObject = Image.FromStream(ms);
+                var ms = new MemoryStream(memoryImage);
+                iconObject = Image.FromStream(ms);
             }
 
             if (iconObject is Image iniconObject)
