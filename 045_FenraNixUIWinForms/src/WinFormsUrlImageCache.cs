@@ -32,7 +32,8 @@ namespace FenraNix.UI.WinForms
                 var dataStr = url.Substring("data:image/png;base64,".Length);
                 try
                 {
-                    using var ms = new MemoryStream(Convert.FromBase64String(dataStr));
+                    // The stream stays open, as the image reads from it for its whole lifetime.
+                    var ms = new MemoryStream(Convert.FromBase64String(dataStr));
                     return (Bitmap)Image.FromStream(ms);
                 }
                 catch
@@ -42,7 +43,7 @@ namespace FenraNix.UI.WinForms
             }
             else if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ||
                      url.StartsWith(@"file:\\", StringComparison.OrdinalIgnoreCase)
-                        ? File.Exists(url = url.Substring(7))
+                        ? File.Exists(url = StripFilePrefix(url))
                         : (!url.Contains(':') && File.Exists(url)))
             {
                 try
@@ -62,7 +63,11 @@ namespace FenraNix.UI.WinForms
                 using var webResponse = WebRequest.Create(url).GetResponse();
                 using var stream = webResponse.GetResponseStream();
 
-                image = Image.FromStream(stream);
+                // The image reads from its stream for its whole lifetime, so keep an open copy.
+                var ms = new MemoryStream();
+                stream.CopyTo(ms);
+                ms.Position = 0;
+                image = Image.FromStream(ms);
                 s_images[url] = new WeakReference<Image>(image);
 
                 return image;
@@ -70,6 +75,14 @@ namespace FenraNix.UI.WinForms
             catch { /**/ }
 
             return null;
+        }
+
+        private static string StripFilePrefix(string url)
+        {
+            var path = url.Substring(7);
+            return path.Length > 2 && path[0] == '/' && char.IsLetter(path[1]) && path[2] == ':'
+                ? path.Substring(1)
+                : path;
         }
     }
 }
