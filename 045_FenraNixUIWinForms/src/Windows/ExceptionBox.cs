@@ -33,7 +33,11 @@ namespace FenraNix.UI.WinForms.Windows
             LL_Details.Visible = ShowDetails != null;
             LL_Link.Visible = LinkClicked != null;
 
-            if (Icon == null)
+            bool hasDefaultIcon;
+            using (var defaultForm = new Form())
+                hasDefaultIcon = ReferenceEquals(Icon, defaultForm.Icon);
+
+            if (hasDefaultIcon && Assembly.GetEntryAssembly() != null)
             {
                 var assemblyIcon = Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);
                 if (assemblyIcon != null)
