@@ -99,7 +99,10 @@ namespace FenraNix.UI.WinForms.Windows
                     if (!size.IsEmpty)
                     {
                         if (WinFormsSettings.Current.RestoreWindowPosition)
+                        {
+                            Form.StartPosition = FormStartPosition.Manual;
                             Form.SetBounds(location.X, location.Y, size.Width, size.Height);
+                        }
                         else
                             Form.Size = size;
                         HasWindowSize = true;
