@@ -130,7 +130,8 @@ namespace FenraNix.UI.WinForms.Windows
                 for (var i = 0; i < _synchManager.TopItems.Count; i++)
                 {
                     // Items are taken last to first because the panel flows right to left, so the
-                    // first item ends up rightmost.
+                    // items read in order from the left; the first items are the ones that do not
+                    // fit, which the synch manager's skip moves to the "more" items.
                     var ii = _synchManager.TopItems.Count - i - 1;
                     var item = _synchManager.TopItems[ii];
 
@@ -159,6 +160,8 @@ namespace FenraNix.UI.WinForms.Windows
                     if (r - iw < 0)
                     {
                         more = iw - r;
+                        if (attach)
+                            c.Dispose();
                         break;
                     }
 
@@ -169,21 +172,28 @@ namespace FenraNix.UI.WinForms.Windows
                 }
 
                 // This width range is kept while the current layout is still valid. Example:
-                // w=600, r=40 and an overflow of 30 give a range of 560 to 630.
+                // w=600, r=40 and an overflow of 30 give a range of 560 to 629.
                 _minWidth = w - r;
-                _maxWidth = more > 0 ? w + more : int.MaxValue;
+                _maxWidth = more > 0 ? w + more - 1 : int.MaxValue;
                 _topButtonsSkipped = _synchManager.TopItems.Count - topButtonsUsed;
 
 
                 // Reset more items button and remove not used buttons
                 while (_rightButtonsContainer.Controls.Count > topButtonsUsed)
+                {
+                    var unused = _rightButtonsContainer.Controls[_rightButtonsContainer.Controls.Count - 1];
                     _rightButtonsContainer.Controls.RemoveAt(_rightButtonsContainer.Controls.Count - 1);
+                    unused.Dispose();
+                }
 
                 // The "functions" button is shown only when something is left over; once created,
                 // it is kept and not rebuilt.
                 if (_synchManager.MoreItems.Count == 0 && _synchManager.TopItems.Count - topButtonsUsed == 0)
                 {
+                    var unusedMore = _leftButtonsContainer.Controls.Cast<Control>().ToArray();
                     _leftButtonsContainer.Controls.Clear();
+                    foreach (var unused in unusedMore)
+                        unused.Dispose();
                 }
                 else if (_leftButtonsContainer.Controls.Count == 0)
                 {
