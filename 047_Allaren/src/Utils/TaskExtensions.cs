@@ -15,7 +15,8 @@ namespace Allaren.Utils
 
             await task.ConfigureAwait(false);
 
-            if (!task.GetType().IsGenericType)
+            if (!task.GetType().IsGenericType
+                || task.GetType().GetProperty("Result")?.PropertyType.Name == "VoidTaskResult")
                 return null;
 
             return task.GetType().GetProperty("Result").GetValue(task);
