@@ -87,7 +87,7 @@ namespace z64tool {
                 Console.WriteLine(x.Message);
             }
 
-            return 1;
+            return 0;
         }
 
         static int Decrypt(string inFileName, string outDir, bool deleteSrcFile, string pNewExt) {
@@ -115,11 +115,12 @@ namespace z64tool {
                             Console.Out.WriteLine("Wypakowywanie: {0}", sFileName);
                             // FileMode.Create truncates an existing file of the same name instead
                             // of failing.
-                            FileStream fs = new FileStream(outDir + "\\" + sFileName, FileMode.Create);
-                            e.Extract(fs);
+                            using (FileStream fs = new FileStream(outDir + "\\" + sFileName, FileMode.Create)) {
+                                e.Extract(fs);
 
-                            fs.Flush();
-                            fs.Close();
+                                fs.Flush();
+                                fs.Close();
+                            }
                         }
                     }
                 }
@@ -188,6 +189,7 @@ namespace z64tool {
             string[] files;
             try {
                 string directory = Path.GetDirectoryName(sSrc);
+                if (directory == "") directory = ".";
                 string pattern = Path.GetFileName(sSrc);
                 // The file name part may hold the wildcards * and ?; the search covers only that
                 // one directory, with no subfolders.
