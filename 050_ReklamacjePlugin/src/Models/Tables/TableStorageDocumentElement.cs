@@ -18,8 +18,8 @@ namespace ReklamacjePlugin.Models.Tables
         protected sealed override TableBatch GetRefBatch(ITranselem docElem)
         {
             // For storage documents the referenced batch is the PartiaRef of the item's own batch.
-            // Partia must be set, because only docElem is null-checked.
-            var refBatch = docElem?.Partia.PartiaRef;
+            // Items without an assigned batch have no referenced batch.
+            var refBatch = docElem?.Partia?.PartiaRef;
             return refBatch != null ? new TableBatch(refBatch) : null;
         }
 
