@@ -72,10 +72,10 @@ namespace ReklamacjePlugin.UI.VM
         {
             // The owner is built once and cached. Replacing ComplaintElementDt later does not
             // change which owner attachments are loaded or added for.
-            if (_attachmentOwner == null && ComplaintElementDt != null)
+            if (_attachmentOwner == null && ComplaintElementDt != null && ComplaintElementDt.ID != 0)
                 _attachmentOwner = new TIDDTO { DataType = TypDanychRekordu.PozycjaReklamacji, ID = ComplaintElementDt.ID };
 
-            // Throws only when no owner could be built, that is, when ComplaintElementDt is null.
+            // Throws only when no owner could be built, that is, when ComplaintElementDt is null or has no ID yet.
             return _attachmentOwner ?? throw new Exception(AllarenLocalizerExtensions._TX("Pozycja nie ma jeszcze ID! Zapisz pozycje."));
         }
 
@@ -104,6 +104,7 @@ namespace ReklamacjePlugin.UI.VM
                 UseShellExecute = true,
             };
             fileopener.Start();
+            fileopener.Dispose();
         }
         
         /// <summary>
@@ -157,9 +158,9 @@ namespace ReklamacjePlugin.UI.VM
         [UIIcon(typeof(AllarenIcons), nameof(AllarenIcons.Refresh))]
         public void RefreshAttachments()
         {
-            // Returning early keeps GetAttachmentOwner from throwing while no complaint element is
+            // Returning early keeps GetAttachmentOwner from throwing while no saved complaint element is
             // set.
-            if (ComplaintElementDt == null)
+            if (ComplaintElementDt == null || ComplaintElementDt.ID == 0)
                 return;
 
             var attachmentOwner = GetAttachmentOwner();
