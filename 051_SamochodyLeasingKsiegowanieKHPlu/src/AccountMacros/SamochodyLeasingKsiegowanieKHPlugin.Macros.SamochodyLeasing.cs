@@ -62,6 +62,7 @@ namespace SamochodyLeasingKsiegowanieKHPlugin.AccountMacros
                 // skipped instead of dividing by zero.
                 if (wartoscTowaru == 0)
                     continue;
+                limit = Math.Min(limit, wartoscTowaru);
 
                 var wartoscKosztuNetto = tr.WartoscNettoWalutaDok;
 
