@@ -35,6 +35,9 @@ namespace SamochodyLeasingKsiegowanieKHPlugin.Helpers
             var mvLeasingPrvUseMV = mvfields.FirstOrDefault(mv => mv.VariableName.Equals(mvLeasingPrvUseVarName));
             var mvLeasingValueMV = mvfields.FirstOrDefault(mv => mv.VariableName.Equals(mvLeasingValueVarName));
 
+            if (mvLeasingOnMV == null || mvLeasingPrvUseMV == null || mvLeasingValueMV == null)
+                return 0;
+
             var q = new SqlQuerySelect();
             var twmv = q.From.Add("mvv.tg_towary_mv", "twmv");
 
