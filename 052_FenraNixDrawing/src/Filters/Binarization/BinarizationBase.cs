@@ -20,9 +20,9 @@ namespace FenraNix.Drawing.Filters.Binarization
 
             int total = bitmap.Width * bitmap.Height;
             // Level 0 adds nothing to the weighted sum, so the loop starts at 1.
-            int sum = 0;
+            long sum = 0;
             for (int t = 1; t < 256; t++)
-                sum += t * histogram[t];
+                sum += (long)t * histogram[t];
 
             float sumB = 0;
             float wF, mF, mB, varBetween, varMax = 0;
@@ -41,7 +41,7 @@ namespace FenraNix.Drawing.Filters.Binarization
                 if (wF == 0)
                     break;
 
-                sumB += t * histogram[t];
+                sumB += (long)t * histogram[t];
                 mF = (sum - sumB) / wF;
                 mB = sumB / w;
                 varBetween = w * wF * (float)Math.Pow(mB - mF, 2.0);
