@@ -40,7 +40,7 @@ namespace FenraNix.Drawing.Filters.Histogram
             double sum = -minPx;
             for (int i = 0; i <= 255; i++)
             {
-                lut[i] = Round(factor * (i + sum));
+                lut[i] = maxPx == minPx ? (byte)i : Round(factor * (i + sum));
             }
 
             return lut;
