@@ -104,10 +104,10 @@ namespace FenraNix.Drawing.Filters.Merge
                 if (o.Blue > max.Blue) max.Blue = o.Blue;
             }
 
-            // If a channel is constant, its range is 0 and the float division gives NaN.
-            var sr = max.Red - min.Red;
-            var sg = max.Green - min.Green;
-            var sb = max.Blue - min.Blue;
+            // If a channel is constant, a range of 1 is used so that channel maps to 0.
+            var sr = max.Red > min.Red ? max.Red - min.Red : 1f;
+            var sg = max.Green > min.Green ? max.Green - min.Green : 1f;
+            var sb = max.Blue > min.Blue ? max.Blue - min.Blue : 1f;
 
             for (var i = 0; i < results.Length; i++)
             {
