@@ -79,9 +79,9 @@ namespace FenraNix.Drawing.Filters.Morphology
             m_structuralElement = new Int16[Count];
             for (var i = 0; i < Count; i++)
             {
-                // Index i maps to row i % Size and column i / Size, which fills the same row-major
+                // Index i maps to column i % Size and row i / Size, which fills the same row-major
                 // layout.
-                var val = structuralElement[i / Size, i % Size];
+                var val = structuralElement[i % Size, i / Size];
 
                 if (val == -1)
                     HasNeutral = true;
