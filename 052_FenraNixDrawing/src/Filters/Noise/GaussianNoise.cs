@@ -24,17 +24,23 @@ namespace FenraNix.Drawing.Filters.Noise
 
         private void Action(ref Rgb px)
         {
-            var random = Random.NextDouble();
+            var random = NextDouble();
             if (random < Probability)
             {
-                var u1 = Random.NextDouble();
-                var u2 = Random.NextDouble();
+                var u1 = NextDouble();
+                var u2 = NextDouble();
                 // Box-Muller transform: two uniform samples give one standard normal sample.
                 var randStdNormal = Math.Sqrt(-2.0 * Math.Log(u1)) * Math.Sin(2.0 * Math.PI * u2);
                 var randNormal = Mean + StandardDeviation * randStdNormal;
 
                 px = new Rgb(px.Blue + randNormal, px.Green + randNormal, px.Red + randNormal);
             }
+        }
+
+        private Double NextDouble()
+        {
+            lock (Random)
+                return Random.NextDouble();
         }
     }
 }
