@@ -11,6 +11,8 @@ namespace FenraNix.Drawing.Filters.Noise
         public Byte Level { get; set; } = 60;
         public Double Probability { get; set; } = 0.3;
 
+        private readonly object _randomLock = new object();
+
         public void Apply(Bitmap<Rgb> bitmap)
         {
             if (Random == null)
@@ -21,11 +23,15 @@ namespace FenraNix.Drawing.Filters.Noise
 
         private void Action(ref Rgb px)
         {
-            var random = Random.NextDouble();
+            double random;
+            lock (_randomLock)
+                random = Random.NextDouble();
             if (random < Probability)
             {
                 // The offset lies in [-Level, Level); e.g. Level 60 gives -60..59.
-                double randomByte = Random.Next(2 * Level) - Level;
+                double randomByte;
+                lock (_randomLock)
+                    randomByte = Random.Next(2 * Level) - Level;
 
                 px = new Rgb(px.Blue + randomByte, px.Green + randomByte, px.Red + randomByte);
             }
