@@ -288,19 +288,20 @@ namespace FenraNix.Drawing
         /// </summary>
         public Rgb FromYCbCr()
         {
-            var red = (byte)(Red + 1.4 * (Blue - 128));
-            var green = (byte)(Red - 0.343 * (Green - 128) - 0.711 * (Blue - 128));
-            var blue = (byte)(Red + 1.765 * (Green - 128));
+            var red = Red + 1.4 * (Blue - 128);
+            var green = Red - 0.343 * (Green - 128) - 0.711 * (Blue - 128);
+            var blue = Red + 1.765 * (Green - 128);
             return new Rgb(red, green, blue);
         }
         public void SetToFromYCbCr()
         {
-            var red = (byte)(Red + 1.4 * (Blue - 128));
-            var green = (byte)(Red - 0.343 * (Green - 128) - 0.711 * (Blue - 128));
-            var blue = (byte)(Red + 1.765 * (Green - 128));
-            Red = red;
-            Green = green;
-            Blue = blue;
+            var red = Red + 1.4 * (Blue - 128);
+            var green = Red - 0.343 * (Green - 128) - 0.711 * (Blue - 128);
+            var blue = Red + 1.765 * (Green - 128);
+            var rgb = new Rgb(red, green, blue);
+            Red = rgb.Red;
+            Green = rgb.Green;
+            Blue = rgb.Blue;
         }
 
         #endregion
