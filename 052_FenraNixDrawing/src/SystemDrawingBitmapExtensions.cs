@@ -82,6 +82,11 @@ namespace FenraNix.Drawing
         {
             var bitmap = new Bitmap(fastBitmap.Width, fastBitmap.Height, PixelFormat.Format8bppIndexed);
 
+            var palette = bitmap.Palette;
+            for (int i = 0; i < palette.Entries.Length; i++)
+                palette.Entries[i] = Color.FromArgb(i, i, i);
+            bitmap.Palette = palette;
+
             // The destination must be disposed before the bitmap is returned, otherwise it stays
             // locked.
             using (var fastDestination = ToFastBitmapGray(bitmap))
@@ -163,9 +168,17 @@ namespace FenraNix.Drawing
 
             var resultBitmap = (Bitmap)bitmap.Clone();
 
-            using (var fastBitmap = ToFastBitmapRgb(resultBitmap, rect))
-                foreach (var filter in filters)
-                    filter.Apply(fastBitmap);
+            try
+            {
+                using (var fastBitmap = ToFastBitmapRgb(resultBitmap, rect))
+                    foreach (var filter in filters)
+                        filter.Apply(fastBitmap);
+            }
+            catch
+            {
+                resultBitmap.Dispose();
+                throw;
+            }
 
             return resultBitmap;
         }
@@ -175,10 +188,18 @@ namespace FenraNix.Drawing
 
             var resultBitmap = (Bitmap)bitmap.Clone();
 
-            using (var fastBitmap = ToFastBitmapRgb(resultBitmap))
-            using (var fastMaskBitmap = ToFastBitmapRgb(maskBitmap))
-                foreach (var filter in filters)
-                    filter.Apply(fastBitmap, fastMaskBitmap);
+            try
+            {
+                using (var fastBitmap = ToFastBitmapRgb(resultBitmap))
+                using (var fastMaskBitmap = ToFastBitmapRgb(maskBitmap))
+                    foreach (var filter in filters)
+                        filter.Apply(fastBitmap, fastMaskBitmap);
+            }
+            catch
+            {
+                resultBitmap.Dispose();
+                throw;
+            }
 
             return resultBitmap;
         }
