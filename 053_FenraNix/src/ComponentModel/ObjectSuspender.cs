@@ -41,18 +41,21 @@ namespace FenraNix.ComponentModel
         public static void ExecuteWhenRelease(Object obj, Action action)
         {
             Data data = null;
-            lock (s_data) data = s_data.TryGetValueDefault(obj);
-            if (data == null)
+            lock (s_data)
             {
-                action();
-                return;
+                data = s_data.TryGetValueDefault(obj);
+                if (data != null)
+                {
+                    if (data.ActionsToExecuteAfterRelease == null)
+                        data.ActionsToExecuteAfterRelease = new List<Action>();
+
+                    if (!data.ActionsToExecuteAfterRelease.Contains(action))
+                        data.ActionsToExecuteAfterRelease.Add(action);
+                    return;
+                }
             }
 
-            if (data.ActionsToExecuteAfterRelease == null)
-                data.ActionsToExecuteAfterRelease = new List<Action>();
-
-            if (!data.ActionsToExecuteAfterRelease.Contains(action))
-                data.ActionsToExecuteAfterRelease.Add(action);
+            action();
         }
 
         #region Remove
