@@ -185,7 +185,7 @@ namespace FenraNix.ComponentModel
 
             // Return changes
             while (m_orginalHistoryPosition > m_currentHistoryPosition)
-                UndoRed(false, false);
+                if (!UndoRed(false, false)) break;
 
             CallStateChange(UndoRedoManagerStateChangeReason.Rollback);
             return true;
@@ -251,7 +251,8 @@ namespace FenraNix.ComponentModel
             foreach (var manager in s_managers)
                 if (manager.m_supportedObjects.Remove(obj))
                 {
-                    IgnoreActionsFor(obj);
+                    if (ignoreObjectActions)
+                        manager.IgnoreActionsFor(obj);
                     return true;
                 }
             return false;
@@ -263,7 +264,7 @@ namespace FenraNix.ComponentModel
                     m_redo.Remove(x => x.OwnerObject == obj);
 
             if (i > 0)
-                m_currentHistoryPosition = -1;
+                m_orginalHistoryPosition = -1;
 
             return i;
         }
@@ -280,7 +281,7 @@ namespace FenraNix.ComponentModel
                 if (m_undo.Count == m_undo.Limit)
                 {
                     // Limit exceeded
-                    m_currentHistoryPosition = -1;
+                    m_orginalHistoryPosition = -1;
                 }
                 else
                 {
