@@ -34,6 +34,7 @@ namespace FenraNix.UI
                 m_lastDirectory = Path.GetDirectoryName(file);
             }
 
+            dialog.Dispose();
             return result;
         }
         public static bool SelectNewFile(ref string file, string filter, string title)
@@ -54,6 +55,7 @@ namespace FenraNix.UI
                 m_lastDirectory = Path.GetDirectoryName(file);
             }
 
+            dialog.Dispose();
             return result;
         }
 
