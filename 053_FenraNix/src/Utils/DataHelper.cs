@@ -15,7 +15,7 @@ namespace FenraNix.Utils
             var max = values[0];
             for (var i = 1; i < values.Length; i++)
             {
-                if (values[i].CompareTo(max) == 1)
+                if (values[i].CompareTo(max) > 0)
                     max = values[i];
             }
             return max;
@@ -30,7 +30,7 @@ namespace FenraNix.Utils
             var min = values[0];
             for (var i = 1; i < values.Length; i++)
             {
-                if (values[i].CompareTo(min) == -1)
+                if (values[i].CompareTo(min) < 0)
                     min = values[i];
             }
             return min;
