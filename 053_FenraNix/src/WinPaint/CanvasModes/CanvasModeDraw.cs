@@ -142,9 +142,10 @@ namespace FenraNix.WinPaint.CanvasModes
                     var vector = this.GetFigureStart().ToVector(this.GetFigureEnd());
 
                     var newStart = this._start.ToVector(this._end).Add(this._moveVector).ToIntegerPoint();
-                    // If the original vector has a negative component, it is subtracted from the
-                    // new start instead of added.
-                    var newEnd = vector.X < 0 || vector.Y < 0 ? newStart.Subtract(vector) : newStart.Add(vector);
+                    // On each axis where the original vector is negative, the start is placed on the
+                    // far edge, so the figure keeps its drawing direction.
+                    newStart = newStart.Subtract(new Point(Math.Min(vector.X, 0), Math.Min(vector.Y, 0)));
+                    var newEnd = newStart.Add(vector);
 
                     this.RefreshLayer(newStart, newEnd);
                 }
