@@ -28,9 +28,9 @@ namespace FenraNix.WinPaint.Commands
 
             // The dialog starts without the current font preset, so it does not show the font
             // already in use.
-            var dialog = new FontDialog();
-            if (dialog.ShowDialog() == DialogResult.OK)
-                control.DrawSettings.Font = dialog.Font;
+            using (var dialog = new FontDialog())
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    control.DrawSettings.Font = dialog.Font;
         }
     }
 }
