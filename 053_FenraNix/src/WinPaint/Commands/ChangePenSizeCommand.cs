@@ -27,11 +27,13 @@ namespace FenraNix.WinPaint.Commands
             if (!CanExecute(control))
                 return;
 
-            var dialog = new PenSizePage();
-            dialog.PenSize = control.DrawSettings.PenSize;
-            // Cancelling the page leaves the current pen size unchanged.
-            if (dialog.ShowDialog() == DialogResult.OK)
-                control.DrawSettings.PenSize = dialog.PenSize;
+            using (var dialog = new PenSizePage())
+            {
+                dialog.PenSize = control.DrawSettings.PenSize;
+                // Cancelling the page leaves the current pen size unchanged.
+                if (dialog.ShowDialog() == DialogResult.OK)
+                    control.DrawSettings.PenSize = dialog.PenSize;
+            }
         }
     }
 }
