@@ -32,10 +32,12 @@ namespace FenraNix.WinPaint.Commands
             // the operation.
             control.ProcessActiveImage(x =>
             {
-                var dialog = new TransformPage(new T(), x);
-                if (dialog.ShowDialog() == DialogResult.OK)
-                    return dialog.Result;
-                return null;
+                using (var dialog = new TransformPage(new T(), x))
+                {
+                    if (dialog.ShowDialog() == DialogResult.OK)
+                        return dialog.Result;
+                    return null;
+                }
             }, Text);
         }
     }
