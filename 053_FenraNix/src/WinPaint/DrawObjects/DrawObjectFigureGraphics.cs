@@ -22,7 +22,8 @@ namespace FenraNix.WinPaint.DrawObjects
             using (var g = Graphics.FromImage(bitmap))
             {
                 g.SetClip(affectedRegion);
-                ApplyInner(new GraphicsDrawSettings(drawSettings), g, figureRectangle, startPoint, endPoint);
+                using (var settings = new GraphicsDrawSettings(drawSettings))
+                    ApplyInner(settings, g, figureRectangle, startPoint, endPoint);
             }
         }
 
