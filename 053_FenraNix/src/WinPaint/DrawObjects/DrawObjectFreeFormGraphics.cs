@@ -16,7 +16,8 @@ namespace FenraNix.WinPaint.DrawObjects
             using (var g = Graphics.FromImage(bitmap))
             {
                 g.SetClip(affectedRegion);
-                ApplyInner(new GraphicsDrawSettings(drawSettings), g, startPoint, endPoint);
+                using (var settings = new GraphicsDrawSettings(drawSettings))
+                    ApplyInner(settings, g, startPoint, endPoint);
             }
         }
 
