@@ -21,7 +21,8 @@ namespace FenraNix.WinPaint.DrawObjects
                 g.SetClip(affectedRegion);
                 g.TextRenderingHint = TextRenderingHint.AntiAliasGridFit;
 
-                ApplyInner(new GraphicsDrawSettings(drawSettings), g, textRectangle, text);
+                using (var settings = new GraphicsDrawSettings(drawSettings))
+                    ApplyInner(settings, g, textRectangle, text);
             }
         }
 
