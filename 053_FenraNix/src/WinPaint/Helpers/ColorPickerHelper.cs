@@ -26,12 +26,15 @@ namespace FenraNix.WinPaint.Helpers
         public static Color ShowColorPickerDialog(Color color)
         {
             dynamic dialog = Activator.CreateInstance(CyotekWindowsFormsAssembly.GetType("Cyotek.Windows.Forms.ColorPickerDialog"));
-            dialog.Color = color;
-            dialog.ShowDialog();
+            using ((IDisposable)dialog)
+            {
+                dialog.Color = color;
+                dialog.ShowDialog();
 
-            // The color is read back whatever ShowDialog returned, so cancelling gives whatever
-            // the dialog holds, normally the color passed in.
-            return (Color)dialog.Color;
+                // The color is read back whatever ShowDialog returned, so cancelling gives whatever
+                // the dialog holds, normally the color passed in.
+                return (Color)dialog.Color;
+            }
         }
     }
 }
