@@ -595,6 +595,7 @@ namespace FenraNix.WinPaint
                             ImageAttributes attributes = new ImageAttributes();
                             attributes.SetColorMatrix(matrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
                             e.Graphics.DrawImage(layer.Image, canvasDrawR.ToIntegerRectangle(), 0, 0, layer.Image.Width, layer.Image.Height, GraphicsUnit.Pixel, attributes);
+                            attributes.Dispose();
 
                             e.Graphics.ResetTransform();
                             e.Graphics.ResetClip();
