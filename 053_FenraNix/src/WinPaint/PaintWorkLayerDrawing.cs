@@ -70,9 +70,16 @@ namespace FenraNix.WinPaint
         }
         public override Bitmap Copy(PaintControl control)
         {
+            if (DrawingBitmap == null)
+                return null;
             // Rectangle is in screen coordinates while the bitmap starts at the canvas location,
-            // so this matches only when the canvas sits at the origin.
-            return DrawingBitmap?.Clone(Rectangle, DrawingBitmap.PixelFormat);
+            // so the canvas offset is removed and the area is kept within the bitmap.
+            var area = Rectangle;
+            area.Offset(-CanvasRectangle.X, -CanvasRectangle.Y);
+            area.Intersect(BitmapRectangle);
+            if (area.Width <= 0 || area.Height <= 0)
+                return null;
+            return DrawingBitmap.Clone(area, DrawingBitmap.PixelFormat);
         }
         public override Bitmap Cut(PaintControl control)
         {
