@@ -80,12 +80,14 @@ namespace FenraNix.WinPaint.Tools
             //
             resources.ApplyResources(B_Cancel, "B_Cancel");
             B_Cancel.Name = "B_Cancel";
+            B_Cancel.DialogResult = DialogResult.Cancel;
             B_Cancel.UseVisualStyleBackColor = true;
             //
             // B_Ok
             //
             resources.ApplyResources(B_Ok, "B_Ok");
             B_Ok.Name = "B_Ok";
+            B_Ok.DialogResult = DialogResult.OK;
             B_Ok.UseVisualStyleBackColor = true;
             //
             // PenSizePage
