@@ -280,7 +280,19 @@ namespace Allaren.KSeF.Library.Implementation
             try
             {
                 //1. odczyt danych XML ze strumienia
-                byte[] _xmlBytes = ((MemoryStream)xmlDataStream).ToArray();
+                byte[] _xmlBytes;
+                if (xmlDataStream is MemoryStream _memoryStream)
+                {
+                    _xmlBytes = _memoryStream.ToArray();
+                }
+                else
+                {
+                    using (var _copyStream = new MemoryStream())
+                    {
+                        await xmlDataStream.CopyToAsync(_copyStream);
+                        _xmlBytes = _copyStream.ToArray();
+                    }
+                }
 
                 //2. Utworzenie content body dla żądania wysyłki faktury
                 var content = KSeFHelpers.CreateInvoiceSendBodyRequest(_xmlBytes);
