@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 using System.Text;
 using Allaren.Sketchbook.Utils;
 
@@ -62,9 +63,9 @@ namespace Allaren.Sketchbook.Helpers
 
         internal static string ColorToString(Color color)
         {
-            // Alpha is written as a byte from 0 to 255, where CSS rgba expects a value from 0 to
-            // 1.
-            return string.Format("rgba({0},{1},{2},{3})", color.R, color.G, color.B, color.A);
+            // Alpha is scaled from a byte from 0 to 255 to the value from 0 to 1 that CSS rgba
+            // expects.
+            return string.Format(CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3})", color.R, color.G, color.B, color.A / 255.0);
         }
     }
 }
