@@ -34,7 +34,10 @@ namespace Allaren.Sketchbook.Logic
         internal void OnShapeAdded(ShapeInfo shapeInfo)
         {
             var eventArgs = new NewShapeEventArgs { Shape = shapeInfo };
+            var previousActiveShape = this.ActiveShape;
             this.SetActiveShape(shapeInfo.Model.Id);
+            if (this.ActiveShape == null && previousActiveShape != null)
+                this.ActiveLayer?.SetActiveShape(previousActiveShape.Model.Id);
             ShapeAdded?.Invoke(this, eventArgs);
         }
 
@@ -89,7 +92,7 @@ namespace Allaren.Sketchbook.Logic
         {
             // Captured before the rebuild, because the new Layer objects start inactive. Reading
             // ActiveLayer here may itself activate the first layer.
-            var currentActiveLayerId = this.ActiveLayer?.Model?.Id;
+            var currentActiveLayerId = this.ActiveLayer?.Model?.Id ?? this.Model?.ActiveLayerId;
             this.Layers = new List<Layer>();
             // Throws if Model or Model.Layers is null, for example when the JSON constructor gets
             // empty text.
