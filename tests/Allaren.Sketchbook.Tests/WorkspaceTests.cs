@@ -121,10 +121,10 @@ namespace Allaren.Sketchbook.Tests
         {
             _vm.AddShapeFromString(Fabric("a", 50, 40));
             var shape = _ws.ActiveShape.Model.Shape;
-            // X is divided by the height and Y by the width, as ScaleFactorX/Y are defined.
-            Assert.Equal(0.5, shape.Center.X, 6);
-            Assert.Equal(0.2, shape.Center.Y, 6);
-            Assert.Equal(0.5, shape.Radius, 6);
+            // X is divided by the width and Y by the height, the radius by the width.
+            Assert.Equal(0.25, shape.Center.X, 6);
+            Assert.Equal(0.4, shape.Center.Y, 6);
+            Assert.Equal(0.25, shape.Radius, 6);
             Assert.Equal(1, _ws.Version);
 
             _vm.AddShapeFromString(Fabric("a", 1, 1));
@@ -139,8 +139,8 @@ namespace Allaren.Sketchbook.Tests
             _vm.UpdateShapes("[" + Fabric("a", 20, 100) + "]");
 
             var a = Assert.Single(_ws.ActiveLayer.Shapes);
-            Assert.Equal(0.2, a.Model.Shape.Center.X, 6);
-            Assert.Equal(0.5, a.Model.Shape.Center.Y, 6);
+            Assert.Equal(0.1, a.Model.Shape.Center.X, 6);
+            Assert.Equal(1.0, a.Model.Shape.Center.Y, 6);
             Assert.Equal(4, _ws.Version);
 
             _vm.UpdateShapes("[]");
@@ -153,7 +153,7 @@ namespace Allaren.Sketchbook.Tests
             _ws.ChangeMode(eSketchMode.ReadOnly);
             Assert.Equal("lockObiectAll(true);", _scripts.Last());
             _vm.AddShape(eShapeType.Circle, 0.5, 0.5);
-            Assert.Equal("addShape(50,100);", _scripts.Last());
+            Assert.Equal("addShape(100,50);", _scripts.Last());
         }
 
         [Fact]

@@ -10,11 +10,11 @@ namespace Allaren.Sketchbook.Models
         public int FileWidth { get; set; }
         public eSketchMode Mode { get; set; }
         /// <summary>
-        /// ScaleFactorX is built from FileHeight and ScaleFactorY from FileWidth. A height of 500
+        /// ScaleFactorX is built from FileWidth and ScaleFactorY from FileHeight. A height of 500
         /// gives 1/500 = 0.002.
         /// </summary>
-        public double ScaleFactorX => GetScaleFactor(this.FileHeight);
-        public double ScaleFactorY => GetScaleFactor(this.FileWidth);
+        public double ScaleFactorX => GetScaleFactor(this.FileWidth);
+        public double ScaleFactorY => GetScaleFactor(this.FileHeight);
         public string ActiveLayerId { get; set; }
         public List<LayerModel> Layers { get; set; } = new List<LayerModel>();
 
