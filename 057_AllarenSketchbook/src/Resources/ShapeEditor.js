@@ -64,7 +64,7 @@ function addShape(left, top) {
     callHost('AddShapeFromString', JSON.stringify(shapeToModel(obj)));
 }
 
-// Takes the shapes off the canvas; the host removes them from the active layer.
+// Takes the shapes off the canvas; the host removes them from their layers.
 function removeObjects(objects) {
     canvas.discardActiveObject();
     objects.forEach(function (obj) {

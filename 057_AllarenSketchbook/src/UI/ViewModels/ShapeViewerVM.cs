@@ -288,7 +288,8 @@ namespace Allaren.Sketchbook.UI.ViewModels
 
         public void RemoveShapeFromWorkspace(string id)
         {
-            Workspace.ActiveLayer.RemoveShape(id);
+            var layer = Workspace.Layers.FirstOrDefault(x => x.GetShape(id) != null) ?? Workspace.ActiveLayer;
+            layer.RemoveShape(id);
             Refresh();
         }
 
