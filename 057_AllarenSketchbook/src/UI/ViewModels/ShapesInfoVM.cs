@@ -66,6 +66,7 @@ namespace Allaren.Sketchbook.UI.ViewModels
                         Parent.SetActiveObject(_focused.Info.Model.Id);
                     }
                 }
+                _focused = value;
             }
         }
 
