@@ -56,7 +56,7 @@ namespace VPhone
         /// <summary>
         /// Katalog instalacji
         /// </summary>
-        public static string ProgramDirectory { get { return Assembly.GetExecutingAssembly().Location; } }
+        public static string ProgramDirectory { get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); } }
 
         /// <summary>
         /// Plik lub katalog zawierający dane programu
