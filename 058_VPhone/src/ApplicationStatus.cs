@@ -197,7 +197,7 @@ namespace VPhone
                                     item => $"{item.SendDateTime.Value.GetMinimalTimeString()} - {item.Sender.Login}:\n{item.Message.EllipsisTo(55)}");
 
                                 if (chatMessages.Count > 3)
-                                    balloonTipStatusChatSb.AppendLine($"...");
+                                    balloonTipStatusChatSb.Append($"\n...");
 
                                 balloonTipStatus = balloonTipStatusChatSb.ToString();
                                 // With chat messages this replaces the VoIP part of the title
@@ -207,7 +207,6 @@ namespace VPhone
                         }
                     }
                 }
-            }
 
             lock (s_readWriteLocker)
             {
@@ -225,6 +224,7 @@ namespace VPhone
                 // A ringing call takes priority over new messages when picking the tray animation.
                 s_iconAnimationSet = m_incomingCallRinging ? s_iconAnimationSetCall : (m_newChatMessagees ? s_iconAnimationSetChat : s_iconAnimationSetStandard);
 
+            }
             }
 
             // Raised outside the lock, with a null sender, so handlers can read the properties
