@@ -64,6 +64,9 @@ namespace VPhone.Behaviors
             var column = e.Column;
 
             e.Handled = true;
+            foreach (var other in AssociatedObject.Columns)
+                if (other != column)
+                    other.SortDirection = null;
             column.SortDirection = column.SortDirection == System.ComponentModel.ListSortDirection.Ascending
                 ? System.ComponentModel.ListSortDirection.Descending
                 : System.ComponentModel.ListSortDirection.Ascending;
