@@ -68,6 +68,7 @@ namespace VPhone.Behaviors
 
             AssociatedObject.Loaded += (se, x) =>
             {
+                itemsSourcePropertyDescriptor.RemoveValueChanged(AssociatedObject, itemsSourceChangedHandler);
                 itemsSourcePropertyDescriptor.AddValueChanged(AssociatedObject, itemsSourceChangedHandler);
             };
 
