@@ -14,7 +14,7 @@ namespace VPhone.Commands
 		{
 			// Enablement depends only on the line state, not on the parameter, which may be null
 			// or empty.
-			return Program.Voip.CanAddParticipantToConference;
+			return Program.Voip != null && Program.Voip.CanAddParticipantToConference;
 		}
 
 		protected override void ExecuteCore(string parameter)
