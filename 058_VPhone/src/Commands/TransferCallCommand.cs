@@ -13,7 +13,7 @@ namespace VPhone.Commands
 		protected override bool CanExecuteCore(string parameter)
 		{
 			// Needs a non-empty number and a call in progress.
-			return !string.IsNullOrEmpty(parameter) && Program.Voip.IsActiveCall;
+			return !string.IsNullOrEmpty(parameter) && Program.Voip != null && Program.Voip.IsActiveCall;
 		}
 
 		protected override void ExecuteCore(string parameter)
