@@ -33,8 +33,10 @@ namespace VPhone.Framework.IO
         {
             // Images larger than 3840 pixels on a side are resized before saving; every image is
             // stored as PNG whatever its source format.
+            Bitmap original = image;
             image = ImageHelper.ResizeImageIfNeeded(image, 3840, 3840);
 
+            using (ReferenceEquals(image, original) ? null : image)
             using (MemoryStream stream = new MemoryStream())
             {
                 image.Save(stream, ImageFormat.Png);
@@ -50,7 +52,8 @@ namespace VPhone.Framework.IO
             var fileExtension = Path.GetExtension(fileName)?.ToLower();
 
             if (fileExtension?.In(".png", ".jpg", ".jpeg", ".bmp", ".tiff") ?? false)
-                return this.Upload((Bitmap)Image.FromFile(fileName));
+                using (Bitmap loaded = (Bitmap)Image.FromFile(fileName))
+                    return this.Upload(loaded);
 
             // Non-image files go into a directory named after their extension without the dot,
             // e.g. "report.PDF" into "pdf".
