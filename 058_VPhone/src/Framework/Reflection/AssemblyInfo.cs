@@ -127,7 +127,7 @@ namespace VPhone.Framework.Reflection
             if (version is null || version.Build == 0)
                 return null;
 
-            var dataTime = new DateTime(2000, 1, 1);
+            var dataTime = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Local);
             dataTime = dataTime.ToLocalTime();
 
             return dataTime.Add(new TimeSpan(TimeSpan.TicksPerDay * version.Build + // days to ticks
