@@ -239,7 +239,7 @@ namespace VPhone.Framework.Reflection
         }
         public static MethodBase GetCallingMethod()
         {
-            return GetCallingMethod(0);
+            return GetCallingMethod(1);
         }
         public static MethodBase GetCallingMethod(int skip)
         {
