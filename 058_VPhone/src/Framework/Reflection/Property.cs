@@ -137,8 +137,9 @@ namespace VPhone.Framework.Reflection
                         my = my.Expression as MemberExpression;
                         break;
                 }
-                // Stops at the lambda parameter or a constant, neither of which is a member.
-                if (my == null)
+                // Stops at the lambda parameter, a constant, or a non-property member such as a
+                // captured variable's field.
+                if (my == null || !(my.Member is PropertyInfo))
                     break;
 
                 chain.Push((PropertyInfo)my.Member);
@@ -353,7 +354,7 @@ namespace VPhone.Framework.Reflection
             return Expression.Lambda<Func<object, object>>(
                 Expression.Convert(
                     Expression.Call(
-                        Expression.Convert(o, m.DeclaringType),
+                        m.IsStatic ? null : Expression.Convert(o, m.DeclaringType),
                         m),
                     typeof(object)),
                 o).Compile();
@@ -379,7 +380,7 @@ namespace VPhone.Framework.Reflection
             var o = Expression.Parameter(typeof(object), "o");
             return Expression.Lambda<Func<object, T>>(
                 Expression.Call(
-                    Expression.Convert(o, m.DeclaringType),
+                    m.IsStatic ? null : Expression.Convert(o, m.DeclaringType),
                     m),
                 o).Compile();
         }
@@ -403,7 +404,7 @@ namespace VPhone.Framework.Reflection
             var v = Expression.Parameter(typeof(object), "v");
             return Expression.Lambda<Action<object, object>>(
                 Expression.Call(
-                    Expression.Convert(o, m.DeclaringType),
+                    m.IsStatic ? null : Expression.Convert(o, m.DeclaringType),
                     m,
                     Expression.Convert(v, m.GetParameters()[0].ParameterType)),
                 o, v).Compile();
@@ -428,7 +429,7 @@ namespace VPhone.Framework.Reflection
             var v = Expression.Parameter(typeof(T), "v");
             return Expression.Lambda<Action<object, T>>(
                  Expression.Call(
-                    Expression.Convert(o, m.DeclaringType),
+                    m.IsStatic ? null : Expression.Convert(o, m.DeclaringType),
                     m,
                     v),
                 o, v).Compile();
