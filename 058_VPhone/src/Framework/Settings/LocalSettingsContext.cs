@@ -57,7 +57,7 @@ namespace VPhone.Framework.Settings
             }
             catch
             {
-                // ignored
+                throw;
             }
         }
 
