@@ -115,7 +115,7 @@ namespace VPhone.Logic.Chat
             {
                 lock (m_locker)
                     return m_messages
-                        .OrderByDescending(x => x.Id.Value)
+                        .OrderByDescending(x => x.Id ?? int.MaxValue)
                         .FirstOrDefault();
             }
         }
@@ -373,7 +373,8 @@ namespace VPhone.Logic.Chat
                 m_withNotifications = model.WithNotifications;
                 // The server's last-seen id overwrites the local read marker, even when it is
                 // lower or null.
-                LocalMember.LastReadMessageId = _lastSeenMessageId;
+                if (LocalMember != null)
+                    LocalMember.LastReadMessageId = _lastSeenMessageId;
 
                 foreach (var memberIdentity in model.MembersArray)
                 {
@@ -487,9 +488,9 @@ namespace VPhone.Logic.Chat
                         }
                     }
                 }
-                // The room's LastMessageId is set to this batch's maximum, even if it is lower
+                // The room's LastMessageId is raised to this batch's maximum when that is higher
                 // than the current value.
-                if (@new.Count > 0)
+                if (@new.Count > 0 && !(m_owner.LastMessageId >= @new.Max(x => x.Id)))
                     m_owner.LastMessageId = @new.Max(x => x.Id);
 
                 var localMember = LocalMember;
