@@ -28,7 +28,7 @@ namespace VPhone.Logic.Chat
 
 			foreach (var message in messages)
 			{
-				if (GetDisplayName(message) == null)
+				if (GetDisplayName(message) == null || (message.ExternalSender != null && d.ContainsKey(message.ExternalSender.Value)))
 				{
 					// An empty name is stored first, so a sender that the lookup does not return
 					// keeps "" and is not queried again while it stays cached.
