@@ -94,6 +94,8 @@ namespace VPhone.Logic.Voip
         public void HangUp()
         {
             m_isActive = false;
+            foreach (var participant in this.Participants.ToList())
+                participant.HangUp();
             m_conferenceRoom.StopConferencing();
         }
 
@@ -292,6 +294,14 @@ namespace VPhone.Logic.Voip
 
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing && Participants != null)
+            {
+                foreach (var participant in this.Participants)
+                {
+                    participant.StateChanged -= this.Participant_StateChanged;
+                    participant.MutedChanged -= this.Participant_MutedChanged;
+                }
+            }
             if (m_conferenceRoom != null)
             {
                 m_conferenceRoom.CallConnected -= ConferenceRoom_CallConnected;
