@@ -45,9 +45,9 @@ namespace VPhone.ViewModels.Files
 
         public override string ToString()
         {
-            // An unticked row reads as over the limit even when the user unticked an admissible
-            // file.
-            if (!IsSelected)
+            // Only a file over the size limit reads as over the limit; a file the user unticked
+            // still shows its path.
+            if (!_isAdmissible)
                 return "Przekroczony maksymalny rozmiar";
             else
                 return FileFullName;
