@@ -79,7 +79,8 @@ namespace VPhone.ViewModels.Files
 
                     // The clipboard needs the UI thread, so the set is posted there; it is
                     // refreshed after each file, so a partial run leaves the links made so far.
-                    UIManager.Post(null, () => Clipboard.SetText(Links.ToString()));
+                    var text = Links.ToString();
+                    UIManager.Post(null, () => Clipboard.SetText(text));
                 }
             });
         }
