@@ -35,7 +35,7 @@ namespace VPhone.ViewModels
                 if (this._condition == value)
                     return;
                 this._condition = value;
-                this.Refresh(this.RemoteSearch);
+                this.Refresh(this.RemoteSearch, true);
             }
         }
 
@@ -49,7 +49,7 @@ namespace VPhone.ViewModels
                     return;
                 this._sortData = value;
                 this.m_settings.SortColumn = value;
-                this.Refresh(this.RemoteSearch);
+                this.Refresh(this.RemoteSearch, true);
             }
         }
 
@@ -76,7 +76,7 @@ namespace VPhone.ViewModels
                     // Writes the field directly so the setter's own refresh is skipped, then
                     // always reloads in the background, even if the text is unchanged.
                     this._condition = condtition;
-                    this.Refresh(true);
+                    this.Refresh(true, true);
                 }));
             }
         }
@@ -117,11 +117,16 @@ namespace VPhone.ViewModels
             {
                 if (this.m_refreshing)
                     return;
-                // If RefreshInner throws, the flag is never cleared and every later refresh
-                // returns at once.
+                // If RefreshInner throws, the flag is still cleared so later refreshes can run.
                 this.m_refreshing = true;
-                this.RefreshInner(reload);
-                this.m_refreshing = false;
+                try
+                {
+                    this.RefreshInner(reload);
+                }
+                finally
+                {
+                    this.m_refreshing = false;
+                }
             }
         }
 
