@@ -27,9 +27,9 @@ namespace VPhone.ViewModels.Object.ClientPerson
         public ClientPersonAddressViewModel Address => GetOrCreateChild(ref _address);
 
         /// <summary>
-        /// The address group is readable exactly when the model's IsAddressEmpty flag is true.
+        /// The address group is readable exactly when the model's IsAddressEmpty flag is false.
         /// </summary>
-        public bool AddressCanRead => Model.IsAddressEmpty;
+        public bool AddressCanRead => !Model.IsAddressEmpty;
 
         [UILayout]
         [UILabel(Show = false)]
