@@ -126,8 +126,8 @@ namespace VPhone.ViewModels
         }
 
         /// <summary>
-        /// Only the active line gets a new view model and a handler; each call adds another
-        /// subscription to the same line.
+        /// Only the active line gets a new view model and a handler; the same line never holds
+        /// more than one subscription.
         /// </summary>
         private void LinesCollectionChanged(object sender, EventArgs e)
         {
@@ -135,6 +135,7 @@ namespace VPhone.ViewModels
             if (line != null)
             {
                 this.SelectedLine = new PhoneLineViewModel(line);
+                line.PhoneCallsChanged -= Phone_PhoneCallsChanged;
                 line.PhoneCallsChanged += Phone_PhoneCallsChanged;
             }
         }
