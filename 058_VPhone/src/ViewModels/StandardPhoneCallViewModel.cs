@@ -76,16 +76,16 @@ namespace VPhone.ViewModels
 
                         // The client comes from the caller itself or from its connected object;
                         // the person is set only for a client person.
-                        if (Model.CallerIdentity.Type == IdentityType.Client)
+                        if (Model.CallerIdentity != null && Model.CallerIdentity.Type == IdentityType.Client)
                         {
                             clientId = Model.CallerIdentity.ID;
                         }
-                        else if (Model.CallerIdentity.ConnectedObjectType != null && Model.CallerIdentity.ConnectedObjectType.Value == IdentityType.Client)
+                        else if (Model.CallerIdentity != null && Model.CallerIdentity.ConnectedObjectType != null && Model.CallerIdentity.ConnectedObjectType.Value == IdentityType.Client)
                         {
                             clientId = Model.CallerIdentity.ConnectedObjectID;
                         }
 
-                        if (Model.CallerIdentity.Type == IdentityType.ClientPerson)
+                        if (Model.CallerIdentity != null && Model.CallerIdentity.Type == IdentityType.ClientPerson)
                         {
                             personId = Model.CallerIdentity.ID;
                         }
@@ -95,7 +95,7 @@ namespace VPhone.ViewModels
                         Allaren.Integration.ShowEventCreateAllarenDialog(Model.ID.Value, clientId, personId);
                     }
 
-                }));
+                }, () => Model.ID.HasValue));
             }
         }
 
