@@ -127,7 +127,8 @@ namespace VPhone.Views
             if (Clipboard.GetImage() is System.Drawing.Bitmap img)
             {
                 var fileName = PathHelper.GetTempFileName(".png");
-                img.Save(fileName, ImageFormat.Png);
+                using (img)
+                    img.Save(fileName, ImageFormat.Png);
                 files.Add(fileName);
             }
             else
