@@ -99,7 +99,7 @@ namespace VPhone.Views
 
         private void LV_Conversations_OnContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            if (!Model.SelectedConversation.LeaveConversationCommand.CanExecute(null))
+            if (Model.SelectedConversation?.LeaveConversationCommand.CanExecute(null) != true)
                 e.Handled = true;
         }
 
