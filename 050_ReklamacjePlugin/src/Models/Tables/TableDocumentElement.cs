@@ -36,9 +36,9 @@ namespace ReklamacjePlugin.Models.Tables
         /// <returns></returns>
         protected virtual TableBatch GetRefBatch(ITranselem docElem)
         {
-            // Only the first linked entry is used. Its Partia is read without a null check, so
-            // that entry must have one.
-            var refBatch = docElem?.TranselemyDlaSkojlog?.FirstOrDefault()?.Partia.PartiaRef;
+            // Only the first linked entry is used. An entry without an assigned batch has no
+            // referenced batch.
+            var refBatch = docElem?.TranselemyDlaSkojlog?.FirstOrDefault()?.Partia?.PartiaRef;
             return refBatch != null ? new TableBatch(refBatch) : null;
         }
 
