@@ -16,19 +16,23 @@ namespace FenraNix.Drawing.Filters.Noise
             if (Random == null)
                 Random = new FenraNix.Utils.Random();
 
-            // One Random instance is shared by all threads of the parallel pass.
+            // One Random instance is shared by all threads of the parallel pass, so each pixel
+            // takes its lock.
             bitmap.ProcessParallel(Action);
         }
 
         private void Action(ref Rgb px)
         {
-            var random = Random.NextDouble();
-            if (random < Probability)
+            lock (Random)
             {
-                if (Random.NextBool())
-                    px.SetToWhite();
-                else
-                    px.SetToBlack();
+                var random = Random.NextDouble();
+                if (random < Probability)
+                {
+                    if (Random.NextBool())
+                        px.SetToWhite();
+                    else
+                        px.SetToBlack();
+                }
             }
         }
     }
