@@ -70,6 +70,27 @@ namespace Allaren.KSeF.Tests
         }
 
         [Fact]
+        public async Task SendInvoice_from_a_file_is_sent_whole()
+        {
+            var session = await OpenAsync();
+            var xml = Invoice(Seller, "FV/FILE/1");
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, xml);
+            KSeFInvoiceProcessingToken processing;
+            try
+            {
+                using (var file = File.OpenRead(path))
+                    processing = await KSeFProvider.CreateSendingInvoicesService().SendInvoiceAsync(Env, session, file);
+            }
+            finally { File.Delete(path); }
+
+            var status = await KSeFProvider.CreateSendingInvoicesService().GetInvoiceStatusAsync(session, processing);
+            var read = new MemoryStream();
+            await (await KSeFProvider.GetInvoiceContentService().GetInvoiceContentAsync(session, status.NumerKSeF)).InvoiceContent.CopyToAsync(read);
+            Assert.Equal(xml, read.ToArray());
+        }
+
+        [Fact]
         public async Task InvoiceList_shows_the_other_party_for_each_subject_type_and_null_when_empty()
         {
             var (_, status) = await SendAsync(await OpenAsync(), Invoice(Seller, "FV/LIST/1"));
