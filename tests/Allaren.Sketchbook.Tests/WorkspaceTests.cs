@@ -46,7 +46,7 @@ namespace Allaren.Sketchbook.Tests
             var ws = Design();
             var shape = Circle(ws.ActiveLayer.Model.Id);
             ws.ActiveLayer.AddShape(shape);
-            Assert.Equal(shape.Id, ws.ActiveShape.Model.Id);
+            Assert.Equal(shape.Id, ws.ActiveShape?.Model.Id);
             Assert.Equal(1, ws.Version);
 
             ws.SetActiveShape("unknown");
@@ -55,6 +55,20 @@ namespace Allaren.Sketchbook.Tests
             ws.ActiveLayer.RemoveShape(shape.Id);
             Assert.Empty(ws.ActiveLayer.Shapes);
             Assert.Equal(2, ws.Version);
+        }
+
+        [Fact]
+        public void ActiveShapeAndLayerStayThroughAnotherLayersShapeAndALoad()
+        {
+            var ws = Design();
+            var shape = Circle(ws.ActiveLayer.Model.Id);
+            ws.ActiveLayer.AddShape(shape);
+            ws.AddLayer(new LayerModel { Id = "b", Name = "B" });
+            ws.GetLayer("b").AddShape(Circle("b"));
+            Assert.Equal(shape.Id, ws.ActiveShape?.Model.Id);
+
+            ws.SetActiveLayer("b");
+            Assert.Equal("b", new Workspace(ws.ToJSON()).ActiveLayer.Model.Id);
         }
 
         [Fact]
@@ -154,6 +168,9 @@ namespace Allaren.Sketchbook.Tests
             Assert.Equal("lockObiectAll(true);", _scripts.Last());
             _vm.AddShape(eShapeType.Circle, 0.5, 0.5);
             Assert.Equal("addShape(100,50);", _scripts.Last());
+            // A fifth of the alpha byte is a fifth of CSS's opacity.
+            _vm.SetShapeToDraw(eShapeType.Rectangle, System.Drawing.Color.FromArgb(51, 0, 255, 0));
+            Assert.StartsWith("fillColor = 'rgba(0,255,0,0.2)';", _scripts.Last());
         }
 
         [Fact]
@@ -164,9 +181,24 @@ namespace Allaren.Sketchbook.Tests
             Assert.Equal("a", Assert.Single(list.Items).Info.Model.Id);
             Assert.Equal("a", list.Focused.Info.Model.Id);
 
+            // Rebuilt rows: the focused row is the list's own.
+            _ws.ActiveShape.ChangeCommment("uwaga");
+            Assert.Same(Assert.Single(list.Items), list.Focused);
+
             _vm.AddLayer("Nowa", true);
             Assert.Equal("Nowa", _ws.ActiveLayer.Model.Name);
             Assert.Empty(list.Items);
+        }
+
+        [Fact]
+        public void ShapeOfAnotherLayerRemovedOnTheCanvasLeavesItsLayer()
+        {
+            _vm.AddShapeFromString(Fabric("a", 50, 40));
+            _vm.AddLayer("Nowa", true);
+
+            _vm.RemoveShapeFromWorkspace("a");
+
+            Assert.Empty(_ws.Layers.SelectMany(x => x.Shapes));
         }
     }
 }
