@@ -118,6 +118,8 @@ public class SchedulerControlTests
             $"Trip {Minutes(Monday.AddDays(7))}-{Minutes(Items[1].End)} before",
         }, ItemsIn(html, "View-Content-Items"));
         Assert.Equal(42, Regex.Matches(html, "<td start=").Count);
+        // Both pieces of the trip are laid in lanes as month items, not placed as timed ones.
+        Assert.DoesNotContain("margin-start", html);
         Assert.Null(browser.Calls.Last().Args[2]);
     }
 
@@ -131,6 +133,22 @@ public class SchedulerControlTests
         Assert.Equal(new[] { $"Trip {Minutes(Items[1].Start)}-{Minutes(Monday.AddDays(7))} after" }, ItemsIn(html, "View-AllDay-Items"));
         // The script gets the grids and item containers rendered, not empty references.
         Assert.All(browser.Calls.Single(x => x.Name == "FenraNix.Scheduler.rebuildItems").Args, x => Assert.NotNull(((ElementReference)x).Id));
+    }
+
+    [Fact]
+    public async Task RefreshAwaitedWhileARenderIsHeld_EndsWhenTheSchedulerIsDisposed()
+    {
+        var (scheduler, renderer, _, _) = await Show(Items);
+        var refresh = await renderer.Dispatcher.InvokeAsync<Task>(() =>
+        {
+            scheduler.BeginUpdate();
+            return scheduler.RefreshAsync();
+        });
+        Assert.False(refresh.IsCompleted);
+
+        await renderer.DisposeAsync();
+
+        Assert.Same(refresh, await Task.WhenAny(refresh, Task.Delay(5000)));
     }
 
     [Fact]
