@@ -7,8 +7,10 @@ using System.Windows.Forms;
 using FenraNix.UI;
 using FenraNix.UI.Annotations;
 using FenraNix.UI.Controls;
+using FenraNix.UI.Controls.Charts;
 using FenraNix.UI.Controls.Lists;
 using FenraNix.UI.Controls.Menus;
+using FenraNix.UI.Controls.Panels;
 using FenraNix.UI.Controls.Ribbons;
 using FenraNix.UI.DevForms;
 using FenraNix.UI.Windows;
@@ -50,6 +52,23 @@ namespace FenraNix.UI.DevForms.Tests
     public class Shown
     {
         public bool Visible { get; set; } = true;
+    }
+
+    public class Visit
+    {
+        [UIListColumn(0), UIDateTime(UIDateTimeType.DateTime)] public DateTime At { get; set; }
+        [UIListColumn(1), UIDateTime(UIDateTimeType.Date)] public DateTime Day { get; set; }
+    }
+
+    public class VisitLists
+    {
+        [UILayout(0, 0)] public List<Visit> Visits { get; } = new List<Visit> { new Visit { At = new DateTime(2025, 5, 1, 14, 30, 0), Day = new DateTime(2025, 5, 2, 9, 15, 0) } };
+    }
+
+    public class Sale
+    {
+        public string Name { get; set; }
+        public decimal Amount { get; set; }
     }
 
     /// <summary>
@@ -275,6 +294,113 @@ namespace FenraNix.UI.DevForms.Tests
 
                 synch.Synchronize(null);
                 Assert.Empty(((IRibbonControl)ribbon).Pages);
+            });
+        }
+
+        [Fact]
+        public void ListDateColumns_ShowTheTimeOnlyWhereTheirAttributeAsksForIt()
+        {
+            _ui.Run(() =>
+            {
+                var form = ShowWindow(new VisitLists());
+                try
+                {
+                    var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
+                    Assert.Contains("14:30", Convert.ToString(grid.Rows[0].Cells[0].FormattedValue));
+                    Assert.DoesNotContain("9:15", Convert.ToString(grid.Rows[0].Cells[1].FormattedValue));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void DateEditors_ShowHoursAndMinutesOnlyWithATimePrecision()
+        {
+            _ui.Run(() =>
+            {
+                var at = new DateTime(2025, 5, 1, 14, 30, 0);
+                using (var minutes = new FenraNix.UI.DevForms.Controls.Editors.DvDateTimeEdit { Precision = UIDateTimeType.DateTimeInMinutes, Value = at })
+                using (var date = new FenraNix.UI.DevForms.Controls.Editors.DvDateTimeEdit { Precision = UIDateTimeType.Date, Value = at })
+                {
+                    Assert.Contains("14:30", minutes.Text);
+                    Assert.Equal(UIDateTimeType.DateTimeInMinutes, minutes.Precision);
+                    Assert.DoesNotContain("14:30", date.Text);
+                    Assert.Equal(UIDateTimeType.Date, date.Precision);
+                }
+            });
+        }
+
+        [Fact]
+        public void ATokenEdit_WhoseDisplayMemberIsSetAfterItsSource_ListsEachItemOnce()
+        {
+            _ui.Run(() =>
+            {
+                using (var tokens = new FenraNix.UI.DevForms.Controls.Editors.DvTokenEdit { DataSource = new List<Note> { new Note { Text = "One" }, new Note { Text = "Two" } } })
+                {
+                    tokens.DisplayMember = nameof(Note.Text);
+                    Assert.Equal(new[] { "One", "Two" }, tokens.Properties.Tokens.Select(x => x.Description));
+                }
+            });
+        }
+
+        [Fact]
+        public void ATrackBar_OverAWideRange_PutsTheValueAtItsTick()
+        {
+            _ui.Run(() =>
+            {
+                using (var bar = new FenraNix.UI.DevForms.Controls.Editors.DvTrackBarEditControl { Maximum = 20000, Increment = 10, Value = 15000 })
+                {
+                    Assert.Equal(2000, bar.Properties.Maximum);
+                    Assert.Equal(1500, ((DevExpress.XtraEditors.TrackBarControl)bar).Value);
+                }
+            });
+        }
+
+        [Fact]
+        public void ALineChart_WithOneSeriesPerArgument_BindsAndColoursItsSeries()
+        {
+            _ui.Run(() =>
+            {
+                using (var chart = new FenraNix.UI.DevForms.Controls.Charts.DvChartControl { ViewType = UIChartViewType.Line, SeriesMember = nameof(Sale.Name), ArgumentMember = nameof(Sale.Name), ValueMember = nameof(Sale.Amount) })
+                {
+                    chart.DataSource = new List<Sale> { new Sale { Name = "B", Amount = 2 }, new Sale { Name = "A", Amount = 1 } };
+                    Application.DoEvents();
+
+                    Assert.Equal(2, chart.Series.Count);
+                    Assert.All(chart.Series.Cast<DevExpress.XtraCharts.Series>(), x => Assert.False(x.View.Color.IsEmpty));
+                }
+            });
+        }
+
+        [Fact]
+        public void ACancelledPageChange_LeavesTheTabsLayingOut()
+        {
+            _ui.Run(() =>
+            {
+                var form = new Form();
+                var tabs = (ITabbedControl)FenraNix.UI.WinForms.WinFormsPlatform.Instance.ControlFactory.CreateTabbedControl();
+                var control = (DevExpress.XtraTab.XtraTabControl)tabs;
+                control.Size = new System.Drawing.Size(300, 200);
+                form.Controls.Add(control);
+                form.Show();
+                try
+                {
+                    tabs.Pages.Add(tabs.CreatePage());
+                    tabs.Pages.Add(tabs.CreatePage());
+                    control.SelectedPageChanging += (s, e) => e.Cancel = true;
+                    tabs.ActivePage = tabs.Pages[1];
+                    Assert.Same(tabs.Pages[0], tabs.ActivePage);
+
+                    control.Size = new System.Drawing.Size(400, 300);
+                    Assert.Equal(400, control.TabPages[0].Width);
+                }
+                finally
+                {
+                    form.Close();
+                }
             });
         }
 
