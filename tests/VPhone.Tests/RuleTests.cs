@@ -49,6 +49,7 @@ namespace VPhone.Tests
             Assert.Equal((true, string.Join(",", ids.Skip(5)), false), (c.LoadMoreHistory(), Loaded(), c.AllHistoryLoaded));
             Assert.Equal((true, string.Join(",", ids), true), (c.LoadMoreHistory(), Loaded(), c.AllHistoryLoaded));
             Assert.False(c.LoadMoreHistory());
+            Assert.Equal(ids.Last(), c.Chat.LastMessageId); // an older page leaves the room's newest id, which new-message checks start from
         }
 
         [Fact]
