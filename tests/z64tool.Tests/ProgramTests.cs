@@ -56,6 +56,15 @@ namespace z64tool.Tests {
         }
 
         [Fact]
+        public void PackTakesABareFileNameFromTheCurrentFolder() {
+            File.WriteAllText(Path.Combine(In, "a.xml"), "alpha");
+            var current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = In;
+            try { Assert.Equal(0, Run("/mode=K", "/src=a.xml", "/dst=" + Out)); } finally { Environment.CurrentDirectory = current; }
+            Assert.Single(Directory.GetFiles(Out));
+        }
+
+        [Fact]
         public void UnpackKeepsASourceThatIsNotBase64() {
             File.WriteAllText(Path.Combine(In, "bad.z64"), "*** not base64 ***");
             Assert.Equal(0, Run("/mode=D", "/src=" + Path.Combine(In, "bad.z64"), "/dst=" + Out, "/del"));
