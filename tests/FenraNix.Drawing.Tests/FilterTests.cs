@@ -244,5 +244,38 @@ namespace FenraNix.Drawing.Tests
                 Assert.IsType<BitmapRgb>(clone);
             }
         }
+
+        [Fact]
+        public void Otsu_splits_a_large_bright_image_between_its_dark_and_mid_levels()
+        {
+            using (var b = Make(4000, 3000, (x, y) => x < 1000 ? 30 : x < 2000 ? 200 : 255))
+            {
+                new OtsuBinarization().Apply(b);
+                Assert.Equal(new[] { Black, White, White }, new[] { b[0, 0], b[1000, 0], b[2000, 0] });
+            }
+        }
+
+        [Fact]
+        public void Solid_colours_and_colour_round_trips_keep_their_values()
+        {
+            using (var b = Make(2, 1, (x, y) => 90))
+            {
+                new HistogramStretch().Apply(b);
+                Assert.Equal(new Rgb(90, 90, 90), b[1]);
+            }
+            using (var b = new BitmapRgb(1, 1))
+            {
+                b[0] = new Rgb(0, 255, 255);
+                YCbCr.All.Apply(b);
+                YCbCr.FromYCbCr.Apply(b);
+                Assert.Equal(new Rgb(0, 254, 253), b[0]);
+            }
+            using (var gray = new BitmapByte(1, 1))
+            {
+                gray[0] = 128;
+                using (var bitmap = gray.ToBitmap())
+                    Assert.Equal(Color.FromArgb(128, 128, 128), bitmap.GetPixel(0, 0));
+            }
+        }
     }
 }
