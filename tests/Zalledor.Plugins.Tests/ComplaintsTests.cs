@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using ReklamacjePlugin.Models.Tables;
@@ -7,6 +8,7 @@ using ReklamacjePlugin.UI.Controllers;
 using ReklamacjePlugin.UI.VM;
 using Xunit;
 using Zalledor.Data.DB;
+using Zalledor.Data.DB.Tables;
 using Zalledor.Data.DT;
 using Zalledor.Logic;
 using Zalledor.Logic.Controllers.Media;
@@ -62,6 +64,23 @@ namespace Zalledor.Plugins.Tests
             Assert.Equal(new[] { "Naprawa", "Wymiana" }, vm.SolutionsList.Select(x => x.Name));
             var ok = new SetSolutionController();
             Assert.Equal((true, false), (ok.CanOk(vm).IsVisible, ok.CanCancel(vm).IsVisible));
+        }
+
+        [Fact]
+        public void DocumentRows_ItemsWithoutABatchHaveNoBatchColumns()
+        {
+            var storageItem = new Item();
+            var row = new TableStorageDocumentElement(storageItem);
+            Assert.Equal((7, null, null), (row.Id, row.ReferedBatchSerialNumber, row.FirstAvaliableSerialNumber));
+            var commercialRow = new TableDocumentElement(new Item { TranselemyDlaSkojlog = new[] { storageItem } });
+            Assert.Equal((7, null), (commercialRow.Id, commercialRow.ReferedBatchSerialNumber));
+        }
+
+        private sealed class Item : ITranselem
+        {
+            public int ID => 7; public RecordTID TID => null; public string Nazwa => "Towar"; public int TowarID => 0;
+            public decimal WartoscNettoWalutaDok => 0; public decimal WartoscVatWalutaDok => 0; public IDokument Dokument => null; public IPartia Partia => null;
+            public IEnumerable<ITranselem> TranselemyDlaSkojlog { get; set; } public IEnumerable<IRuchFifo> RuchyFifoDlaPozycjaDokumentu => null; public ITranselem Skojlog => null;
         }
     }
 

@@ -54,6 +54,26 @@ namespace Zalledor.Plugins.Tests
             Assert.Equal((true, true, 9m), (towar.CzyLeasingSamOs, towar.CzyLeasingSamOsPrywatneUzytkowanie, towar.WartoscLeasingu));
         }
 
+        [Fact]
+        public void Posting_ACarCheaperThanTheLimitIsWhollyDeductible()
+        {
+            PluginSettings.PluginSetting = new SettingsVM();
+            var car = new Fake { TowarID = Car("true,false,1,100000,'A','B'"), WartoscNettoWalutaDok = 1000 };
+            GetExports<IKHWzorzecPozycjaProcessor<IDokument>>().Single(x => x.ValueType.Name == "SamochodyLeasing").Instance
+                .ProcessIt(out List<IOutZapisElem> lines, new Fake { Items = new[] { car } });
+            Assert.Equal(new[] { ("A", 1000m), ("B", 0m) }, lines.Select(x => (x.KontoWn, x.WartoscPLN)));
+        }
+
+        [Fact]
+        public void TerminalMigrate_CodesNoLongerDeclaredMigrateNothing()
+        {
+#pragma warning disable CS0618
+            PluginSettings.PluginSetting = new SettingsVM { ExtraFieldBoolCode = "StaryL", ExtraFieldisVatCode = "StaryP", ExtraFieldValueCode = "StaryV" };
+#pragma warning restore CS0618
+            var command = GetExports<DiagnosticCommand>().Single(x => x.ValueType.Name == "ScenarioCommands").Instance;
+            Assert.Equal("Zaktualizowano: 0 rekordów", command.Run("migrate"));
+        }
+
         private sealed class Fake : IDokument, ITranselem
         {
             public Fake[] Items;
