@@ -133,6 +133,8 @@ namespace FenraNix.UI.WinForms.Controls.Panels
                 if (CanDrawSite(FrameControlEdge.Right))
                     e.Graphics.DrawLine(border, rect.Right, rect.Top, rect.Right, rect.Bottom);
             }
+
+            base.OnPaint(e);
         }
 
         private bool CanDrawSite(FrameControlEdge site)
