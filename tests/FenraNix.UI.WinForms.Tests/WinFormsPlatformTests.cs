@@ -423,5 +423,166 @@ namespace FenraNix.UI.WinForms.Tests
                 stuck.Dispose();
             });
         }
+
+        private class Calculator : NumericEditControl
+        {
+            public void PressEnter() => OnPreviewKeyDown(new PreviewKeyDownEventArgs(Keys.Return));
+        }
+
+        [Fact]
+        public void NumericEditor_CalculatesTypedExpressions_WithTrailingSpaceAndAPointForDecimals()
+        {
+            _ui.Run(() =>
+            {
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                try
+                {
+                    using (var editor = new Calculator())
+                    {
+                        editor.Text = "2*3 ";
+                        editor.PressEnter();
+                        Assert.Equal(6m, editor.Value);
+
+                        editor.Text = "1.5*2";
+                        editor.PressEnter();
+                        Assert.Equal(3m, editor.Value);
+                    }
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
+            });
+        }
+
+        [Fact]
+        public void CommandBar_ButtonsItDropsOnAResize_AreDisposed()
+        {
+            _ui.Run(() =>
+            {
+                var form = Show(new UIModelContext(new Order(), new NotesController()));
+                void Resize(int width)
+                {
+                    form.Width = width;
+                    for (var i = 0; i < 10; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(20);
+                    }
+                }
+                try
+                {
+                    var addNote = All(form).OfType<ButtonControl>().Single(x => x.Caption == "AddNote");
+                    Resize(240);
+                    Assert.True(addNote.IsDisposed);
+                    var functions = All(form).OfType<ButtonControl>().Single(x => x.Caption == "Functions");
+                    Resize(600);
+                    Assert.True(functions.IsDisposed);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        private class Lookup : FenraNix.UI.Controls.Editors.IItemLookup
+        {
+            public System.Threading.Tasks.Task<object> LookupAsync(object value) => System.Threading.Tasks.Task.FromResult(value);
+            public object GetSearchModel() => null;
+            public object GetSearchModelResult(object searchModel) => null;
+        }
+
+        [Fact]
+        public void Editors_TakeNullThroughTheEditInterface_AndANumericOneAllowingNullShowsItEmpty()
+        {
+            _ui.Run(() =>
+            {
+                var date = new DateTimeEditControl();
+                ((FenraNix.UI.Controls.Editors.IEditControl)date).Value = null;
+                Assert.Equal(date.Minimum, date.Value);
+                var time = new TimeSpanEditControl();
+                ((FenraNix.UI.Controls.Editors.IEditControl)time).Value = null;
+                Assert.Equal(time.Minimum, time.Value);
+
+                var number = new NumericEditControl { AllowNull = true, Value = 5 };
+                ((FenraNix.UI.Controls.Editors.IEditControl)number).Value = null;
+                Assert.Null(number.Value);
+                Assert.Equal("", number.Text);
+            });
+        }
+
+        [Fact]
+        public void TimeSpanEditor_KeepsItsWidth_WhenItsFontChanges()
+        {
+            _ui.Run(() =>
+            {
+                var time = new TimeSpanEditControl { Width = 200 };
+                time.Font = new System.Drawing.Font("Verdana", 16f);
+                Assert.Equal(200, time.Width);
+            });
+        }
+
+        [Fact]
+        public void LookupEditor_StaysReadOnly_WhenItsLookupIsGiven()
+        {
+            _ui.Run(() =>
+            {
+                var lookup = new LookupEditControl { ReadOnly = true };
+                lookup.ItemLookup = new Lookup();
+                Assert.True(lookup.ReadOnly);
+            });
+        }
+
+        [Fact]
+        public void ButtonsLayout_StartsAWrappedRowBelowTheFirst_WhateverItsChildsHeight()
+        {
+            _ui.Run(() =>
+            {
+                var layout = new FenraNix.UI.WinForms.Controls.Layouts.ButtonsLayoutControl { Width = 100 };
+                layout.Controls.Add(new Button { Text = "a", AutoSize = true });
+                layout.Controls.Add(new Button { Text = "b", AutoSize = true, Font = new System.Drawing.Font("Verdana", 20f) });
+                layout.PerformLayout();
+                Assert.Equal(layout.Controls[0].Bottom, layout.Controls[1].Top);
+            });
+        }
+
+        [Fact]
+        public void SwitchContent_ListsEveryChild_AndARemovedOneLeavesItsControls()
+        {
+            _ui.Run(() =>
+            {
+                var content = new FenraNix.UI.WinForms.Controls.Layouts.SwitchContentControl();
+                var first = new Panel();
+                var second = new Panel();
+                content.InsertChild(first, true);
+                content.InsertChild(second, false);
+                Assert.Equal(new object[] { first, second }, content.GetChildren().Cast<object>());
+                content.RemoveChild(first);
+                Assert.Null(first.Parent);
+            });
+        }
+
+        [Fact]
+        public void Grid_FocusedRowHandleSetToAnotherRow_FocusesThatRowsItem()
+        {
+            _ui.Run(() =>
+            {
+                var stock = new Stock();
+                var form = Show(stock);
+                try
+                {
+                    var grid = Assert.Single(All(form).OfType<GridControl>());
+                    grid.FocusedRowHandle = 1;
+                    Assert.Equal(1, grid.FocusedRowHandle);
+                    Assert.Same(stock.Items[1], grid.FocusedItem);
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
     }
 }
