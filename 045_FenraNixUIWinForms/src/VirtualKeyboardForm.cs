@@ -7,6 +7,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using FenraNix.UI.WinForms.Controls;
 using FenraNix.UI.WinForms.Utils;
 
 namespace FenraNix.UI.WinForms
@@ -272,10 +273,7 @@ namespace FenraNix.UI.WinForms
                     _layout = Controller.CreateLayout();
                     _layout.Calculate();
                     _buttons.Clear();
-                    var oldControls = Controls.Cast<Control>().ToArray();
-                    Controls.Clear();
-                    foreach (var control in oldControls)
-                        control.Dispose();
+                    Controls.ClearAndDispose();
                 }
 
                 var clientSize = ClientSize;

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 
 namespace FenraNix.UI.WinForms.Controls
@@ -8,6 +9,17 @@ namespace FenraNix.UI.WinForms.Controls
         {
             // Always 1, so every scaled size is used unchanged.
             return 1;
+        }
+
+        /// <summary>
+        /// Removes every control of the collection and disposes it.
+        /// </summary>
+        public static void ClearAndDispose(this Control.ControlCollection controls)
+        {
+            var removed = controls.Cast<Control>().ToArray();
+            controls.Clear();
+            foreach (var control in removed)
+                control.Dispose();
         }
     }
 }

@@ -190,10 +190,7 @@ namespace FenraNix.UI.WinForms.Windows
                 // it is kept and not rebuilt.
                 if (_synchManager.MoreItems.Count == 0 && _synchManager.TopItems.Count - topButtonsUsed == 0)
                 {
-                    var unusedMore = _leftButtonsContainer.Controls.Cast<Control>().ToArray();
-                    _leftButtonsContainer.Controls.Clear();
-                    foreach (var unused in unusedMore)
-                        unused.Dispose();
+                    _leftButtonsContainer.Controls.ClearAndDispose();
                 }
                 else if (_leftButtonsContainer.Controls.Count == 0)
                 {

@@ -63,10 +63,7 @@ namespace FenraNix.UI.WinForms.Controls.Menus
 			var visibleCount0 = Controls.Count > 0 ? Controls.Cast<Control>().Count(x => x.Visible) : 0;
 	        try
 	        {
-		        var oldControls = Controls.Cast<Control>().ToArray();
-		        Controls.Clear();
-		        foreach (var oldControl in oldControls)
-			        oldControl.Dispose();
+		        Controls.ClearAndDispose();
 
 				if (controller.MoreItems.Count > 0)
 		        {
