@@ -106,14 +106,11 @@ namespace FenraNix.UI.WinForms.Drawing
                     fontData = data.ToArray();
                 }
 
-                unsafe
-                {
-                    // The collection keeps reading this memory, so it is unmanaged and stays
-                    // allocated for as long as the collection lives.
-                    var fontPtr = Marshal.AllocCoTaskMem(fontData.Length);
-                    Marshal.Copy(fontData, 0, fontPtr, fontData.Length);
-                    s_fonts.AddMemoryFont(fontPtr, fontData.Length);
-                }
+                // The collection keeps reading this memory, so it is unmanaged and stays
+                // allocated for as long as the collection lives.
+                var fontPtr = Marshal.AllocCoTaskMem(fontData.Length);
+                Marshal.Copy(fontData, 0, fontPtr, fontData.Length);
+                s_fonts.AddMemoryFont(fontPtr, fontData.Length);
 
                 // Throws when the loaded font's family name differs from fontName.
                 var font = s_fonts.Families.FirstOrDefault(x => x.Name == fontName);
