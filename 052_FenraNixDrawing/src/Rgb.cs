@@ -295,10 +295,7 @@ namespace FenraNix.Drawing
         }
         public void SetToFromYCbCr()
         {
-            var red = Red + 1.4 * (Blue - 128);
-            var green = Red - 0.343 * (Green - 128) - 0.711 * (Blue - 128);
-            var blue = Red + 1.765 * (Green - 128);
-            var rgb = new Rgb(red, green, blue);
+            var rgb = FromYCbCr();
             Red = rgb.Red;
             Green = rgb.Green;
             Blue = rgb.Blue;
