@@ -32,7 +32,7 @@ namespace FenraNix.WinPaint.Commands
 
             control.ProcessActiveImage(b =>
             {
-                using (var dialog = new ResizePage() { BitmapWidth = b.Width, BitmapHeight = b.Height })
+                using var dialog = new ResizePage() { BitmapWidth = b.Width, BitmapHeight = b.Height };
 
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
