@@ -76,16 +76,16 @@ namespace VPhone.ViewModels
 
                         // The client comes from the caller itself or from its connected object;
                         // the person is set only for a client person.
-                        if (Model.CallerIdentity != null && Model.CallerIdentity.Type == IdentityType.Client)
+                        if (Model.CallerIdentity?.Type == IdentityType.Client)
                         {
                             clientId = Model.CallerIdentity.ID;
                         }
-                        else if (Model.CallerIdentity != null && Model.CallerIdentity.ConnectedObjectType != null && Model.CallerIdentity.ConnectedObjectType.Value == IdentityType.Client)
+                        else if (Model.CallerIdentity?.ConnectedObjectType == IdentityType.Client)
                         {
                             clientId = Model.CallerIdentity.ConnectedObjectID;
                         }
 
-                        if (Model.CallerIdentity != null && Model.CallerIdentity.Type == IdentityType.ClientPerson)
+                        if (Model.CallerIdentity?.Type == IdentityType.ClientPerson)
                         {
                             personId = Model.CallerIdentity.ID;
                         }

@@ -45,19 +45,12 @@ namespace VPhone.Framework.Settings
         }
         protected override void SaveInner()
         {
-            try
+            if (m_data == null || m_data.Count == 0)
+                File.Delete(SettingsFileName);
+            else
             {
-                if (m_data == null || m_data.Count == 0)
-                    File.Delete(SettingsFileName);
-                else
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(SettingsFileName));
-                    AllarenJsonSerializer.ToFile(m_data, SettingsFileName);
-                }
-            }
-            catch
-            {
-                throw;
+                Directory.CreateDirectory(Path.GetDirectoryName(SettingsFileName));
+                AllarenJsonSerializer.ToFile(m_data, SettingsFileName);
             }
         }
 
