@@ -298,6 +298,8 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
             private EventHandler _click;
 
+            // The click is taken from the shared NavBarItem, so a click on any link of that item
+            // raises Click; the handler is attached only while Click has handlers.
             public event EventHandler Click
             {
                 add
@@ -361,8 +363,6 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
             public DvNavBarItem(NavBarItemLink realLink)
             {
                 RealLink = realLink;
-                // The click is taken from the shared NavBarItem, so a click on any link of that
-                // item raises Click.
             }
 
             #endregion
