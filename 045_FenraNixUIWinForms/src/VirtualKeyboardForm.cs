@@ -85,7 +85,7 @@ namespace FenraNix.UI.WinForms
             get
             {
                 var createParams = base.CreateParams;
-                createParams.ExStyle |= (int)WS_EX_NOACTIVATE;
+                createParams.ExStyle |= WS_EX_NOACTIVATE;
                 return createParams;
             }
         }

@@ -36,7 +36,7 @@ namespace FenraNix.UI.WinForms
         {
             // Assumes the window's visual control is a Form. Any other control type throws an
             // invalid cast exception here.
-            var form = (Form)((IControl)window).VisualController.Control;
+            var form = (Form)window.VisualController.Control;
 
             if (form.IsDisposed)
                 return;
@@ -84,11 +84,11 @@ namespace FenraNix.UI.WinForms
 
                 void Handler(object sender, EventArgs e)
                 {
-                    ((IControlWithClose)window).Closed -= Handler;
+                    window.Closed -= Handler;
                     awaiter.SetResult(true);
                 }
 
-                ((IControlWithClose)window).Closed += Handler;
+                window.Closed += Handler;
                 form.Show();
                 // Modeless mode completes on close, not on show. ConfigureAwait(false) means code
                 // after it may run off the UI thread.

@@ -401,8 +401,8 @@ namespace FenraNix.UI.WinForms.Design
                     // Minimum width is 300 with an explicit Width, otherwise 400; minimum height
                     // is 140. Example: Width 200, Height 100 gives a client size of 300 x 140.
                     var minWidth = layout.Width > 0 ? 300 : 400;
-                    var min = new Size(Math.Max(minWidth, (int)layout.MinWidth), Math.Max(140, (int)layout.MinHeight));
-                    var size = new Size(Math.Max(min.Width, (int)layout.Width), Math.Max(min.Height, (int)layout.Height));
+                    var min = new Size(Math.Max(minWidth, layout.MinWidth), Math.Max(140, layout.MinHeight));
+                    var size = new Size(Math.Max(min.Width, layout.Width), Math.Max(min.Height, layout.Height));
 
                     form.MinimumSize = new Size(min.Width + originSize.Width, min.Height + originSize.Height);
                     form.Size = new Size(size.Width + originSize.Width, size.Height + originSize.Height);

@@ -352,7 +352,7 @@ namespace FenraNix.UI.WinForms.Runtime
                 });
 
                 foreach (Control parent in suspended.OrderBy(x => GetLevel((Control)x)))
-                    ((Control)parent).ResumeLayout();
+                    parent.ResumeLayout();
             }
         }
 

@@ -11,8 +11,8 @@ namespace FenraNix.UI.WinForms.Controls.Commands
         protected override object GetDataSource(ITreeListControl control)
         {
             // With no focused item, new items go into the control's top level source.
-            var focusedItem = ((IControlWithFocusedItem)control).FocusedItem;
-            return focusedItem != null ? control.GetChildCollection(focusedItem) : GetRealDataSorce((IListBaseControl)control);
+            var focusedItem = control.FocusedItem;
+            return focusedItem != null ? control.GetChildCollection(focusedItem) : GetRealDataSorce(control);
         }
     }
 }

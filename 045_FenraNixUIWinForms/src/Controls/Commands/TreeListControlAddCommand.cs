@@ -9,8 +9,8 @@ namespace FenraNix.UI.WinForms.Controls.Commands
         {
             // Adds beside the focused item, into the collection that owns it, or at the top level
             // when nothing is focused.
-            var focusedItem = ((IControlWithFocusedItem)control).FocusedItem;
-            return focusedItem != null ? control.GetOwnerCollection(focusedItem) : GetRealDataSorce(((IListBaseControl)control).DataSource);
+            var focusedItem = control.FocusedItem;
+            return focusedItem != null ? control.GetOwnerCollection(focusedItem) : GetRealDataSorce(control.DataSource);
         }
     }
 }

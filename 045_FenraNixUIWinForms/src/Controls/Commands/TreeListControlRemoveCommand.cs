@@ -13,7 +13,7 @@ namespace FenraNix.UI.WinForms.Controls.Commands
         /// </summary>
         public override IUICommandStatus GetStatus(IListBaseControl parameter)
         {
-            var focusedItem = ((IControlWithFocusedItem)parameter).FocusedItem;
+            var focusedItem = parameter.FocusedItem;
             if (parameter is ITreeListControl tree)
             {
                 if (parameter.AllowEditCollection && focusedItem != null)
@@ -32,7 +32,7 @@ namespace FenraNix.UI.WinForms.Controls.Commands
         /// </summary>
         public override IUICommandResult Execute(IListBaseControl parameter)
         {
-            var focusedItem = ((IControlWithFocusedItem)parameter).FocusedItem;
+            var focusedItem = parameter.FocusedItem;
             if (parameter is ITreeListControl tree)
             {
                 if (focusedItem != null)

@@ -173,7 +173,7 @@ public class NumericEditControl : TextBox, INumericEditControl
             if (_value != num || _isNull)
             {
                 _isNull = false;
-                _value = (decimal)num;
+                _value = num;
                 OnValueChanged(EventArgs.Empty);
             }
 
@@ -184,7 +184,7 @@ public class NumericEditControl : TextBox, INumericEditControl
         {
             try
             {
-                var oldValue = (decimal?)Value;
+                var oldValue = Value;
                 if (Onp<decimal>.TryCalculate(Text, out num))
                     Value = num;
                 if (oldValue != num && Focused)

@@ -142,7 +142,7 @@ namespace FenraNix.UI.WinForms.Controls.Lists
                 {
                     var imageProvider = OwningColumn.ImageProvider;
                     if (imageProvider != null)
-                        image = ((object)imageProvider.GetImage(value)).ToImage();
+                        image = imageProvider.GetImage(value).ToImage();
                 }
 
                 if (image != null)

@@ -90,7 +90,7 @@ public class ObjectBrowserControl : UserControl, IObjectBrowserControl
         {
             // F3 only opens a window when the focused row wraps a node with a non-null value; any
             // other key, or F3 on an empty row, goes to the base handler.
-            if (((IControlWithFocusedItem)_grid).FocusedItem is DataSourceItem { ObjectValue: { } node })
+            if (_grid.FocusedItem is DataSourceItem { ObjectValue: { } node })
             {
                 // The window is opened through a post rather than from inside key processing, and
                 // returning true keeps F3 from reaching other handlers.

@@ -421,7 +421,7 @@ window.ScriptObject =
                         // Blocks on the question result, and the dialog is accepted only when the
                         // answer is true. Any other result, including no controller, leaves the
                         // confirmation declined.
-                        if ((SectionController?.ExecuteLinkAsync(UICommand.Question(e.Message)) as Task<object>)?.Result as bool? == true)
+                        if (SectionController?.ExecuteLinkAsync(UICommand.Question(e.Message))?.Result as bool? == true)
                             e.Accept();
                         return;
                     }
