@@ -14,8 +14,8 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
     /// </summary>
     class DvBackstageViewControl : BackstageViewControl, IBackstageViewControl
     {
-        readonly IList<IBackstageViewItemBase> _tems;
-        IList<IBackstageViewItemBase> IBackstageViewControl.Items => _tems;
+        readonly IList<IBackstageViewItemBase> _items;
+        IList<IBackstageViewItemBase> IBackstageViewControl.Items => _items;
 
         public DvBackstageViewControl()
         {
@@ -23,7 +23,7 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
             // Native tab, button and separator items are wrapped when read; any other native item
             // type throws. Items cannot be built from the neutral side; the last delegate unwraps
             // a wrapper back to its native item.
-            _tems = ((BackstageViewControlItemCollecton)Items).ToTransformProxyListFormCollection<BackstageViewItemBase, IBackstageViewItemBase>(
+            _items = ((BackstageViewControlItemCollecton)Items).ToTransformProxyListFormCollection<BackstageViewItemBase, IBackstageViewItemBase>(
                 item =>
                 {
                     if (item is BackstageViewTabItem)
