@@ -361,7 +361,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 GetColumn);
             // Columns is a cast view over the same proxy list, so it always shows the grid's
             // current columns.
-            Columns = (IList<IGridControlColumn>)((System.Collections.IList)_columns).ToCastListUnsafeFormCollection<ProxyColumn, IGridControlColumn>();
+            Columns = ((System.Collections.IList)_columns).ToCastListUnsafeFormCollection<ProxyColumn, IGridControlColumn>();
 
             _view.KeyDown += View_KeyDown;
             _view.MouseDown += View_MouseDown;
@@ -625,7 +625,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
                 // Reset
                 if (DataSourceAdapter != null)
-                    e.Menu.Items.Insert(index++, new DXMenuItem(Strings.Reset, (s, e2) => ResetLayout2()));
+                    e.Menu.Items.Insert(index++, new DXMenuItem(Strings.Reset, (s, e2) => ResetLayout()));
 
                 // Draws a separator between the items inserted at the top and the standard items
                 // that follow.
@@ -975,7 +975,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
         {
             // DoubleClick has no coordinates, so the current cursor position is turned into grid
             // coordinates.
-            var point = ((Control)View.GridControl).PointToClient(Control.MousePosition);
+            var point = View.GridControl.PointToClient(Control.MousePosition);
 
             var hit = false;
             var rowHandle = FocusedRowHandle;
@@ -1223,10 +1223,10 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 return;
 
             var column = GetProxyColumn(e.Column);
-            // drawText is true for Image and Icon display types. For those the image may be
+            // imageOnly is true for Image and Icon display types. For those the image may be
             // centred and no text is drawn. For other types the icon sits at the left and the text
             // is drawn after it.
-            var drawText = column.ColumnDescriptor.DisplayType.In(UIColumnDisplayType.Image, UIColumnDisplayType.Icon);
+            var imageOnly = column.ColumnDescriptor.DisplayType.In(UIColumnDisplayType.Image, UIColumnDisplayType.Icon);
             var lx = 2;
             // Inset is 2 px horizontally, and 2 px vertically for rows 20 px or taller, otherwise
             // 1. For example, a 100×18 cell gives a 96×16 area.
@@ -1258,7 +1258,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 var isz = (int)scale.Width;
                 var isy = (int)scale.Height;
 
-                var x = e.Appearance.TextOptions.HAlignment == HorzAlignment.Center && drawText
+                var x = e.Appearance.TextOptions.HAlignment == HorzAlignment.Center && imageOnly
                     ? e.Bounds.X + (e.Bounds.Width - isz) / 2
                     : e.Bounds.X + lx;
 
@@ -1278,7 +1278,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
                 e.Graphics.DrawImage(image, new Rectangle(x, y, isz, isy));
 
-                if (!drawText)
+                if (!imageOnly)
                 {
                     // The text starts 22 px in, just past an icon of about 16 px at x+2, and loses
                     // 24 px of width.
@@ -1526,7 +1526,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 gridView.OptionsView.ShowIndicator = !ReadOnly || Editable;
         }
 
-        private void ResetLayout2()
+        private void ResetLayout()
         {
             DataSourceAdapter?.AdapterContext.ResetLayout();
             // The grid takes the source's default layout (with none, the columns it gives) and
