@@ -53,14 +53,14 @@ namespace FenraNix.UI.DevForms
                     {
                         // For example, en-US maps to the file names en_US.dic, en_US.aff and
                         // en_US.txt.
-                        var c1 = culture.ToString().Replace("-", "_");
+                        var dictionaryName = culture.ToString().Replace("-", "_");
 
                         // When DictionaryPath is null, the dictionaries are looked for in a "dics"
                         // folder under the application startup path.
                         var dicsPath = DictionaryPath ?? Path.Combine(Application.StartupPath, "dics");
-                        var dicFile = Path.Combine(dicsPath, c1 + ".dic");
-                        var affFile = Path.Combine(dicsPath, c1 + ".aff");
-                        var userFile = CustomDictionaryPath != null ? Path.Combine(CustomDictionaryPath, c1 + ".txt") : null;
+                        var dicFile = Path.Combine(dicsPath, dictionaryName + ".dic");
+                        var affFile = Path.Combine(dicsPath, dictionaryName + ".aff");
+                        var userFile = CustomDictionaryPath != null ? Path.Combine(CustomDictionaryPath, dictionaryName + ".txt") : null;
 
                         if (File.Exists(dicFile) && File.Exists(affFile))
                         {

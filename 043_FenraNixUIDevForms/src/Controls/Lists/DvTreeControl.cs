@@ -1223,8 +1223,8 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             {
                 // With center alignment the icon is centered vertically in the cell; otherwise the
                 // top of the cell is used.
-                var iSize = e.Appearance.TextOptions.VAlignment == VertAlignment.Center ? e.Bounds.Y + (e.Bounds.Height - img.Height) / 2 : e.Bounds.Y;
-                e.Graphics.DrawImage(img, new Rectangle(e.Bounds.X + 2, iSize, img.Width, img.Height));
+                var imageTop = e.Appearance.TextOptions.VAlignment == VertAlignment.Center ? e.Bounds.Y + (e.Bounds.Height - img.Height) / 2 : e.Bounds.Y;
+                e.Graphics.DrawImage(img, new Rectangle(e.Bounds.X + 2, imageTop, img.Width, img.Height));
 
                 // The text starts 22 pixels in so it does not overlap the icon.
                 if (!cm.IsIconOnly)

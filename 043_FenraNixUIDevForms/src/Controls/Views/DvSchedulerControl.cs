@@ -282,10 +282,10 @@ namespace FenraNix.UI.DevForms.Controls.Views
             // ISO-style week number, where weeks start Monday and week 1 is the first with four
             // days in the new year. For example, 1 January 2021 (a Friday) falls in week 53.
             var numWeek = System.Globalization.DateTimeFormatInfo.CurrentInfo.Calendar.GetWeekOfYear(date, System.Globalization.CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
-            var dnaAppend = $" (Tk {numWeek})";
+            var weekSuffix = $" (Tk {numWeek})";
             // The suffix check keeps repeated draws from appending the week number again.
-            if (!header.Caption.EndsWith(dnaAppend))
-                header.Caption += dnaAppend;
+            if (!header.Caption.EndsWith(weekSuffix))
+                header.Caption += weekSuffix;
         }
 
         protected override void RaiseCustomDrawTimeCell(CustomDrawObjectEventArgs e)
