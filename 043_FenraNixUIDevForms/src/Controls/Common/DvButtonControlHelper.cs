@@ -154,7 +154,7 @@ namespace FenraNix.UI.DevForms.Controls.Common
         }
         private static object GetIcon(this SimpleButton button)
         {
-            return (button is DvCheckButtonControl c1 ? c1.Icon : button is DvButtonControl c2 ? c2.Icon : null) as object;
+            return button is DvCheckButtonControl c1 ? c1.Icon : button is DvButtonControl c2 ? c2.Icon : null;
         }
         private static UIColor GetColor(this SimpleButton button)
         {

@@ -28,7 +28,7 @@ namespace FenraNix.UI.DevForms.Controls.Layouts
         /// <summary>
         /// Created on first access and cached, so later reads return the same list over Controls.
         /// </summary>
-        public IList<object> Children => _children ?? (_children = ((IList)Controls).ToCastListFormCollection<Control, object>());
+        public IList<object> Children => _children ?? (_children = Controls.ToCastListFormCollection<Control, object>());
 
         public DvAbsoluteLayoutControl()
         {

@@ -400,7 +400,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                     {
                         // With ValueMember set, the stored value is that member of the clicked
                         // row, not the row itself; otherwise the whole row object is stored.
-                        focusedRow = ((IControlWithFocusedItem)list).FocusedItem;
+                        focusedRow = list.FocusedItem;
                         if (focusedRow != null && !string.IsNullOrEmpty(dictionaryAttribute.ValueMember))
                             focusedRow = focusedRow.GetValue(dictionaryAttribute.ValueMember);
 
