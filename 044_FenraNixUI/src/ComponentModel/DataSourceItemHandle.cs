@@ -83,7 +83,7 @@ public sealed class DataSourceItemPath : DataSourceItemHandle
     internal IEnumerable<DataSourceItemHandle> IterateFromRoot()
     {
         // Reverse turns the child-to-parent walk into root-first order.
-        return this.Recursive(x => (x as DataSourceItemPath)?.Parent).Reverse();
+        return this.Recursive(x => x?.Parent).Reverse();
     }
 
     /// <summary>

@@ -534,8 +534,7 @@ namespace FenraNix.UI.Design
             RegisterControl(filters);
             Builder.AddPartial(model.FilterViewProperty, filters);
             var content = Accept(model.Content);
-            var split = CreateSplit(filters, null, content);
-            return split;
+            return CreateSplit(filters, null, content);
         }
         private object CreateSplit(object first, UIVisualModel firstModel, object second)
         {
