@@ -83,7 +83,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms {
             this.connectBttn.TabIndex = 1;
             this.connectBttn.Text = "Polacz";
             this.connectBttn.UseVisualStyleBackColor = true;
-            this.connectBttn.Click += new System.EventHandler(this.button1_Click);
+            this.connectBttn.Click += new System.EventHandler(this.connectBttn_Click);
             // 
             // registerBttn
             // 
@@ -93,7 +93,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms {
             this.registerBttn.TabIndex = 2;
             this.registerBttn.Text = "Rejestruj";
             this.registerBttn.UseVisualStyleBackColor = true;
-            this.registerBttn.Click += new System.EventHandler(this.button2_Click);
+            this.registerBttn.Click += new System.EventHandler(this.registerBttn_Click);
             // 
             // identifyBttn
             // 

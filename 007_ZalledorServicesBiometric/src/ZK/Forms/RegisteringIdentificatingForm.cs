@@ -78,7 +78,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void connectBttn_Click(object sender, EventArgs e)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace Zalledor.Services.Biometric.ZK.Forms
             }
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void registerBttn_Click(object sender, EventArgs e)
         {
             string id = IDFor;
             // This throw happens outside the try below, so a missing ID reaches the caller instead
