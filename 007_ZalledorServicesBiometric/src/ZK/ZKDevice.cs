@@ -84,7 +84,6 @@ namespace Zalledor.Services.Biometric.ZK
             //Utworz baze danych tymczasowych szablonow
             m_fpDatabase = new FPDatabase(axZK.CreateFPCacheDBEx());
 
-            var SN = axZK.SensorSN;
             SensorsCount = axZK.SensorCount;
             SensorIndex = axZK.SensorIndex;
             SerialNo = axZK.SensorSN;
