@@ -480,8 +480,7 @@ namespace Zalledor.Services.Printing
 		{
 			var generator = new AllarenDocuments.VpdDocumentReportGenerator();
 			var report = generator.CreateReport(allarenDocument);
-			var document = CreateReportDocument(report, ownReport: true);
-			return document;
+			return CreateReportDocument(report, ownReport: true);
 		}
 
 		/// <summary/>
@@ -490,8 +489,7 @@ namespace Zalledor.Services.Printing
 			var generator = new AllarenDocuments.VpdDocumentReportGenerator();
 			// Each VPD document becomes its own report, and the reports are then merged into one.
 			var reports = allarenDocuments.Select(x => generator.CreateReport(x)).ToList();
-			var document = CreateReportDocument(reports);
-			return document;
+			return CreateReportDocument(reports);
 		}
 
 		/// <summary/>
@@ -505,11 +503,10 @@ namespace Zalledor.Services.Printing
 		{
 			// Null or any type other than XtraReport throws ArgumentException before the null
 			// guard is reached.
-			var reportLowrap = report as XtraReport;
+			var xtraReport = report as XtraReport;
 			if (!(report is XtraReport))
 				throw new ArgumentException("Argument is not type of " + typeof(XtraReport) + ".", nameof(report));
-			var document = CreateReportDocument(reportLowrap, ownReport);
-			return document;
+			return CreateReportDocument(xtraReport, ownReport);
 		}
 
 		static PrintDocument CreateReportDocument(IList<XtraReport> reports)
