@@ -69,8 +69,7 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
             // Quotes inside the value are dropped rather than doubled, so the result is always a
             // single quoted field.
             var rep = s.Replace("\"", "");
-            rep = string.Format("\"{0}\"", rep);
-            return rep;
+            return string.Format("\"{0}\"", rep);
         }
 
         public static string SafeSubstring(string s, int start, int count)
@@ -92,8 +91,6 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
         {
             s = s.Replace(",", " ");
             s = s.Replace("\"", ")");
-
-            var ret = new List<string>();
 
             var arr = s.Split('|').ToList();
 

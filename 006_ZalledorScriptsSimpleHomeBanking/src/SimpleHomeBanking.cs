@@ -67,8 +67,7 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin
         {
             // Quotes are removed rather than escaped, so a value can never end its field early.
             var rep = s.Replace("\"", "");
-            rep = string.Format("\"{0}\"", rep);
-            return rep;
+            return string.Format("\"{0}\"", rep);
         }
 
         public void PerformExport(HBExportHelper eh)
