@@ -22,8 +22,7 @@ namespace GoogleMapsPlugin.DB.Repositories
             query.Select.Add(documentTable, "tr_oadres", "Street");
             query.Select.Add(documentTable, "tr_okodpocz", "ZipCode");
             query.Where.AddEquals(documentTable.Column("tr_idtrans"), SqlExpression.Argument(documentID));
-            var adress = DbManager.Execute<DocumentCorrespondenceAdressModel>(query).FirstOrDefault();
-            return adress;
+            return DbManager.Execute<DocumentCorrespondenceAdressModel>(query).FirstOrDefault();
         }
     }
 }

@@ -188,8 +188,7 @@ namespace ImportPlugin.UI.ViewModels
             else
             {
                 // Compared by ID, not name, so renamed procedures stay selectable.
-                var model = Settings.Model?.FirstOrDefault(x => x.ID.Equals(ProcedureID));
-                return model;
+                return Settings.Model?.FirstOrDefault(x => x.ID.Equals(ProcedureID));
             }
         }
 
