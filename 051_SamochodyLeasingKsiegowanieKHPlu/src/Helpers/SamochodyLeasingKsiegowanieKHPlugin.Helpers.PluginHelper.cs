@@ -93,7 +93,7 @@ namespace SamochodyLeasingKsiegowanieKHPlugin.Helpers
 
             // The window edits the current settings object, and the dialog result is not used.
             var w = AllarenUIManager.CreateDynamicWindow(settings);
-            var ret = w.ShowDialog();
+            w.ShowDialog();
         }
     }
 }
