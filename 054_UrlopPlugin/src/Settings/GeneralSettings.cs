@@ -13,8 +13,8 @@ namespace UrlopPlugin.Settings
         {
             var crm = model.GetOrAddGroup("CRM");
             var urlopy = crm.GetOrAddGroup("Urlopy");
-            // The dialog id in the link matches UrlopSettingsLinkGuid; change them together.
-            urlopy.AddLink("Ustawienia procedur", "allaren://dialog/81A825F5-BF85-430B-A169-1C15065E0279");            
+            // The link opens SettingsDialog, which is exported under UrlopSettingsLinkGuid.
+            urlopy.AddLink("Ustawienia procedur", $"allaren://dialog/{UrlopSettingsLinkGuid}");            
         }
     }
 }
