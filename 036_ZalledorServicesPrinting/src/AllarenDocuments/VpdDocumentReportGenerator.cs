@@ -196,7 +196,7 @@ namespace Zalledor.Services.Printing.AllarenDocuments
             fillBand(documentFooter, document.DocumentFooter, true);
             fillBand(new PageFooterBand(), document.PageFooter, true);
 
-            // Creation of document for knowing all number of pages. fix #315994
+            // Creation of document for knowing all number of pages.
             report.CreateDocument(false);
 
             return report;
@@ -433,7 +433,6 @@ namespace Zalledor.Services.Printing.AllarenDocuments
             }
 
             barCode.Borders = BorderSide.None;
-            // fix #132992
             barCode.BarCodeOrientation = bcType.Vertical ? BarCodeOrientation.RotateLeft : BarCodeOrientation.Normal;
             // WidthF/HeightF are taken from bcType.Width and bcType.Height when they are set
             if (bcType.Width > 0)
@@ -446,7 +445,6 @@ namespace Zalledor.Services.Printing.AllarenDocuments
             barCode.Text = text;
 
             var symbologyText = bcType.Type;
-            // fix #251091
             // GS1 DataBar для штрихкодов с продуктами
             if (string.Equals(symbologyText, "gs1", StringComparison.OrdinalIgnoreCase))
                 symbologyText = "DataBar";
