@@ -25,7 +25,7 @@ namespace GoogleMapsPlugin.API
 
                // All four links come from one MapsURL built over the same identifier list and
                // object type.
-               MapyAdresyURL returningarét = new MapyAdresyURL
+               MapyAdresyURL result = new MapyAdresyURL
                {
                     PunktLokalizacja = mapsURL.PlaceURL,
                     PunktWieleLokalizacja = mapsURL.MultiplePalcesURL,
@@ -33,13 +33,13 @@ namespace GoogleMapsPlugin.API
                };
                try
                {
-                    returningarét.TrasaOkrag = mapsURL.DirectionCricleURL;
+                    result.TrasaOkrag = mapsURL.DirectionCricleURL;
                }
                catch (System.Exception)
                {
                     // The circle route cannot be built for this selection; the other links are still returned.
                }
-               return returningarét;
+               return result;
           }
      }
 }
