@@ -10,7 +10,7 @@ namespace Zalledor.Services.Printing.AllarenDocuments
 			=> $"{symbology ?? "Auto"}|{(isVerticalOrientation ? "V" : "H")}|{widthInMillimeters}x{heightInMillimeters}|{(showText ? "Text" : "NoText")}";
 
 		/// <summary/>
-		public static (string Symbology, bool IsVerticalOrientation, int WidthInTenMillimeters, int HeightInTenMillimeters, bool ShowText)
+		public static (string Symbology, bool IsVerticalOrientation, int WidthInTenthsOfMillimeter, int HeightInTenthsOfMillimeter, bool ShowText)
 			FromKind(string barCodeKind, bool horizontalOnly = false)
 		{
 			// The format is "symbology|H or V|WxH in mm|Text or NoText", as written by ToKind, for
@@ -19,16 +19,16 @@ namespace Zalledor.Services.Printing.AllarenDocuments
 			var symbology = barCodeKindInfo?.Length > 0 ? barCodeKindInfo[0] : default;
 			// horizontalOnly forces horizontal even when the code says V.
 			var isVerticalOrientation = string.Equals(barCodeKindInfo?.Length > 1 ? barCodeKindInfo[1] : default, "V", StringComparison.OrdinalIgnoreCase) && !horizontalOnly;
-			var widhtInMillimeters = barCodeKindInfo?.Length > 2 ? barCodeKindInfo[2]?.Split('x') : default;
-			var widthInMillimetersWidth = widhtInMillimeters?.Length == 2 ? widhtInMillimeters[0].TryParseDefault<int?>() : default;
-			var widthInMillimetersHeight = widhtInMillimeters?.Length == 2 ? widhtInMillimeters[1].TryParseDefault<int?>() : default;
+			var sizeInMillimeters = barCodeKindInfo?.Length > 2 ? barCodeKindInfo[2]?.Split('x') : default;
+			var widthInMillimeters = sizeInMillimeters?.Length == 2 ? sizeInMillimeters[0].TryParseDefault<int?>() : default;
+			var heightInMillimeters = sizeInMillimeters?.Length == 2 ? sizeInMillimeters[1].TryParseDefault<int?>() : default;
 			var minimalValueForWidth = 10;
 			var minimalValueForHeight = 6;
 			// Results are in tenths of a millimetre, with a minimum of 10 x 6 mm. A missing or
 			// non-positive size falls back to 30 x 6 mm, which gives 300 x 60. "5x20" gives 100 x
 			// 200.
-			var width = Math.Max(minimalValueForWidth, widthInMillimetersWidth > 0 ? widthInMillimetersWidth ?? 0 : 30) * 10;
-			var height = Math.Max(minimalValueForHeight, widthInMillimetersHeight > 0 ? widthInMillimetersHeight ?? 0 : 6) * 10;
+			var width = Math.Max(minimalValueForWidth, widthInMillimeters > 0 ? widthInMillimeters ?? 0 : 30) * 10;
+			var height = Math.Max(minimalValueForHeight, heightInMillimeters > 0 ? heightInMillimeters ?? 0 : 6) * 10;
 			// Matched case-insensitively, so both "Text" and "text" turn the label on.
 			var showText = barCodeKindInfo?.Length > 3 && string.Equals(barCodeKindInfo[3], "text", StringComparison.OrdinalIgnoreCase);
 

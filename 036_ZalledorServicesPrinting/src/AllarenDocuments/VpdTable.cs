@@ -273,10 +273,10 @@ namespace Zalledor.Services.Printing.AllarenDocuments
                                 {
                                     if (cell.ElementType == VpdElementType.BarCode)
                                     {
-                                        (string barCodeKind, bool hasCheckSum, int width, int widthWithCheckSum, _) = VpdBarCodeHelper.FromKind(cell.ElementTypeKind, false);
+                                        (string symbology, bool isVertical, int width, int height, _) = VpdBarCodeHelper.FromKind(cell.ElementTypeKind, false);
                                         // A barcode cell raises minWidth to the barcode width if
                                         // that is larger.
-                                        minWidth = Math.Max(minWidth, hasCheckSum ? widthWithCheckSum : width);
+                                        minWidth = Math.Max(minWidth, isVertical ? height : width);
                                     }
                                     else
                                     {
