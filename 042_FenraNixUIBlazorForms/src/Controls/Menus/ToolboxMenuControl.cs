@@ -52,8 +52,7 @@ public class ToolboxMenuControl : ContainerControl, IToolboxMenuControl
     }
     private static ButtonControl CreateButton()
     {
-        var b = new ImageButtonControl();
-        return b;
+        return new ImageButtonControl();
     }
 
     protected override void Render(DynamicRenderTreeBuilder builder)
