@@ -320,7 +320,7 @@ public class RibbonControl : ContainerControl, IRibbonControlWithMenuButton
             Id = GetNextId()
         };
     }
-    private IRibbonItemLink CrateLink(IRibbonItem item)
+    private IRibbonItemLink CreateLink(IRibbonItem item)
     {
         return new ItemLink(item);
     }
@@ -345,7 +345,7 @@ public class RibbonControl : ContainerControl, IRibbonControlWithMenuButton
     }
     private IRibbonItemLink InsertLink(int index, IRibbonItem item, IList<IRibbonItemLink> links)
     {
-        var link = CrateLink(item);
+        var link = CreateLink(item);
         links.Insert(index, link);
         return link;
     }
