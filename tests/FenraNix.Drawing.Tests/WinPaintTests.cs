@@ -172,7 +172,7 @@ namespace FenraNix.Drawing.Tests
         {
             var m = PaintCommandManager.CreateDefaultManager();
             Assert.IsType<UndoCommand>(m[Keys.Control | Keys.Z]);
-            Assert.Equal(new[] { Keys.Control | Keys.Add, Keys.Control | Keys.Back | Keys.Space | Keys.ShiftKey | Keys.LButton | Keys.F17 | Keys.RButton }, m.GetCommandShortcuts(typeof(ZoomInCommand)));
+            Assert.Equal(new[] { Keys.Control | Keys.Add, Keys.Control | Keys.Oemplus }, m.GetCommandShortcuts(typeof(ZoomInCommand)));
             Assert.NotNull(m[typeof(EffectCommand<Negative>)]);
             Assert.Null(m[typeof(EffectCommand<Clear>)]);
             Assert.Equal("Histogram Equalization", m[typeof(EffectCommand<HistogramEqualization>)].Text);

@@ -144,16 +144,16 @@ namespace FenraNix.WinPaint.Commands
             manager.RegisterCommand(new ChangeFontCommand(), Keys.Control | Keys.Shift | Keys.F);
             // Each chord is a bitwise OR of Keys values, and the combined flags are the dictionary
             // key that a key press must match exactly.
-            manager.RegisterCommand(new ChangeForeColorCommand(), Keys.Control | Keys.Shift | Keys.LButton | Keys.Space | Keys.ShiftKey);
-            manager.RegisterCommand(new ChangeBackColorCommand(), Keys.Control | Keys.Shift | Keys.RButton | Keys.Space | Keys.ShiftKey);
+            manager.RegisterCommand(new ChangeForeColorCommand(), Keys.Control | Keys.Shift | Keys.D1);
+            manager.RegisterCommand(new ChangeBackColorCommand(), Keys.Control | Keys.Shift | Keys.D2);
             manager.RegisterCommand(new SwitchColorsCommand(), Keys.Control | Keys.Shift | Keys.R);
             manager.RegisterCommand(new ChangePenSizeCommand(), Keys.Control | Keys.Shift | Keys.K);
 
             // Zoom in and zoom out each take two chords, and both chords map to the same command
             // type.
-            manager.RegisterCommand(new ZoomInCommand(), Keys.Control | Keys.Add, Keys.Control | Keys.Back | Keys.Space | Keys.ShiftKey | Keys.LButton | Keys.F17 | Keys.RButton);
-            manager.RegisterCommand(new ZoomOutCommand(), Keys.Control | Keys.Subtract, Keys.Control | Keys.MButton | Keys.Back | Keys.Space | Keys.ShiftKey | Keys.LButton | Keys.F17);
-            manager.RegisterCommand(new AutoZoomCommand(), Keys.Control | Keys.Space | Keys.ShiftKey);
+            manager.RegisterCommand(new ZoomInCommand(), Keys.Control | Keys.Add, Keys.Control | Keys.Oemplus);
+            manager.RegisterCommand(new ZoomOutCommand(), Keys.Control | Keys.Subtract, Keys.Control | Keys.OemMinus);
+            manager.RegisterCommand(new AutoZoomCommand(), Keys.Control | Keys.D0);
 
             // Effect commands
             foreach (var type in typeof(FenraNix.Drawing.Filters.IFilter<Drawing.Rgb>).Assembly.GetTypes())
