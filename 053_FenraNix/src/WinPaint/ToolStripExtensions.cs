@@ -20,8 +20,8 @@ namespace FenraNix.WinPaint
                 var item = menu.Items[i];
                 if (item is NavigatorMenuItemSeparator)
                 {
-                    bool v1 = false;
-                    bool v2 = false;
+                    bool visibleBefore = false;
+                    bool visibleAfter = false;
 
                     for (int j = i - 1; j >= 0; j--)
                     {
@@ -29,7 +29,7 @@ namespace FenraNix.WinPaint
                             break;
                         if (menu.Items[j].Visible)
                         {
-                            v1 = true;
+                            visibleBefore = true;
                             break;
                         }
                     }
@@ -39,14 +39,14 @@ namespace FenraNix.WinPaint
                             break;
                         if (menu.Items[j].Visible)
                         {
-                            v2 = true;
+                            visibleAfter = true;
                             break;
                         }
                     }
 
                     // A hidden item counts as absent, so the menu's items must be made visible or
                     // hidden before this runs.
-                    item.Visible = v1 & v2;
+                    item.Visible = visibleBefore & visibleAfter;
                 }
             }
         }

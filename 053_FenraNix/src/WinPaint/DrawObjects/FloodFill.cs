@@ -17,8 +17,8 @@ namespace FenraNix.WinPaint.DrawObjects
 
             using (var bmp = bitmap.ToFastBitmapArgb(affectedRegion))
             {
-                var bbm = new bool[bmp.Width, bmp.Height];
-                Fill(bbm, bmp, point, bmp[point.X, point.Y], (Argb)drawSettings.ForeColor);
+                var visited = new bool[bmp.Width, bmp.Height];
+                Fill(visited, bmp, point, bmp[point.X, point.Y], (Argb)drawSettings.ForeColor);
             }
         }
 
@@ -27,7 +27,7 @@ namespace FenraNix.WinPaint.DrawObjects
         /// color is tested, so every pixel is checked at most once. Because of this, the fill ends
         /// even when the replacement color equals the target color.
         /// </summary>
-        private void Fill(bool[,] bbm, BitmapArgb bmp, Point p, Argb targetColor, Argb replacementColor)
+        private void Fill(bool[,] visited, BitmapArgb bmp, Point p, Argb targetColor, Argb replacementColor)
         {
             var queue = new Queue<Point>();
             queue.Enqueue(p);
@@ -36,10 +36,10 @@ namespace FenraNix.WinPaint.DrawObjects
             {
                 p = queue.Dequeue();
 
-                if (p.X < 0 || p.X >= bmp.Width || p.Y < 0 || p.Y >= bmp.Height || bbm[p.X, p.Y])
+                if (p.X < 0 || p.X >= bmp.Width || p.Y < 0 || p.Y >= bmp.Height || visited[p.X, p.Y])
                     continue;
 
-                bbm[p.X, p.Y] = true;
+                visited[p.X, p.Y] = true;
 
                 if (bmp[p.X, p.Y] != targetColor)
                     continue;
