@@ -191,7 +191,7 @@ internal partial class SchedulerControl : WebControl, ISchedulerViewControl
                 var end = GetDate(endDateMinutes);
                 var resource = resourceIndex.HasValue ? GetResource(resourceIndex.Value) : null;
 
-                var changes = _owner.DataSourceAdapter!.GetNewChanges((object)resource?.Resource.Id, start, end);
+                var changes = _owner.DataSourceAdapter!.GetNewChanges(resource?.Resource.Id, start, end);
                 if (changes.IsEmpty)
                     return false;
 
@@ -1139,7 +1139,7 @@ internal partial class SchedulerControl : WebControl, ISchedulerViewControl
         var id = 0;
         var dayItems = new List<ItemLayout>();
         var items = new List<ItemLayout>();
-        var resourcesById = resources.ToDictionary(x => (object)x.Resource.Id);
+        var resourcesById = resources.ToDictionary(x => x.Resource.Id);
         // Items are sorted by their clipped start day, then longest clipped span first, then exact
         // start, then latest end. Longer items therefore reach the column packing first and sit
         // further left.
