@@ -97,7 +97,7 @@ public class BlazorFormsApp : ComponentBase, IDisposable
         int firstVisibleIndex = 0;
         for (var i = windows.Count - 1; i >= 0; i--)
         {
-            var window = (BlazorWindow)((WindowContainer) (IWindowHandle) windows[i]).Window;
+            var window = (BlazorWindow)((WindowContainer)windows[i]).Window;
             // Popups and wait screens are skipped so the window underneath stays visible behind
             // them.
             if (!window.IsVisible || window is BlazorPopupWindow || window is WaitScreen)

@@ -312,7 +312,7 @@ namespace FenraNix.UI.BlazorForms.Controls
         {
             // With no explicit selection, the focused item counts as the selection unless
             // SelectMode is None.
-            get => _selectionPending ?? (_selection.Count > 0 ? (IList)_selection.Items :
+            get => _selectionPending ?? (_selection.Count > 0 ? _selection.Items :
                        _focusedItemHandle != null && SelectMode != GridControlSelectMode.None ? new[] { _focusedItemHandle.Item } :
                        Array.Empty<object>()
                    );
