@@ -55,11 +55,11 @@ namespace FenraNix.UI.BlazorForms.Controls
             Pages = Children.ToCastListUnsafe<ITabbedPage>();
         }
 
-        internal static readonly RenderTemplate Template = new RenderTemplate(typeof(TabbedControl)) { Class = "elmevex-pc" };
-        internal static readonly RenderTemplate TemplateHeader = new RenderTemplate(typeof(TabbedControl), "Header") { Class = "elmevex-pc-h" };
-        internal static readonly RenderTemplate TemplateHeaderItems = new RenderTemplate(typeof(TabbedControl), "Header.Items") { Class = "elmevex-pc-nv" };
-        internal static readonly RenderTemplate TemplateHeaderItemsItem = new RenderTemplate(typeof(TabbedControl), "Header.Items.Item") { Class = "elmevex-pc-nv-it" };
-        internal static readonly RenderTemplate TemplateContent = new RenderTemplate(typeof(TabbedControl), "Content") { Class = "elmevex-pc-c" };
+        internal static readonly RenderTemplate Template = new RenderTemplate(typeof(TabbedControl)) { Class = CssClasses.Tabbed };
+        internal static readonly RenderTemplate TemplateHeader = new RenderTemplate(typeof(TabbedControl), "Header") { Class = CssClasses.TabbedHeader };
+        internal static readonly RenderTemplate TemplateHeaderItems = new RenderTemplate(typeof(TabbedControl), "Header.Items") { Class = CssClasses.TabbedHeaderItems };
+        internal static readonly RenderTemplate TemplateHeaderItemsItem = new RenderTemplate(typeof(TabbedControl), "Header.Items.Item") { Class = CssClasses.TabbedHeaderItemsItem };
+        internal static readonly RenderTemplate TemplateContent = new RenderTemplate(typeof(TabbedControl), "Content") { Class = CssClasses.TabbedContent };
 
         protected override void Render(DynamicRenderTreeBuilder builder)
         {

@@ -222,7 +222,7 @@ namespace FenraNix.UI.BlazorForms.Controls.Panels
             if (!IsCollapsed)
             {
                 builder.SkipLines(86);
-                builder.OpenElement("div"); builder.AddAttribute("class", "elmevex-ws-bs"); builder.CloseElement();
+                builder.OpenElement("div"); builder.AddAttribute("class", CssClasses.WorkspaceBackstage); builder.CloseElement();
 
                 if (RootGroup != null)
                     RenderElement(builder, RootGroup);
