@@ -98,7 +98,7 @@ public class NullableComboBox : NiceComboBox, IComboBoxEditControl
 
     protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
     {
-        if (AllowNull && keyData == (Keys.RButton | Keys.MButton | Keys.Back | Keys.Space | Keys.Control))  // Control+Delete
+        if (AllowNull && keyData == (Keys.Control | Keys.Delete))  // Control+Delete
         {
             Value = null;
             return true;
