@@ -73,12 +73,12 @@ namespace Zalledor.App
 
     public static void Run(string[] args)
     {
-      AllarenAppStartConfig args1 = AllarenCommandLineParser.CreateStartArguments(args);
-      if (!args1.LauncherIsAllarenStarter)
+      AllarenAppStartConfig config = AllarenCommandLineParser.CreateStartArguments(args);
+      if (!config.LauncherIsAllarenStarter)
       {
         // In console mode the unknown-launcher error is dropped silently, because no UI is
         // available.
-        if (!args1.ConsoleMode)
+        if (!config.ConsoleMode)
           AllarenUIManager.ShowMessage((object) null, DataStateType.Error, Names.AllarenApp_UnknownLauncherException, (string) null);
       }
       else
@@ -86,9 +86,9 @@ namespace Zalledor.App
         // Service processes do not start in the program folder. Setting the current directory
         // makes relative paths, such as the config lookup and "package.info", resolve next to the
         // assembly.
-        if (args1.IsWindowsServiceMode)
+        if (config.IsWindowsServiceMode)
           Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof (AllarenApp).Assembly.Location));
-        AllarenApp.Run(args1);
+        AllarenApp.Run(config);
       }
     }
 
@@ -103,7 +103,7 @@ namespace Zalledor.App
     public static void Run(AllarenAppStartConfig config)
     {
       AllarenGuard.ArgumentNotNull(config, nameof (config));
-      Action action = (Action) null;
+      Action action = null;
       try
       {
         // If LoadApp throws, action stays null. After the fatal handler runs, Run marks the app
@@ -124,7 +124,7 @@ namespace Zalledor.App
         {
           // This marks the link held for the whole run as the main-thread connection. It stays
           // open until every restarted window has closed.
-          dbLink.ConnectionContext.Bag["MainThreadConnection"] = (object) AllarenBoxes.True;
+          dbLink.ConnectionContext.Bag["MainThreadConnection"] = AllarenBoxes.True;
           action();
           // Each restart action may store a new restart action (RestartMainWindow sets
           // m_restartAction to the new window's run loop). The loop therefore keeps running
@@ -134,7 +134,7 @@ namespace Zalledor.App
             // The field is cleared before the call so that only a restart requested during this
             // run is seen on the next pass.
             Action restartAction = AllarenApp.m_restartAction;
-            AllarenApp.m_restartAction = (Action) null;
+            AllarenApp.m_restartAction = null;
             restartAction();
           }
           AllarenApp.EndAppWork(config);
@@ -169,14 +169,14 @@ namespace Zalledor.App
 
     private static bool LoadApp(AllarenAppStartConfig config, out Action startUpAction)
     {
-      startUpAction = (Action) null;
+      startUpAction = null;
       if (AllarenAppLoader.AppLoaded)
         throw new Exception(Names.AllarenApp_LoadApp_Allaren_has_been_already_loaded);
       AllarenAppInfo.MainWindowCloseRequested += (s, e) => AllarenApp.CloseMainWindow();
       ApplicationInfo.MainThread = Thread.CurrentThread;
       // In service mode exceptions are not shown. If the UI display itself fails, the handler
       // falls back to the console or a plain message box.
-      AllarenExceptionHandler.InitializeExceptionHandlers(true, (Action<Exception>) (e =>
+      AllarenExceptionHandler.InitializeExceptionHandlers(true, e =>
       {
         if (ApplicationInfo.IsWindowsServiceMode)
           return;
@@ -192,7 +192,7 @@ namespace Zalledor.App
           else
             System.Windows.Forms.MessageBox.Show(e.Message);
         }
-      }));
+      });
       AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(AllarenApp.AssemblyResolve);
       AllarenApp.InitializeCulture();
       AllarenApp.InitializeCustomEncodings();
@@ -219,7 +219,7 @@ namespace Zalledor.App
       // Without a UI message loop, this context lets posted callbacks run on this thread while it
       // waits.
       if (config.ConsoleMode || config.IsWindowsServiceMode)
-        SynchronizationContext.SetSynchronizationContext((SynchronizationContext) new BlockingSynchronizationContext());
+        SynchronizationContext.SetSynchronizationContext(new BlockingSynchronizationContext());
       ServicePointManager.Expect100Continue = true;
       // The OR keeps any protocols already enabled and adds TLS 1.1 and 1.2.
       ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -229,45 +229,45 @@ namespace Zalledor.App
         throw new Exception(Names.AllarenApp_LoadApp_Aplikacja_Allaren_do_poprawnego_dzialania_wymaga_najnowszej_wersji_programu_Allaren_Starter_Prosimy_zaktualizowac_program_Allaren_Starter_i_ponowne_zalogowac_sie_do_aplikacji);
       if (!ApplicationInfo.IsWindowsServiceMode && !ApplicationInfo.AllarenAppType.In<AllarenAppType>(AllarenAppType.WinForms))
         AllarenUserModeManager.TryActivateFromClipboard();
-      Action startUp = (Action) null;
+      Action startUp = null;
       ExecutionPlan executionPlan1 = AllarenAppLoader.CreateLoadPlan(config);
-      string title = (string) null;
+      string title = null;
       if (!config.LoadOnly)
       {
         switch (config.StartCommand)
         {
           case AllarenStartCommand.Standard:
             title = Names.AllarenApp_PrepareToRunApp_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => startUp = AllarenApp.PrepareToRunApp()), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, () => startUp = AllarenApp.PrepareToRunApp(), new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
-            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => { }), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_RunApp, () => { }, new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
             break;
           case AllarenStartCommand.ReadAdoFilesData:
             title = Names.AllarenApp_PrepareToRunAppReader_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, (Action) (() => startUp = AllarenApp.PrepareToRunAppReader()), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, () => startUp = AllarenApp.PrepareToRunAppReader(), new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
-            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, (Action) (() => { }), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppReader, () => { }, new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
             break;
           case AllarenStartCommand.Bot:
             title = Names.AllarenApp_PrepareToRunAppBot_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_RunAppBot, (Action) (() => startUp = AllarenApp.PrepareToRunAppBot(config)), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_RunAppBot, () => startUp = AllarenApp.PrepareToRunAppBot(config), new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
             break;
           case AllarenStartCommand.UpgradeDb:
             title = Names.AllarenApp_UpdateDb_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_UpdateDb, (Action) (() => startUp = AllarenApp.PrepareToUpgradeDb()), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_UpdateDb, () => startUp = AllarenApp.PrepareToUpgradeDb(), new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
@@ -275,14 +275,14 @@ namespace Zalledor.App
           case AllarenStartCommand.CreateDb:
           case AllarenStartCommand.CreateEmptyDb:
             title = Names.AllarenApp_CreateDb_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_CreateDb, (Action) (() => startUp = AllarenApp.PrepareToCreateDb()), new ExecutionStepOptions()
+            executionPlan1.Steps.Add(Names.AllarenApp_CreateDb, () => startUp = AllarenApp.PrepareToCreateDb(), new ExecutionStepOptions()
             {
               InvokeEnabled = true
             });
             break;
           case AllarenStartCommand.CreateVersionFile:
             title = Names.AllarenApp_CreateAllarenVersionFile_Title;
-            executionPlan1.Steps.Add(Names.AllarenApp_CreateAllarenVersion, new Action(AllarenApp.CreateAllarenVersionFile), (ExecutionStepOptions) null);
+            executionPlan1.Steps.Add(Names.AllarenApp_CreateAllarenVersion, new Action(AllarenApp.CreateAllarenVersionFile), null);
             break;
           case AllarenStartCommand.Rcp:
             title = Names.AllarenApp_PrepareToRunAppRcp_Title;
@@ -294,8 +294,8 @@ namespace Zalledor.App
         BlockingSynchronizationContext synchronizationContext = (BlockingSynchronizationContext) SynchronizationContext.Current;
         // Steps with InvokeEnabled are marshalled to the blocking context. Wait pumps them on this
         // thread until the background task ends.
-        Task task = Task.Run((Action) (() => executionPlan1.Execute((SynchronizationContext) synchronizationContext, CancellationToken.None)));
-        synchronizationContext.Wait((Func<bool>) (() => !task.IsCompleted));
+        Task task = Task.Run(() => executionPlan1.Execute(synchronizationContext, CancellationToken.None));
+        synchronizationContext.Wait(() => !task.IsCompleted);
       }
       else
       {
@@ -324,14 +324,14 @@ namespace Zalledor.App
     {
       try
       {
-        (string, Func<IList<IValueWithCaption>>) valueTuple = DatabaseRepository.DictionaryProvider.GetDictionaries().FirstOrDefault<(string, Func<IList<IValueWithCaption>>)>((Func<(string, Func<IList<IValueWithCaption>>), bool>) (x => x.Item1 == "Jezyki"));
+        (string, Func<IList<IValueWithCaption>>) valueTuple = DatabaseRepository.DictionaryProvider.GetDictionaries().FirstOrDefault<(string, Func<IList<IValueWithCaption>>)>(x => x.Item1 == "Jezyki");
         if (valueTuple.Item2 != null)
         {
           IList<IValueWithCaption> captions = valueTuple.Item2();
           string language = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) null), (string) null);
           // If the stored language matches no dictionary value, it is reset to "pl". An empty
           // dictionary also causes the reset, because All is true for an empty list.
-          if (captions.All<IValueWithCaption>((Func<IValueWithCaption, bool>) (x => AllarenDataHelper.TryChangeTypeDefault<string>((object) x.Value, (string) null) != language)))
+          if (captions.All<IValueWithCaption>(x => AllarenDataHelper.TryChangeTypeDefault<string>(x.Value, null) != language))
             Microsoft.Win32.Registry.SetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) "pl");
         }
       }
@@ -381,7 +381,7 @@ namespace Zalledor.App
 
     private static void InitializeCustomEncodings()
     {
-      Encoding.RegisterProvider((EncodingProvider) new AllarenApp.CustomEncodings());
+      Encoding.RegisterProvider(new AllarenApp.CustomEncodings());
     }
 
     private static void InitializeUI()
@@ -402,23 +402,23 @@ namespace Zalledor.App
       // Subclassing failures inside DevExpress are not allowed to be reported as exceptions.
       DevExpress.Utils.Drawing.Helpers.Win32SubclasserException.Allow = false;
       DevFormsPlatform instance = DevFormsPlatform.Instance;
-      instance.DefaultLinkResolver = (ILinkResolver) new Zalledor.UI.DefaultLinkResolver();
-      instance.DefaultExceptionHandler = (IExceptionHandler) new AllarenApp.AllarenUIExceptionHandler();
+      instance.DefaultLinkResolver = new Zalledor.UI.DefaultLinkResolver();
+      instance.DefaultExceptionHandler = new AllarenApp.AllarenUIExceptionHandler();
       instance.ModelDescriptorResolver = new AllarenViewModelDescriptorResolver();
       UIFrameworkConfig.ListAttributeShowMenuDefault = true;
-      UIPlatformIcons iconsManager = (UIPlatformIcons) instance.Icons;
-      iconsManager.SetIcon("Add", (Func<object>) (() => (object) AllarenIcons.Plus));
-      iconsManager.SetIcon("AddChild", (Func<object>) (() => (object) AllarenIcons.TreeNode));
-      iconsManager.SetIcon("Remove", (Func<object>) (() => (object) AllarenIcons.Delete));
-      iconsManager.SetIcon("ArrowUp", (Func<object>) (() => (object) AllarenIcons.ArrowUp));
-      iconsManager.SetIcon("ArrowDown", (Func<object>) (() => (object) AllarenIcons.ArrowDown));
-      iconsManager.SetIcon("Functions", (Func<object>) (() => (object) AllarenIcons.Tools));
+      UIPlatformIcons iconsManager = instance.Icons;
+      iconsManager.SetIcon("Add", () => AllarenIcons.Plus);
+      iconsManager.SetIcon("AddChild", () => AllarenIcons.TreeNode);
+      iconsManager.SetIcon("Remove", () => AllarenIcons.Delete);
+      iconsManager.SetIcon("ArrowUp", () => AllarenIcons.ArrowUp);
+      iconsManager.SetIcon("ArrowDown", () => AllarenIcons.ArrowDown);
+      iconsManager.SetIcon("Functions", () => AllarenIcons.Tools);
       iconsManager.RegisterResolver(new Func<string, object>(AllarenIcons.GetIcon));
       instance.RegisterPrintingMenu();
       // WPF rendering is forced to software for the whole process; a runtime without WPF (Mono)
       // has nothing to force, so the call is made apart from this method and may fail alone.
       try { new Action(() => RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly)(); } catch (FileNotFoundException) { }
-      AllarenUIManager.Initializer.InitializePlatform((UIPlatform) instance);
+      AllarenUIManager.Initializer.InitializePlatform(instance);
     }
 
     private static Action PrepareToRunApp() => AllarenApp.RunAppInner(false);
@@ -434,9 +434,9 @@ namespace Zalledor.App
         WinFormsPlatform.Instance.DefaultFont = new Font("Tahoma", 12f);
       IAppMainWindow appMainWindow = AllarenApp.CreateMainWindow(readerMode);
       Form form = (Form) appMainWindow.Target;
-      return (Action) (() =>
+      return () =>
       {
-        AllarenUIManager.Post((Action) (() =>
+        AllarenUIManager.Post(() =>
         {
           form.Opacity = 1.0;
           bool skip = false;
@@ -449,17 +449,17 @@ namespace Zalledor.App
             if (appVersion != dbVersion)
             {
               string caption = appVersion < dbVersion ? Names.AllarenApp_RunAppInner_Wersja_bazy_danych_jest_nowsza_od_wersji_programu : Names.AllarenApp_RunAppInner_Wersja_bazy_danych_jest_starsza_od_wersji_programu;
-              AllarenUIManager.Post(100, (Action) (() => AllarenUIManager.ShowMessage((object) form, DataStateType.Warning, caption, Zalledor.ResourcesClasses.Names.Warning)));
+              AllarenUIManager.Post(100, () => AllarenUIManager.ShowMessage(form, DataStateType.Warning, caption, Zalledor.ResourcesClasses.Names.Warning));
               skip = true;
             }
           }
           AllarenApp.LogStartupTime();
           if (skip || !AllarenSettings.CzyPokazywacWiadomoscDniaPrzyStarcie())
             return;
-          AllarenUIManager.Post(100, (Action) (() => DialogManager.ShowDialog("CPowitalnaWiadomoscDniaD", (string) null)));
-        }));
+          AllarenUIManager.Post(100, () => DialogManager.ShowDialog("CPowitalnaWiadomoscDniaD", null));
+        });
         System.Windows.Forms.Application.Run(form);
-      });
+      };
     }
 
     private static Action PrepareToRunAppBot(AllarenAppStartConfig config)
@@ -472,14 +472,14 @@ namespace Zalledor.App
       manager.LogEnabled = true;
       // In service mode there is no window. The thread blocks until the manager is disabled.
       if (ApplicationInfo.IsWindowsServiceMode)
-        return (Action) (() =>
+        return () =>
         {
           manager.Enabled = true;
-          ((BlockingSynchronizationContext) SynchronizationContext.Current).Wait((Func<bool>) (() => manager.Enabled));
-        });
+          ((BlockingSynchronizationContext) SynchronizationContext.Current).Wait(() => manager.Enabled);
+        };
       BotViewModel viewModel = new BotViewModel(manager);
       BotController controller = new BotController();
-      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel, (object) controller);
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow(viewModel, controller);
       window.ShowInTaskbar = false;
       window.Closing += (s, e) =>
       {
@@ -490,7 +490,7 @@ namespace Zalledor.App
           return;
         window.Hide();
       };
-      return (Action) (() =>
+      return () =>
       {
         window.Prepare(false, true);
         Form form = (Form) window.Target;
@@ -505,48 +505,48 @@ namespace Zalledor.App
             {
               using (NotifyIcon notifyIcon = new NotifyIcon())
               {
-                notifyIcon.Icon = ImageHelper.CreateIcon((Image) Properties.Resources.bot_16x16);
-                notifyIcon.Click += (EventHandler) ((s, e) => NativeWindowAPI.BringToForeground(((Form) window.Target).Handle));
+                notifyIcon.Icon = ImageHelper.CreateIcon(Properties.Resources.bot_16x16);
+                notifyIcon.Click += (s, e) => NativeWindowAPI.BringToForeground(((Form) window.Target).Handle);
                 notifyIcon.Visible = true;
                 // NotifyIcon.Text rejects text longer than 63 characters on .NET Framework, so it
                 // is cut to 60.
                 notifyIcon.Text = viewModel.ToString().Truncate(60);
-                AllarenUIManager.Post((Action) (() =>
+                AllarenUIManager.Post(() =>
                 {
                   form.Opacity = 1.0;
                   AllarenApp.LogStartupTime();
-                }));
+                });
                 Form target = (Form) window.Target;
                 Application.Run(target);
               }
             }
           }
         }
-      });
+      };
     }
 
     private static Action PrepareToCreateDb()
     {
-      CreateDatabaseStructureViewModel viewModel1 = new CreateDatabaseStructureViewModel();
+      CreateDatabaseStructureViewModel viewModel = new CreateDatabaseStructureViewModel();
       CreateDatabaseStructureController controller = new CreateDatabaseStructureController();
-      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel1, (object) controller);
-      return (Action) (() =>
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow(viewModel, controller);
+      return () =>
       {
         window.Prepare(false, true);
         Form form = (Form) window.Target;
-        form.Activated += (EventHandler) ((s, e) =>
+        form.Activated += (s, e) =>
         {
           if (!AllarenUserModeManager.ServiceModeEnabled)
             AllarenUserModeManager.TryActivateFromClipboard();
-          viewModel1.Refresh();
-        });
+          viewModel.Refresh();
+        };
         using (window)
         {
           form.Opacity = 1.0;
           Form target = (Form) window.Target;
           Application.Run(target);
         }
-      });
+      };
     }
 
     private static Action PrepareToUpgradeDb()
@@ -560,26 +560,26 @@ namespace Zalledor.App
           AllowRetry = true
         }
       };
-      DbServiceModeViewModel viewModel1 = new DbServiceModeViewModel(operation);
+      DbServiceModeViewModel viewModel = new DbServiceModeViewModel(operation);
       DbServiceModeVersionUpgradeController controller = new DbServiceModeVersionUpgradeController();
-      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) viewModel1, (object) controller);
-      return (Action) (() =>
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow(viewModel, controller);
+      return () =>
       {
         window.Prepare(false, true);
         Form form = (Form) window.Target;
-        form.Activated += (EventHandler) ((s, e) =>
+        form.Activated += (s, e) =>
         {
           if (!AllarenUserModeManager.ServiceModeEnabled)
             AllarenUserModeManager.TryActivateFromClipboard();
-          viewModel1.Refresh();
-        });
+          viewModel.Refresh();
+        };
         using (window)
         {
           form.Opacity = 1.0;
           Form target = (Form) window.Target;
           Application.Run(target);
         }
-      });
+      };
     }
 
     private static void CreateAllarenVersionFile()
@@ -611,15 +611,15 @@ namespace Zalledor.App
       windowViewModel.AppMenuIcon = (object) icon ?? (object) AllarenIcons.Allaren;
       if (icon != null)
       {
-        windowViewModel.Icon = (object) icon;
+        windowViewModel.Icon = icon;
         Navigator.DefaultIcon = icon;
-        AllarenUIManager.Platform.DefaultIcon = (object) icon;
+        AllarenUIManager.Platform.DefaultIcon = icon;
       }
       // The old references are cleared before creation, so nothing sees the previous, disposed
       // window while the new one is being built.
-      AllarenApp.MainWindow = (IAppMainWindow) null;
-      AllarenAppInfo.MainWindow = (IAppMainWindow) null;
-      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow((object) windowViewModel);
+      AllarenApp.MainWindow = null;
+      AllarenAppInfo.MainWindow = null;
+      AllarenUIManager.IDynamicWindow window = AllarenUIManager.CreateDynamicWindow(windowViewModel);
       windowViewModel.Services = window.Services;
       window.Prepare(false, true);
       // Both static holders are assigned only after Prepare has succeeded.
@@ -646,13 +646,13 @@ namespace Zalledor.App
 
     private static void PrepareMainWindow(bool readerMode, IAppMainWindow window)
     {
-      window.Services.Add((WindowService) new MainWindowCountdownService());
-      window.Services.Add((WindowService) new MainWindowSearchService());
+      window.Services.Add(new MainWindowCountdownService());
+      window.Services.Add(new MainWindowSearchService());
       if (readerMode)
-        window.Services.Add((WindowService) new ReaderCodeListenerService());
+        window.Services.Add(new ReaderCodeListenerService());
       // Every close attempt goes through OnMainAppWindowClosing, including the user's close
       // button.
-      window.Closing += (EventHandler<CancelEventArgs>) ((sender, args) => args.Cancel = !AllarenApp.OnMainAppWindowClosing());
+      window.Closing += (sender, args) => args.Cancel = !AllarenApp.OnMainAppWindowClosing();
     }
 
     public static void RestartMainWindow(Action restarting, string title, bool restartServices)
@@ -668,12 +668,12 @@ namespace Zalledor.App
         // Dispose is posted rather than called, so it runs after the current close handling has
         // returned on this thread. The window closed is passed with it: the post may not run until
         // the loading screen's loop, when MainWindow is already the new window.
-        SynchronizationContext.Current.Post((SendOrPostCallback) (x => ((IAppMainWindow) x).Dispose()), (object) AllarenApp.MainWindow);
+        SynchronizationContext.Current.Post(x => ((IAppMainWindow) x).Dispose(), AllarenApp.MainWindow);
         // Nothing is rebuilt here. The work runs later, from the restart loop in Run, after the
         // old window's message loop has ended.
-        AllarenApp.m_restartAction = (Action) (() =>
+        AllarenApp.m_restartAction = () =>
         {
-          Action action = (Action) null;
+          Action action = null;
           // A full collection and finalizer wait run before the new window is built, so objects
           // left by the old window are released first. (No full-GC notification is registered, so
           // waiting for one returns at once on .NET and is not implemented on Mono: it is left out.)
@@ -688,20 +688,20 @@ namespace Zalledor.App
           }
           DvSkinManager.CurrentSkin = DvSkinManager.UserSkin;
           ExecutionPlan executionPlan = AllarenAppLoader.CreateSwitchUserPlan(AllarenAppLoader.Config);
-          executionPlan.Steps.Add(Names.AllarenApp_RunApp, (Action) (() => action = AllarenApp.RestartMainWindowCore()), new ExecutionStepOptions()
+          executionPlan.Steps.Add(Names.AllarenApp_RunApp, () => action = AllarenApp.RestartMainWindowCore(), new ExecutionStepOptions()
           {
             InvokeEnabled = true
           });
           if (AllarenAppLoader.Config.ConsoleMode)
           {
-            executionPlan.Execute((SynchronizationContext) null, CancellationToken.None);
+            executionPlan.Execute(null, CancellationToken.None);
           }
           else
           {
             using (AllarenAppLoadingScreen allarenAppLoadingScreen = new AllarenAppLoadingScreen())
             {
               allarenAppLoadingScreen.Title = title;
-              AllarenUIManager.ShowProgress((object) allarenAppLoadingScreen, executionPlan, false);
+              AllarenUIManager.ShowProgress(allarenAppLoadingScreen, executionPlan, false);
             }
           }
           // This stores the new window's run loop as the next restart action, which Run then
@@ -709,7 +709,7 @@ namespace Zalledor.App
           // ends. A restart asked for from the new window while the loading screen's loop still
           // ran (it closed that window) is kept in its place.
           AllarenApp.m_restartAction = AllarenApp.m_restartAction ?? action;
-        });
+        };
       }
       catch (Exception ex)
       {
@@ -735,12 +735,12 @@ namespace Zalledor.App
     private static Action RestartMainWindowCore()
     {
       IAppMainWindow mainWindow = AllarenApp.CreateMainWindow(ApplicationInfo.AllarenAppMode == AllarenAppMode.Reader);
-      return (Action) (() =>
+      return () =>
       {
         Form form = (Form) mainWindow.Target;
         form.Opacity = 1.0;
         Application.Run(form);
-      });
+      };
     }
 
     public static void CloseMainWindow()
@@ -857,8 +857,8 @@ namespace Zalledor.App
     {
       // A null or empty name returns null. Run(string) then reports the config as not found.
       if (string.IsNullOrEmpty(configFileName))
-        return (AllarenAppStartConfig) null;
-      AllarenAppStartConfig config = (AllarenAppStartConfig) null;
+        return null;
+      AllarenAppStartConfig config = null;
       try
       {
         if (File.Exists(configFileName))
@@ -889,20 +889,18 @@ namespace Zalledor.App
       // Satellite resource assemblies are not resolved here. Returning null lets the culture
       // fallback continue.
       if (args.Name.Contains(".resources,"))
-        return (System.Reflection.Assembly) null;
+        return null;
       // The resolver order is: the temporary plugin resolver, then the plugin resolver, then the
       // startup folder, then its "modules" subfolder. The first match wins.
-      System.Reflection.Assembly assembly1 = AllarenPluginManager.TemporaryAssemblyResolver?.Invoke(sender, args);
-      if (assembly1 != (System.Reflection.Assembly) null)
+      System.Reflection.Assembly temporaryResolverAssembly = AllarenPluginManager.TemporaryAssemblyResolver?.Invoke(sender, args);
+      if (temporaryResolverAssembly != null)
       {
-        System.Reflection.Assembly assembly2 = assembly1;
-        return assembly2;
+        return temporaryResolverAssembly;
       }
-      System.Reflection.Assembly assembly3 = AllarenPluginManager.AssemblyResolver?.Invoke(sender, args);
-      if (assembly3 != (System.Reflection.Assembly) null)
+      System.Reflection.Assembly pluginResolverAssembly = AllarenPluginManager.AssemblyResolver?.Invoke(sender, args);
+      if (pluginResolverAssembly != null)
       {
-        System.Reflection.Assembly assembly2 = assembly3;
-        return assembly2;
+        return pluginResolverAssembly;
       }
       AssemblyName assemblyName = new AssemblyName(args.Name);
       // The lookup uses only the simple name, so any version or public key in the request is
@@ -913,7 +911,7 @@ namespace Zalledor.App
       path = Path.Combine(ApplicationInfo.Folders.ApplicationStartup, "modules", assemblyName.Name + ".dll");
       if (File.Exists(path))
         return System.Reflection.Assembly.LoadFile(path);
-      return (System.Reflection.Assembly) null;
+      return null;
     }
 
     private class AllarenUIExceptionHandler : WinFormsDefaultExceptionHandler
@@ -928,10 +926,10 @@ namespace Zalledor.App
         Exception exception,
         out string showHelpTitle)
       {
-        if (exception is Zalledor.Security.PermissionException exception1)
+        if (exception is Zalledor.Security.PermissionException permissionException)
         {
-          List<PermissionKey> permissionKeys = exception1.Rule.GetAllKeys().Where<PermissionKey>((Func<PermissionKey, bool>) (x => x.IsValid)).ToList<PermissionKey>();
-          IList<IRecordInfo> records = exception1.Rule.GetAllRecords();
+          List<PermissionKey> permissionKeys = permissionException.Rule.GetAllKeys().Where<PermissionKey>(x => x.IsValid).ToList<PermissionKey>();
+          IList<IRecordInfo> records = permissionException.Rule.GetAllRecords();
           // The permission request is offered only when the rule names at least one valid key or
           // record. Otherwise the logs or the default help are used.
           if (permissionKeys.Count > 0 || records.Count > 0)
@@ -939,7 +937,7 @@ namespace Zalledor.App
             showHelpTitle = Zalledor.App.Resources.Names.PermissionsRequest;
             return (IUICommandResult) new UIAction((Func<IUICommandResult>) (() => UICommand.ShowWindow((object) new PermissionRequestViewModel()
             {
-              Keys = (IList<PermissionKey>) permissionKeys,
+              Keys = permissionKeys,
               Records = records
             })));
           }
@@ -960,13 +958,13 @@ namespace Zalledor.App
       /// <summary>
       /// Code page numbers are never handled here.
       /// </summary>
-      public override Encoding GetEncoding(int codepage) => (Encoding) null;
+      public override Encoding GetEncoding(int codepage) => null;
 
       public override Encoding GetEncoding(string name)
       {
         // Maps names such as "cp1250" (six characters, "cp12" prefix) to "windows-1250" by keeping
         // the last two digits. Any other name returns null, so the next provider is asked.
-        return name.StartsWith("cp12") && name.Length == 6 ? Encoding.GetEncoding("windows-12" + name.Substring(4)) : (Encoding) null;
+        return name.StartsWith("cp12") && name.Length == 6 ? Encoding.GetEncoding("windows-12" + name.Substring(4)) : null;
       }
     }
   }
