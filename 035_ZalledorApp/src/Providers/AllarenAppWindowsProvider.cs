@@ -86,12 +86,12 @@ namespace Zalledor.App.Providers
 
                 // Favourites store the provider URI without a trailing slash, so the location is
                 // trimmed before comparing.
-                var s1 = c.Location.ToString().TrimEnd('/');
+                var windowProviderUri = c.Location.ToString().TrimEnd('/');
                 // Iterating backwards keeps indexes valid while matched entries are removed.
                 for (var i = userInstances.Count - 1; i >= 0; i--)
                 {
                     var userInstance = userInstances[i];
-                    if (userInstance.WindowProviderUri == s1)
+                    if (userInstance.WindowProviderUri == windowProviderUri)
                     {
                         yield return new AppWindowIdentity(new FavoriteWindowDefinition(userInstance.ID, item), c.Location,
                              new Guid(userInstance.InstanceID), userInstance.Caption);
@@ -127,11 +127,11 @@ namespace Zalledor.App.Providers
 
                             yield return new AppWindowIdentity(sc.Definition, sc.Address, defaultIID, AllarenAppWindowManager.GetCustomCaption(sc.Address));
 
-                        var s1 = sc.Address.ToString().TrimEnd('/');
+                        var windowProviderUri = sc.Address.ToString().TrimEnd('/');
                         for (var i = userInstances.Count - 1; i >= 0; i--)
                         {
                             var userInstance = userInstances[i];
-                            if (userInstance.WindowProviderUri == s1)
+                            if (userInstance.WindowProviderUri == windowProviderUri)
                             {
                                 yield return new AppWindowIdentity(new FavoriteWindowDefinition(userInstance.ID, d), sc.Address, new Guid(userInstance.InstanceID), userInstance.Caption);
                                 userInstances.RemoveAt(i);

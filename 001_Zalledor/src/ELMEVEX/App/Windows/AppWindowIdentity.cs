@@ -24,7 +24,7 @@ namespace ELMEVEX.App.Windows
             AllarenGuard.ArgumentNotNull(address, nameof(address));
             AllarenGuard.ArgumentNotNull(definition, nameof(definition));
 
-            String contractName1 = (definition is NavMenuToolbarDefinition) ?
+            String contractName = (definition is NavMenuToolbarDefinition) ?
                 ((address.ToString().Contains("Analizy")) ?
                     "export:ELMEVEX.App.Windows.IAppWindowDefinition,ELMEVEX.App/MenuAnalizy/ELMEVEX.App.Windows.Toolboxes.NavMenuToolbarDefinition,ELMEVEX.App" :
                     "export:ELMEVEX.App.Windows.IAppWindowDefinition,ELMEVEX.App/ELMEVEX.App.Windows.Toolboxes.NavMenuToolbarDefinition,ELMEVEX.App")
@@ -32,7 +32,7 @@ namespace ELMEVEX.App.Windows
                 address.ToString().Replace("096BDD93-1561-40F8-8EB8-EA281136CA14", "ELMEVEX.App.Windows.IAppWindowDefinition,ELMEVEX.App");
 
                 Definition = definition;
-                Id = AllarenDataHelper.CreateGuid(instanceId, contractName1);
+                Id = AllarenDataHelper.CreateGuid(instanceId, contractName);
                 Address = address;
                 InstanceId = instanceId;
 

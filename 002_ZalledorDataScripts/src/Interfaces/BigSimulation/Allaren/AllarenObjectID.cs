@@ -69,8 +69,8 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Allaren
         {
             if (!(o is AllarenObjectID))
                 return false;
-            AllarenObjectID p2 = (AllarenObjectID)o;
-            return this == p2;
+            AllarenObjectID other = (AllarenObjectID)o;
+            return this == other;
         }
 
         #endregion

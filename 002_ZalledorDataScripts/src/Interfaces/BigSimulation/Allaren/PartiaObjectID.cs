@@ -84,8 +84,8 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.Allaren
                 return vObjID == ((PartiaObjectID)o).vObjID;
             if (!(o is AllarenObjectID))
                 return false;
-            AllarenObjectID p2 = (AllarenObjectID)o;
-            return vObjID == p2;
+            AllarenObjectID other = (AllarenObjectID)o;
+            return vObjID == other;
         }
 
         #endregion
