@@ -9,7 +9,7 @@ namespace Zalledor.App.Commands.Menu
     /// Exported twice: once with the default usage and once for both the menu and the toolbar, so
     /// the same command appears in each place.
     /// </summary>
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     internal class ExitCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.Menu;

@@ -5,7 +5,7 @@ using Zalledor.App.Windows.Internal;
 
 namespace Zalledor.App.Commands.Menu.Help
 {
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     internal class AboutCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuPomoc;

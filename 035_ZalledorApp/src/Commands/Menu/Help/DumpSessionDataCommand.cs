@@ -10,7 +10,7 @@ namespace Zalledor.App.Commands.Menu.Help
     /// Exported for the menu only, not the toolbar. The high order value keeps it near the end of
     /// the help group.
     /// </summary>
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu)]
     internal class DumpSessionDataCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuPomoc;

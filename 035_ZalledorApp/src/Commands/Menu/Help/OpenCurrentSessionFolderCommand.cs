@@ -6,7 +6,7 @@ using static Zalledor.ApplicationInfo;
 
 namespace Zalledor.App.Commands.Menu.Help
 {
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu)]
     internal class OpenCurrentSessionFolderCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuPomoc;

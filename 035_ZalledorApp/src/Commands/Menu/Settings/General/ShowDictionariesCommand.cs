@@ -9,7 +9,7 @@ namespace Zalledor.App.Commands.Menu.Settings.General
     /// Exported twice so it appears in both the menu and the toolbar. Order 0 puts it first in the
     /// general settings.
     /// </summary>
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     internal class ShowDictionariesCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuUstawieniaGlowne;

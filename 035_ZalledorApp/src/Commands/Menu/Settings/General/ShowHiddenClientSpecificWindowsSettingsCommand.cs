@@ -9,7 +9,7 @@ using FenraNix.UI;
 
 namespace Zalledor.App.Commands.Menu.Settings.General
 {
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     internal class ShowHiddenClientSpecificWindowsSettingsCommand : AllarenAppCommandWithAutoRefresh
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuUstawieniaGlowne;

@@ -7,7 +7,7 @@ using FenraNix.UI;
 
 namespace Zalledor.App.Commands.Menu.Settings.General
 {
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     internal class ShowPermissionsDesignerCommand : AllarenAppCommand
     {
         public override Guid GroupId => AllarenAppCommandGroupIds.MenuUstawieniaGlowne;

@@ -9,7 +9,7 @@ using FenraNix.UI;
 namespace Zalledor.App.Commands.Menu.Settings.General
 {
     #pragma warning disable CS0618
-    [AllarenAppCommandExport, AllarenAppCommandExport((AllarenAppElementUsage)(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar))]
+    [AllarenAppCommandExport, AllarenAppCommandExport(AllarenAppElementUsage.Menu | AllarenAppElementUsage.Toolbar)]
     #pragma warning restore CS0618
     internal class ShowTestDatabaseSettingsCommand : AllarenAppCommandWithAutoRefresh
     {
