@@ -121,19 +121,19 @@ namespace FenraNix.IO
             var result = false;
             // Depth-first, using an explicit stack rather than recursion; only subdirectories that
             // were already loaded are visited, so unopened branches stay lazy.
-            var queue = new Stack<VirtualFileExplorerNode>();
-            queue.Push(this);
+            var stack = new Stack<VirtualFileExplorerNode>();
+            stack.Push(this);
 
-            while (queue.Count > 0)
+            while (stack.Count > 0)
             {
-                var i = queue.Pop();
-                result |= i.Reload();
+                var current = stack.Pop();
+                result |= current.Reload();
 
-                // Nodes reloads any node that is not yet loaded, but i was just reloaded and
+                // Nodes reloads any node that is not yet loaded, but current was just reloaded and
                 // counts as loaded.
-                foreach (var node in i.Nodes)
+                foreach (var node in current.Nodes)
                     if (node.Loaded && !node.IsVirtual && node.Type == FileSystemLinkType.Directory)
-                        queue.Push(node);
+                        stack.Push(node);
             }
 
             return result;

@@ -134,17 +134,17 @@ namespace FenraNix.Utils
         /// </summary>
         public static IEnumerable<TResult> Recursive<TSource, TResult>(this IEnumerable<TSource> items, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector, Func<TSource, TResult> selector)
         {
-            var stack = new Queue<TSource>(items);
-            while (stack.Count > 0)
+            var queue = new Queue<TSource>(items);
+            while (queue.Count > 0)
             {
-                var element = stack.Dequeue();
+                var element = queue.Dequeue();
                 yield return selector(element);
 
                 // Push element dependencies
                 var childDependencies = recursiveItemsSelector(element);
                 if (childDependencies != null)
                     foreach (var dependency in childDependencies)
-                        stack.Enqueue(dependency);
+                        queue.Enqueue(dependency);
             }
         }
         /// <summary>
@@ -152,11 +152,11 @@ namespace FenraNix.Utils
         /// </summary>
         public static IEnumerable<TResult> RecursiveMany<TSource, TResult>(this IEnumerable<TSource> items, Func<TSource, IEnumerable<TSource>> recursiveItemsSelector, Func<TSource, IEnumerable<TResult>> selector)
         {
-            var stack = new Queue<TSource>(items);
-            while (stack.Count > 0)
+            var queue = new Queue<TSource>(items);
+            while (queue.Count > 0)
             {
-                // Get next stack element dependencied
-                var element = stack.Dequeue();
+                // Get next queue element dependencied
+                var element = queue.Dequeue();
 
                 var selectorResults = selector(element);
                 if (selectorResults != null)
@@ -166,7 +166,7 @@ namespace FenraNix.Utils
                 var childDependencies = recursiveItemsSelector(element);
                 if (childDependencies != null)
                     foreach (var dependency in childDependencies)
-                        stack.Enqueue(dependency);
+                        queue.Enqueue(dependency);
             }
         }
 

@@ -96,10 +96,10 @@ namespace FenraNix.IO.UI
 
                 while (stack.Count > 0)
                 {
-                    var i = stack.Pop();
-                    i.Reload(withSource);
+                    var current = stack.Pop();
+                    current.Reload(withSource);
 
-                    foreach (var child in i.m_children)
+                    foreach (var child in current.m_children)
                         if (child.Type == FileSystemLinkType.Directory && child.Loaded)
                             stack.Push(child);
                 }
@@ -113,13 +113,13 @@ namespace FenraNix.IO.UI
                 // Existing child models are matched to the fresh nodes by link, or by full virtual
                 // name when a node has no link, so expansion and selection survive a reload;
                 // unmatched old models are dropped.
-                var fmLinks = item
+                var nodesWithModels = item
                     .Nodes
                     .Select(x => Tuple.Create(x, m_children.FirstOrDefault(y => x.Link != null ? y.Link == x.Link : x.VirtualFullName == y.Node.VirtualFullName)))
                     .ToList();
 
                 var buffer = new List<TreeNodeModel>();
-                foreach (var tuple in fmLinks)
+                foreach (var tuple in nodesWithModels)
                 {
                     var node = tuple.Item1;
                     var treeNode = tuple.Item2;
@@ -464,10 +464,10 @@ namespace FenraNix.IO.UI
 
             // True when the data source is about to change; reassigning the source rebinds the
             // tree, so an explicit refresh is only needed when the same object is set again.
-            var oldSource = !ReferenceEquals(Explorer.ShowRoot ? (object)m_root : m_root.Children, m_tree.DataSource);
+            var sourceChanged = !ReferenceEquals(Explorer.ShowRoot ? (object)m_root : m_root.Children, m_tree.DataSource);
             m_tree.DataSource = Explorer.ShowRoot ? (object)m_root : m_root.Children;
 
-            if (!oldSource)
+            if (!sourceChanged)
                 RefreshDataSource();
 
             m_tree.OptionsView.ShowIndicator = false;
