@@ -153,13 +153,12 @@ namespace FenraNix.Reports.Models
 
                 sb.AppendLine("if (!string.IsNullOrWhiteSpace(__iconSource)) {");
 
-                // Despite its name, this flag turns true after the first entry so later entries
-                // chain with "else if".
-                var first = false;
+                // Turns true after the first entry so later entries chain with "else if".
+                var afterFirst = false;
                 foreach (var item in entries)
                 {
-                    var prefix = first ? "else if" : "if";
-                    first = true;
+                    var prefix = afterFirst ? "else if" : "if";
+                    afterFirst = true;
 
                     // Keys and values are inserted into string literals with quotes and
                     // backslashes escaped.

@@ -109,11 +109,11 @@ namespace FenraNix.Reports.Settings
         {
             get
             {
-                var value1 = ValueInner;
+                var innerValue = ValueInner;
 
                 // A missing stored value falls back to the view argument's default before any
                 // other rule applies.
-                if (value1 == null)
+                if (innerValue == null)
                 {
                     var viewArgument = ViewArgument;
                     if (viewArgument != null)
@@ -125,10 +125,10 @@ namespace FenraNix.Reports.Settings
 
                 // Code-sourced value types with no value yield their default, e.g. 0 for an int
                 // argument, so callers never see null there.
-                if (value1 == null && Type.NetType.IsValueType && Type.Source == ReportViewArgumentSource.Code && Type.NetType != typeof(DateTimeRange) && Type.NetType != typeof(string))
+                if (innerValue == null && Type.NetType.IsValueType && Type.Source == ReportViewArgumentSource.Code && Type.NetType != typeof(DateTimeRange) && Type.NetType != typeof(string))
                     return Activator.CreateInstance(Type.NetType);
 
-                return value1;
+                return innerValue;
             }
             set
             {
