@@ -270,8 +270,7 @@ namespace FenraNix.Reports
                     .Replace("\"PropertyFullPath\"", "\"ColumnFullPath\"")
                     .Replace("\"ListName\"", "\"ViewName\"");
             }
-            json = UpdateUnitJsonVersion(json, false);
-            return json;
+            return UpdateUnitJsonVersion(json, false);
         }
 
         #endregion
