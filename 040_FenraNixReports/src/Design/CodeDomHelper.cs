@@ -238,7 +238,7 @@ namespace FenraNix.Reports.Design
             // Taking the largest values first lets a composite flag cover its bits before its
             // parts do. For example, 7 with A=1, B=2 and AB=3 gives AB | 4? No: AB takes bits 3,
             // then the search looks for bit 4.
-            foreach (var v in ((System.Collections.IEnumerable)Enum.GetValues(value.GetType())).Cast<object>().OrderByDescending(x => x))
+            foreach (var v in Enum.GetValues(value.GetType()).Cast<object>().OrderByDescending(x => x))
             {
                 var cv = Convert.ToInt64(v);
                 // A zero-valued member would match any value, so it is skipped. Bits left over when
