@@ -1,4 +1,4 @@
-// Example for JPKBramka (034): builds a PIT-11 declaration, prints PitHelper's flattened map and its XML.
+// Example for JPKBramka: builds a PIT-11 declaration, prints PitHelper's flattened map and its XML.
 using System;
 using Allaren.DataModels.PIT.Pit11_v27;
 using JPKBramka.PIT.Logic;

@@ -1,7 +1,7 @@
 namespace FenraNix.IO
 {
     /// <summary>
-    /// Static file helpers of FenraNix.IO. Its users only name it (046 aliases it as File); they call
+    /// Static file helpers of FenraNix.IO. Its users only name it (in a using alias); they call
     /// no member of it.
     /// </summary>
     public static class File
