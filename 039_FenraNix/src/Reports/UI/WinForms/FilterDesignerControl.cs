@@ -546,16 +546,15 @@ namespace FenraNix.Reports.UI.WinForms
                 if (e.Handled)
                     return;
 
-                // The KeyData mask equals Ctrl+Up: RButton|MButton|Space is the Up key code, so
-                // this moves the argument one place earlier.
-                if (e.Keyboard.KeyData == (Keys.RButton | Keys.MButton | Keys.Space | Keys.Control))
+                // Ctrl+Up moves the argument one place earlier.
+                if (e.Keyboard.KeyData == (Keys.Control | Keys.Up))
                 {
                     Move(Model, -1);
                     Select(Surface, Model);
 
                     e.Handled = true;
                 }
-                else if (e.Keyboard.KeyData == (Keys.Back | Keys.Space | Keys.Control))
+                else if (e.Keyboard.KeyData == (Keys.Control | Keys.Down))
                 {
                     Move(Model, 1);
                     Select(Surface, Model);
@@ -793,16 +792,16 @@ namespace FenraNix.Reports.UI.WinForms
                 if (e.Handled)
                     return;
 
-                // Same Ctrl+Up and Ctrl+Down masks as on argument nodes; the move happens in the
+                // Same Ctrl+Up and Ctrl+Down keys as on argument nodes; the move happens in the
                 // model and the proxy collection re-syncs the tree from it.
-                if (e.Keyboard.KeyData == (Keys.RButton | Keys.MButton | Keys.Space | Keys.Control))
+                if (e.Keyboard.KeyData == (Keys.Control | Keys.Up))
                 {
                     Move(Model, -1);
                     Select(Surface, Model);
 
                     e.Handled = true;
                 }
-                else if (e.Keyboard.KeyData == (Keys.Back | Keys.Space | Keys.Control))
+                else if (e.Keyboard.KeyData == (Keys.Control | Keys.Down))
                 {
                     Move(Model, 1);
                     Select(Surface, Model);
@@ -825,7 +824,7 @@ namespace FenraNix.Reports.UI.WinForms
                     ListReportContextFilterNode newModel = null;
                     if (e.Keyboard.KeyData == (Keys.Insert))
                         Model.Childs.Add(newModel = new ListReportContextFilterCondition());
-                    else if (e.Keyboard.KeyData == (Keys.Shift | Keys.LButton | Keys.MButton | Keys.Back | Keys.Space))
+                    else if (e.Keyboard.KeyData == (Keys.Shift | Keys.Insert))
                         Model.Childs.Add(newModel = new ListReportContextFilterGroup());
 
                     if (newModel != null)
@@ -1060,14 +1059,14 @@ namespace FenraNix.Reports.UI.WinForms
                     // Ctrl+Up and Ctrl+Down reorder the condition inside its parent group; keys
                     // not handled here go to the parent group, so Insert on a condition adds a
                     // sibling.
-                    if (e.Keyboard.KeyData == (Keys.RButton | Keys.MButton | Keys.Space | Keys.Control))
+                    if (e.Keyboard.KeyData == (Keys.Control | Keys.Up))
                     {
                         Move(Model, -1);
                         Select(Surface, Model);
 
                         e.Handled = true;
                     }
-                    else if (e.Keyboard.KeyData == (Keys.Back | Keys.Space | Keys.Control))
+                    else if (e.Keyboard.KeyData == (Keys.Control | Keys.Down))
                     {
                         Move(Model, 1);
                         Select(Surface, Model);
