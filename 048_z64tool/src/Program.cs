@@ -5,8 +5,8 @@ using Ionic.Zip;
 
 namespace z64tool {
     /// <summary>
-    /// Entry point plus two per-file handlers: Encrypt writes one Base64 text file holding a
-    /// single-entry ZIP, and Decrypt reverses it.
+    /// Entry point plus two per-file handlers: Compress writes one Base64 text file holding a
+    /// single-entry ZIP, and Decompress reverses it.
     /// </summary>
     class Program {
         static void ParametryWywolania() {
@@ -28,7 +28,7 @@ namespace z64tool {
             Console.Out.WriteLine(" z64tool.exe /mode=D /src=c:\\pliki\\*.z64 /dst=c:\\wyniki /ext=xml");
         }
 
-        static int Encrypt(string inFileName, string outDir, bool deleteSrcFile) {
+        static int Compress(string inFileName, string outDir, bool deleteSrcFile) {
             MemoryStream fsobj = new MemoryStream();
             try {
                 ZipFile zip = new ZipFile();
@@ -90,7 +90,7 @@ namespace z64tool {
             return 0;
         }
 
-        static int Decrypt(string inFileName, string outDir, bool deleteSrcFile, string pNewExt) {
+        static int Decompress(string inFileName, string outDir, bool deleteSrcFile, string pNewExt) {
             try {
                 using (StreamReader inputFile = new StreamReader(inFileName)) {
                     string line = inputFile.ReadToEnd();
@@ -207,9 +207,9 @@ namespace z64tool {
                 Console.Out.WriteLine("Przetwarzanie: {0}", f);
                 if (sMode == "K")
                 {
-                    Encrypt(f, sDst, bDel);
+                    Compress(f, sDst, bDel);
                 } else {
-                    Decrypt(f, sDst, bDel, sExt);
+                    Decompress(f, sDst, bDel, sExt);
                 }
             }
 
