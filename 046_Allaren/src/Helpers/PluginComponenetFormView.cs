@@ -17,10 +17,9 @@ namespace Allaren.Helpers
     {
         public static List<ExportComponent<IPluginPayrollComponent>> GetPlugins()
         {
-            List<ExportComponent<IPluginPayrollComponent>> externList = Zalledor.ApplicationComponentManager
+            return Zalledor.ApplicationComponentManager
                 .GetExports<IPluginPayrollComponent>()
                 .ToList();
-            return externList;
         }
     }
 

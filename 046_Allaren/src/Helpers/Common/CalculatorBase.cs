@@ -83,8 +83,7 @@ namespace Allaren.Helpers.Common
             var sumValue = listOfValues.Sum(i => i.Value);
             var sumValueCalc = listOfValues.Sum(i => i.ValueCalc);
             var sumValueNominal = listOfValues.Sum(i => i.ValueNominal);
-            var result = AddToAnalysis(analysisType, new AnalysisModel { Name = analysisName, Desc = desc, Value = sumValue, ValueCalc = sumValueCalc, ValueNominal = sumValueNominal });
-            return result;
+            return AddToAnalysis(analysisType, new AnalysisModel { Name = analysisName, Desc = desc, Value = sumValue, ValueCalc = sumValueCalc, ValueNominal = sumValueNominal });
         }
 
         /// <summary>

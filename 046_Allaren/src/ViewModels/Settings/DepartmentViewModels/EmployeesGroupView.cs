@@ -17,7 +17,7 @@ namespace Allaren.ViewModels.Settings.DepartmentViewModels
 
         internal override void FillUsedIds()
         {
-            var employees = DbUnit<EmployeeModel>.Repository.GetListFor(new EmployeeModel { DepartmentId = (int?)ParentId });
+            var employees = DbUnit<EmployeeModel>.Repository.GetListFor(new EmployeeModel { DepartmentId = ParentId });
             UsedIds = employees.Select(i => i.Id).ToList();
         }
 
@@ -29,7 +29,7 @@ namespace Allaren.ViewModels.Settings.DepartmentViewModels
         internal override EmployeeModel GetUpdateEntity(DepartmentEmployeesItemView item)
         {
             var emp = item.Entity;
-            emp.DepartmentId = (int?)ParentId;
+            emp.DepartmentId = ParentId;
             return emp;
         }
 
