@@ -29,8 +29,7 @@ namespace Allaren.KSeF
                     // The task is not awaited, so the task object itself is passed on to
                     // Serialize.
                     var processingToken = invoicesService.SendInvoiceAsync(KSeFInterfaceEnvironmentType.Test, interactiveSessionToken, fileStream);
-                    var token = Serialize(processingToken);
-                    return token;
+                    return Serialize(processingToken);
                 }
             }
 

@@ -35,8 +35,7 @@ namespace Allaren.KseF
             async Task<string> SendAndSerializeAsync()
             {
                 KSeFInvoiceProcessingToken processingToken = await invoicesService.SendInvoiceAsync(KSeFInterfaceEnvironmentType.Demo, interactiveSessionToken, invoice);
-                var token = SerializeXml(processingToken);
-                return token;
+                return SerializeXml(processingToken);
             }
 
             async Task<string> GetKSeFNumberAsync(string processingToken)
@@ -126,8 +125,7 @@ namespace Allaren.KseF
             {
                 myXmlSerializer.Serialize(myMemoryStream, obj);                
 
-                var value = Encoding.Default.GetString(myMemoryStream.ToArray());
-                return value;
+                return Encoding.Default.GetString(myMemoryStream.ToArray());
             }
         }
 
@@ -139,8 +137,7 @@ namespace Allaren.KseF
             // trip.
             using (MemoryStream myMemoryStream = new MemoryStream(Encoding.Default.GetBytes(value)))
             {
-                T obj = (T)myXmlSerializer.Deserialize(myMemoryStream);
-                return obj;
+                return (T)myXmlSerializer.Deserialize(myMemoryStream);
             }
         }
 

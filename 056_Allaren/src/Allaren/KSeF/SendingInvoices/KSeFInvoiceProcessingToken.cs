@@ -49,8 +49,7 @@ namespace Allaren.KSeF.SendingInvoices
             // Builds the token from the stored EnvironmentType, SessionToken and
             // SessionReferenceNumber. A serialized processing token can later be turned back into
             // a session token this way, so changing these properties affects that rebuilt token.
-            var result = new KSeFInteractiveSessionTokenInternal(EnvironmentType, SessionToken, SessionReferenceNumber);
-            return result;
+            return new KSeFInteractiveSessionTokenInternal(EnvironmentType, SessionToken, SessionReferenceNumber);
         }
     }
 }

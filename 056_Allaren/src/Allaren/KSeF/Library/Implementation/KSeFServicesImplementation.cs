@@ -964,8 +964,7 @@ namespace Allaren.KSeF.Library.Implementation
             {
                 try
                 {
-                    var result = Newtonsoft.Json.JsonConvert.DeserializeObject<QueryInovoiceSyncResponse>(response);
-                    return result;
+                    return Newtonsoft.Json.JsonConvert.DeserializeObject<QueryInovoiceSyncResponse>(response);
                 }
                 catch (Newtonsoft.Json.JsonSerializationException deEx)
                 {
