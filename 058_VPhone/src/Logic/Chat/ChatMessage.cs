@@ -155,10 +155,10 @@ namespace VPhone.Logic.Chat
 				}
 
 				ChatMessageSendInfo sendInfo;
-				// Id -2 routes to the direct channel, which is fetched or created first. Positive
-				// ids are existing conversations. Anything else sends directly to the first other
-				// member.
-				if (Conversation.Id == -2)
+				// AllConversationId routes to the direct channel, which is fetched or created first.
+				// Positive ids are existing conversations. Anything else sends directly to the first
+				// other member.
+				if (Conversation.Id == ChatConversation.AllConversationId)
 				{
 					// отправка сообщения в личный чат
 					var conversationId = ChatManager.GetOrCreateDirectChannel(null, new List<string> { "all" });

@@ -98,13 +98,13 @@ namespace VPhone.ViewModels.Files
         /// pobrać informacji na temat serwera FTP.</exception>
         private FileHostService GetFileHostServiceProvider()
         {
-            var as1 = ApplicationInfo.ChatAttachmentsSettings;
+            var attachmentSettings = ApplicationInfo.ChatAttachmentsSettings;
             FtpServerConnectionInfo ftpServerConnectionInfo = null;
             // Connection data is loaded only when a sequence number and an HTTP domain are both
             // set; otherwise the user gets the error below.
-            if (as1.sequenceNumber != null && !string.IsNullOrEmpty(as1.chatAttachmentDomain))
+            if (attachmentSettings.sequenceNumber != null && !string.IsNullOrEmpty(attachmentSettings.chatAttachmentDomain))
                 ftpServerConnectionInfo =
-                    FtpServerConnectionInfo.Load(as1.sequenceNumber.Value, null);
+                    FtpServerConnectionInfo.Load(attachmentSettings.sequenceNumber.Value, null);
 
             if (ftpServerConnectionInfo == null)
             {
@@ -112,10 +112,10 @@ namespace VPhone.ViewModels.Files
             }
 
             //wyjściowa ścieżka, w której chciałbym zapisywać pliki na serwerze FTP.
-            ftpServerConnectionInfo.RootDirectory = VPhone.Framework.AllarenDataHelper.JoinWithoutNullOrEmpty("/", ftpServerConnectionInfo.RootDirectory?.TrimEnd('/', '\\'), as1.chatAttachmentDirectory?.TrimStart('/', '\\'));
+            ftpServerConnectionInfo.RootDirectory = VPhone.Framework.AllarenDataHelper.JoinWithoutNullOrEmpty("/", ftpServerConnectionInfo.RootDirectory?.TrimEnd('/', '\\'), attachmentSettings.chatAttachmentDirectory?.TrimStart('/', '\\'));
 
             //adres HTTP, pod którym pliki z serwera FTP są dostępne.
-            ftpServerConnectionInfo.HttpRootPath = as1.chatAttachmentDomain;
+            ftpServerConnectionInfo.HttpRootPath = attachmentSettings.chatAttachmentDomain;
 
             //Obiekt, który pozwoli nam na przesyłanie plików na serwer FTP.
             return new FileHostService(ftpServerConnectionInfo);
@@ -123,9 +123,7 @@ namespace VPhone.ViewModels.Files
 
         public override string ToString()
         {
-            const string caption = "Dodaj załącznik";
-
-            return caption;
+            return "Dodaj załącznik";
         }
     }
 }
