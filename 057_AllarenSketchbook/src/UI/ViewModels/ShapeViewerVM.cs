@@ -148,9 +148,9 @@ namespace Allaren.Sketchbook.UI.ViewModels
             if (shapeInfos == null)
                 return null;
 
-            var shapepuzzle = new StringBuilder();
+            var shapesScript = new StringBuilder();
             // Requires an active layer; with none this throws during construction.
-            shapepuzzle.Append("currentLayerId = " + JsString(Workspace.ActiveLayer.Model.Id) + ";");
+            shapesScript.Append("currentLayerId = " + JsString(Workspace.ActiveLayer.Model.Id) + ";");
             //rysujemy
             foreach (var p in shapeInfos)
             {
@@ -168,7 +168,7 @@ namespace Allaren.Sketchbook.UI.ViewModels
                     // arguments parse under any culture.
                     var circleFormat =FormattableString.Invariant(
                         $"addCircle({y},{x},{shape.Radius / Workspace.Model.ScaleFactorX},{JsString(p.Model.Id)}, {JsString(p.Model.LayerId)},\n{p.Model.Shape.Angle}, {p.Model.Shape.ScaleX}, {p.Model.Shape.ScaleY}, {JsString(p.Model.Shape.FillColorRgba)},\n{JsString(p.Model.Shape.OutlineColorRgba)});");
-                        shapepuzzle.Append(circleFormat);
+                        shapesScript.Append(circleFormat);
                 }
                 else if (shape.ShapeType == eShapeType.Rectangle)
                 {
@@ -191,12 +191,12 @@ namespace Allaren.Sketchbook.UI.ViewModels
 
                     var rectFormat =FormattableString.Invariant(
                         $"addRect({y},{x},{height},{width},{JsString(p.Model.Id)}, \n{JsString(p.Model.LayerId)}, {p.Model.Shape.Angle},{JsString(p.Model.Shape.FillColorRgba)}, \n{JsString(p.Model.Shape.OutlineColorRgba)});");
-                    shapepuzzle.Append(rectFormat);
+                    shapesScript.Append(rectFormat);
                 }
             }
 
 
-            return shapepuzzle.ToString();
+            return shapesScript.ToString();
         }
 
         private static string JsString(string value)
@@ -410,13 +410,13 @@ namespace Allaren.Sketchbook.UI.ViewModels
             Workspace = model;
             ShowDefaultButtons = showDefaultButtons;
             string resultScript = WebHelper.GetInitScript();
-            var shapepuzzle = GetRewriteShapes();
+            var shapesScript = GetRewriteShapes();
             
             resultScript +=
                 "ignoreSelection = true;";
-            if (!string.IsNullOrEmpty(shapepuzzle))
+            if (!string.IsNullOrEmpty(shapesScript))
             {
-                resultScript += shapepuzzle;
+                resultScript += shapesScript;
             }
 
             
