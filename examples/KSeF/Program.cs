@@ -1,4 +1,4 @@
-// Example for Allaren.KSeF (part 056): one interactive session against the KSeF stand-in
+// Example for Allaren.KSeF: one interactive session against the KSeF stand-in
 // (stubs/KSeFServer) - open, send an invoice, read its KSeF number, list and download it,
 // terminate and read the session's UPO.
 // Usage: mono KSeFExample.exe http://127.0.0.1:5480 PUBLIC_KEY_FILE NIP API_TOKEN

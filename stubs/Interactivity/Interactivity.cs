@@ -1,6 +1,6 @@
 // Stand-in for the Blend SDK interactivity assemblies (System.Windows.Interactivity and the
 // Microsoft.Expression.Interactivity.Core command), which are not served here. It holds what
-// VPhone (058) uses, written from its callers: the Behavior<T> base of its seven behaviours
+// VPhone uses, written from its callers: the Behavior<T> base of its seven behaviours
 // (AssociatedObject, OnAttached, OnDetaching, dependency properties of their own), the
 // Interaction.Behaviors attached collection through which a behaviour is attached to an element,
 // and ActionCommand, an ICommand over an Action.

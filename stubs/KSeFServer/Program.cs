@@ -1,5 +1,5 @@
 // Stand-in for the KSeF e-invoicing API servers (the 1.0 "online" API), which are not reachable
-// from here. A small in-memory server on 127.0.0.1 serving the paths Allaren.KSeF (part 056)
+// from here. A small in-memory server on 127.0.0.1 serving the paths Allaren.KSeF
 // calls: it issues authorisation challenges, decrypts API tokens with its own RSA key pair,
 // keeps interactive sessions, accepts invoices and assigns KSeF numbers, and answers invoice
 // status, invoice content, invoice list and session status queries.

@@ -1,5 +1,5 @@
 // Plain stand-in for the Ozeki VoIP SIP SDK (Ozeki.Common, Ozeki.Media, Ozeki.VoIP), which is not
-// served here. It holds only the types and members that VPhone (058) calls, written from those
+// served here. It holds only the types and members that VPhone calls, written from those
 // callers, so that VPhone compiles and runs its non-VoIP paths. There is no SIP and no audio:
 // - no audio devices exist: Microphone/Speaker.GetDevices() is empty and GetDefaultDevice() and
 //   GetDevice() give null;

@@ -1,4 +1,4 @@
-// WPF names and Program members (window, VoIP) the linked 058 files touch
+// WPF names and Program members (window, VoIP) the linked VPhone files touch
 namespace System.Windows
 {
     [Serializable]
