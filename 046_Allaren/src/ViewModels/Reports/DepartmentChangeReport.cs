@@ -22,16 +22,16 @@ namespace Allaren.ViewModels.Reports
                 LogTableName = "EmployeeModel"
             };
             var dataset = HrDB.DbUnit<Dblog>.Repository.GetListFor(model);
-            foreach (var epower in dataset)
+            foreach (var logEntry in dataset)
             {
-                epower.Model = " - brak -";
+                logEntry.Model = " - brak -";
                 var entityName = $"{CacheHelper.DbNamespace}.{model.LogTableName}";
-                var data = JsonHelper.GetModel(epower.Data, entityName) as EmployeeModel;
+                var data = JsonHelper.GetModel(logEntry.Data, entityName) as EmployeeModel;
                 if (data != null)
                 {
                     var dep = CacheHelper<Department>.Get(data.DepartmentId);
                     if (dep != null)
-                        epower.Model = $"{dep.Code} - {dep.Name}";
+                        logEntry.Model = $"{dep.Code} - {dep.Name}";
                 }
             }
 
