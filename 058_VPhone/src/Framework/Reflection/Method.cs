@@ -157,14 +157,14 @@ namespace VPhone.Framework.Reflection
         private static MethodInfo GetInner(Expression expression)
         {
             expression = ((LambdaExpression)expression).Body;
-            var unaryExpression = (MethodCallExpression)((UnaryExpression)expression).Operand;
+            var methodCallExpression = (MethodCallExpression)((UnaryExpression)expression).Operand;
             // When the conversion goes through Delegate.CreateDelegate(Type, object, MethodInfo),
             // the MethodInfo is the third argument.
-            if (unaryExpression.Arguments.Count == 3)
-                return (MethodInfo)((ConstantExpression)unaryExpression.Arguments[2]).Value;
+            if (methodCallExpression.Arguments.Count == 3)
+                return (MethodInfo)((ConstantExpression)methodCallExpression.Arguments[2]).Value;
             // Otherwise the conversion is a call on the MethodInfo constant itself, so the method
             // comes from the call's target object.
-            return (MethodInfo)((ConstantExpression)unaryExpression.Object).Value;
+            return (MethodInfo)((ConstantExpression)methodCallExpression.Object).Value;
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace VPhone.Framework.Reflection
                 var parameterExpression = Expression.Parameter(typeof(object), parameter.Name);
                 // Each object parameter is cast to the declared type, which unboxes value types; a
                 // wrong runtime type throws when the delegate is called.
-                var paramExpression = paramsExpressions[parametersExpressions.Count] = (parameter.ParameterType != parameterExpression.Type ? Expression.Convert(parameterExpression, parameter.ParameterType) : parameterExpression);
+                paramsExpressions[parametersExpressions.Count] = (parameter.ParameterType != parameterExpression.Type ? Expression.Convert(parameterExpression, parameter.ParameterType) : parameterExpression);
                 parametersExpressions.Add(parameterExpression);
             }
 
