@@ -8,7 +8,7 @@ namespace Foundation.WebDAV.Drive;
 /// </summary>
 public class WebDavDriveOptions
 {
-    /// <summary>Caller-chosen mount key. Persists across restarts (R9).</summary>
+    /// <summary>Caller-chosen mount key. Persists across restarts.</summary>
     public string MountId { get; set; } = default!;
 
     /// <summary>Local drive letter, e.g. <c>"X:"</c>.</summary>

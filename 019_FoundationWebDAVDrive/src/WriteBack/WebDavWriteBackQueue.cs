@@ -8,7 +8,7 @@ namespace Foundation.WebDAV.Drive.WriteBack;
 /// <summary>
 /// Single-consumer queue that flushes <see cref="IMetadataCache.ListDirtyAsync"/> rows to
 /// the WebDAV server with <c>PUT</c>. Crash-safe: the cache is the durable
-/// queue (R8). On startup, pending rows are re-enqueued from the cache.
+/// queue. On startup, pending rows are re-enqueued from the cache.
 /// </summary>
 public sealed class WebDavWriteBackQueue : BackgroundService
 {
