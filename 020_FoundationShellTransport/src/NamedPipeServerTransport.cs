@@ -12,7 +12,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 namespace Foundation.Shell.Transport;
 
 /// <summary>
-/// <see cref="IServerTransport"/> implementation backed by SPEC-008 §2 named pipes. One
+/// <see cref="IServerTransport"/> implementation backed by named pipes. One
 /// pipe instance is provisioned per accepted connection on the configured pipe name. Each
 /// pipe hosts a dedicated session that reads request frames, dispatches to the registered
 /// handlers, and writes response frames back to the client.
