@@ -2,7 +2,7 @@ namespace Foundation.RemoteDrive.Cache;
 
 /// <summary>
 /// Outcome of a pre-fetch request issued by <see cref="IChunkCache.WarmAsync"/>.
-/// See offline-resilience plan, Task 4 (scheduled cache hydration).
+/// Used for scheduled cache hydration.
 /// </summary>
 public enum WarmResult
 {

@@ -70,7 +70,7 @@ public class NegativeCacheRecord
 }
 
 /// <summary>
-/// Queue entry representing a local write that needs draining (offline-resilience plan, Task 6).
+/// Queue entry representing a local write that needs draining.
 /// 
 /// Populated by <c>EnqueueDirtyAsync</c>. The drain marks the entry complete on
 /// success, or records the failure reason and increments the attempt count

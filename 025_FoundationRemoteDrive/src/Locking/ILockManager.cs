@@ -8,13 +8,12 @@ namespace Foundation.RemoteDrive.Locking;
 /// 
 /// Implementation granularity:
 /// - Per-key (not per-file-handle): multiple WinFSP/FUSE handles to the same remote
-///   key from the same process step on each other (intended; see offline-resilience
-///   plan, Task 5).
+///   key from the same process step on each other (intended).
 /// - Per-instance (not per-user): two processes on the same laptop,
 ///   or two laptops sharing a lock-state file.
 /// 
 /// Lock lifetime: leases expire after a timeout (300 seconds by default)
-/// even if the opener crashes (gap 5 in the offline-resilience plan).
+/// even if the opener crashes.
 /// </summary>
 public interface ILockManager
 {
@@ -56,7 +55,7 @@ public interface ILockManager
     /// Idempotent: calling twice with the same owner renews the timeout.
     /// Different owner while held: block until the lease expires (never fail).
     /// 
-    /// Offline-resilience plan, Task 5: the drain job calls this before PATCHing so a
+    /// The drain job calls this before PATCHing so a
     /// second laptop syncing concurrently cannot steal the upload mid-flight.
     /// </summary>
     /// <param name="key">The remote path, normalized.</param>
@@ -87,7 +86,7 @@ public interface ILockManager
         CancellationToken ct = default);
 
     /// <summary>
-    /// Byte-range lock support per offline-resilience plan, gap 5.2.
+    /// Byte-range lock support.
     /// Windows files can have multiple byte ranges locked with LockFileEx; FUSE has flock/fcntl.
     /// 
     /// Returns true if the range can be locked exclusively by this owner.
