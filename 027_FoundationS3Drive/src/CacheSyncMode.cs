@@ -1,9 +1,7 @@
 namespace Foundation.S3.Drive;
 
 /// <summary>
-/// Cache-sync policy per <c>.internal/PLAN.phase5.architecture.md</c> §5 +
-/// <c>.internal/PLAN.day-warmup.md</c>. Orthogonal to the
-/// "at-rest encryption — NOT doing" decision in §6 — this is
+/// Cache-sync policy. The cache holds
 /// *plaintext* bytes (everything Dokan + CFAPI would
 /// serve from the byte-range reader anyway), never ciphertext
 /// or envelope bytes.

@@ -2,14 +2,13 @@ namespace Foundation.S3.Drive;
 
 /// <summary>
 /// Which <see cref="Foundation.RemoteDrive.Cache.IChunkCache"/> implementation
-/// <see cref="S3DriveService"/> instantiates at mount time per
-/// <c>.internal/LLDs/002-smart-cache.md</c> §"Chunk cache (disk)".
+/// <see cref="S3DriveService"/> instantiates at mount time.
 /// </summary>
 public enum ChunkCacheKind
 {
     /// <summary>Process-heap LRU; chunks discarded on process exit.</summary>
     InMemory = 0,
 
-    /// <summary>LLD-002 disk chunk cache; chunks survive process exit.</summary>
+    /// <summary>Disk chunk cache; chunks survive process exit.</summary>
     Disk = 1,
 }

@@ -3,8 +3,7 @@ namespace Foundation.S3.Drive;
 /// <summary>
 /// Visible phase the crawler is currently in. Public so the
 /// status-boat / tray UI can render "indexing 47% / warming 12% /
-/// idle / paused on metered connection." See .internal/LLDs/003-working-set-sync.md
-/// §"Visibility" for the surfaces that consume this.
+/// idle / paused on metered connection."
 /// </summary>
 public enum CrawlerPhase
 {

@@ -9,18 +9,17 @@ namespace Foundation.S3.Drive.Cache;
 
 /// <summary>
 /// Byte-range chunk cache for S3 objects. Chunks are held as managed
-/// byte arrays and copied straight into the caller's unmanaged buffer
-/// (.internal/LLDs/002-smart-cache.md §"Buffers").
+/// byte arrays and copied straight into the caller's unmanaged buffer.
 ///
 /// This is the v1 in-memory implementation: chunks live in-process for the
 /// lifetime of the mount and are discarded on eviction or process exit. The
-/// disk-backed implementation in .internal/LLDs/002-smart-cache.md sits behind the same
+/// disk-backed implementation sits behind the same
 /// <c>IChunkCache</c> interface.
 /// </summary>
 public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
 {
-    // .internal/LLDs/002-smart-cache.md §"Concurrency" requires a per-(key,offset) SemaphoreSlim
-    // gate inside chunk-cache list mutation. A single cache-wide gate would be
+    // Chunk-cache list mutation uses a per-(key,offset) SemaphoreSlim
+    // gate. A single cache-wide gate would be
     // simpler but would serialize cache hits against miss-fetches in flight,
     // which is the most common access pattern. Per-chunk gates let parallel
     // reads of the same chunk hit-fan-out after the fetch completes.
@@ -123,7 +122,7 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
 
     public async Task<WarmResult> WarmAsync(string key, string currentEtag, long offset, int length, CancellationToken ct = default)
     {
-        if (_opts.Offline) return WarmResult.Offline; // .internal/LLDs/003-working-set-sync.md offline gate
+        if (_opts.Offline) return WarmResult.Offline; // offline gate
         // A non-positive length counts as nothing to do, so no fetch is issued.
         if (length <= 0) return WarmResult.AlreadyCached;
 
@@ -133,15 +132,15 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
         var ck = new ChunkKey(key, currentEtag, chunkStart);
 
         // Fast path: already cached. No network, no allocation beyond
-        // entering the lock — .internal/LLDs/003-working-set-sync.md: "if the chunk is already
+        // entering the lock: if the chunk is already
         // in cache, WarmAsync returns 'already cached' without
-        // network."
+        // network.
         await _lock.WaitAsync(ct).ConfigureAwait(false);
         try
         {
             if (_chunks.ContainsKey(ck)) return WarmResult.AlreadyCached;
 
-            // Cap-pause check. .internal/LLDs/003-working-set-sync.md "BackgroundWarmer" — this
+            // Cap-pause check for the background warmer — this
             // is the same cap an on-demand read would eventually
             // trigger eviction against; the warmer just refuses to
             // grow the cache over the line.
@@ -441,8 +440,8 @@ public sealed class InMemoryChunkCache : IChunkCache, IAsyncDisposable
         if (_totalBytes <= _opts.MaxChunkCacheBytes) return;
         // LRU: collect (key, last-access) for every chunk and drop until
         // back under the cap. O(N log N) per eviction event; N is small
-        // in v1. If this becomes a measurable hotspot the disk impl in
-        // .internal/LLDs/002-smart-cache.md moves to a ConcurrentLRU.
+        // in v1. If this becomes a measurable hotspot the disk impl
+        // moves to a ConcurrentLRU.
         var ordered = _chunks.OrderBy(kv => kv.Value.LastAccessUtc).ToList();
         // The bound on i stops the loop once every chunk is gone, even if the total is still above
         // the cap.
