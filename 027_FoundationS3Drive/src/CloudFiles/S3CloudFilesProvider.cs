@@ -16,7 +16,7 @@ using Microsoft.Win32.SafeHandles;
 namespace Foundation.S3.Drive.CloudFiles;
 
 /// <summary>
-/// Phase 0.9 Stage 3: Windows Cloud Files API provider. Replaces the Dokan
+/// Windows Cloud Files API provider. Replaces the Dokan
 /// mount path on Windows hosts. Sibling to <c>FuseS3DriveFilesystem</c>
 /// (macOS) and <c>S3DriveHost</c> (Dokan).
 /// <para>
@@ -28,7 +28,7 @@ namespace Foundation.S3.Drive.CloudFiles;
 public sealed class S3CloudFilesProvider : IDisposable
 {
     /// <summary>
-    /// Matches the 4 MiB cap shipped in <c>CloudFilesSpike</c> Stage 0.5.
+    /// Caps each transfer page at 4 MiB.
     /// Keeps peak managed allocation flat regardless of how large the
     /// requested range is.
     /// </summary>
@@ -47,8 +47,7 @@ public sealed class S3CloudFilesProvider : IDisposable
     private CF_CALLBACK_REGISTRATION[]? _callbackTable;
     private GCHandle _callbackTableHandle;
 
-    // Hold delegate references alive for the connection lifetime — see
-    // the same approach in CloudFilesSpike.OnFetchData.
+    // Hold delegate references alive for the connection lifetime.
     private CF_CALLBACK[]? _delegateRoots;
 
     private CF_CONNECTION_KEY _conn;
@@ -82,8 +81,7 @@ public sealed class S3CloudFilesProvider : IDisposable
     /// pattern — when a write-back times out or errors, the next attempt
     /// is gated by a delay drawn from a backoff schedule so a transient
     /// issue (Wi-Fi blip, network partition, S3 503) doesn't hammer S3
-    /// in a tight retry loop. See
-    /// <c>Development/plans/ResilientWriteBackOffline.md</c> Issue 2.
+    /// in a tight retry loop.
     /// </summary>
     private readonly ConcurrentDictionary<string, WriteBackBackoff> _writeBackBackoff = new();
 
@@ -260,7 +258,7 @@ public sealed class S3CloudFilesProvider : IDisposable
             "CloudFiles provider connected at {Path} (connection key={Key}).",
             _opts.SyncRootPath, _conn.Value);
 
-        // Phase 0.9 S3.agentic-1 perf fix — fire the population pass on a
+        // Fire the population pass on a
         // background thread rather than blocking here, so connecting to a
         // large bucket doesn't hold up the caller while every folder's
         // placeholders are created.
@@ -790,7 +788,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        string normalizedPath = MarshalPwsz((IntPtr)info.NormalizedPath);
+        string normalizedPath = MarshalPwsz(info.NormalizedPath);
         var s3Key = ResolveS3Key(in info, normalizedPath);
         long requiredOffset = p.FetchData.RequiredFileOffset;
         long requiredLength = p.FetchData.RequiredLength;
@@ -808,7 +806,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         // not re-read by the task, except through the cfapi calls.
         var infoCopy = info;
 
-        // Phase 0.9 S3.agentic-1 diagnostic logging — log at INFO before
+        // Diagnostic logging — log at INFO before
         // the streamer task is spawned, so every FETCH_DATA that reaches
         // the provider leaves a provider-side breadcrumb.
         _log?.LogInformation(
@@ -980,7 +978,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         // Capture the requested directory's user-space path. Convert to
         // S3 prefix, list children, then CfTransferPlaceholders each
         // with a fully-populated CF_PLACEHOLDER_CREATE_INFO.
-        string normalizedPath = MarshalPwsz((IntPtr)info.NormalizedPath);
+        string normalizedPath = MarshalPwsz(info.NormalizedPath);
         // Directory-shaped paths end with '\\' typically; KeyMapper handles.
         string parentKey = _keys.ToRemoteKey(normalizedPath);
 
@@ -1074,7 +1072,7 @@ public sealed class S3CloudFilesProvider : IDisposable
             S3CloudFilesPlaceholders.CfTransferPlaceholders(
                 conn, in info,
                 pinnedArr.AddrOfPinnedObject(), (uint)createInfos.Length,
-                (int)createInfos.Length,
+                createInfos.Length,
                 CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.STOP_ON_ERROR |
                 CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.DISABLE_ON_DEMAND_POPULATION);
 
@@ -1105,7 +1103,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        // Stage 3 default: allow dehydration.
+        // Default: allow dehydration.
         try
         {
             // Every dehydration is allowed. Local cached bytes are dropped without checking
@@ -1128,7 +1126,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        var normalizedPath = MarshalPwsz((IntPtr)info.NormalizedPath);
+        var normalizedPath = MarshalPwsz(info.NormalizedPath);
         var s3Key = ResolveS3Key(in info, normalizedPath);
         var conn = _conn;
         var infoCopy = info;
@@ -1152,7 +1150,7 @@ public sealed class S3CloudFilesProvider : IDisposable
                 // Folders: we can't delete a synthesized prefix (no actual
                 // S3 object) — we just drop the metadata-cache row.
                 var inode = await _meta.TryGetAsync(s3Key).ConfigureAwait(false);
-                // Stage 8a (operator caught): only files hit the delete
+                // Only files hit the delete
                 // path. Synthetic prefixes have no real backing object.
                 if (inode is not null && !inode.IsDirectory && !inode.IsSyntheticPrefix)
                 {
@@ -1191,9 +1189,9 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        var srcPath = MarshalPwsz((IntPtr)info.NormalizedPath);
+        var srcPath = MarshalPwsz(info.NormalizedPath);
         var srcKey = ResolveS3Key(in info, srcPath);
-        var dstPath = MarshalPwsz((IntPtr)p.NotifyRename.TargetPath);
+        var dstPath = MarshalPwsz(p.NotifyRename.TargetPath);
         // The destination has no placeholder identity yet, so its key always comes from path
         // mapping.
         var dstKey = _keys.ToRemoteKey(dstPath);
@@ -1225,7 +1223,7 @@ public sealed class S3CloudFilesProvider : IDisposable
                 // S3 rename = copy + delete (no native rename verb).
                 // Only the single-object file case is handled here.
                 var srcInode = await _meta.TryGetAsync(srcKey).ConfigureAwait(false);
-                // Stage 8a (operator caught): refuse to rename synthetic
+                // Refuse to rename synthetic
                 // prefixes — the source has no real S3 object, so CopyObject
                 // would fail with NoSuchKey.
                 if (srcInode is not null && !srcInode.IsDirectory && !srcInode.IsSyntheticPrefix)
@@ -1297,7 +1295,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         // Write-back path. cldflt fires this after EVERY close on a
         // placeholder, even when nothing was modified — UploadIfModifiedAsync
         // short-circuits when the placeholder reports no modified data.
-        var normalizedPath = MarshalPwsz((IntPtr)info.NormalizedPath);
+        var normalizedPath = MarshalPwsz(info.NormalizedPath);
         var s3Key = ResolveS3Key(in info, normalizedPath);
         _log?.LogInformation(
             "NOTIFY_FILE_CLOSE_COMPLETION: key='{Key}' path='{Path}'",
