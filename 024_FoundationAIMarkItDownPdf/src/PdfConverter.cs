@@ -597,12 +597,12 @@ public sealed class PdfConverter : IDocumentConverter
         // These counts are taken before snapping. One stroked rectangle already adds two lines in
         // each direction, so the snapped check below is the one that requires three distinct
         // edges.
-        if (horizontalLines.Count < 3 || verticalLines.Count < 3) return results;
+        if (horizontalLines.Count < TableMinRowEdges || verticalLines.Count < TableMinColumnEdges) return results;
 
         var rowYs = SnapAndDedup(horizontalLines.Select(l => l.Y));
         var colXs = SnapAndDedup(verticalLines.Select(l => l.X));
 
-        if (rowYs.Count < 3 || colXs.Count < 3) return results;
+        if (rowYs.Count < TableMinRowEdges || colXs.Count < TableMinColumnEdges) return results;
 
         // All ruling lines on the page are treated as one grid spanning the outermost snapped
         // edges. So at most one table is produced per page, and rowYs[0] is its bottom.
