@@ -176,7 +176,7 @@ public sealed class FinderThumbnailConverter : IValueConverter
 
         // 1. Raster image under 25 MB — show the cached decode of the file
         //    itself, otherwise kick off loading it and fall through.
-        if (IsRasterImage(ext) && row.SizeBytes <= 25L * 1024 * 1024)
+        if (IsRasterImage(ext) && row.SizeBytes <= DirEntryRow.MaxInlineDecodeBytes)
         {
             // On a cache miss the load is started and a curated icon is shown meanwhile; the
             // thumbnail appears once the row updates.

@@ -31,7 +31,7 @@ public sealed class ThumbnailConverter : IValueConverter
         var ext = Path.GetExtension(row.Path).ToLowerInvariant();
         // Same 25 MB cap and cache key as FinderThumbnailConverter; a cache miss returns the shell
         // icon while the load runs.
-        if (IsRasterImage(ext) && row.SizeBytes <= 25L * 1024 * 1024)
+        if (IsRasterImage(ext) && row.SizeBytes <= DirEntryRow.MaxInlineDecodeBytes)
         {
             // Cache is keyed by path, height and modification time.
             if (ThumbnailCache.TryGet(row.Path, DecodeHeight, row.ModifiedUtc, out var bmp) && bmp is not null)
