@@ -162,14 +162,14 @@ public sealed class SearchResult
         // Null becomes empty, and an empty string is returned unchanged.
         if (string.IsNullOrEmpty(excerpt)) return excerpt ?? string.Empty;
         // Fast path: text without markers is returned as-is, without allocating.
-        if (excerpt.IndexOf('\x01') < 0 && excerpt.IndexOf('\x02') < 0)
+        if (excerpt.IndexOf(MatchStart) < 0 && excerpt.IndexOf(MatchEnd) < 0)
             return excerpt;
 
         var sb = new System.Text.StringBuilder(excerpt.Length);
         for (int i = 0; i < excerpt.Length; i++)
         {
             char c = excerpt[i];
-            if (c == '\x01' || c == '\x02') continue;
+            if (c == MatchStart || c == MatchEnd) continue;
             sb.Append(c);
         }
         return sb.ToString();
