@@ -30,8 +30,8 @@ public interface ICredentialVault
 }
 
 /// <summary>
-/// Canonical shape of a mount's secret blob by <c>CredentialKind</c>
-/// (AD-005). New auth mechanisms add their own kind + fields here without
+/// Canonical shape of a mount's secret blob by <c>CredentialKind</c>.
+/// New auth mechanisms add their own kind + fields here without
 /// touching the vault or its at-rest protection.
 /// </summary>
 public class CredentialBlob

@@ -102,7 +102,7 @@ internal class Program
         // snapshot.
         volumes.Start(cts.Token);
 
-        // Credential vault (AD-005). Default is the OS secret store - Credential
+        // Credential vault. Default is the OS secret store - Credential
         // Manager on Windows - so persisted credentials live per-user in the
         // OS, never plaintext. Mount data dir is the engine token dir.
         var setupDataDir = Path.GetDirectoryName(EngineDiscovery.TokenFilePath)!;
