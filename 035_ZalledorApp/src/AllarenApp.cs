@@ -79,7 +79,7 @@ namespace Zalledor.App
         // In console mode the unknown-launcher error is dropped silently, because no UI is
         // available.
         if (!config.ConsoleMode)
-          AllarenUIManager.ShowMessage((object) null, DataStateType.Error, Names.AllarenApp_UnknownLauncherException, (string) null);
+          AllarenUIManager.ShowMessage(null, DataStateType.Error, Names.AllarenApp_UnknownLauncherException, null);
       }
       else
       {
@@ -164,7 +164,7 @@ namespace Zalledor.App
       {
       }
       AllarenLogger.Log(AllarenStandardLog.AllarenStopped);
-      AllarenSessionManager.FinishSession(AllarenSessionEndReason.Normal, (string) null);
+      AllarenSessionManager.FinishSession(AllarenSessionEndReason.Normal, null);
     }
 
     private static bool LoadApp(AllarenAppStartConfig config, out Action startUpAction)
@@ -182,7 +182,7 @@ namespace Zalledor.App
           return;
         try
         {
-          AllarenUIManager.ShowException((object) null, e);
+          AllarenUIManager.ShowException(null, e);
         }
         catch
         {
@@ -328,11 +328,11 @@ namespace Zalledor.App
         if (valueTuple.Item2 != null)
         {
           IList<IValueWithCaption> captions = valueTuple.Item2();
-          string language = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) null), (string) null);
+          string language = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", null), null);
           // If the stored language matches no dictionary value, it is reset to "pl". An empty
           // dictionary also causes the reset, because All is true for an empty list.
           if (captions.All<IValueWithCaption>(x => AllarenDataHelper.TryChangeTypeDefault<string>(x.Value, null) != language))
-            Microsoft.Win32.Registry.SetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) "pl");
+            Microsoft.Win32.Registry.SetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", "pl");
         }
       }
       catch
@@ -372,7 +372,7 @@ namespace Zalledor.App
 
     private static void InitializeCulture()
     {
-      string name = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", (object) null), (string) null);
+      string name = AllarenDataHelper.TryChangeTypeDefault<string>(Microsoft.Win32.Registry.GetValue(ApplicationInfo.ApplicationRegistryRootKey + "\\Uruchamianie", "LangCS", null), null);
       // A missing or blank registry value falls back to "pl".
       if (string.IsNullOrWhiteSpace(name))
         name = "pl";
@@ -608,7 +608,7 @@ namespace Zalledor.App
       Zalledor.UI.Reports.ListReportManager.LoadPages();
       AllarenAppWindowVM windowViewModel = new AllarenAppWindowVM(readerMode);
       Icon icon = AllarenIconManager.GetCustomAppIcon();
-      windowViewModel.AppMenuIcon = (object) icon ?? (object) AllarenIcons.Allaren;
+      windowViewModel.AppMenuIcon = (object) icon ?? AllarenIcons.Allaren;
       if (icon != null)
       {
         windowViewModel.Icon = icon;
@@ -713,7 +713,7 @@ namespace Zalledor.App
       }
       catch (Exception ex)
       {
-        AllarenUIManager.ShowException((object) null, ex);
+        AllarenUIManager.ShowException(null, ex);
       }
       finally
       {
@@ -768,7 +768,7 @@ namespace Zalledor.App
 
     internal static void SwitchCompany(int companyId)
     {
-      AllarenApp.RestartMainWindow((Action) (() =>
+      AllarenApp.RestartMainWindow(() =>
       {
         using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
         {
@@ -779,15 +779,15 @@ namespace Zalledor.App
         // is kept.
         DbManager.ExecuteNonQuery("UPDATE tm_hasla SET tm_centrala={0},tm_oddzial=NULL FROM tb_pracownicy AS p WHERE p.p_idpracownika={1} AND tm_login = p.p_login", new object[2]
         {
-          (object) companyId,
-          (object) AllarenAppContext.UserID
+          companyId,
+          AllarenAppContext.UserID
         });
-      }), Names.AllarenApp_SwitchCompany, true);
+      }, Names.AllarenApp_SwitchCompany, true);
     }
 
     internal static void SwitchCompanyOffice(int? companyOfficeId)
     {
-      AllarenApp.RestartMainWindow((Action) (() =>
+      AllarenApp.RestartMainWindow(() =>
       {
         using (IContextDataSwitcher dataSwitcher = LogicalContext.GlobalContextSwitcherFactory())
         {
@@ -799,12 +799,12 @@ namespace Zalledor.App
 
         // Only the element at the current company's index in tm_oddzial is updated.
         DbManager.ExecuteNonQuery($"UPDATE tm_hasla SET tm_oddzial[{AllarenAppContext.CompanyTableIndex}]={str} FROM tb_pracownicy AS p WHERE p.p_idpracownika={AllarenAppContext.UserID} AND tm_login = p.p_login");
-      }), "Przełączanie oddziału ...", true);
+      }, "Przełączanie oddziału ...", true);
     }
 
     internal static void SwitchUser(int userId)
     {
-      AllarenApp.RestartMainWindow((Action) (() =>
+      AllarenApp.RestartMainWindow(() =>
       {
         // The current user is signed out while the old identity is still in context, before the
         // switch.
@@ -820,12 +820,12 @@ namespace Zalledor.App
         // The requests of the user's VPhone follow the user signed in (not in console mode).
         if (!AllarenAppLoader.Config.ConsoleMode)
           VPhoneRequests.Listen(userId);
-      }), Names.AllarenApp_SwitchUser, true);
+      }, Names.AllarenApp_SwitchUser, true);
     }
 
     internal static void TakeUserPermissions(int userId)
     {
-      AllarenApp.RestartMainWindow((Action) (() =>
+      AllarenApp.RestartMainWindow(() =>
       {
         // The real user is kept, so only the effective user and its permissions change.
         int realUserId = AllarenAppContext.RealUserID;
@@ -835,7 +835,7 @@ namespace Zalledor.App
           dataSwitcher.RealUserID = realUserId;
           dataSwitcher.SwitchInCallContext(false);
         }
-      }), Names.AllarenApp_TakeUserPermissions, true);
+      }, Names.AllarenApp_TakeUserPermissions, true);
     }
 
     private static void OnUserSignOut()
@@ -876,7 +876,7 @@ namespace Zalledor.App
       }
       catch (FileNotFoundException ex)
       {
-        throw new Exception(Names.AllarenApp_LoadConfig_Invalide_config, (Exception) ex);
+        throw new Exception(Names.AllarenApp_LoadConfig_Invalide_config, ex);
       }
       // A config that loads but has no DbName is rejected.
       if (config != null && string.IsNullOrEmpty(config.DbName))
@@ -935,11 +935,11 @@ namespace Zalledor.App
           if (permissionKeys.Count > 0 || records.Count > 0)
           {
             showHelpTitle = Zalledor.App.Resources.Names.PermissionsRequest;
-            return (IUICommandResult) new UIAction((Func<IUICommandResult>) (() => UICommand.ShowWindow((object) new PermissionRequestViewModel()
+            return new UIAction(() => UICommand.ShowWindow(new PermissionRequestViewModel()
             {
               Keys = permissionKeys,
               Records = records
-            })));
+            }));
           }
         }
         AllarenLogScope logScope = AllarenExceptionHandler.GetLogScope(exception);
@@ -947,7 +947,7 @@ namespace Zalledor.App
         if (logScope != null && logScope.Logs.Count > 0)
         {
           showHelpTitle = Zalledor.UI.Core.Resources.Names.Logs;
-          return (IUICommandResult) new UIAction((Func<IUICommandResult>) (() => UICommand.ShowWindow((object) new LocalLogsViewModel(logScope.Logs))));
+          return new UIAction(() => UICommand.ShowWindow(new LocalLogsViewModel(logScope.Logs)));
         }
         return base.CreateShowExceptionHelpCommand(appContext, context, exception, out showHelpTitle);
       }
