@@ -34,7 +34,7 @@ namespace Zalledor.App.Tests
                 var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
                 while (!File.Exists(Path.Combine(dir.FullName, "Apps.sln")))
                     dir = dir.Parent;
-                return new[] { "Release", "Debug" }.Select(x => Path.Combine(dir.FullName, "035_ZalledorApp", "bin", x, "net48"))
+                return new[] { "Release", "Debug" }.Select(x => Path.Combine(dir.FullName, "Zalledor.App", "bin", x, "net48"))
                     .Where(x => File.Exists(Path.Combine(x, "Zalledor.App.exe")))
                     .OrderByDescending(x => File.GetLastWriteTimeUtc(Path.Combine(x, "Zalledor.App.exe"))).First();
             }
