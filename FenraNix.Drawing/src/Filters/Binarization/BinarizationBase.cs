@@ -4,8 +4,8 @@ namespace FenraNix.Drawing.Filters.Binarization
 {
     public abstract class BinarizationBase : IFilter<Rgb>
     {
-        public Rgb LowerColor { get; set; } = new Rgb(0, 0, 0);
-        public Rgb UpperColor { get; set; } = new Rgb(255, 255, 255);
+        public Rgb LowerColor { get; set; } = RgbColors.Black;
+        public Rgb UpperColor { get; set; } = RgbColors.White;
 
         public abstract void Apply(Bitmap<Rgb> bitmap);
 

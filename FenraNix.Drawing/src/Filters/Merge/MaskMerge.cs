@@ -4,7 +4,7 @@ namespace FenraNix.Drawing.Filters.Merge
 {
     public class MaskMerge : MergeBitmap
     {
-        public Rgb MaskColor { get; set; } = new Rgb(255, 255, 255);
+        public Rgb MaskColor { get; set; } = RgbColors.White;
 
         /// <summary>
         /// Mask pixels equal to MaskColor let the base pixel show through. Every other mask pixel
