@@ -101,6 +101,18 @@ namespace Zalledor.Data.Scripts.Tests
         }
 
         [Fact]
+        public void DataPrepareStep_CopiesNewOrdersIntoANewSimulation()
+        {
+            var doc = new AllarenObjectID(eDataType.dokument, 7);
+            var order = new WMOrder(doc, doc, null);
+            var state = new DataPreprateProcessStateNewOrders();
+            state.AddOrder(order);
+            var sim = new Rozmieszczenie();
+            state.ProcessIt(sim);
+            Assert.Same(order, Assert.Single(sim.InputOrders.MainOrders));
+        }
+
+        [Fact]
         public void TheEmptyLocation_IsAvailable_AndHasNoBatchMarker()
         {
             var sim = new Rozmieszczenie();

@@ -11,8 +11,8 @@ using Zalledor.Data.Scripts.Interfaces.BigSimulation.Output;
 namespace Zalledor.Data.Scripts.Interfaces.BigSimulation
 {
    /// <summary>
-   /// Base class for a simulation run. The input order collection and the in-progress operations
-   /// are never assigned here and stay null.
+   /// Base class for a simulation run. The in-progress operations are never assigned here and
+   /// stay null.
    /// </summary>
    public abstract class BigSimulation : IBigSimulationCalculator
    {
@@ -22,7 +22,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation
          _outputOrders = new OutputOrders( _simctx );
       }
 
-      private readonly InputOrders _inputOrders;
+      private readonly InputOrders _inputOrders = new InputOrders();
       public InputOrders InputOrders { get { return _inputOrders; } }
       private readonly OutputOrders _outputOrders;
       public OutputOrders OutputOrders { get { return _outputOrders; } }
