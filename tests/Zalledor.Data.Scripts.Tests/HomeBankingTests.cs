@@ -150,5 +150,15 @@ namespace Zalledor.Data.Scripts.Tests
             Assert.Equal("payment " + b, Assert.Single(ex.InnerExceptions).Message);
             Assert.True(Exported(a) && Exported(b));
         }
+
+        [Fact]
+        public void ExportHelper_GivesTheStatusOfAnAddedPayment_AndErrorForOneNeverAdded()
+        {
+            var a = m_db.Add("A");
+            var helper = new HBExportHelperImpl();
+            helper.AddToOutput(helper.CreateOutTransfer(a));
+            Assert.Equal(eOutStatus.eOS_Reday_To_ExportToFile, helper.GetStatusByIDPlatnosci(a));
+            Assert.Equal(eOutStatus.Error, helper.GetStatusByIDPlatnosci(a + 1));
+        }
     }
 }

@@ -78,9 +78,8 @@ namespace Zalledor.Scripts.SimpleHomeBankingPlugin.Helpers
 
         public override eOutStatus GetStatusByIDPlatnosci(int IDPlatnosci)
         {
-            // Throws when no transfer with this id was added, because FirstOrDefault yields null
-            // and Status is then read from it.
-            return _Transfers.FirstOrDefault(x => x.ContainsPlatnosc(IDPlatnosci)).Status;
+            // A payment with no transfer added here cannot be exported by this helper.
+            return _Transfers.FirstOrDefault(x => x.ContainsPlatnosc(IDPlatnosci))?.Status ?? eOutStatus.Error;
         }
 
         public string OutFileFileName { get; set; }
