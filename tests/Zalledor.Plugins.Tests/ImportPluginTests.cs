@@ -33,6 +33,8 @@ namespace Zalledor.Plugins.Tests
     {
         public int Dodaj(NowyKlient k) =>
             DbManager.ExecuteScalar<int>("INSERT INTO tb_klient (k_miejscowosc, k_ulica, k_nrdomu) VALUES ({0}, {1}, {2}) RETURNING k_idklienta", k.Miejscowosc, k.Ulica, k.NrDomu);
+
+        public long Ile() => DbManager.ExecuteScalar<long>("SELECT count(*) FROM tb_klient");
     }
 
     [Collection("Plugins database")]
@@ -63,6 +65,26 @@ namespace Zalledor.Plugins.Tests
             Assert.Equal("/Test/Klienci/Dodaj", storedStep.MethodUrl);
             Assert.Equal("Miasto", storedStep.ColumnNamesMap["Miejscowosc"]);
             Assert.Equal("7", storedStep.PreprocesorMap["NrDomu"].ConstansValue);
+        }
+
+        [Fact]
+        public void ProcedureDesigner_StepOfAMethodWithoutInput_HasNoFieldsToMap()
+        {
+            var list = new ProcedureListVM(new List<ProcedureModel>());
+            new ProcedureListController().AddProcedure(list);
+            var procedure = list.Procedures.Single();
+            new ProcedureController().AddStage(procedure);
+            var stage = procedure.Stages.Single();
+            stage.ControllerUrl = "/Test/Klienci";
+
+            var step = new StepVM(stage) { MethodUrl = "/Test/Klienci/Ile" };
+            new StepController().Apply(step);
+            Assert.Empty(stage.Model.Steps.Single().ColumnNamesMap);
+
+            step = new StepVM(stage) { MethodUrl = "/Test/Klienci/Dodaj" };
+            step.ApiFieldsMap[0].FieldColumnName = "Miasto";
+            step.MethodUrl = "/Test/Klienci/Ile";
+            Assert.Empty(step.ApiFieldsMap);
         }
 
         [Fact]

@@ -105,8 +105,7 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
         private void Refresh() //edycja form kiedy zmieni się MethodUrl
         {
             var propModels = Step?.GetAllInputLeafs();
-            // With no input leafs the previous field list is kept, so the mapping loops below
-            // still use it and throw if it was never set.
+            // With no input leafs the field list is empty.
             if (propModels?.Length > 0)
             {
                 ApiFieldsMap = (propModels?
@@ -114,6 +113,8 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
                     .OrderByDescending(c => c.IsReqired)
                     .ThenBy(n => n.ApiFieldName)).ToList();
             }
+            else
+                ApiFieldsMap = new List<StepFieldMapRow>();
 
             if (Step?.Model?.ColumnNamesMap != null)
             {
