@@ -106,6 +106,24 @@ namespace Allaren.Tests
         }
 
         [Fact]
+        public void DepartmentChange_ARowPerMoveFromItsEarliestDate_AReturnIsANewRow()
+        {
+            var it = Add(new Department { Code = "IT2", Name = "Informatyka" });
+            var hr = Add(new Department { Code = "KP2", Name = "Kadry" });
+            var employee = Employee("Wracający", hr.Id);
+            foreach (var (day, dep, name) in new[] { (5, it.Id, "A"), (1, it.Id, "B"), (9, hr.Id, "B"), (12, it.Id, "B") })
+                Add(new Dblog { RecordId = employee.Id, LogTableName = "EmployeeModel", Date = new DateTime(2024, 3, day), Data = "{\"Id\":" + employee.Id + ",\"DepartmentId\":" + dep + ",\"Nazwisko\":\"" + name + "\"}" });
+            SessionData.UpdateData(false);
+
+            var view = new DepartmentChangeRegisterView();
+            view.Filter.Model.EmployeeId = employee.Id;
+            view.RefreshCommand();
+
+            Assert.Equal(new[] { "IT2 - Informatyka", "KP2 - Kadry", "IT2 - Informatyka" }, view.Items.Select(i => i.Department));
+            Assert.Equal(new[] { 1, 9, 12 }, view.Items.Select(i => i.StartDate.Day));
+        }
+
+        [Fact]
         public void DepartmentChangeReport_ShowsAnEmployeeJoinedToAndRemovedFromADepartment()
         {
             var department = Add(new Department { Code = "MG", Name = "Magazyn" });

@@ -35,12 +35,10 @@ namespace Allaren.ViewModels.Reports
                 }
             }
 
-            // grupujemy rekordy po nazwie jednostki (tej z json) i z każdej grupy wybieramy pierwszy wg danych json
-            var selected = dataset.GroupBy(
-                i => i.Model,
-                (key, groupItems) => new { Items = groupItems.OrderBy(i => i.Data) });
-            foreach (var g in selected)
-                items.Add(g.Items.First());
+            // wpisy wg daty; z każdej serii wpisów z tą samą jednostką (tej z json) wybieramy pierwszy, powrót do jednostki to nowy wiersz
+            foreach (var logEntry in dataset.OrderBy(i => i.Date).ThenBy(i => i.Id))
+                if (items.Count == 0 || items[items.Count - 1].Model != logEntry.Model)
+                    items.Add(logEntry);
             return items;
         }
     }
