@@ -95,6 +95,13 @@ namespace VPhone.Tests
                     Assert.Equal(Path.Combine(m_dir, url.Substring(21)), stored);
                     Assert.EndsWith($"-{new FileInfo(file).Length}.pdf", name);
                     Assert.Equal(url, new FileHostService(info).Upload(file));
+                    // The port in its own column, the address without one.
+                    var own = DbManager.ExecuteScalar<int>("INSERT INTO tb_ftphost (fth_address, fth_port, fth_filespath) VALUES ('127.0.0.1', {0}, '/own') RETURNING fth_idhost", port);
+                    DbManager.ExecuteNonQuery("INSERT INTO tb_ftpuser (fth_idhost, p_idpracownika, ftu_login, ftu_password) VALUES ({0}, NULL, 'u', 'p')", own);
+                    info = FtpServerConnectionInfo.Load(own);
+                    info.HttpRootPath = "http://files.example/";
+                    Assert.StartsWith("http://files.example/own/pdf/", new FileHostService(info).Upload(file));
+                    Assert.Single(Directory.GetFiles(Path.Combine(m_dir, "own", "pdf"), "*", SearchOption.AllDirectories));
                 }
                 finally
                 {

@@ -26,9 +26,9 @@ namespace VPhone.Framework.IO
             if (connectionInfo == null)
                 throw new ArgumentNullException(nameof(connectionInfo));
 
-            // Only host and login are passed on; the port and root directory in the connection
-            // info are not used here.
-            return FtpFileSystem.Create(connectionInfo.Host, connectionInfo.UserName, connectionInfo.Password);
+            // The port is passed on unless the stored address carries its own; the root directory
+            // is not used here, callers put it in their paths.
+            return FtpFileSystem.Create(connectionInfo.Host.Contains(":") ? connectionInfo.Host : connectionInfo.FullAddress, connectionInfo.UserName, connectionInfo.Password);
         }
     }
 }
