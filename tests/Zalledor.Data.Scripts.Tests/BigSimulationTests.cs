@@ -110,6 +110,12 @@ namespace Zalledor.Data.Scripts.Tests
             var sim = new Rozmieszczenie();
             state.ProcessIt(sim);
             Assert.Same(order, Assert.Single(sim.InputOrders.MainOrders));
+
+            // A step that only removes an order copies nothing.
+            state = new DataPreprateProcessStateNewOrders();
+            state.RemoveOrder(order);
+            state.ProcessIt(sim);
+            Assert.Single(sim.InputOrders.MainOrders);
         }
 
         [Fact]

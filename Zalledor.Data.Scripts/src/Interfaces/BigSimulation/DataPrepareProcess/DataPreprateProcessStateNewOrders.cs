@@ -57,7 +57,7 @@ namespace Zalledor.Data.Scripts.Interfaces.BigSimulation.DataPrepareProcess {
 			if(_ordersToRemove!=null)
 				foreach (var x in _ordersToRemove) {
 					// The removed orders are looked up in the order list.
-					_mainOrderList.Remove(x);
+					_mainOrderList?.Remove(x);
 				}
 			if(_mainOrderList!=null)
 				foreach (var x in _mainOrderList) {
