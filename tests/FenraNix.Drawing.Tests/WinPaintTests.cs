@@ -168,6 +168,44 @@ namespace FenraNix.Drawing.Tests
         }
 
         [Fact]
+        public void Import_commits_a_pending_figure_before_placing_the_image()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            try
+            {
+                using (var image = new Bitmap(2, 2))
+                    image.Save(file, ImageFormat.Png);
+                var c = Open(20, 20);
+                new SwitchToRectangleCommand().Execute(c);
+                Drag(c, 2, 2, 10, 10);
+
+                // Picks the file in the open dialog once it shows.
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms)
+                        if (f.AcceptButton is Button b)
+                        {
+                            timer.Stop();
+                            f.ActiveControl.Text = file;
+                            b.PerformClick();
+                            return;
+                        }
+                };
+                timer.Start();
+                new ImportCommand().Execute(c);
+                timer.Dispose();
+
+                Assert.IsType<PaintWorkLayerSelection>(c.WorkLayer);
+                Assert.Equal(Black, Argb(c, 2, 2));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void Default_commands_have_shortcuts_and_effects_except_paint_filters()
         {
             var m = PaintCommandManager.CreateDefaultManager();
@@ -176,6 +214,7 @@ namespace FenraNix.Drawing.Tests
             Assert.NotNull(m[typeof(EffectCommand<Negative>)]);
             Assert.Null(m[typeof(EffectCommand<Clear>)]);
             Assert.Equal("Histogram Equalization", m[typeof(EffectCommand<HistogramEqualization>)].Text);
+            Assert.Equal("Change pen size", m[typeof(ChangePenSizeCommand)].Text);
 
             m.RemoveCommand(typeof(UndoCommand));
             Assert.Null(m[Keys.Control | Keys.Z]);

@@ -40,6 +40,7 @@ namespace FenraNix.WinPaint.Commands
                     var image = (Bitmap)Image.FromFile(file);
 
                     // Create layer
+                    control.CommitWorkLayer();
                     var bitmapView = PaintControlHelper.GetBitmapView(control);
                     control.WorkLayer = new PaintWorkLayerSelection(new PaintLayer(image, true, bitmapView.Location));
                 }
