@@ -12,8 +12,8 @@ namespace FenraNix.WinPaint.Commands
     {
         // Properties
 
-        public override string Text => Names.ChangeFont;
-        public override Image Icon => Icons.font_16x16;
+        public override string Text => Names.ChangePenSize;
+        public override Image Icon => Icons.pen_size_16x16;
 
         // Methods
 

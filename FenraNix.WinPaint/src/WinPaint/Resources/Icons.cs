@@ -19,6 +19,7 @@ namespace FenraNix.WinPaint.Resources
         public static Bitmap line_16x16 => new Bitmap(16, 16);
         public static Bitmap paste_16x16 => new Bitmap(16, 16);
         public static Bitmap pen_16x16 => new Bitmap(16, 16);
+        public static Bitmap pen_size_16x16 => new Bitmap(16, 16);
         public static Bitmap rectangle_16x16 => new Bitmap(16, 16);
         public static Bitmap redo_16x16 => new Bitmap(16, 16);
         public static Bitmap resize_16x16 => new Bitmap(16, 16);

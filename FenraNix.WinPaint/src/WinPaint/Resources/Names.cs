@@ -9,6 +9,7 @@ namespace FenraNix.WinPaint.Resources
         public static string ChangeBackColor => "Change back color";
         public static string ChangeFont => "Change font";
         public static string ChangeForeColor => "Change fore color";
+        public static string ChangePenSize => "Change pen size";
         public static string ChangeSize => "Change size";
         public static string ClearSelection => "Clear selection";
         public static string Copy => "Copy";
