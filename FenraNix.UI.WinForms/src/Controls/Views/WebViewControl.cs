@@ -74,14 +74,12 @@ namespace FenraNix.UI.WinForms.Controls.Views
 
                     default:
                         {
-                            // An exception thrown here happens before the try block, so the page
-                            // promise for this callbackId is never settled.
-                            var obj = _owner.ScriptObject;
-                            if (obj == null)
-                                throw new InvalidOperationException("ScriptObject not found.");
-
                             try
                             {
+                                var obj = _owner.ScriptObject;
+                                if (obj == null)
+                                    throw new InvalidOperationException("ScriptObject not found.");
+
                                 var method = TypeUtils.GetMethod(obj, methodName, false);
                                 if (method == null)
                                     throw new InvalidOperationException("ScriptObject of type " + obj.GetType().Name + " does not contain a public invokable method " + methodName + ".");
