@@ -88,7 +88,11 @@ namespace VPhone.Data
 
         public static ClientModel GetByKey(int id)
         {
-            return DbManager.Execute<ClientModel>(Select + " WHERE k_idklienta = {0}", id).FirstOrDefault();
+            var client = DbManager.Execute<ClientModel>(Select + " WHERE k_idklienta = {0}", id).FirstOrDefault();
+            if (client != null)
+                client.CorrespondenceAddress = DbManager.Execute<ClientModel>("SELECT k_kulica AS \"AddressStreet\", k_knrdomu AS \"AddressBuildingNumber\", k_knrlokalu AS \"AddressApartmentNr\", " +
+                    "k_kmiejscowosc AS \"AddressCity\" FROM tb_klient WHERE k_idklienta = {0}", id).Single();
+            return client;
         }
 
         public static IList<ClientModel> GetList(string condition, ListSortData sort)

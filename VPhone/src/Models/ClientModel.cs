@@ -27,6 +27,10 @@ namespace VPhone.Models
         public string AddressStateOrProvince { get; set; }
         public string AddressCountry { get; set; }
         public bool DifferentCorrespondenceAddress { get; set; }
+        /// <summary>
+        /// The correspondence address in the Address fields (tb_klient's k_k* columns).
+        /// </summary>
+        public ClientModel CorrespondenceAddress { get; set; }
 
         public string PhoneNumbers { get; set; }
         public string EmailAddresses { get; set; }

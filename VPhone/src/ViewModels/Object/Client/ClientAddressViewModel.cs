@@ -12,6 +12,11 @@ namespace VPhone.ViewModels.Object.Client
     [UIDisplay(typeof(ClientNames))]
     public class ClientAddressViewModel : UIViewModelElement<ClientModel>
     {
+        /// <summary>
+        /// The correspondence group of the client page shows the client's correspondence address.
+        /// </summary>
+        protected internal override ClientModel Model => this == GetParent<ClientGeneralPageViewModel>()?.CorrespondenceAddress ? base.Model.CorrespondenceAddress : base.Model;
+
         [UILayout(Row = 0, Column = 0, ColumnSpan = 3)]
         public string StreetAddress => Model.AddressStreet;
 
