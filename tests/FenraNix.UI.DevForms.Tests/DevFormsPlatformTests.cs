@@ -405,6 +405,87 @@ namespace FenraNix.UI.DevForms.Tests
         }
 
         [Fact]
+        public void ARecentViewPanel_ReadsTheTabItemsItHolds()
+        {
+            _ui.Run(() =>
+            {
+                using (var recent = (DevExpress.XtraBars.Ribbon.RecentItemControl)FenraNix.UI.WinForms.WinFormsPlatform.Instance.ControlFactory.CreateRecentViewControl())
+                {
+                    // A tab put in the toolkit panel, and one the control made.
+                    recent.MainPanel.Items.Add(new DevExpress.XtraBars.Ribbon.RecentTabItem());
+                    var panel = ((IRecentViewControl)recent).MainPanel;
+                    var items = (IList<IRecentViewItemBase>)panel.GetType().GetProperty("Items").GetValue(panel);
+                    items.Add((IRecentViewItemBase)recent.GetType().GetMethod("CreateTabItem").Invoke(recent, null));
+                    Assert.Equal(2, items.OfType<IRecentViewTabItem>().Count());
+                }
+            });
+        }
+
+        [Fact]
+        public void AButtonWithTextAndIcon_CentresTheIconWhileItShowsTheIconOnly()
+        {
+            _ui.Run(() =>
+            {
+                using (var button = new FenraNix.UI.DevForms.Controls.Common.DvCheckButtonControl { Size = new System.Drawing.Size(80, 23), Caption = "Bold", Icon = new System.Drawing.Bitmap(16, 16) })
+                {
+                    Assert.Equal(DevExpress.XtraEditors.ImageLocation.MiddleLeft, button.ImageLocation);
+                    button.IconOnly = true;
+                    Assert.Equal(DevExpress.XtraEditors.ImageLocation.MiddleCenter, button.ImageLocation);
+                    button.IconOnly = false;
+                    Assert.Equal(DevExpress.XtraEditors.ImageLocation.MiddleLeft, button.ImageLocation);
+                }
+                using (var button = new FenraNix.UI.DevForms.Controls.Common.DvButtonControl { Size = new System.Drawing.Size(80, 23), Caption = "Bold", Icon = new System.Drawing.Bitmap(16, 16) })
+                {
+                    button.IconOnly = true;
+                    Assert.Equal(DevExpress.XtraEditors.ImageLocation.MiddleCenter, button.ImageLocation);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnAccordionThatAllowsReorder_TakesAPressAndMovesAGroupDroppedOnAnother()
+        {
+            _ui.Run(() =>
+            {
+                var nav = FenraNix.UI.WinForms.WinFormsPlatform.Instance.ControlFactory.CreateNavBarControl();
+                var control = (DevExpress.XtraBars.Navigation.AccordionControl)nav;
+                var form = new Form { Size = new System.Drawing.Size(300, 400) };
+                control.Dock = DockStyle.Fill;
+                form.Controls.Add(control);
+                form.Show();
+                try
+                {
+                    foreach (var caption in new[] { "A", "B", "C" })
+                    {
+                        var group = nav.CreateGroup();
+                        group.Caption = caption;
+                        nav.Groups.Add(group);
+                    }
+                    control.GetType().GetProperty("AllowReorder").SetValue(control, true);
+                    Assert.True(control.AllowDrop);
+                    Application.DoEvents();
+                    void Raise(string name, EventArgs e) => typeof(Control).GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { e });
+
+                    var c = All(control).OfType<Button>().Single(x => x.Text == "C");
+                    var screen = c.PointToScreen(new System.Drawing.Point(c.Width / 2, c.Height / 2));
+                    var local = control.PointToClient(screen);
+                    Raise("OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, local.X, local.Y, 0));
+                    Raise("OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, local.X, local.Y, 0));
+
+                    var over = new DragEventArgs(new DataObject(control.Elements[0]), 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.None);
+                    Raise("OnDragOver", over);
+                    Assert.Equal(DragDropEffects.Move, over.Effect);
+                    Raise("OnDragDrop", new DragEventArgs(new DataObject(control.Elements[0]), 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.Move));
+                    Assert.Equal(new[] { "B", "C", "A" }, nav.Groups.Select(x => x.Caption));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
         public void DataSourceAdapter_ReadsItemsAndFindsTheirRows()
         {
             var notes = new List<Note> { new Note { Text = "a" }, new Note { Text = "b" } };

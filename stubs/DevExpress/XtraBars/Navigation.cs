@@ -178,6 +178,7 @@ namespace DevExpress.XtraBars.Navigation
     // Accordion --------------------------------------------------------------------------------
 
     public enum ElementStyle { Group, Item }
+    public enum AccordionControlHitTest { None, Group, Item }
     public enum ShowFilterControl { Auto, Always, Never }
 
     public class AccordionControlElementCollection : IList, IEnumerable<AccordionControlElement>
@@ -236,6 +237,18 @@ namespace DevExpress.XtraBars.Navigation
         private void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
     }
 
+    public class AccordionElementBaseViewInfo
+    {
+        public AccordionControlElement Element { get; internal set; }
+    }
+
+    public class AccordionControlHitInfo
+    {
+        public Point HitPoint { get; internal set; }
+        public AccordionControlHitTest HitTest { get; internal set; }
+        public AccordionElementBaseViewInfo ItemInfo { get; internal set; }
+    }
+
     /// <summary>An accordion: group headers that expand to their item buttons, with a filter box.</summary>
     public class AccordionControl : XtraPanel
     {
@@ -264,6 +277,20 @@ namespace DevExpress.XtraBars.Navigation
         public void BeginUpdate() => _updateCount++;
         public void EndUpdate() { if (--_updateCount <= 0) { _updateCount = 0; RefreshElements(); } }
 
+        public AccordionControlHitInfo CalcHitInfo(Point point)
+        {
+            var info = new AccordionControlHitInfo { HitPoint = point };
+            foreach (Control c in _list.Controls)
+            {
+                var bounds = c.Bounds;
+                bounds.Offset(_list.Location);
+                if (!bounds.Contains(point) || !(c.Tag is AccordionControlElement element)) continue;
+                info.HitTest = element.Style == ElementStyle.Group ? AccordionControlHitTest.Group : AccordionControlHitTest.Item;
+                info.ItemInfo = new AccordionElementBaseViewInfo { Element = element };
+            }
+            return info;
+        }
+
         private void RefreshElements()
         {
             if (_updateCount > 0) return;
@@ -285,6 +312,7 @@ namespace DevExpress.XtraBars.Navigation
                 var button = new Button
                 {
                     Text = element.Text,
+                    Tag = element,
                     Image = element.Image,
                     TextAlign = ContentAlignment.MiddleLeft,
                     ImageAlign = ContentAlignment.MiddleLeft,

@@ -30,10 +30,10 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
         private readonly IList<INavBarGroup> _groups;
         private INavBarItem _activeItem;
         /// <summary>
-        /// Set only by a plain left press on a group caption. It is cleared again on every press
+        /// Set only by a plain left press on a group header. It is cleared again on every press
         /// and once a drag has started.
         /// </summary>
-        private NavBarHitInfo _downHitInfo;
+        private AccordionControlHitInfo _downHitInfo;
 
         #endregion
 
@@ -41,7 +41,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
         public IControlVisualController VisualController { get; }
 
-        public bool AllowReorder { get; set; }
+        public bool AllowReorder { get => AllowDrop; set => AllowDrop = value; }
 
         public bool FindPanelVisible
         {
@@ -134,9 +134,8 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
         {
             if (!AllowReorder) return;
 
-            // The cast assumes the sender is a NavBarControl. This handler is attached to this
-            // control, which is an AccordionControl.
-            var control = (NavBarControl)sender;
+            // This handler is attached to this control, so the sender is an AccordionControl.
+            var control = (AccordionControl)sender;
             _downHitInfo = null;
 
             var hit = control.CalcHitInfo(new Point(e.X, e.Y));
@@ -145,7 +144,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
             if (ModifierKeys != 0)
                 return;
 
-            if (e.Button == MouseButtons.Left && hit.InGroupCaption)
+            if (e.Button == MouseButtons.Left && hit.HitTest == AccordionControlHitTest.Group)
                 _downHitInfo = hit;
         }
 
@@ -153,7 +152,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
         {
             if (!AllowReorder) return;
 
-            var control = (NavBarControl)sender;
+            var control = (AccordionControl)sender;
 
             if (e.Button == MouseButtons.Left && _downHitInfo != null)
             {
@@ -165,7 +164,7 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
 
                 if (!dragRect.Contains(new Point(e.X, e.Y)))
                 {
-                    control.DoDragDrop(_downHitInfo.Group, DragDropEffects.Move);
+                    control.DoDragDrop(_downHitInfo.ItemInfo.Element, DragDropEffects.Move);
                     // Cleared right after DoDragDrop returns, which happens once the drop has
                     // finished, so one press starts at most one drag.
                     _downHitInfo = null;
@@ -185,35 +184,38 @@ namespace FenraNix.UI.DevForms.Controls.Navigations
             if (e.Data.GetDataPresent(typeof(NavBarItemLink)))
                 return;
 
-            NavBarControl control = (NavBarControl)sender;
+            AccordionControl control = (AccordionControl)sender;
 
             Point pt = control.PointToClient(new Point(e.X, e.Y));
-            NavBarHitInfo hi = control.CalcHitInfo(pt);
+            AccordionControlHitInfo hi = control.CalcHitInfo(pt);
             Text = hi.HitTest.ToString();
 
-            // A move is allowed only when the pointer is over a group and the dragged data is a
-            // NavBarGroup.
-            e.Effect = hi.InGroup && e.Data.GetDataPresent(typeof(NavBarGroup)) ? DragDropEffects.Move : DragDropEffects.None;
+            // A move is allowed only when the pointer is over a group header and the dragged data
+            // is an AccordionControlElement.
+            e.Effect = hi.HitTest == AccordionControlHitTest.Group && e.Data.GetDataPresent(typeof(AccordionControlElement)) ? DragDropEffects.Move : DragDropEffects.None;
         }
 
         private void Control_DragDrop(object sender, DragEventArgs e)
         {
             if (!AllowReorder) return;
 
-            NavBarControl control = (NavBarControl)sender;
+            AccordionControl control = (AccordionControl)sender;
 
-            NavBarGroup dragitem = (NavBarGroup)e.Data.GetData(typeof(NavBarGroup));
+            AccordionControlElement dragitem = (AccordionControlElement)e.Data.GetData(typeof(AccordionControlElement));
 
             if (dragitem == null) return;
 
             Point pt = control.PointToClient(new Point(e.X, e.Y));
-            NavBarGroup group = control.CalcHitInfo(pt).Group;
+            AccordionControlHitInfo hit = control.CalcHitInfo(pt);
+            AccordionControlElement group = hit.HitTest == AccordionControlHitTest.Group ? hit.ItemInfo.Element : null;
 
             if (group != null)
             {
                 // The dragged group takes the index of the target group, and the groups between
                 // them shift by one.
-                control.Groups.Move(control.Groups.IndexOf(dragitem), control.Groups.IndexOf(group));
+                var index = control.Elements.IndexOf(group);
+                control.Elements.Remove(dragitem);
+                control.Elements.Insert(index, dragitem);
             }
         }
 
