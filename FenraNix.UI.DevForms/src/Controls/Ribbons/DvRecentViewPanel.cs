@@ -29,8 +29,8 @@ namespace FenraNix.UI.DevForms.Controls.Ribbons
                     if (item is RecentButtonItem) return new DvRecentViewButtonItem((RecentButtonItem)item);
                     if (item is RecentLabelItem) return new DvRecentViewLabelItem((RecentLabelItem)item);
                     if (item is RecentSeparatorItem) return new DvRecentViewItemSeparator((RecentSeparatorItem)item);
-                    // Tab items and any other item kinds cannot be read through this list and
-                    // throw.
+                    if (item is RecentTabItem) return new DvRecentViewTabItem((RecentTabItem)item);
+                    // Any other item kinds cannot be read through this list and throw.
                     throw new NotSupportedException();
                 },
                 item => throw new NotSupportedException(),
