@@ -90,6 +90,7 @@ namespace FenraNix.UI.DevForms.Controls.Common
                 {
                     _imageOnly = value;
                     DvButtonControlHelper.SetImageOnly(this, value);
+                    DvButtonControlHelper.RefreshImagaLocation(this);
                 }
             }
         }

@@ -100,6 +100,7 @@ namespace FenraNix.UI.DevForms.Controls.Common
                     // back.
                     _imageOnly = value;
                     this.SetImageOnly(value);
+                    this.RefreshImagaLocation();
                 }
             }
         }
