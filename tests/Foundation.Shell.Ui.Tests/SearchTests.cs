@@ -128,6 +128,24 @@ public sealed class SearchTests : IDisposable
     }
 
     [Fact]
+    public async Task Watcher_follows_folders_renamed_moved_in_and_moved_out()
+    {
+        var root = Tree(("sub/x", ""));
+        var outside = Tree(("zoo/penguin.txt", "a penguin"));
+        _idx.AddWatchedRoot(root);
+        using var watcher = new IndexWatcherService(_idx, Indexer());
+        watcher.StartFromPersistedRoots();
+        File.WriteAllText(root + "/sub/walrus.txt", "a walrus");
+        await Until(() => Find("walrus").Count == 1);
+        Directory.Move(root + "/sub", root + "/renamed");
+        await Until(() => _idx.Query("walrus", null).Select(h => h.Path).SequenceEqual(new[] { root + "/renamed/walrus.txt" }));
+        Directory.Move(outside + "/zoo", root + "/zoo");
+        await Until(() => Find("penguin").Count == 1);
+        Directory.Move(root + "/renamed", outside + "/recycled"); // out of the root, as the recycle bin does
+        await Until(() => Find("walrus").Count == 0);
+    }
+
+    [Fact]
     public void Full_text_scores_follow_the_bm25_rank()
     {
         Put("/r/a/alpha.txt", "the quarterly report of sales in the north and the south");

@@ -148,6 +148,7 @@ public sealed class IndexWatcherService : IDisposable
             {
                 IncludeSubdirectories = true,
                 NotifyFilter = NotifyFilters.FileName
+                             | NotifyFilters.DirectoryName
                              | NotifyFilters.Size
                              | NotifyFilters.LastWrite,
                 InternalBufferSize = 65536,
@@ -250,11 +251,11 @@ public sealed class IndexWatcherService : IDisposable
 
     private void OnCreatedOrChanged(object sender, FileSystemEventArgs e)
     {
-        // Folders themselves are not queued; only file changes are.
+        // A folder is queued only when it appears, so the files it brings are indexed.
         try
         {
             // A folder's own change events carry no file to index.
-            if (Directory.Exists(e.FullPath)) return;
+            if (e.ChangeType != WatcherChangeTypes.Created && Directory.Exists(e.FullPath)) return;
         }
         catch
         {
@@ -323,7 +324,13 @@ public sealed class IndexWatcherService : IDisposable
                 try
                 {
                     if (kv.Value.Action == ChangeAction.Delete)
+                    {
                         await _indexer.RemoveAsync(kv.Key, CancellationToken.None);
+                        // A removed folder also takes the files indexed under it.
+                        _index.DeleteUnder(kv.Key);
+                    }
+                    else if (Directory.Exists(kv.Key))
+                        await _indexer.IndexFolderAsync(kv.Key, null, CancellationToken.None);
                     // ProcessFileAsync reports failure by its result rather than by throwing; a
                     // file that still exists is queued again unless a newer event replaced it.
                     else if (await _indexer.ProcessFileAsync(kv.Key, CancellationToken.None) == SearchIndexer.FileOutcome.Failed
