@@ -256,6 +256,8 @@ public partial class ConsoleWindow : Window
                 break;
             case Key.F8:
             case Key.Delete:
+                // In the command box Delete edits the typed text.
+                if (e.Key == Key.Delete && Keyboard.FocusedElement == CommandBox) break;
                 e.Handled = true;
                 // Holding Shift asks for permanent deletion. The F8 bar button always passes
                 // permanent: false.
