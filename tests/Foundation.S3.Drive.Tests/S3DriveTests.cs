@@ -1,9 +1,12 @@
 using System.Diagnostics;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Text;
 using DokanNet;
 using Foundation.RemoteDrive.Cache;
 using Foundation.S3.Auth;
+using Foundation.S3.Drive.Cache;
 using Foundation.S3.Drive.SoftDelete;
 using Foundation.S3.Drive.WriteBack;
 using Microsoft.Extensions.DependencyInjection;
@@ -383,4 +386,90 @@ public sealed class S3DriveTests : IAsyncLifetime
         Assert.Equal((4L, 4L, 11L, 11L), (p.KeysSeen, p.KeysWarmed, p.BytesWarmed, p.BytesEstimatedTotal));
         Assert.Equal(11L, await sp.GetRequiredService<IChunkCache>().GetSizeBytesAsync());
     }
+
+#if WINDOWS
+    // The Cloud Files provider's callbacks are called with hand-made callback info. Its replies to
+    // cldapi fail (no sync root is connected) and are dropped, as on a lost connection.
+    private static readonly Type Cf = typeof(S3DriveOptions).Assembly.GetType("Foundation.S3.Drive.CloudFiles.S3CloudFilesProvider", true)!;
+    private static Type CfType(string name) => Cf.Assembly.GetType("Foundation.S3.Drive.CloudFiles.Interop." + name, true)!;
+    private static object? CfCall(object provider, string method, params object[] args) =>
+        Cf.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(provider, args);
+
+    private static object CloudFiles(ServiceProvider sp, string syncRoot)
+    {
+        sp.GetRequiredService<S3DriveOptions>().SyncRootPath = syncRoot;
+        return Activator.CreateInstance(Cf, sp.GetRequiredService<S3DriveOptions>(), sp.GetRequiredService<S3Client>(),
+            sp.GetRequiredService<IChunkCache>(), sp.GetRequiredService<IMetadataCache>(), sp.GetRequiredService<BucketSeeder>(),
+            sp.GetRequiredService<WriteBackQueue>(), sp.GetRequiredService<SoftDeleteService>(), null, null)!;
+    }
+
+    /// <summary>Callback info for the placeholder at <paramref name="path"/> created for the key <paramref name="identity"/>.</summary>
+    private static object CfInfo(string path, string identity)
+    {
+        var info = Activator.CreateInstance(CfType("CF_CALLBACK_INFO"))!;
+        var id = Encoding.Unicode.GetBytes(identity);
+        var idPtr = Marshal.AllocHGlobal(id.Length);
+        Marshal.Copy(id, 0, idPtr, id.Length);
+        info.GetType().GetField("NormalizedPath")!.SetValue(info, Marshal.StringToHGlobalUni(path));
+        info.GetType().GetField("FileIdentity")!.SetValue(info, idPtr);
+        info.GetType().GetField("FileIdentityLength")!.SetValue(info, (uint)id.Length);
+        return info;
+    }
+
+    private static object CfRename(string target, bool isDirectory)
+    {
+        var p = Activator.CreateInstance(CfType("CF_CALLBACK_PARAMETERS"))!;
+        var rename = Activator.CreateInstance(CfType("NOTIFY_RENAME_PARAMS"))!;
+        rename.GetType().GetField("Flags")!.SetValue(rename, isDirectory ? 7u : 6u);   // source and target in the sync root
+        rename.GetType().GetField("TargetPath")!.SetValue(rename, (nint)Marshal.StringToHGlobalUni(target));
+        p.GetType().GetField("NotifyRename")!.SetValue(p, rename);
+        return p;
+    }
+
+    private async Task UntilAsync(Func<Task<bool>> condition)
+    {
+        var sw = Stopwatch.StartNew();
+        while (!await condition())
+        {
+            Assert.True(sw.Elapsed < TimeSpan.FromSeconds(20), "timed out");
+            await Task.Delay(50);
+        }
+    }
+
+    [Theory]
+    [InlineData("")]
+    [InlineData("\\Users\\me\\Drive")]   // cfapi's form: from the volume root, sync root folder included
+    public async Task CloudFiles_RenamedFile_IsDeletedUnderItsNewKey_FolderRenameRefused(string volumeFolder)
+    {
+        await Put("a.txt", "A");
+        await Put("dir/in.txt", "I");
+        var sp = Mount();
+        var meta = sp.GetRequiredService<IMetadataCache>();
+        await meta.UpsertAsync(new InodeRecord { Key = "a.txt", ParentPrefix = "", Name = "a.txt", Size = 1 });
+        await meta.UpsertAsync(new InodeRecord { Key = "dir", ParentPrefix = "", Name = "dir", IsDirectory = true });
+        var cf = CloudFiles(sp, volumeFolder.Length > 0 ? "/Users\\me\\Drive" : Path.Combine(_cache, "root"));
+
+        CfCall(cf, "OnNotifyRename", CfInfo(volumeFolder + "\\a.txt", "a.txt"), CfRename(volumeFolder + "\\b.txt", false));
+        await UntilAsync(async () => await Exists("b.txt") && !await Exists("a.txt"));
+        // The placeholder keeps the identity it was created with ("a.txt").
+        CfCall(cf, "OnNotifyDelete", CfInfo(volumeFolder + "\\b.txt", "a.txt"), Activator.CreateInstance(CfType("CF_CALLBACK_PARAMETERS"))!);
+        await UntilAsync(async () => !await Exists("b.txt"));
+
+        CfCall(cf, "OnNotifyRename", CfInfo(volumeFolder + "\\dir", "dir"), CfRename(volumeFolder + "\\dir2", true));
+        await Task.Delay(500);
+        Assert.NotNull(await meta.TryGetAsync("dir"));
+        Assert.Equal(new[] { "dir/in.txt" }, (await _s3.ListObjectsV2Async(_bucket)).Contents.Select(c => c.Key));
+    }
+
+    [Fact]
+    public async Task CloudFiles_FetchPastTheRemoteEnd_FailsInsteadOfEndingAsDone()
+    {
+        await Put("short.txt", "abc");   // the placeholder still has the object's old, longer size
+        var cf = CloudFiles(Mount(), Path.Combine(_cache, "root"));
+
+        var fetch = (Task<long>)CfCall(cf, "StreamRangeAsync", Activator.CreateInstance(CfType("CF_CONNECTION_KEY"))!,
+            Activator.CreateInstance(CfType("CF_CALLBACK_INFO"))!, "short.txt", 4096L, 4096L, CancellationToken.None)!;
+        await Assert.ThrowsAsync<IOException>(() => fetch);
+    }
+#endif
 }

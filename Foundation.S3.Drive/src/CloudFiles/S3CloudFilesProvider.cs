@@ -788,7 +788,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        string normalizedPath = MarshalPwsz(info.NormalizedPath);
+        string normalizedPath = ToSyncRootRelative(MarshalPwsz(info.NormalizedPath));
         var s3Key = ResolveS3Key(in info, normalizedPath);
         long requiredOffset = p.FetchData.RequiredFileOffset;
         long requiredLength = p.FetchData.RequiredLength;
@@ -928,17 +928,17 @@ public sealed class S3CloudFilesProvider : IDisposable
                 // The chunk cache writes straight into the pinned buffer by address, which is why
                 // the pooled array is pinned for the whole loop and not just per call.
                 int read = await _chunks.ReadAsync(s3Key, etag, cursor, page, bufPtr, ct).ConfigureAwait(false);
-                // A zero or negative read ends the loop without an exception. The caller then logs
-                // success with delivered smaller than requested, and no fetch error is reported.
+                // A zero or negative read throws, so the caller reports a fetch error for the range
+                // that cannot be delivered.
                 if (read <= 0)
                 {
-                    // Cache miss + S3 returned nothing — stop and surface
-                    // a short read to the caller, logged so we can find
-                    // the truncation later.
+                    // Cache miss + S3 returned nothing — stop and fail
+                    // the fetch, logged so we can find the truncation
+                    // later.
                     _log?.LogWarning(
                         "StreamRangeAsync: ChunkCache.ReadAsync returned {Read} bytes for key='{Key}' offset={Offset} requested={Requested} — stopping early after {Delivered} delivered.",
                         read, s3Key, cursor, page, totalDelivered);
-                    break;
+                    throw new IOException($"No bytes for '{s3Key}' at offset {cursor}; {totalDelivered} of {length} delivered.");
                 }
 
                 // The offset passed is the absolute file offset (cursor), not an offset within the
@@ -978,7 +978,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         // Capture the requested directory's user-space path. Convert to
         // S3 prefix, list children, then CfTransferPlaceholders each
         // with a fully-populated CF_PLACEHOLDER_CREATE_INFO.
-        string normalizedPath = MarshalPwsz(info.NormalizedPath);
+        string normalizedPath = ToSyncRootRelative(MarshalPwsz(info.NormalizedPath));
         // Directory-shaped paths end with '\\' typically; KeyMapper handles.
         string parentKey = _keys.ToRemoteKey(normalizedPath);
 
@@ -1126,7 +1126,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        var normalizedPath = MarshalPwsz(info.NormalizedPath);
+        var normalizedPath = ToSyncRootRelative(MarshalPwsz(info.NormalizedPath));
         var s3Key = ResolveS3Key(in info, normalizedPath);
         var conn = _conn;
         var infoCopy = info;
@@ -1189,12 +1189,13 @@ public sealed class S3CloudFilesProvider : IDisposable
         ref CF_CALLBACK_INFO info,
         ref CF_CALLBACK_PARAMETERS p)
     {
-        var srcPath = MarshalPwsz(info.NormalizedPath);
+        var srcPath = ToSyncRootRelative(MarshalPwsz(info.NormalizedPath));
         var srcKey = ResolveS3Key(in info, srcPath);
-        var dstPath = MarshalPwsz(p.NotifyRename.TargetPath);
+        var dstPath = ToSyncRootRelative(MarshalPwsz(p.NotifyRename.TargetPath));
         // The destination has no placeholder identity yet, so its key always comes from path
         // mapping.
         var dstKey = _keys.ToRemoteKey(dstPath);
+        bool targetInScope = (p.NotifyRename.Flags & 0x4) != 0; // CF_CALLBACK_RENAME_FLAG_TARGET_IN_SCOPE
 
         var conn = _conn;
         var infoCopy = info;
@@ -1223,6 +1224,14 @@ public sealed class S3CloudFilesProvider : IDisposable
                 // S3 rename = copy + delete (no native rename verb).
                 // Only the single-object file case is handled here.
                 var srcInode = await _meta.TryGetAsync(srcKey).ConfigureAwait(false);
+                // A folder's children are not moved here, so a folder renamed or moved within the
+                // sync root is refused, as the Dokan backend does, instead of being acked while the
+                // bucket keeps the old prefix.
+                if (targetInScope && srcInode is not null && (srcInode.IsDirectory || srcInode.IsSyntheticPrefix))
+                {
+                    ackStatus = -1073741822; // STATUS_NOT_IMPLEMENTED
+                    return;
+                }
                 // Refuse to rename synthetic
                 // prefixes — the source has no real S3 object, so CopyObject
                 // would fail with NoSuchKey.
@@ -1252,8 +1261,9 @@ public sealed class S3CloudFilesProvider : IDisposable
                     await _meta.ClearNegativeAsync(dstKey).ConfigureAwait(false);
                     await _s3.DeleteObjectAsync(_opts.Bucket, srcKey).ConfigureAwait(false);
                 }
-                // These lines also run for folders and unknown keys, which touch no S3 object.
-                // Their source row is dropped, and the rename is still acked as success.
+                // These lines also run for unknown keys and for folders moved out of the sync root,
+                // which touch no S3 object. Their source row is dropped, and the rename is still
+                // acked as success.
                 await _meta.DeleteAsync(srcKey).ConfigureAwait(false);
                 await _meta.MarkNegativeAsync(srcKey).ConfigureAwait(false);
                 _log?.LogInformation("NOTIFY_RENAME: {Src} -> {Dst}", srcKey, dstKey);
@@ -1295,7 +1305,7 @@ public sealed class S3CloudFilesProvider : IDisposable
         // Write-back path. cldflt fires this after EVERY close on a
         // placeholder, even when nothing was modified — UploadIfModifiedAsync
         // short-circuits when the placeholder reports no modified data.
-        var normalizedPath = MarshalPwsz(info.NormalizedPath);
+        var normalizedPath = ToSyncRootRelative(MarshalPwsz(info.NormalizedPath));
         var s3Key = ResolveS3Key(in info, normalizedPath);
         _log?.LogInformation(
             "NOTIFY_FILE_CLOSE_COMPLETION: key='{Key}' path='{Path}'",
@@ -1792,14 +1802,14 @@ public sealed class S3CloudFilesProvider : IDisposable
     }
 
     /// <summary>
-    /// The identity is preferred over the path because it keeps resolving to the key stored at
-    /// creation even if the displayed path differs from what KeyMapper would produce.
+    /// The identity is used while the placeholder still sits at its key's path. A rename or move
+    /// leaves the identity holding the old key, so the path then gives the key.
     /// </summary>
     private string ResolveS3Key(in CF_CALLBACK_INFO info, string normalizedPath)
     {
         // The FileIdentity we passed at placeholder creation is the S3
-        // key — use it when present. Falls back to path-mapping for
-        // callbacks delivered without an identity.
+        // key — use it when present and the placeholder has not moved.
+        // Falls back to path-mapping otherwise.
         if (info.FileIdentity != IntPtr.Zero && info.FileIdentityLength > 0)
         {
             // The identity is the UTF-16 key bytes written by TransferChildrenAsync and
@@ -1807,10 +1817,13 @@ public sealed class S3CloudFilesProvider : IDisposable
             // key "a/b" arrives as 6 bytes.
             var bytes = new byte[info.FileIdentityLength];
             Marshal.Copy(info.FileIdentity, bytes, 0, bytes.Length);
-            return Encoding.Unicode.GetString(bytes);
+            var identityKey = Encoding.Unicode.GetString(bytes);
+            if (string.Equals(_keys.ToWindowsPath(identityKey), (normalizedPath ?? "\\").TrimEnd('\\'),
+                    StringComparison.OrdinalIgnoreCase))
+                return identityKey;
         }
-        // Without an identity the key is derived from the path. A null path maps to "\", the sync
-        // root.
+        // Without an identity, or after a move, the key is derived from the path. A null path maps
+        // to "\", the sync root.
         return _keys.ToRemoteKey(normalizedPath ?? "\\");
     }
 
@@ -1818,6 +1831,21 @@ public sealed class S3CloudFilesProvider : IDisposable
     private static string MarshalPwsz(IntPtr p)
     {
         return p != IntPtr.Zero ? (Marshal.PtrToStringUni(p) ?? string.Empty) : string.Empty;
+    }
+
+    /// <summary>
+    /// cfapi gives callback paths from the volume root ("\Users\me\Drive\a.txt" for a sync root
+    /// at C:\Users\me\Drive). The sync root's folder is cut off, so the rest is the
+    /// sync-root-relative path ("\a.txt") that the key mapping and
+    /// <see cref="UploadIfModifiedAsync"/> take. A path outside that folder is returned as it is.
+    /// </summary>
+    private string ToSyncRootRelative(string path)
+    {
+        var root = Path.GetFullPath(_opts.SyncRootPath);
+        var folder = "\\" + root.Substring(Path.GetPathRoot(root)?.Length ?? 0).TrimEnd('\\', '/');
+        if (folder.Length == 1 || !path.StartsWith(folder, StringComparison.OrdinalIgnoreCase)) return path;
+        if (path.Length == folder.Length) return "\\";
+        return path[folder.Length] == '\\' ? path.Substring(folder.Length) : path;
     }
 
     // -------- inflight cancel registry ---------------------------------
