@@ -45,6 +45,17 @@ namespace Zalledor.App.Tests
             Assert.False(desktop.AutoSaveState);
             Assert.False(m_app.Invoke(() => m_app.Command<LockDesktopViewCommand>().Status.IsVisible));
             Assert.False(m_app.Invoke(() => m_app.Command<SaveDesktopStateAsDefaultCommand>().Status.IsVisible));
+
+            // Switching to one desktop that is open but not active keeps it and closes the others;
+            // switching back as a normal desktop opens the first one again, with its saved layout.
+            var window = m_app.Invoke(() => AllarenApp.MainWindow);
+            var other = m_app.Invoke(() => window.AddDesktop(System.Guid.NewGuid()));
+            Assert.Same(other, m_app.Invoke(() => window.SwitchToSingleDesktop(other.Id, true)));
+            Assert.Same(other, m_app.Invoke(() => window.Desktops.Single()));
+            m_app.Run(() => window.SwitchToSingleDesktop(desktop.Id, false));
+            desktop = m_app.Invoke(() => window.Desktops.Single());
+            Assert.EndsWith("|ClockWidgetDefinition", Windows());
+            m_app.Run(m_app.Command<RestoreDefaultDesktopStateCommand>().Execute);
         }
     }
 }

@@ -166,8 +166,9 @@ namespace Zalledor.App.UI
         #region Methods
 
         /// <summary>
-        /// Closes every workspace except the target one, then adds the target as a widget
-        /// workspace. Collection notifications are held back until the switch is done.
+        /// Closes every workspace except the target one, then adds the target, as a widget
+        /// workspace or a normal one, unless it is open already. Collection notifications are
+        /// held back until the switch is done.
         /// </summary>
         public AppDesktop SwitchToSingleDesktop(Guid desktopID, bool widget)
         {
@@ -182,9 +183,9 @@ namespace Zalledor.App.UI
                     if (Desktops[i].Id != desktopID)
                         Desktops[i].Close();
 
-                // If a workspace with desktopID was already open but not active, it survives the
-                // loop and AddWidgetDesktop throws because the id is not unique.
-                var desktop = (AllarenAppWorkspaceVM)AddWidgetDesktop(desktopID);
+                // A workspace with desktopID that was already open but not active survives the
+                // loop and is kept; otherwise it is added, as a widget workspace or a normal one.
+                var desktop = (AllarenAppWorkspaceVM)(Desktops.FirstOrDefault(x => x.Id == desktopID) ?? (widget ? AddWidgetDesktop(desktopID) : AddDesktop(desktopID)));
                 ActiveDesktop = desktop;
 
                 return desktop;
