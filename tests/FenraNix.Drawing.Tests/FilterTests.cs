@@ -94,6 +94,11 @@ namespace FenraNix.Drawing.Tests
                 new HistogramEqualization().Apply(b);
                 Assert.Equal(new[] { Black, White }, new[] { b[0], b[1] });
             }
+            using (var b = Make(2, 1, (x, y) => 77))
+            {
+                new HistogramEqualization().Apply(b);
+                Assert.Equal(new Rgb(77, 77, 77), b[1]);
+            }
             using (var b = Make(2, 1, (x, y) => x == 0 ? 0 : 255))
             {
                 new Contrast(60).Apply(b);

@@ -52,8 +52,8 @@ namespace FenraNix.Drawing.Filters.Histogram
             for (int i = 0; i <= 255; i++)
             {
                 // This spreads the cumulative distribution over 0–255. If every pixel shares one
-                // value, cH is 1 and the division yields NaN.
-                lut[i] = Round(((arrayOut[i] - cH) / (1.0 - cH)) * 255);
+                // value, cH is 1 and there is nothing to spread, so the channel is left as it is.
+                lut[i] = cH == 1 ? (byte)i : Round(((arrayOut[i] - cH) / (1.0 - cH)) * 255);
             }
 
             return lut;
