@@ -85,6 +85,10 @@ namespace Zalledor.Plugins.Tests
             step.ApiFieldsMap[0].FieldColumnName = "Miasto";
             step.MethodUrl = "/Test/Klienci/Ile";
             Assert.Empty(step.ApiFieldsMap);
+            // A cleared method choice leaves the step as it is, and Apply saves nothing.
+            step.MethodUrl = null;
+            new StepController().Apply(step);
+            Assert.Single(stage.Model.Steps);
         }
 
         [Fact]

@@ -74,8 +74,9 @@ namespace ImportPlugin.UI.ViewModels.ProcedureDesigner
             {
                 _methodUrl = value;
                 // Only a different method builds a new Step; setting the same URL during edit
-                // start keeps the loaded step and its mappings. A null value throws here.
-                if (_methodUrl.Equals(Step?.Model?.MethodUrl) == false) //nie generuj PropertyModels UI gdy metoda nie jest ustawiona (init edycji)
+                // start keeps the loaded step and its mappings. A cleared (null) method keeps the
+                // step too; Apply saves no step without a method.
+                if (_methodUrl?.Equals(Step?.Model?.MethodUrl) == false) //nie generuj PropertyModels UI gdy metoda nie jest ustawiona (init edycji)
                 {
                     // Remembers the previous step's guid so Apply can remove the replaced step
                     // from the stage.
