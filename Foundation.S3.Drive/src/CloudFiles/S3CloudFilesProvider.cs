@@ -582,8 +582,9 @@ public sealed class S3CloudFilesProvider : IDisposable
                 catch (Exception ex)
                 {
                     _log?.LogError(ex,
-                        "UploadWatchedFileAsync: S3 PUT failed for '{Key}'; will retry on next observed change.",
+                        "UploadWatchedFileAsync: S3 PUT failed for '{Key}'; re-enqueuing.",
                         s3Key);
+                    _pendingWatcherFiles[absolutePath] = DateTime.UtcNow;
                     return;
                 }
 
