@@ -71,6 +71,27 @@ namespace FenraNix.UI.DevForms.Tests
         public decimal Amount { get; set; }
     }
 
+    public class Colour
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class Pick
+    {
+        [UIListColumn(0), UIDictionary(nameof(Colours), ValueMember = nameof(Colour.Id), DisplayMember = nameof(Colour.Name))] public int ColourId { get; set; } = 1;
+        [UIListColumn(1, Hidden = true)] public List<Colour> Colours { get; set; }
+    }
+
+    public class PickLists
+    {
+        [UILayout(0, 0)] public List<Pick> Picks { get; } = new List<Pick>
+        {
+            new Pick { Colours = new List<Colour> { new Colour { Id = 1, Name = "Red" } } },
+            new Pick { Colours = new List<Colour> { new Colour { Id = 1, Name = "Blue" } } },
+        };
+    }
+
     /// <summary>
     /// Runs the tests on one STA thread, where the platform and its app context live.
     /// </summary>
@@ -308,6 +329,24 @@ namespace FenraNix.UI.DevForms.Tests
                     var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
                     Assert.Contains("14:30", Convert.ToString(grid.Rows[0].Cells[0].FormattedValue));
                     Assert.DoesNotContain("9:15", Convert.ToString(grid.Rows[0].Cells[1].FormattedValue));
+                }
+                finally
+                {
+                    form.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void ADictionaryColumnWithAListPerRow_ShowsEachRowsValueFromItsOwnList()
+        {
+            _ui.Run(() =>
+            {
+                var form = ShowWindow(new PickLists());
+                try
+                {
+                    var grid = All(All(form).OfType<DevExpress.XtraGrid.GridControl>().Single()).OfType<DataGridView>().Single();
+                    Assert.Equal("Red,Blue", string.Join(",", Enumerable.Range(0, grid.RowCount).Select(r => grid.Rows[r].Cells[0].FormattedValue)));
                 }
                 finally
                 {

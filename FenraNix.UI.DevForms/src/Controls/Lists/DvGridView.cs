@@ -1209,9 +1209,18 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 
             // A caption the column gave the cell is shown; a cell whose caption is its plain value
             // (the adapter's, where the column gave none) shows the value in the column's format.
-            e.DisplayText = cell.Caption == Convert.ToString(cell.Value, System.Globalization.CultureInfo.CurrentCulture)
-                ? e.Column.RealColumnEdit.GetDisplayText(cell.Value)
-                : cell.Caption;
+            // The cell's row is given to the editor meanwhile, for a dictionary with a list per row.
+            DvListHelper.DisplayTextRow = cell.Component;
+            try
+            {
+                e.DisplayText = cell.Caption == Convert.ToString(cell.Value, System.Globalization.CultureInfo.CurrentCulture)
+                    ? e.Column.RealColumnEdit.GetDisplayText(cell.Value)
+                    : cell.Caption;
+            }
+            finally
+            {
+                DvListHelper.DisplayTextRow = null;
+            }
         }
         private void View_CustomDrawCell(object sender, RowCellCustomDrawEventArgs e)
         {

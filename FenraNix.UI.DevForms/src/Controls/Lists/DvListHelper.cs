@@ -26,6 +26,13 @@ namespace FenraNix.UI.DevForms.Controls.Lists
 {
     internal static class DvListHelper
     {
+        /// <summary>
+        /// The row whose cell text a grid is asking for, set only while it asks, so a dictionary
+        /// whose list comes from each row looks the value up in that row's list.
+        /// </summary>
+        [ThreadStatic]
+        internal static object DisplayTextRow;
+
         public static RepositoryItem GetColumnDefaultRepositoryItem(DefaultEditorsRepository defaultRepository, IColumnDescriptor column)
         {
             var attributes = column.Attributes;
@@ -322,7 +329,7 @@ namespace FenraNix.UI.DevForms.Controls.Lists
             object dataSourceFor = null;
             EventHandler<UIItemEventArgs> itemClick = null;
 
-            object GetDataSource()
+            object GetDataSource(object row = null)
             {
                 // The attribute's own source is read once; a non-null result fixes the source for
                 // the life of this editor, and a null result switches to the per-row lookup below.
@@ -335,16 +342,16 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 if (constDataSource == true)
                     return dataSource;
 
-                // With no fixed source, the list comes from a property of the row focused in the
-                // control stored in the repository Tag, named by DataSourceProperty; null is
-                // returned while no row is focused.
-                var focusedBase = ((IControlWithFocusedItem)(repository.Tag as IListBaseControl))?.FocusedItem;
+                // With no fixed source, the list comes from a property of the given row, or else of
+                // the row focused in the control stored in the repository Tag, named by
+                // DataSourceProperty; null is returned while there is no such row.
+                var focusedBase = row ?? ((IControlWithFocusedItem)(repository.Tag as IListBaseControl))?.FocusedItem;
 
                 if (focusedBase == null)
                     return null;
 
-                // The property is read again only when the focused row changes, so repeated popups
-                // and display-text lookups for the same row reuse the last value.
+                // The property is read again only when the row changes, so repeated popups and
+                // display-text lookups for the same row reuse the last value.
                 if (dataSourceFor != focusedBase)
                 {
                     dataSourceFor = focusedBase;
@@ -463,7 +470,8 @@ namespace FenraNix.UI.DevForms.Controls.Lists
                 {
                     // The value is a key, so the row is found by a linear scan comparing each
                     // row's ValueMember with Equals; a key not in the list shows as empty text.
-                    var items = GetDataSource() as IEnumerable;
+                    // A grid asking for a cell's text gives that cell's row, whose list is used.
+                    var items = GetDataSource(DisplayTextRow) as IEnumerable;
                     object item = null;
                     if (items != null)
                     {
