@@ -122,6 +122,20 @@ namespace FenraNix.Reports.Tests
         }
 
         [Fact]
+        public void MobileLayoutChildWithoutColumn_IsSavedAndReopened()
+        {
+            var unit = ReportManager.CreateUnitFromModel(CreateModel(), new DbReportDataSourceProvider(Provider));
+            var designer = new ReportMobileLayoutDesignerViewModel(null, new ReportViewExplorer(unit, "Fxrep_item"));
+            designer.Children.Add(new ReportMobileLayoutChildViewModel { RowSpan = 1, ColumnSpan = 1, DefaultText = "No column" });
+
+            // As the layout's Edit command does: the layout saved on Ok is the one the designer opens next time.
+            var layout = designer.CreateLayout();
+            var child = new ReportMobileLayoutDesignerViewModel(layout, new ReportViewExplorer(unit, "Fxrep_item")).Children.Single();
+            Assert.Null(child.Content);
+            Assert.Equal("No column", child.DefaultText);
+        }
+
+        [Fact]
         public void ColumnReadingTheSameColumnTwice_IsNotRecursive()
         {
             var model = CreateModel();

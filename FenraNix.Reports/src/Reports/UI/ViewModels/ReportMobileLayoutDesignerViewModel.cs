@@ -85,7 +85,7 @@ namespace FenraNix.Reports.UI.ViewModels
                     RowSpan = x.RowSpan,
                     Column = x.Column,
                     ColumnSpan = x.ColumnSpan,
-                    Content = x.Content.Clone(),
+                    Content = x.Content?.Clone(),
                     FontStyle = FontStylesDataSource.FirstOrDefault(y => y.Item2 == x.FontStyleName)?.Item1 ?? UIFont.Default,
                     TextColorStyle = TextColorStylesDataSource.FirstOrDefault(y => y.Item2 == x.TextColorStyleName)?.Item1 ?? UIColor.Default,
                     DefaultText = x.DefaultText,
@@ -109,7 +109,7 @@ namespace FenraNix.Reports.UI.ViewModels
                 RowSpan = x.RowSpan,
                 Column = x.Column,
                 ColumnSpan = x.ColumnSpan,
-                Content = x.Content.Clone(),
+                Content = x.Content?.Clone(),
                 // The styles' names, by which the layout is read back.
                 FontStyleName = FontStylesDataSource.FirstOrDefault(y => y.Item1 == x.FontStyle)?.Item2,
                 TextColorStyleName = TextColorStylesDataSource.FirstOrDefault(y => y.Item1 == x.TextColorStyle)?.Item2,
